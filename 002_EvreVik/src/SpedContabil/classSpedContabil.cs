@@ -1,0 +1,10 @@
+namespace EvreVik.SpedContabil
+{
+    /// <summary>
+    /// Declares no members, so its instances carry no state or behaviour.
+    /// </summary>
+    public class classSpedContabil
+    {
+
+    }
+}
