@@ -1,0 +1,48 @@
+namespace EvreVik.ConsultaCadastroBA {
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/CadConsultaCadastro4", ConfigurationName="ConsultaCadastroBA.CadConsultaCadastro4Soap")]
+    public interface CadConsultaCadastro4Soap {
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.portalfiscal.inf.br/nfe/wsdl/CadConsultaCadastro4/consultaCadastro", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        EvreVik.ConsultaCadastroBA.consultaCadastroResponse consultaCadastro(EvreVik.ConsultaCadastroBA.consultaCadastroRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.portalfiscal.inf.br/nfe/wsdl/CadConsultaCadastro4/consultaCadastro", ReplyAction="*")]
+        System.Threading.Tasks.Task<EvreVik.ConsultaCadastroBA.consultaCadastroResponse> consultaCadastroAsync(EvreVik.ConsultaCadastroBA.consultaCadastroRequest request);
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class consultaCadastroRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/CadConsultaCadastro4", Order=0)]
+        public System.Xml.XmlNode nfeDadosMsg;
+        
+        public consultaCadastroRequest() {
+        }
+        
+        public consultaCadastroRequest(System.Xml.XmlNode nfeDadosMsg) {
+            this.nfeDadosMsg = nfeDadosMsg;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class consultaCadastroResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/CadConsultaCadastro4", Order=0)]
+        public System.Xml.XmlNode nfeResultMsg;
+        
+        public consultaCadastroResponse() {
+        }
+        
+        public consultaCadastroResponse(System.Xml.XmlNode nfeResultMsg) {
+            this.nfeResultMsg = nfeResultMsg;
+        }
+    }
+}

@@ -1,0 +1,89 @@
+namespace EvreVik.HomoNFCeAutorizacaoAM {
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/NFeAutorizacao4", ConfigurationName="HomoNFCeAutorizacaoAM.NfeAutorizacao4Soap")]
+    public interface NfeAutorizacao4Soap {
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.portalfiscal.inf.br/nfe/wsdl/NFeAutorizacao4/nfeAutorizacaoLote", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        EvreVik.HomoNFCeAutorizacaoAM.nfeAutorizacaoLoteResponse nfeAutorizacaoLote(EvreVik.HomoNFCeAutorizacaoAM.nfeAutorizacaoLoteRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.portalfiscal.inf.br/nfe/wsdl/NFeAutorizacao4/nfeAutorizacaoLote", ReplyAction="*")]
+        System.Threading.Tasks.Task<EvreVik.HomoNFCeAutorizacaoAM.nfeAutorizacaoLoteResponse> nfeAutorizacaoLoteAsync(EvreVik.HomoNFCeAutorizacaoAM.nfeAutorizacaoLoteRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.portalfiscal.inf.br/nfe/wsdl/NFeAutorizacao4/nfeAutorizacaoLoteZip", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        EvreVik.HomoNFCeAutorizacaoAM.nfeAutorizacaoLoteZipResponse nfeAutorizacaoLoteZip(EvreVik.HomoNFCeAutorizacaoAM.nfeAutorizacaoLoteZipRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.portalfiscal.inf.br/nfe/wsdl/NFeAutorizacao4/nfeAutorizacaoLoteZip", ReplyAction="*")]
+        System.Threading.Tasks.Task<EvreVik.HomoNFCeAutorizacaoAM.nfeAutorizacaoLoteZipResponse> nfeAutorizacaoLoteZipAsync(EvreVik.HomoNFCeAutorizacaoAM.nfeAutorizacaoLoteZipRequest request);
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class nfeAutorizacaoLoteRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/NFeAutorizacao4", Order=0)]
+        public System.Xml.XmlNode nfeDadosMsg;
+        
+        public nfeAutorizacaoLoteRequest() {
+        }
+        
+        public nfeAutorizacaoLoteRequest(System.Xml.XmlNode nfeDadosMsg) {
+            this.nfeDadosMsg = nfeDadosMsg;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class nfeAutorizacaoLoteResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/NFeAutorizacao4", Order=0)]
+        public System.Xml.XmlNode nfeResultMsg;
+        
+        public nfeAutorizacaoLoteResponse() {
+        }
+        
+        public nfeAutorizacaoLoteResponse(System.Xml.XmlNode nfeResultMsg) {
+            this.nfeResultMsg = nfeResultMsg;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class nfeAutorizacaoLoteZipRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/NFeAutorizacao4", Order=0)]
+        public string nfeDadosMsgZip;
+        
+        public nfeAutorizacaoLoteZipRequest() {
+        }
+        
+        public nfeAutorizacaoLoteZipRequest(string nfeDadosMsgZip) {
+            this.nfeDadosMsgZip = nfeDadosMsgZip;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class nfeAutorizacaoLoteZipResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/NFeAutorizacao4", Order=0)]
+        public System.Xml.XmlNode nfeResultMsg;
+        
+        public nfeAutorizacaoLoteZipResponse() {
+        }
+        
+        public nfeAutorizacaoLoteZipResponse(System.Xml.XmlNode nfeResultMsg) {
+            this.nfeResultMsg = nfeResultMsg;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+namespace EvreVik.HomoNFeRetAutorizacaoCE {
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/NfeRetAutorizacao", ConfigurationName="HomoNFeRetAutorizacaoCE.NFeRetAutorizacaoSoap")]
+    public interface NFeRetAutorizacaoSoap {
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.portalfiscal.inf.br/nfe/wsdl/NfeRetAutorizacao/nfeRetAutorizacaoLote", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        EvreVik.HomoNFeRetAutorizacaoCE.nfeRetAutorizacaoLoteResponse nfeRetAutorizacaoLote(EvreVik.HomoNFeRetAutorizacaoCE.nfeRetAutorizacaoLoteRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.portalfiscal.inf.br/nfe/wsdl/NfeRetAutorizacao/nfeRetAutorizacaoLote", ReplyAction="*")]
+        System.Threading.Tasks.Task<EvreVik.HomoNFeRetAutorizacaoCE.nfeRetAutorizacaoLoteResponse> nfeRetAutorizacaoLoteAsync(EvreVik.HomoNFeRetAutorizacaoCE.nfeRetAutorizacaoLoteRequest request);
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class nfeRetAutorizacaoLoteRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/NfeRetAutorizacao", Order=0)]
+        public System.Xml.XmlNode nfeDadosMsg;
+        
+        public nfeRetAutorizacaoLoteRequest() {
+        }
+        
+        public nfeRetAutorizacaoLoteRequest(System.Xml.XmlNode nfeDadosMsg) {
+            this.nfeDadosMsg = nfeDadosMsg;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class nfeRetAutorizacaoLoteResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.portalfiscal.inf.br/nfe/wsdl/NfeRetAutorizacao", Order=0)]
+        public System.Xml.XmlNode nfeResultMsg;
+        
+        public nfeRetAutorizacaoLoteResponse() {
+        }
+        
+        public nfeRetAutorizacaoLoteResponse(System.Xml.XmlNode nfeResultMsg) {
+            this.nfeResultMsg = nfeResultMsg;
+        }
+    }
+}
