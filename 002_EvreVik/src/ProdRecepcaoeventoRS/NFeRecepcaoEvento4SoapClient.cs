@@ -1,0 +1,38 @@
+namespace EvreVik.ProdRecepcaoeventoRS {
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public class NFeRecepcaoEvento4SoapClient : System.ServiceModel.ClientBase<NFeRecepcaoEvento4Soap>, NFeRecepcaoEvento4Soap {
+        
+        public NFeRecepcaoEvento4SoapClient() {
+        }
+        
+        public NFeRecepcaoEvento4SoapClient(string endpointConfigurationName) : 
+                base(endpointConfigurationName) {
+        }
+        
+        public NFeRecepcaoEvento4SoapClient(string endpointConfigurationName, string remoteAddress) : 
+                base(endpointConfigurationName, remoteAddress) {
+        }
+        
+        public NFeRecepcaoEvento4SoapClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(endpointConfigurationName, remoteAddress) {
+        }
+        
+        public NFeRecepcaoEvento4SoapClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        EvreVik.ProdRecepcaoeventoRS.nfeRecepcaoEventoResponse EvreVik.ProdRecepcaoeventoRS.NFeRecepcaoEvento4Soap.nfeRecepcaoEvento(EvreVik.ProdRecepcaoeventoRS.nfeRecepcaoEventoRequest request) {
+            return base.Channel.nfeRecepcaoEvento(request);
+        }
+        
+        public System.Xml.XmlNode nfeRecepcaoEvento(System.Xml.XmlNode nfeDadosMsg) {
+            EvreVik.ProdRecepcaoeventoRS.nfeRecepcaoEventoRequest inValue = new EvreVik.ProdRecepcaoeventoRS.nfeRecepcaoEventoRequest();
+            inValue.nfeDadosMsg = nfeDadosMsg;
+            EvreVik.ProdRecepcaoeventoRS.nfeRecepcaoEventoResponse retVal = ((EvreVik.ProdRecepcaoeventoRS.NFeRecepcaoEvento4Soap)(this)).nfeRecepcaoEvento(inValue);
+            return retVal.nfeResultMsg;
+        }
+    }
+}
