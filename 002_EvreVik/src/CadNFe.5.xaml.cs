@@ -9,7 +9,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using EvreVik.Wpf.Faturamento;
 using Npgsql;
 using Xceed.Wpf.Toolkit;
 using Aux = EvreVik.ViewModel.Auxiliar;
@@ -19,7 +18,6 @@ using ClosedXML.Excel;
 using FastReport;
 using FastReport.Export.PdfSimple;
 using FastReport.Utils;
-using ViewModel.ClassModel;
 
 namespace EvreVik
 {

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using DownloadNFe;
 using ViewModel;
-using ApagarXMLs;
 using Microsoft.Win32;
 using ESC_POS_USB_NET.Enums;
 using Npgsql;
@@ -18,9 +17,7 @@ using System.Management;
 using System.ServiceProcess;
 using System.Data;
 
-using Wide.Controls;
 using System.Windows.Media;
-using Aero.Converter;
 using System.Net.Mail;
 using System.Windows.Controls;
 using System.Threading;

@@ -12,8 +12,6 @@ using System.Management;
 using EvreVik.ViewModel;
 using EvreVik.sql_Insert;
 using System.Collections.ObjectModel;
-using Lib;
-using EvreVik.sql_Update;
 using System.Windows.Media.Imaging;
 using System.Diagnostics;
 using System.Threading;
@@ -24,7 +22,6 @@ using SharedVariables;
 using System.Net.Http;
 using global::ViewModel;
 using Npgsql;
-using Lib.Model;
 
 namespace EvreVik
 {

@@ -24,7 +24,6 @@ using ZXing;
 using System.Security.Cryptography;
 using System.Windows.Interop;
 using EvreVik.ViewModel;
-using EvreVik.Selects.SelectsTelition;
 using ViewModel;
 using Selects;
 using EvreVik.Selects.SelectsBeneficiamento;

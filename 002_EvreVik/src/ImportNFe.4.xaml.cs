@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using EvreVik.Util;
 using System.Threading;
 using Npgsql;
 

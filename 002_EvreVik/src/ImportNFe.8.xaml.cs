@@ -1,6 +1,3 @@
-using EvreVik.UserControls;
-using NFe_Core.XSD_2_0;
-using NFe_View.Classes;
 using System;
 using System.Security.Policy;
 using System.ServiceProcess;

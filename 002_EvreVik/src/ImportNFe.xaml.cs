@@ -1,6 +1,5 @@
 using Dropbox.Api.Users;
 using EvreVik.classWebServiceRestFull;
-using EvreVik.Dialog;
 using EvreVik.Email;
 using EvreVik.NFe;
 using EvreVik.Selects;

@@ -1,26 +1,10 @@
 #pragma warning disable IDE1006 // Estilos de Nomenclatura
 
 using BarcodeLib;
-using EvreVik.ClassENum;
-using EvreVik.ClassHelpers.Criptografia;
-using EvreVik.Comercial.RelatorioComercial.Financeiro;
-using EvreVik.Comercial.RelatorioComercial.Relatorios_Clientes;
-using EvreVik.Comercial.RelatorioComercial.Vendas;
-using EvreVik.Compartilhar;
 using EvreVik.Email;
-using EvreVik.Entrada_NFe;
-using EvreVik.Forms.Estoque_Produtos;
-using EvreVik.Menu.Sincronizar;
-using EvreVik.Sisteminha.Cadastros.Backup;
 using EvreVik.Sisteminha.Cadastros.Configuracoes.LayoutsReports;
-using EvreVik.Sisteminha.Configuração.Gerais.LogErros;
-using EvreVik.Sisteminha.Configuração.Gerais.OrdemImpressao;
-using EvreVik.Util.StartaTelas;
-using EvreVik.Util.Timbrado;
 using EvreVik.ViewModel;
-using EvreVik.WebListenerFalcon;
 using FastReport;
-using Licenciamento;
 using Microsoft.Win32;
 using MyToolkit.Graphics;
 using Npgsql;

@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Npgsql;
 using Selects;
-using Selects.Selects;
 using ViewModel;
 
 namespace EvreVik

@@ -1,69 +1,8 @@
-using EvreVik.Class;
-using EvreVik.Class.Abertura_Fechamento;
-using EvreVik.Class.Clientes;
-using EvreVik.Class.Compras;
-using EvreVik.Class.CRN;
-using EvreVik.Class.Cupom;
-using EvreVik.Class.Feed_Backs;
-using EvreVik.Class.Financeiro;
-using EvreVik.Class.FrenteDeCaixa;
-using EvreVik.Class.Nota_Fiscal_Eletronica;
-using EvreVik.Class.PCP;
-using EvreVik.Class.Pedido;
-using EvreVik.Class.Pet.Consulta_SQL;
-using EvreVik.Class.Pet.Manutencao;
-using EvreVik.Class.Produto;
-using EvreVik.Configura_Abas;
-using EvreVik.Configurar_Sistema;
-using EvreVik.CRN_FilhoFomulario;
-using EvreVik.CRN_FilhoFomulario.Finan.Clientes;
-using EvreVik.CRN_FilhoFomulario.Finan.Fornecedores;
-using EvreVik.CRN_FilhoFomulario.PCP;
-using EvreVik.CRN_FilhoFomulario.Rural;
-using EvreVik.CRN_FilhoFomulario.SPED;
 using EvreVik.Custom_Dialog;
-using EvreVik.Duplicacao_Titulos;
-using EvreVik.Email_Edit;
-using EvreVik.FormWindows.Linhasdeprodutos;
-using EvreVik.InfAvisos;
-using EvreVik.Manutencao_Eventos_NFe;
-using EvreVik.MenuPrincipalTiles;
-using EvreVik.Mercado_Livre;
-using EvreVik.Models;
-using EvreVik.Models.CRN;
-using EvreVik.Models.CTe;
-using EvreVik.Models.Estoque;
-using EvreVik.Models.NFC_e;
-using EvreVik.Models.Sped.B1;
-using EvreVik.Models.Sped.B1.B020;
-using EvreVik.Models.Sped.BLOCO_1;
-using EvreVik.Models.Sped.BLOCO_2;
-using EvreVik.Models.Sped.BLOCO_3;
-using EvreVik.Models.Sped.BLOCO_Fisco;
-using EvreVik.Models.Sped.G;
-using EvreVik.Models.Sped.H;
-using EvreVik.Models.Sped.I;
-using EvreVik.Models.Sped.I150;
-using EvreVik.Models.Sped.I200;
-using EvreVik.Models.Sped.Ident;
-using EvreVik.Nota_Fiscal_Eletronica;
-using EvreVik.Parceiro;
 using EvreVik.PDV_Telas;
 using EvreVik.Produtos;
-using EvreVik.Produtos.Fotos;
-using EvreVik.Produtos.Preco;
-using EvreVik.RelatorioGerencia;
 using EvreVik.Relatorios;
-using EvreVik.Relatorios.Fanrei;
-using EvreVik.Relatorios.NFeXlS;
-using EvreVik.Security;
-using EvreVik.Sistema;
 using EvreVik.SpedContabil;
-using EvreVik.Suporte;
-using EvreVik.TelegramApi;
-using EvreVik.Telegram_Api;
-using EvreVik.UserControls;
-using EvreVik.UserControls.Report;
 using Microsoft.Win32;
 using MyToolkit.Multimedia;
 using Npgsql;
@@ -88,7 +27,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using ViewModel;
-using ViewModel.PDV;
 
 namespace EvreVik
 {
@@ -939,7 +877,7 @@ namespace EvreVik
         {
             // The Tag stores the URL with '*' in place of '&', and the '&' characters are restored
             // before the URL is opened.
-            String targetURL = ((Microsoft.Windows.Controls.Ribbon.RibbonMenuItem)sender).Tag.ToString().Replace("*", "&"); 
+            String targetURL = ((System.Windows.Controls.Ribbon.RibbonMenuItem)sender).Tag.ToString().Replace("*", "&"); 
 
             try
             {

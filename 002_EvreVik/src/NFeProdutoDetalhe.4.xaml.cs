@@ -1,5 +1,3 @@
-using Falcon_ERP.Desktop.Controllers;
-using Falcon_ERP.Desktop.Controllers.CompraController;
 
 using EvreVik;
 using EvreVik.ViewModel;

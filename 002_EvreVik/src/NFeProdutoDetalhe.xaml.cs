@@ -11,7 +11,6 @@ using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using ViewModel;
 using Dropbox.Api.Sharing;
-using EvreVik.sql_Update;
 using System.Net.Mail;
 using System.Net.Sockets;
 using System.Management;

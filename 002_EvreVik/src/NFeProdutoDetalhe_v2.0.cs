@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Npgsql;
-using torridex_Dropbox;
 using Selects;
 using SharedVariables;
 using ViewModel;

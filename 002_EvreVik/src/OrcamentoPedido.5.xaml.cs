@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using EvreVik.Context;
 using EvreVik.ViewModel;
 using Xceed.Wpf.Toolkit.Primitives;
 using static System.Windows.Input.Mouse;

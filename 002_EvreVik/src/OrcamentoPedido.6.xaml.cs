@@ -3,8 +3,6 @@ using EvreVik.Custom_Dialog;
 using EvreVik.NFe;
 using EvreVik.Selects;
 using EvreVik.sql_Insert;
-using EvreVik.sql_Update;
-using EvreVik.View_Static.Relatorio;
 using EvreVik.ViewModel;
 using System;
 using System.Collections.Generic;

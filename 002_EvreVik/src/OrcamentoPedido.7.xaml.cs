@@ -4,7 +4,6 @@ using EvreVik.Selects;
 using Muxx;
 using Muxx.Lib.Windows;
 using MyToolkit.Multimedia;
-using RibbonControlsLibrary;
 using SharedList;
 using SharedVariables;
 using System;

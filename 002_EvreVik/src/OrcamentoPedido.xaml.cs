@@ -7,7 +7,6 @@ using EvreVik.sql_Insert;
 using EvreVik.Selects;
 using Xceed.Wpf.Toolkit.Primitives;
 using System.Windows.Media.Animation;
-using EvreVik.Funcoes;
 using EvreVik.Email;
 using Microsoft.Win32;
 using Xceed.Wpf.Toolkit;

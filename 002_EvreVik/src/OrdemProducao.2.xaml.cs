@@ -15,7 +15,6 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Dropbox.Api;
-using EvreVik.Conexao;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
 using Npgsql;

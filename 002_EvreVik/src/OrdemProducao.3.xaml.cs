@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Collections.ObjectModel;
 using EvreVik.ViewModel;
-using EvreVik.Cadastros;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Data;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using EvreVik.Custom_Control;
-using EvreVik.Resources;
 using EvreVik.ViewModel;
 using ViewModel;
 

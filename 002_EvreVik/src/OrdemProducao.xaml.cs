@@ -19,15 +19,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using EvreVik.Email;
 using SharedVariables;
-using Data.pgDAL;
 using ViewModel;
 using EvreVik.Selects;
 using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using ZXing;
-using ViewModel.ViewModel_PCP;
-using ViewModel.PCP;
-using EvreVik.Dialogos;
 
 namespace EvreVik
 {

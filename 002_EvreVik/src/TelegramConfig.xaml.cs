@@ -16,12 +16,12 @@ namespace EvreVik
     public partial class TelegramConfig : Window
     {
         App app = Application.Current as App;
-        ViewModel.classAuxiliarTelas Aux = new ViewModel.classAuxiliarTelas();
+        global::ViewModel.classAuxiliarTelas Aux = new global::ViewModel.classAuxiliarTelas();
 
         System.Windows.Threading.DispatcherTimer dispatcherTimer = new System.Windows.Threading.DispatcherTimer();
         Telegram.SelectAuxTelegram sUser = new Telegram.SelectAuxTelegram();
         Selects.SelectSenha sUserFalcon = new Selects.SelectSenha();
-        ViewModel.ClassUpdate SQL = new ViewModel.ClassUpdate();
+        global::ViewModel.ClassUpdate SQL = new global::ViewModel.ClassUpdate();
         private List<Telegram.ClassControleFluxo> OndeEstou = new List<Telegram.ClassControleFluxo>();
 
         private string ValorRandom = "";
@@ -167,7 +167,7 @@ namespace EvreVik
                                                             }
                                                             else
                                                             {
-                                                                foreach (ViewModel.classUsuarioSenha c1 in sUserFalcon.ListUsuarioSenha)
+                                                                foreach (global::ViewModel.classUsuarioSenha c1 in sUserFalcon.ListUsuarioSenha)
                                                                 {
                                                                     await SQL.ExcSql(SharedVariables.apps.StrConn, "insert into usuarios_telegram (chat_id, id_user_falcon, nome_usuario) values " +
                                                                                      "('" + c.message.chat.id.ToString() + "','" + c1.id.ToString() + "','" + (c.message.chat.first_name ?? "").Replace("'", "''") + "');");
@@ -193,7 +193,7 @@ namespace EvreVik
                                         AchouUser = true;
                                         SetaUpdateId(c.message.date);
 
-                                        foreach (ViewModel.ClassUsuariosGram drv in GridUsuarios.ItemsSource)
+                                        foreach (global::ViewModel.ClassUsuariosGram drv in GridUsuarios.ItemsSource)
                                         {
                                             if (c.message != null && drv.chat_id == c.message.chat.id)
                                             {
@@ -264,7 +264,7 @@ namespace EvreVik
 
         private void GridUsuarios_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            ViewModel.mouse.PreviewMouseWheel(GridUsuarios, e);
+            global::ViewModel.mouse.PreviewMouseWheel(GridUsuarios, e);
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -280,7 +280,7 @@ namespace EvreVik
 
         private async void ExcluirUser_Click(object sender, RoutedEventArgs e)
         {
-            var item = GridUsuarios.SelectedItem as ViewModel.ClassUsuariosGram;
+            var item = GridUsuarios.SelectedItem as global::ViewModel.ClassUsuariosGram;
             if (item == null) return;
 
             MessageBoxResult result = MessageBox.Show("Deseja realmente excluir esse usuário?", "SSL Info", MessageBoxButton.YesNo, MessageBoxImage.Question);

@@ -19,9 +19,9 @@ namespace EvreVik
     {
         App app = Application.Current as App;
         EvreVik.Selects.SelectSenha s_user = new EvreVik.Selects.SelectSenha();
-        ViewModel.ClassUpdate Update = new ViewModel.ClassUpdate();
-        ViewModel.Criptografia crypto = new ViewModel.Criptografia();
-        ViewModel.classAuxiliarTelas Aux = new ViewModel.classAuxiliarTelas();
+        global::ViewModel.ClassUpdate Update = new global::ViewModel.ClassUpdate();
+        global::ViewModel.Criptografia crypto = new global::ViewModel.Criptografia();
+        global::ViewModel.classAuxiliarTelas Aux = new global::ViewModel.classAuxiliarTelas();
         Selects.SelectAuxDiversos s_Setor = new Selects.SelectAuxDiversos();
         Selects.SelectUsuarioPermissao sPerm = new Selects.SelectUsuarioPermissao();
         classWebServiceRestFull.classWebUsuariosSenha wUsuario = new classWebServiceRestFull.classWebUsuariosSenha();
@@ -110,7 +110,7 @@ namespace EvreVik
             {
                 List<Object> Lista2 = new List<Object>();
                 Lista2.Add(cbxSetor.SelectedItem);
-                foreach (ViewModel.classSetor c in Lista2)
+                foreach (global::ViewModel.classSetor c in Lista2)
                 {
                     IdSetor = c.id_setor;
                     NomeSetor = c.setor;
@@ -167,7 +167,7 @@ namespace EvreVik
             Restaurar();
             try
             {
-                foreach (ViewModel.classUsuarioSenha drv in GridUsuario.ItemsSource)
+                foreach (global::ViewModel.classUsuarioSenha drv in GridUsuario.ItemsSource)
                 {
                     if (drv.nome.Equals(Nome))
                     {
@@ -190,7 +190,7 @@ namespace EvreVik
 
             // Essa primeira condição, verifica se o botão cancelar esta esta com a função de apenas cancelar mesmo!
             // Caso não seja, vai cair no else e vai desativar o usuário na tabela do banco de dados...
-            var itemSelecionado = Selecionado as ViewModel.classUsuarioSenha;
+            var itemSelecionado = Selecionado as global::ViewModel.classUsuarioSenha;
             if (itemSelecionado == null)
             {
                 Habilit = false;
@@ -216,7 +216,7 @@ namespace EvreVik
                 Habilit = false;
                 Habilitado(false);
 
-                var item = GridUsuario.SelectedItem as ViewModel.classUsuarioSenha;
+                var item = GridUsuario.SelectedItem as global::ViewModel.classUsuarioSenha;
                 MessageBoxResult result = MessageBox.Show("Deseja apagar o usuário \"" + item.nome.ToString() + "\"?", "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 switch (result)
                 {
@@ -250,10 +250,10 @@ namespace EvreVik
         }
         private void Habilitado(Boolean SimNao)
         {
-            ViewModel.Util.TrocaCor(edtNome, SimNao);       // Nome
-            ViewModel.Util.TrocaCor(edtSenha, SimNao);       // Senha
-            ViewModel.Util.TrocaCor(cbxSetor, SimNao);      // Setor
-            ViewModel.Util.TrocaCor(edtEmail, SimNao);       // Email
+            global::ViewModel.Util.TrocaCor(edtNome, SimNao);       // Nome
+            global::ViewModel.Util.TrocaCor(edtSenha, SimNao);       // Senha
+            global::ViewModel.Util.TrocaCor(cbxSetor, SimNao);      // Setor
+            global::ViewModel.Util.TrocaCor(edtEmail, SimNao);       // Email
 
             edtNome.IsReadOnly = !SimNao;
             edtSenha.IsEnabled = SimNao;
@@ -295,7 +295,7 @@ namespace EvreVik
                 GridUsuario.SelectedIndex = 0;
             }
 
-            var drv = GridUsuario.SelectedItem as ViewModel.classUsuarioSenha;
+            var drv = GridUsuario.SelectedItem as global::ViewModel.classUsuarioSenha;
             if (drv != null)
             {
                 IdUser = drv.id;
@@ -304,7 +304,7 @@ namespace EvreVik
                 edtEmail.Text = drv.email;
                 imgEditar.Tag = "A";
 
-                foreach (ViewModel.classSetor c in s_Setor.ListSetor)
+                foreach (global::ViewModel.classSetor c in s_Setor.ListSetor)
                 {
                     if (c.id_setor == drv.id_setor)
                     {
@@ -328,7 +328,7 @@ namespace EvreVik
         }
         private async Task<Boolean> Editar()
         {
-            var item = GridUsuario.SelectedItem as ViewModel.classUsuarioSenha;
+            var item = GridUsuario.SelectedItem as global::ViewModel.classUsuarioSenha;
 
             if (SharedVariables.apps.VersaoWeb)
             {
@@ -392,7 +392,7 @@ namespace EvreVik
 
                 GridUsuario.Items.Refresh();
 
-                foreach (ViewModel.classUsuarioSenha drv in GridUsuario.ItemsSource)
+                foreach (global::ViewModel.classUsuarioSenha drv in GridUsuario.ItemsSource)
                 {
                     if (drv.id == IdUser)
                     {
@@ -481,7 +481,7 @@ namespace EvreVik
                 if (s_user.ListTodosUsuario != null && s_user.ListTodosUsuario.Count > 0)
                 {
                     var maxAge = await s_user.MaxIdUser(SharedVariables.apps.StrConn);
-                    s_user.ListTodosUsuario.Add(new ViewModel.classUsuarioSenha(maxAge, edtNome.Text.Trim(), IdSetor, NomeSetor, Senha, SenhaCripto, edtEmail.Text, "A", 0, 0, 0));
+                    s_user.ListTodosUsuario.Add(new global::ViewModel.classUsuarioSenha(maxAge, edtNome.Text.Trim(), IdSetor, NomeSetor, Senha, SenhaCripto, edtEmail.Text, "A", 0, 0, 0));
                     // quando cadastrar um usuário para o portal
                     // Aqui ele faz todas as permisões de usuario para o portal
                     if (IdSetor == 16)
@@ -574,7 +574,7 @@ namespace EvreVik
         }
         private void GridUsuario_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            ViewModel.mouse.PreviewMouseWheel(GridUsuario, e);
+            global::ViewModel.mouse.PreviewMouseWheel(GridUsuario, e);
         }
         private void EdtNome_KeyDown(object sender, KeyEventArgs e)
         {  

@@ -8,7 +8,6 @@ using Npgsql;
 using EvreVik.ViewModel;
 using System.Threading.Tasks;
 using Microsoft.Reporting.WinForms;
-using ControlesUsuario;
 using System.Xml.Linq;
 using System.Windows.Threading;
 using Microsoft.Data.Sqlite;

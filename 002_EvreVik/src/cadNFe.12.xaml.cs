@@ -1,7 +1,3 @@
-using EvreVik.EmailFalcon;
-using EvreVik.Funcoes;
-using EvreVik.Funcoes.XmlNfe;
-using EvreVik.Funcoes.XmlNfeDownload;
 using EvreVik.NFe;
 using EvreVik.Relatorios;
 using EvreVik.Selects;

@@ -17,7 +17,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using EvreVik.Custom;
 using BarcodeLib;
 using System.Text;
 using System.Windows.Media.Animation;

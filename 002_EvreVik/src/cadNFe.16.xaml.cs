@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using EvreVik.Core.Repo;
 using FastReport;
 using EvreVik.Properties;
 using SharedVariables;

@@ -1,10 +1,6 @@
 using EvreVik.Email;
-using EvreVik.email_exec;
-using EvreVik.print;
 using EvreVik.Selects;
-using EvreVik.sql_Delete;
 using EvreVik.sql_Insert;
-using EvreVik.sql_Update;
 using EvreVik.ViewModel;
 using FastReport.Utils;
 using System;
@@ -38,7 +34,7 @@ namespace EvreVik
         NFe.EnvioXML tx = new NFe.EnvioXML();
         NFe.CriaXML c_XML = new NFe.CriaXML();
 
-        ViewModel.Recibo nRecibo = new ViewModel.Recibo();
+        global::ViewModel.Recibo nRecibo = new global::ViewModel.Recibo();
 
         string Sigla = "";
 

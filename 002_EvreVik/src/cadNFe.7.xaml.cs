@@ -19,20 +19,9 @@ using Newtonsoft.Json;
 using System.Xml.Serialization;
 using EvreVik;
 using EvreVik.NFe;
-using EvreVik.ToolTaks;
 using EvreVik.ViewModel;
-using EvreVik.ApiDropbox;
-using EvreVik.Financeiro;
-using EvreVik.ListaSimples;
-using EvreVik.Bancos;
-using EvreVik.Financeiro.PlanoContas;
-using EvreVik.ToolsClasse;
 using System.Threading.Tasks;
-using EvreVik.ToolsEmail;
 using EvreVik.ApiBoletos;
-using EvreVik.Falcon_Logistica;
-using EvreVik.Entidades.FormaTributacaoPISCOFINS;
-using EvreVik.Entidades.DiferimentoICMS;
 
 namespace EvreVik
 {

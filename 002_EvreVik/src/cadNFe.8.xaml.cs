@@ -1,6 +1,5 @@
 using EvreVik.ViewModel;
 using Microsoft.Reporting.WinForms;
-using sslDialog;
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -11,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Xml.Serialization;
-using Xtreme.SQL;
 
 
 namespace EvreVik

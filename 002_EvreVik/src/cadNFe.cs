@@ -1,11 +1,4 @@
 using EvreVik.Email;
-using EvreVik.Janela.Cadastro;
-using EvreVik.Janela.NF_e.Hitoric;
-using EvreVik.Janela.NF_e.ImportaFornCed;
-using EvreVik.Janela.PDV.OrderServico;
-using EvreVik.Relatorios.Boletos;
-using EvreVik.Relatorios.OrdemProducao;
-using NFe_Imports;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;

@@ -11,14 +11,10 @@ namespace EvreVik
     using System.Data.SqlClient;
     using EvreVik.ViewModel;
     using EvreVik.Custom_Control;
-    using EvreVik.Control;
     using ClosedXML.Excel;
     using Microsoft.VisualBasic;
-    using Mensagem_Personalizada;
-    using Control_Clima;
     using MyToolkit.Collections;
     using System.Windows.Media.Animation;
-    using ZenririaERP;
     using static MyToolkit.Tasks.Async;
     using Newtonsoft.Json.Linq;
     using Newtonsoft.Json;

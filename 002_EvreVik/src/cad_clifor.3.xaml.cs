@@ -11,19 +11,13 @@ using Selects;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Globalization;
-using EvreVik.Aberturas;
 using System.Threading;
 using System.Windows.Threading;
-using EvreVik.BancoBD;
 using EvreVik.ViewModel;
-using EvreVik.ViewModel.ClassJSonBuscaCNPJ;
-using EvreVik.frm_novo;
-using EvreVik.view;
+using static EvreVik.ViewModel.ClassJSonBuscaCNPJ;
 using System.Threading.Tasks;
 using Npgsql.PostgresTypes;
 using EvreVik.Relatorios;
-using EvreVik.frm_lite;
-using EvreVik.XSD;
 
 
 using NpgsqlTypes;

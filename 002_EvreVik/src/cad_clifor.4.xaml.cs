@@ -1,15 +1,9 @@
 using EvreVik.classWebServiceRestFull;
-using EvreVik.classWebServiceRestFull.Entity;
-using EvreVik.classWebServiceRestFull.Response;
 using EvreVik.Custom_Dialog;
 using EvreVik.Relatorios;
-using ZalreLio_List.Documentos;
-using Falcon_ERP.GeraArquivos.Cnab;
 using EvreVik.Selects;
 using EvreVik.ViewModel;
-using Falcon_ERP.Telas_Windows_Internas;
 using Microsoft.Data.Sqlite;
-using Microsoft.Toolkit.Wpf.UI.XamlHost;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Npgsql;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using EvreVik.Spedfiscalclass;
 using EvreVik.ViewModel;
 using MyToolkit.Extended;
 using Npgsql;

@@ -326,7 +326,7 @@ namespace EvreVik
 
 		private void GridCodBarra_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
 		{
-			ViewModel.mouse.PreviewMouseWheel(GridCodBarra, e);
+			global::ViewModel.mouse.PreviewMouseWheel(GridCodBarra, e);
 		}
 
 		private void GridCodBarra_SelectionChanged(object sender, SelectionChangedEventArgs e)

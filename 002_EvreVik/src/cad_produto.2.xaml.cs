@@ -6,7 +6,6 @@ using EvreVik.Selects;
 using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using Newtonsoft.Json.Linq;
-using RibbonControlsLibrary;
 using SharedVariables;
 using System;
 using System.Collections.ObjectModel;

@@ -1,11 +1,8 @@
-using Cadastros;
 using ClosedXML.Excel;
-using EvreVik.Services;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
 using MyToolkit.Extended;
 using Npgsql;
-using Selecao;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -18,7 +15,6 @@ using ViewModel;
 using System.Linq;
 using BarcodeLib;
 using System.Drawing.Imaging;
-using cadastros.Listas;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using System.Drawing.Printing;
 

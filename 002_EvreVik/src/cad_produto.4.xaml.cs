@@ -12,10 +12,8 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Npgsql;
 using Xceed.Wpf.Toolkit.Primitives;
-using EvreVik.ERP.Cadastros;
 using System.Threading.Tasks;
 using System.ServiceModel;
-using EvreVik.ERP.ControlsCustom;
 using ViewModel;
 using SharedVariables;
 

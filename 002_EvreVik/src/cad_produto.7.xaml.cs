@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using EvreVik.NFSe;
-using EvreVik.LstNFSe;
 using System.Net.Http;
 using EvreVik.Relatorios;
 using Image = System.Windows.Controls.Image;
@@ -375,20 +374,20 @@ namespace EvreVik
             }
 
             //Altera todos para F
-            await ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_fornecedor set forne_padrao ='F' where id_prod ='" + id_prod.ToString() + "'");
+            await global::ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_fornecedor set forne_padrao ='F' where id_prod ='" + id_prod.ToString() + "'");
 
             // The product-level default changes only if the row update succeeded. "T" stores the
             // supplier id; anything else stores null.
-            if (await ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_fornecedor set forne_padrao ='" + Valor + "' where id ='" + Item.id.ToString() + "'"))
+            if (await global::ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_fornecedor set forne_padrao ='" + Valor + "' where id ='" + Item.id.ToString() + "'"))
             {
                 if (Valor.Equals("T"))
                 {
-                    await ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set forn_padrao ='" + id_clifor.ToString() + "' where id_prod ='" + id_prod.ToString() + "';");
+                    await global::ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set forn_padrao ='" + id_clifor.ToString() + "' where id_prod ='" + id_prod.ToString() + "';");
                 }
                 else
                 {
 
-                    await ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set forn_padrao = null where id_prod ='" + id_prod.ToString() + "';");
+                    await global::ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set forn_padrao = null where id_prod ='" + id_prod.ToString() + "';");
                 }
             }
         }

@@ -25,7 +25,6 @@ using static ViewModel.Util;
 using System.ServiceModel;
 using static System.Net.WebRequestMethods;
 using Selects;
-using EvreVik.Classes.Produto;
 
 namespace EvreVik
 {

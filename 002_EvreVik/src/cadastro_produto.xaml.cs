@@ -1,6 +1,5 @@
 using Boleto2Net;
 using ClosedXML.Excel;
-using EvreVik.Service;
 using EvreVik.ViewModel;
 using Npgsql;
 using Selects;

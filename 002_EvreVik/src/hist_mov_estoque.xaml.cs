@@ -98,7 +98,7 @@ namespace EvreVik
 
         private void GridHistorico_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            ViewModel.mouse.PreviewMouseWheel(GridHistorico, e);
+            global::ViewModel.mouse.PreviewMouseWheel(GridHistorico, e);
         }
 
         private void GridHistorico_ContextMenuOpening(object sender, ContextMenuEventArgs e)
@@ -141,7 +141,7 @@ namespace EvreVik
 
         private void GridHistorico_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var ItemSelecionado = GridHistorico.SelectedItem as ViewModel.class_hist_mov_estoque;
+            var ItemSelecionado = GridHistorico.SelectedItem as global::ViewModel.class_hist_mov_estoque;
             if (ItemSelecionado != null)
             {
                 Id_Produto = ItemSelecionado.id_prod;
@@ -151,7 +151,7 @@ namespace EvreVik
 
         private void mnCopiar_Click(object sender, RoutedEventArgs e)
         {
-            var ItemSelecionado = GridHistorico.SelectedItem as ViewModel.class_hist_mov_estoque;
+            var ItemSelecionado = GridHistorico.SelectedItem as global::ViewModel.class_hist_mov_estoque;
 
             if (ItemSelecionado == null) return;
 
@@ -181,7 +181,7 @@ namespace EvreVik
 
         private void CadProduto_Click(object sender, RoutedEventArgs e)
         {
-            var ItemSelecionado = GridHistorico.SelectedItem as ViewModel.class_hist_mov_estoque;
+            var ItemSelecionado = GridHistorico.SelectedItem as global::ViewModel.class_hist_mov_estoque;
 
             if (ItemSelecionado == null) return;
 

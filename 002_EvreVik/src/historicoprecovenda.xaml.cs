@@ -34,7 +34,7 @@ namespace EvreVik
         {
             // Wheel events go to the shared helper so the grid scrolls consistently with other
             // screens.
-            ViewModel.mouse.PreviewMouseWheel(GridHistorico, e);
+            global::ViewModel.mouse.PreviewMouseWheel(GridHistorico, e);
         }
     }
 }

@@ -11,13 +11,11 @@ using ViewModel;
 using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Media.Media3D;
-using EvreVik.CalcRegExpression;
 using System.Windows.Markup;
 using System.Windows.Input;
 using EvreVik.classWebServiceRestFull;
 using Microsoft.Win32;
 using System.Threading.Tasks;
-using Website_Proj;
 using System.Diagnostics.CodeAnalysis;
 using EvreVik.NFe;
 

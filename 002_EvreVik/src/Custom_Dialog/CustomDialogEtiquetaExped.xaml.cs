@@ -6,10 +6,7 @@ using System.Windows.Input;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.ObjectModel;
 
-using EvreVik.Principal_Forms;
 using EvreVik.ViewModel;
-using EvreVik.ViewModel.Business;
-using EvreVik.Services;
 using EvreVik.Selects;
 using EvreVik.Relatorios.Etiqueta;
 using global::ViewModel;

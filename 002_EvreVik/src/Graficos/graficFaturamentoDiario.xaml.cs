@@ -23,7 +23,7 @@ namespace EvreVik.Graficos
     /// </summary>
     public partial class graficFaturamentoDiario : Window
     {
-        ViewModel.classFoto AuxFoto = new ViewModel.classFoto();
+        global::ViewModel.classFoto AuxFoto = new global::ViewModel.classFoto();
         SelectFone s_Fone = new SelectFone();
         App app = Application.Current as App;
         SelectAuxNFe sAnos = new SelectAuxNFe();
@@ -31,7 +31,7 @@ namespace EvreVik.Graficos
         Email.EnviaEmailSSL email = new Email.EnviaEmailSSL();
         SelectsClifor s_clifor = new SelectsClifor();
         SelectFinanceiro sFinac = new SelectFinanceiro();
-        ViewModel.classAuxiliarTelas Aux = new ViewModel.classAuxiliarTelas();
+        global::ViewModel.classAuxiliarTelas Aux = new global::ViewModel.classAuxiliarTelas();
         SelectCongGeraisLogo sGerais = new SelectCongGeraisLogo();
         CultureInfo cultureInfo = Thread.CurrentThread.CurrentCulture;
 

@@ -68,7 +68,7 @@ namespace EvreVik.NFSe
 
         private void GridServicos_PreviewMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
         {
-            ViewModel.mouse.PreviewMouseWheel(GridServicos, e);
+            global::ViewModel.mouse.PreviewMouseWheel(GridServicos, e);
         }
 
         async private void GridServicos_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)

@@ -1,8 +1,5 @@
 using EvreVik;
-using EvreVik.Cadastros.Cliente;
-using EvreVik.Controller;
 using EvreVik.Custom_Control;
-using EvreVik.Produto;
 using EvreVik.ViewModel;
 using FastReport;
 using FastReport.Export.Pdf;
@@ -16,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Xceed.Wpf.Toolkit;
 using static EvreVik.SharedVariables;
-using unoesc.zxing2;
 using static EvreVik.CadastroMestre;
 using MyToolkit.Paging;
 using MyToolkit.Utilities;

@@ -2,7 +2,6 @@ using Dropbox.Api;
 using EvreVik.classWebServiceRestFull;
 using EvreVik.Email;
 using EvreVik.Selects;
-using EvreVik.Seletores;
 using EvreVik.ViewModel;
 using MyToolkit.Extended;
 using Newtonsoft.Json;

@@ -1,13 +1,6 @@
-using EvreVik.ApiNFSe;
 using EvreVik.Classes;
-using EvreVik.Dropbox_API;
 using EvreVik.Email;
-using EvreVik.FuncoesDLL;
-using EvreVik.Funcoes_SSL;
 using EvreVik.NFe;
-using EvreVik.Notas_Fiscais;
-using EvreVik.Objetos;
-using EvreVik.PlanoContas;
 using EvreVik.Selects;
 using EvreVik.ViewModel;
 using Npgsql;

@@ -1,7 +1,4 @@
 using ESC_POS_USB_NET.Printer;
-using EvreVik.Class.Smtp;
-using EvreVik.Models;
-using EvreVik.Repository;
 using EvreVik.ViewModel;
 using Npgsql;
 using NpgsqlTypes;

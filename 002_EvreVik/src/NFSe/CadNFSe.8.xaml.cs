@@ -1,8 +1,4 @@
-using EvreVik.Contabilidade;
-using EvreVik.Contabilidade.Compras;
 using EvreVik.Produtos;
-using EvreVik.Serializados;
-using EvreVik.Tributacao;
 using EvreVik.ViewModel;
 using Npgsql;
 using System;

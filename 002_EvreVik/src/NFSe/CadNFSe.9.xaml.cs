@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using EvreVik.ViewModel;
-using EvreVik.Dialogo;
-using EvreVik.Operacoes;
 
 namespace EvreVik.NFSe
 {

@@ -1,5 +1,3 @@
-using EvreVik.classes;
-using EvreVik.View;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
 using Newtonsoft.Json;

@@ -1,10 +1,5 @@
-using EvreVik.DevolucaoClass;
 using EvreVik.Email;
-using EvreVik.sql_Update;
-using EvreVik.Styles.UserControlStyles.Popups;
-using EvreVik.UserControls.Styles;
 using EvreVik.ViewModel;
-using Microsoft.Toolkit.Wpf.UI.XamlHost;
 using MyToolkit.Extended;
 using Npgsql;
 using MyToolkit.Extensibility;
@@ -23,9 +18,6 @@ using EvreVik.Selects;
 using System.Collections.ObjectModel;
 using ViewModel;
 using System.IO;
-using EvreVik.Pix_C;
-using EvreVik.Financeiro.Conta_Corrente_Cheque.Operacoes;
-using EvreVik.Compras;
 using EvreVik.NFe;
 
 namespace EvreVik.NFe
@@ -263,8 +255,8 @@ namespace EvreVik.NFe
             writer.Write(RetEnvio);
             writer.Flush();
             stream.Position = 0;
-            var xmlSerializer = new XmlSerializer(typeof(ViewModel.Recibo), rootAttribute);
-            ViewModel.Recibo response = (ViewModel.Recibo)xmlSerializer.Deserialize(stream);
+            var xmlSerializer = new XmlSerializer(typeof(global::ViewModel.Recibo), rootAttribute);
+            global::ViewModel.Recibo response = (global::ViewModel.Recibo)xmlSerializer.Deserialize(stream);
             // Fim Converte XML para Classe C#
 
             try
@@ -444,9 +436,9 @@ namespace EvreVik.NFe
                 writer.Write(protNFe);
                 writer.Flush();
                 stream1.Position = 0;
-                var xmlSerializer = new XmlSerializer(typeof(ViewModel.protNFe), rootAttribute);
+                var xmlSerializer = new XmlSerializer(typeof(global::ViewModel.protNFe), rootAttribute);
 
-                ViewModel.protNFe response = (ViewModel.protNFe)xmlSerializer.Deserialize(stream1);
+                global::ViewModel.protNFe response = (global::ViewModel.protNFe)xmlSerializer.Deserialize(stream1);
                 // Fim Converte XML para Classe C#
 
                 if (response.infProt.cStat == 100)

@@ -16,7 +16,6 @@ using Microsoft.Reporting.WinForms;
 using System.Data;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using EvreVik.Login;
 using System.Printing;
 using System.Drawing.Printing;
 using System.Drawing.Imaging;

@@ -1,8 +1,5 @@
-using CrossCutting;
-using ERP_Condominio_Solution.ClassesTef;
 using ESC_POS_USB_NET.Barcode;
 using ESC_POS_USB_NET.EpsonCom;
-using FirebirdSql.Data.FirebirdClient;
 using Newtonsoft.Json;
 using Npgsql;
 using System;

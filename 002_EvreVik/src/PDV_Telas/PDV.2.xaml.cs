@@ -1,6 +1,4 @@
 using EvreVik.Custom_Dialog;
-using EvreVik.PDV_Telas.Trab;
-using EvreVik.PreVendas;
 using EvreVik.ViewModel;
 using System;
 using System.Collections.Generic;

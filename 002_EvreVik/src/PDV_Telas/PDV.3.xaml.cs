@@ -2,7 +2,6 @@ using EvreVik.classWebServiceRestFull;
 using EvreVik.Email;
 using EvreVik.Produtos;
 using EvreVik.Selects;
-using EvreVik.View;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
 using Muxx.Lib.Services;

@@ -1,5 +1,4 @@
 using EvreVik.Email;
-using EvreVik.ERP;
 using EvreVik.NFe;
 using EvreVik.PDV_Telas.ClassesAux;
 using EvreVik.Relatorios;

@@ -1,7 +1,6 @@
 using BarcodeLib;
 using FastReport;
 using FastReport.Data;
-using EvreVik.General;
 using EvreVik.PDV_Telas.ClassesAux;
 using EvreVik.ViewModel;
 using Selects;

@@ -1,7 +1,6 @@
 using Boleto2Net;
 using EvreVik.ViewModel;
 using LiveCharts.Wpf;
-using Microsoft.Toolkit.Wpf.UI.XamlHost;
 using MyToolkit.Multimedia;
 using Newtonsoft.Json;
 using Npgsql;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using EvreVik.Conex;
 using Microsoft.Reporting.WinForms;
 using EvreVik.ViewModel;
 using System.Diagnostics.CodeAnalysis;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Collections.ObjectModel;
 using EvreVik.ViewModel;
 using Npgsql;
-using EvreVik.Auxi;
 using EvreVik.classWebServiceRestFull;
 
 namespace EvreVik.Selects

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using EvreVik.i2a2;
 using EvreVik.ViewModel;
 using Npgsql;
 using SharedVariables;

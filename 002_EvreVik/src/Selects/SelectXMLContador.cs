@@ -1,4 +1,3 @@
-using EvreVik.Auxi;
 using EvreVik.Email;
 using ViewModel;
 using Npgsql;

@@ -18,7 +18,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using ViewModel;
 using ZXing;
-using static EvreVik.Telegram.AuxiliarPhoto;
+using EvreVik.Telegram.AuxiliarPhoto;
 
 namespace EvreVik.Telegram
 {

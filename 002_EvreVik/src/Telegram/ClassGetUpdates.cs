@@ -63,7 +63,7 @@ namespace EvreVik.Telegram
         EvreVik.Email.EnviaEmailSSL email = new EvreVik.Email.EnviaEmailSSL();
         readonly classAuxiliarTelas Aux = new classAuxiliarTelas();
 
-        System.Collections.ObjectModel.ObservableCollection<ViewModel.ClassUsuariosGram> ListUserGram;
+        System.Collections.ObjectModel.ObservableCollection<global::ViewModel.ClassUsuariosGram> ListUserGram;
         List<telegram_contole_id> ListContidTel = new List<telegram_contole_id>();
 
         /// <summary>
@@ -137,9 +137,9 @@ namespace EvreVik.Telegram
         /// <summary>
         /// Builds a new collection on every call, ordered by nome_usuario.
         /// </summary>
-        public async Task<System.Collections.ObjectModel.ObservableCollection<ViewModel.ClassUsuariosGram>> UsuariosTelegram(string StrCnn)
+        public async Task<System.Collections.ObjectModel.ObservableCollection<global::ViewModel.ClassUsuariosGram>> UsuariosTelegram(string StrCnn)
         {
-            ListUserGram = new System.Collections.ObjectModel.ObservableCollection<ViewModel.ClassUsuariosGram>();
+            ListUserGram = new System.Collections.ObjectModel.ObservableCollection<global::ViewModel.ClassUsuariosGram>();
 
             if (SharedVariables.apps.VersaoWeb)
             {
@@ -167,7 +167,7 @@ namespace EvreVik.Telegram
 
                                     // Only id_user_falcon may be null, and it becomes 0. A null in
                                     // id, chat_id or nome_usuario throws and ends the read.
-                                    ListUserGram.Add(new ViewModel.ClassUsuariosGram(ds1.GetInt32(ds1.GetOrdinal("id")), id_user_falcon, ds1.GetInt64(ds1.GetOrdinal("chat_id")), ds1.GetString(ds1.GetOrdinal("nome_usuario"))));
+                                    ListUserGram.Add(new global::ViewModel.ClassUsuariosGram(ds1.GetInt32(ds1.GetOrdinal("id")), id_user_falcon, ds1.GetInt64(ds1.GetOrdinal("chat_id")), ds1.GetString(ds1.GetOrdinal("nome_usuario"))));
                                 }
                             }
                         }

@@ -8,7 +8,6 @@ using Npgsql;
 using EvreVik.Email;
 using ViewModel;
 using EvreVik.classWebServiceRestFull;
-using EvreVik.A_Rotinas.ModalWindows;
 
 namespace EvreVik.ViewModel
 {

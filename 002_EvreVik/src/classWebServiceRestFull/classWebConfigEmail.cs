@@ -16,7 +16,7 @@ namespace EvreVik.classWebServiceRestFull
     public class classWebConfigEmail
     {
         private App app = System.Windows.Application.Current as App;
-        private ViewModel.classAuxiliarTelas Aux = new ViewModel.classAuxiliarTelas();
+        private global::ViewModel.classAuxiliarTelas Aux = new global::ViewModel.classAuxiliarTelas();
 
         /// <summary>
         /// Rootobject and RootobjectSMTP exist only to give the wrapped array a property name. All

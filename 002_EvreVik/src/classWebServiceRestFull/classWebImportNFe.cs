@@ -1,4 +1,4 @@
-using EvreVik.Selects.SelectsTelaXml;
+using static EvreVik.Selects.SelectsTelaXml;
 using EvreVik.ViewModel;
 using Newtonsoft.Json;
 using System;

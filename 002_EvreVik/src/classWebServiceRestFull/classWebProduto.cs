@@ -1,5 +1,4 @@
 using EvreVik.Email;
-using Microsoft.Toolkit.Wpf.UI.XamlHost;
 using Microsoft.Win32;
 using MyToolkit.Utilities;
 using Newtonsoft.Json;
@@ -19,7 +18,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using ViewModel;
-using ViewModel.Financeiro;
 
 
 namespace EvreVik.classWebServiceRestFull

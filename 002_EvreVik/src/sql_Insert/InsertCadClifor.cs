@@ -4,7 +4,6 @@ using Npgsql;
 using NpgsqlTypes;
 using System.Data.SqlClient;
 using EvreVik.ViewModel;
-using EvreVik.UC;
 using ViewModel;
 using System.Windows;
 using System.Globalization;

@@ -1,12 +1,7 @@
 using Dropbox.Api;
 using EvreVik;
-using EvreVik.Cadastros.Cliente;
-using EvreVik.Controller;
-using EvreVik.Financeiro;
 using EvreVik.NFe.Email;
-using EvreVik.Produto;
 using EvreVik.Relatorios;
-using EvreVik.Relatorios.data;
 using EvreVik.ViewModel;
 using Microsoft.SqlServer.Server;
 using Newtonsoft.Json;
