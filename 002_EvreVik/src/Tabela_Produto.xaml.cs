@@ -50,7 +50,7 @@ namespace EvreVik
         classFoto auxFoto = new classFoto();
         App app = Application.Current as App;
         ClassUpdate Update = new ClassUpdate();
-        SelectEstoque adj = new SelectEstoque();
+        EvreVik.Selects.SelectEstoque adj = new EvreVik.Selects.SelectEstoque();
         ConfigRegionais cr = new ConfigRegionais();
         SelectProduto sProduto = new SelectProduto();
         InsertEstoque inEstoque = new InsertEstoque();

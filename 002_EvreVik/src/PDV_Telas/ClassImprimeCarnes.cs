@@ -34,7 +34,7 @@ namespace EvreVik.PDV_Telas
         private SelectAuxDiversos AuxDiv = new SelectAuxDiversos();
         private SelectConfigGerais sConfig = new SelectConfigGerais();
         private SelectNFeProduto s_NFeProduto = new SelectNFeProduto();
-        private SelectCongGeraisLogo s_Gerais = new SelectCongGeraisLogo();
+        private EvreVik.Selects.SelectCongGeraisLogo s_Gerais = new EvreVik.Selects.SelectCongGeraisLogo();
         private ClassImprimeCarne58mm Bobina58 = new ClassImprimeCarne58mm();
         private SelectPDV_Config_Imp80 sConfigImp80 = new SelectPDV_Config_Imp80();
 

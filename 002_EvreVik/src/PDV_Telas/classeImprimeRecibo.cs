@@ -39,7 +39,7 @@ namespace EvreVik.PDV_Telas
         private SelectNFeProduto s_NFeProduto = new SelectNFeProduto();
         ClassImprimeCupom58mm Bobina58 = new ClassImprimeCupom58mm();
         private SelectPDV_Config_Imp80 sConfigImp80 = new SelectPDV_Config_Imp80();
-        private SelectCongGeraisLogo s_Gerais = new SelectCongGeraisLogo();
+        private EvreVik.Selects.SelectCongGeraisLogo s_Gerais = new EvreVik.Selects.SelectCongGeraisLogo();
 
         public LocalReport NFeRecibo;
         private string deviceInfo = "";

@@ -33,7 +33,7 @@ namespace EvreVik.Relatorios
         Selects.selectUnidades s_unidU = new selectUnidades();
         Selects.SelectFinanceiro s_Duplicata = new SelectFinanceiro();
         Selects.SelectNFeProduto s_NFeProduto = new SelectNFeProduto();
-        Selects.SelectCongGeraisLogo s_Gerais = new SelectCongGeraisLogo();
+        Selects.SelectCongGeraisLogo s_Gerais = new Selects.SelectCongGeraisLogo();
 
         public LocalReport DanfeNFe;
         App app = App.Current as App;

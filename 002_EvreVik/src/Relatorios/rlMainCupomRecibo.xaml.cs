@@ -63,7 +63,7 @@ namespace EvreVik.Relatorios
         selectUnidades s_unidU = new selectUnidades();
         SelectFinanceiro s_Duplicata = new SelectFinanceiro();
         SelectNFeProduto s_NFeProduto = new SelectNFeProduto();
-        SelectCongGeraisLogo s_Gerais = new SelectCongGeraisLogo();
+        EvreVik.Selects.SelectCongGeraisLogo s_Gerais = new EvreVik.Selects.SelectCongGeraisLogo();
 
         private String ID = "";
         private String tpamb = "2";

@@ -18,7 +18,7 @@ namespace EvreVik.Selects
     /// later call on the same object replaces the list, so a caller that holds an earlier result
     /// keeps the old collection.
     /// </summary>
-    public class SelectFinanceiro
+    public partial class SelectFinanceiro
     {
         App app = System.Windows.Application.Current as App;
         Email.EnviaEmailSSL email = new Email.EnviaEmailSSL();
