@@ -12,14 +12,6 @@ namespace EvreVik
     public partial class cad_produto : Window
 	{
 
-        private void btnExcItemList_Click(object sender, RoutedEventArgs e)
-        {
-            // Hidden keeps the grid's layout space reserved, unlike Collapsed.
-            GridSugestao.Visibility = Visibility.Hidden;
-            // idClick is reset to 0 whenever the suggestion list is closed.
-            s_produtosSugestao_li.idClick = 0;
-        }
-
         /// <summary>
         /// Loads the tax rules for the code held in edtCSTDesc.Tag and sets each matching field's
         /// colour and enabled state. Any exception, including a null Tag, ends the method silently,

@@ -21,19 +21,7 @@ namespace EvreVik
     /// </summary>
     public partial class ImportNFe : Window
     {
-        private ObservableCollection<DetProd> prod = new ObservableCollection<DetProd>();
-        int id_cab_nfe;
-        private ClassUpdate sql;
-        private EnviaEmailSSL email;
-        private selectUnidades s_Unid;
-        private SelectsTelaXml s_Selects;
-        private classAuxiliarTelas Aux;
-        private Inserts_ImportNFe inserts;
-        private SelectImpostoPadrao ImpPadrao;
-        private SelectAuxDiversos s_AuxDiversos;
         private nfeProc response;
-        private int id_clifor;
-        private string fileName;
 
         private async Task<bool> EditaProdutoFornecedor(int id_prod, int id_clifor, double Vlr_Prod, string Data_Entrada, double qtdComp, string uCom)
         {

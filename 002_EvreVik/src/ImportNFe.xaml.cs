@@ -38,9 +38,7 @@ namespace EvreVik
 
         App app = Application.Current as App;
 
-        nfeProc response = null;
-
-        ObservableCollection<ViewModel.DetProd> prod;
+        ObservableCollection<ViewModel.DetProd> prod = new ObservableCollection<ViewModel.DetProd>();
         ObservableCollection<ViewModel.classAnoEmissao> AnoEmissao;
 
         NFe.DownloadNFe DownNFe = new NFe.DownloadNFe();

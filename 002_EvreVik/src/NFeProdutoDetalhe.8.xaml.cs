@@ -242,8 +242,8 @@ namespace EvreVik
         }
 
         /// <summary>
-        /// "N" disables the field, and "O" and "F" enable it. Any other value, including null,
-        /// falls through to false.
+        /// "N" disables the field, and "O", "F" and "S" enable it. Any other value, including
+        /// null, falls through to false.
         /// </summary>
         private Boolean Habilitado(String vRegra)
         {
@@ -260,6 +260,10 @@ namespace EvreVik
                     break;
 
                 case "F":
+                    Hab = true;
+                    break;
+
+                case "S":
                     Hab = true;
                     break;
             }

@@ -991,26 +991,6 @@ namespace EvreVik
             }
         }
 
-        private async void RegraTributacaoPelaCST()
-        {
-        }
-
-        /// <summary>
-        /// Only "N" disables. "S", null and any other value all return true.
-        /// </summary>
-        private bool Habilitado(string Tipo)
-        {
-            switch (Tipo)
-            {
-                case "N":
-                    return false;
-                case "S":
-                    return true;
-                default:
-                    return true;
-            }
-        }
-
         private void btnEqIPI_Click(object sender, RoutedEventArgs e)
         {
             // The enquadramento search is filtered by the IPI CST, so the CST must be chosen

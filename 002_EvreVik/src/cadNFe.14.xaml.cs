@@ -48,43 +48,6 @@ namespace EvreVik
         private bool InativaKeyDown;
 
 
-        /// <summary>
-        /// Construction order is fixed here. BuscarFilial, CarregaNFeStatus and
-        /// CarregaTransportadora catch their own database errors, so a failed read leaves that data
-        /// empty and the window is still built.
-        /// </summary>
-        public cadNFe()
-        {
-            InitializeComponent();
-
-            CarregaRepresentantes();
-            BuscaRepresentantes();
-
-            BuscarFilial();
-            myOpcItemsNFeProd();
-
-            CarregaNFeStatus();
-            CarregaTransportadora();
-
-            CarregaOpcTransp();
-            BuscaNFe();
-
-            // When the caller set neither a note type nor a note id, type 1 becomes the default. A
-            // nonzero id leaves the type as given.
-            if (cadastros.InTypeNotaItem == 0 && cadastros.IdNotaItem == 0)
-            {
-                cadastros.InTypeNotaItem = 1;
-            }
-
-            tabelaClieFor = new ExecuteComand(BuscaClifor);
-
-            // _tabelaClie starts as an empty table, not null, before any client list arrives.
-            _tabelaClie = new DataTable();
-
-            //carrega lista de clientes
-            myProcList = new ExecuteCliFor(recebeTabela);
-        }
-
 
         #region Eventos Internos
         /// <summary>
@@ -129,30 +92,6 @@ namespace EvreVik
         }
 
         #endregion
-        //Carrega grid de produtos txt ajuda--------------------
-        private void GridProduto_MouseDoubleClick(object sender, MouseButtonEventArgs e)
-        {
-            PainelVolume.Visibility = Visibility.Visible;
-            PainelVolume.Focus();
-        }
-
-        /// <summary>
-        /// The hint is set only while the grid has rows and Editar is 1. It is not cleared here
-        /// when either condition stops holding.
-        /// </summary>
-        private void GridProduto_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            if (GridProduto.Items.Count > 0)
-            {
-                if (cadastros.Editar == 1)
-                {
-                    GridProduto.ToolTip = "Duplo clique para mostrar opções de faturamento! ";
-                }
-            }
-
-        }
-        // fim produto--------------------
-
         private void edtCFOPCod_TextChanged(object sender, TextChangedEventArgs e)
         {
 
@@ -166,50 +105,7 @@ namespace EvreVik
 
         }
 
-        /// <summary>
-        /// The purpose code is mapped only when ClassFilial.myIndFinal is 1. Codes 1 and 2 become 2
-        /// and 3, and codes 3 and 4 become 1. Any other code leaves myAuxTipFinalidade unchanged.
-        /// </summary>
-        private void cbxTipoFinalidade_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            if (ClassFilial.myIndFinal == 1)
-            {
-                if (classTipoFinalidade.cod == 1 || classTipoFinalidade.cod == 2)
-                {
-                    // For example, cod 2 gives 1 + 2 = 3.
-                    myAuxTipFinalidade = (byte)(1 + classTipoFinalidade.cod);
-                }
-                else
-                if (classTipoFinalidade.cod == 3 || classTipoFinalidade.cod == 4)
-                {
-                    myAuxTipFinalidade = 1;
-                }
-            }
-        }
 
-
-        #region Eventos Internos
-        private void cbxTipoFinalidade_DropDownClosed(object sender, EventArgs e)
-        {
-            // Skipped when mySomenteEditarNfe is nonzero. Otherwise it moves to the second tab and
-            // puts focus on product search.
-            if (cadastros.mySomenteEditarNfe == 0)
-            {
-                TabControlPoduto.SelectedIndex = 1;
-
-                edtPesqProd.Focus();
-
-                // Emission date and time are reset to now only when nDtImpressao is today.
-                if (nDtImpressao == DateTime.Now.Date)
-                {
-                    cbxDtEmisao.SelectedDate = DateTime.Now;
-                    cbxHora.Value = DateTime.Now;
-                }
-
-            }
-
-        }
-        #endregion
 
         private void edtCFOPCod_GotFocus(object sender, RoutedEventArgs e)
         {
@@ -414,103 +310,5 @@ namespace EvreVik
 
         #endregion
 
-        private void btnBuscaChave_Click(object sender, RoutedEventArgs e)
-        {
-            // Runs only when the product search box is empty. myNotaChaves is cleared first, and
-            // the handler blocks until the task from StartModalWait completes.
-            if (edtPesqProd.Text == "")
-            {
-                myNotaChaves = "";
-                StartModalWait($"Buscando Chaves...").Wait();
-            }
-        }
-
-        private void btnShowListaChave_Click(object sender, RoutedEventArgs e)
-        {
-            OpenListaChave.Visibility = Visibility.Visible;
-        }
-
-        private void btnExcluirChave_Click(object sender, RoutedEventArgs e)
-        {
-            OpenListaChave.Visibility = Visibility.Collapsed;
-        }
-
-        private void myListChaves_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            if (myListChaves.SelectedItem != null)
-            {
-                cClasseChave chave = (cClasseChave)myListChaves.SelectedItem;
-                if (chave != null)
-                {
-                    // myChave1 keeps the last selected key; clearing the selection does not reset
-                    // it.
-                    myChave1 = chave.IDChaves;
-                }
-            }
-        }
-
-        /// <summary>
-        /// Tab inserts four spaces at the caret instead of moving focus. With text selected, Tab is
-        /// swallowed and the selection is left as it is.
-        /// </summary>
-        private void edtInfoComple_KeyDown(object sender, KeyEventArgs e)
-        {
-            string s = edtInfoComple.Text;
-            // Get the caret index.
-            int i = edtInfoComple.CaretIndex;
-
-            // Test if Key is the Tab key.
-            if (e.Key == Key.Tab)
-            {
-                // Process Tab key.
-
-                // Insert Tab literal and
-                // increment caret index.
-                if (edtInfoComple.SelectionLength > 0)
-                {
-                    e.Handled = true;
-                }
-                else
-                {
-                    edtInfoComple.Text = s.Insert(i, "    ");
-                    // For example, a caret at 10 moves to 14, just past the inserted spaces.
-                    edtInfoComple.CaretIndex = i + 4;
-
-                    // Mark Key event handled.
-                    e.Handled = true;
-                }
-
-
-            }
-        }
-        // txtArea key down
-        private void edtInfoFisco_KeyDown(object sender, KeyEventArgs e)
-        {
-            // Same Tab rule as edtInfoComple_KeyDown.
-            string s = edtInfoFisco.Text;
-            // Get the caret index.
-            int i = edtInfoFisco.CaretIndex;
-
-            // Test if Key is the Tab key.
-            if (e.Key == Key.Tab)
-            {
-                // Process Tab key.
-
-                // Insert Tab literal and
-                // increment caret index.
-                if (edtInfoFisco.SelectionLength > 0)
-                {
-                    e.Handled = true;
-                }
-                else
-                {
-                    edtInfoFisco.Text = s.Insert(i, "    ");
-                    edtInfoFisco.CaretIndex = i + 4;
-
-                    // Mark Key event handled.
-                    e.Handled = true;
-                }
-            }
-        }
     }
 }

@@ -122,11 +122,37 @@ namespace EvreVik {
             if (e.Key == Key.Oem3) {
                 e.Handled = true;
             }
+            // Tab inserts four spaces at the caret instead of moving focus. With text selected,
+            // Tab is swallowed and the selection is left as it is.
+            if (e.Key == Key.Tab) {
+                if (edtInfoComple.SelectionLength > 0) {
+                    e.Handled = true;
+                }
+                else {
+                    int i = edtInfoComple.CaretIndex;
+                    edtInfoComple.Text = edtInfoComple.Text.Insert(i, "    ");
+                    edtInfoComple.CaretIndex = i + 4;
+                    e.Handled = true;
+                }
+            }
         }
 
         private void edtInfoFisco_KeyDown(object sender, KeyEventArgs e) {
             if (e.Key == Key.Oem3) {
                 e.Handled = true;
+            }
+            // Tab inserts four spaces at the caret instead of moving focus. With text selected,
+            // Tab is swallowed and the selection is left as it is.
+            if (e.Key == Key.Tab) {
+                if (edtInfoFisco.SelectionLength > 0) {
+                    e.Handled = true;
+                }
+                else {
+                    int i = edtInfoFisco.CaretIndex;
+                    edtInfoFisco.Text = edtInfoFisco.Text.Insert(i, "    ");
+                    edtInfoFisco.CaretIndex = i + 4;
+                    e.Handled = true;
+                }
             }
         }
 

@@ -182,8 +182,8 @@ namespace EvreVik
         internal TextBox edtInfoFisco;
         internal Grid OpenListaChave;
         /// <summary>
-        /// Every Button inside this list routes its Click to btnExcluirChave_Click, which collapses
-        /// OpenListaChave.
+        /// Every Button inside this list routes its Click to btnExcluirChave_Click, which deletes
+        /// the referenced key the Button stands for.
         /// </summary>
         internal ListBox myListChaves;
         internal TextBox edtBCICMS;

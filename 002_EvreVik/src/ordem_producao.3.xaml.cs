@@ -22,21 +22,6 @@ namespace EvreVik
     /// </summary>
     public partial class OrdemProducao : System.Windows.Window
     {
-        Selects.SelectsPCP s_PCP = new Selects.SelectsPCP();
-        ClassUpdate Update = new ClassUpdate();
-        sql_Insert.InsertEstoque inEstoque = new sql_Insert.InsertEstoque();
-        ConfigRegionais SQLite = new ConfigRegionais();
-        classAuxiliarTelas Aux = new classAuxiliarTelas();
-
-        Selects.SelectOrcamentoPedido s_pedido = new Selects.SelectOrcamentoPedido();
-
-        string razaosocial = "";
-        /// <summary>
-        /// Set in GerarDemanda to the highest pedido_prod_cliente id read after each FazInsertPA.
-        /// </summary>
-        int UtimoIdOrdemProd = 0;
-        bool Trabalha_Wifi = false;
-
         private async void mnGerarDemanda_Click(object sender, RoutedEventArgs e)
         {
             var item = GridCliente.SelectedItem;

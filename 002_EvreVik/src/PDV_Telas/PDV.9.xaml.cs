@@ -448,6 +448,9 @@ namespace EvreVik.PDV_Telas
         private void edtCpf_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (edtCpf.Text.Equals("___.___.___-__")) edtCpf.Text = "";
+            // Selecting the whole field lets a new CPF overwrite the old one instead of being
+            // inserted into it.
+            edtCpf.SelectAll();
         }
         private async void edtCpf_LostFocus(object sender, RoutedEventArgs e)
         {

@@ -23,13 +23,7 @@ namespace EvreVik.Selects
         App app = System.Windows.Application.Current as App;
         Email.EnviaEmailSSL email = new Email.EnviaEmailSSL();
         classWebServiceRestFull.classWebTitulos wTitulos = new classWebServiceRestFull.classWebTitulos();
-        public List<string> listAnos;
         global::ViewModel.classAuxiliarTelas Aux = new global::ViewModel.classAuxiliarTelas();
-        public ObservableCollection<ViewModel.TotalVendas> ListTotalVendas { get; set; }
-        public ObservableCollection<ViewModel.TotalCompras> ListTotalCompras { get; set; }
-        public ObservableCollection<ViewModel.ClassContasContabil> ListContaContabil { get; set; }
-        public ObservableCollection<ViewModel.classGraficDespReceita> ListGraficDespReceita { get; set; }
-        public ObservableCollection<ViewModel.classClienteParticipacao> ListClienteParticipacao { get; set; }
 
         public async Task<ObservableCollection<ViewModel.TotalVendas>> TotalVendas(string StrConn, int ano)
         {
