@@ -11,8 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Npgsql;
 using Xceed.Wpf.Toolkit;
-using Aux = EvreVik.ViewModel.Auxiliar;
-using Wpfbase = EvreVik.ViewModel.util_controls.WPFBase;
 using MessageBox = System.Windows.MessageBox;
 using ClosedXML.Excel;
 using FastReport;

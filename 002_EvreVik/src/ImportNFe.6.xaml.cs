@@ -39,7 +39,6 @@ using ESC_POS_USB_NET.EpsonCom.Barcode;
 using ESC_POS_USB_NET.Enums;
 using FastReport.Export.PdfSimple;
 using SharedVariables;
-using Err = SharedVariables.SharedVariables;
 using System.Globalization;
 using ViewModel;
 using EvreVik.ViewModel;

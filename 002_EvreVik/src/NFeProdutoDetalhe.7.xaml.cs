@@ -21,11 +21,7 @@ namespace EvreVik
     /// </summary>
     public partial class NFeProdutoDetalhe : Window
     {
-        localiza_cfop s_cfop = new localiza_cfop();
-        localiza_produto s_produ = new localiza_produto();
-        localiza_ncm s_ncm = new localiza_ncm();
         localiza_cst s_cst = new localiza_cst();
-        List<IPI_Devol> List_nfe_dev_ipi = new List<IPI_Devol>();
 
 
         /// <summary>

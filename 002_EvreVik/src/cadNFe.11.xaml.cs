@@ -19,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using static System.Windows.Forms.DataFormats;
-using ClassFileZipply = EvreVik.Compact_Archiver.zipply;
 using HttpClient = System.Net.Http.HttpClient;
 
 namespace EvreVik

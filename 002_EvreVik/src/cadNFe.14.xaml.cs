@@ -30,8 +30,6 @@ namespace EvreVik
         private Task<DataTable> myLancamentosProdutos;
         public classNFeCabecalho myCabecalho = new classNFeCabecalho();
 
-        private NFeDados myDados = new NFeDados();
-
         private Task<DataTable> tbCliFor;
         private Task<DataTable> tbRepresentante;
         private Task<DataTable> myCFOP;

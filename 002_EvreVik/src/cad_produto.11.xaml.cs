@@ -29,8 +29,6 @@ namespace EvreVik
         private string strCodProd;
         private PrintDialog _Impress = null;
         private acesso Conn = new acesso();
-        private FrmMensagem Info = new FrmMensagem();
-        private cad_CondicPagto cPrazo = new cad_CondicPagto();
 
         #region Controles
         private TabControl myTab = new TabControl(), myTabOutros = new TabControl(), myTabImpostos = new TabControl();

@@ -27,7 +27,6 @@ using System.Security;
 using EvreVik.Email;
 using EvreVik.ViewModel;
 using static EvreVik.GuiasFiscais.FormCalendFiscal;
-using EmailAdress = EvreVik.Email.EmailAdress;
 using ZXing;
 using SautinSoft;
 using EvreVik.NFSe;

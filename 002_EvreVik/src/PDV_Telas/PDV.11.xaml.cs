@@ -426,11 +426,6 @@ namespace EvreVik.PDV_Telas
         }
 
 
-        /// <summary>
-        /// A BindingList raises ListChanged on add and remove, so a grid bound to it refreshes
-        /// without a manual reset.
-        /// </summary>
-        BindingList<PDV_Telas.ESTQ.BuscaProduto.BuscaProdReg> myGridCli = new BindingList<PDV_Telas.ESTQ.BuscaProduto.BuscaProdReg>();
 
       
 

@@ -19,14 +19,13 @@ namespace EvreVik.Telegram
     }
 
     /// <summary>
-    /// One update. Telegram fills only the field for the kind of update received, so message or
-    /// my_chat_member may be null.
+    /// One update. Telegram fills only the field for the kind of update received, so message may
+    /// be null.
     /// </summary>
     public class Result
     {
         public long update_id { get; set; }
         public Message message { get; set; }
-        public My_Chat_Member my_chat_member { get; set; }
     }
 
     public class Caption_Entities
@@ -41,7 +40,6 @@ namespace EvreVik.Telegram
 
     public class Old_Chat_Member
     {
-        public User user { get; set; }
         public string status { get; set; }
         /// <summary>
         /// Unix time in seconds, held as long.
@@ -51,7 +49,6 @@ namespace EvreVik.Telegram
 
     public class New_Chat_Member
     {
-        public User1 user { get; set; }
         public string status { get; set; }
         public long until_date { get; set; }
     }
