@@ -5,7 +5,6 @@ using System.ServiceProcess;
 using System.Windows;
 using System.Windows.Controls;
 using Selects;
-using static ViewModel.Recursas;
 
 namespace EvreVik
 { 

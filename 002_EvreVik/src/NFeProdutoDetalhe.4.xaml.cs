@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
-using static EvreVik.abrirProdutoEditar;
 
 namespace EvreVik
 {

@@ -9,7 +9,6 @@ using SharedVariables;
 using ViewModel;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Primitives;
-using static Selects.IcmsICMS90;
 
 namespace EvreVik
 {

@@ -14,7 +14,6 @@ using EvreVik.Selects;
 using EvreVik.Relatorios;
 using System.Data.SqlClient;
 using EvreVik.classWebServiceRestFull;
-using static EvreVik.classWebService.classWebProdEstrutura;
 using Xceed.Wpf.Toolkit;
 using System.Threading.Tasks;
 using System.Diagnostics.CodeAnalysis;

@@ -12,8 +12,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Xceed.Wpf.Toolkit;
-using static EvreVik.SharedVariables;
-using static EvreVik.CadastroMestre;
 using MyToolkit.Paging;
 using MyToolkit.Utilities;
 using Selects;

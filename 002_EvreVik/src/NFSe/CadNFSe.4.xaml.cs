@@ -26,7 +26,6 @@ using System.Printing;
 using System.Security;
 using EvreVik.Email;
 using EvreVik.ViewModel;
-using static EvreVik.GuiasFiscais.FormCalendFiscal;
 using ZXing;
 using SautinSoft;
 using EvreVik.NFSe;

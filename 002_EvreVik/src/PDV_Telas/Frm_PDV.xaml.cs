@@ -30,7 +30,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using ViewModel;
-using static EvreVik.PDV_Telas.pdv_pix;
 using Cursors = System.Windows.Input.Cursors;
 using Image = System.Drawing.Image;
 using Keyboard = System.Windows.Input.Keyboard;

@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Style = System.Windows.Style;
-using static EvreVik.Classes.ClassService;
 using FontFamily = System.Windows.Media.FontFamily;
 
 namespace EvreVik.PDV_Telas

@@ -20,8 +20,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static EvreVik.Selects.classImpressoraTermicaUSB;
-using static Selects.classConverter;
 
 namespace EvreVik.PDV_Telas
 {

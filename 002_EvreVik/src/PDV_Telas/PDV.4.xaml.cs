@@ -25,15 +25,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Xceed.Wpf.Toolkit;
-using static EvreVik.PDV_Cadastros.TabItem_Cliente;
-using static EvreVik.PDV_Cadastros.TabItem_Produto;
-using static EvreVik.Utils.UtilCombo;
-using static EvreVik.Utils.UtilTabItemProduto;
-using static EvreVik.Utils.UtilWindowsPDV;
-using static EvreVik.ViewModel.ObjectTabItem;
-using static EvreVik.ViewModel.Seleciona;
 using static MyToolkit.Expression.TransactionScope;
-using static Selects.SelectProdComGrade;
 using Path = System.IO.Path;
 
 namespace EvreVik.PDV_Telas

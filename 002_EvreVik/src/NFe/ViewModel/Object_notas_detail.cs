@@ -12,9 +12,7 @@ using System.Net.Mail;
 using System.Net.Security;
 using System.Windows;
 using System.Windows.Controls;
-using static EvreVik.SharedVariables;
 using static System.Windows.Application;
-using sc = EvreVik.Sistema;
 
 namespace EvreVik.NFe.ViewModel
 {
