@@ -9,17 +9,13 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using EvreVik.Wpf.Faturamento;
 using Npgsql;
 using Xceed.Wpf.Toolkit;
-using Aux = EvreVik.ViewModel.Auxiliar;
-using Wpfbase = EvreVik.ViewModel.util_controls.WPFBase;
 using MessageBox = System.Windows.MessageBox;
 using ClosedXML.Excel;
 using FastReport;
 using FastReport.Export.PdfSimple;
 using FastReport.Utils;
-using ViewModel.ClassModel;
 
 namespace EvreVik
 {

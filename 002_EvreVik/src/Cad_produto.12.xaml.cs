@@ -5,20 +5,11 @@ using System.ServiceProcess;
 using System.Windows;
 using System.Windows.Controls;
 using Selects;
-using static ViewModel.Recursas;
 
 namespace EvreVik
 { 
     public partial class cad_produto : Window
 	{
-
-        private void btnExcItemList_Click(object sender, RoutedEventArgs e)
-        {
-            // Hidden keeps the grid's layout space reserved, unlike Collapsed.
-            GridSugestao.Visibility = Visibility.Hidden;
-            // idClick is reset to 0 whenever the suggestion list is closed.
-            s_produtosSugestao_li.idClick = 0;
-        }
 
         /// <summary>
         /// Loads the tax rules for the code held in edtCSTDesc.Tag and sets each matching field's

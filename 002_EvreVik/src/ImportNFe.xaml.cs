@@ -1,6 +1,5 @@
 using Dropbox.Api.Users;
 using EvreVik.classWebServiceRestFull;
-using EvreVik.Dialog;
 using EvreVik.Email;
 using EvreVik.NFe;
 using EvreVik.Selects;
@@ -39,9 +38,7 @@ namespace EvreVik
 
         App app = Application.Current as App;
 
-        nfeProc response = null;
-
-        ObservableCollection<ViewModel.DetProd> prod;
+        ObservableCollection<ViewModel.DetProd> prod = new ObservableCollection<ViewModel.DetProd>();
         ObservableCollection<ViewModel.classAnoEmissao> AnoEmissao;
 
         NFe.DownloadNFe DownNFe = new NFe.DownloadNFe();

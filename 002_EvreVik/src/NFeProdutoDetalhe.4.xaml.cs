@@ -1,5 +1,3 @@
-using Falcon_ERP.Desktop.Controllers;
-using Falcon_ERP.Desktop.Controllers.CompraController;
 
 using EvreVik;
 using EvreVik.ViewModel;
@@ -12,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
-using static EvreVik.abrirProdutoEditar;
 
 namespace EvreVik
 {

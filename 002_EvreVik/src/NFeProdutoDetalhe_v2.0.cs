@@ -4,13 +4,11 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Npgsql;
-using torridex_Dropbox;
 using Selects;
 using SharedVariables;
 using ViewModel;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Primitives;
-using static Selects.IcmsICMS90;
 
 namespace EvreVik
 {

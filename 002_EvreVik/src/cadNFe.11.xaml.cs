@@ -2,13 +2,7 @@ using FastReport;
 using FastReport.Export.Html;
 using FastReport.Export.PdfSimple;
 using FastReport.Export.Text;
-using EvreVik.Aut_Nfes;
-using EvreVik.ClassDatabase;
-using EvreVik.ClassFatura;
 using EvreVik.ViewModel;
-using EvreVik.classNfes;
-using EvreVik.Fonte;
-using EvreVik.Fonte.Financeiro;
 using Microsoft.Win32;
 using Npgsql;
 using Selects;
@@ -25,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using static System.Windows.Forms.DataFormats;
-using ClassFileZipply = EvreVik.Compact_Archiver.zipply;
 using HttpClient = System.Net.Http.HttpClient;
 
 namespace EvreVik

@@ -1,8 +1,5 @@
-using CrossCutting;
-using ERP_Condominio_Solution.ClassesTef;
 using ESC_POS_USB_NET.Barcode;
 using ESC_POS_USB_NET.EpsonCom;
-using FirebirdSql.Data.FirebirdClient;
 using Newtonsoft.Json;
 using Npgsql;
 using System;
@@ -16,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Style = System.Windows.Style;
-using static EvreVik.Classes.ClassService;
 using FontFamily = System.Windows.Media.FontFamily;
 
 namespace EvreVik.PDV_Telas
@@ -428,140 +424,9 @@ namespace EvreVik.PDV_Telas
             myListaPreferencial.MouseDoubleClick += myListaPreferencial_MouseDoubleClick;
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
-        {
-        }
 
-
-        /// <summary>
-        /// A BindingList raises ListChanged on add and remove, so a grid bound to it refreshes
-        /// without a manual reset.
-        /// </summary>
-        BindingList<PDV_Telas.ESTQ.BuscaProduto.BuscaProdReg> myGridCli = new BindingList<PDV_Telas.ESTQ.BuscaProduto.BuscaProdReg>();
 
       
 
-        /// <summary>
-        /// Adds the double-clicked favourite product to the sale. If grade_produto is set, it opens
-        /// that product's grade lookup instead.
-        /// </summary>
-        private void myListaPreferencial_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-           
-
-            // A double-click on empty space leaves SelectedIndex at -1. Indexing myListaProd with
-            // -1 would throw.
-            if (myListaPreferencial.SelectedIndex == -1)
-                return;
-
-            // In grade mode the click only starts BuscaGradeOrigem for the product and closes the
-            // panel, with no stock check or inclusion. The flag is cleared so the next
-            // double-click adds a product again.
-            if (grade_produto)
-            {
-                // myListaPreferencial.SelectedIndex is used directly as an index into
-                // PrefProduto.Instance.myListaProd. Both must keep the same order and count.
-                BuscaGradeOrigem(PrefProduto.Instance.myListaProd[myListaPreferencial.SelectedIndex].id_produto);
-              
-                gridProdPref.Visibility = Visibility.Hidden;
-                CarregaProgresBar.Visibility = Visibility.Hidden;
-
-                grade_produto = false;
-
-                return;
-            }
-
-            // A fresh itemProdInclAtualz is created on every inclusion, so state from the previous
-            // product does not carry over.
-            itemProdInclAtualz = new();
-
-
-            BackgroundWorker worker1 = new BackgroundWorker();
-            // The worker thread hands the whole body to the UI dispatcher. The body therefore runs
-            // on the UI thread, which is required for reading SelectedIndex and the quantity box
-            // and for changing visibility and focus.
-            worker1.DoWork += (s1, ev1) =>
-            {
-
-                // The lambda is async, so Invoke returns at its first await and DoWork ends there.
-                // The rest runs later on the UI thread.
-                this.Dispatcher.Invoke(async () =>
-                {
-                    // The value from BuscarQuantidade is compared with zero and shown as the stock
-                    // in the warning.
-                    Decimal quantidade = BuscarQuantidade(PrefProduto.Instance.myListaProd[myListaPreferencial.SelectedIndex].id_produto);
-                    // When the alert state says the quantity was exceeded, nothing is added and
-                    // the panel stays open.
-                    if (Alerta.alerta.tipo_alerta == Alerta.TIPO_ALERTA.QUANTIDADE_EXCEDIDA)
-                        return;
-                    // Zero or negative stock blocks the inclusion. The quantity box is reset to 1
-                    // so the next product starts from a single unit.
-                    if (quantidade <= 0)
-                    {
-                        MessageBox.Show($"Sem Estoque: ({quantidade})", "Falcon POS", MessageBoxButton.OK, MessageBoxImage.Warning);
-                        edtQuantidade.Text = "1";
-                        return;
-                    }
-                    // A typed quantity replaces the value checked above; for example, "3" gives
-                    // itemProd.qtd = 3. Convert.ToDecimal follows the current culture and throws
-                    // on text that is not a number.
-                    if (!edtQuantidade.Text.Equals(""))
-                        quantidade = Convert.ToDecimal(edtQuantidade.Text);
-
-
-                    // itemProd takes the element at the same index that BuscarQuantidade was
-                    // given, so the stock check and the inclusion refer to the same product.
-                    itemProd = PrefProduto.Instance.myListaProd[myListaPreferencial.SelectedIndex];
-
-                    itemProd.qtd = quantidade;
-
-                    // The barcode box is cleared and focused before inclusion, so the scanner's
-                    // next read goes into an empty field.
-                    await Dispatcher.InvokeAsync(() =>
-                    {
-                        edtBarra.Text = "";
-                        edtBarra.Focus();
-                        edtBarra.SelectionStart = 0;
-                        edtBarra.SelectionLength = edtBarra.Text.Length;
-                    });
-
-
-                    // The panel is hidden before InlcluiProduto runs, so any dialog raised by the
-                    // inclusion is not drawn behind it.
-                    gridProdPref.Visibility = Visibility.Hidden;
-
-                    InlcluiProduto(itemProd);
-
-                });
-
-            };
-            worker1.RunWorkerAsync();
-
-        }
-
-        /// <summary>
-        /// Opens the favourite products of the double-clicked group. The list box index must line
-        /// up with PrefGrupo.Instance.myListaPrefGrupo.
-        /// </summary>
-        private void myListaGrupos_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-            if (myListaGrupos.SelectedIndex == -1)
-                return;
-
-            // The group's id_grupo goes through BuscaIdGrupo first. PopulaGridPref receives that
-            // result, not id_grupo itself.
-            int id = BuscaIdGrupo(PrefGrupo.Instance.myListaPrefGrupo[myListaGrupos.SelectedIndex].id_grupo);
-            PopulaGridPref(id);
-            
-        }
-
-        /// <summary>
-        /// Selecting the whole field on click lets a new CPF overwrite the old one instead of being
-        /// inserted into it.
-        /// </summary>
-        private void edtCpf_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
-        {
-            edtCpf.SelectAll();
-        }
     }
 }

@@ -2,7 +2,6 @@ using EvreVik.classWebServiceRestFull;
 using EvreVik.Email;
 using EvreVik.Produtos;
 using EvreVik.Selects;
-using EvreVik.View;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
 using Muxx.Lib.Services;
@@ -21,8 +20,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static EvreVik.Selects.classImpressoraTermicaUSB;
-using static Selects.classConverter;
 
 namespace EvreVik.PDV_Telas
 {

@@ -18,18 +18,12 @@ namespace EvreVik.Selects
     /// later call on the same object replaces the list, so a caller that holds an earlier result
     /// keeps the old collection.
     /// </summary>
-    public class SelectFinanceiro
+    public partial class SelectFinanceiro
     {
         App app = System.Windows.Application.Current as App;
         Email.EnviaEmailSSL email = new Email.EnviaEmailSSL();
         classWebServiceRestFull.classWebTitulos wTitulos = new classWebServiceRestFull.classWebTitulos();
-        public List<string> listAnos;
         global::ViewModel.classAuxiliarTelas Aux = new global::ViewModel.classAuxiliarTelas();
-        public ObservableCollection<ViewModel.TotalVendas> ListTotalVendas { get; set; }
-        public ObservableCollection<ViewModel.TotalCompras> ListTotalCompras { get; set; }
-        public ObservableCollection<ViewModel.ClassContasContabil> ListContaContabil { get; set; }
-        public ObservableCollection<ViewModel.classGraficDespReceita> ListGraficDespReceita { get; set; }
-        public ObservableCollection<ViewModel.classClienteParticipacao> ListClienteParticipacao { get; set; }
 
         public async Task<ObservableCollection<ViewModel.TotalVendas>> TotalVendas(string StrConn, int ano)
         {

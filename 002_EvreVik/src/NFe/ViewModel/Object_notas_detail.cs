@@ -1,12 +1,7 @@
 using Dropbox.Api;
 using EvreVik;
-using EvreVik.Cadastros.Cliente;
-using EvreVik.Controller;
-using EvreVik.Financeiro;
 using EvreVik.NFe.Email;
-using EvreVik.Produto;
 using EvreVik.Relatorios;
-using EvreVik.Relatorios.data;
 using EvreVik.ViewModel;
 using Microsoft.SqlServer.Server;
 using Newtonsoft.Json;
@@ -17,9 +12,7 @@ using System.Net.Mail;
 using System.Net.Security;
 using System.Windows;
 using System.Windows.Controls;
-using static EvreVik.SharedVariables;
 using static System.Windows.Application;
-using sc = EvreVik.Sistema;
 
 namespace EvreVik.NFe.ViewModel
 {
