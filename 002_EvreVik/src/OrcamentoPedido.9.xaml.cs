@@ -178,6 +178,10 @@ namespace EvreVik
             mnExcluirOrdem.Click += MenuItem_Click;
             MnDigitacao.Click += MnDigitacao_Click;
             dfAguradando.Click += DfAguradando_Click;
+            var dfEntParcial = new MenuItem();
+            dfEntParcial.Click += dfEntParcial_Click;
+            var dfEnviado = new MenuItem();
+            dfEnviado.Click += dfEnviado_Click;
             mnCriarNFe.Click += MnCriarNFe_Click;
             MnNFeEntradaCab.Click += MnNFeEntradaCab_Click;
 
@@ -257,7 +261,7 @@ namespace EvreVik
             dfAguradando.Icon = imgMAguradando;
             mnCriarNFe.Icon = imgCriarNFe;
             AdicionarItens(gridMenuOrdem, mnFiltrarPor, mnCopiarPedido, mnConfirmaPedido, mnSolicitaProd, mnExcluirOrdem,
-                MnDigitacao, dfAguradando, mnCriarNFe, MnNFeEntradaCab);
+                MnDigitacao, dfAguradando, dfEntParcial, dfEnviado, mnCriarNFe, MnNFeEntradaCab);
             GridCliente.ContextMenu = gridMenuOrdem;
 
             mnLancarEntrega.Icon = imgLancaProd;
