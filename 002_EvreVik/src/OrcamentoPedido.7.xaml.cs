@@ -78,10 +78,10 @@ namespace EvreVik
 
             foreach (EvreVik.ViewModel.classPedidoProdCliente p in sPedido.ListPedidoProduto.Where(w => w.Check.Equals("V")))
             {
-                if (s_NfeProduto.ListProduto.Where(w => w.id_produto == p.id_prod).Count() > 1000000)
+                if (s_NfeProduto.ListProduto.Where(w => w.id_prod == p.id_prod).Count() > 1000000)
                 {
                     string inf_adprod = "";
-                    foreach (EvreVik.ViewModel.classNFeProduto NfeProdExit in s_NfeProduto.ListProduto.Where(w => w.id_produto == p.id_prod))
+                    foreach (EvreVik.ViewModel.classNFeProduto NfeProdExit in s_NfeProduto.ListProduto.Where(w => w.id_prod == p.id_prod))
                     {
                         if (NfeProdExit.inf_adprod.Contains("OC-"))
                             inf_adprod = inf_adprod + NfeProdExit.inf_adprod + ", OC-" + Orcamento.num_oc_cliente;
