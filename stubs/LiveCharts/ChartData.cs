@@ -45,27 +45,22 @@ namespace LiveCharts
         None,
         Top,
         Bottom,
-        Left,
         Right
     }
 
     public enum AxisPosition
     {
-        LeftBottom,
-        RightTop
+        LeftBottom
     }
 
     public enum StackMode
     {
-        Values,
-        Percentage
+        Values
     }
 
     public enum TooltipSelectionMode
     {
-        OnlySender,
-        SharedXValues,
-        SharedYValues
+        OnlySender
     }
 }
 
