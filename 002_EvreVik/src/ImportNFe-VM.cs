@@ -8,7 +8,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows;
-using DownloadNFe;
+using EvreVik.Functions;
 using ViewModel;
 using ApagarXMLs;
 using Microsoft.Win32;

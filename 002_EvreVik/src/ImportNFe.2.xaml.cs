@@ -18,7 +18,7 @@ using System.Windows.Media.Imaging;
 using System.Diagnostics;
 using System.Threading;
 using System.Text;
-using EvreVik.ViewModel.Pdf;
+using EvreVik.Functions;
 using System.Threading.Tasks;
 using SharedVariables;
 using System.Net.Http;

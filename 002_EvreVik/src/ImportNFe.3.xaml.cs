@@ -27,7 +27,7 @@ using EvreVik.ViewModel;
 using EvreVik.Selects.SelectsTelition;
 using ViewModel;
 using Selects;
-using EvreVik.Selects.SelectsBeneficiamento;
+using EvreVik.Functions;
 
 namespace EvreVik
 {

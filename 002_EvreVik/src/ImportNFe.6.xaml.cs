@@ -43,6 +43,7 @@ using Err = SharedVariables.SharedVariables;
 using System.Globalization;
 using ViewModel;
 using EvreVik.ViewModel;
+using EvreVik.Functions;
 using Dropbox.Api.Files;
 
 namespace EvreVik

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using ViewModel;
 using EvreVik.ViewModel;
+using EvreVik.Functions;
 
 namespace EvreVik
 {

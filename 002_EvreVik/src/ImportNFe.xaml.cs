@@ -2,6 +2,7 @@ using Dropbox.Api.Users;
 using EvreVik.classWebServiceRestFull;
 using EvreVik.Dialog;
 using EvreVik.Email;
+using EvreVik.Functions;
 using EvreVik.NFe;
 using EvreVik.Selects;
 using EvreVik.sql_Insert;

@@ -1,5 +1,6 @@
 using EvreVik.NFeDistribuicaoDFeAN;
 using EvreVik.Selects;
+using EvreVik.Functions;
 using SharedVariables;
 using System;
 using System.Collections.Generic;

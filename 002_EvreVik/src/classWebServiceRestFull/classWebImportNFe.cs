@@ -1,5 +1,6 @@
 using EvreVik.Selects.SelectsTelaXml;
 using EvreVik.ViewModel;
+using EvreVik.Functions;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
