@@ -38,7 +38,7 @@ namespace EvreVik
         NFe.EnvioXML tx = new NFe.EnvioXML();
         NFe.CriaXML c_XML = new NFe.CriaXML();
 
-        ViewModel.Recibo nRecibo = new ViewModel.Recibo();
+        NFe.ViewModel.Recibo nRecibo = new NFe.ViewModel.Recibo();
 
         string Sigla = "";
 

@@ -356,16 +356,16 @@ namespace EvreVik.NFe
             }
             else
             {
-                NFCe.Recibo response = null;
+                ViewModel.Recibo response = null;
                 try
                 {
-                    // The reply's children need one root to deserialize as NFCe.Recibo, as in mode
+                    // The reply's children need one root to deserialize as ViewModel.Recibo, as in mode
                     // 0.
                     RetEnvio = "<Recibo xmlns=\"http://www.portalfiscal.inf.br/nfe\">" + RetEnvio + "</Recibo>";
-                    var serializer = new XmlSerializer(typeof(NFCe.Recibo));
+                    var serializer = new XmlSerializer(typeof(ViewModel.Recibo));
                     using (TextReader reader = new StringReader(RetEnvio))
                     {
-                        response = (NFCe.Recibo)serializer.Deserialize(reader);
+                        response = (ViewModel.Recibo)serializer.Deserialize(reader);
                     }
 
 
@@ -403,12 +403,12 @@ namespace EvreVik.NFe
             // The reply's children need one root to deserialize as ReciboErro, as with the
             // receipt.
             RetEnvio = "<ReciboErro xmlns=\"http://www.portalfiscal.inf.br/nfe\">" + RetEnvio + "</ReciboErro>";
-            NFCe.RetornoErro.ReciboErro response;
+            ViewModel.ReciboErro response;
             // Create an XmlSerializer for the ReciboErro type.
-            XmlSerializer serializer = new XmlSerializer(typeof(NFCe.RetornoErro.ReciboErro));
+            XmlSerializer serializer = new XmlSerializer(typeof(ViewModel.ReciboErro));
             using (TextReader reader = new StringReader(RetEnvio))
             {
-                response = (NFCe.RetornoErro.ReciboErro)serializer.Deserialize(reader);
+                response = (ViewModel.ReciboErro)serializer.Deserialize(reader);
             }
 
             string DetalheErro = "";
@@ -436,7 +436,7 @@ namespace EvreVik.NFe
         /// Records an authorized note from a synchronous reply. protNFe is the raw protocol element
         /// appended to the saved XML. A status other than 100 is listed as a rejection.
         /// </summary>
-        private async Task<bool> RetornoSefazSincrono(NFCe.ReciboProtNFe response, string protNFe)
+        private async Task<bool> RetornoSefazSincrono(ViewModel.protNFe response, string protNFe)
         {
             /* Aqui eu edito no banco para ficar status 'T' e pdv_tipo 'V' que é para o caixa ler e entender que é uma venda */
             if (response.infProt.cStat == 100)
