@@ -141,13 +141,13 @@ namespace EvreVik.ViewModel {
                 writer.Flush();
                 stream.Position = 0;
 
-                // Both schemas share the retConsCad root. One is for replies that carry infCad,
-                // the other for status-only replies.
+                // Both serializers read the same retConsCad class. The first is used for replies
+                // that carry infCad, the second for status-only replies, where infCad stays null.
                 XmlSerializer serializer = new XmlSerializer(typeof(EvreVik.NFe.classEsquemaConsultaCad.retConsCad), root);
-                XmlSerializer serializer2 = new XmlSerializer(typeof(EvreVik.NFe.classRetornos.retConsCad), root);
+                XmlSerializer serializer2 = new XmlSerializer(typeof(EvreVik.NFe.classEsquemaConsultaCad.retConsCad), root);
 
                 EvreVik.NFe.classEsquemaConsultaCad.retConsCad nfeProc = null;
-                EvreVik.NFe.classRetornos.retConsCad nfeProc2 = null;
+                EvreVik.NFe.classEsquemaConsultaCad.retConsCad nfeProc2 = null;
 
                 // A plain text search picks the schema, so "infCad" anywhere in the reply selects
                 // the first serializer.
@@ -155,7 +155,7 @@ namespace EvreVik.ViewModel {
                     nfeProc = (EvreVik.NFe.classEsquemaConsultaCad.retConsCad)serializer.Deserialize(stream);
                 }
                 else {
-                    nfeProc2 = (EvreVik.NFe.classRetornos.retConsCad)serializer2.Deserialize(stream);
+                    nfeProc2 = (EvreVik.NFe.classEsquemaConsultaCad.retConsCad)serializer2.Deserialize(stream);
                 }
 
                 if (nfeProc != null) {
