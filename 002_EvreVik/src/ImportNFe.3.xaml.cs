@@ -26,7 +26,7 @@ using System.Windows.Interop;
 using EvreVik.ViewModel;
 using ViewModel;
 using Selects;
-using EvreVik.Selects.SelectsBeneficiamento;
+using EvreVik.Functions;
 
 namespace EvreVik
 {

@@ -42,6 +42,7 @@ using SharedVariables;
 using System.Globalization;
 using ViewModel;
 using EvreVik.ViewModel;
+using EvreVik.Functions;
 using Dropbox.Api.Files;
 
 namespace EvreVik

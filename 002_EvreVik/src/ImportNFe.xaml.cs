@@ -1,6 +1,7 @@
 using Dropbox.Api.Users;
 using EvreVik.classWebServiceRestFull;
 using EvreVik.Email;
+using EvreVik.Functions;
 using EvreVik.NFe;
 using EvreVik.Selects;
 using EvreVik.sql_Insert;

@@ -34,7 +34,7 @@ namespace EvreVik
         NFe.EnvioXML tx = new NFe.EnvioXML();
         NFe.CriaXML c_XML = new NFe.CriaXML();
 
-        global::ViewModel.Recibo nRecibo = new global::ViewModel.Recibo();
+        NFe.ViewModel.Recibo nRecibo = new NFe.ViewModel.Recibo();
 
         string Sigla = "";
 
