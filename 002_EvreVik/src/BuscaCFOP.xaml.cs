@@ -1,4 +1,3 @@
-using FastReport.Utils;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -15,8 +15,6 @@ using MessageBox = System.Windows.MessageBox;
 using ClosedXML.Excel;
 using FastReport;
 using FastReport.Export.PdfSimple;
-using FastReport.Utils;
-
 namespace EvreVik
 {
     /// <summary>

@@ -22,7 +22,6 @@ using System.Net.Mail;
 using System.Windows.Controls;
 using System.Threading;
 using Microsoft.Win32.SafeHandles;
-using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 using Selects;
 
 namespace EvreVik

@@ -1,7 +1,5 @@
 using ESC_POS_USB_NET.Printer;
-using FastReport.Utils;
 using Npgsql;
-using SautinSoft;
 using Selects;
 using System;
 using System.Collections.Generic;
@@ -35,7 +33,6 @@ using ZXing;
 using ZXing.QrCode;
 using Newtonsoft.Json;
 using System.Web.Script.Serialization;
-using ESC_POS_USB_NET.EpsonCom.Barcode;
 using ESC_POS_USB_NET.Enums;
 using FastReport.Export.PdfSimple;
 using SharedVariables;

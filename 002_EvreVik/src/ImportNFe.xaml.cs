@@ -1,4 +1,3 @@
-using Dropbox.Api.Users;
 using EvreVik.classWebServiceRestFull;
 using EvreVik.Email;
 using EvreVik.Functions;
@@ -6,7 +5,6 @@ using EvreVik.NFe;
 using EvreVik.Selects;
 using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
-using MyToolkit.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,8 +19,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using Xceed.Wpf.Toolkit;
-using Xceed.Wpf.Toolkit.Core.Converters;
-
 namespace EvreVik
 {
     /// <summary>

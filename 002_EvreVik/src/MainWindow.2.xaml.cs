@@ -6,7 +6,6 @@ using EvreVik.Sisteminha.Cadastros.Configuracoes.LayoutsReports;
 using EvreVik.ViewModel;
 using FastReport;
 using Microsoft.Win32;
-using MyToolkit.Graphics;
 using Npgsql;
 using SharedVariables;
 using System;

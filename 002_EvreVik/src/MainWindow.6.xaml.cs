@@ -4,7 +4,6 @@ using EvreVik.Produtos;
 using EvreVik.Relatorios;
 using EvreVik.SpedContabil;
 using Microsoft.Win32;
-using MyToolkit.Multimedia;
 using Npgsql;
 using Selects;
 using System;

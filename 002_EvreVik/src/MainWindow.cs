@@ -1,10 +1,6 @@
 using EvreVik;
 using EvreVik.Selects;
 using EvreVik.Telegram;
-using MyToolkit.Model;
-using MyToolkit.Mobile;
-using MyToolkit.Multimedia;
-using MyToolkit.Tasks;
 using Newtonsoft.Json;
 using Npgsql;
 using SharedList;

@@ -3,14 +3,11 @@ using System.Windows;
 using System.Windows.Controls;
 using EvreVik.ViewModel;
 using SharedVariables;
-using MyToolkit.Command;
 using SharedList;
 using System.Windows.Threading;
 using System.Transactions;
 using System.ServiceProcess;
 using ESC_POS_USB_NET.Printer;
-using ESC_POS_USB_NET.Barcode;
-
 namespace EvreVik
 {
     public partial class NFeProdutoDetalhe : Window

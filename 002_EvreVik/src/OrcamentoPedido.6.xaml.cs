@@ -1,4 +1,3 @@
-using ESC_POS_USB_NET.EpsonPrinter;
 using EvreVik.Custom_Dialog;
 using EvreVik.NFe;
 using EvreVik.Selects;

@@ -3,7 +3,6 @@ using EvreVik.Relatorios;
 using EvreVik.Selects;
 using Muxx;
 using Muxx.Lib.Windows;
-using MyToolkit.Multimedia;
 using SharedList;
 using SharedVariables;
 using System;

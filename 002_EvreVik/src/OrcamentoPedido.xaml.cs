@@ -15,8 +15,6 @@ using ClosedXML.Excel;
 using Npgsql;
 using System.Windows.Threading;
 using Point = System.Windows.Point;
-using FastReport.Export.Html;
-using FastReport.Export.Email;
 using System.Collections.ObjectModel;
 using FastReport;
 using Selects;

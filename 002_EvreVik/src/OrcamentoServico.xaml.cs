@@ -1,5 +1,4 @@
 using FastReport;
-using MyToolkit.Mvvm;
 using Npgsql;
 using System;
 using System.Collections.Generic;
@@ -27,9 +26,7 @@ using EvreVik.Custom_Control;
 using EvreVik.classWebServiceRestFull;
 using static EvreVik.ViewModel.ClassJSonBuscaCNPJ;
 using SharedList;
-using SautinSoft;
 using Muxx.Lib.Files;
-using Dropbox.Api.Users;
 using MyRow = EvreVik.ViewModel.ClassPedidoServico;
 
 namespace EvreVik

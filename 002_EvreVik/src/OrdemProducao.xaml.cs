@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Collections.ObjectModel;
 using MD = System.Drawing;
-using MyToolkit.Messaging;
 using System.Printing;
 using Microsoft.Win32;
 using System.Windows.Media;

@@ -1,5 +1,4 @@
 using Dropbox.Api;
-using Dropbox.Api.Common;
 using Dropbox.Api.Files;
 using EvreVik.Custom_Dialog;
 using EvreVik.ViewModel;

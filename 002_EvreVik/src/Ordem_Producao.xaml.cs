@@ -1,10 +1,7 @@
 using ClosedXML.Excel;
 using EvreVik.ViewModel;
 using FastReport;
-using FastReport.Export.Pdf;
 using Microsoft.Win32;
-using MyToolkit.Json;
-using MyToolkit.Mathematics;
 using Newtonsoft.Json.Linq;
 using Npgsql;
 using Selects;

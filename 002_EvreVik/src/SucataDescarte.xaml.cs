@@ -1,4 +1,3 @@
-using MyToolkit.Image;
 using System;
 using System.Collections.Generic;
 using System.Linq;

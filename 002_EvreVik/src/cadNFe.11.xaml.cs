@@ -1,7 +1,5 @@
 using FastReport;
-using FastReport.Export.Html;
 using FastReport.Export.PdfSimple;
-using FastReport.Export.Text;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
 using Npgsql;

@@ -2,7 +2,6 @@ using EvreVik.Email;
 using EvreVik.Selects;
 using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
-using FastReport.Utils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,7 +1,6 @@
 using ClosedXML.Excel;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
-using MyToolkit.Data;
 using Npgsql;
 using Selects;
 using System;

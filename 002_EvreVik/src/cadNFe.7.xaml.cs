@@ -13,8 +13,6 @@ using Selects;
 using Npgsql;
 using NpgsqlTypes;
 using FastReport;
-using FastReport.Export.Pdf;
-using MyToolkit.Multimedia;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 using EvreVik;

@@ -1,7 +1,5 @@
 using FastReport;
-using FastReport.Data;
 using FastReport.Export.PdfSimple;
-using FastReport.Utils;
 using Microsoft.Data.Sqlite;
 using Npgsql;
 using System;

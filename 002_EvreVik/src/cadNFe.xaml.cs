@@ -13,9 +13,7 @@ namespace EvreVik
     using EvreVik.Custom_Control;
     using ClosedXML.Excel;
     using Microsoft.VisualBasic;
-    using MyToolkit.Collections;
     using System.Windows.Media.Animation;
-    using static MyToolkit.Tasks.Async;
     using Newtonsoft.Json.Linq;
     using Newtonsoft.Json;
 

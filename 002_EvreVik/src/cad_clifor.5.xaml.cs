@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using EvreVik.ViewModel;
-using MyToolkit.Extended;
 using Npgsql;
 using NpgsqlTypes;
 using Selects;

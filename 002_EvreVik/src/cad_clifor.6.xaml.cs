@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using EvreVik.NFSe;
 using EvreVik.ViewModel;
-using MyToolkit.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;

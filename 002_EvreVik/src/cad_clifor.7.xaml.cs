@@ -15,7 +15,6 @@ using ViewModel;
 using EvreVik.NFSe;
 using EvreVik.wsCorreios;
 using EvreVik.ViewModel;
-using Dropbox.Api.Users;
 using EvreVik.Custom_Dialog;
 using EvreVik.Relatorios;
 using FastReport;

@@ -1,7 +1,6 @@
 using ClosedXML.Excel;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
-using MyToolkit.Extended;
 using Npgsql;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using EvreVik.Relatorios;
 using EvreVik.Relatorios.Etiqueta;
 using EvreVik.ViewModel;
-using MyToolkit.SSL;
 using Npgsql;
 using System;
 using System.Collections.Generic;

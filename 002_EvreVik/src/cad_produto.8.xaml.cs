@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using MyToolkit.Model;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Data;
 using System.Reflection;
-using MyToolkit.Mvvm;
 using System.Runtime.InteropServices;
 using System.Windows.Navigation;
-using MyToolkit.Controls;
 using System.Security.Permissions;
 
 

@@ -15,7 +15,6 @@ using MessageBox = System.Windows.MessageBox;
 using System.Data;
 using System.Windows.Controls.Primitives;
 using LiveCharts;
-using LiveCharts.Helpers;
 using ClosedXML.Excel;
 
 namespace EvreVik.Graficos

@@ -3,7 +3,6 @@ using EvreVik.classWebServiceRestFull;
 using EvreVik.Email;
 using EvreVik.Selects;
 using EvreVik.ViewModel;
-using MyToolkit.Extended;
 using Newtonsoft.Json;
 using Npgsql;
 using Selects;

@@ -27,7 +27,6 @@ using System.Security;
 using EvreVik.Email;
 using EvreVik.ViewModel;
 using ZXing;
-using SautinSoft;
 using EvreVik.NFSe;
 using EvreVik.NFSe.RetornosWebService;
 

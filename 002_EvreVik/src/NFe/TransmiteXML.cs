@@ -1,8 +1,6 @@
 using EvreVik.Email;
 using EvreVik.ViewModel;
-using MyToolkit.Extended;
 using Npgsql;
-using MyToolkit.Extensibility;
 using System;
 using System.Linq;
 using System.Net.Http;

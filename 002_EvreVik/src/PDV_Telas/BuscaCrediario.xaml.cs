@@ -1,7 +1,6 @@
 using EvreVik.Properties;
 using EvreVik.Selects;
 using EvreVik.ViewModel;
-using MyToolkit.Controls;
 using SharedVariables;
 using System;
 using System.Collections.Generic;

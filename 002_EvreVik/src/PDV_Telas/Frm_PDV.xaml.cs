@@ -8,7 +8,6 @@ using EvreVik.Relatorios;
 using EvreVik.Selects;
 using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
-using MyToolkit.Resources;
 using Npgsql;
 using NpgsqlTypes;
 using SharedList;

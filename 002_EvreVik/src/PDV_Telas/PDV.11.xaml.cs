@@ -1,5 +1,3 @@
-using ESC_POS_USB_NET.Barcode;
-using ESC_POS_USB_NET.EpsonCom;
 using Newtonsoft.Json;
 using Npgsql;
 using System;

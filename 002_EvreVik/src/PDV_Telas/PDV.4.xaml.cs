@@ -10,7 +10,6 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Npgsql;
 using NpgsqlTypes;
-using SautinSoft.RtfToHtml;
 using Selects;
 using SharedVariables;
 using System;
@@ -25,7 +24,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Xceed.Wpf.Toolkit;
-using static MyToolkit.Expression.TransactionScope;
 using Path = System.IO.Path;
 
 namespace EvreVik.PDV_Telas

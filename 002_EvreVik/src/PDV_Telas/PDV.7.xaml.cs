@@ -1,6 +1,5 @@
 using BarcodeLib;
 using FastReport;
-using FastReport.Data;
 using EvreVik.PDV_Telas.ClassesAux;
 using EvreVik.ViewModel;
 using Selects;

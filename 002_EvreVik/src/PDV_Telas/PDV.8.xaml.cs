@@ -8,7 +8,6 @@ using System.Windows.Interop;
 using System.Windows.Media.Effects;
 using EvreVik.PDV_Telas;
 using EvreVik.ViewModel;
-using MyToolkit;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;

@@ -1,7 +1,6 @@
 using Boleto2Net;
 using EvreVik.ViewModel;
 using LiveCharts.Wpf;
-using MyToolkit.Multimedia;
 using Newtonsoft.Json;
 using Npgsql;
 using Selects;

@@ -1,5 +1,4 @@
 using FastReport;
-using MyToolkit.Utilities;
 using Npgsql;
 using NpgsqlTypes;
 using System;

@@ -1,6 +1,5 @@
 using EvreVik.Email;
 using Microsoft.Win32;
-using MyToolkit.Utilities;
 using Newtonsoft.Json;
 using SharedVariables;
 using System;
