@@ -8,7 +8,7 @@ namespace ViewModel.ClassWebServiceRestFull
 
     public class classWebAuxProduto
     {
-        private ViewModel.AuxTelas.classAuxiliarTelas Aux = new ViewModel.AuxTelas.classAuxiliarTelas();
+        private ViewModel.classAuxiliarTelas Aux = new ViewModel.classAuxiliarTelas();
 
 
 

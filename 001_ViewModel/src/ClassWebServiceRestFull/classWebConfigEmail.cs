@@ -39,7 +39,7 @@ namespace ViewModel.ClassWebServiceRestFull
 
         }
 
-        private ViewModel.AuxTelas.classAuxiliarTelas Aux = new ViewModel.AuxTelas.classAuxiliarTelas();
+        private ViewModel.classAuxiliarTelas Aux = new ViewModel.classAuxiliarTelas();
 
 
         /// <summary>
