@@ -469,13 +469,14 @@ namespace ViewModel
         };
 
         /// <summary>
-        /// Looks in the text of a database exception for a connection failure. When it finds one it
-        /// tells the user what happened, in a message box, and returns true: the caller then neither
-        /// e-mails nor shows the raw error. Any other error returns false and is left to the caller.
+        /// Looks in the text of a database (Npgsql) exception for a connection failure. When it finds
+        /// one it tells the user what happened, in a message box, and returns true: the caller then
+        /// neither e-mails nor shows the raw error. Any other error, and any exception that does not
+        /// come from Npgsql (an HTTP failure, say), returns false and is left to the caller.
         /// </summary>
         public bool MessagemErrosPostgres(string erro)
         {
-            if (string.IsNullOrEmpty(erro)) return false;
+            if (string.IsNullOrEmpty(erro) || erro.IndexOf("Npgsql", StringComparison.Ordinal) < 0) return false;
             foreach (string[] e in errosConexao)
             {
                 if (erro.IndexOf(e[0], StringComparison.OrdinalIgnoreCase) >= 0)
