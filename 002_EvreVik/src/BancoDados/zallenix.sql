@@ -1,0 +1,2135 @@
+-- Schema of the program's PostgreSQL database.
+-- Configura_oesBanco creates the role zallenix and the database, then runs this file inside that
+-- database with "psql -U zallenix -d <database> -f zallenix.sql". So the file creates no database
+-- and no role and connects nowhere; everything goes into the public schema of the current database.
+-- Tables hold the columns that the program's SQL names, typed as the code reads and writes them.
+-- The SQLite tables (ConfigGerais, vesao_db, TelaContasReceber, TelaContasPagar, ConfigImpressao,
+-- LogErrosOP) live in the local SQLite file and are not here.
+
+-- Sequences the code calls by name without a table column of that name.
+CREATE SEQUENCE sequenc_cod_prod;
+CREATE SEQUENCE aux_pag_local_id_local_pag_seq;
+
+CREATE TABLE aux_banco (
+    id_banco serial PRIMARY KEY,
+    banco_contas text,
+    banco_movimentos text,
+    banco_site text,
+    boleto_homologado boolean,
+    cc text,
+    codigo_banco text,
+    descricao text,
+    m text,
+    pix_url_consulta_periodo text,
+    pix_url_consulta_receb text,
+    pix_url_token text,
+    preferencial boolean
+);
+
+CREATE TABLE aux_banco_carteira (
+    id_carteira serial PRIMARY KEY,
+    cod_carteira text,
+    codigo_banco text,
+    nome_carteira text,
+    num_carteira text
+);
+
+CREATE TABLE aux_credito_imposto (
+    cofins boolean,
+    icms boolean,
+    icms_st boolean,
+    id integer,
+    ipi boolean,
+    pis boolean
+);
+
+CREATE SEQUENCE tabela_desconto_id_desc_seq;
+
+CREATE TABLE aux_desconto (
+    id_desc integer NOT NULL DEFAULT nextval('tabela_desconto_id_desc_seq') PRIMARY KEY,
+    valor numeric
+);
+
+ALTER SEQUENCE tabela_desconto_id_desc_seq OWNED BY aux_desconto.id_desc;
+
+CREATE TABLE aux_estados (
+    cod_ibge integer,
+    consulta_nfc text,
+    consulta_nfce_homo text,
+    icms_uf numeric,
+    id integer,
+    iest text,
+    nome text,
+    sigla text,
+    site_sintegra text
+);
+
+CREATE TABLE aux_metodpag (
+    ativo boolean,
+    canal_alfa integer,
+    codigo_banco text,
+    cor_primaria text,
+    descricao text,
+    id_metodo integer PRIMARY KEY,
+    preferencial boolean,
+    tecla_atalho text,
+    user_canal_alfa integer,
+    user_cor_prim text
+);
+
+CREATE TABLE aux_ordem_pcp (
+    id_ordem integer,
+    id_pai integer,
+    id_prod integer,
+    qtd_usado numeric
+);
+
+CREATE TABLE aux_prazo_pagamento (
+    id serial PRIMARY KEY,
+    desc_prazo text,
+    dias_entre_parc smallint,
+    qtd_parcela smallint
+);
+
+CREATE TABLE aux_ssl_mac (
+    id serial PRIMARY KEY,
+    mac text
+);
+
+CREATE TABLE aux_zallenix (
+    comprado varchar(100),
+    data_ultima_modificacao timestamp,
+    dias_backup integer,
+    faz_backup boolean,
+    id smallint,
+    qtd_maq smallint,
+    tipo_versao text,
+    ultimo_backup timestamp,
+    verif_ssl_net integer,
+    versao_app text,
+    versao_banco smallint,
+    versao_ibpt text
+);
+
+CREATE TABLE banco_contas (
+    id serial PRIMARY KEY,
+    agencia_cod text,
+    agencia_digito text,
+    api_chave text,
+    api_id_cliente text,
+    api_segredo text,
+    boleto_dias_negativar integer,
+    boleto_dias_protesto integer,
+    boleto_negativar text,
+    boleto_perc_juros_dia numeric,
+    boleto_perc_multa numeric,
+    boleto_protestar text,
+    cnab integer,
+    cod_banco text,
+    cod_cliente text,
+    cod_cliente_dig text,
+    conta_digito text,
+    conta_num text,
+    id_carteira integer,
+    nosso_numero integer,
+    nosso_numero_max text,
+    num_seq_arq_rem integer,
+    operacao_conta_posto text,
+    taxa_add numeric,
+    tipo_ambiente text,
+    titulo_aceite text,
+    usar_api text
+);
+
+CREATE TABLE banco_movimentos (
+    id serial PRIMARY KEY,
+    ano text,
+    codigo_banco text,
+    data_movimento timestamp,
+    desc_movimento text,
+    id_titulo integer,
+    mes smallint,
+    tipo_movimento text,
+    valor numeric
+);
+
+CREATE TABLE banco_pix (
+    id serial PRIMARY KEY,
+    benficiario text,
+    chave text,
+    cidade text,
+    client_id text,
+    client_secret text,
+    flg_consulta_pix boolean,
+    flg_usar_pdv boolean,
+    id_banco_contas integer,
+    tipo_chave text
+);
+
+CREATE TABLE cad_clifor (
+    cidade text,
+    codigo_clifor text,
+    cpf_cnpj text,
+    id integer,
+    inscrestadual text,
+    logradouro text,
+    nome_clifor text,
+    tipo text,
+    uf text
+);
+
+CREATE TABLE cad_comissao_rep (
+    id serial PRIMARY KEY,
+    comissao numeric,
+    id_clifor integer,
+    id_representante integer
+);
+
+CREATE TABLE central_impostos (
+    id smallint,
+    onde text,
+    pecentual numeric,
+    tipo text
+);
+
+CREATE TABLE cfop (
+    aplicacao text,
+    cfopentrada integer,
+    codigo integer,
+    descricao text,
+    id integer,
+    status text,
+    tipo integer
+);
+
+CREATE TABLE cidades (
+    cod_estado integer,
+    cod_ibge integer,
+    est_ibge text,
+    nom_municipio text
+);
+
+CREATE TABLE clifor (
+    id_clifor serial PRIMARY KEY,
+    abc text,
+    bairro text,
+    cad_cliente boolean,
+    cad_fornecedor boolean,
+    cad_funcionario boolean,
+    cad_representante boolean,
+    cad_transportador boolean,
+    carteira integer,
+    cep text,
+    cfop integer,
+    cidade text,
+    cnpj_cpf text,
+    codcidade text,
+    complemento text,
+    cont_contab integer,
+    crc_contador text,
+    criado_modificado text,
+    crt integer,
+    data_nascto timestamp,
+    datacadastro timestamp,
+    default_pagtofrete integer,
+    desconto_modo text,
+    es text,
+    estadocivil text,
+    estoque_terceiros_controle text,
+    filiacao_mae text,
+    filiacao_pai text,
+    id_prazopagamento integer,
+    id_representante integer,
+    identidade text,
+    ind_escala text,
+    ind_ie_dest integer,
+    ind_pres smallint,
+    indfinal integer,
+    inscricao_ci text,
+    inscricao_municipal text,
+    lgpd_aceite boolean,
+    lgpd_protocolo text,
+    limitedecredito numeric,
+    logradouro text,
+    mediavendas numeric,
+    nat_operacao text,
+    nf text,
+    nfe_crtribut integer,
+    nfe_duplicata text,
+    nfe_imp_cab_xml text,
+    nfse_incentivocultural boolean,
+    nfse_regimeespecial integer,
+    nomefantasia text,
+    numero text,
+    placa_transp text,
+    placauf_transp text,
+    prazoentrega integer,
+    ramoatividade integer,
+    razaosocial text,
+    repre_dia_fechamento integer,
+    repre_dia_vcto integer,
+    sitcadastro text,
+    tabela_desconto numeric,
+    tipojuridico text,
+    tit_ultimopgto text,
+    transp_rntc text,
+    transportadorpadrao integer,
+    uf text,
+    uf_ibge integer,
+    usar_ccorrente boolean,
+    valor_cashback numeric,
+    www text
+);
+
+CREATE TABLE clifor_banco (
+    id serial PRIMARY KEY
+);
+
+CREATE TABLE clifor_cashback (
+    cnpj_cpf text,
+    valor_cashback numeric
+);
+
+CREATE TABLE clifor_cnpf_autorizado_nfe (
+    id serial PRIMARY KEY,
+    cnpj_cpf text,
+    id_clifor integer
+);
+
+CREATE TABLE clifor_email (
+    id_email serial PRIMARY KEY,
+    ativo text,
+    e_contato text,
+    e_id_setor integer,
+    e_setor text,
+    email text,
+    email_nfe boolean,
+    id_clifor integer
+);
+
+CREATE TABLE clifor_fone (
+    id_fone serial PRIMARY KEY,
+    codtipofone integer,
+    ddd text,
+    f_contato text,
+    f_setor integer,
+    id_clifor integer,
+    numerofone text
+);
+
+CREATE TABLE clifor_insc_estadual (
+    id serial PRIMARY KEY,
+    id_clifor integer,
+    insc_estadual text,
+    uf text
+);
+
+CREATE TABLE clifor_servico (
+    id serial PRIMARY KEY,
+    alicota_iss text,
+    codcidade integer,
+    id_clifor integer,
+    id_servico integer,
+    uf text,
+    unidade text,
+    valor_desconto numeric,
+    valor_servico numeric
+);
+
+CREATE TABLE cnae (
+    ativo boolean,
+    descricao text,
+    id integer PRIMARY KEY
+);
+
+CREATE TABLE config_gerais (
+    aceita_quebra_produ boolean,
+    caminho_foto_pet text,
+    casas_decimal smallint,
+    csc_token text,
+    csc_token_homo text,
+    custom_msg_cupom text,
+    download_nfe boolean,
+    email_env_nfe text,
+    email_nfe_senha text,
+    env_obs_pedido_orc_nfe boolean,
+    env_obs_pedido_serv_nfe boolean,
+    formato text,
+    habilit_cashback boolean,
+    id smallint,
+    id_csc smallint,
+    id_csc_homo smallint,
+    infcpl text,
+    logo bytea,
+    margem_venda text,
+    nfce_xml_indsinc smallint,
+    nfe_4_0 boolean,
+    nfe_xml_indsinc smallint,
+    nfs_canhoto smallint,
+    op_wifi boolean,
+    opcao_impresao_cupom smallint,
+    pdv_hab_filtro_forne boolean,
+    pdv_recalcula_peso boolean,
+    permitir_venda_estoq_zerado boolean,
+    prc_acrecimo_crediario numeric,
+    prc_cashback numeric,
+    prc_juro_atraso numeric,
+    prc_multa_atraso numeric,
+    prod_cod_estruturado boolean,
+    qtd_itens_custo smallint,
+    qtd_zeros_num_seq integer,
+    ramo_atividade text,
+    tipo_comercio smallint,
+    tipo_cupom smallint,
+    token_ibpt text,
+    tpamb smallint,
+    tpamb_nfse smallint,
+    verificar_cfop_entrada boolean,
+    vrl_minimo_opcao_cupom numeric
+);
+
+CREATE TABLE conta_contabil (
+    id serial PRIMARY KEY,
+    codigo_conta text,
+    descricao text,
+    grupo_aux boolean,
+    grupo_pai boolean,
+    id_pai integer,
+    pode_excluir boolean,
+    preferencial boolean,
+    prefixo smallint,
+    sequencial smallint,
+    status boolean
+);
+
+CREATE TABLE cst_icms (
+    cst text,
+    desc_uso text,
+    descricao text,
+    ex_sublimite boolean,
+    pdv boolean,
+    situacao text,
+    uso text
+);
+
+CREATE TABLE cst_ipi (
+    codigo text,
+    descricao text
+);
+
+CREATE TABLE cst_pis_cofins (
+    codigo text,
+    descricao text
+);
+
+CREATE TABLE email_smtp (
+    id serial PRIMARY KEY,
+    habilita_ssl boolean,
+    porta integer,
+    smtp text,
+    use_default_credentials boolean
+);
+
+CREATE TABLE empresa_setores (
+    id_setor smallint,
+    setor text
+);
+
+CREATE SEQUENCE estoque_id_seq;
+
+CREATE TABLE estoque (
+    id integer NOT NULL DEFAULT nextval('estoque_id_seq') PRIMARY KEY,
+    id_ax integer,
+    id_prod integer,
+    qtd numeric
+);
+
+ALTER SEQUENCE estoque_id_seq OWNED BY estoque.id;
+
+CREATE TABLE estoque_almoxarifado (
+    descricao text,
+    id_ax integer,
+    permi_alterar boolean,
+    sigla text
+);
+
+CREATE TABLE estoque_movimentos (
+    id_movimento serial PRIMARY KEY,
+    data_ajuste timestamp,
+    id_ax integer,
+    id_nfe integer,
+    id_ordem_produ integer,
+    id_prod integer,
+    id_user integer,
+    por text,
+    qtd numeric,
+    tipo_ajuste text,
+    tipo_mov text
+);
+
+CREATE TABLE estoque_prod_reservado (
+    id serial PRIMARY KEY,
+    id_nf_prod integer,
+    id_nfe integer,
+    id_nfse integer,
+    id_pedido integer,
+    id_prod integer,
+    id_user integer,
+    pedido_prod_cliente text,
+    pp text,
+    producao_auxiliar boolean,
+    qtd numeric
+);
+
+CREATE TABLE estoque_sucata (
+    data timestamp,
+    id integer,
+    id_prod integer,
+    id_user integer,
+    qtd numeric
+);
+
+CREATE TABLE estoque_terceiros_controle (
+    codigo text,
+    descricao text,
+    devolvido boolean,
+    id_clifor integer,
+    id_nfe_entrada integer,
+    id_nfe_saida integer,
+    id_prod integer,
+    id_prod_nfe_entrada integer,
+    p text,
+    produto_cad text,
+    qtd numeric,
+    tipo_movimento text,
+    unidade text
+);
+
+CREATE TABLE estoque_treceiros_cfop (
+    cfop integer,
+    id integer,
+    perguntar boolean,
+    tipo_cfop text
+);
+
+CREATE TABLE extensao_arq (
+    id serial PRIMARY KEY,
+    extensao text
+);
+
+CREATE TABLE falcon_telas (
+    cod_tela text,
+    descricao text,
+    grupo_pai boolean,
+    id_pai integer,
+    id_telas integer,
+    tem_filhos boolean
+);
+
+CREATE TABLE filial (
+    codigo_emp text,
+    codigo_filial text,
+    serie_forvenda text
+);
+
+CREATE TABLE fnc_bandeira_cartao (
+    id serial PRIMARY KEY,
+    bandeira text,
+    id_banco_contas integer,
+    status text,
+    taxa_c numeric,
+    taxa_d numeric,
+    tecla_atalho text
+);
+
+CREATE TABLE hist_preco_venda_cliente (
+    data timestamp,
+    id_clifor integer,
+    id_prod integer,
+    usuario integer,
+    valor_anterior numeric,
+    valor_atual numeric
+);
+
+CREATE TABLE ibpt (
+    chave text,
+    codigo text,
+    estadual numeric,
+    id integer,
+    municipal numeric,
+    nacionafederal numeric
+);
+
+CREATE TABLE listaporlinha (
+    codauxiliar text,
+    idlistporlinha bigint,
+    marcadodel boolean,
+    prcvenda text,
+    prcvendaavista text,
+    qtdevenda text
+);
+
+CREATE TABLE listinha (
+    codauxiliar text,
+    descricao text,
+    id integer
+);
+
+CREATE TABLE log_erros (
+    id_erro serial PRIMARY KEY,
+    erro text,
+    funcao text,
+    transmitido boolean
+);
+
+CREATE TABLE ncm_cest (
+    aliq_ipi text,
+    aliqestadual numeric,
+    aliqimp numeric,
+    aliqmunicipal numeric,
+    aliqnac numeric,
+    cest text,
+    descricao text,
+    ex text,
+    ind_escala text,
+    item text,
+    ncm text,
+    segmento text,
+    situacao text
+);
+
+CREATE TABLE nfe_cabecalho (
+    id serial PRIMARY KEY,
+    aut_desc text,
+    c_dv smallint,
+    canc_nseqevento integer,
+    carta_correcao text,
+    carta_nseqevento integer,
+    cfop_nf integer,
+    chave_nfe text,
+    cnf text,
+    cobr_nfat integer,
+    cobr_vdesc numeric,
+    cobr_vliq text,
+    cobr_vorig numeric,
+    comissao numeric,
+    csc_token text,
+    cuf integer,
+    data_emissao timestamp,
+    data_saida timestamp,
+    desc_cfop text,
+    dest_bairro text,
+    dest_cep text,
+    dest_cidade text,
+    dest_cnpj_cpf text,
+    dest_complemento text,
+    dest_cpais integer,
+    dest_email text,
+    dest_fone text,
+    dest_ibge integer,
+    dest_ie text,
+    dest_im text,
+    dest_logradouro text,
+    dest_nome_fantasia text,
+    dest_numero text,
+    dest_razao_social text,
+    dest_uf text,
+    dest_xpais text,
+    dhrecbto timestamp,
+    emi_bairro text,
+    emi_cep text,
+    emi_cidade text,
+    emi_cnae integer,
+    emi_cnpj text,
+    emi_complemento text,
+    emi_crt integer,
+    emi_email text,
+    emi_fone text,
+    emi_ibge integer,
+    emi_idpais text,
+    emi_ie text,
+    emi_iest text,
+    emi_im text,
+    emi_logradouro text,
+    emi_num text,
+    emi_uf text,
+    emi_xfantasia text,
+    emi_xnome text,
+    emi_xpais text,
+    fin_nfe text,
+    id_csc integer,
+    id_dest smallint,
+    id_destinatario integer,
+    id_lote integer,
+    id_representante integer,
+    id_usuario integer,
+    ind_final smallint,
+    ind_ie_dest smallint,
+    ind_pres smallint,
+    indpag smallint,
+    infadfisco text,
+    infcpl text,
+    modelo smallint,
+    nat_operacao text,
+    nprot text,
+    num_nfce integer,
+    num_nfe integer,
+    num_reserv boolean,
+    obs_duplicata text,
+    operador text,
+    pdv_nome_cliente text,
+    pdv_tipo text,
+    qrcode text,
+    ref_nfe text,
+    serie integer,
+    serie_nfce integer,
+    status text,
+    tem_pagamento boolean,
+    tipo_cadastro text,
+    tipo_nf text,
+    tot_vbc numeric,
+    tot_vbcst numeric,
+    tot_vcofins numeric,
+    tot_vdesc numeric,
+    tot_vfcp numeric,
+    tot_vfcp_ufdest numeric,
+    tot_vfcpst numeric,
+    tot_vfcpstret numeric,
+    tot_vfrete numeric,
+    tot_vicms numeric,
+    tot_vicms_deson numeric,
+    tot_vicms_ufdest numeric,
+    tot_vicms_ufremet numeric,
+    tot_vii numeric,
+    tot_vipi numeric,
+    tot_vipidevol numeric,
+    tot_vnf numeric,
+    tot_voutros numeric,
+    tot_vpis numeric,
+    tot_vprod numeric,
+    tot_vseg numeric,
+    tot_vst numeric,
+    tot_vtot_trib numeric,
+    tpamb integer,
+    tpemis smallint,
+    tpimp smallint,
+    transp_cnpj text,
+    transp_ender text,
+    transp_especie text,
+    transp_id smallint,
+    transp_ie text,
+    transp_modfrete integer,
+    transp_pesob numeric,
+    transp_pesol numeric,
+    transp_placa text,
+    transp_placa_uf text,
+    transp_qvol integer,
+    transp_rntc text,
+    transp_uf text,
+    transp_xmun text,
+    transp_xname text,
+    vtroco text,
+    xjust text
+);
+
+CREATE TABLE nfe_carta_correcao (
+    id serial PRIMARY KEY,
+    dhreg_evento text,
+    id_nfe integer,
+    nprot text,
+    xcorrecao text,
+    xml bytea
+);
+
+CREATE TABLE nfe_cont_nsu (
+    data timestamp,
+    ultimo_nsu integer
+);
+
+CREATE TABLE nfe_duplicata (
+    id serial PRIMARY KEY,
+    ano_baixa text,
+    ano_lanc integer,
+    boleto_aceito text,
+    cancelado boolean,
+    chave_pix text,
+    cod_banco text,
+    comissao boolean,
+    d text,
+    data_baixa date,
+    data_lancamento date,
+    desconto numeric,
+    dvenc date,
+    gerou_boleto boolean,
+    id_abertura_cx integer,
+    id_avulso smallint,
+    id_banco_contas integer,
+    id_bandeira_cartao integer,
+    id_caixa integer,
+    id_carteira smallint,
+    id_clifor integer,
+    id_conta_contabil integer,
+    id_dup_comissao integer,
+    id_nf integer,
+    id_nfentrada smallint,
+    id_nfs smallint,
+    id_prazo smallint,
+    indpag smallint,
+    juros numeric,
+    mes_baixa text,
+    mes_lanc text,
+    metodpag integer,
+    metodpag_nfe text,
+    ndup text,
+    nfe_pode_gerar_boleto boolean,
+    num_nfe integer,
+    num_serie_nf integer,
+    obs text,
+    pago boolean,
+    pdv_vlr_recebido numeric,
+    protestado boolean,
+    taxa_cartao text,
+    tipo_titulo text,
+    vdup numeric,
+    vpago numeric,
+    xpag text
+);
+
+CREATE TABLE nfe_end_entrega (
+    id serial PRIMARY KEY,
+    bairro text,
+    c_municipio integer,
+    cnpj_cpf text,
+    complemento text,
+    id_nfe integer,
+    logradouro text,
+    numero text,
+    tipo text,
+    uf text,
+    x_municipio text
+);
+
+CREATE TABLE nfe_ibpt (
+    id_nfe integer,
+    trib_estadual numeric,
+    trib_municipal numeric,
+    trib_nacional numeric
+);
+
+CREATE TABLE nfe_imp_cab_xml (
+    id serial PRIMARY KEY,
+    cancelado boolean,
+    chave text,
+    conta_contabil integer,
+    data_emissao timestamp,
+    data_importacao timestamp,
+    id_cli_tercerizado integer,
+    id_clifor integer,
+    num_nfe integer,
+    serie smallint,
+    tot_vbc numeric,
+    tot_vbcst numeric,
+    tot_vcofins numeric,
+    tot_vdesc numeric,
+    tot_vfcp numeric,
+    tot_vfcpst numeric,
+    tot_vfcpstret numeric,
+    tot_vfrete numeric,
+    tot_vicms numeric,
+    tot_vicms_deson numeric,
+    tot_vii numeric,
+    tot_vipi numeric,
+    tot_vipidevol numeric,
+    tot_vnf numeric,
+    tot_voutros numeric,
+    tot_vpis numeric,
+    tot_vprod numeric,
+    tot_vseg numeric,
+    tot_vst numeric,
+    tot_vtot_trib numeric
+);
+
+CREATE TABLE nfe_imp_produto (
+    id serial PRIMARY KEY,
+    atualiza_custo integer,
+    cenq text,
+    cest text,
+    cfop_nfe integer,
+    cnpj_fab text,
+    cod_barra text,
+    cod_forn text,
+    cofins_cst text,
+    cofins_pcofins numeric,
+    cofins_vbc numeric,
+    cofins_vcofins numeric,
+    descricao text,
+    fator_conv numeric,
+    icms_cst text,
+    icms_pfcpstret numeric,
+    icms_pst numeric,
+    icms_vbcfcpstret numeric,
+    icms_vbcstret integer,
+    icms_vfcpst numeric,
+    icms_vicmsstret integer,
+    id_clifor integer,
+    id_nf integer,
+    id_prod integer,
+    ind_escala text,
+    indtot integer,
+    ipi_bc numeric,
+    ipi_cst text,
+    ipi_pipi text,
+    ipi_vipi numeric,
+    modbc integer,
+    modbcst integer,
+    ncm text,
+    nfci text,
+    num_item integer,
+    orig integer,
+    pcredsn numeric,
+    pfcp_uf_dest numeric,
+    picms text,
+    picms_uf_dest numeric,
+    picmsst numeric,
+    pis_cst text,
+    pis_ppis numeric,
+    pis_vbc numeric,
+    pis_vpis numeric,
+    pmvast numeric,
+    predbc numeric,
+    predbcst numeric,
+    qtd_aux_falcon numeric,
+    qtd_compra numeric,
+    qtd_uso numeric,
+    tipo_conv text,
+    unid_compra text,
+    unid_uso text,
+    val_unit numeric,
+    valor_total numeric,
+    vbc numeric,
+    vbc_fcpuf_dest numeric,
+    vbc_uf_dest numeric,
+    vbcst numeric,
+    vcredicmssn numeric,
+    vdesc numeric,
+    vfrete numeric,
+    vicms numeric,
+    vicmsst numeric,
+    voutro numeric,
+    voutros numeric,
+    vseg numeric
+);
+
+CREATE TABLE nfe_imposto_padrao (
+    aliq_cofins numeric,
+    aliq_icms numeric,
+    aliq_icms_redu numeric,
+    aliq_ipi numeric,
+    aliq_pis numeric,
+    cfop_entrada integer,
+    cfop_saida integer,
+    cst_cofins text,
+    cst_icms text,
+    cst_ipi text,
+    cst_pis text,
+    enq_ipi text,
+    extipi text,
+    icms_pfcpst numeric,
+    id integer,
+    modbc integer,
+    modbcst integer,
+    pcredsn numeric,
+    picmsst numeric,
+    pmvast numeric,
+    predbc numeric,
+    predbcst numeric,
+    prod_origem integer,
+    utilizar boolean
+);
+
+CREATE TABLE nfe_num (
+    canc_nseqevento text,
+    carta_nseqevento text,
+    id_avulso_desp integer,
+    id_lote integer,
+    nfce_num_seq integer,
+    nfce_num_seq_homo integer,
+    nfe_num_seq integer,
+    nfe_num_seq_homo integer,
+    nfse_num_seq integer,
+    nfse_num_seq_homo integer,
+    nfse_serie text,
+    nfse_serie_homo text,
+    serie integer,
+    serie_homo integer,
+    serie_nfce integer,
+    serie_nfce_homo integer,
+    tpamb text
+);
+
+CREATE TABLE nfe_produto_extra (
+    id serial PRIMARY KEY,
+    id_nfe integer,
+    id_pai integer,
+    id_prod integer,
+    qtd numeric
+);
+
+CREATE TABLE nfe_produtos (
+    id serial PRIMARY KEY,
+    ax_padrao smallint,
+    calc_auto text,
+    cenq text,
+    cest text,
+    cfop_nfe integer,
+    cnpj_fab text,
+    cod_barra text,
+    codigo_prod text,
+    cofins_cst text,
+    cofins_pcofins numeric,
+    cofins_vbc numeric,
+    cofins_vcofins numeric,
+    data_saida timestamp,
+    descricao text,
+    ean_trib text,
+    enviado_cozinha boolean,
+    icms_cst text,
+    icms_pst numeric,
+    icms_vbcstret text,
+    icms_vicmsdeson text,
+    icms_vicmsstret text,
+    id_nf integer,
+    id_nfe integer,
+    id_pedido integer,
+    id_prod integer,
+    id_prod_nfe_entrada integer,
+    ind_escala text,
+    indtot integer,
+    inf_adprod text,
+    ipi_bc numeric,
+    ipi_cst text,
+    ipi_ex text,
+    ipi_pdevol text,
+    ipi_pipi text,
+    ipi_vipi numeric,
+    ipi_vipidevol text,
+    modbc integer,
+    modbcst integer,
+    mot_des_icms smallint,
+    ncm text,
+    nfci text,
+    nitem_ped integer,
+    num_item_nfe text,
+    orig integer,
+    pcredsn numeric,
+    peso_liq text,
+    pfcp_uf_dest text,
+    picms numeric,
+    picms_inter numeric,
+    picms_inter_part numeric,
+    picms_uf_dest numeric,
+    picmsst numeric,
+    pis_cst text,
+    pis_ppis numeric,
+    pis_vbc numeric,
+    pis_vpis numeric,
+    pmvast numeric,
+    prc_desconto text,
+    predbc numeric,
+    predbcst numeric,
+    qtd numeric,
+    qtd_trib numeric,
+    unid text,
+    unid_trib text,
+    val_unit numeric,
+    valor_total numeric,
+    valor_total_trib numeric,
+    vbc numeric,
+    vbc_fcpuf_dest numeric,
+    vbc_uf_dest numeric,
+    vbcst numeric,
+    vcredicmssn numeric,
+    vdesc numeric,
+    vfcp_uf_dest text,
+    vfrete numeric,
+    vicms numeric,
+    vicms_uf_dest text,
+    vicms_uf_remet text,
+    vicmsst numeric,
+    vii text,
+    voutro numeric,
+    voutros numeric,
+    vseg numeric,
+    xped text
+);
+
+CREATE TABLE nfe_referenciada (
+    id serial PRIMARY KEY,
+    chave_nfe text,
+    id_clifor integer,
+    id_nfe integer,
+    id_nfe_ref integer,
+    tipo_nfe text
+);
+
+CREATE TABLE nfe_volume (
+    id serial PRIMARY KEY,
+    especie text,
+    id_nfe integer,
+    marca text,
+    num_vol text,
+    peso_bruto numeric,
+    peso_liq numeric,
+    qvol integer,
+    sigla text
+);
+
+CREATE TABLE nfe_xml_baixar (
+    id serial PRIMARY KEY,
+    chave text,
+    cnpj text,
+    csit_nfe integer,
+    digval text,
+    nprotoc text,
+    razao_social text,
+    xml bytea
+);
+
+CREATE TABLE nfe_xml_cancelamento (
+    id serial PRIMARY KEY,
+    data_emisao timestamp,
+    id_nf integer,
+    xml text
+);
+
+CREATE TABLE nfe_xml_entrada (
+    id serial PRIMARY KEY,
+    data_emisao timestamp,
+    id_nf integer,
+    xml text
+);
+
+CREATE TABLE nfe_xml_saida (
+    id serial PRIMARY KEY,
+    c text,
+    data_emisao timestamp,
+    id_nf integer,
+    nfe_cabecalho text,
+    xml text
+);
+
+CREATE TABLE nfestatus (
+    id integer
+);
+
+CREATE TABLE nfs_atividades (
+    alicota numeric,
+    cod_atv_municipio integer,
+    cod_ibge integer,
+    descricao text,
+    id integer,
+    lei smallint,
+    preferencial boolean,
+    situacao boolean
+);
+
+CREATE TABLE nfs_cabecalho (
+    id serial PRIMARY KEY,
+    ambienteemi smallint,
+    cancelada text,
+    canhoto smallint,
+    clote text,
+    cnfs_e text,
+    data_emissao timestamp,
+    data_saida timestamp,
+    datacanc timestamp,
+    dataemissaorpspapel timestamp,
+    demi timestamp,
+    dest_bairro text,
+    dest_cep text,
+    dest_cmun integer,
+    dest_cnpj text,
+    dest_cnpj_cpf text,
+    dest_complemento text,
+    dest_cpais text,
+    dest_fone text,
+    dest_fone2 text,
+    dest_ibge text,
+    dest_id integer,
+    dest_ie text,
+    dest_im text,
+    dest_ime text,
+    dest_logradouro text,
+    dest_nro text,
+    dest_numero text,
+    dest_razao_social text,
+    dest_uf text,
+    dest_xbairro text,
+    dest_xcpl text,
+    dest_xemail text,
+    dest_xlgr text,
+    dest_xmun text,
+    dest_xnome text,
+    dest_xpais text,
+    emi_cep text,
+    emi_cmun integer,
+    emi_cnpj text,
+    emi_cpais text,
+    emi_fone text,
+    emi_fone2 text,
+    emi_ie text,
+    emi_im text,
+    emi_nro text,
+    emi_regimetrib smallint,
+    emi_uf text,
+    emi_xbairro text,
+    emi_xcpl text,
+    emi_xemail text,
+    emi_xfant text,
+    emi_xlgr text,
+    emi_xmun text,
+    emi_xnome text,
+    emi_xpais text,
+    emi_xsite text,
+    empreitadaglobal smallint,
+    formaemi smallint,
+    hemi time,
+    id_destinatario integer,
+    infadic text,
+    infadicat integer,
+    infadices text,
+    infadiclt integer,
+    manter_no_topo text,
+    mod smallint,
+    modelo text,
+    motcanc smallint,
+    nnfs_e integer,
+    notasub smallint,
+    obs_duplicata text,
+    refnf text,
+    rps smallint,
+    serie text,
+    serierps text,
+    status text,
+    tipo_cadastro text,
+    tot_vnf text,
+    totalaproxtrib numeric,
+    tpemis text,
+    tpimp smallint,
+    tpnf smallint,
+    trans_cmun integer,
+    trans_cnpj text,
+    trans_cpais text,
+    trans_uf text,
+    trans_vtipofrete smallint,
+    trans_xend text,
+    trans_xinsc_est text,
+    trans_xmun text,
+    trans_xnome text,
+    trans_xpais text,
+    trans_xplaca text,
+    transp_id integer,
+    vbciss numeric,
+    vbcstiss numeric,
+    vdesc numeric,
+    viss numeric,
+    vredbccivil numeric,
+    vret_cofins numeric,
+    vret_csll numeric,
+    vret_inss numeric,
+    vret_ir numeric,
+    vret_pispasep numeric,
+    vserv numeric,
+    vstiss numeric,
+    vtliq numeric,
+    vtliqfaturas numeric,
+    vtnf numeric
+);
+
+CREATE TABLE nfs_dados_obra (
+    id serial PRIMARY KEY,
+    ccidade_obra integer,
+    cpais_obra integer,
+    id_nfs integer,
+    vnumero_obra text,
+    xbairro_obra text,
+    xcep_obra text,
+    xcidade_obra text,
+    xcompl_obra text,
+    xlog_obra text,
+    xpais_obra text,
+    xuf_obra text
+);
+
+CREATE TABLE nfs_servicos (
+    id serial PRIMARY KEY,
+    clcserv text,
+    cserv integer,
+    id_nfs integer,
+    id_prod integer,
+    id_servico text,
+    localtributacao integer,
+    localverifresserv integer,
+    nitem integer,
+    piss numeric,
+    pissst numeric,
+    presp_issqn text,
+    pret_ir numeric,
+    pretcofins numeric,
+    pretcsll numeric,
+    pretinss numeric,
+    pretpispasep numeric,
+    qtrib numeric,
+    totalaproxtribserv numeric,
+    utrib text,
+    vbccofins numeric,
+    vbccsll numeric,
+    vbcinss numeric,
+    vbciss numeric,
+    vbcpispasep numeric,
+    vbcret_ir numeric,
+    vbcst numeric,
+    vdesc numeric,
+    viss numeric,
+    vissst numeric,
+    vred numeric,
+    vredbcst numeric,
+    vret_ir numeric,
+    vretcofins numeric,
+    vretcsll numeric,
+    vretinss numeric,
+    vretpispasep numeric,
+    vserv numeric,
+    vunit numeric,
+    xserv text
+);
+
+CREATE TABLE nfs_xml_saida (
+    id serial PRIMARY KEY,
+    c text,
+    data_emisao timestamp,
+    id_nfs integer,
+    nfs_cabecalho text,
+    xml text
+);
+
+CREATE TABLE nfse_xml_cancelamento (
+    id serial PRIMARY KEY,
+    data_emisao timestamp,
+    id_nfs integer,
+    xml text
+);
+
+CREATE TABLE outsourcing_clifor (
+    id serial PRIMARY KEY,
+    color_qtd_franq integer,
+    color_vlr_ex_imp numeric,
+    color_vlr_franquia numeric,
+    id_clifor integer,
+    mono_qtd_franq integer,
+    mono_vlr_ex_imp numeric,
+    mono_vlr_franquia numeric
+);
+
+CREATE TABLE outsourcing_grupo (
+    id serial PRIMARY KEY,
+    ativo boolean,
+    descricao text,
+    qtd_franq numeric,
+    vlr_ex_imp numeric,
+    vlr_franquia numeric
+);
+
+CREATE TABLE outsourcing_impressoras (
+    id serial PRIMARY KEY,
+    ano integer,
+    colorida boolean,
+    contage_ini integer,
+    contagem_final integer,
+    data_baixa timestamp,
+    id_grupo integer,
+    id_outsourcing_cli integer,
+    id_prod integer,
+    local text,
+    mes integer,
+    num_serie text,
+    setor text
+);
+
+CREATE TABLE pcp_linha_producao (
+    id serial PRIMARY KEY,
+    ativo boolean,
+    nome_linha text
+);
+
+CREATE TABLE pcp_processos (
+    id serial PRIMARY KEY,
+    ativo boolean,
+    desc_processo text,
+    id_linha smallint,
+    nome_processo text
+);
+
+CREATE TABLE pcp_roteiro_producao (
+    id serial PRIMARY KEY,
+    descricao_operacao text,
+    id_estrutura integer,
+    id_processo smallint,
+    id_prod smallint,
+    id_seq integer,
+    tempo_de_processo numeric
+);
+
+CREATE TABLE pdv_abertura_fechamento (
+    id serial PRIMARY KEY,
+    ano smallint,
+    data_lancamento timestamp,
+    dia smallint,
+    dif_valor numeric,
+    id_caixa integer,
+    id_controle integer,
+    id_user integer,
+    mes smallint,
+    obs text,
+    tipo text,
+    total_em_vendas numeric,
+    vlr_abertura_caixa numeric,
+    vlr_informado numeric,
+    vlr_venda numeric
+);
+
+CREATE TABLE pdv_config_impressao58mm (
+    id serial PRIMARY KEY,
+    altura_linha integer,
+    cab_tab_prod text,
+    espacamento_troco integer,
+    font_cab_tab_prod numeric,
+    font_chave_nfe numeric,
+    font_forma_pag numeric,
+    font_resumo_valores numeric,
+    fonte_tributos numeric,
+    id_impressora integer,
+    tipo_fonte smallint
+);
+
+CREATE TABLE pdv_config_impressao80mm (
+    id serial PRIMARY KEY,
+    id_impressora integer,
+    margin_bottom numeric,
+    margin_left numeric,
+    margin_right numeric,
+    margin_top numeric
+);
+
+CREATE TABLE pdv_impressora (
+    id serial PRIMARY KEY,
+    id_caixa integer,
+    local_impressora text,
+    nome_impressora text,
+    tipo_papel text
+);
+
+CREATE TABLE pdv_nome_caixas (
+    id serial PRIMARY KEY,
+    descricao text,
+    num_caixa integer,
+    uid_caixa text
+);
+
+CREATE TABLE pdv_rec_crediario (
+    id_abertura_cx text,
+    id_dup integer,
+    id_user integer,
+    metodopag text,
+    valor numeric
+);
+
+CREATE TABLE pdv_tef (
+    id integer,
+    max_parcelas integer,
+    pode_parcelar boolean,
+    quem_paga_taxa text,
+    status boolean
+);
+
+CREATE TABLE pdv_tef_logs (
+    id serial PRIMARY KEY,
+    cancelado boolean,
+    data timestamp,
+    descricao text,
+    hora text,
+    id_duplicata integer,
+    id_nfe integer,
+    tipo_operacao text,
+    valor text
+);
+
+CREATE TABLE pedido_aux_serv (
+    id serial PRIMARY KEY,
+    id_prod integer,
+    id_prod_serv integer,
+    qtd numeric,
+    vlr_total numeric,
+    vlr_unitario numeric
+);
+
+CREATE TABLE pedido_cliente (
+    id_pedido serial PRIMARY KEY,
+    cancelado boolean,
+    data_pedido timestamp,
+    data_prev_entrega date,
+    fase_pcp integer,
+    fase_pedido integer,
+    finalizacao_op date,
+    fracionamento smallint,
+    id_clifor integer,
+    id_email integer,
+    id_prazo_pag integer,
+    id_representante integer,
+    id_transp integer,
+    id_user integer,
+    libera_producao boolean,
+    num_oc_cliente text,
+    orcamento_conf boolean,
+    ped_obs text,
+    tipo text,
+    tipo_frete integer,
+    vlr_tot_ped numeric
+);
+
+CREATE TABLE pedido_fornecedor (
+    id_ordem serial PRIMARY KEY,
+    cancelada boolean,
+    data_entrega date,
+    data_pedido timestamp,
+    data_prev_entrega date,
+    fase integer,
+    fracionamento smallint,
+    id_clifor integer,
+    id_email integer,
+    id_prazo_pag integer,
+    id_transp integer,
+    id_user integer,
+    ped_obs text,
+    tipo_frete integer,
+    vlr_tot_ped numeric
+);
+
+CREATE TABLE pedido_prod_cliente (
+    id serial PRIMARY KEY,
+    aliq_ipi text,
+    aux_verificado boolean,
+    ax_padrao integer,
+    cancelado_ordem boolean,
+    cancelado_pedido boolean,
+    cod_cliente text,
+    data_entrega timestamp,
+    fase integer,
+    fase_pcp_prod integer,
+    id_nfe_entrada integer,
+    id_pedido integer,
+    id_prod integer,
+    id_prod_pai integer,
+    num_item_cli integer,
+    num_nfe_entrada integer,
+    obs_produto text,
+    prc_desc_promo numeric,
+    producao_auxiliar boolean,
+    qtd numeric,
+    qtd_entregue numeric,
+    qtd_produzida numeric,
+    tipo_desconto text,
+    usar_estoque numeric,
+    vlr_desc numeric,
+    vlr_total numeric,
+    vlr_unit numeric
+);
+
+CREATE SEQUENCE pedido_produto_id_seq;
+
+CREATE TABLE pedido_prod_fornec (
+    id integer NOT NULL DEFAULT nextval('pedido_produto_id_seq') PRIMARY KEY,
+    cancelado boolean,
+    cod_fornecedor text,
+    data_entrega timestamp,
+    fase integer,
+    id_ordem integer,
+    id_prod integer,
+    id_user integer,
+    obs text,
+    qtd numeric,
+    qtd_entregue numeric,
+    vlr_desc numeric,
+    vlr_total numeric,
+    vlr_unit numeric
+);
+
+ALTER SEQUENCE pedido_produto_id_seq OWNED BY pedido_prod_fornec.id;
+
+CREATE TABLE pedido_prod_servico (
+    id serial PRIMARY KEY,
+    data_fabricacao timestamp,
+    data_finalizado timestamp,
+    data_prev_entrega timestamp,
+    desc_serv_realizado text,
+    desc_servico_cli text,
+    descricao_prod text,
+    em_garantia boolean,
+    fase integer,
+    id_ped_serv integer,
+    id_pedido integer,
+    marca text,
+    modelo text,
+    num_serie text,
+    vlr_servico numeric
+);
+
+CREATE TABLE pedido_serv_cliente (
+    id_pedido serial PRIMARY KEY,
+    cancelado boolean,
+    cpf_cnpj text,
+    data_pedido timestamp,
+    email text,
+    fase_pedido integer,
+    finalizacao_serv timestamp,
+    fone_1 text,
+    fone_2 text,
+    id_clifor integer,
+    id_nfe_entrada integer,
+    id_prazo_pag integer,
+    id_transp integer,
+    id_user integer,
+    novo_servico boolean,
+    num_nf_cliente integer,
+    ped_obs_geral text,
+    razao_social text,
+    tipo text,
+    tipo_frete integer,
+    vlr_tot_ped numeric
+);
+
+CREATE TABLE pedido_tab_nfe (
+    id_nfe integer,
+    id_pedido integer
+);
+
+CREATE TABLE pet_cadastro (
+    id_pet serial PRIMARY KEY,
+    banho_dias integer,
+    data_nascto timestamp,
+    duracao_racao integer,
+    foto_pet text,
+    id_clifor integer,
+    id_especie integer,
+    id_prod_opcao1 integer,
+    id_prod_opcao2 integer,
+    id_prod_opcao3 integer,
+    id_raca integer,
+    nome_pet text,
+    tosa_dias integer
+);
+
+CREATE TABLE pet_configuracoes (
+    dias_notificar integer,
+    id_config integer,
+    id_grupo_banho integer,
+    id_grupo_racao integer,
+    id_grupo_tosa integer,
+    id_grupo_vacina integer
+);
+
+CREATE TABLE pet_crono_banho_tosa (
+    id_banho_tosa serial PRIMARY KEY,
+    data_servico timestamp,
+    desc_servico text,
+    id_grupo integer,
+    id_pet integer,
+    id_prod integer,
+    lancado_venda boolean,
+    servi_realizado boolean
+);
+
+CREATE TABLE pet_crono_vacina (
+    id_crono_vacina serial PRIMARY KEY,
+    aplicada boolean,
+    data_aplicacao timestamp,
+    desc_vacina text,
+    id_pet integer,
+    id_prod integer,
+    lancado_venda boolean
+);
+
+CREATE TABLE pet_especie (
+    id_especie serial PRIMARY KEY,
+    especie text,
+    id_grupo integer,
+    preferencial boolean
+);
+
+CREATE TABLE pet_grupo (
+    id_grupo serial PRIMARY KEY,
+    descricao text
+);
+
+CREATE TABLE pet_observacoes (
+    id serial PRIMARY KEY,
+    consulta text,
+    data timestamp,
+    exame_clinico text,
+    id_pet integer,
+    id_user integer,
+    queixa_cli text,
+    tratamento text
+);
+
+CREATE TABLE pet_raca (
+    id_raca serial PRIMARY KEY,
+    id_especie integer,
+    preferencial boolean,
+    raca text
+);
+
+CREATE TABLE pet_reg_notific (
+    dt_not_banho timestamp,
+    dt_not_racao timestamp,
+    dt_not_tosa timestamp,
+    dt_not_vacina timestamp,
+    flg_not_vacina text,
+    id_clifor integer,
+    id_notific integer,
+    id_pet integer
+);
+
+CREATE TABLE preco_venda_cliente (
+    id_preco serial PRIMARY KEY,
+    id_prod integer
+);
+
+CREATE TABLE produto_cad (
+    id_prod serial PRIMARY KEY,
+    alerta_vct integer,
+    aliq_cofins numeric,
+    aliq_icms numeric,
+    aliq_icms_redu numeric,
+    aliq_pis numeric,
+    altura numeric,
+    aux_cor text,
+    aux_tamanho text,
+    ax_padrao integer,
+    cfop_entrada integer,
+    cfop_saida integer,
+    cnpj_fab text,
+    cod_barra_princ text,
+    cod_cest text,
+    cod_ncm text,
+    cod_pai boolean,
+    codigo text,
+    comprimento numeric,
+    contem_estrutura boolean,
+    controlar_estoque boolean,
+    cst_cofins text,
+    cst_icms text,
+    cst_ipi text,
+    cst_pis text,
+    custo_com_imp numeric,
+    custo_sem_imp numeric,
+    data_fim_promo timestamp,
+    data_ini_promo timestamp,
+    desc_por_atacado boolean,
+    desc_reduzida text,
+    descricao text,
+    em_promocao boolean,
+    enq_ipi text,
+    estoq_min numeric,
+    extipi text,
+    forn_padrao integer,
+    gerar_etiqueta boolean,
+    icms_pfcpst numeric,
+    id_conv integer,
+    id_grupo integer,
+    id_marca integer,
+    id_tipo_servico integer,
+    ind_escala text,
+    inf_adprod text,
+    largura numeric,
+    localizador text,
+    margem_venda numeric,
+    modbc smallint,
+    modbcst smallint,
+    nfci text,
+    num_ra integer,
+    p text,
+    pcredsn numeric,
+    permite_venda_pdv boolean,
+    peso numeric,
+    peso_unidade text,
+    pet_cadastro text,
+    picmsst numeric,
+    pmvast numeric,
+    pr text,
+    prc_desc_avista numeric,
+    prc_desc_promo numeric,
+    predbc numeric,
+    predbcst numeric,
+    preferencial boolean,
+    prod_origem smallint,
+    produto_rastro text,
+    qtd_compras numeric,
+    qtd_estq_mp numeric,
+    qtd_estq_pa numeric,
+    qtd_estq_pe numeric,
+    qtd_estq_re numeric,
+    r text,
+    situacao text,
+    soma_estoque boolean,
+    status_ra text,
+    tipo_produto integer,
+    unid_compra text,
+    unid_dimensao text,
+    unid_uso text,
+    val_conv numeric,
+    valor_cofins numeric,
+    valor_icms numeric,
+    valor_iof numeric,
+    valor_iss numeric,
+    valor_issqn numeric,
+    valor_venda numeric,
+    vlr_desc_promo numeric
+);
+
+CREATE TABLE produto_class (
+    autonum_qtd integer,
+    ax_padrao integer,
+    caminho_des_prod text,
+    caminho_des_supri text,
+    contem_estrutura boolean,
+    descricao text,
+    ext_arquivo text,
+    ext_des_supri text,
+    g text,
+    grupo_pai boolean,
+    id integer,
+    mascara text,
+    mercgru_categoria integer,
+    mercgru_contabil integer,
+    mercgru_reajustarpreco text,
+    num_sequencial integer,
+    permite_venda_pdv boolean,
+    prefixo text,
+    produto_grupo text,
+    somar_calc_estoque boolean,
+    tipo text,
+    unidade_padrao text
+);
+
+CREATE TABLE produto_cliente (
+    id serial PRIMARY KEY,
+    alterado_por integer,
+    cod_cliente text,
+    data_alt_preco timestamp,
+    id_clifor integer,
+    id_prod integer,
+    qtd_min_venda numeric,
+    unid text,
+    utima_compra timestamp,
+    utima_qtd_comp numeric,
+    vlr_prod numeric,
+    vlr_venda_cliente numeric
+);
+
+CREATE TABLE produto_cod_barra_ean (
+    id serial PRIMARY KEY,
+    barra text,
+    id_prod integer,
+    padrao boolean
+);
+
+CREATE TABLE produto_demanda (
+    id_demanda serial PRIMARY KEY,
+    cancelado boolean,
+    cancelado_ordem boolean,
+    cancelado_pedido boolean,
+    data_modificacao timestamp,
+    fase integer,
+    id_pedido integer,
+    id_prod integer,
+    qtd numeric,
+    tem_qtd_reservada boolean,
+    tercerizado boolean
+);
+
+CREATE TABLE produto_desc_qtd (
+    id serial PRIMARY KEY,
+    data_fim timestamp,
+    data_ini timestamp,
+    id_prod integer,
+    prc_desconto numeric,
+    qtd numeric
+);
+
+CREATE TABLE produto_estrutura (
+    id serial PRIMARY KEY,
+    check_list boolean,
+    data_criacao timestamp,
+    fim_validade timestamp,
+    flg_custo boolean,
+    id_pai integer,
+    id_prod integer,
+    ini_validade timestamp,
+    item_fantasma boolean,
+    item_valido boolean,
+    packing_list boolean,
+    pasta boolean,
+    pr text,
+    qtd numeric,
+    tercerizado boolean
+);
+
+CREATE TABLE produto_fornecedor (
+    id serial PRIMARY KEY,
+    cod_fornecedor text,
+    forne_padrao boolean,
+    id_clifor integer,
+    id_prod integer,
+    prazo_entrega smallint,
+    qtd_min_compra numeric,
+    tipo_prazo text,
+    unid text,
+    utima_compra timestamp,
+    utima_qtd_comp numeric,
+    vlr_padrao_compra numeric,
+    vlr_prod numeric
+);
+
+CREATE TABLE produto_foto (
+    formato text,
+    foto text,
+    id_produto integer
+);
+
+CREATE TABLE produto_fracion_barra (
+    id serial PRIMARY KEY,
+    barra text,
+    id_prod integer,
+    qtd numeric
+);
+
+CREATE SEQUENCE grupo_produto_id_grupo_seq;
+
+CREATE TABLE produto_grupo (
+    id_grupo integer NOT NULL DEFAULT nextval('grupo_produto_id_grupo_seq') PRIMARY KEY,
+    autonum_qtd integer,
+    ax_padrao integer,
+    caminho_des_prod text,
+    caminho_des_supri text,
+    contem_estrutura boolean,
+    descricao text,
+    ext_arquivo text,
+    ext_des_supri text,
+    grupo_pai boolean,
+    mascara text,
+    mercgru_categoria integer,
+    mercgru_contabil integer,
+    num_sequencial integer,
+    permite_venda_pdv boolean,
+    somar_calc_estoque boolean,
+    unidade_padrao text,
+    usarnroserie boolean
+);
+
+ALTER SEQUENCE grupo_produto_id_grupo_seq OWNED BY produto_grupo.id_grupo;
+
+CREATE TABLE produto_grupo_foto (
+    formato text,
+    foto bytea,
+    id_grupo integer
+);
+
+CREATE SEQUENCE cadmarcas_id_seq;
+
+CREATE TABLE produto_marcas (
+    id integer NOT NULL DEFAULT nextval('cadmarcas_id_seq') PRIMARY KEY,
+    marca text
+);
+
+ALTER SEQUENCE cadmarcas_id_seq OWNED BY produto_marcas.id;
+
+CREATE TABLE produto_obs_restaurante (
+    id serial PRIMARY KEY,
+    desc_prato text,
+    id_prod integer,
+    receita text
+);
+
+CREATE TABLE produto_origem (
+    explicacao text,
+    id_codigo smallint,
+    descricao text
+);
+
+CREATE TABLE produto_rastro (
+    id serial PRIMARY KEY,
+    cod_anvisa text,
+    data_fabricacao timestamp,
+    data_vencimento date,
+    finalizado boolean,
+    id_nfe integer,
+    id_prod integer,
+    notificar boolean,
+    num_lote text,
+    num_nfe integer,
+    qtd_lote numeric,
+    qtd_usada numeric,
+    vlr_pcm integer
+);
+
+CREATE TABLE proj_receita_desp (
+    id serial PRIMARY KEY,
+    abril numeric,
+    agosto numeric,
+    ano smallint,
+    dezembro numeric,
+    fevereiro numeric,
+    janeiro numeric,
+    julho numeric,
+    junho numeric,
+    maio numeric,
+    marco numeric,
+    novembro numeric,
+    outubro numeric,
+    setembro numeric,
+    tipo text
+);
+
+CREATE TABLE promocao_principal (
+    codauxiliar text,
+    datafim timestamp,
+    datainicio timestamp,
+    descricao text,
+    id integer,
+    tipo text
+);
+
+CREATE TABLE promocao_tabelaatacado (
+    idpromocao integer,
+    prcdescatacado text,
+    prcvendaatacado text,
+    qtdevenda text
+);
+
+CREATE TABLE regra_trib_icms (
+    _00 text,
+    _10 text,
+    _20 text,
+    _30 text,
+    _40 text,
+    _41 text,
+    _50 text,
+    _51 text,
+    _60 text,
+    _70 text,
+    _90 text,
+    campo text,
+    descricao text,
+    id smallint,
+    regra text
+);
+
+CREATE TABLE representantes (
+    codigo_empresa text,
+    codigo_filial text,
+    id integer,
+    nome_repres text
+);
+
+CREATE TABLE ssl_ncm (
+    cod_barra text,
+    ncm text
+);
+
+CREATE TABLE tab_enq_ipi (
+    codigo text,
+    descricao text,
+    grupo_cst text
+);
+
+CREATE TABLE telegram_contole_id (
+    mac_maquina text,
+    unix_time integer,
+    unix_time_cli integer
+);
+
+CREATE TABLE unidade (
+    id serial PRIMARY KEY,
+    descricao text,
+    flgexcluir boolean,
+    sigla text,
+    tipo text,
+    unid_valor numeric
+);
+
+CREATE TABLE unidade_complementar (
+    id serial PRIMARY KEY,
+    unidade text,
+    unidade_pai text
+);
+
+CREATE TABLE unidade_conversoes (
+    id serial PRIMARY KEY,
+    acao text,
+    de text,
+    para text,
+    valor numeric
+);
+
+CREATE TABLE unidade_sem_conv (
+    unidade text
+);
+
+CREATE TABLE usuario_email (
+    email text,
+    id_user integer,
+    senha text
+);
+
+CREATE TABLE usuario_permissoes (
+    id_permissao serial PRIMARY KEY,
+    id_tela integer,
+    id_usuario integer,
+    permissao boolean
+);
+
+CREATE TABLE usuarios (
+    id serial PRIMARY KEY,
+    email text,
+    id_representante integer,
+    id_setor integer,
+    max_desc_dia numeric,
+    max_desc_mes numeric,
+    max_desc_venda numeric,
+    nome text,
+    senha text,
+    senha_cripto text,
+    status text,
+    wallpaper bytea
+);
+
+CREATE TABLE usuarios_telegram (
+    id serial PRIMARY KEY,
+    chat_id bigint,
+    id_user_falcon integer,
+    nome_usuario text
+);
+
+CREATE TABLE xml_tributos_modelo (
+    id integer
+);
+
+-- Rows the program reads from its first start.
+
+-- aux_zallenix: the single row (id 1) that ListaVersao reads and the licence, backup and version
+-- checks update. versao_banco is the schema version of this file: the value the program's
+-- newVersaoDataBase holds, so AtualizaBancoDados finds the database current. comprado stays empty:
+-- no purchase is recorded, the licence check decides.
+INSERT INTO aux_zallenix (id, versao_app, qtd_maq, versao_banco, data_ultima_modificacao, tipo_versao, verif_ssl_net, dias_backup, faz_backup, comprado)
+VALUES (1, '', 0, 1, now(), NULL, 0, 15, true, '');
