@@ -14,8 +14,8 @@ namespace SharedVariables
         #region Connection and installation
         /// <summary>PostgreSQL connection string; set at start-up.</summary>
         public static string StrConn;
-        /// <summary>Local SQLite file of connection settings, under the user's Documents folder.</summary>
-        public static string SqliteConx = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Sistema_Gestao\SQLite\ConfigRegionais.db";
+        /// <summary>Local SQLite file of connection settings: the file ConfigRegionais creates and writes.</summary>
+        public static string SqliteConx = ViewModel.ConfigRegionais.sqliteFile;
         /// <summary>The user's Documents folder, without a trailing separator.</summary>
         public static string PathMeusDocumentos = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         public static string DataBaseName;

@@ -72,7 +72,7 @@ namespace EvreVik
         /// <summary>
         /// This path resolves under the current user's Documents folder.
         /// </summary>
-        public string SqliteConx = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\Sistema_Gestao\SQLite\ConfigRegionais.db";
+        public string SqliteConx = SharedVariables.apps.SqliteConx;
         public string TokenDropBox = "YOUR_DROPBOX_TOKEN";
 
         public string MAC_SYSALOR = "";
