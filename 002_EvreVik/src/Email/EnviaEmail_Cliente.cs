@@ -20,7 +20,7 @@ namespace EvreVik.Email
         
         
 
-        public async void paramentrosMail(int idUser,string De, string Para, string Cc, string Assunto, string Mensagem, string TipoEnvEmail)
+        public async System.Threading.Tasks.Task paramentrosMail(int idUser,string De, string Para, string Cc, string Assunto, string Mensagem, string TipoEnvEmail)
         {
             string Senha = "";
             string myEmail = "";
