@@ -134,9 +134,10 @@ namespace EvreVik
             int Licencas = await BuscaLicenca();
             await sGerais.AtualizaNumeroLicencas(Licencas);
 
-            // As in myConexoes_SelectionChanged: the login is offered only with licences left.
-            if (Licencas > 0)
-                await VerificaLicencasTelaLogin();
+            // At start the machine check and the login run whatever the licence count: with no
+            // licence left BuscaLicenca/AdjLicencas have already locked the screen, and the check
+            // must not be skipped.
+            await VerificaLicencasTelaLogin();
         }
 
         /// <summary>
