@@ -20,7 +20,7 @@ namespace EvreVik
         private Criptografia cp = new Criptografia();
         private ConfigRegionais cr = new ConfigRegionais();
         private ClassUpdate Update = new ClassUpdate();
-        private ClassControles sGerais = new ClassControles();
+        private Selects.Controles sGerais = new Selects.Controles();
         private Email.EnviaEmailSSL email = new Email.EnviaEmailSSL();
 
         private Selects.SelectSenha sUser = new Selects.SelectSenha();
