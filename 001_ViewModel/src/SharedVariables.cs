@@ -73,6 +73,8 @@ namespace SharedVariables
         public static bool NFeHomolocacao;
         public static bool PDV_Habilitado;
         public static string TelegramFalconToken;
+        /// <summary>Token of the maker's notice bot that ClassGetMessageSSL polls; empty until configured, and then nothing is polled.</summary>
+        public static string TelegramSSLToken;
         public static int ultimo_unix_time;
         public static int ultimo_unix_time_cli;
         public static bool PararRecebimento;

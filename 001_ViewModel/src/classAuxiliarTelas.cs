@@ -494,5 +494,56 @@ namespace ViewModel
         }
 
         #endregion
+
+        #region Machine
+
+        /// <summary>
+        /// The IPv4 address of this machine on the local network (the one PortScannerIP reports).
+        /// </summary>
+        public string GetLocalIPAddress()
+        {
+            return PortScannerIP.GetLocalIPAddress();
+        }
+
+        /// <summary>
+        /// Days from today until the digital certificate expires; 0 or less once it has, or when it
+        /// can't be found. info_certificado is the certificate's subject, as CertificadoDigital
+        /// stores it: the certificate is looked up by that subject in the user's certificate store,
+        /// else read from apps.CaminhoCertificado with apps.SenhaCertificado.
+        /// </summary>
+        public int ValidadeCertificado(string info_certificado)
+        {
+            System.Security.Cryptography.X509Certificates.X509Certificate2 cert = null;
+            try
+            {
+                var store = new System.Security.Cryptography.X509Certificates.X509Store(
+                    System.Security.Cryptography.X509Certificates.StoreName.My,
+                    System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser);
+                store.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadOnly);
+                foreach (var c in store.Certificates)
+                {
+                    if (c.Subject.Equals(info_certificado) && (cert == null || c.NotAfter > cert.NotAfter))
+                        cert = c;
+                }
+                store.Close();
+            }
+            catch (Exception)
+            {
+            }
+
+            try
+            {
+                if (cert == null && !string.IsNullOrEmpty(SharedVariables.apps.CaminhoCertificado))
+                    cert = new System.Security.Cryptography.X509Certificates.X509Certificate2(SharedVariables.apps.CaminhoCertificado, SharedVariables.apps.SenhaCertificado);
+            }
+            catch (Exception)
+            {
+            }
+
+            if (cert == null) return 0;
+            return (cert.NotAfter.Date - DateTime.Now.Date).Days;
+        }
+
+        #endregion
     }
 }
