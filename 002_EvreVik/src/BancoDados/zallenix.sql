@@ -6,20 +6,18 @@
 -- The SQLite tables (ConfigGerais, vesao_db, TelaContasReceber, TelaContasPagar, ConfigImpressao,
 -- LogErrosOP) live in the local SQLite file and are not here.
 
+SET client_encoding = 'UTF8';
+
 -- Sequences the code calls by name without a table column of that name.
 CREATE SEQUENCE sequenc_cod_prod;
 CREATE SEQUENCE aux_pag_local_id_local_pag_seq;
 
 CREATE TABLE aux_banco (
     id_banco serial PRIMARY KEY,
-    banco_contas text,
-    banco_movimentos text,
     banco_site text,
     boleto_homologado boolean,
-    cc text,
     codigo_banco text,
     descricao text,
-    m text,
     pix_url_consulta_periodo text,
     pix_url_consulta_receb text,
     pix_url_token text,
@@ -120,10 +118,10 @@ CREATE TABLE banco_contas (
     api_segredo text,
     boleto_dias_negativar integer,
     boleto_dias_protesto integer,
-    boleto_negativar text,
+    boleto_negativar boolean,
     boleto_perc_juros_dia numeric,
     boleto_perc_multa numeric,
-    boleto_protestar text,
+    boleto_protestar boolean,
     cnab integer,
     cod_banco text,
     cod_cliente text,
@@ -132,13 +130,13 @@ CREATE TABLE banco_contas (
     conta_num text,
     id_carteira integer,
     nosso_numero integer,
-    nosso_numero_max text,
+    nosso_numero_max integer,
     num_seq_arq_rem integer,
     operacao_conta_posto text,
     taxa_add numeric,
-    tipo_ambiente text,
+    tipo_ambiente integer,
     titulo_aceite text,
-    usar_api text
+    usar_api boolean
 );
 
 CREATE TABLE banco_movimentos (
@@ -223,7 +221,7 @@ CREATE TABLE clifor (
     cfop integer,
     cidade text,
     cnpj_cpf text,
-    codcidade text,
+    codcidade integer,
     complemento text,
     cont_contab integer,
     crc_contador text,
@@ -233,9 +231,7 @@ CREATE TABLE clifor (
     datacadastro timestamp,
     default_pagtofrete integer,
     desconto_modo text,
-    es text,
     estadocivil text,
-    estoque_terceiros_controle text,
     filiacao_mae text,
     filiacao_pai text,
     id_prazopagamento integer,
@@ -253,10 +249,7 @@ CREATE TABLE clifor (
     logradouro text,
     mediavendas numeric,
     nat_operacao text,
-    nf text,
     nfe_crtribut integer,
-    nfe_duplicata text,
-    nfe_imp_cab_xml text,
     nfse_incentivocultural boolean,
     nfse_regimeespecial integer,
     nomefantasia text,
@@ -475,8 +468,6 @@ CREATE TABLE estoque_prod_reservado (
     id_pedido integer,
     id_prod integer,
     id_user integer,
-    pedido_prod_cliente text,
-    pp text,
     producao_auxiliar boolean,
     qtd numeric
 );
@@ -498,8 +489,6 @@ CREATE TABLE estoque_terceiros_controle (
     id_nfe_saida integer,
     id_prod integer,
     id_prod_nfe_entrada integer,
-    p text,
-    produto_cad text,
     qtd numeric,
     tipo_movimento text,
     unidade text
@@ -610,7 +599,7 @@ CREATE TABLE nfe_cabecalho (
     cnf text,
     cobr_nfat integer,
     cobr_vdesc numeric,
-    cobr_vliq text,
+    cobr_vliq numeric,
     cobr_vorig numeric,
     comissao numeric,
     csc_token text,
@@ -673,7 +662,7 @@ CREATE TABLE nfe_cabecalho (
     nat_operacao text,
     nprot text,
     num_nfce integer,
-    num_nfe integer,
+    num_nfe bigint,
     num_reserv boolean,
     obs_duplicata text,
     operador text,
@@ -728,8 +717,9 @@ CREATE TABLE nfe_cabecalho (
     transp_uf text,
     transp_xmun text,
     transp_xname text,
-    vtroco text,
-    xjust text
+    vtroco numeric,
+    xjust text,
+    UNIQUE (num_nfe)
 );
 
 CREATE TABLE nfe_carta_correcao (
@@ -755,7 +745,6 @@ CREATE TABLE nfe_duplicata (
     chave_pix text,
     cod_banco text,
     comissao boolean,
-    d text,
     data_baixa date,
     data_lancamento date,
     desconto numeric,
@@ -846,7 +835,8 @@ CREATE TABLE nfe_imp_cab_xml (
     tot_vprod numeric,
     tot_vseg numeric,
     tot_vst numeric,
-    tot_vtot_trib numeric
+    tot_vtot_trib numeric,
+    UNIQUE (chave)
 );
 
 CREATE TABLE nfe_imp_produto (
@@ -917,7 +907,8 @@ CREATE TABLE nfe_imp_produto (
     vicmsst numeric,
     voutro numeric,
     voutros numeric,
-    vseg numeric
+    vseg numeric,
+    unid text
 );
 
 CREATE TABLE nfe_imposto_padrao (
@@ -1111,10 +1102,8 @@ CREATE TABLE nfe_xml_entrada (
 
 CREATE TABLE nfe_xml_saida (
     id serial PRIMARY KEY,
-    c text,
     data_emisao timestamp,
     id_nf integer,
-    nfe_cabecalho text,
     xml text
 );
 
@@ -1306,10 +1295,8 @@ CREATE TABLE nfs_servicos (
 
 CREATE TABLE nfs_xml_saida (
     id serial PRIMARY KEY,
-    c text,
     data_emisao timestamp,
     id_nfs integer,
-    nfs_cabecalho text,
     xml text
 );
 
@@ -1433,7 +1420,8 @@ CREATE TABLE pdv_nome_caixas (
     id serial PRIMARY KEY,
     descricao text,
     num_caixa integer,
-    uid_caixa text
+    uid_caixa text,
+    UNIQUE (uid_caixa)
 );
 
 CREATE TABLE pdv_rec_crediario (
@@ -1706,7 +1694,7 @@ CREATE TABLE preco_venda_cliente (
 );
 
 CREATE TABLE produto_cad (
-    id_prod serial PRIMARY KEY,
+    id_prod serial CONSTRAINT cad_produto_pkey PRIMARY KEY,
     alerta_vct integer,
     aliq_cofins numeric,
     aliq_icms numeric,
@@ -1758,28 +1746,23 @@ CREATE TABLE produto_cad (
     modbcst smallint,
     nfci text,
     num_ra integer,
-    p text,
     pcredsn numeric,
     permite_venda_pdv boolean,
     peso numeric,
     peso_unidade text,
-    pet_cadastro text,
     picmsst numeric,
     pmvast numeric,
-    pr text,
     prc_desc_avista numeric,
     prc_desc_promo numeric,
     predbc numeric,
     predbcst numeric,
     preferencial boolean,
     prod_origem smallint,
-    produto_rastro text,
     qtd_compras numeric,
     qtd_estq_mp numeric,
     qtd_estq_pa numeric,
     qtd_estq_pe numeric,
     qtd_estq_re numeric,
-    r text,
     situacao text,
     soma_estoque boolean,
     status_ra text,
@@ -1794,32 +1777,15 @@ CREATE TABLE produto_cad (
     valor_iss numeric,
     valor_issqn numeric,
     valor_venda numeric,
-    vlr_desc_promo numeric
+    vlr_desc_promo numeric,
+    UNIQUE (codigo)
 );
 
 CREATE TABLE produto_class (
-    autonum_qtd integer,
-    ax_padrao integer,
-    caminho_des_prod text,
-    caminho_des_supri text,
-    contem_estrutura boolean,
     descricao text,
-    ext_arquivo text,
-    ext_des_supri text,
-    g text,
-    grupo_pai boolean,
     id integer,
-    mascara text,
-    mercgru_categoria integer,
-    mercgru_contabil integer,
-    mercgru_reajustarpreco text,
-    num_sequencial integer,
-    permite_venda_pdv boolean,
     prefixo text,
-    produto_grupo text,
-    somar_calc_estoque boolean,
-    tipo text,
-    unidade_padrao text
+    tipo text
 );
 
 CREATE TABLE produto_cliente (
@@ -1841,7 +1807,8 @@ CREATE TABLE produto_cod_barra_ean (
     id serial PRIMARY KEY,
     barra text,
     id_prod integer,
-    padrao boolean
+    padrao boolean,
+    UNIQUE (barra)
 );
 
 CREATE TABLE produto_demanda (
@@ -1880,7 +1847,6 @@ CREATE TABLE produto_estrutura (
     item_valido boolean,
     packing_list boolean,
     pasta boolean,
-    pr text,
     qtd numeric,
     tercerizado boolean
 );
@@ -1930,6 +1896,7 @@ CREATE TABLE produto_grupo (
     mascara text,
     mercgru_categoria integer,
     mercgru_contabil integer,
+    mercgru_reajustarpreco text,
     num_sequencial integer,
     permite_venda_pdv boolean,
     somar_calc_estoque boolean,
@@ -1958,7 +1925,8 @@ CREATE TABLE produto_obs_restaurante (
     id serial PRIMARY KEY,
     desc_prato text,
     id_prod integer,
-    receita text
+    receita text,
+    zzph text
 );
 
 CREATE TABLE produto_origem (
@@ -1980,7 +1948,7 @@ CREATE TABLE produto_rastro (
     num_nfe integer,
     qtd_lote numeric,
     qtd_usada numeric,
-    vlr_pcm integer
+    vlr_pcm numeric
 );
 
 CREATE TABLE proj_receita_desp (
@@ -2050,7 +2018,8 @@ CREATE TABLE ssl_ncm (
 CREATE TABLE tab_enq_ipi (
     codigo text,
     descricao text,
-    grupo_cst text
+    grupo_cst text,
+    zzph text
 );
 
 CREATE TABLE telegram_contole_id (
@@ -2060,10 +2029,10 @@ CREATE TABLE telegram_contole_id (
 );
 
 CREATE TABLE unidade (
-    id serial PRIMARY KEY,
+    id serial,
     descricao text,
     flgexcluir boolean,
-    sigla text,
+    sigla text PRIMARY KEY,
     tipo text,
     unid_valor numeric
 );
@@ -2111,7 +2080,8 @@ CREATE TABLE usuarios (
     senha text,
     senha_cripto text,
     status text,
-    wallpaper bytea
+    wallpaper bytea,
+    UNIQUE (nome)
 );
 
 CREATE TABLE usuarios_telegram (
@@ -2125,11 +2095,51 @@ CREATE TABLE xml_tributos_modelo (
     id integer
 );
 
--- Rows the program reads from its first start.
+-- The code tells a product placed twice under the same parent by this index name
+-- (estrutura_produto2 selects the existing sibling instead).
+CREATE UNIQUE INDEX produto_estrutura_idx ON produto_estrutura (id_pai, id_prod);
 
--- aux_zallenix: the single row (id 1) that ListaVersao reads and the licence, backup and version
--- checks update. versao_banco is the schema version of this file: the value the program's
--- newVersaoDataBase holds, so AtualizaBancoDados finds the database current. comprado stays empty:
--- no purchase is recorded, the licence check decides.
+-- Rows the program reads from its first start and that no screen of it creates.
+
+-- aux_zallenix: the single row (id 1) that ListaVersao reads and the version, licence and backup
+-- checks update. versao_banco is the schema version of this file; the program's
+-- newVersaoDataBase must hold the same number (1), so AtualizaBancoDados finds the database
+-- current. comprado stays empty and tipo_versao NULL: no purchase is recorded, the licence
+-- check decides.
 INSERT INTO aux_zallenix (id, versao_app, qtd_maq, versao_banco, data_ultima_modificacao, tipo_versao, verif_ssl_net, dias_backup, faz_backup, comprado)
 VALUES (1, '', 0, 1, now(), NULL, 0, 15, true, '');
+
+-- config_gerais: the settings row (id 1) that BuscaConfigSitema reads and the settings screen
+-- updates without a WHERE. The columns read without a NULL check get a value; the rest stay
+-- NULL and take the defaults the code gives them.
+INSERT INTO config_gerais (id, casas_decimal, tpamb, tpamb_nfse, qtd_itens_custo, nfe_4_0, nfs_canhoto, margem_venda, verificar_cfop_entrada, aceita_quebra_produ, tipo_comercio, habilit_cashback, prc_cashback)
+VALUES (1, 2, 2, 2, 0, true, 0, 'CI', false, false, 0, false, 0);
+
+-- nfe_num: the counters row that the invoice screens read with max() and update without a
+-- WHERE; the values are those classApagaBancoDeDados resets it to.
+INSERT INTO nfe_num (nfe_num_seq, serie, id_avulso_desp, id_lote, canc_nseqevento, carta_nseqevento, tpamb, nfe_num_seq_homo, serie_homo, nfce_num_seq, serie_nfce, nfce_num_seq_homo, serie_nfce_homo, nfse_num_seq, nfse_serie, nfse_num_seq_homo, nfse_serie_homo)
+VALUES (0, 0, 0, 0, '0', '0', '1', 0, 0, 0, 0, 0, 0, 0, 'A', 0, '0');
+
+-- nfe_cont_nsu: the last NSU fetched from the NF-e distribution service, updated without a WHERE.
+INSERT INTO nfe_cont_nsu (ultimo_nsu, data) VALUES (0, '2000-01-01');
+
+-- nfe_imposto_padrao: the default-tax row that ImpostoPadrao and central_de_imposto update
+-- without a WHERE; rates 0, not in use.
+INSERT INTO nfe_imposto_padrao (id, aliq_icms, aliq_icms_redu, pcredsn, predbc, pmvast, picmsst, predbcst, icms_pfcpst, aliq_pis, aliq_cofins, utilizar)
+VALUES (1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, false);
+
+-- aux_credito_imposto: the tax-credit switches (id 1) read by SelectCentral_Imposto and updated
+-- without a WHERE; all off.
+INSERT INTO aux_credito_imposto (id, icms, icms_st, ipi, pis, cofins) VALUES (1, false, false, false, false, false);
+
+-- pdv_tef: the TEF settings row read by SelectTef and updated without a WHERE; TEF off.
+INSERT INTO pdv_tef (id, status, pode_parcelar, max_parcelas, quem_paga_taxa) VALUES (1, false, false, 1, 'E');
+
+-- estoque_almoxarifado: the stock places the code names by number (1 raw material, 2 work in
+-- progress, 3 finished product, 4 reserved, 5 discarded), listed and joined by the stock screens.
+INSERT INTO estoque_almoxarifado (id_ax, descricao, sigla, permi_alterar) VALUES
+(1, 'MATÉRIA PRIMA', 'MP', true),
+(2, 'PRODUTO EM ELABORAÇÃO', 'PE', true),
+(3, 'PRODUTO ACABADO', 'PA', true),
+(4, 'PRODUTO RESERVADO/REQUISITADO', 'RE', false),
+(5, 'DESCARTE', 'DS', false);
