@@ -551,11 +551,12 @@ CREATE TABLE ibpt (
 
 CREATE TABLE listaporlinha (
     codauxiliar text,
+    codauxiliarpai text,
     idlistporlinha bigint,
     marcadodel boolean,
-    prcvenda text,
-    prcvendaavista text,
-    qtdevenda text
+    prcvenda numeric,
+    prcvendaavista numeric,
+    qtdevenda numeric
 );
 
 CREATE TABLE listinha (
@@ -724,6 +725,7 @@ CREATE TABLE nfe_cabecalho (
 
 CREATE TABLE nfe_carta_correcao (
     id serial PRIMARY KEY,
+    chave text,
     dhreg_evento text,
     id_nfe integer,
     nprot text,
@@ -1090,21 +1092,21 @@ CREATE TABLE nfe_xml_cancelamento (
     id serial PRIMARY KEY,
     data_emisao timestamp,
     id_nf integer,
-    xml text
+    xml bytea
 );
 
 CREATE TABLE nfe_xml_entrada (
     id serial PRIMARY KEY,
     data_emisao timestamp,
     id_nf integer,
-    xml text
+    xml bytea
 );
 
 CREATE TABLE nfe_xml_saida (
     id serial PRIMARY KEY,
     data_emisao timestamp,
     id_nf integer,
-    xml text
+    xml bytea
 );
 
 CREATE TABLE nfestatus (
@@ -1256,7 +1258,7 @@ CREATE TABLE nfs_servicos (
     cserv integer,
     id_nfs integer,
     id_prod integer,
-    id_servico text,
+    id_servico integer,
     localtributacao integer,
     localverifresserv integer,
     nitem integer,
@@ -1297,14 +1299,14 @@ CREATE TABLE nfs_xml_saida (
     id serial PRIMARY KEY,
     data_emisao timestamp,
     id_nfs integer,
-    xml text
+    xml bytea
 );
 
 CREATE TABLE nfse_xml_cancelamento (
     id serial PRIMARY KEY,
     data_emisao timestamp,
     id_nfs integer,
-    xml text
+    xml bytea
 );
 
 CREATE TABLE outsourcing_clifor (
@@ -1869,7 +1871,7 @@ CREATE TABLE produto_fornecedor (
 
 CREATE TABLE produto_foto (
     formato text,
-    foto text,
+    foto bytea,
     id_produto integer
 );
 
@@ -1925,8 +1927,7 @@ CREATE TABLE produto_obs_restaurante (
     id serial PRIMARY KEY,
     desc_prato text,
     id_prod integer,
-    receita text,
-    zzph text
+    receita text
 );
 
 CREATE TABLE produto_origem (
@@ -2018,8 +2019,7 @@ CREATE TABLE ssl_ncm (
 CREATE TABLE tab_enq_ipi (
     codigo text,
     descricao text,
-    grupo_cst text,
-    zzph text
+    grupo_cst text
 );
 
 CREATE TABLE telegram_contole_id (
