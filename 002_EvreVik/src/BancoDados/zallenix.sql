@@ -2143,3 +2143,148 @@ INSERT INTO estoque_almoxarifado (id_ax, descricao, sigla, permi_alterar) VALUES
 (3, 'PRODUTO ACABADO', 'PA', true),
 (4, 'PRODUTO RESERVADO/REQUISITADO', 'RE', false),
 (5, 'DESCARTE', 'DS', false);
+
+-- empresa_setores: a user cannot be saved without choosing a sector, the login query joins
+-- usuarios to empresa_setores, and the phone and e-mail screens use sectors 4 and 14 and fall
+-- back to 17. The code names these three ids; their names are not in the code.
+INSERT INTO empresa_setores (id_setor, setor) VALUES
+(4, 'COMPRAS'),
+(14, 'VENDAS'),
+(17, 'GERAL');
+
+-- produto_class: the item classification a product group must have (the group list joins on
+-- it); prefixo is written to the SPED 0200 register as TIPO_ITEM, so the rows are that table.
+INSERT INTO produto_class (id, tipo, prefixo, descricao) VALUES
+(1, '00', '00', 'Mercadoria para Revenda'),
+(2, '01', '01', 'Matéria-prima'),
+(3, '02', '02', 'Embalagem'),
+(4, '03', '03', 'Produto em Processo'),
+(5, '04', '04', 'Produto Acabado'),
+(6, '05', '05', 'Subproduto'),
+(7, '06', '06', 'Produto Intermediário'),
+(8, '07', '07', 'Material de Uso e Consumo'),
+(9, '08', '08', 'Ativo Imobilizado'),
+(10, '09', '09', 'Serviços'),
+(11, '10', '10', 'Outros insumos'),
+(12, '99', '99', 'Outras');
+
+-- produto_origem: the goods-origin codes of the NF-e (orig), listed by the product screen.
+INSERT INTO produto_origem (id_codigo, descricao, explicacao) VALUES
+(0, 'Nacional', 'Nacional, exceto as indicadas nos códigos 3, 4, 5 e 8'),
+(1, 'Estrangeira - Importação direta', 'Estrangeira - Importação direta, exceto a indicada no código 6'),
+(2, 'Estrangeira - Adquirida no mercado interno', 'Estrangeira - Adquirida no mercado interno, exceto a indicada no código 7'),
+(3, 'Nacional - Conteúdo de importação superior a 40% e inferior ou igual a 70%', 'Nacional, mercadoria ou bem com conteúdo de importação superior a 40% e inferior ou igual a 70%'),
+(4, 'Nacional - Processos produtivos básicos', 'Nacional, cuja produção tenha sido feita em conformidade com os processos produtivos básicos'),
+(5, 'Nacional - Conteúdo de importação inferior ou igual a 40%', 'Nacional, mercadoria ou bem com conteúdo de importação inferior ou igual a 40%'),
+(6, 'Estrangeira - Importação direta, sem similar nacional', 'Estrangeira - Importação direta, sem similar nacional, constante em lista da CAMEX'),
+(7, 'Estrangeira - Adquirida no mercado interno, sem similar nacional', 'Estrangeira - Adquirida no mercado interno, sem similar nacional, constante em lista da CAMEX'),
+(8, 'Nacional - Conteúdo de importação superior a 70%', 'Nacional, mercadoria ou bem com conteúdo de importação superior a 70%');
+
+-- aux_estados: the states with their IBGE codes (cUF of the NF-e), listed by name and looked up
+-- by sigla. site_sintegra is read without a NULL check.
+INSERT INTO aux_estados (id, sigla, nome, cod_ibge, site_sintegra) VALUES
+(11, 'RO', 'Rondônia', 11, ''),
+(12, 'AC', 'Acre', 12, ''),
+(13, 'AM', 'Amazonas', 13, ''),
+(14, 'RR', 'Roraima', 14, ''),
+(15, 'PA', 'Pará', 15, ''),
+(16, 'AP', 'Amapá', 16, ''),
+(17, 'TO', 'Tocantins', 17, ''),
+(21, 'MA', 'Maranhão', 21, ''),
+(22, 'PI', 'Piauí', 22, ''),
+(23, 'CE', 'Ceará', 23, ''),
+(24, 'RN', 'Rio Grande do Norte', 24, ''),
+(25, 'PB', 'Paraíba', 25, ''),
+(26, 'PE', 'Pernambuco', 26, ''),
+(27, 'AL', 'Alagoas', 27, ''),
+(28, 'SE', 'Sergipe', 28, ''),
+(29, 'BA', 'Bahia', 29, ''),
+(31, 'MG', 'Minas Gerais', 31, ''),
+(32, 'ES', 'Espírito Santo', 32, ''),
+(33, 'RJ', 'Rio de Janeiro', 33, ''),
+(35, 'SP', 'São Paulo', 35, ''),
+(41, 'PR', 'Paraná', 41, ''),
+(42, 'SC', 'Santa Catarina', 42, ''),
+(43, 'RS', 'Rio Grande do Sul', 43, ''),
+(50, 'MS', 'Mato Grosso do Sul', 50, ''),
+(51, 'MT', 'Mato Grosso', 51, ''),
+(52, 'GO', 'Goiás', 52, ''),
+(53, 'DF', 'Distrito Federal', 53, '');
+
+-- cst_icms: ICMS situation codes. The screens list situacao 'A' rows, uso 'N'/'T' for the
+-- normal regime and uso 'S' (codes above 90, the CSOSN) for the Simples Nacional.
+INSERT INTO cst_icms (cst, descricao, uso, situacao, pdv, ex_sublimite) VALUES
+('00', 'Tributada integralmente', 'N', 'A', false, false),
+('10', 'Tributada e com cobrança do ICMS por substituição tributária', 'N', 'A', false, false),
+('20', 'Com redução de base de cálculo', 'N', 'A', false, false),
+('30', 'Isenta ou não tributada e com cobrança do ICMS por substituição tributária', 'N', 'A', false, false),
+('40', 'Isenta', 'N', 'A', false, false),
+('41', 'Não tributada', 'N', 'A', false, false),
+('50', 'Suspensão', 'N', 'A', false, false),
+('51', 'Diferimento', 'N', 'A', false, false),
+('60', 'ICMS cobrado anteriormente por substituição tributária', 'N', 'A', false, false),
+('70', 'Com redução de base de cálculo e cobrança do ICMS por substituição tributária', 'N', 'A', false, false),
+('90', 'Outras', 'N', 'A', false, false),
+('101', 'Tributada pelo Simples Nacional com permissão de crédito', 'S', 'A', false, false),
+('102', 'Tributada pelo Simples Nacional sem permissão de crédito', 'S', 'A', false, false),
+('103', 'Isenção do ICMS no Simples Nacional para faixa de receita bruta', 'S', 'A', false, false),
+('201', 'Tributada pelo Simples Nacional com permissão de crédito e com cobrança do ICMS por substituição tributária', 'S', 'A', false, false),
+('202', 'Tributada pelo Simples Nacional sem permissão de crédito e com cobrança do ICMS por substituição tributária', 'S', 'A', false, false),
+('203', 'Isenção do ICMS no Simples Nacional para faixa de receita bruta e com cobrança do ICMS por substituição tributária', 'S', 'A', false, false),
+('300', 'Imune', 'S', 'A', false, false),
+('400', 'Não tributada pelo Simples Nacional', 'S', 'A', false, false),
+('500', 'ICMS cobrado anteriormente por substituição tributária (substituído) ou por antecipação', 'S', 'A', false, false),
+('900', 'Outros', 'S', 'A', false, false);
+
+-- cst_ipi: IPI situation codes; 00-49 are entries, 50-99 exits.
+INSERT INTO cst_ipi (codigo, descricao) VALUES
+('00', 'Entrada com recuperação de crédito'),
+('01', 'Entrada tributada com alíquota zero'),
+('02', 'Entrada isenta'),
+('03', 'Entrada não-tributada'),
+('04', 'Entrada imune'),
+('05', 'Entrada com suspensão'),
+('49', 'Outras entradas'),
+('50', 'Saída tributada'),
+('51', 'Saída tributada com alíquota zero'),
+('52', 'Saída isenta'),
+('53', 'Saída não-tributada'),
+('54', 'Saída imune'),
+('55', 'Saída com suspensão'),
+('99', 'Outras saídas');
+
+-- cst_pis_cofins: PIS/COFINS situation codes.
+INSERT INTO cst_pis_cofins (codigo, descricao) VALUES
+('01', 'Operação tributável com alíquota básica'),
+('02', 'Operação tributável com alíquota diferenciada'),
+('03', 'Operação tributável com alíquota por unidade de medida de produto'),
+('04', 'Operação tributável monofásica - revenda a alíquota zero'),
+('05', 'Operação tributável por substituição tributária'),
+('06', 'Operação tributável a alíquota zero'),
+('07', 'Operação isenta da contribuição'),
+('08', 'Operação sem incidência da contribuição'),
+('09', 'Operação com suspensão da contribuição'),
+('49', 'Outras operações de saída'),
+('50', 'Operação com direito a crédito - vinculada exclusivamente a receita tributada no mercado interno'),
+('51', 'Operação com direito a crédito - vinculada exclusivamente a receita não tributada no mercado interno'),
+('52', 'Operação com direito a crédito - vinculada exclusivamente a receita de exportação'),
+('53', 'Operação com direito a crédito - vinculada a receitas tributadas e não-tributadas no mercado interno'),
+('54', 'Operação com direito a crédito - vinculada a receitas tributadas no mercado interno e de exportação'),
+('55', 'Operação com direito a crédito - vinculada a receitas não-tributadas no mercado interno e de exportação'),
+('56', 'Operação com direito a crédito - vinculada a receitas tributadas e não-tributadas no mercado interno e de exportação'),
+('60', 'Crédito presumido - operação de aquisição vinculada exclusivamente a receita tributada no mercado interno'),
+('61', 'Crédito presumido - operação de aquisição vinculada exclusivamente a receita não-tributada no mercado interno'),
+('62', 'Crédito presumido - operação de aquisição vinculada exclusivamente a receita de exportação'),
+('63', 'Crédito presumido - operação de aquisição vinculada a receitas tributadas e não-tributadas no mercado interno'),
+('64', 'Crédito presumido - operação de aquisição vinculada a receitas tributadas no mercado interno e de exportação'),
+('65', 'Crédito presumido - operação de aquisição vinculada a receitas não-tributadas no mercado interno e de exportação'),
+('66', 'Crédito presumido - operação de aquisição vinculada a receitas tributadas e não-tributadas no mercado interno e de exportação'),
+('67', 'Crédito presumido - outras operações'),
+('70', 'Operação de aquisição sem direito a crédito'),
+('71', 'Operação de aquisição com isenção'),
+('72', 'Operação de aquisição com suspensão'),
+('73', 'Operação de aquisição a alíquota zero'),
+('74', 'Operação de aquisição sem incidência da contribuição'),
+('75', 'Operação de aquisição por substituição tributária'),
+('98', 'Outras operações de entrada'),
+('99', 'Outras operações');
