@@ -15,13 +15,13 @@ CREATE SEQUENCE aux_pag_local_id_local_pag_seq;
 CREATE TABLE aux_banco (
     id_banco serial PRIMARY KEY,
     banco_site text,
-    boleto_homologado boolean,
+    boleto_homologado boolean DEFAULT false,
     codigo_banco text,
     descricao text,
     pix_url_consulta_periodo text,
     pix_url_consulta_receb text,
     pix_url_token text,
-    preferencial boolean
+    preferencial boolean DEFAULT false
 );
 
 CREATE TABLE aux_banco_carteira (
@@ -63,13 +63,13 @@ CREATE TABLE aux_estados (
 );
 
 CREATE TABLE aux_metodpag (
-    ativo boolean,
+    ativo boolean DEFAULT true,
     canal_alfa integer,
     codigo_banco text,
     cor_primaria text,
     descricao text,
     id_metodo integer PRIMARY KEY,
-    preferencial boolean,
+    preferencial boolean DEFAULT false,
     tecla_atalho text,
     user_canal_alfa integer,
     user_cor_prim text
@@ -141,12 +141,12 @@ CREATE TABLE banco_contas (
 
 CREATE TABLE banco_movimentos (
     id serial PRIMARY KEY,
-    ano text,
+    ano text DEFAULT date_part('year', now()),
     codigo_banco text,
     data_movimento timestamp,
     desc_movimento text,
     id_titulo integer,
-    mes smallint,
+    mes smallint DEFAULT date_part('month', now()),
     tipo_movimento text,
     valor numeric
 );
@@ -228,7 +228,7 @@ CREATE TABLE clifor (
     criado_modificado text,
     crt integer,
     data_nascto timestamp,
-    datacadastro timestamp,
+    datacadastro timestamp DEFAULT now(),
     default_pagtofrete integer,
     desconto_modo text,
     estadocivil text,
@@ -247,7 +247,7 @@ CREATE TABLE clifor (
     lgpd_protocolo text,
     limitedecredito numeric,
     logradouro text,
-    mediavendas numeric,
+    mediavendas numeric DEFAULT 0,
     nat_operacao text,
     nfe_crtribut integer,
     nfse_incentivocultural boolean,
@@ -270,7 +270,7 @@ CREATE TABLE clifor (
     uf text,
     uf_ibge integer,
     usar_ccorrente boolean,
-    valor_cashback numeric,
+    valor_cashback numeric DEFAULT 0,
     www text
 );
 
@@ -280,7 +280,7 @@ CREATE TABLE clifor_banco (
 
 CREATE TABLE clifor_cashback (
     cnpj_cpf text,
-    valor_cashback numeric
+    valor_cashback numeric DEFAULT 0
 );
 
 CREATE TABLE clifor_cnpf_autorizado_nfe (
@@ -291,7 +291,7 @@ CREATE TABLE clifor_cnpf_autorizado_nfe (
 
 CREATE TABLE clifor_email (
     id_email serial PRIMARY KEY,
-    ativo text,
+    ativo text DEFAULT 'S',
     e_contato text,
     e_id_setor integer,
     e_setor text,
@@ -386,13 +386,13 @@ CREATE TABLE conta_contabil (
     codigo_conta text,
     descricao text,
     grupo_aux boolean,
-    grupo_pai boolean,
+    grupo_pai boolean DEFAULT false,
     id_pai integer,
-    pode_excluir boolean,
+    pode_excluir boolean DEFAULT true,
     preferencial boolean,
     prefixo smallint,
     sequencial smallint,
-    status boolean
+    status boolean DEFAULT true
 );
 
 CREATE TABLE cst_icms (
@@ -448,7 +448,7 @@ CREATE TABLE estoque_almoxarifado (
 
 CREATE TABLE estoque_movimentos (
     id_movimento serial PRIMARY KEY,
-    data_ajuste timestamp,
+    data_ajuste timestamp DEFAULT now(),
     id_ax integer,
     id_nfe integer,
     id_ordem_produ integer,
@@ -483,7 +483,7 @@ CREATE TABLE estoque_sucata (
 CREATE TABLE estoque_terceiros_controle (
     codigo text,
     descricao text,
-    devolvido boolean,
+    devolvido boolean DEFAULT false,
     id_clifor integer,
     id_nfe_entrada integer,
     id_nfe_saida integer,
@@ -525,14 +525,14 @@ CREATE TABLE fnc_bandeira_cartao (
     id serial PRIMARY KEY,
     bandeira text,
     id_banco_contas integer,
-    status text,
+    status text DEFAULT 'A',
     taxa_c numeric,
     taxa_d numeric,
     tecla_atalho text
 );
 
 CREATE TABLE hist_preco_venda_cliente (
-    data timestamp,
+    data timestamp DEFAULT now(),
     id_clifor integer,
     id_prod integer,
     usuario integer,
@@ -569,7 +569,7 @@ CREATE TABLE log_erros (
     id_erro serial PRIMARY KEY,
     erro text,
     funcao text,
-    transmitido boolean
+    transmitido boolean DEFAULT false
 );
 
 CREATE TABLE ncm_cest (
@@ -592,9 +592,9 @@ CREATE TABLE nfe_cabecalho (
     id serial PRIMARY KEY,
     aut_desc text,
     c_dv smallint,
-    canc_nseqevento integer,
+    canc_nseqevento integer DEFAULT 0,
     carta_correcao text,
-    carta_nseqevento integer,
+    carta_nseqevento integer DEFAULT 0,
     cfop_nf integer,
     chave_nfe text,
     cnf text,
@@ -636,7 +636,7 @@ CREATE TABLE nfe_cabecalho (
     emi_email text,
     emi_fone text,
     emi_ibge integer,
-    emi_idpais text,
+    emi_idpais integer,
     emi_ie text,
     emi_iest text,
     emi_im text,
@@ -664,7 +664,7 @@ CREATE TABLE nfe_cabecalho (
     nprot text,
     num_nfce integer,
     num_nfe bigint,
-    num_reserv boolean,
+    num_reserv boolean DEFAULT false,
     obs_duplicata text,
     operador text,
     pdv_nome_cliente text,
@@ -673,18 +673,18 @@ CREATE TABLE nfe_cabecalho (
     ref_nfe text,
     serie integer,
     serie_nfce integer,
-    status text,
-    tem_pagamento boolean,
+    status text DEFAULT 'D',
+    tem_pagamento boolean DEFAULT false,
     tipo_cadastro text,
     tipo_nf text,
     tot_vbc numeric,
     tot_vbcst numeric,
     tot_vcofins numeric,
     tot_vdesc numeric,
-    tot_vfcp numeric,
+    tot_vfcp numeric DEFAULT 0,
     tot_vfcp_ufdest numeric,
-    tot_vfcpst numeric,
-    tot_vfcpstret numeric,
+    tot_vfcpst numeric DEFAULT 0,
+    tot_vfcpstret numeric DEFAULT 0,
     tot_vfrete numeric,
     tot_vicms numeric,
     tot_vicms_deson numeric,
@@ -692,16 +692,16 @@ CREATE TABLE nfe_cabecalho (
     tot_vicms_ufremet numeric,
     tot_vii numeric,
     tot_vipi numeric,
-    tot_vipidevol numeric,
+    tot_vipidevol numeric DEFAULT 0,
     tot_vnf numeric,
     tot_voutros numeric,
-    tot_vpis numeric,
+    tot_vpis numeric DEFAULT 0,
     tot_vprod numeric,
     tot_vseg numeric,
     tot_vst numeric,
     tot_vtot_trib numeric,
     tpamb integer,
-    tpemis smallint,
+    tpemis smallint DEFAULT 1,
     tpimp smallint,
     transp_cnpj text,
     transp_ender text,
@@ -718,7 +718,7 @@ CREATE TABLE nfe_cabecalho (
     transp_uf text,
     transp_xmun text,
     transp_xname text,
-    vtroco numeric,
+    vtroco numeric DEFAULT 0,
     xjust text,
     UNIQUE (num_nfe)
 );
@@ -749,9 +749,9 @@ CREATE TABLE nfe_duplicata (
     comissao boolean,
     data_baixa date,
     data_lancamento date,
-    desconto numeric,
+    desconto numeric DEFAULT 0,
     dvenc date,
-    gerou_boleto boolean,
+    gerou_boleto boolean DEFAULT false,
     id_abertura_cx integer,
     id_avulso smallint,
     id_banco_contas integer,
@@ -766,7 +766,7 @@ CREATE TABLE nfe_duplicata (
     id_nfs smallint,
     id_prazo smallint,
     indpag smallint,
-    juros numeric,
+    juros numeric DEFAULT 0,
     mes_baixa text,
     mes_lanc text,
     metodpag integer,
@@ -778,7 +778,7 @@ CREATE TABLE nfe_duplicata (
     obs text,
     pago boolean,
     pdv_vlr_recebido numeric,
-    protestado boolean,
+    protestado boolean DEFAULT false,
     taxa_cartao text,
     tipo_titulo text,
     vdup numeric,
@@ -809,11 +809,11 @@ CREATE TABLE nfe_ibpt (
 
 CREATE TABLE nfe_imp_cab_xml (
     id serial PRIMARY KEY,
-    cancelado boolean,
+    cancelado boolean DEFAULT false,
     chave text,
     conta_contabil integer,
     data_emissao timestamp,
-    data_importacao timestamp,
+    data_importacao timestamp DEFAULT now(),
     id_cli_tercerizado integer,
     id_clifor integer,
     num_nfe integer,
@@ -843,7 +843,7 @@ CREATE TABLE nfe_imp_cab_xml (
 
 CREATE TABLE nfe_imp_produto (
     id serial PRIMARY KEY,
-    atualiza_custo integer,
+    atualiza_custo integer DEFAULT 0,
     cenq text,
     cest text,
     cfop_nfe integer,
@@ -860,9 +860,9 @@ CREATE TABLE nfe_imp_produto (
     icms_pfcpstret numeric,
     icms_pst numeric,
     icms_vbcfcpstret numeric,
-    icms_vbcstret integer,
+    icms_vbcstret numeric,
     icms_vfcpst numeric,
-    icms_vicmsstret integer,
+    icms_vicmsstret numeric,
     id_clifor integer,
     id_nf integer,
     id_prod integer,
@@ -880,7 +880,7 @@ CREATE TABLE nfe_imp_produto (
     orig integer,
     pcredsn numeric,
     pfcp_uf_dest numeric,
-    picms text,
+    picms numeric,
     picms_uf_dest numeric,
     picmsst numeric,
     pis_cst text,
@@ -941,8 +941,8 @@ CREATE TABLE nfe_imposto_padrao (
 );
 
 CREATE TABLE nfe_num (
-    canc_nseqevento text,
-    carta_nseqevento text,
+    canc_nseqevento integer,
+    carta_nseqevento integer,
     id_avulso_desp integer,
     id_lote integer,
     nfce_num_seq integer,
@@ -971,7 +971,7 @@ CREATE TABLE nfe_produto_extra (
 CREATE TABLE nfe_produtos (
     id serial PRIMARY KEY,
     ax_padrao smallint,
-    calc_auto text,
+    calc_auto boolean DEFAULT false,
     cenq text,
     cest text,
     cfop_nfe integer,
@@ -988,9 +988,9 @@ CREATE TABLE nfe_produtos (
     enviado_cozinha boolean,
     icms_cst text,
     icms_pst numeric,
-    icms_vbcstret text,
-    icms_vicmsdeson text,
-    icms_vicmsstret text,
+    icms_vbcstret numeric,
+    icms_vicmsdeson numeric,
+    icms_vicmsstret numeric,
     id_nf integer,
     id_nfe integer,
     id_pedido integer,
@@ -1001,22 +1001,22 @@ CREATE TABLE nfe_produtos (
     inf_adprod text,
     ipi_bc numeric,
     ipi_cst text,
-    ipi_ex text,
-    ipi_pdevol text,
+    ipi_ex integer,
+    ipi_pdevol numeric,
     ipi_pipi text,
     ipi_vipi numeric,
-    ipi_vipidevol text,
+    ipi_vipidevol numeric,
     modbc integer,
     modbcst integer,
     mot_des_icms smallint,
     ncm text,
     nfci text,
     nitem_ped integer,
-    num_item_nfe text,
+    num_item_nfe integer,
     orig integer,
     pcredsn numeric,
-    peso_liq text,
-    pfcp_uf_dest text,
+    peso_liq numeric,
+    pfcp_uf_dest numeric,
     picms numeric,
     picms_inter numeric,
     picms_inter_part numeric,
@@ -1027,7 +1027,7 @@ CREATE TABLE nfe_produtos (
     pis_vbc numeric,
     pis_vpis numeric,
     pmvast numeric,
-    prc_desconto text,
+    prc_desconto numeric,
     predbc numeric,
     predbcst numeric,
     qtd numeric,
@@ -1043,13 +1043,13 @@ CREATE TABLE nfe_produtos (
     vbcst numeric,
     vcredicmssn numeric,
     vdesc numeric,
-    vfcp_uf_dest text,
+    vfcp_uf_dest numeric,
     vfrete numeric,
     vicms numeric,
-    vicms_uf_dest text,
-    vicms_uf_remet text,
+    vicms_uf_dest numeric,
+    vicms_uf_remet numeric,
     vicmsst numeric,
-    vii text,
+    vii numeric,
     voutro numeric,
     voutros numeric,
     vseg numeric,
@@ -1129,7 +1129,7 @@ CREATE TABLE nfs_cabecalho (
     ambienteemi smallint,
     cancelada text,
     canhoto smallint,
-    clote text,
+    clote integer DEFAULT 0,
     cnfs_e text,
     data_emissao timestamp,
     data_saida timestamp,
@@ -1203,7 +1203,7 @@ CREATE TABLE nfs_cabecalho (
     serierps text,
     status text,
     tipo_cadastro text,
-    tot_vnf text,
+    tot_vnf numeric,
     totalaproxtrib numeric,
     tpemis text,
     tpimp smallint,
@@ -1322,7 +1322,7 @@ CREATE TABLE outsourcing_clifor (
 
 CREATE TABLE outsourcing_grupo (
     id serial PRIMARY KEY,
-    ativo boolean,
+    ativo boolean DEFAULT true,
     descricao text,
     qtd_franq numeric,
     vlr_ex_imp numeric,
@@ -1371,14 +1371,14 @@ CREATE TABLE pcp_roteiro_producao (
 
 CREATE TABLE pdv_abertura_fechamento (
     id serial PRIMARY KEY,
-    ano smallint,
-    data_lancamento timestamp,
-    dia smallint,
-    dif_valor numeric,
+    ano smallint DEFAULT date_part('year', now()),
+    data_lancamento timestamp DEFAULT now(),
+    dia smallint DEFAULT date_part('day', now()),
+    dif_valor numeric DEFAULT 0,
     id_caixa integer,
     id_controle integer,
     id_user integer,
-    mes smallint,
+    mes smallint DEFAULT date_part('month', now()),
     obs text,
     tipo text,
     total_em_vendas numeric,
@@ -1444,14 +1444,14 @@ CREATE TABLE pdv_tef (
 
 CREATE TABLE pdv_tef_logs (
     id serial PRIMARY KEY,
-    cancelado boolean,
-    data timestamp,
+    cancelado boolean DEFAULT false,
+    data timestamp DEFAULT now(),
     descricao text,
     hora text,
     id_duplicata integer,
     id_nfe integer,
     tipo_operacao text,
-    valor text
+    valor numeric
 );
 
 CREATE TABLE pedido_aux_serv (
@@ -1465,36 +1465,36 @@ CREATE TABLE pedido_aux_serv (
 
 CREATE TABLE pedido_cliente (
     id_pedido serial PRIMARY KEY,
-    cancelado boolean,
-    data_pedido timestamp,
+    cancelado boolean DEFAULT false,
+    data_pedido timestamp DEFAULT now(),
     data_prev_entrega date,
     fase_pcp integer,
     fase_pedido integer,
     finalizacao_op date,
-    fracionamento smallint,
+    fracionamento smallint DEFAULT 0,
     id_clifor integer,
     id_email integer,
     id_prazo_pag integer,
     id_representante integer,
     id_transp integer,
     id_user integer,
-    libera_producao boolean,
+    libera_producao boolean DEFAULT false,
     num_oc_cliente text,
-    orcamento_conf boolean,
+    orcamento_conf boolean DEFAULT false,
     ped_obs text,
     tipo text,
     tipo_frete integer,
-    vlr_tot_ped numeric
+    vlr_tot_ped numeric DEFAULT 0
 );
 
 CREATE TABLE pedido_fornecedor (
     id_ordem serial PRIMARY KEY,
-    cancelada boolean,
+    cancelada boolean DEFAULT false,
     data_entrega date,
-    data_pedido timestamp,
+    data_pedido timestamp DEFAULT now(),
     data_prev_entrega date,
     fase integer,
-    fracionamento smallint,
+    fracionamento smallint DEFAULT 0,
     id_clifor integer,
     id_email integer,
     id_prazo_pag integer,
@@ -1502,20 +1502,20 @@ CREATE TABLE pedido_fornecedor (
     id_user integer,
     ped_obs text,
     tipo_frete integer,
-    vlr_tot_ped numeric
+    vlr_tot_ped numeric DEFAULT 0
 );
 
 CREATE TABLE pedido_prod_cliente (
     id serial PRIMARY KEY,
     aliq_ipi text,
-    aux_verificado boolean,
+    aux_verificado boolean DEFAULT false,
     ax_padrao integer,
-    cancelado_ordem boolean,
-    cancelado_pedido boolean,
+    cancelado_ordem boolean DEFAULT false,
+    cancelado_pedido boolean DEFAULT false,
     cod_cliente text,
     data_entrega timestamp,
-    fase integer,
-    fase_pcp_prod integer,
+    fase integer DEFAULT 1,
+    fase_pcp_prod integer DEFAULT 1,
     id_nfe_entrada integer,
     id_pedido integer,
     id_prod integer,
@@ -1526,7 +1526,7 @@ CREATE TABLE pedido_prod_cliente (
     prc_desc_promo numeric,
     producao_auxiliar boolean,
     qtd numeric,
-    qtd_entregue numeric,
+    qtd_entregue numeric DEFAULT 0,
     qtd_produzida numeric,
     tipo_desconto text,
     usar_estoque numeric,
@@ -1539,16 +1539,16 @@ CREATE SEQUENCE pedido_produto_id_seq;
 
 CREATE TABLE pedido_prod_fornec (
     id integer NOT NULL DEFAULT nextval('pedido_produto_id_seq') PRIMARY KEY,
-    cancelado boolean,
+    cancelado boolean DEFAULT false,
     cod_fornecedor text,
     data_entrega timestamp,
-    fase integer,
+    fase integer DEFAULT 1,
     id_ordem integer,
     id_prod integer,
     id_user integer,
     obs text,
     qtd numeric,
-    qtd_entregue numeric,
+    qtd_entregue numeric DEFAULT 0,
     vlr_desc numeric,
     vlr_total numeric,
     vlr_unit numeric
@@ -1565,20 +1565,20 @@ CREATE TABLE pedido_prod_servico (
     desc_servico_cli text,
     descricao_prod text,
     em_garantia boolean,
-    fase integer,
+    fase integer DEFAULT 1,
     id_ped_serv integer,
     id_pedido integer,
     marca text,
     modelo text,
     num_serie text,
-    vlr_servico numeric
+    vlr_servico numeric DEFAULT 0
 );
 
 CREATE TABLE pedido_serv_cliente (
     id_pedido serial PRIMARY KEY,
-    cancelado boolean,
+    cancelado boolean DEFAULT false,
     cpf_cnpj text,
-    data_pedido timestamp,
+    data_pedido timestamp DEFAULT now(),
     email text,
     fase_pedido integer,
     finalizacao_serv timestamp,
@@ -1595,7 +1595,7 @@ CREATE TABLE pedido_serv_cliente (
     razao_social text,
     tipo text,
     tipo_frete integer,
-    vlr_tot_ped numeric
+    vlr_tot_ped numeric DEFAULT 0
 );
 
 CREATE TABLE pedido_tab_nfe (
@@ -1635,7 +1635,7 @@ CREATE TABLE pet_crono_banho_tosa (
     id_grupo integer,
     id_pet integer,
     id_prod integer,
-    lancado_venda boolean,
+    lancado_venda boolean DEFAULT false,
     servi_realizado boolean
 );
 
@@ -1646,14 +1646,14 @@ CREATE TABLE pet_crono_vacina (
     desc_vacina text,
     id_pet integer,
     id_prod integer,
-    lancado_venda boolean
+    lancado_venda boolean DEFAULT false
 );
 
 CREATE TABLE pet_especie (
     id_especie serial PRIMARY KEY,
     especie text,
     id_grupo integer,
-    preferencial boolean
+    preferencial boolean DEFAULT false
 );
 
 CREATE TABLE pet_grupo (
@@ -1675,7 +1675,7 @@ CREATE TABLE pet_observacoes (
 CREATE TABLE pet_raca (
     id_raca serial PRIMARY KEY,
     id_especie integer,
-    preferencial boolean,
+    preferencial boolean DEFAULT false,
     raca text
 );
 
@@ -1747,7 +1747,7 @@ CREATE TABLE produto_cad (
     modbc smallint,
     modbcst smallint,
     nfci text,
-    num_ra integer,
+    num_ra integer DEFAULT 0,
     pcredsn numeric,
     permite_venda_pdv boolean,
     peso numeric,
@@ -1761,23 +1761,23 @@ CREATE TABLE produto_cad (
     preferencial boolean,
     prod_origem smallint,
     qtd_compras numeric,
-    qtd_estq_mp numeric,
-    qtd_estq_pa numeric,
-    qtd_estq_pe numeric,
-    qtd_estq_re numeric,
+    qtd_estq_mp numeric DEFAULT 0,
+    qtd_estq_pa numeric DEFAULT 0,
+    qtd_estq_pe numeric DEFAULT 0,
+    qtd_estq_re numeric DEFAULT 0,
     situacao text,
     soma_estoque boolean,
-    status_ra text,
+    status_ra text DEFAULT '',
     tipo_produto integer,
     unid_compra text,
     unid_dimensao text,
     unid_uso text,
     val_conv numeric,
-    valor_cofins numeric,
-    valor_icms numeric,
-    valor_iof numeric,
-    valor_iss numeric,
-    valor_issqn numeric,
+    valor_cofins numeric DEFAULT 0,
+    valor_icms numeric DEFAULT 0,
+    valor_iof numeric DEFAULT 0,
+    valor_iss numeric DEFAULT 0,
+    valor_issqn numeric DEFAULT 0,
     valor_venda numeric,
     vlr_desc_promo numeric,
     UNIQUE (codigo)
@@ -1794,14 +1794,14 @@ CREATE TABLE produto_cliente (
     id serial PRIMARY KEY,
     alterado_por integer,
     cod_cliente text,
-    data_alt_preco timestamp,
+    data_alt_preco timestamp DEFAULT now(),
     id_clifor integer,
     id_prod integer,
     qtd_min_venda numeric,
     unid text,
     utima_compra timestamp,
-    utima_qtd_comp numeric,
-    vlr_prod numeric,
+    utima_qtd_comp numeric DEFAULT 0,
+    vlr_prod numeric DEFAULT 0,
     vlr_venda_cliente numeric
 );
 
@@ -1815,10 +1815,10 @@ CREATE TABLE produto_cod_barra_ean (
 
 CREATE TABLE produto_demanda (
     id_demanda serial PRIMARY KEY,
-    cancelado boolean,
-    cancelado_ordem boolean,
-    cancelado_pedido boolean,
-    data_modificacao timestamp,
+    cancelado boolean DEFAULT false,
+    cancelado_ordem boolean DEFAULT false,
+    cancelado_pedido boolean DEFAULT false,
+    data_modificacao timestamp DEFAULT now(),
     fase integer,
     id_pedido integer,
     id_prod integer,
@@ -1839,14 +1839,14 @@ CREATE TABLE produto_desc_qtd (
 CREATE TABLE produto_estrutura (
     id serial PRIMARY KEY,
     check_list boolean,
-    data_criacao timestamp,
+    data_criacao timestamp DEFAULT now(),
     fim_validade timestamp,
     flg_custo boolean,
     id_pai integer,
     id_prod integer,
     ini_validade timestamp,
     item_fantasma boolean,
-    item_valido boolean,
+    item_valido boolean DEFAULT true,
     packing_list boolean,
     pasta boolean,
     qtd numeric,
@@ -1864,9 +1864,9 @@ CREATE TABLE produto_fornecedor (
     tipo_prazo text,
     unid text,
     utima_compra timestamp,
-    utima_qtd_comp numeric,
+    utima_qtd_comp numeric DEFAULT 0,
     vlr_padrao_compra numeric,
-    vlr_prod numeric
+    vlr_prod numeric DEFAULT 0
 );
 
 CREATE TABLE produto_foto (
@@ -1941,10 +1941,10 @@ CREATE TABLE produto_rastro (
     cod_anvisa text,
     data_fabricacao timestamp,
     data_vencimento date,
-    finalizado boolean,
+    finalizado boolean DEFAULT false,
     id_nfe integer,
     id_prod integer,
-    notificar boolean,
+    notificar boolean DEFAULT false,
     num_lote text,
     num_nfe integer,
     qtd_lote numeric,
@@ -2079,7 +2079,7 @@ CREATE TABLE usuarios (
     nome text,
     senha text,
     senha_cripto text,
-    status text,
+    status text DEFAULT 'A',
     wallpaper bytea,
     UNIQUE (nome)
 );
