@@ -554,9 +554,9 @@ CREATE TABLE listaporlinha (
     codauxiliarpai text,
     idlistporlinha bigint,
     marcadodel boolean,
-    prcvenda numeric,
+    prcvenda text,
     prcvendaavista numeric,
-    qtdevenda numeric
+    qtdevenda text
 );
 
 CREATE TABLE listinha (
@@ -598,7 +598,7 @@ CREATE TABLE nfe_cabecalho (
     cfop_nf integer,
     chave_nfe text,
     cnf text,
-    cobr_nfat integer,
+    cobr_nfat text,
     cobr_vdesc numeric,
     cobr_vliq numeric,
     cobr_vorig numeric,
