@@ -6,24 +6,22 @@
 -- The SQLite tables (ConfigGerais, vesao_db, TelaContasReceber, TelaContasPagar, ConfigImpressao,
 -- LogErrosOP) live in the local SQLite file and are not here.
 
+SET client_encoding = 'UTF8';
+
 -- Sequences the code calls by name without a table column of that name.
 CREATE SEQUENCE sequenc_cod_prod;
 CREATE SEQUENCE aux_pag_local_id_local_pag_seq;
 
 CREATE TABLE aux_banco (
     id_banco serial PRIMARY KEY,
-    banco_contas text,
-    banco_movimentos text,
     banco_site text,
-    boleto_homologado boolean,
-    cc text,
+    boleto_homologado boolean DEFAULT false,
     codigo_banco text,
     descricao text,
-    m text,
     pix_url_consulta_periodo text,
     pix_url_consulta_receb text,
     pix_url_token text,
-    preferencial boolean
+    preferencial boolean DEFAULT false
 );
 
 CREATE TABLE aux_banco_carteira (
@@ -65,13 +63,13 @@ CREATE TABLE aux_estados (
 );
 
 CREATE TABLE aux_metodpag (
-    ativo boolean,
+    ativo boolean DEFAULT true,
     canal_alfa integer,
     codigo_banco text,
     cor_primaria text,
     descricao text,
     id_metodo integer PRIMARY KEY,
-    preferencial boolean,
+    preferencial boolean DEFAULT false,
     tecla_atalho text,
     user_canal_alfa integer,
     user_cor_prim text
@@ -120,10 +118,10 @@ CREATE TABLE banco_contas (
     api_segredo text,
     boleto_dias_negativar integer,
     boleto_dias_protesto integer,
-    boleto_negativar text,
+    boleto_negativar boolean,
     boleto_perc_juros_dia numeric,
     boleto_perc_multa numeric,
-    boleto_protestar text,
+    boleto_protestar boolean,
     cnab integer,
     cod_banco text,
     cod_cliente text,
@@ -132,23 +130,23 @@ CREATE TABLE banco_contas (
     conta_num text,
     id_carteira integer,
     nosso_numero integer,
-    nosso_numero_max text,
+    nosso_numero_max integer,
     num_seq_arq_rem integer,
     operacao_conta_posto text,
     taxa_add numeric,
-    tipo_ambiente text,
+    tipo_ambiente integer,
     titulo_aceite text,
-    usar_api text
+    usar_api boolean
 );
 
 CREATE TABLE banco_movimentos (
     id serial PRIMARY KEY,
-    ano text,
+    ano text DEFAULT date_part('year', now()),
     codigo_banco text,
     data_movimento timestamp,
     desc_movimento text,
     id_titulo integer,
-    mes smallint,
+    mes smallint DEFAULT date_part('month', now()),
     tipo_movimento text,
     valor numeric
 );
@@ -223,19 +221,17 @@ CREATE TABLE clifor (
     cfop integer,
     cidade text,
     cnpj_cpf text,
-    codcidade text,
+    codcidade integer,
     complemento text,
     cont_contab integer,
     crc_contador text,
     criado_modificado text,
     crt integer,
     data_nascto timestamp,
-    datacadastro timestamp,
+    datacadastro timestamp DEFAULT now(),
     default_pagtofrete integer,
     desconto_modo text,
-    es text,
     estadocivil text,
-    estoque_terceiros_controle text,
     filiacao_mae text,
     filiacao_pai text,
     id_prazopagamento integer,
@@ -251,12 +247,9 @@ CREATE TABLE clifor (
     lgpd_protocolo text,
     limitedecredito numeric,
     logradouro text,
-    mediavendas numeric,
+    mediavendas numeric DEFAULT 0,
     nat_operacao text,
-    nf text,
     nfe_crtribut integer,
-    nfe_duplicata text,
-    nfe_imp_cab_xml text,
     nfse_incentivocultural boolean,
     nfse_regimeespecial integer,
     nomefantasia text,
@@ -277,7 +270,7 @@ CREATE TABLE clifor (
     uf text,
     uf_ibge integer,
     usar_ccorrente boolean,
-    valor_cashback numeric,
+    valor_cashback numeric DEFAULT 0,
     www text
 );
 
@@ -287,7 +280,7 @@ CREATE TABLE clifor_banco (
 
 CREATE TABLE clifor_cashback (
     cnpj_cpf text,
-    valor_cashback numeric
+    valor_cashback numeric DEFAULT 0
 );
 
 CREATE TABLE clifor_cnpf_autorizado_nfe (
@@ -298,7 +291,7 @@ CREATE TABLE clifor_cnpf_autorizado_nfe (
 
 CREATE TABLE clifor_email (
     id_email serial PRIMARY KEY,
-    ativo text,
+    ativo text DEFAULT 'S',
     e_contato text,
     e_id_setor integer,
     e_setor text,
@@ -393,13 +386,13 @@ CREATE TABLE conta_contabil (
     codigo_conta text,
     descricao text,
     grupo_aux boolean,
-    grupo_pai boolean,
+    grupo_pai boolean DEFAULT false,
     id_pai integer,
-    pode_excluir boolean,
+    pode_excluir boolean DEFAULT true,
     preferencial boolean,
     prefixo smallint,
     sequencial smallint,
-    status boolean
+    status boolean DEFAULT true
 );
 
 CREATE TABLE cst_icms (
@@ -455,7 +448,7 @@ CREATE TABLE estoque_almoxarifado (
 
 CREATE TABLE estoque_movimentos (
     id_movimento serial PRIMARY KEY,
-    data_ajuste timestamp,
+    data_ajuste timestamp DEFAULT now(),
     id_ax integer,
     id_nfe integer,
     id_ordem_produ integer,
@@ -475,8 +468,6 @@ CREATE TABLE estoque_prod_reservado (
     id_pedido integer,
     id_prod integer,
     id_user integer,
-    pedido_prod_cliente text,
-    pp text,
     producao_auxiliar boolean,
     qtd numeric
 );
@@ -492,14 +483,12 @@ CREATE TABLE estoque_sucata (
 CREATE TABLE estoque_terceiros_controle (
     codigo text,
     descricao text,
-    devolvido boolean,
+    devolvido boolean DEFAULT false,
     id_clifor integer,
     id_nfe_entrada integer,
     id_nfe_saida integer,
     id_prod integer,
     id_prod_nfe_entrada integer,
-    p text,
-    produto_cad text,
     qtd numeric,
     tipo_movimento text,
     unidade text
@@ -536,14 +525,14 @@ CREATE TABLE fnc_bandeira_cartao (
     id serial PRIMARY KEY,
     bandeira text,
     id_banco_contas integer,
-    status text,
+    status text DEFAULT 'A',
     taxa_c numeric,
     taxa_d numeric,
     tecla_atalho text
 );
 
 CREATE TABLE hist_preco_venda_cliente (
-    data timestamp,
+    data timestamp DEFAULT now(),
     id_clifor integer,
     id_prod integer,
     usuario integer,
@@ -562,10 +551,11 @@ CREATE TABLE ibpt (
 
 CREATE TABLE listaporlinha (
     codauxiliar text,
+    codauxiliarpai text,
     idlistporlinha bigint,
     marcadodel boolean,
     prcvenda text,
-    prcvendaavista text,
+    prcvendaavista numeric,
     qtdevenda text
 );
 
@@ -579,7 +569,7 @@ CREATE TABLE log_erros (
     id_erro serial PRIMARY KEY,
     erro text,
     funcao text,
-    transmitido boolean
+    transmitido boolean DEFAULT false
 );
 
 CREATE TABLE ncm_cest (
@@ -602,15 +592,15 @@ CREATE TABLE nfe_cabecalho (
     id serial PRIMARY KEY,
     aut_desc text,
     c_dv smallint,
-    canc_nseqevento integer,
+    canc_nseqevento integer DEFAULT 0,
     carta_correcao text,
-    carta_nseqevento integer,
+    carta_nseqevento integer DEFAULT 0,
     cfop_nf integer,
     chave_nfe text,
     cnf text,
-    cobr_nfat integer,
+    cobr_nfat text,
     cobr_vdesc numeric,
-    cobr_vliq text,
+    cobr_vliq numeric,
     cobr_vorig numeric,
     comissao numeric,
     csc_token text,
@@ -646,7 +636,7 @@ CREATE TABLE nfe_cabecalho (
     emi_email text,
     emi_fone text,
     emi_ibge integer,
-    emi_idpais text,
+    emi_idpais integer,
     emi_ie text,
     emi_iest text,
     emi_im text,
@@ -673,8 +663,8 @@ CREATE TABLE nfe_cabecalho (
     nat_operacao text,
     nprot text,
     num_nfce integer,
-    num_nfe integer,
-    num_reserv boolean,
+    num_nfe bigint,
+    num_reserv boolean DEFAULT false,
     obs_duplicata text,
     operador text,
     pdv_nome_cliente text,
@@ -683,18 +673,18 @@ CREATE TABLE nfe_cabecalho (
     ref_nfe text,
     serie integer,
     serie_nfce integer,
-    status text,
-    tem_pagamento boolean,
+    status text DEFAULT 'D',
+    tem_pagamento boolean DEFAULT false,
     tipo_cadastro text,
     tipo_nf text,
     tot_vbc numeric,
     tot_vbcst numeric,
     tot_vcofins numeric,
     tot_vdesc numeric,
-    tot_vfcp numeric,
+    tot_vfcp numeric DEFAULT 0,
     tot_vfcp_ufdest numeric,
-    tot_vfcpst numeric,
-    tot_vfcpstret numeric,
+    tot_vfcpst numeric DEFAULT 0,
+    tot_vfcpstret numeric DEFAULT 0,
     tot_vfrete numeric,
     tot_vicms numeric,
     tot_vicms_deson numeric,
@@ -702,16 +692,16 @@ CREATE TABLE nfe_cabecalho (
     tot_vicms_ufremet numeric,
     tot_vii numeric,
     tot_vipi numeric,
-    tot_vipidevol numeric,
+    tot_vipidevol numeric DEFAULT 0,
     tot_vnf numeric,
     tot_voutros numeric,
-    tot_vpis numeric,
+    tot_vpis numeric DEFAULT 0,
     tot_vprod numeric,
     tot_vseg numeric,
     tot_vst numeric,
     tot_vtot_trib numeric,
     tpamb integer,
-    tpemis smallint,
+    tpemis smallint DEFAULT 1,
     tpimp smallint,
     transp_cnpj text,
     transp_ender text,
@@ -728,12 +718,14 @@ CREATE TABLE nfe_cabecalho (
     transp_uf text,
     transp_xmun text,
     transp_xname text,
-    vtroco text,
-    xjust text
+    vtroco numeric DEFAULT 0,
+    xjust text,
+    UNIQUE (num_nfe)
 );
 
 CREATE TABLE nfe_carta_correcao (
     id serial PRIMARY KEY,
+    chave text,
     dhreg_evento text,
     id_nfe integer,
     nprot text,
@@ -755,12 +747,11 @@ CREATE TABLE nfe_duplicata (
     chave_pix text,
     cod_banco text,
     comissao boolean,
-    d text,
     data_baixa date,
     data_lancamento date,
-    desconto numeric,
+    desconto numeric DEFAULT 0,
     dvenc date,
-    gerou_boleto boolean,
+    gerou_boleto boolean DEFAULT false,
     id_abertura_cx integer,
     id_avulso smallint,
     id_banco_contas integer,
@@ -775,7 +766,7 @@ CREATE TABLE nfe_duplicata (
     id_nfs smallint,
     id_prazo smallint,
     indpag smallint,
-    juros numeric,
+    juros numeric DEFAULT 0,
     mes_baixa text,
     mes_lanc text,
     metodpag integer,
@@ -787,7 +778,7 @@ CREATE TABLE nfe_duplicata (
     obs text,
     pago boolean,
     pdv_vlr_recebido numeric,
-    protestado boolean,
+    protestado boolean DEFAULT false,
     taxa_cartao text,
     tipo_titulo text,
     vdup numeric,
@@ -818,11 +809,11 @@ CREATE TABLE nfe_ibpt (
 
 CREATE TABLE nfe_imp_cab_xml (
     id serial PRIMARY KEY,
-    cancelado boolean,
+    cancelado boolean DEFAULT false,
     chave text,
     conta_contabil integer,
     data_emissao timestamp,
-    data_importacao timestamp,
+    data_importacao timestamp DEFAULT now(),
     id_cli_tercerizado integer,
     id_clifor integer,
     num_nfe integer,
@@ -846,12 +837,13 @@ CREATE TABLE nfe_imp_cab_xml (
     tot_vprod numeric,
     tot_vseg numeric,
     tot_vst numeric,
-    tot_vtot_trib numeric
+    tot_vtot_trib numeric,
+    UNIQUE (chave)
 );
 
 CREATE TABLE nfe_imp_produto (
     id serial PRIMARY KEY,
-    atualiza_custo integer,
+    atualiza_custo integer DEFAULT 0,
     cenq text,
     cest text,
     cfop_nfe integer,
@@ -868,9 +860,9 @@ CREATE TABLE nfe_imp_produto (
     icms_pfcpstret numeric,
     icms_pst numeric,
     icms_vbcfcpstret numeric,
-    icms_vbcstret integer,
+    icms_vbcstret numeric,
     icms_vfcpst numeric,
-    icms_vicmsstret integer,
+    icms_vicmsstret numeric,
     id_clifor integer,
     id_nf integer,
     id_prod integer,
@@ -888,7 +880,7 @@ CREATE TABLE nfe_imp_produto (
     orig integer,
     pcredsn numeric,
     pfcp_uf_dest numeric,
-    picms text,
+    picms numeric,
     picms_uf_dest numeric,
     picmsst numeric,
     pis_cst text,
@@ -917,7 +909,8 @@ CREATE TABLE nfe_imp_produto (
     vicmsst numeric,
     voutro numeric,
     voutros numeric,
-    vseg numeric
+    vseg numeric,
+    unid text
 );
 
 CREATE TABLE nfe_imposto_padrao (
@@ -948,8 +941,8 @@ CREATE TABLE nfe_imposto_padrao (
 );
 
 CREATE TABLE nfe_num (
-    canc_nseqevento text,
-    carta_nseqevento text,
+    canc_nseqevento integer,
+    carta_nseqevento integer,
     id_avulso_desp integer,
     id_lote integer,
     nfce_num_seq integer,
@@ -978,7 +971,7 @@ CREATE TABLE nfe_produto_extra (
 CREATE TABLE nfe_produtos (
     id serial PRIMARY KEY,
     ax_padrao smallint,
-    calc_auto text,
+    calc_auto boolean DEFAULT false,
     cenq text,
     cest text,
     cfop_nfe integer,
@@ -995,9 +988,9 @@ CREATE TABLE nfe_produtos (
     enviado_cozinha boolean,
     icms_cst text,
     icms_pst numeric,
-    icms_vbcstret text,
-    icms_vicmsdeson text,
-    icms_vicmsstret text,
+    icms_vbcstret numeric,
+    icms_vicmsdeson numeric,
+    icms_vicmsstret numeric,
     id_nf integer,
     id_nfe integer,
     id_pedido integer,
@@ -1008,22 +1001,22 @@ CREATE TABLE nfe_produtos (
     inf_adprod text,
     ipi_bc numeric,
     ipi_cst text,
-    ipi_ex text,
-    ipi_pdevol text,
+    ipi_ex integer,
+    ipi_pdevol numeric,
     ipi_pipi text,
     ipi_vipi numeric,
-    ipi_vipidevol text,
+    ipi_vipidevol numeric,
     modbc integer,
     modbcst integer,
     mot_des_icms smallint,
     ncm text,
     nfci text,
     nitem_ped integer,
-    num_item_nfe text,
+    num_item_nfe integer,
     orig integer,
     pcredsn numeric,
-    peso_liq text,
-    pfcp_uf_dest text,
+    peso_liq numeric,
+    pfcp_uf_dest numeric,
     picms numeric,
     picms_inter numeric,
     picms_inter_part numeric,
@@ -1034,7 +1027,7 @@ CREATE TABLE nfe_produtos (
     pis_vbc numeric,
     pis_vpis numeric,
     pmvast numeric,
-    prc_desconto text,
+    prc_desconto numeric,
     predbc numeric,
     predbcst numeric,
     qtd numeric,
@@ -1050,13 +1043,13 @@ CREATE TABLE nfe_produtos (
     vbcst numeric,
     vcredicmssn numeric,
     vdesc numeric,
-    vfcp_uf_dest text,
+    vfcp_uf_dest numeric,
     vfrete numeric,
     vicms numeric,
-    vicms_uf_dest text,
-    vicms_uf_remet text,
+    vicms_uf_dest numeric,
+    vicms_uf_remet numeric,
     vicmsst numeric,
-    vii text,
+    vii numeric,
     voutro numeric,
     voutros numeric,
     vseg numeric,
@@ -1099,23 +1092,21 @@ CREATE TABLE nfe_xml_cancelamento (
     id serial PRIMARY KEY,
     data_emisao timestamp,
     id_nf integer,
-    xml text
+    xml bytea
 );
 
 CREATE TABLE nfe_xml_entrada (
     id serial PRIMARY KEY,
     data_emisao timestamp,
     id_nf integer,
-    xml text
+    xml bytea
 );
 
 CREATE TABLE nfe_xml_saida (
     id serial PRIMARY KEY,
-    c text,
     data_emisao timestamp,
     id_nf integer,
-    nfe_cabecalho text,
-    xml text
+    xml bytea
 );
 
 CREATE TABLE nfestatus (
@@ -1138,7 +1129,7 @@ CREATE TABLE nfs_cabecalho (
     ambienteemi smallint,
     cancelada text,
     canhoto smallint,
-    clote text,
+    clote integer DEFAULT 0,
     cnfs_e text,
     data_emissao timestamp,
     data_saida timestamp,
@@ -1212,7 +1203,7 @@ CREATE TABLE nfs_cabecalho (
     serierps text,
     status text,
     tipo_cadastro text,
-    tot_vnf text,
+    tot_vnf numeric,
     totalaproxtrib numeric,
     tpemis text,
     tpimp smallint,
@@ -1267,7 +1258,7 @@ CREATE TABLE nfs_servicos (
     cserv integer,
     id_nfs integer,
     id_prod integer,
-    id_servico text,
+    id_servico integer,
     localtributacao integer,
     localverifresserv integer,
     nitem integer,
@@ -1306,18 +1297,16 @@ CREATE TABLE nfs_servicos (
 
 CREATE TABLE nfs_xml_saida (
     id serial PRIMARY KEY,
-    c text,
     data_emisao timestamp,
     id_nfs integer,
-    nfs_cabecalho text,
-    xml text
+    xml bytea
 );
 
 CREATE TABLE nfse_xml_cancelamento (
     id serial PRIMARY KEY,
     data_emisao timestamp,
     id_nfs integer,
-    xml text
+    xml bytea
 );
 
 CREATE TABLE outsourcing_clifor (
@@ -1333,7 +1322,7 @@ CREATE TABLE outsourcing_clifor (
 
 CREATE TABLE outsourcing_grupo (
     id serial PRIMARY KEY,
-    ativo boolean,
+    ativo boolean DEFAULT true,
     descricao text,
     qtd_franq numeric,
     vlr_ex_imp numeric,
@@ -1382,14 +1371,14 @@ CREATE TABLE pcp_roteiro_producao (
 
 CREATE TABLE pdv_abertura_fechamento (
     id serial PRIMARY KEY,
-    ano smallint,
-    data_lancamento timestamp,
-    dia smallint,
-    dif_valor numeric,
+    ano smallint DEFAULT date_part('year', now()),
+    data_lancamento timestamp DEFAULT now(),
+    dia smallint DEFAULT date_part('day', now()),
+    dif_valor numeric DEFAULT 0,
     id_caixa integer,
     id_controle integer,
     id_user integer,
-    mes smallint,
+    mes smallint DEFAULT date_part('month', now()),
     obs text,
     tipo text,
     total_em_vendas numeric,
@@ -1433,7 +1422,8 @@ CREATE TABLE pdv_nome_caixas (
     id serial PRIMARY KEY,
     descricao text,
     num_caixa integer,
-    uid_caixa text
+    uid_caixa text,
+    UNIQUE (uid_caixa)
 );
 
 CREATE TABLE pdv_rec_crediario (
@@ -1454,14 +1444,14 @@ CREATE TABLE pdv_tef (
 
 CREATE TABLE pdv_tef_logs (
     id serial PRIMARY KEY,
-    cancelado boolean,
-    data timestamp,
+    cancelado boolean DEFAULT false,
+    data timestamp DEFAULT now(),
     descricao text,
     hora text,
     id_duplicata integer,
     id_nfe integer,
     tipo_operacao text,
-    valor text
+    valor numeric
 );
 
 CREATE TABLE pedido_aux_serv (
@@ -1475,36 +1465,36 @@ CREATE TABLE pedido_aux_serv (
 
 CREATE TABLE pedido_cliente (
     id_pedido serial PRIMARY KEY,
-    cancelado boolean,
-    data_pedido timestamp,
+    cancelado boolean DEFAULT false,
+    data_pedido timestamp DEFAULT now(),
     data_prev_entrega date,
     fase_pcp integer,
     fase_pedido integer,
     finalizacao_op date,
-    fracionamento smallint,
+    fracionamento smallint DEFAULT 0,
     id_clifor integer,
     id_email integer,
     id_prazo_pag integer,
     id_representante integer,
     id_transp integer,
     id_user integer,
-    libera_producao boolean,
+    libera_producao boolean DEFAULT false,
     num_oc_cliente text,
-    orcamento_conf boolean,
+    orcamento_conf boolean DEFAULT false,
     ped_obs text,
     tipo text,
     tipo_frete integer,
-    vlr_tot_ped numeric
+    vlr_tot_ped numeric DEFAULT 0
 );
 
 CREATE TABLE pedido_fornecedor (
     id_ordem serial PRIMARY KEY,
-    cancelada boolean,
+    cancelada boolean DEFAULT false,
     data_entrega date,
-    data_pedido timestamp,
+    data_pedido timestamp DEFAULT now(),
     data_prev_entrega date,
     fase integer,
-    fracionamento smallint,
+    fracionamento smallint DEFAULT 0,
     id_clifor integer,
     id_email integer,
     id_prazo_pag integer,
@@ -1512,20 +1502,20 @@ CREATE TABLE pedido_fornecedor (
     id_user integer,
     ped_obs text,
     tipo_frete integer,
-    vlr_tot_ped numeric
+    vlr_tot_ped numeric DEFAULT 0
 );
 
 CREATE TABLE pedido_prod_cliente (
     id serial PRIMARY KEY,
     aliq_ipi text,
-    aux_verificado boolean,
+    aux_verificado boolean DEFAULT false,
     ax_padrao integer,
-    cancelado_ordem boolean,
-    cancelado_pedido boolean,
+    cancelado_ordem boolean DEFAULT false,
+    cancelado_pedido boolean DEFAULT false,
     cod_cliente text,
     data_entrega timestamp,
-    fase integer,
-    fase_pcp_prod integer,
+    fase integer DEFAULT 1,
+    fase_pcp_prod integer DEFAULT 1,
     id_nfe_entrada integer,
     id_pedido integer,
     id_prod integer,
@@ -1536,7 +1526,7 @@ CREATE TABLE pedido_prod_cliente (
     prc_desc_promo numeric,
     producao_auxiliar boolean,
     qtd numeric,
-    qtd_entregue numeric,
+    qtd_entregue numeric DEFAULT 0,
     qtd_produzida numeric,
     tipo_desconto text,
     usar_estoque numeric,
@@ -1549,16 +1539,16 @@ CREATE SEQUENCE pedido_produto_id_seq;
 
 CREATE TABLE pedido_prod_fornec (
     id integer NOT NULL DEFAULT nextval('pedido_produto_id_seq') PRIMARY KEY,
-    cancelado boolean,
+    cancelado boolean DEFAULT false,
     cod_fornecedor text,
     data_entrega timestamp,
-    fase integer,
+    fase integer DEFAULT 1,
     id_ordem integer,
     id_prod integer,
     id_user integer,
     obs text,
     qtd numeric,
-    qtd_entregue numeric,
+    qtd_entregue numeric DEFAULT 0,
     vlr_desc numeric,
     vlr_total numeric,
     vlr_unit numeric
@@ -1575,20 +1565,20 @@ CREATE TABLE pedido_prod_servico (
     desc_servico_cli text,
     descricao_prod text,
     em_garantia boolean,
-    fase integer,
+    fase integer DEFAULT 1,
     id_ped_serv integer,
     id_pedido integer,
     marca text,
     modelo text,
     num_serie text,
-    vlr_servico numeric
+    vlr_servico numeric DEFAULT 0
 );
 
 CREATE TABLE pedido_serv_cliente (
     id_pedido serial PRIMARY KEY,
-    cancelado boolean,
+    cancelado boolean DEFAULT false,
     cpf_cnpj text,
-    data_pedido timestamp,
+    data_pedido timestamp DEFAULT now(),
     email text,
     fase_pedido integer,
     finalizacao_serv timestamp,
@@ -1605,7 +1595,7 @@ CREATE TABLE pedido_serv_cliente (
     razao_social text,
     tipo text,
     tipo_frete integer,
-    vlr_tot_ped numeric
+    vlr_tot_ped numeric DEFAULT 0
 );
 
 CREATE TABLE pedido_tab_nfe (
@@ -1645,7 +1635,7 @@ CREATE TABLE pet_crono_banho_tosa (
     id_grupo integer,
     id_pet integer,
     id_prod integer,
-    lancado_venda boolean,
+    lancado_venda boolean DEFAULT false,
     servi_realizado boolean
 );
 
@@ -1656,14 +1646,14 @@ CREATE TABLE pet_crono_vacina (
     desc_vacina text,
     id_pet integer,
     id_prod integer,
-    lancado_venda boolean
+    lancado_venda boolean DEFAULT false
 );
 
 CREATE TABLE pet_especie (
     id_especie serial PRIMARY KEY,
     especie text,
     id_grupo integer,
-    preferencial boolean
+    preferencial boolean DEFAULT false
 );
 
 CREATE TABLE pet_grupo (
@@ -1685,7 +1675,7 @@ CREATE TABLE pet_observacoes (
 CREATE TABLE pet_raca (
     id_raca serial PRIMARY KEY,
     id_especie integer,
-    preferencial boolean,
+    preferencial boolean DEFAULT false,
     raca text
 );
 
@@ -1706,7 +1696,7 @@ CREATE TABLE preco_venda_cliente (
 );
 
 CREATE TABLE produto_cad (
-    id_prod serial PRIMARY KEY,
+    id_prod serial CONSTRAINT cad_produto_pkey PRIMARY KEY,
     alerta_vct integer,
     aliq_cofins numeric,
     aliq_icms numeric,
@@ -1757,83 +1747,61 @@ CREATE TABLE produto_cad (
     modbc smallint,
     modbcst smallint,
     nfci text,
-    num_ra integer,
-    p text,
+    num_ra integer DEFAULT 0,
     pcredsn numeric,
     permite_venda_pdv boolean,
     peso numeric,
     peso_unidade text,
-    pet_cadastro text,
     picmsst numeric,
     pmvast numeric,
-    pr text,
     prc_desc_avista numeric,
     prc_desc_promo numeric,
     predbc numeric,
     predbcst numeric,
     preferencial boolean,
     prod_origem smallint,
-    produto_rastro text,
     qtd_compras numeric,
-    qtd_estq_mp numeric,
-    qtd_estq_pa numeric,
-    qtd_estq_pe numeric,
-    qtd_estq_re numeric,
-    r text,
+    qtd_estq_mp numeric DEFAULT 0,
+    qtd_estq_pa numeric DEFAULT 0,
+    qtd_estq_pe numeric DEFAULT 0,
+    qtd_estq_re numeric DEFAULT 0,
     situacao text,
     soma_estoque boolean,
-    status_ra text,
+    status_ra text DEFAULT '',
     tipo_produto integer,
     unid_compra text,
     unid_dimensao text,
     unid_uso text,
     val_conv numeric,
-    valor_cofins numeric,
-    valor_icms numeric,
-    valor_iof numeric,
-    valor_iss numeric,
-    valor_issqn numeric,
+    valor_cofins numeric DEFAULT 0,
+    valor_icms numeric DEFAULT 0,
+    valor_iof numeric DEFAULT 0,
+    valor_iss numeric DEFAULT 0,
+    valor_issqn numeric DEFAULT 0,
     valor_venda numeric,
-    vlr_desc_promo numeric
+    vlr_desc_promo numeric,
+    UNIQUE (codigo)
 );
 
 CREATE TABLE produto_class (
-    autonum_qtd integer,
-    ax_padrao integer,
-    caminho_des_prod text,
-    caminho_des_supri text,
-    contem_estrutura boolean,
     descricao text,
-    ext_arquivo text,
-    ext_des_supri text,
-    g text,
-    grupo_pai boolean,
     id integer,
-    mascara text,
-    mercgru_categoria integer,
-    mercgru_contabil integer,
-    mercgru_reajustarpreco text,
-    num_sequencial integer,
-    permite_venda_pdv boolean,
     prefixo text,
-    produto_grupo text,
-    somar_calc_estoque boolean,
-    tipo text,
-    unidade_padrao text
+    tipo text
 );
 
 CREATE TABLE produto_cliente (
     id serial PRIMARY KEY,
     alterado_por integer,
     cod_cliente text,
-    data_alt_preco timestamp,
+    data_alt_preco timestamp DEFAULT now(),
     id_clifor integer,
     id_prod integer,
     qtd_min_venda numeric,
     unid text,
     utima_compra timestamp,
-    utima_qtd_comp numeric,
-    vlr_prod numeric,
+    utima_qtd_comp numeric DEFAULT 0,
+    vlr_prod numeric DEFAULT 0,
     vlr_venda_cliente numeric
 );
 
@@ -1841,15 +1809,16 @@ CREATE TABLE produto_cod_barra_ean (
     id serial PRIMARY KEY,
     barra text,
     id_prod integer,
-    padrao boolean
+    padrao boolean,
+    UNIQUE (barra)
 );
 
 CREATE TABLE produto_demanda (
     id_demanda serial PRIMARY KEY,
-    cancelado boolean,
-    cancelado_ordem boolean,
-    cancelado_pedido boolean,
-    data_modificacao timestamp,
+    cancelado boolean DEFAULT false,
+    cancelado_ordem boolean DEFAULT false,
+    cancelado_pedido boolean DEFAULT false,
+    data_modificacao timestamp DEFAULT now(),
     fase integer,
     id_pedido integer,
     id_prod integer,
@@ -1870,17 +1839,16 @@ CREATE TABLE produto_desc_qtd (
 CREATE TABLE produto_estrutura (
     id serial PRIMARY KEY,
     check_list boolean,
-    data_criacao timestamp,
+    data_criacao timestamp DEFAULT now(),
     fim_validade timestamp,
     flg_custo boolean,
     id_pai integer,
     id_prod integer,
     ini_validade timestamp,
     item_fantasma boolean,
-    item_valido boolean,
+    item_valido boolean DEFAULT true,
     packing_list boolean,
     pasta boolean,
-    pr text,
     qtd numeric,
     tercerizado boolean
 );
@@ -1896,14 +1864,14 @@ CREATE TABLE produto_fornecedor (
     tipo_prazo text,
     unid text,
     utima_compra timestamp,
-    utima_qtd_comp numeric,
+    utima_qtd_comp numeric DEFAULT 0,
     vlr_padrao_compra numeric,
-    vlr_prod numeric
+    vlr_prod numeric DEFAULT 0
 );
 
 CREATE TABLE produto_foto (
     formato text,
-    foto text,
+    foto bytea,
     id_produto integer
 );
 
@@ -1930,6 +1898,7 @@ CREATE TABLE produto_grupo (
     mascara text,
     mercgru_categoria integer,
     mercgru_contabil integer,
+    mercgru_reajustarpreco text,
     num_sequencial integer,
     permite_venda_pdv boolean,
     somar_calc_estoque boolean,
@@ -1972,15 +1941,15 @@ CREATE TABLE produto_rastro (
     cod_anvisa text,
     data_fabricacao timestamp,
     data_vencimento date,
-    finalizado boolean,
+    finalizado boolean DEFAULT false,
     id_nfe integer,
     id_prod integer,
-    notificar boolean,
+    notificar boolean DEFAULT false,
     num_lote text,
     num_nfe integer,
     qtd_lote numeric,
     qtd_usada numeric,
-    vlr_pcm integer
+    vlr_pcm numeric
 );
 
 CREATE TABLE proj_receita_desp (
@@ -2060,10 +2029,10 @@ CREATE TABLE telegram_contole_id (
 );
 
 CREATE TABLE unidade (
-    id serial PRIMARY KEY,
+    id serial,
     descricao text,
     flgexcluir boolean,
-    sigla text,
+    sigla text PRIMARY KEY,
     tipo text,
     unid_valor numeric
 );
@@ -2110,8 +2079,9 @@ CREATE TABLE usuarios (
     nome text,
     senha text,
     senha_cripto text,
-    status text,
-    wallpaper bytea
+    status text DEFAULT 'A',
+    wallpaper bytea,
+    UNIQUE (nome)
 );
 
 CREATE TABLE usuarios_telegram (
@@ -2125,11 +2095,196 @@ CREATE TABLE xml_tributos_modelo (
     id integer
 );
 
--- Rows the program reads from its first start.
+-- The code tells a product placed twice under the same parent by this index name
+-- (estrutura_produto2 selects the existing sibling instead).
+CREATE UNIQUE INDEX produto_estrutura_idx ON produto_estrutura (id_pai, id_prod);
 
--- aux_zallenix: the single row (id 1) that ListaVersao reads and the licence, backup and version
--- checks update. versao_banco is the schema version of this file: the value the program's
--- newVersaoDataBase holds, so AtualizaBancoDados finds the database current. comprado stays empty:
--- no purchase is recorded, the licence check decides.
+-- Rows the program reads from its first start and that no screen of it creates.
+
+-- aux_zallenix: the single row (id 1) that ListaVersao reads and the version, licence and backup
+-- checks update. versao_banco is the schema version of this file; the program's
+-- newVersaoDataBase must hold the same number (1), so AtualizaBancoDados finds the database
+-- current. comprado stays empty and tipo_versao NULL: no purchase is recorded, the licence
+-- check decides.
 INSERT INTO aux_zallenix (id, versao_app, qtd_maq, versao_banco, data_ultima_modificacao, tipo_versao, verif_ssl_net, dias_backup, faz_backup, comprado)
 VALUES (1, '', 0, 1, now(), NULL, 0, 15, true, '');
+
+-- config_gerais: the settings row (id 1) that BuscaConfigSitema reads and the settings screen
+-- updates without a WHERE. The columns read without a NULL check get a value; the rest stay
+-- NULL and take the defaults the code gives them.
+INSERT INTO config_gerais (id, casas_decimal, tpamb, tpamb_nfse, qtd_itens_custo, nfe_4_0, nfs_canhoto, margem_venda, verificar_cfop_entrada, aceita_quebra_produ, tipo_comercio, habilit_cashback, prc_cashback)
+VALUES (1, 2, 2, 2, 0, true, 0, 'CI', false, false, 0, false, 0);
+
+-- nfe_num: the counters row that the invoice screens read with max() and update without a
+-- WHERE; the values are those classApagaBancoDeDados resets it to.
+INSERT INTO nfe_num (nfe_num_seq, serie, id_avulso_desp, id_lote, canc_nseqevento, carta_nseqevento, tpamb, nfe_num_seq_homo, serie_homo, nfce_num_seq, serie_nfce, nfce_num_seq_homo, serie_nfce_homo, nfse_num_seq, nfse_serie, nfse_num_seq_homo, nfse_serie_homo)
+VALUES (0, 0, 0, 0, '0', '0', '1', 0, 0, 0, 0, 0, 0, 0, 'A', 0, '0');
+
+-- nfe_cont_nsu: the last NSU fetched from the NF-e distribution service, updated without a WHERE.
+INSERT INTO nfe_cont_nsu (ultimo_nsu, data) VALUES (0, '2000-01-01');
+
+-- nfe_imposto_padrao: the default-tax row that ImpostoPadrao and central_de_imposto update
+-- without a WHERE; rates 0, not in use.
+INSERT INTO nfe_imposto_padrao (id, aliq_icms, aliq_icms_redu, pcredsn, predbc, pmvast, picmsst, predbcst, icms_pfcpst, aliq_pis, aliq_cofins, utilizar)
+VALUES (1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, false);
+
+-- aux_credito_imposto: the tax-credit switches (id 1) read by SelectCentral_Imposto and updated
+-- without a WHERE; all off.
+INSERT INTO aux_credito_imposto (id, icms, icms_st, ipi, pis, cofins) VALUES (1, false, false, false, false, false);
+
+-- pdv_tef: the TEF settings row read by SelectTef and updated without a WHERE; TEF off.
+INSERT INTO pdv_tef (id, status, pode_parcelar, max_parcelas, quem_paga_taxa) VALUES (1, false, false, 1, 'E');
+
+-- estoque_almoxarifado: the stock places the code names by number (1 raw material, 2 work in
+-- progress, 3 finished product, 4 reserved, 5 discarded), listed and joined by the stock screens.
+INSERT INTO estoque_almoxarifado (id_ax, descricao, sigla, permi_alterar) VALUES
+(1, 'MATÉRIA PRIMA', 'MP', true),
+(2, 'PRODUTO EM ELABORAÇÃO', 'PE', true),
+(3, 'PRODUTO ACABADO', 'PA', true),
+(4, 'PRODUTO RESERVADO/REQUISITADO', 'RE', false),
+(5, 'DESCARTE', 'DS', false);
+
+-- empresa_setores: a user cannot be saved without choosing a sector, the login query joins
+-- usuarios to empresa_setores, and the phone and e-mail screens use sectors 4 and 14 and fall
+-- back to 17. The code names these three ids; their names are not in the code.
+INSERT INTO empresa_setores (id_setor, setor) VALUES
+(4, 'COMPRAS'),
+(14, 'VENDAS'),
+(17, 'GERAL');
+
+-- produto_class: the item classification a product group must have (the group list joins on
+-- it); prefixo is written to the SPED 0200 register as TIPO_ITEM, so the rows are that table.
+INSERT INTO produto_class (id, tipo, prefixo, descricao) VALUES
+(1, '00', '00', 'Mercadoria para Revenda'),
+(2, '01', '01', 'Matéria-prima'),
+(3, '02', '02', 'Embalagem'),
+(4, '03', '03', 'Produto em Processo'),
+(5, '04', '04', 'Produto Acabado'),
+(6, '05', '05', 'Subproduto'),
+(7, '06', '06', 'Produto Intermediário'),
+(8, '07', '07', 'Material de Uso e Consumo'),
+(9, '08', '08', 'Ativo Imobilizado'),
+(10, '09', '09', 'Serviços'),
+(11, '10', '10', 'Outros insumos'),
+(12, '99', '99', 'Outras');
+
+-- produto_origem: the goods-origin codes of the NF-e (orig), listed by the product screen.
+INSERT INTO produto_origem (id_codigo, descricao, explicacao) VALUES
+(0, 'Nacional', 'Nacional, exceto as indicadas nos códigos 3, 4, 5 e 8'),
+(1, 'Estrangeira - Importação direta', 'Estrangeira - Importação direta, exceto a indicada no código 6'),
+(2, 'Estrangeira - Adquirida no mercado interno', 'Estrangeira - Adquirida no mercado interno, exceto a indicada no código 7'),
+(3, 'Nacional - Conteúdo de importação superior a 40% e inferior ou igual a 70%', 'Nacional, mercadoria ou bem com conteúdo de importação superior a 40% e inferior ou igual a 70%'),
+(4, 'Nacional - Processos produtivos básicos', 'Nacional, cuja produção tenha sido feita em conformidade com os processos produtivos básicos'),
+(5, 'Nacional - Conteúdo de importação inferior ou igual a 40%', 'Nacional, mercadoria ou bem com conteúdo de importação inferior ou igual a 40%'),
+(6, 'Estrangeira - Importação direta, sem similar nacional', 'Estrangeira - Importação direta, sem similar nacional, constante em lista da CAMEX'),
+(7, 'Estrangeira - Adquirida no mercado interno, sem similar nacional', 'Estrangeira - Adquirida no mercado interno, sem similar nacional, constante em lista da CAMEX'),
+(8, 'Nacional - Conteúdo de importação superior a 70%', 'Nacional, mercadoria ou bem com conteúdo de importação superior a 70%');
+
+-- aux_estados: the states with their IBGE codes (cUF of the NF-e), listed by name and looked up
+-- by sigla. site_sintegra is read without a NULL check.
+INSERT INTO aux_estados (id, sigla, nome, cod_ibge, site_sintegra) VALUES
+(11, 'RO', 'Rondônia', 11, ''),
+(12, 'AC', 'Acre', 12, ''),
+(13, 'AM', 'Amazonas', 13, ''),
+(14, 'RR', 'Roraima', 14, ''),
+(15, 'PA', 'Pará', 15, ''),
+(16, 'AP', 'Amapá', 16, ''),
+(17, 'TO', 'Tocantins', 17, ''),
+(21, 'MA', 'Maranhão', 21, ''),
+(22, 'PI', 'Piauí', 22, ''),
+(23, 'CE', 'Ceará', 23, ''),
+(24, 'RN', 'Rio Grande do Norte', 24, ''),
+(25, 'PB', 'Paraíba', 25, ''),
+(26, 'PE', 'Pernambuco', 26, ''),
+(27, 'AL', 'Alagoas', 27, ''),
+(28, 'SE', 'Sergipe', 28, ''),
+(29, 'BA', 'Bahia', 29, ''),
+(31, 'MG', 'Minas Gerais', 31, ''),
+(32, 'ES', 'Espírito Santo', 32, ''),
+(33, 'RJ', 'Rio de Janeiro', 33, ''),
+(35, 'SP', 'São Paulo', 35, ''),
+(41, 'PR', 'Paraná', 41, ''),
+(42, 'SC', 'Santa Catarina', 42, ''),
+(43, 'RS', 'Rio Grande do Sul', 43, ''),
+(50, 'MS', 'Mato Grosso do Sul', 50, ''),
+(51, 'MT', 'Mato Grosso', 51, ''),
+(52, 'GO', 'Goiás', 52, ''),
+(53, 'DF', 'Distrito Federal', 53, '');
+
+-- cst_icms: ICMS situation codes. The screens list situacao 'A' rows, uso 'N'/'T' for the
+-- normal regime and uso 'S' (codes above 90, the CSOSN) for the Simples Nacional.
+INSERT INTO cst_icms (cst, descricao, uso, situacao, pdv, ex_sublimite) VALUES
+('00', 'Tributada integralmente', 'N', 'A', false, false),
+('10', 'Tributada e com cobrança do ICMS por substituição tributária', 'N', 'A', false, false),
+('20', 'Com redução de base de cálculo', 'N', 'A', false, false),
+('30', 'Isenta ou não tributada e com cobrança do ICMS por substituição tributária', 'N', 'A', false, false),
+('40', 'Isenta', 'N', 'A', false, false),
+('41', 'Não tributada', 'N', 'A', false, false),
+('50', 'Suspensão', 'N', 'A', false, false),
+('51', 'Diferimento', 'N', 'A', false, false),
+('60', 'ICMS cobrado anteriormente por substituição tributária', 'N', 'A', false, false),
+('70', 'Com redução de base de cálculo e cobrança do ICMS por substituição tributária', 'N', 'A', false, false),
+('90', 'Outras', 'N', 'A', false, false),
+('101', 'Tributada pelo Simples Nacional com permissão de crédito', 'S', 'A', false, false),
+('102', 'Tributada pelo Simples Nacional sem permissão de crédito', 'S', 'A', false, false),
+('103', 'Isenção do ICMS no Simples Nacional para faixa de receita bruta', 'S', 'A', false, false),
+('201', 'Tributada pelo Simples Nacional com permissão de crédito e com cobrança do ICMS por substituição tributária', 'S', 'A', false, false),
+('202', 'Tributada pelo Simples Nacional sem permissão de crédito e com cobrança do ICMS por substituição tributária', 'S', 'A', false, false),
+('203', 'Isenção do ICMS no Simples Nacional para faixa de receita bruta e com cobrança do ICMS por substituição tributária', 'S', 'A', false, false),
+('300', 'Imune', 'S', 'A', false, false),
+('400', 'Não tributada pelo Simples Nacional', 'S', 'A', false, false),
+('500', 'ICMS cobrado anteriormente por substituição tributária (substituído) ou por antecipação', 'S', 'A', false, false),
+('900', 'Outros', 'S', 'A', false, false);
+
+-- cst_ipi: IPI situation codes; 00-49 are entries, 50-99 exits.
+INSERT INTO cst_ipi (codigo, descricao) VALUES
+('00', 'Entrada com recuperação de crédito'),
+('01', 'Entrada tributada com alíquota zero'),
+('02', 'Entrada isenta'),
+('03', 'Entrada não-tributada'),
+('04', 'Entrada imune'),
+('05', 'Entrada com suspensão'),
+('49', 'Outras entradas'),
+('50', 'Saída tributada'),
+('51', 'Saída tributada com alíquota zero'),
+('52', 'Saída isenta'),
+('53', 'Saída não-tributada'),
+('54', 'Saída imune'),
+('55', 'Saída com suspensão'),
+('99', 'Outras saídas');
+
+-- cst_pis_cofins: PIS/COFINS situation codes.
+INSERT INTO cst_pis_cofins (codigo, descricao) VALUES
+('01', 'Operação tributável com alíquota básica'),
+('02', 'Operação tributável com alíquota diferenciada'),
+('03', 'Operação tributável com alíquota por unidade de medida de produto'),
+('04', 'Operação tributável monofásica - revenda a alíquota zero'),
+('05', 'Operação tributável por substituição tributária'),
+('06', 'Operação tributável a alíquota zero'),
+('07', 'Operação isenta da contribuição'),
+('08', 'Operação sem incidência da contribuição'),
+('09', 'Operação com suspensão da contribuição'),
+('49', 'Outras operações de saída'),
+('50', 'Operação com direito a crédito - vinculada exclusivamente a receita tributada no mercado interno'),
+('51', 'Operação com direito a crédito - vinculada exclusivamente a receita não tributada no mercado interno'),
+('52', 'Operação com direito a crédito - vinculada exclusivamente a receita de exportação'),
+('53', 'Operação com direito a crédito - vinculada a receitas tributadas e não-tributadas no mercado interno'),
+('54', 'Operação com direito a crédito - vinculada a receitas tributadas no mercado interno e de exportação'),
+('55', 'Operação com direito a crédito - vinculada a receitas não-tributadas no mercado interno e de exportação'),
+('56', 'Operação com direito a crédito - vinculada a receitas tributadas e não-tributadas no mercado interno e de exportação'),
+('60', 'Crédito presumido - operação de aquisição vinculada exclusivamente a receita tributada no mercado interno'),
+('61', 'Crédito presumido - operação de aquisição vinculada exclusivamente a receita não-tributada no mercado interno'),
+('62', 'Crédito presumido - operação de aquisição vinculada exclusivamente a receita de exportação'),
+('63', 'Crédito presumido - operação de aquisição vinculada a receitas tributadas e não-tributadas no mercado interno'),
+('64', 'Crédito presumido - operação de aquisição vinculada a receitas tributadas no mercado interno e de exportação'),
+('65', 'Crédito presumido - operação de aquisição vinculada a receitas não-tributadas no mercado interno e de exportação'),
+('66', 'Crédito presumido - operação de aquisição vinculada a receitas tributadas e não-tributadas no mercado interno e de exportação'),
+('67', 'Crédito presumido - outras operações'),
+('70', 'Operação de aquisição sem direito a crédito'),
+('71', 'Operação de aquisição com isenção'),
+('72', 'Operação de aquisição com suspensão'),
+('73', 'Operação de aquisição a alíquota zero'),
+('74', 'Operação de aquisição sem incidência da contribuição'),
+('75', 'Operação de aquisição por substituição tributária'),
+('98', 'Outras operações de entrada'),
+('99', 'Outras operações');
