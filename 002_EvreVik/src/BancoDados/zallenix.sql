@@ -2288,3 +2288,29 @@ INSERT INTO cst_pis_cofins (codigo, descricao) VALUES
 ('75', 'Operação de aquisição por substituição tributária'),
 ('98', 'Outras operações de entrada'),
 ('99', 'Outras operações');
+
+-- Stock balances. The program records every stock change only as a row of estoque_movimentos
+-- (InsertEstoque.InsertEstoqueMovimentos: tipo_mov 'E' entry / 'S' exit, qtd positive, id_ax the
+-- stock place) and reads the balances from estoque (per product and place) and from produto_cad's
+-- totals (qtd_estq_mp/pe/pa/re for places 1-4); classZerarEstoque zeroes a place by inserting
+-- compensating movements. The database keeps the balances in step with each movement.
+CREATE FUNCTION estoque_movimentos_saldo() RETURNS trigger AS $$
+DECLARE
+    delta numeric := CASE WHEN NEW.tipo_mov = 'S' THEN -COALESCE(NEW.qtd, 0) ELSE COALESCE(NEW.qtd, 0) END;
+BEGIN
+    UPDATE estoque SET qtd = COALESCE(qtd, 0) + delta WHERE id_prod = NEW.id_prod AND id_ax = NEW.id_ax;
+    IF NOT FOUND THEN
+        INSERT INTO estoque (id_prod, id_ax, qtd) VALUES (NEW.id_prod, NEW.id_ax, delta);
+    END IF;
+    UPDATE produto_cad SET
+        qtd_estq_mp = COALESCE(qtd_estq_mp, 0) + CASE WHEN NEW.id_ax = 1 THEN delta ELSE 0 END,
+        qtd_estq_pe = COALESCE(qtd_estq_pe, 0) + CASE WHEN NEW.id_ax = 2 THEN delta ELSE 0 END,
+        qtd_estq_pa = COALESCE(qtd_estq_pa, 0) + CASE WHEN NEW.id_ax = 3 THEN delta ELSE 0 END,
+        qtd_estq_re = COALESCE(qtd_estq_re, 0) + CASE WHEN NEW.id_ax = 4 THEN delta ELSE 0 END
+    WHERE id_prod = NEW.id_prod;
+    RETURN NEW;
+END;
+$$ LANGUAGE plpgsql;
+
+CREATE TRIGGER estoque_movimentos_saldo AFTER INSERT ON estoque_movimentos
+    FOR EACH ROW EXECUTE PROCEDURE estoque_movimentos_saldo();
