@@ -8,7 +8,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows;
-using DownloadNFe;
+using EvreVik.Functions;
 using ViewModel;
 using Microsoft.Win32;
 using ESC_POS_USB_NET.Enums;
@@ -22,7 +22,6 @@ using System.Net.Mail;
 using System.Windows.Controls;
 using System.Threading;
 using Microsoft.Win32.SafeHandles;
-using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 using Selects;
 
 namespace EvreVik
