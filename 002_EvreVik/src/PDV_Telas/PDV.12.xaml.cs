@@ -15,7 +15,6 @@ namespace EvreVik.PDV_Telas
         {
             Title = "PDV";
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            WindowState = WindowState.Maximized;
 
             MontaLayout();
 
