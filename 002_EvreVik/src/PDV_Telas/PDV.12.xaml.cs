@@ -35,14 +35,16 @@ namespace EvreVik.PDV_Telas
             GridTotalSemDesc.Children.Add(edtTotalSemDesc);
             bordaImage.Child = myImgProduto;
 
-            // Cobranca
+            // Cobranca: the payment screen, with the list of transmission errors under the
+            // payment options
             TelaCobanca.Children.Add(Empilhar(Orientation.Vertical,
                 Empilhar(Orientation.Horizontal, edtTotalFinal, edtAcrecimo, edtDescTotal, edtTotPagar),
                 GridPagamentos,
                 Empilhar(Orientation.Horizontal, edtCpf, edtEmail),
                 Empilhar(Orientation.Horizontal, edtValPago, edtFaltante, edtTroco),
                 myImgLogo,
-                ListOpcaoPag));
+                ListOpcaoPag,
+                myErros));
 
             // Barra de status
             gridStatusCaixa.Children.Add(txtAberturaCaixa);
@@ -105,7 +107,7 @@ namespace EvreVik.PDV_Telas
 
             // The overlays come after the main panel, so they are drawn on top of it.
             Grid raiz = new Grid();
-            AdicionarFilhos(raiz, principal, myErros, Atalhos, CarregaProgresBar, gridDefNomeCaixa, GridAberturaCaixa,
+            AdicionarFilhos(raiz, principal, Atalhos, CarregaProgresBar, gridDefNomeCaixa, GridAberturaCaixa,
                 GridLogin, GridAutoPermi, GridPix, gridProdPref);
             Content = raiz;
         }
