@@ -287,9 +287,10 @@ namespace EvreVik
                         cbxTrans.SelectedIndex = -1;
                         id_Trans_Padrao = 0;
 
-                        // The carrier is matched by trade name against item.transportadora, and
-                        // the first match wins. No match leaves no selection and id 0.
-                        foreach (var item2 in sTransp.ListClifor.Where(p => p.nomefantasia.Equals(item.transportadora)))
+                        // The carrier is matched by id against item.transportadorpadrao (the id the
+                        // save writes), and the first match wins. No match leaves no selection and
+                        // id 0.
+                        foreach (var item2 in sTransp.ListClifor.Where(p => p.id_clifor == item.transportadorpadrao))
                         {
                             cbxTrans.SelectedItem = item2;
                             id_Trans_Padrao = item2.id_clifor;
