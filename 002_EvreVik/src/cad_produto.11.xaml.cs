@@ -33,15 +33,17 @@ namespace EvreVik
         #region Controles
         private TabControl myTab = new TabControl(), myTabOutros = new TabControl(), myTabImpostos = new TabControl();
 
+        private TabItem tabAj = new TabItem();
+
         private TextBlock txtDescRedu = new TextBlock(), Status = new TextBlock(), txtUnidCompra = new TextBlock(), edtRa = new TextBlock(),
             labelUnidEstoque = new TextBlock(), txtUnidEstoq = new TextBlock(), txtAtacado = new TextBlock(), txtPromocao = new TextBlock(),
             txtncm = new TextBlock(), txtCFOP_Saida = new TextBlock(), txtCFOP_Entrada = new TextBlock(), txtIcms = new TextBlock(),
             txtcst = new TextBlock(), _txtEqIPI = new TextBlock(), txtEqIPI = new TextBlock(), txtDescprodC = new TextBlock(),
             txtUniLoteC = new TextBlock(), txtUniCompradaC = new TextBlock(), txtDescprod = new TextBlock(), txtUniLote = new TextBlock(),
             txtUniComprada = new TextBlock(), TipTitulo = new TextBlock(), TipDetalhe = new TextBlock(), TipTilCancelar = new TextBlock(),
-            TipDetalheCalcelar = new TextBlock(), txtTituloObs = new TextBlock();
+            TipDetalheCalcelar = new TextBlock(), txtTituloObs = new TextBlock(), txtDesc = new TextBlock();
 
-        private ComboBox cbxGrupoProd = new ComboBox(), cbxTipoProd = new ComboBox(), cbxMarca = new ComboBox(), cbxEstoqPadrao = new ComboBox(),
+        internal ComboBox cbxGrupoProd = new ComboBox(), cbxTipoProd = new ComboBox(), cbxMarca = new ComboBox(), cbxEstoqPadrao = new ComboBox(),
             cbxUniCompra = new ComboBox(), cbxUniUso = new ComboBox(), cbxConvEnt = new ComboBox(), cbxUniPeso = new ComboBox(),
             cbxUniMedida = new ComboBox(), cbxOrigem = new ComboBox(), cbxModBC = new ComboBox(), cbxModBCST = new ComboBox(),
             cbxCST_IPI = new ComboBox(), cbxCST_PIS = new ComboBox(), cbxCST_Cofins = new ComboBox(), cbxEscala = new ComboBox(),
@@ -104,6 +106,8 @@ namespace EvreVik
             edtNovoVlrVenda = new Xceed.Wpf.Toolkit.CalculatorUpDown(), edtVlrVendaPadraoC = new Xceed.Wpf.Toolkit.CalculatorUpDown(),
             edtCustoPadraoF = new Xceed.Wpf.Toolkit.CalculatorUpDown();
 
+        private Xceed.Wpf.Toolkit.DoubleUpDown edtVlrCusto = new Xceed.Wpf.Toolkit.DoubleUpDown();
+
         private DatePicker cbxAtacadoDtInicial = new DatePicker(), cbxAtacadoDtFinal = new DatePicker(),
             cbxDtInicial = new DatePicker(), cbxDatafinal = new DatePicker();
 
@@ -129,7 +133,7 @@ namespace EvreVik
 
             EditableGridComprar(false);
             Vendas(false);
-            StatusTela(true);
+            Habilitado(true);
 
             // Sizes the window to the primary screen, ignoring any other monitors.
             ModoDeTela();
@@ -756,8 +760,8 @@ namespace EvreVik
             catch (Exception erro)
             {
                 // After a failure partway through, some fields hold new values and others old
-                // ones. ValidaPreenchidos runs before the message is shown.
-                ValidaPreenchidos();
+                // ones, so cPreenchidos resets every tab before the message is shown.
+                cPreenchidos();
                 MessageBox.Show("Erro: " + erro, "Busca Erros", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }

@@ -476,7 +476,7 @@ namespace EvreVik
                     {
                         edtCSTDesc.Tag = SharedVariables.apps.CST_ICMS;
                         edtCSTDesc.Text = SharedVariables.apps.CST_DESC;
-                        RegraTributacaoPelaCST();
+                        AplicaRegraICMS();
                     }
                 }
                 else if (item.tag.Equals("origem"))

@@ -325,7 +325,7 @@ namespace EvreVik
                 edtCSTDesc.Text = SharedVariables.apps.CST_ICMS + " - " + SharedVariables.apps.CST_DESC;
                 // The tax situation code goes in Tag and the code plus description goes in Text,
                 // before the tax rule is applied.
-                RegraTributacaoPelaCST();
+                AplicaRegraICMS();
 
             }
         }
@@ -374,20 +374,20 @@ namespace EvreVik
             }
 
             //Altera todos para F
-            await global::ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_fornecedor set forne_padrao ='F' where id_prod ='" + id_prod.ToString() + "'");
+            await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_fornecedor set forne_padrao ='F' where id_prod ='" + id_prod.ToString() + "'");
 
             // The product-level default changes only if the row update succeeded. "T" stores the
             // supplier id; anything else stores null.
-            if (await global::ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_fornecedor set forne_padrao ='" + Valor + "' where id ='" + Item.id.ToString() + "'"))
+            if (await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_fornecedor set forne_padrao ='" + Valor + "' where id ='" + Item.id.ToString() + "'"))
             {
                 if (Valor.Equals("T"))
                 {
-                    await global::ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set forn_padrao ='" + id_clifor.ToString() + "' where id_prod ='" + id_prod.ToString() + "';");
+                    await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set forn_padrao ='" + id_clifor.ToString() + "' where id_prod ='" + id_prod.ToString() + "';");
                 }
                 else
                 {
 
-                    await global::ViewModel.Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set forn_padrao = null where id_prod ='" + id_prod.ToString() + "';");
+                    await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set forn_padrao = null where id_prod ='" + id_prod.ToString() + "';");
                 }
             }
         }

@@ -12,7 +12,6 @@ using NpgsqlTypes;
 using ViewModel;
 using System.Windows.Interop;
 using System.Drawing.Imaging;
-using static Update;
 using ZXing;
 using System.Windows.Threading;
 using BarcodeLib;
