@@ -290,6 +290,25 @@ namespace EvreVik
             //********************/ Menu /***************************//
             ListErros.MouseUp += ListErros_MouseUp;
             ListErros.LostFocus += ListErros_LostFocus;
+            // Each error (classListaErroNFe) shows its icon and short text, and a button that
+            // removes that error from the list.
+            FrameworkElementFactory itemErro = new FrameworkElementFactory(typeof(StackPanel));
+            itemErro.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            FrameworkElementFactory imgErro = new FrameworkElementFactory(typeof(Image));
+            imgErro.SetValue(Image.WidthProperty, 16.0);
+            imgErro.SetValue(Image.HeightProperty, 16.0);
+            imgErro.SetBinding(Image.SourceProperty, new System.Windows.Data.Binding("img_erro"));
+            itemErro.AppendChild(imgErro);
+            FrameworkElementFactory txtErro = new FrameworkElementFactory(typeof(TextBlock));
+            txtErro.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("desc_redu_erro"));
+            txtErro.SetBinding(TextBlock.ToolTipProperty, new System.Windows.Data.Binding("desc_erro"));
+            txtErro.SetValue(TextBlock.MarginProperty, new Thickness(4, 0, 4, 0));
+            itemErro.AppendChild(txtErro);
+            FrameworkElementFactory btnExcItemList = new FrameworkElementFactory(typeof(Button));
+            btnExcItemList.SetValue(Button.ContentProperty, "X");
+            btnExcItemList.AddHandler(Button.ClickEvent, new RoutedEventHandler(btnExcItemList_Click));
+            itemErro.AppendChild(btnExcItemList);
+            ListErros.ItemTemplate = new DataTemplate { VisualTree = itemErro };
             ButtonOpenMenu.Click += ButtonOpenMenu_Click;
             btnAjuda.Click += btnAjuda_Click;
             btnAdd.Click += btnAdd_Click;
@@ -301,6 +320,8 @@ namespace EvreVik
             btnAtualizar.Click += btnAtualizar_Click;
 
             //********************/ Observação /***************************//
+            edtObs.AddHandler(System.Windows.Controls.Primitives.ScrollBar.ScrollEvent,
+                new System.Windows.Controls.Primitives.ScrollEventHandler(edtObs_Scroll));
             btnOKInfo.Click += btnOKInfo_Click;
             btnCancelInfo.Click += btnCancelInfo_Click;
 
