@@ -781,8 +781,8 @@ namespace EvreVik
             catch (Exception erro)
             {
                 // After a failure partway through, some fields hold new values and others old
-                // ones, so cPreenchidos resets every tab before the message is shown.
-                cPreenchidos();
+                // ones. ValidaPreenchidos runs before the message is shown.
+                ValidaPreenchidos();
                 MessageBox.Show("Erro: " + erro, "Busca Erros", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
