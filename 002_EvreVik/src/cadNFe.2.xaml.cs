@@ -2,7 +2,6 @@ using EvreVik.Email;
 using EvreVik.Selects;
 using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
-using FastReport.Utils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -34,7 +33,7 @@ namespace EvreVik
         NFe.EnvioXML tx = new NFe.EnvioXML();
         NFe.CriaXML c_XML = new NFe.CriaXML();
 
-        global::ViewModel.Recibo nRecibo = new global::ViewModel.Recibo();
+        NFe.ViewModel.Recibo nRecibo = new NFe.ViewModel.Recibo();
 
         string Sigla = "";
 
