@@ -106,7 +106,7 @@ namespace EvreVik
             edtNovoVlrVenda = new Xceed.Wpf.Toolkit.CalculatorUpDown(), edtVlrVendaPadraoC = new Xceed.Wpf.Toolkit.CalculatorUpDown(),
             edtCustoPadraoF = new Xceed.Wpf.Toolkit.CalculatorUpDown();
 
-        private Xceed.Wpf.Toolkit.DoubleUpDown edtVlrCusto = new Xceed.Wpf.Toolkit.DoubleUpDown();
+        private Xceed.Wpf.Toolkit.CalculatorUpDown edtVlrCusto = new Xceed.Wpf.Toolkit.CalculatorUpDown();
 
         private DatePicker cbxAtacadoDtInicial = new DatePicker(), cbxAtacadoDtFinal = new DatePicker(),
             cbxDtInicial = new DatePicker(), cbxDatafinal = new DatePicker();
@@ -754,7 +754,7 @@ namespace EvreVik
                     edtCnpjFab.Text = rows["cnpjfabericante"].ToString();
                     edtInfoAdd.Text = rows["infoadicionais"].ToString();
 
-                    edtVlrCusto.Value = Convert.ToDouble((string.IsNullOrEmpty(rows["custosemicms"].ToString()) ? "0.00" : rows["custosemicms"].ToString()));
+                    edtVlrCusto.Value = Convert.ToDecimal((string.IsNullOrEmpty(rows["custosemicms"].ToString()) ? "0.00" : rows["custosemicms"].ToString()));
                     #endregion
 
                     // Products flagged especial enable the restaurant controls and relabel the
