@@ -33,15 +33,17 @@ namespace EvreVik
         #region Controles
         private TabControl myTab = new TabControl(), myTabOutros = new TabControl(), myTabImpostos = new TabControl();
 
+        private TabItem tabAj = new TabItem();
+
         private TextBlock txtDescRedu = new TextBlock(), Status = new TextBlock(), txtUnidCompra = new TextBlock(), edtRa = new TextBlock(),
             labelUnidEstoque = new TextBlock(), txtUnidEstoq = new TextBlock(), txtAtacado = new TextBlock(), txtPromocao = new TextBlock(),
             txtncm = new TextBlock(), txtCFOP_Saida = new TextBlock(), txtCFOP_Entrada = new TextBlock(), txtIcms = new TextBlock(),
             txtcst = new TextBlock(), _txtEqIPI = new TextBlock(), txtEqIPI = new TextBlock(), txtDescprodC = new TextBlock(),
             txtUniLoteC = new TextBlock(), txtUniCompradaC = new TextBlock(), txtDescprod = new TextBlock(), txtUniLote = new TextBlock(),
             txtUniComprada = new TextBlock(), TipTitulo = new TextBlock(), TipDetalhe = new TextBlock(), TipTilCancelar = new TextBlock(),
-            TipDetalheCalcelar = new TextBlock(), txtTituloObs = new TextBlock();
+            TipDetalheCalcelar = new TextBlock(), txtTituloObs = new TextBlock(), txtDesc = new TextBlock();
 
-        private ComboBox cbxGrupoProd = new ComboBox(), cbxTipoProd = new ComboBox(), cbxMarca = new ComboBox(), cbxEstoqPadrao = new ComboBox(),
+        internal ComboBox cbxGrupoProd = new ComboBox(), cbxTipoProd = new ComboBox(), cbxMarca = new ComboBox(), cbxEstoqPadrao = new ComboBox(),
             cbxUniCompra = new ComboBox(), cbxUniUso = new ComboBox(), cbxConvEnt = new ComboBox(), cbxUniPeso = new ComboBox(),
             cbxUniMedida = new ComboBox(), cbxOrigem = new ComboBox(), cbxModBC = new ComboBox(), cbxModBCST = new ComboBox(),
             cbxCST_IPI = new ComboBox(), cbxCST_PIS = new ComboBox(), cbxCST_Cofins = new ComboBox(), cbxEscala = new ComboBox(),
@@ -104,6 +106,8 @@ namespace EvreVik
             edtNovoVlrVenda = new Xceed.Wpf.Toolkit.CalculatorUpDown(), edtVlrVendaPadraoC = new Xceed.Wpf.Toolkit.CalculatorUpDown(),
             edtCustoPadraoF = new Xceed.Wpf.Toolkit.CalculatorUpDown();
 
+        private Xceed.Wpf.Toolkit.CalculatorUpDown edtVlrCusto = new Xceed.Wpf.Toolkit.CalculatorUpDown();
+
         private DatePicker cbxAtacadoDtInicial = new DatePicker(), cbxAtacadoDtFinal = new DatePicker(),
             cbxDtInicial = new DatePicker(), cbxDatafinal = new DatePicker();
 
@@ -129,7 +133,7 @@ namespace EvreVik
 
             EditableGridComprar(false);
             Vendas(false);
-            StatusTela(true);
+            Habilitado(true);
 
             // Sizes the window to the primary screen, ignoring any other monitors.
             ModoDeTela();
@@ -286,6 +290,25 @@ namespace EvreVik
             //********************/ Menu /***************************//
             ListErros.MouseUp += ListErros_MouseUp;
             ListErros.LostFocus += ListErros_LostFocus;
+            // Each error (classListaErroNFe) shows its icon and short text, and a button that
+            // removes that error from the list.
+            FrameworkElementFactory itemErro = new FrameworkElementFactory(typeof(StackPanel));
+            itemErro.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            FrameworkElementFactory imgErro = new FrameworkElementFactory(typeof(Image));
+            imgErro.SetValue(Image.WidthProperty, 16.0);
+            imgErro.SetValue(Image.HeightProperty, 16.0);
+            imgErro.SetBinding(Image.SourceProperty, new System.Windows.Data.Binding("img_erro"));
+            itemErro.AppendChild(imgErro);
+            FrameworkElementFactory txtErro = new FrameworkElementFactory(typeof(TextBlock));
+            txtErro.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("desc_redu_erro"));
+            txtErro.SetBinding(TextBlock.ToolTipProperty, new System.Windows.Data.Binding("desc_erro"));
+            txtErro.SetValue(TextBlock.MarginProperty, new Thickness(4, 0, 4, 0));
+            itemErro.AppendChild(txtErro);
+            FrameworkElementFactory btnExcItemList = new FrameworkElementFactory(typeof(Button));
+            btnExcItemList.SetValue(Button.ContentProperty, "X");
+            btnExcItemList.AddHandler(Button.ClickEvent, new RoutedEventHandler(btnExcItemList_Click));
+            itemErro.AppendChild(btnExcItemList);
+            ListErros.ItemTemplate = new DataTemplate { VisualTree = itemErro };
             ButtonOpenMenu.Click += ButtonOpenMenu_Click;
             btnAjuda.Click += btnAjuda_Click;
             btnAdd.Click += btnAdd_Click;
@@ -297,6 +320,8 @@ namespace EvreVik
             btnAtualizar.Click += btnAtualizar_Click;
 
             //********************/ Observação /***************************//
+            edtObs.AddHandler(System.Windows.Controls.Primitives.ScrollBar.ScrollEvent,
+                new System.Windows.Controls.Primitives.ScrollEventHandler(edtObs_Scroll));
             btnOKInfo.Click += btnOKInfo_Click;
             btnCancelInfo.Click += btnCancelInfo_Click;
 
@@ -729,7 +754,7 @@ namespace EvreVik
                     edtCnpjFab.Text = rows["cnpjfabericante"].ToString();
                     edtInfoAdd.Text = rows["infoadicionais"].ToString();
 
-                    edtVlrCusto.Value = Convert.ToDouble((string.IsNullOrEmpty(rows["custosemicms"].ToString()) ? "0.00" : rows["custosemicms"].ToString()));
+                    edtVlrCusto.Value = Convert.ToDecimal((string.IsNullOrEmpty(rows["custosemicms"].ToString()) ? "0.00" : rows["custosemicms"].ToString()));
                     #endregion
 
                     // Products flagged especial enable the restaurant controls and relabel the
