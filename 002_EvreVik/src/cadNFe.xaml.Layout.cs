@@ -222,6 +222,58 @@ namespace EvreVik
         internal TextBox edtICMS_UF_Dest;
         internal TextBox edtICMS_UF_Remet;
         internal Grid CarregaProgresBar;
+        internal Button btnAddChave;
+        internal Button btnAddProduto;
+        internal Button btnAdvanced_Calc;
+        internal Button btnBuscarImposto;
+        internal Button btnCPF_CNPJ;
+        internal Button btnCalcTotalNota;
+        internal Button btnDevolucao;
+        internal Button btnExcluirNFe;
+        internal Button btnImpBoleto;
+        internal Button btnMySelecionarDestinatario;
+        internal Button btnOpenConhecimento;
+        internal Button btnRetornoMercadorias;
+        internal TabItem TabProdManual;
+        internal TextBox edtPerDesc;
+        internal ComboBox cbxPerfilFiscal;
+        internal TextBlock txtNomeCfop;
+        internal TextBlock txtNumPedido;
+        internal TextBlock txtMessage1;
+        internal TextBlock txtMessageStatus;
+        internal Grid nDest;
+        internal TextBlock nforum;
+        internal TextBlock nfilial;
+        internal TextBlock nfilial2;
+        internal ComboBox cbxTipoNota;
+        internal TabItem TabFrete;
+        internal GroupBox BoxFrete;
+        internal ComboBox txtTipoFrete;
+        internal TextBox edtValorFrete;
+        internal CheckBox chkFreteGratis;
+        internal TextBlock txtIdentVolume;
+        internal TextBox autoMarca;
+        internal TextBox autoEspecie;
+        internal TabItem TabCobranca;
+        internal ComboBox cbxFormaPagto;
+        internal TextBox edtTotalTitulos;
+        internal DataGrid dgvDuplicata;
+        internal DataGrid dgvServico;
+        internal Grid varsp2;
+        internal System.Windows.Shapes.Rectangle LoadingRect;
+
+        /// <summary>
+        /// The window declares the markup connector interfaces (cadNFe.6.xaml.cs), but no markup
+        /// is loaded for it: InitializeComponent creates each control and wires its handlers, so
+        /// there is no connection id to hand a target to.
+        /// </summary>
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+        {
+        }
+
+        void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
+        {
+        }
 
         /// <summary>
         /// Sets Name when the element is created. Handlers that switch on Name, such as
@@ -666,6 +718,51 @@ namespace EvreVik
             edtICMS_UF_Remet = Cria<TextBox>("edtICMS_UF_Remet");
 
             CarregaProgresBar = Cria<Grid>("CarregaProgresBar");
+
+            btnAddChave = Cria<Button>("btnAddChave");
+            btnAddProduto = Cria<Button>("btnAddProduto");
+            btnAdvanced_Calc = Cria<Button>("btnAdvanced_Calc");
+            btnBuscarImposto = Cria<Button>("btnBuscarImposto");
+            btnCPF_CNPJ = Cria<Button>("btnCPF_CNPJ");
+            btnCalcTotalNota = Cria<Button>("btnCalcTotalNota");
+            btnDevolucao = Cria<Button>("btnDevolucao");
+            btnExcluirNFe = Cria<Button>("btnExcluirNFe");
+            btnImpBoleto = Cria<Button>("btnImpBoleto");
+            btnMySelecionarDestinatario = Cria<Button>("btnMySelecionarDestinatario");
+            btnOpenConhecimento = Cria<Button>("btnOpenConhecimento");
+            btnRetornoMercadorias = Cria<Button>("btnRetornoMercadorias");
+
+            TabProdManual = Cria<TabItem>("TabProdManual");
+            edtPerDesc = Cria<TextBox>("edtPerDesc");
+            cbxPerfilFiscal = Cria<ComboBox>("cbxPerfilFiscal");
+            txtNomeCfop = Cria<TextBlock>("txtNomeCfop");
+            txtNumPedido = Cria<TextBlock>("txtNumPedido");
+            txtMessage1 = Cria<TextBlock>("txtMessage1");
+            txtMessageStatus = Cria<TextBlock>("txtMessageStatus");
+
+            nDest = Cria<Grid>("nDest");
+            nforum = Cria<TextBlock>("nforum");
+            nfilial = Cria<TextBlock>("nfilial");
+            nfilial2 = Cria<TextBlock>("nfilial2");
+            cbxTipoNota = Cria<ComboBox>("cbxTipoNota");
+
+            TabFrete = Cria<TabItem>("TabFrete");
+            BoxFrete = Cria<GroupBox>("BoxFrete");
+            txtTipoFrete = Cria<ComboBox>("txtTipoFrete");
+            edtValorFrete = Cria<TextBox>("edtValorFrete");
+            chkFreteGratis = Cria<CheckBox>("chkFreteGratis");
+            txtIdentVolume = Cria<TextBlock>("txtIdentVolume");
+            autoMarca = Cria<TextBox>("autoMarca");
+            autoEspecie = Cria<TextBox>("autoEspecie");
+
+            TabCobranca = Cria<TabItem>("TabCobranca");
+            cbxFormaPagto = Cria<ComboBox>("cbxFormaPagto");
+            edtTotalTitulos = Cria<TextBox>("edtTotalTitulos");
+            dgvDuplicata = Cria<DataGrid>("dgvDuplicata");
+            dgvServico = Cria<DataGrid>("dgvServico");
+
+            varsp2 = Cria<Grid>("varsp2");
+            LoadingRect = Cria<System.Windows.Shapes.Rectangle>("LoadingRect");
         }
     }
 }
