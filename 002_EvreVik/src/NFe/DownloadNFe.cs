@@ -36,8 +36,8 @@ namespace EvreVik.NFe
         X509Certificate2 
             Certificado;
 
-        Email.EnviaEmailPRIRORA
-            email = new Email.EnviaEmailPRIRORA();
+        Email.EnviaEmailSSL
+            email = new Email.EnviaEmailSSL();
 
         SelectsTelaXml
             sSelects = new SelectsTelaXml();
