@@ -337,7 +337,7 @@ namespace EvreVik.NFe
             if (s_MeuCad.ListClifor == null)
                 return false;
 
-            foreach (ViewModel.classListClifor c in s_MeuCad.ListClifor)
+            foreach (EvreVik.ViewModel.classListClifor c in s_MeuCad.ListClifor)
             {
                 if (string.IsNullOrEmpty(Caminho))
                     DefineCaminho();
@@ -381,7 +381,7 @@ namespace EvreVik.NFe
                 }
                 else if (env.ListaErros != null)
                 {
-                    foreach (ViewModel.classListaErroNFe err in env.ListaErros)
+                    foreach (EvreVik.ViewModel.classListaErroNFe err in env.ListaErros)
                     {
                         // This rejection is handled as success, and the XML is downloaded anyway.
                         if (err.desc_erro.Contains("573 - Rejeicao:"))
