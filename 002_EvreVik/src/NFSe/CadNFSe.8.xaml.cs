@@ -714,7 +714,7 @@ namespace EvreVik.NFSe
 
                 if (File.Exists(abrir))
                 {
-                    PRIRORA_WebBrowser windows = new PRIRORA_WebBrowser { Owner = this.Owner };
+                    SSL_WebBrowser windows = new SSL_WebBrowser { Owner = this.Owner };
                     windows.txtAjuda.Visibility = Visibility.Collapsed;
                     windows.Browser.Source = new Uri(abrir);
                     if (windows.ShowDialog() == true)

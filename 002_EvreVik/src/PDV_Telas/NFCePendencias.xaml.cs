@@ -238,7 +238,7 @@ namespace EvreVik.PDV_Telas
                 return;
             }
 
-            PRIRORA_WebBrowser viewDanfe = new PRIRORA_WebBrowser();
+            SSL_WebBrowser viewDanfe = new SSL_WebBrowser();
             // The viewer is owned by this window's owner, not by this window.
             viewDanfe.Owner = this.Owner;
             viewDanfe.txtAjuda.Visibility = Visibility.Hidden;
