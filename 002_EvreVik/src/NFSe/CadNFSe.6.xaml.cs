@@ -533,7 +533,7 @@ namespace EvreVik.NFSe
                 apps.id_clifor = dest_id;
                 // A missing customer phone opens the phone registration screen. Cancelling it
                 // aborts the check. After confirming, the first phone saved is used.
-                var CadFone = new Cliente.cad_Fone()
+                var CadFone = new cad_Fone()
                 {
                     Owner = Owner,
                 };
