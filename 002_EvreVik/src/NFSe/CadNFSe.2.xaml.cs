@@ -168,7 +168,7 @@ namespace EvreVik.NFSe
             cbxCliente.ItemsSource = await s_clifor.ListaClifor(StrConn, "C", "SEM_BUSCA", "");
             cbxUF.ItemsSource = await s_EstadosPlaca.ListaAuxEstado(StrConn, "");
 
-            List<classListNFSCab> ListNFe = s_NfSeCab.ListaNFSeCab(StrConn, "", "");
+            System.Collections.ObjectModel.ObservableCollection<classListNFSCab> ListNFe = s_NfSeCab.ListaNFSeCab(StrConn, "", "");
             foreach (var NFeSearch in ListNFe)
             {
                 // When the system now issues in production (1), notes left from homologation (2)

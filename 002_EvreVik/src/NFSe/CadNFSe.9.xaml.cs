@@ -20,7 +20,7 @@ namespace EvreVik.NFSe
        
         private async void cbxCliente_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            string r;
+            object r;
 
             classListNFSCab cab = GridNFe.SelectedItem as classListNFSCab;
             
