@@ -63,6 +63,7 @@ namespace EvreVik
         /// edtCFOPCod. Renaming one of them breaks that match.
         /// </summary>
         internal TextBox edtCliente;
+        internal ComboBox cbxCliente;
         internal TextBlock txtAjuda;
         internal Grid GridCliente;
         internal Button btnAtulizarCliente;
@@ -286,8 +287,8 @@ namespace EvreVik
 
         /// <summary>
         /// Builds the controls and wires their handlers in code. Several handlers are shared:
-        /// edtMarca and edtNumVolume use edtPesoBruto_LostFocus, edtDescTitulo and edtValLiq use
-        /// edtValorOrignal_LostFocus, and btnCancelar calls btnExcluir_Click. Context menu items
+        /// edtMarca and edtNumVolume use edtPesoBruto_LostFocus, and btnCancelar calls
+        /// btnExcluir_Click. Context menu items
         /// appear in the order they are added. The first item of the product menu and the
         /// information tab control are unnamed locals, so no field reaches them.
         /// </summary>
@@ -401,6 +402,9 @@ namespace EvreVik
             edtNSerie = Cria<TextBox>("edtNSerie");
             edtChave = Cria<TextBox>("edtChave");
             edtCliente = Cria<TextBox>("edtCliente");
+            cbxCliente = Cria<ComboBox>("cbxCliente");
+            cbxCliente.KeyUp += new KeyEventHandler(cbxCliente_KeyUp);
+            cbxCliente.DropDownClosed += new System.EventHandler(cbxCliente_DropDownClosed);
             txtAjuda = Cria<TextBlock>("txtAjuda");
             GridCliente = Cria<Grid>("GridCliente");
 
@@ -416,6 +420,8 @@ namespace EvreVik
 
             GridCfop = Cria<TextBlock>("GridCfop");
             edtCFOPCod = Cria<TextBox>("edtCFOPCod");
+            edtCFOPCod.TextChanged += new TextChangedEventHandler(edtCFOPCod_TextChanged);
+            edtCFOPCod.GotFocus += new RoutedEventHandler(edtCFOPCod_GotFocus);
             txtcfop = Cria<TextBlock>("txtcfop");
 
             _btnCFOP = Cria<Button>("_btnCFOP");
@@ -513,6 +519,7 @@ namespace EvreVik
             GridVolumes.ContextMenuOpening += new ContextMenuEventHandler(GridVolumes_ContextMenuOpening);
             GridVolumes.MouseEnter += new MouseEventHandler(GridVolumes_MouseEnter);
             GridVolumes.MouseLeave += new MouseEventHandler(GridVolumes_MouseLeave);
+            GridVolumes.SelectionChanged += new SelectionChangedEventHandler(GridVolumes_SelectionChanged);
 
             gridMenuVol = Cria<ContextMenu>("gridMenuVol");
 
@@ -600,9 +607,9 @@ namespace EvreVik
             edtValorOrignal = Cria<TextBox>("edtValorOrignal");
             edtValorOrignal.LostFocus += new RoutedEventHandler(edtValorOrignal_LostFocus);
             edtDescTitulo = Cria<TextBox>("edtDescTitulo");
-            edtDescTitulo.LostFocus += new RoutedEventHandler(edtValorOrignal_LostFocus);
+            edtDescTitulo.LostFocus += new RoutedEventHandler(edtDescTitulo_LostFocus);
             edtValLiq = Cria<TextBox>("edtValLiq");
-            edtValLiq.LostFocus += new RoutedEventHandler(edtValorOrignal_LostFocus);
+            edtValLiq.LostFocus += new RoutedEventHandler(edtValLiq_LostFocus);
 
             btnCalcTitulo = Cria<Button>("btnCalcTitulo");
             btnCalcTitulo.Click += new RoutedEventHandler(btnCalcTitulo_Click);
