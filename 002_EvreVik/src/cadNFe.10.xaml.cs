@@ -36,7 +36,7 @@ namespace EvreVik
                 TipTilCancelar.Text = "Apagar um registro\r\n";
                 TipDetalheCalcelar.Text = "Clique aqui para apagar este registro.\r\n\r\nObs.: Registros que já foram utilizados não podem ser apagados... ";
                 imgCancelar.Tag = "EA";
-                await Restaurar();
+                await DadosGridNFe();
                 HabiltCamposTransport(false, false);
             }
             else

@@ -1,9 +1,12 @@
+using System;
 using System.Data;
+using System.Windows;
 
 namespace EvreVik
 {
     /// <summary>
-    /// Fields that cadNFe.14.xaml.cs reads and writes and no piece of the window declared.
+    /// Fields that cadNFe.14.xaml.cs reads and writes and no piece of the window declared, and
+    /// two of the loads DadosGridNFe starts on their own threads for the selected invoice.
     /// </summary>
     public partial class cadNFe
     {
@@ -26,5 +29,29 @@ namespace EvreVik
         /// Series read by BuscarFilial.
         /// </summary>
         private string nsNfeSerie;
+
+        /// <summary>
+        /// Loads the lines of invoice id_nfe into GridProduto. It runs on a worker thread, so
+        /// the query and the grid update are queued on the UI dispatcher.
+        /// </summary>
+        private void CFOP(int id_nfe)
+        {
+            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(async () =>
+            {
+                GridProduto.ItemsSource = await s_NfeProduto.ListaNFeProduto(StrConn, id_nfe.ToString(), "ID_NFE", 0, "", "");
+            }));
+        }
+
+        /// <summary>
+        /// Loads the keys the current invoice (id_nfe) references into myListChaves, on the UI
+        /// dispatcher since it runs on a worker thread.
+        /// </summary>
+        private void PesquisarRefNFe()
+        {
+            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(async () =>
+            {
+                myListChaves.ItemsSource = await sAuxNFe.BuscaChavesReferenciadas(StrConn, id_nfe);
+            }));
+        }
     }
 }

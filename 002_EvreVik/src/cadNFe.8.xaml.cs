@@ -640,7 +640,7 @@ namespace EvreVik
                 }
             }
             GridNFe.ItemsSource = s_NfeCab.ListNFeCab;
-            await Restaurar();
+            await DadosGridNFe();
             Progress(false);
        }
 
@@ -654,11 +654,11 @@ namespace EvreVik
             classNFeCabecalho classNFeCabecalho = GridNFe.SelectedItem as classNFeCabecalho;
             if (classNFeCabecalho != null)
             {
-                // The clifor list for the invoice's registration type is loaded before Restaurar,
+                // The clifor list for the invoice's registration type is loaded before DadosGridNFe,
                 // which runs even when no invoice is selected.
                 await s_clifor.ListaClifor(StrConn, classNFeCabecalho.tipo_cadastro, "SEM_BUSCA", "");
             }
-            await Restaurar();
+            await DadosGridNFe();
         }
 
         /// <summary>

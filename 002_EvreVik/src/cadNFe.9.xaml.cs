@@ -574,7 +574,7 @@ namespace EvreVik
 				Habilit = true;
 				Habilitado(true);
 
-				await Restaurar();
+				await DadosGridNFe();
 
 				if (myErros.Items.Count > 0)
 					BuscaMeuCadastro();
@@ -668,7 +668,7 @@ namespace EvreVik
 			InsertOuEdite = "";
 			Habilit = false;
 			Habilitado(false);
-			// id_nfe is captured before the reload and Restaurar, so the row can still be found
+			// id_nfe is captured before the reload and DadosGridNFe, so the row can still be found
 			// afterwards.
 			int GuardaID = id_nfe;
 			await s_NfeCab.ListaNFeCab(StrConn,"","");
@@ -687,7 +687,7 @@ namespace EvreVik
 				}
 			}
 			GridNFe.ItemsSource = s_NfeCab.ListNFeCab;
-			await Restaurar();
+			await DadosGridNFe();
 
 			try
 			{
