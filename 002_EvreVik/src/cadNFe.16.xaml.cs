@@ -113,8 +113,8 @@ namespace EvreVik
 
                 var listClifor = from n in s_clifor.ListClifor
 
-                                 where n.id == id_destinatario
-                                     && n.razao_social == dest_razao_social
+                                 where n.id_clifor == id_destinatario
+                                     && n.razaosocial == dest_razao_social
                                  select n;
                     // If no client matches, Cliente_CRT and dest_ie keep the values from the
                     // previous invoice. If several match, the last one wins.
@@ -344,7 +344,7 @@ namespace EvreVik
                     if (p_gridNFe.id_representante > 0)
                     {
                         var listClifor1 = from n in s_clifor.ListClifor
-                                          where n.tipo_cliforn == 2
+                                          where n.cad_cliente
                                           select n;
                         foreach (var r in listClifor1)
                         {
