@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using EvreVik.ViewModel;
 using System.Windows;
 
 namespace EvreVik
@@ -29,6 +30,11 @@ namespace EvreVik
         /// Series read by BuscarFilial.
         /// </summary>
         private string nsNfeSerie;
+
+        /// <summary>
+        /// Carriers CarregaTransportadora adds to.
+        /// </summary>
+        private System.Collections.Generic.List<classListClifor> cTransportadora = new System.Collections.Generic.List<classListClifor>();
 
         /// <summary>
         /// Loads the lines of invoice id_nfe into GridProduto. It runs on a worker thread, so

@@ -8,7 +8,7 @@ namespace EvreVik.ViewModel
     /// Typed record for one customer or supplier. Each cad_ flag is an independent bool, so one
     /// record can hold several roles at once.
     /// </summary>
-    public class classListClifor
+    public partial class classListClifor
     {
         public int id_clifor { get; set; }
         public string cnpj_cpf { get; set; }

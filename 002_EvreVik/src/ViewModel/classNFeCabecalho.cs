@@ -8,7 +8,7 @@ namespace EvreVik.ViewModel
     /// other, for example tot_vnf against the other tot_ values, or cobr_vliq against cobr_vorig
     /// and cobr_vdesc.
     /// </summary>
-    public class classNFeCabecalho
+    public partial class classNFeCabecalho
     {
         public int id { get; set; }
         public int cuf { get; set; }
