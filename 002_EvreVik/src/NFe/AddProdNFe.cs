@@ -124,7 +124,10 @@ namespace EvreVik.NFe
                             pgCom.Parameters.AddWithValue("picmsst", p.picmsst);
                             pgCom.Parameters.AddWithValue("cenq", p.enq_ipi ?? "");
                             pgCom.Parameters.AddWithValue("ipi_cst", p.cst_ipi ?? "");
-                            pgCom.Parameters.AddWithValue("ipi_ex", p.extipi ?? "");
+                            if (string.IsNullOrEmpty(p.extipi))
+                                pgCom.Parameters.AddWithValue("ipi_ex", DBNull.Value);
+                            else
+                                pgCom.Parameters.Add(new NpgsqlParameter("ipi_ex", NpgsqlTypes.NpgsqlDbType.Unknown) { Value = p.extipi });
                             pgCom.Parameters.Add(new NpgsqlParameter("ipi_pipi", NpgsqlTypes.NpgsqlDbType.Unknown) { Value = pipi.ToString(System.Globalization.CultureInfo.InvariantCulture) });
                             pgCom.Parameters.AddWithValue("ipi_bc", ipi_bc);
                             pgCom.Parameters.AddWithValue("ipi_vipi", ipi_vipi);

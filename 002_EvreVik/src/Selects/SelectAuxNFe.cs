@@ -352,7 +352,7 @@ namespace EvreVik.Selects
         }
 
         /// <summary>
-        /// Correction letters of invoice id_nfe, oldest first, each with the invoice key.
+        /// Correction letters of invoice id_nfe, oldest first, each with its event id (chave).
         /// </summary>
         public async Task<ObservableCollection<classNFeCartaCorrecao>> ListaCartaCorrecao(string StrConn, int id_nfe)
         {
@@ -363,9 +363,8 @@ namespace EvreVik.Selects
                 {
                     Conex1.Open();
                     using (NpgsqlCommand Cmd1 = new NpgsqlCommand(
-                        "select cc.id, cc.id_nfe, cc.xcorrecao, cc.dhreg_evento, cc.nprot, cc.xml, c.chave_nfe" +
-                        " from nfe_carta_correcao cc join nfe_cabecalho c on c.id = cc.id_nfe" +
-                        " where cc.id_nfe = @id_nfe order by cc.id", Conex1))
+                        "select id, id_nfe, xcorrecao, dhreg_evento, nprot, xml, chave" +
+                        " from nfe_carta_correcao where id_nfe = @id_nfe order by id", Conex1))
                     {
                         Cmd1.Parameters.AddWithValue("id_nfe", id_nfe);
                         using (NpgsqlDataReader ds1 = Cmd1.ExecuteReader())
@@ -376,10 +375,10 @@ namespace EvreVik.Selects
                                     Convert.ToInt32(ds1["id"]),
                                     Convert.ToInt32(ds1["id_nfe"]),
                                     ds1["xcorrecao"].ToString(),
-                                    ds1.IsDBNull(ds1.GetOrdinal("dhreg_evento")) ? DateTime.MinValue : ds1.GetDateTime(ds1.GetOrdinal("dhreg_evento")),
+                                    DataEvento(ds1["dhreg_evento"]),
                                     ds1["nprot"].ToString(),
                                     ds1.IsDBNull(ds1.GetOrdinal("xml")) ? null : (byte[])ds1["xml"],
-                                    ds1["chave_nfe"].ToString()));
+                                    ds1["chave"].ToString()));
                             }
                         }
                     }
@@ -391,6 +390,17 @@ namespace EvreVik.Selects
                 }
             }
             return Lista;
+        }
+
+        // The event time is written as text by the letter's insert (dd.MM.yyyy) and by the
+        // event return (the SEFAZ time as text); both read back as a date.
+        private static DateTime DataEvento(object v)
+        {
+            if (v is DateTime) return (DateTime)v;
+            DateTime d;
+            if (v != null && DateTime.TryParse(v.ToString().Replace('.', '/'), new System.Globalization.CultureInfo("pt-BR"), System.Globalization.DateTimeStyles.None, out d))
+                return d;
+            return DateTime.MinValue;
         }
 
         /// <summary>
