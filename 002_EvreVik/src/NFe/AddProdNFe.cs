@@ -15,7 +15,6 @@ namespace EvreVik.NFe
     {
         private EnviaEmailSSL email = new EnviaEmailSSL();
         private global::ViewModel.classAuxiliarTelas Aux = new global::ViewModel.classAuxiliarTelas();
-        private InsertEstoque eIEstoq = new InsertEstoque();
 
         /// <summary>
         /// Columns whose type differs between databases (percentages and weight kept as text or
@@ -161,8 +160,10 @@ namespace EvreVik.NFe
                     }
                 }
 
+                // InsertEstoque is created only here: it holds the WPF application object, which
+                // the rest of AddProd does not need.
                 if ("S".Equals(TipoES) && p.controlar_estoque && cfop != 5922 && cfop != 6922)
-                    await eIEstoq.InsertEstoqueReservadosNFe(StrConn, p.ax_padrao, p.id_prod, qtd, id_user, id_nfe, id_linha);
+                    await new InsertEstoque().InsertEstoqueReservadosNFe(StrConn, p.ax_padrao, p.id_prod, qtd, id_user, id_nfe, id_linha);
             }
             return id_linha;
         }
