@@ -63,6 +63,7 @@ namespace EvreVik
         /// edtCFOPCod. Renaming one of them breaks that match.
         /// </summary>
         internal TextBox edtCliente;
+        internal ComboBox cbxCliente;
         internal TextBlock txtAjuda;
         internal Grid GridCliente;
         internal Button btnAtulizarCliente;
@@ -222,6 +223,58 @@ namespace EvreVik
         internal TextBox edtICMS_UF_Dest;
         internal TextBox edtICMS_UF_Remet;
         internal Grid CarregaProgresBar;
+        internal Button btnAddChave;
+        internal Button btnAddProduto;
+        internal Button btnAdvanced_Calc;
+        internal Button btnBuscarImposto;
+        internal Button btnCPF_CNPJ;
+        internal Button btnCalcTotalNota;
+        internal Button btnDevolucao;
+        internal Button btnExcluirNFe;
+        internal Button btnImpBoleto;
+        internal Button btnMySelecionarDestinatario;
+        internal Button btnOpenConhecimento;
+        internal Button btnRetornoMercadorias;
+        internal TabItem TabProdManual;
+        internal TextBox edtPerDesc;
+        internal ComboBox cbxPerfilFiscal;
+        internal TextBlock txtNomeCfop;
+        internal TextBlock txtNumPedido;
+        internal TextBlock txtMessage1;
+        internal TextBlock txtMessageStatus;
+        internal Grid nDest;
+        internal TextBlock nforum;
+        internal TextBlock nfilial;
+        internal TextBlock nfilial2;
+        internal ComboBox cbxTipoNota;
+        internal TabItem TabFrete;
+        internal GroupBox BoxFrete;
+        internal ComboBox txtTipoFrete;
+        internal TextBox edtValorFrete;
+        internal CheckBox chkFreteGratis;
+        internal TextBlock txtIdentVolume;
+        internal TextBox autoMarca;
+        internal TextBox autoEspecie;
+        internal TabItem TabCobranca;
+        internal ComboBox cbxFormaPagto;
+        internal TextBox edtTotalTitulos;
+        internal DataGrid dgvDuplicata;
+        internal DataGrid dgvServico;
+        internal Grid varsp2;
+        internal System.Windows.Shapes.Rectangle LoadingRect;
+
+        /// <summary>
+        /// The window declares the markup connector interfaces (cadNFe.6.xaml.cs), but no markup
+        /// is loaded for it: InitializeComponent creates each control and wires its handlers, so
+        /// there is no connection id to hand a target to.
+        /// </summary>
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+        {
+        }
+
+        void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
+        {
+        }
 
         /// <summary>
         /// Sets Name when the element is created. Handlers that switch on Name, such as
@@ -234,8 +287,8 @@ namespace EvreVik
 
         /// <summary>
         /// Builds the controls and wires their handlers in code. Several handlers are shared:
-        /// edtMarca and edtNumVolume use edtPesoBruto_LostFocus, edtDescTitulo and edtValLiq use
-        /// edtValorOrignal_LostFocus, and btnCancelar calls btnExcluir_Click. Context menu items
+        /// edtMarca and edtNumVolume use edtPesoBruto_LostFocus, and btnCancelar calls
+        /// btnExcluir_Click. Context menu items
         /// appear in the order they are added. The first item of the product menu and the
         /// information tab control are unnamed locals, so no field reaches them.
         /// </summary>
@@ -349,6 +402,9 @@ namespace EvreVik
             edtNSerie = Cria<TextBox>("edtNSerie");
             edtChave = Cria<TextBox>("edtChave");
             edtCliente = Cria<TextBox>("edtCliente");
+            cbxCliente = Cria<ComboBox>("cbxCliente");
+            cbxCliente.KeyUp += new KeyEventHandler(cbxCliente_KeyUp);
+            cbxCliente.DropDownClosed += new System.EventHandler(cbxCliente_DropDownClosed);
             txtAjuda = Cria<TextBlock>("txtAjuda");
             GridCliente = Cria<Grid>("GridCliente");
 
@@ -364,6 +420,8 @@ namespace EvreVik
 
             GridCfop = Cria<TextBlock>("GridCfop");
             edtCFOPCod = Cria<TextBox>("edtCFOPCod");
+            edtCFOPCod.TextChanged += new TextChangedEventHandler(edtCFOPCod_TextChanged);
+            edtCFOPCod.GotFocus += new RoutedEventHandler(edtCFOPCod_GotFocus);
             txtcfop = Cria<TextBlock>("txtcfop");
 
             _btnCFOP = Cria<Button>("_btnCFOP");
@@ -461,6 +519,7 @@ namespace EvreVik
             GridVolumes.ContextMenuOpening += new ContextMenuEventHandler(GridVolumes_ContextMenuOpening);
             GridVolumes.MouseEnter += new MouseEventHandler(GridVolumes_MouseEnter);
             GridVolumes.MouseLeave += new MouseEventHandler(GridVolumes_MouseLeave);
+            GridVolumes.SelectionChanged += new SelectionChangedEventHandler(GridVolumes_SelectionChanged);
 
             gridMenuVol = Cria<ContextMenu>("gridMenuVol");
 
@@ -548,9 +607,9 @@ namespace EvreVik
             edtValorOrignal = Cria<TextBox>("edtValorOrignal");
             edtValorOrignal.LostFocus += new RoutedEventHandler(edtValorOrignal_LostFocus);
             edtDescTitulo = Cria<TextBox>("edtDescTitulo");
-            edtDescTitulo.LostFocus += new RoutedEventHandler(edtValorOrignal_LostFocus);
+            edtDescTitulo.LostFocus += new RoutedEventHandler(edtDescTitulo_LostFocus);
             edtValLiq = Cria<TextBox>("edtValLiq");
-            edtValLiq.LostFocus += new RoutedEventHandler(edtValorOrignal_LostFocus);
+            edtValLiq.LostFocus += new RoutedEventHandler(edtValLiq_LostFocus);
 
             btnCalcTitulo = Cria<Button>("btnCalcTitulo");
             btnCalcTitulo.Click += new RoutedEventHandler(btnCalcTitulo_Click);
@@ -666,6 +725,51 @@ namespace EvreVik
             edtICMS_UF_Remet = Cria<TextBox>("edtICMS_UF_Remet");
 
             CarregaProgresBar = Cria<Grid>("CarregaProgresBar");
+
+            btnAddChave = Cria<Button>("btnAddChave");
+            btnAddProduto = Cria<Button>("btnAddProduto");
+            btnAdvanced_Calc = Cria<Button>("btnAdvanced_Calc");
+            btnBuscarImposto = Cria<Button>("btnBuscarImposto");
+            btnCPF_CNPJ = Cria<Button>("btnCPF_CNPJ");
+            btnCalcTotalNota = Cria<Button>("btnCalcTotalNota");
+            btnDevolucao = Cria<Button>("btnDevolucao");
+            btnExcluirNFe = Cria<Button>("btnExcluirNFe");
+            btnImpBoleto = Cria<Button>("btnImpBoleto");
+            btnMySelecionarDestinatario = Cria<Button>("btnMySelecionarDestinatario");
+            btnOpenConhecimento = Cria<Button>("btnOpenConhecimento");
+            btnRetornoMercadorias = Cria<Button>("btnRetornoMercadorias");
+
+            TabProdManual = Cria<TabItem>("TabProdManual");
+            edtPerDesc = Cria<TextBox>("edtPerDesc");
+            cbxPerfilFiscal = Cria<ComboBox>("cbxPerfilFiscal");
+            txtNomeCfop = Cria<TextBlock>("txtNomeCfop");
+            txtNumPedido = Cria<TextBlock>("txtNumPedido");
+            txtMessage1 = Cria<TextBlock>("txtMessage1");
+            txtMessageStatus = Cria<TextBlock>("txtMessageStatus");
+
+            nDest = Cria<Grid>("nDest");
+            nforum = Cria<TextBlock>("nforum");
+            nfilial = Cria<TextBlock>("nfilial");
+            nfilial2 = Cria<TextBlock>("nfilial2");
+            cbxTipoNota = Cria<ComboBox>("cbxTipoNota");
+
+            TabFrete = Cria<TabItem>("TabFrete");
+            BoxFrete = Cria<GroupBox>("BoxFrete");
+            txtTipoFrete = Cria<ComboBox>("txtTipoFrete");
+            edtValorFrete = Cria<TextBox>("edtValorFrete");
+            chkFreteGratis = Cria<CheckBox>("chkFreteGratis");
+            txtIdentVolume = Cria<TextBlock>("txtIdentVolume");
+            autoMarca = Cria<TextBox>("autoMarca");
+            autoEspecie = Cria<TextBox>("autoEspecie");
+
+            TabCobranca = Cria<TabItem>("TabCobranca");
+            cbxFormaPagto = Cria<ComboBox>("cbxFormaPagto");
+            edtTotalTitulos = Cria<TextBox>("edtTotalTitulos");
+            dgvDuplicata = Cria<DataGrid>("dgvDuplicata");
+            dgvServico = Cria<DataGrid>("dgvServico");
+
+            varsp2 = Cria<Grid>("varsp2");
+            LoadingRect = Cria<System.Windows.Shapes.Rectangle>("LoadingRect");
         }
     }
 }
