@@ -720,7 +720,9 @@ CREATE TABLE nfe_cabecalho (
     transp_xname text,
     vtroco numeric DEFAULT 0,
     xjust text,
-    UNIQUE (num_nfe)
+    UNIQUE (num_nfe),
+    tipo_pis smallint DEFAULT 0,
+    ver_proc text DEFAULT '1.0'
 );
 
 CREATE TABLE nfe_carta_correcao (
@@ -857,11 +859,11 @@ CREATE TABLE nfe_imp_produto (
     descricao text,
     fator_conv numeric,
     icms_cst text,
-    icms_pfcpstret numeric,
+    icms_pfcpstret numeric DEFAULT 0,
     icms_pst numeric,
-    icms_vbcfcpstret numeric,
+    icms_vbcfcpstret numeric DEFAULT 0,
     icms_vbcstret numeric,
-    icms_vfcpst numeric,
+    icms_vfcpst numeric DEFAULT 0,
     icms_vicmsstret numeric,
     id_clifor integer,
     id_nf integer,
@@ -910,7 +912,16 @@ CREATE TABLE nfe_imp_produto (
     voutro numeric,
     voutros numeric,
     vseg numeric,
-    unid text
+    unid text,
+    icms_predbcefet numeric DEFAULT 0,
+    icms_vbcefet numeric DEFAULT 0,
+    icms_picmsefet numeric DEFAULT 0,
+    icms_vicmsefet numeric DEFAULT 0,
+    picms_inter numeric DEFAULT 0,
+    picms_inter_part numeric DEFAULT 0,
+    vfcp_uf_dest numeric DEFAULT 0,
+    vicms_uf_dest numeric DEFAULT 0,
+    vicms_uf_remet numeric DEFAULT 0
 );
 
 CREATE TABLE nfe_imposto_padrao (
@@ -1018,8 +1029,8 @@ CREATE TABLE nfe_produtos (
     peso_liq numeric,
     pfcp_uf_dest numeric,
     picms numeric,
-    picms_inter numeric,
-    picms_inter_part numeric,
+    picms_inter numeric DEFAULT 0,
+    picms_inter_part numeric DEFAULT 0,
     picms_uf_dest numeric,
     picmsst numeric,
     pis_cst text,
@@ -1043,17 +1054,24 @@ CREATE TABLE nfe_produtos (
     vbcst numeric,
     vcredicmssn numeric,
     vdesc numeric,
-    vfcp_uf_dest numeric,
+    vfcp_uf_dest numeric DEFAULT 0,
     vfrete numeric,
     vicms numeric,
-    vicms_uf_dest numeric,
-    vicms_uf_remet numeric,
+    vicms_uf_dest numeric DEFAULT 0,
+    vicms_uf_remet numeric DEFAULT 0,
     vicmsst numeric,
     vii numeric,
     voutro numeric,
     voutros numeric,
     vseg numeric,
-    xped text
+    xped text,
+    icms_pfcpstret numeric DEFAULT 0,
+    icms_vfcpst numeric DEFAULT 0,
+    icms_vbcfcpstret numeric DEFAULT 0,
+    icms_predbcefet numeric DEFAULT 0,
+    icms_vbcefet numeric DEFAULT 0,
+    icms_picmsefet numeric DEFAULT 0,
+    icms_vicmsefet numeric DEFAULT 0
 );
 
 CREATE TABLE nfe_referenciada (
@@ -1780,7 +1798,8 @@ CREATE TABLE produto_cad (
     valor_issqn numeric DEFAULT 0,
     valor_venda numeric,
     vlr_desc_promo numeric,
-    UNIQUE (codigo)
+    UNIQUE (codigo),
+    cod_cliente text
 );
 
 CREATE TABLE produto_class (
