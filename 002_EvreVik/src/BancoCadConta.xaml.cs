@@ -21,7 +21,7 @@ namespace EvreVik
     {
         ClassUpdate up = new ClassUpdate();
         Criptografia crypto = new Criptografia();
-        EnviaEmailPRIRORA email = new EnviaEmailPRIRORA();
+        EnviaEmailSSL email = new EnviaEmailSSL();
         SelectDadosPix sPix = new SelectDadosPix();
         classAuxiliarTelas Aux = new classAuxiliarTelas();
         readonly App app = Application.Current as App;

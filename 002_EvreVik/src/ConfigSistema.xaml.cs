@@ -48,7 +48,7 @@ namespace EvreVik
         classAuxiliarTelas Aux = new classAuxiliarTelas();
         SelectAuxDiversos AuxDiv = new SelectAuxDiversos();
         SelectConfigGerais sConfig = new SelectConfigGerais();
-        classWebServiceRestFull.classWebConfigGerais wConfigGerais = new classWebServiceRestFull.classWebConfigGerais();
+        global::ViewModel.ClassWebServiceRestFull.classWebConfigGerais wConfigGerais = new global::ViewModel.ClassWebServiceRestFull.classWebConfigGerais();
 
         BitmapImage imgsrc = null;
         bool Resultado = false;

@@ -2,7 +2,6 @@ using ESC_POS_USB_NET.Printer;
 using EvreVik.Relatorios;
 using EvreVik.Selects;
 using Muxx;
-using Muxx.Lib.Windows;
 using SharedList;
 using SharedVariables;
 using System;

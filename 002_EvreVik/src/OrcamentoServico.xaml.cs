@@ -26,7 +26,6 @@ using EvreVik.Custom_Control;
 using EvreVik.classWebServiceRestFull;
 using static EvreVik.ViewModel.ClassJSonBuscaCNPJ;
 using SharedList;
-using Muxx.Lib.Files;
 using MyRow = EvreVik.ViewModel.ClassPedidoServico;
 
 namespace EvreVik

@@ -23,7 +23,7 @@ namespace EvreVik
     {
         private ClassUpdate SQL = new ClassUpdate();
         private App app = System.Windows.Application.Current as App;
-        private Email.EnviaEmailPRIRORA e_email = new Email.EnviaEmailPRIRORA();
+        private Email.EnviaEmailSSL e_email = new Email.EnviaEmailSSL();
         private classAuxiliarTelas Aux = new classAuxiliarTelas();
 
         private SelectOutsourcing sGrupo = new SelectOutsourcing();

@@ -19,7 +19,7 @@ namespace EvreVik
         #region Variaveis
         ClassUpdate SQL = new ClassUpdate();
         App app = Application.Current as App;
-        EnviaEmailPRIRORA e_email = new EnviaEmailPRIRORA();
+        EnviaEmailSSL e_email = new EnviaEmailSSL();
         SelectsClifor sClifor = new SelectsClifor();
         SelectProduto sProduto = new SelectProduto();
         classAuxiliarTelas Aux = new classAuxiliarTelas();

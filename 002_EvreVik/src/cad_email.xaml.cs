@@ -19,7 +19,7 @@ namespace EvreVik
     {
         private SelectAuxDiversos sSetore = new SelectAuxDiversos();
         private classWebEmail sEmail = new classWebEmail();
-        private EnviaEmailPRIRORA e_email = new EnviaEmailPRIRORA();
+        private EnviaEmailSSL e_email = new EnviaEmailSSL();
         private classAuxiliarTelas Aux = new classAuxiliarTelas();
         private App StrCnn = Application.Current as App;
 

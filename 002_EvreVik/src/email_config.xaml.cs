@@ -32,7 +32,7 @@ namespace EvreVik
 
         private classWebEmailUsuario wEmailUser = new classWebEmailUsuario();
         private classWebConfigEmail wConfigEmail = new classWebConfigEmail();
-        private classWebConfigGerais wConfigGeral = new classWebConfigGerais();
+        private global::ViewModel.ClassWebServiceRestFull.classWebConfigGerais wConfigGeral = new global::ViewModel.ClassWebServiceRestFull.classWebConfigGerais();
 
         private App app = Application.Current as App;
         /// <summary>

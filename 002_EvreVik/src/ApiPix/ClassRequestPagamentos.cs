@@ -8,6 +8,7 @@ using System.Windows;
 using ViewModel;
 using EvreVik.ViewModel;
 using Newtonsoft.Json;
+using RootToken = EvreVik.ApiBoletos.Itau.class_ret_token;
 
 namespace EvreVik.ApiPix
 {

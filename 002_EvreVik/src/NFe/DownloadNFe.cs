@@ -37,8 +37,8 @@ namespace EvreVik.NFe
         X509Certificate2 
             Certificado;
 
-        Email.EnviaEmailPRIRORA
-            email = new Email.EnviaEmailPRIRORA();
+        Email.EnviaEmailSSL
+            email = new Email.EnviaEmailSSL();
 
         SelectsTelaXml
             sSelects = new SelectsTelaXml();
@@ -338,7 +338,7 @@ namespace EvreVik.NFe
             if (s_MeuCad.ListClifor == null)
                 return false;
 
-            foreach (ViewModel.classListClifor c in s_MeuCad.ListClifor)
+            foreach (global::EvreVik.ViewModel.classListClifor c in s_MeuCad.ListClifor)
             {
                 if (string.IsNullOrEmpty(Caminho))
                     DefineCaminho();
@@ -382,7 +382,7 @@ namespace EvreVik.NFe
                 }
                 else if (env.ListaErros != null)
                 {
-                    foreach (ViewModel.classListaErroNFe err in env.ListaErros)
+                    foreach (global::EvreVik.ViewModel.classListaErroNFe err in env.ListaErros)
                     {
                         // This rejection is handled as success, and the XML is downloaded anyway.
                         if (err.desc_erro.Contains("573 - Rejeicao:"))

@@ -25,7 +25,7 @@ namespace EvreVik.PDV_Telas
         classWebPDV wPDV = new classWebPDV();
         App app = Application.Current as App;
         ClassUpdate Update = new ClassUpdate();
-        EnviaEmailPRIRORA email = new EnviaEmailPRIRORA();
+        EnviaEmailSSL email = new EnviaEmailSSL();
         SelectAuxNFe s_AuxNFe = new SelectAuxNFe();
         InsertEstoque movEstoque = new InsertEstoque();
         classAuxiliarTelas Aux = new classAuxiliarTelas();

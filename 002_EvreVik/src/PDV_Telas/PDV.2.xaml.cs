@@ -17,7 +17,6 @@ using TextBox = System.Windows.Controls.TextBox;
 using Timer = System.Windows.Forms.Timer;
 using Microsoft.Data.Sqlite;
 using System.Data.Common;
-using Muxx.Lib.Procedures;
 using Muxx.Lib.ValueObjects;
 using ViewModel;
 using Muxx.Lib.ValueObjects.Enums;

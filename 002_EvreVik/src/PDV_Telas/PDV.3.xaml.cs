@@ -5,7 +5,6 @@ using EvreVik.Selects;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
 using Muxx.Lib.Services;
-using Muxx.Lib.Services.EventArguments;
 using Muxx.Lib.ValueObjects.Enums;
 using Npgsql;
 using Selects;

@@ -358,6 +358,6 @@ namespace EvreVik.Selects
         ClassUpdate Update = new ClassUpdate();
         EvreVik.Email.EnviaEmailSSL email = new EvreVik.Email.EnviaEmailSSL();
         global::ViewModel.classAuxiliarTelas Aux = new global::ViewModel.classAuxiliarTelas();
-        EvreVik.classWebServiceRestFull.classWebConfigGerais w_web = new EvreVik.classWebServiceRestFull.classWebConfigGerais();
+        global::ViewModel.ClassWebServiceRestFull.classWebConfigGerais w_web = new global::ViewModel.ClassWebServiceRestFull.classWebConfigGerais();
     }
 }

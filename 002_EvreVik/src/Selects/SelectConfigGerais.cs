@@ -20,7 +20,7 @@ namespace EvreVik.Selects
     {
         EnviaEmailSSL e_email = new EnviaEmailSSL();
         classAuxiliarTelas Aux = new classAuxiliarTelas();
-        classWebConfigGerais wConfigGeral = new classWebConfigGerais();
+        global::ViewModel.ClassWebServiceRestFull.classWebConfigGerais wConfigGeral = new global::ViewModel.ClassWebServiceRestFull.classWebConfigGerais();
 
         public ObservableCollection<classConfigSistema> ListConfig { get; set; }
         /// <summary>

@@ -75,7 +75,7 @@ namespace EvreVik.Selects
         ClassUpdate SQL = new ClassUpdate();
         EvreVik.Email.EnviaEmailSSL email = new EvreVik.Email.EnviaEmailSSL();
         global::ViewModel.classAuxiliarTelas Aux = new global::ViewModel.classAuxiliarTelas();
-        classWebServiceRestFull.classWebConfigGerais w_web = new classWebServiceRestFull.classWebConfigGerais();
+        global::ViewModel.ClassWebServiceRestFull.classWebConfigGerais w_web = new global::ViewModel.ClassWebServiceRestFull.classWebConfigGerais();
 
     }
 }

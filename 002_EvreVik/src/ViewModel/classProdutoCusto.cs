@@ -13,7 +13,7 @@ namespace EvreVik.ViewModel
     public class classProdutoCusto
     {
         App app = Application.Current as App;
-        private EnviaEmailPRIRORA e_email = new EnviaEmailPRIRORA();
+        private EnviaEmailSSL e_email = new EnviaEmailSSL();
         private classAuxiliarTelas Aux = new classAuxiliarTelas();
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace EvreVik.ViewModel
 
         private ClassUpdate Update = new ClassUpdate();
 
-        private EnviaEmailPRIRORA e_email = new EnviaEmailPRIRORA();
+        private EnviaEmailSSL e_email = new EnviaEmailSSL();
         SelectOrdemCompra sOrdem = new SelectOrdemCompra();
         classWebOrdemCompra wOrdem = new classWebOrdemCompra();
         classAuxiliarTelas Aux = new classAuxiliarTelas();

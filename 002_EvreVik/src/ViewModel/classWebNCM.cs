@@ -17,7 +17,7 @@ namespace EvreVik.ViewModel
     {
         private App app = Application.Current as App;
         classAuxiliarTelas Aux = new classAuxiliarTelas();
-        EnviaEmailPRIRORA email = new EnviaEmailPRIRORA();
+        EnviaEmailSSL email = new EnviaEmailSSL();
 
         /// <summary>
         /// On any failure the error is e-mailed and the user is told. The list returned is then

@@ -1,6 +1,5 @@
 using Dropbox.Api;
 using EvreVik;
-using EvreVik.NFe.Email;
 using EvreVik.Relatorios;
 using EvreVik.ViewModel;
 using Microsoft.SqlServer.Server;
