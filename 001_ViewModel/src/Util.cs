@@ -23,9 +23,9 @@ namespace ViewModel
     {
         /// <summary>
         /// Paints a control green when the value is true and yellow when false, always with black
-        /// text so it reads on both.
+        /// text so it reads on both. Without a value the control is painted as editable (green).
         /// </summary>
-        public static void TrocaCor(Control _control, Boolean _valor)
+        public static void TrocaCor(Control _control, Boolean _valor = true)
         {
             Color strColor;
             if (_valor)

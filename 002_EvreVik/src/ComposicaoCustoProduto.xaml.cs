@@ -433,16 +433,16 @@ namespace EvreVik
             {
                 if (chkMargemVenda.IsChecked == true)
                 {
-                    edtMargeDesejada.TrocaCor(false);
-                    edtVlrVenda.TrocaCor(true);
+                    Util.TrocaCor(edtMargeDesejada, false);
+                    Util.TrocaCor(edtVlrVenda, true);
                     edtMargeDesejada.IsReadOnly = true;
                     edtVlrVenda.IsReadOnly = false;
 
                 }
                 if (chkVlrVenda.IsChecked == true)
                 {
-                    edtMargeDesejada.TrocaCor(true);
-                    edtVlrVenda.TrocaCor(false);
+                    Util.TrocaCor(edtMargeDesejada, true);
+                    Util.TrocaCor(edtVlrVenda, false);
                     edtMargeDesejada.IsReadOnly = false;
                     edtVlrVenda.IsReadOnly = true;
                 }

@@ -209,7 +209,7 @@ namespace EvreVik
                 if (File.Exists(myLogo))
                 {
                     var imagePath = myLogo;
-                    var image = ws.AddPicture(imagePath).MoveTo(ws.Cell("A1")).Scale(1.0, scaleAspectRatio: false);
+                    var image = ws.AddPicture(imagePath).MoveTo(ws.Cell("A1")).Scale(1.0, relativeToOriginal: false);
                     // Sized in pixels to fill the merged A1:A5 block.
                     image.Width = 193;
                     image.Height = 100;

@@ -441,7 +441,7 @@ namespace EvreVik
 
         private void GridNCM_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            mouse.PreviewMouseWheel(sender, e);
+            mouse.PreviewMouseWheel(GridNCM, e);
         }
 
         private void GridStatus_MouseUp(object sender, MouseButtonEventArgs e)

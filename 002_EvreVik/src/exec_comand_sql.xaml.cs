@@ -58,7 +58,7 @@ namespace EvreVik {
             string NomeBase = "";
 
             // Nome da base de dados preferencial
-            var resultado = app.ListConfigSQLite.Where(x => x.preferencial.Equals("S"));
+            var resultado = appr.ListConfigSQLite.Where(x => x.preferencial.Equals("S"));
 
             // The last preferred entry wins; with none, the database node's caption is empty.
             foreach (var ln in resultado)

@@ -333,8 +333,8 @@ namespace EvreVik.NFe
             #region RetEnvio
             if (nfce_xml_indsinc == 0)
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(global::ViewModel.Recibo), rootAttribute);
-                global::ViewModel.Recibo response = (global::ViewModel.Recibo)xmlSerializer.Deserialize(stream);
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(ViewModel.Recibo), rootAttribute);
+                ViewModel.Recibo response = (ViewModel.Recibo)xmlSerializer.Deserialize(stream);
                 try
                 {
                     // Without infRec the batch was not received, and xMotivo carries the reason.
@@ -742,8 +742,8 @@ namespace EvreVik.NFe
                 writer.Write(protNFe);
                 writer.Flush();
                 stream.Position = 0;
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(global::ViewModel.protNFe), rootAttribute);
-                global::ViewModel.protNFe response = (global::ViewModel.protNFe)xmlSerializer.Deserialize(stream);
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(ViewModel.protNFe), rootAttribute);
+                ViewModel.protNFe response = (ViewModel.protNFe)xmlSerializer.Deserialize(stream);
 
                 /* Atualiza status para T - com Tag para ler no caixa que venda efetuada */
                 if (response.infProt.cStat == 100)

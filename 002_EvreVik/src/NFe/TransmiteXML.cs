@@ -253,8 +253,8 @@ namespace EvreVik.NFe
             writer.Write(RetEnvio);
             writer.Flush();
             stream.Position = 0;
-            var xmlSerializer = new XmlSerializer(typeof(global::ViewModel.Recibo), rootAttribute);
-            global::ViewModel.Recibo response = (global::ViewModel.Recibo)xmlSerializer.Deserialize(stream);
+            var xmlSerializer = new XmlSerializer(typeof(ViewModel.Recibo), rootAttribute);
+            ViewModel.Recibo response = (ViewModel.Recibo)xmlSerializer.Deserialize(stream);
             // Fim Converte XML para Classe C#
 
             try
@@ -434,9 +434,9 @@ namespace EvreVik.NFe
                 writer.Write(protNFe);
                 writer.Flush();
                 stream1.Position = 0;
-                var xmlSerializer = new XmlSerializer(typeof(global::ViewModel.protNFe), rootAttribute);
+                var xmlSerializer = new XmlSerializer(typeof(ViewModel.protNFe), rootAttribute);
 
-                global::ViewModel.protNFe response = (global::ViewModel.protNFe)xmlSerializer.Deserialize(stream1);
+                ViewModel.protNFe response = (ViewModel.protNFe)xmlSerializer.Deserialize(stream1);
                 // Fim Converte XML para Classe C#
 
                 if (response.infProt.cStat == 100)

@@ -106,8 +106,8 @@ namespace EvreVik.Selects
                                     custo_com_imp: ds1.GetDecimal(ds1.GetOrdinal("custo_com_imp")),
                                     valor_venda: ds1.GetDecimal(ds1.GetOrdinal("valor_venda")),
                                     qtd_vendida: ds1.GetDecimal(ds1.GetOrdinal("qtd_vendida")),
-                                    valor_total: ds1.GetDecimal(ds1.GetOrdinal("vtotal")),
-                                    data_venda: ds1.GetDateTime(ds1.GetOrdinal("data_emissao"))
+                                    vtotal: ds1.GetDecimal(ds1.GetOrdinal("vtotal")),
+                                    data_emissao: ds1.GetDateTime(ds1.GetOrdinal("data_emissao"))
                                     ));
                                 }
                             }

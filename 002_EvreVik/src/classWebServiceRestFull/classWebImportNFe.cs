@@ -241,7 +241,7 @@ namespace EvreVik.classWebServiceRestFull
                    "\"id_prod\":\"" + c.id_prod.ToString() + "\"," +
                    "\"cod_forn\":\"" + JsonTexto(c.cProd) + "\",";
                 //CODIGO DE BARRA.
-                if (!string.IsNullOrEmpty(c.cEAN) && !c.cEAN.Equals("SEM GTIN"))
+                if (!string.IsNullOrEmpty(c.cEAN?.ToString()) && !c.cEAN.Equals("SEM GTIN"))
                     StringJSon += "\"cod_barra\":\"" + JsonTexto(c.cEAN) + "\",";
                 else
                     StringJSon += "\"cod_barra\":\"null\",";
