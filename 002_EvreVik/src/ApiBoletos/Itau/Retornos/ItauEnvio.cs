@@ -8,14 +8,15 @@ using System.Threading.Tasks;
 namespace EvreVik.ApiBoletos.Itau.Retornos
 {
     /// <summary>
-    /// Talks to the bank's slip API: an OAuth client-credentials token, then the registration of
-    /// one slip as JSON. Both return the response body as text for the caller to deserialize.
+    /// Talks to the bank's slip registration API (the flat request of ItauParamentros): an OAuth
+    /// client-credentials token, then the registration of one slip as JSON. Both return the
+    /// response body as text for the caller to deserialize.
     /// </summary>
     public class ItauEnvio
     {
-        // The bank's published endpoints for the token and for slip registration.
-        const string UrlToken = "https://sts.itau.com.br/api/oauth/token";
-        const string UrlBoletos = "https://api.itau.com.br/cash_management/v2/boletos";
+        // The bank's endpoints for the token and for slip registration.
+        const string UrlToken = "https://oauth.itau.com.br/identity/connect/token";
+        const string UrlBoletos = "https://gerador-boletos.itau.com.br/router-gateway-app/public/codigo_barras/registro";
 
         /// <summary>
         /// Asks for an access token with the account's client id and secret. The body (the
@@ -30,10 +31,12 @@ namespace EvreVik.ApiBoletos.Itau.Retornos
                 {
                     var values = new Dictionary<string, string>
                     {
-                        { "grant_type", "client_credentials" },
-                        { "client_id", client_id },
-                        { "client_secret", client_secret }
+                        { "scope", "readonly" },
+                        { "grant_type", "client_credentials" }
                     };
+                    // Basic credentials are Base64 of "id:secret" in UTF-8.
+                    client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic",
+                        Convert.ToBase64String(Encoding.UTF8.GetBytes(client_id + ":" + client_secret)));
                     var response = await client.PostAsync(UrlToken, new FormUrlEncodedContent(values));
                     return await response.Content.ReadAsStringAsync();
                 }
@@ -46,9 +49,9 @@ namespace EvreVik.ApiBoletos.Itau.Retornos
         }
 
         /// <summary>
-        /// Sends one slip. api_chave goes in the API key header, the token as Bearer, and the
-        /// company CNPJ identifies the flow. Returns the body (an error or the registered slip);
-        /// a failure gives "".
+        /// Sends one slip. The token goes in the access_token header, api_chave in itau-chave and
+        /// the issuer's CNPJ (digits only) in identificador. Returns the body (an error or the
+        /// registered slip); a failure gives "".
         /// </summary>
         public async Task<string> EnviaJson(string Json, string api_chave, string access_token, string cnpj)
         {
@@ -57,10 +60,10 @@ namespace EvreVik.ApiBoletos.Itau.Retornos
             {
                 using (HttpClient client = new HttpClient())
                 {
-                    client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", access_token);
-                    client.DefaultRequestHeaders.TryAddWithoutValidation("x-itau-apikey", api_chave);
-                    client.DefaultRequestHeaders.TryAddWithoutValidation("x-itau-correlationID", Guid.NewGuid().ToString());
-                    client.DefaultRequestHeaders.TryAddWithoutValidation("x-itau-flowID", cnpj);
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("Accept", "application/vnd.itau");
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("access_token", access_token);
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("itau-chave", api_chave);
+                    client.DefaultRequestHeaders.TryAddWithoutValidation("identificador", cnpj);
                     var content = new StringContent(Json, Encoding.UTF8, "application/json");
                     var response = await client.PostAsync(UrlBoletos, content);
                     return await response.Content.ReadAsStringAsync();
