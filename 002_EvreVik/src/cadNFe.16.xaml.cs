@@ -624,7 +624,6 @@ namespace EvreVik
                     // control they touch has to be reached through the Dispatcher, because WPF
                     // controls belong to the UI thread.
                     new Thread(delegate () { PesquisarRefNFe(); }).Start();
-                    new Thread(delegate () { NfeEntrada(false); }).Start();
 
                     // Adding products is blocked for every loaded invoice, whatever its status.
                     imgAddProd.Tag = "D";

@@ -69,28 +69,6 @@ namespace EvreVik
                             id_clifor = -1;
                         }
 
-                        if (TipoDeCadastro.Equals("C"))
-                        {
-                            // Runs on a background thread, so closing the application does not
-                            // wait for it. The Wait keeps that thread blocked until the service
-                            // call finishes.
-                            new Thread(() =>
-                            {
-                                Thread.CurrentThread.IsBackground = true;
-                                Task.Run(async () => await AbstrairServices.ListaBloquearLiberarCredito(id_clifor, -1, 0)).Wait();
-
-                            }).Start();
-                        }
-
-                        if (TipoDeCadastro.Equals("R"))
-                        {
-                            new Thread(() =>
-                            {
-                                Thread.CurrentThread.IsBackground = true;
-                                Task.Run(async () => await AbstrairServices.ListaPrazoPagamento(-1, id_clifor)).Wait();
-                            }).Start();
-                        }
-
                         // The thread only queues the lambda on the UI dispatcher. The query and
                         // the grid assignment after the await both run in the UI thread's context.
                         new System.Threading.Thread(() =>
