@@ -557,12 +557,14 @@ namespace EvreVik
                              // A null version list and any exception both lead to the Postgres
                              // tutorial flag.
                              SharedVariables.apps.MostrarTutoPostgres = true;
+                             tutoPostgres.Visibility = Visibility.Visible;
                         }
                     }
                     catch (Exception)
                     {                      
                         {
                             SharedVariables.apps.MostrarTutoPostgres = true;
+                            tutoPostgres.Visibility = Visibility.Visible;
                         }
                     }
                 }
