@@ -1971,21 +1971,23 @@ CREATE TABLE produto_rastro (
     vlr_pcm numeric
 );
 
+-- A one-month projection (InsertProjecao) names only that month and ListaProjecao reads every
+-- month as a number, so the months not given are 0.
 CREATE TABLE proj_receita_desp (
     id serial PRIMARY KEY,
-    abril numeric,
-    agosto numeric,
+    abril numeric DEFAULT 0,
+    agosto numeric DEFAULT 0,
     ano smallint,
-    dezembro numeric,
-    fevereiro numeric,
-    janeiro numeric,
-    julho numeric,
-    junho numeric,
-    maio numeric,
-    marco numeric,
-    novembro numeric,
-    outubro numeric,
-    setembro numeric,
+    dezembro numeric DEFAULT 0,
+    fevereiro numeric DEFAULT 0,
+    janeiro numeric DEFAULT 0,
+    julho numeric DEFAULT 0,
+    junho numeric DEFAULT 0,
+    maio numeric DEFAULT 0,
+    marco numeric DEFAULT 0,
+    novembro numeric DEFAULT 0,
+    outubro numeric DEFAULT 0,
+    setembro numeric DEFAULT 0,
     tipo text
 );
 
