@@ -492,9 +492,9 @@ namespace EvreVik.NFe
     {
         public static T Deserialize<T>(this System.Xml.Linq.XElement xElement)
         {
-            // Encoding.ASCII turns any character above 127 into '?', so accented text does not
-            // survive this round trip.
-            using (var stream = new MemoryStream(Encoding.ASCII.GetBytes(xElement.ToString())))
+            // UTF-8, the encoding the serializer assumes for a document without a declaration, so
+            // accented text (xMotivo, names) survives the round trip.
+            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(xElement.ToString())))
             {
                 var serializer = new XmlSerializer(typeof(T));
                 return (T)serializer.Deserialize(stream);
