@@ -115,5 +115,20 @@ namespace EvreVik.Tests.Fiscal
             Calcula(linha, cab);
             Assert.Equal(0m, Coluna("vicmsst", linha));           // 13.20 less own 18.00
         }
+
+        [Fact]
+        public async Task StOnlyUnderACfopOfTheSubstituteTaxpayer()
+        {
+            banco.Executar("insert into cfop (codigo, descricao) values" +
+                " (5401, 'Venda de produção do estabelecimento em operação com produto sujeito ao regime de substituição tributária, na condição de contribuinte substituto')," +
+                " (5405, 'Venda de mercadoria adquirida ou recebida de terceiros em operação com mercadoria sujeita ao regime de substituição tributária, na condição de contribuinte substituído')," +
+                " (5102, 'Venda de mercadoria adquirida ou recebida de terceiros')");
+            var s = new SelectAuxNFe();
+
+            Assert.True(await s.CalcularST(SharedVariables.apps.StrConn, " 5401 "));
+            Assert.False(await s.CalcularST(SharedVariables.apps.StrConn, "5405"));
+            Assert.False(await s.CalcularST(SharedVariables.apps.StrConn, "5102"));
+            Assert.False(await s.CalcularST(SharedVariables.apps.StrConn, ""));
+        }
     }
 }
