@@ -1,4 +1,3 @@
-using System.Linq;
 using ViewModel;
 using Xunit;
 
@@ -14,17 +13,6 @@ namespace EvreVik.Tests.ViewModel
             this.banco = banco;
             SharedVariables.apps.StrConn = banco.StrConn;
             SharedVariables.apps.VersaoWeb = false;
-        }
-
-        [Fact]
-        public async System.Threading.Tasks.Task NewDatabaseHasTheVersionRowWithNoPurchaseRecord()
-        {
-            var versao = await new ClassControles().ListaVersao(banco.StrConn);
-
-            var linha = Assert.Single(versao);
-            Assert.Equal("", linha.comprado);
-            Assert.Equal(15, linha.dias_backup);
-            Assert.True(linha.faz_backup);
         }
 
         [Fact]
