@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Media;
 using CalculatorUpDown = Xceed.Wpf.Toolkit.CalculatorUpDown;
 using ProgressLoader = EvreVik.Custom_Control.ProgressLoader;
 using ToggleSwitch = EvreVik.Custom_Control.ToggleSwitch;
@@ -273,69 +274,261 @@ namespace EvreVik
                 mnEscolherProdNFe, mnCriarNFeProd, MnNFeEntrada);
             GridProduto.ContextMenu = gridMenuProd;
 
-            // Botões
+            // Botões: the image stays the button's own image field, with a caption beside it.
+            btnSalvarFoto.Content = "Salvar foto";
+            btnApagarFoto.Content = "Apagar foto";
+            btnPesquisa.Content = "Pesquisar";
+            chkColunaBusca.Content = "Filtrar pela coluna";
             btnAddCliente.Content = imgAddCliente;
+            btnAddCliente.ToolTip = "Cadastrar/buscar cliente";
             btnAddEmail.Content = imgAddEmail;
+            btnAddEmail.ToolTip = "Cadastrar e-mail";
+            btnAddPrazo.Content = "+";
+            btnAddPrazo.ToolTip = "Cadastrar prazo de pagamento";
             btnBuscaProd.Content = imgAddProd;
-            btnAdd.Content = imgAdd;
+            btnBuscaProd.ToolTip = "Buscar produto";
+            btnCalcQtd.Content = "...";
+            btnCalcValor.Content = "...";
+            btnCalcDesconto.Content = "...";
+            btnTotal.Content = "...";
+            btnAjuda.Content = "Ajuda";
+            btnAdd.Content = ComTexto(imgAdd, "Novo");
             btnAdd.ToolTip = Empilhar(Orientation.Vertical, TipTitulo, TipDetalhe);
-            btnEditar.Content = imgEditar;
-            btnOk.Content = imgOk;
-            btnCancelar.Content = imgCancelar;
+            btnEditar.Content = ComTexto(imgEditar, "Editar");
+            btnOk.Content = ComTexto(imgOk, "Gravar");
+            btnCancelar.Content = ComTexto(imgCancelar, "Cancelar/Excluir");
             btnCancelar.ToolTip = Empilhar(Orientation.Vertical, TipTilCancelar, TipDetalheCalcelar);
-            btnAtualizar.Content = imgAtualizar;
-            btnEmail.Content = imgEmail;
-            btnImprimir.Content = imgImprimir;
-            btnOkEscolha.Content = imgOkEscolha;
-            btnCancelEscolha.Content = imgCancelEscolha;
+            btnAtualizar.Content = ComTexto(imgAtualizar, "Atualizar");
+            btnEmail.Content = ComTexto(imgEmail, "E-mail");
+            btnImprimir.Content = ComTexto(imgImprimir, "Imprimir");
+            btnOkEscolha.Content = ComTexto(imgOkEscolha, "OK");
+            btnCancelEscolha.Content = ComTexto(imgCancelEscolha, "Cancelar");
+            btnOkImp.Content = "Imprimir";
+            btnCancelImp.Content = "Cancelar";
+            btnCalcQtdEntregue.Content = "...";
+            btnOKLancaEntrega.Content = "OK";
+            btnCancelEntregua.Content = "Cancelar";
+            btnCalcQtdEnviar.Content = "...";
+            btnOKQtdNFe.Content = "OK";
+            btnCancelQtdNFe.Content = "Cancelar";
+            txtQtd.Text = "Qtd:";
+
+            // Tamanhos
+            Title = "Orçamentos e Pedidos";
+            Width = 1100;
+            Height = 760;
+            cbxTipoBusca.Width = 150;
+            edtBusca.Width = 200;
+            edtNOrdeCompra.Width = 140;
+            edtCliente.Width = 300;
+            cbxEmail.Width = 220;
+            cbxPrazoPag.Width = 180;
+            cbxTipFrete.Width = 200;
+            cbxTrans.Width = 220;
+            edtCodProd.Width = 120;
+            edtNumItem.Width = 60;
+            edtDescProd.Width = 460;
+            edtQtd.Width = 110;
+            edtValor.Width = 110;
+            edtDesconto.Width = 110;
+            edtTotal.Width = 120;
+            edtObsPedido.MinHeight = 120;
+            myFoto.Width = 140;
+            myFoto.Height = 140;
+            prgbar.Height = 6;
+            ListEscolhaProduzir.Height = 200;
+            ListEscolhaProduzir.Width = 420;
+            imgInfo.Width = 32;
+            imgInfo.Height = 32;
 
             // Painéis
             LoaderImage2.Children.Add(Loader);
+            LoaderImage2.Visibility = Visibility.Hidden;
             AdicionarFilhos(gridFiltrar, chkColunaBusca, edtBusca, btnPesquisa);
-            gridNumOC.Children.Add(edtNOrdeCompra);
-            AdicionarFilhos(GridPrazoPagamento, Empilhar(Orientation.Horizontal, cbxPrazoPag, btnAddPrazo));
-            gridTipoFrete.Children.Add(cbxTipFrete);
-            gridTransportador.Children.Add(cbxTrans);
+            gridFiltrar.Orientation = Orientation.Horizontal;
+            gridNumOC.Children.Add(Campo("Nº Ordem de Compra", edtNOrdeCompra));
+            AdicionarFilhos(GridPrazoPagamento, Campo("Prazo de Pagamento", cbxPrazoPag, btnAddPrazo));
+            gridTipoFrete.Children.Add(Campo("Modalidade do Frete", cbxTipFrete));
+            gridTransportador.Children.Add(Campo("Transportador", cbxTrans));
 
-            gbProduto.Content = Empilhar(Orientation.Vertical,
-                Empilhar(Orientation.Horizontal, edtCodProd, btnBuscaProd, edtNumItem, cbxDataEntrega),
-                edtDescProd,
-                Empilhar(Orientation.Horizontal, txtQtd, edtQtd, btnCalcQtd, edtValor, btnCalcValor),
-                Empilhar(Orientation.Horizontal, edtDesconto, btnCalcDesconto, edtTotal, btnTotal, txtTipoDesconto));
+            var filtro = new WrapPanel();
+            AdicionarFilhos(filtro, Campo("Data Inicial", cbxDtInicial), Campo("Data Final", cbxDatafinal),
+                Campo("Buscar por", cbxTipoBusca), Campo("Pesquisa", gridFiltrar));
+
+            var dadosPedido = new WrapPanel();
+            AdicionarFilhos(dadosPedido, gridNumOC, Campo("Cliente", edtCliente, btnAddCliente),
+                Campo("E-mail", cbxEmail, btnAddEmail), GridPrazoPagamento, txtDescDias, gridTipoFrete, gridTransportador);
+            txtDescDias.VerticalAlignment = VerticalAlignment.Bottom;
+            txtDescDias.Margin = new Thickness(4);
+
+            gbProduto.Header = "Detalhe Orçamento";
+            var linhaProduto = new WrapPanel();
+            AdicionarFilhos(linhaProduto, Campo("Código", edtCodProd, btnBuscaProd), Campo("Nº Item", edtNumItem),
+                Campo("Data Prevista da Entrega", cbxDataEntrega));
+            var linhaValores = new WrapPanel();
+            var qtd = Empilhar(Orientation.Vertical, txtQtd, Empilhar(Orientation.Horizontal, edtQtd, btnCalcQtd));
+            qtd.Margin = new Thickness(4, 2, 4, 2);
+            AdicionarFilhos(linhaValores, qtd, Campo("R$ Valor Unit.", edtValor, btnCalcValor),
+                Campo("Desconto", edtDesconto, btnCalcDesconto), Campo("R$ Total", edtTotal, btnTotal));
+            txtTipoDesconto.Margin = new Thickness(4);
+            gbProduto.Content = Empilhar(Orientation.Vertical, linhaProduto, Campo("Descrição", edtDescProd),
+                linhaValores, txtTipoDesconto);
+
+            gbObs.Header = "Obs. do Orçamento";
             gbObs.Content = edtObsPedido;
 
-            AdicionarFilhos(gridEscolhaNFe, Empilhar(Orientation.Vertical, imgInfo, ListEscolhaProduzir,
-                Empilhar(Orientation.Horizontal, btnOkEscolha, btnCancelEscolha)));
-            LoaderNFeAll.Children.Add(gridEscolhaNFe);
+            // The photo's loader sits over the photo, in the same cell.
+            var areaFoto = new Grid();
+            AdicionarFilhos(areaFoto, myFoto, LoaderImage2);
+            var foto = Empilhar(Orientation.Vertical, areaFoto, Empilhar(Orientation.Horizontal, btnSalvarFoto, btnApagarFoto));
+            foto.Margin = new Thickness(4);
 
-            AdicionarFilhos(gridEscolhaRelatorio, Empilhar(Orientation.Vertical, tgOrçamento, tgPedidosPendentes,
-                Empilhar(Orientation.Horizontal, btnOkImp, btnCancelImp)));
-            LoaderNFe.Children.Add(gridEscolhaRelatorio);
+            var detalhe = new Grid();
+            detalhe.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            detalhe.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            detalhe.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            Grid.SetColumn(gbObs, 1);
+            Grid.SetColumn(foto, 2);
+            AdicionarFilhos(detalhe, gbProduto, gbObs, foto);
 
-            gdQuebra.Children.Add(tgFinalizar);
-            AdicionarFilhos(GridLancarProdutos, Empilhar(Orientation.Vertical, txtDescProd, edtQtdPedido, edtQtdJaEntregue,
-                Empilhar(Orientation.Horizontal, edtQtdEntregue, btnCalcQtdEntregue), gdQuebra,
-                Empilhar(Orientation.Horizontal, btnOKLancaEntrega, btnCancelEntregua)));
+            var botoes = new WrapPanel();
+            AdicionarFilhos(botoes, btnAjuda, btnAdd, btnEditar, btnOk, btnCancelar, btnAtualizar, btnEmail, btnImprimir);
+            foreach (UIElement botao in botoes.Children)
+                ((Button)botao).Margin = new Thickness(4);
 
-            AdicionarFilhos(GridQtdProdutosNFe, Empilhar(Orientation.Vertical, txtDescProdNFe, edtQtdPedidoEnvioNFe, edtQtdJaEnviadaNFe,
-                Empilhar(Orientation.Horizontal, edtQtdEnviarNFe, btnCalcQtdEnviar),
-                Empilhar(Orientation.Horizontal, btnOKQtdNFe, btnCancelQtdNFe)));
+            // Rows: filter, orders, progress, items, order data, item detail, buttons. The two
+            // lists share the free height.
+            var principal = new Grid();
+            var linhas = new UIElement[] { filtro, GridCliente, prgbar, GridProduto, dadosPedido, detalhe, botoes };
+            for (int i = 0; i < linhas.Length; i++)
+            {
+                bool lista = linhas[i] is DataGrid;
+                principal.RowDefinitions.Add(new RowDefinition
+                {
+                    Height = lista ? new GridLength(1, GridUnitType.Star) : GridLength.Auto
+                });
+                Grid.SetRow(linhas[i], i);
+                principal.Children.Add(linhas[i]);
+            }
+            GridCliente.Margin = new Thickness(4);
+            GridProduto.Margin = new Thickness(4);
 
-            var principal = Empilhar(Orientation.Vertical,
-                Empilhar(Orientation.Horizontal, myFoto, btnSalvarFoto, btnApagarFoto, LoaderImage2),
-                Empilhar(Orientation.Horizontal, cbxDtInicial, cbxDatafinal, cbxTipoBusca, gridFiltrar),
-                GridCliente,
-                GridProduto,
-                prgbar,
-                Empilhar(Orientation.Horizontal, gridNumOC, edtCliente, btnAddCliente, cbxEmail, btnAddEmail),
-                Empilhar(Orientation.Horizontal, txtDescDias, GridPrazoPagamento, gridTipoFrete, gridTransportador),
-                gbProduto,
-                gbObs,
-                Empilhar(Orientation.Horizontal, btnAjuda, btnAdd, btnEditar, btnOk, btnCancelar, btnAtualizar, btnEmail, btnImprimir));
+            // Janelas sobrepostas: hidden until the code shows them.
+            gridEscolhaNFe.Children.Add(CaixaModal(Empilhar(Orientation.Vertical,
+                Empilhar(Orientation.Horizontal, imgInfo, new TextBlock
+                {
+                    Text = "Escolha a NF-e em digitação que vai receber os produtos:",
+                    VerticalAlignment = VerticalAlignment.Center,
+                    Margin = new Thickness(4)
+                }),
+                ListEscolhaProduzir,
+                Empilhar(Orientation.Horizontal, btnOkEscolha, btnCancelEscolha))));
+            gridEscolhaNFe.Visibility = Visibility.Hidden;
 
+            gridEscolhaRelatorio.Children.Add(CaixaModal(Empilhar(Orientation.Vertical,
+                new TextBlock { Text = "Relatórios", FontWeight = FontWeights.Bold, Margin = new Thickness(4) },
+                Empilhar(Orientation.Horizontal, tgOrçamento, Rotulo("Orçamento/Pedido selecionado")),
+                Empilhar(Orientation.Horizontal, tgPedidosPendentes, Rotulo("Pedidos pendentes")),
+                Empilhar(Orientation.Horizontal, btnOkImp, btnCancelImp))));
+            gridEscolhaRelatorio.Visibility = Visibility.Hidden;
+
+            gdQuebra.Children.Add(Empilhar(Orientation.Horizontal, tgFinalizar, Rotulo("Finalizar item (entrega total)")));
+            GridLancarProdutos.Children.Add(CaixaModal(Empilhar(Orientation.Vertical,
+                new TextBlock { Text = "Lançar Entrega", FontWeight = FontWeights.Bold, Margin = new Thickness(4) },
+                txtDescProd,
+                Campo("Qtd. do Pedido", edtQtdPedido),
+                Campo("Qtd. já Entregue", edtQtdJaEntregue),
+                Campo("Qtd. Entregue", edtQtdEntregue, btnCalcQtdEntregue),
+                gdQuebra,
+                Empilhar(Orientation.Horizontal, btnOKLancaEntrega, btnCancelEntregua))));
+
+            GridQtdProdutosNFe.Children.Add(CaixaModal(Empilhar(Orientation.Vertical,
+                new TextBlock { Text = "Quantidade para a NF-e", FontWeight = FontWeights.Bold, Margin = new Thickness(4) },
+                txtDescProdNFe,
+                Campo("Qtd. do Pedido", edtQtdPedidoEnvioNFe),
+                Campo("Qtd. já Enviada", edtQtdJaEnviadaNFe),
+                Campo("Qtd. a Enviar", edtQtdEnviarNFe, btnCalcQtdEnviar),
+                Empilhar(Orientation.Horizontal, btnOKQtdNFe, btnCancelQtdNFe))));
+            Escurecer(gridEscolhaNFe, gridEscolhaRelatorio, GridLancarProdutos, GridQtdProdutosNFe);
+
+            // Loaders: dim and block the window while the code shows them.
+            Escurecer(LoaderNFe, LoaderNFeAll, GridLoader);
+            AdicionarFilhos(LoaderNFe, NovaCarga());
+            AdicionarFilhos(LoaderNFeAll, NovaCarga());
+            AdicionarFilhos(GridLoader, NovaCarga());
+            LoaderNFe.Visibility = Visibility.Hidden;
+            LoaderNFeAll.Visibility = Visibility.Hidden;
+
+            // Later children of the root are drawn on top: dialogs above the window, the loaders
+            // above everything.
             var raiz = new Grid();
-            AdicionarFilhos(raiz, principal, LoaderNFeAll, LoaderNFe, GridLancarProdutos, GridQtdProdutosNFe, GridLoader);
+            AdicionarFilhos(raiz, principal, gridEscolhaNFe, gridEscolhaRelatorio, GridLancarProdutos, GridQtdProdutosNFe,
+                LoaderNFe, LoaderNFeAll, GridLoader);
             Content = raiz;
+        }
+
+        private static TextBlock Rotulo(string texto)
+        {
+            return new TextBlock { Text = texto, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 0, 4, 0) };
+        }
+
+        /// <summary>
+        /// A caption above its input (and the input's buttons, side by side).
+        /// </summary>
+        private static StackPanel Campo(string legenda, params UIElement[] controles)
+        {
+            var campo = Empilhar(Orientation.Vertical, new TextBlock { Text = legenda },
+                Empilhar(Orientation.Horizontal, controles));
+            campo.Margin = new Thickness(4, 2, 4, 2);
+            return campo;
+        }
+
+        private static StackPanel ComTexto(Image imagem, string texto)
+        {
+            imagem.Width = 16;
+            imagem.Height = 16;
+            return Empilhar(Orientation.Horizontal, imagem, new TextBlock
+            {
+                Text = texto,
+                Margin = new Thickness(4, 0, 0, 0),
+                VerticalAlignment = VerticalAlignment.Center
+            });
+        }
+
+        /// <summary>
+        /// A white box centred on a dimmed overlay grid; the overlay's background makes it take
+        /// the clicks meant for the window underneath.
+        /// </summary>
+        private static UIElement CaixaModal(UIElement conteudo)
+        {
+            return new Border
+            {
+                Background = Brushes.White,
+                BorderBrush = Brushes.Gray,
+                BorderThickness = new Thickness(1),
+                Padding = new Thickness(12),
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center,
+                Child = conteudo
+            };
+        }
+
+        /// <summary>
+        /// Gives overlay grids (dialogs and loaders) a dimmed background.
+        /// </summary>
+        private static void Escurecer(params Grid[] grades)
+        {
+            foreach (var grade in grades)
+                grade.Background = new SolidColorBrush(Color.FromArgb(0x80, 0x00, 0x00, 0x00));
+        }
+
+        private static ProgressLoader NovaCarga()
+        {
+            return new ProgressLoader
+            {
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center
+            };
         }
 
         /// <summary>
