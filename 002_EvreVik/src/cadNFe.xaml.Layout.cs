@@ -770,6 +770,524 @@ namespace EvreVik
 
             varsp2 = Cria<Grid>("varsp2");
             LoadingRect = Cria<System.Windows.Shapes.Rectangle>("LoadingRect");
+
+            MontaLayout(abasInformacoes);
+        }
+
+        /// <summary>
+        /// Puts the controls created in InitializeComponent into the window: the tool bar on top,
+        /// the list of invoices on the left, the invoice on the right (header, recipient, the tabs
+        /// and the totals) and the status bar at the bottom. TabControlPoduto keeps the order the
+        /// code selects by index: 0 products, 1 transport (TabInfoTransport: 0 carrier,
+        /// 1 volumes), 2 billing, 3 recipient contact, operation and referenced keys.
+        /// CarregaProgresBar is added last so that it covers the whole window when shown.
+        /// </summary>
+        private void MontaLayout(TabControl abasInformacoes)
+        {
+            //********************/ Barra de botões /***************************//
+            gridBotoes.Orientation = Orientation.Horizontal;
+            Botao(btnAdd, imgAdd, "Novo");
+            Dica(btnAdd, TipTitulo, TipDetalhe);
+            Botao(btnEditar, imgEditar, "Editar");
+            Botao(btnOk, imgOk, "Salvar");
+            Botao(btnCancelar, imgCancelar, "Cancelar");
+            Dica(btnCancelar, TipTilCancelar, TipDetalheCalcelar);
+            Botao(btnAtualizar, imgAtualizar, "Atualizar");
+            Botao(btnXML, imgXML, "XML");
+            Botao(btnEmail, imgEmail, "E-mail");
+            Botao(btnEnvNFe, imgEnv, "Enviar NF-e");
+            Botao(btnImprimir, imgImprimir, "Imprimir");
+            Add(gridBotoes, btnAdd, btnEditar, btnOk, btnCancelar, btnAtualizar, btnXML, btnEmail, btnEnvNFe, btnImprimir);
+
+            Texto(btnExcluirNFe, "Excluir NF-e");
+            Texto(btnDevolucao, "Devolução");
+            Texto(btnRetornoMercadorias, "Retorno de Mercadorias");
+            Texto(btnOpenConhecimento, "Conhecimento");
+            var acoesNota = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(12, 0, 0, 0) };
+            Add(acoesNota, btnExcluirNFe, btnDevolucao, btnRetornoMercadorias, btnOpenConhecimento);
+
+            var topo = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(2) };
+            Add(topo, gridBotoes, acoesNota);
+
+            //********************/ Lista de NF-e /***************************//
+            Texto(btnPesquisa, "Pesquisar");
+            var busca = new DockPanel { Margin = new Thickness(2) };
+            DockPanel.SetDock(btnPesquisa, Dock.Right);
+            Add(busca, btnPesquisa, edtBusca);
+
+            GridNFe.IsReadOnly = true;
+            myErros.Height = 120;
+            var lista = new Grid { Margin = new Thickness(2) };
+            lista.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            lista.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            lista.RowDefinitions.Add(new RowDefinition());
+            lista.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            lista.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            Add(lista,
+                Pos(new Label { Content = "Pesquisar NF-e", Padding = new Thickness(2, 2, 2, 0) }, 0, 0),
+                Pos(busca, 1, 0),
+                Pos(GridNFe, 2, 0),
+                Pos(new Label { Content = "Erros", Padding = new Thickness(2, 4, 2, 0) }, 3, 0),
+                Pos(myErros, 4, 0));
+
+            //********************/ Cabeçalho /***************************//
+            Texto(_btnCFOP, "...");
+            txtNomeCfop.VerticalAlignment = VerticalAlignment.Center;
+            GridCfop.TextWrapping = TextWrapping.Wrap;
+            GridCfop.MaxWidth = 420;
+            GridCfop.VerticalAlignment = VerticalAlignment.Center;
+            txtcfop.Margin = new Thickness(4, 0, 0, 0);
+            txtcfop.VerticalAlignment = VerticalAlignment.Center;
+            imgSituacao.Height = 16;
+            imgSituacao.Margin = new Thickness(3, 0, 0, 0);
+            txtNumPedido.VerticalAlignment = VerticalAlignment.Center;
+            var cabecalho = new WrapPanel();
+            Add(cabecalho,
+                Campo("Nº NF-e", 90, edtNNFiscal),
+                Campo("Série", 50, edtNSerie),
+                Campo("Chave de Acesso", 330, edtChave),
+                Campo("Tipo da NF", 110, cbxTipoNf),
+                Campo("Finalidade", 170, cbxTipoFinalidade),
+                Campo("Tipo da Nota", 150, cbxTipoNota),
+                Campo("CFOP", 60, edtCFOPCod, _btnCFOP, txtcfop),
+                Campo("Nome do CFOP", 0, txtNomeCfop),
+                Campo("Perfil Fiscal", 80, cbxPerfilFiscal),
+                Campo("Natureza da Operação", 260, edtNatOper),
+                Campo("Data de Emissão", 120, cbxDtEmisao),
+                Campo("Data de Saída", 120, cbxDataSaida),
+                Campo("Hora de Saída", 90, cbxHora),
+                Campo("Situação", 150, edtSituacao, imgSituacao),
+                Campo("Nº Pedido", 0, txtNumPedido),
+                GridCfop);
+
+            //********************/ Destinatário /***************************//
+            // cbxCliente, inside GridCliente, lies over edtCliente while the form is being edited.
+            Add(GridCliente, cbxCliente);
+            var celulaCliente = new Grid();
+            Add(celulaCliente, edtCliente, GridCliente);
+            Botao(btnAtulizarCliente, imgCadTipo, "Atualizar");
+            Texto(btnMySelecionarDestinatario, "Selecionar");
+            Texto(btnCPF_CNPJ, "Consultar");
+            txtAjuda.VerticalAlignment = VerticalAlignment.Bottom;
+            txtAjuda.Margin = new Thickness(3, 0, 3, 6);
+
+            var dadosDest = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Bottom, Margin = new Thickness(3, 0, 3, 6) };
+            Add(dadosDest,
+                new TextBlock { Text = "Tipo Fiscal: ", FontWeight = FontWeights.Bold },
+                nforum,
+                new TextBlock { Text = "   Filial: ", FontWeight = FontWeights.Bold },
+                nfilial,
+                new TextBlock { Text = " " },
+                nfilial2);
+            Add(nDest, dadosDest);
+
+            var destinatario = new WrapPanel();
+            Add(destinatario,
+                Campo("Destinatário", 360, celulaCliente, btnAtulizarCliente, btnMySelecionarDestinatario),
+                txtAjuda,
+                Campo("CPF/CNPJ", 140, edtCPFCNPJ, btnCPF_CNPJ),
+                Campo("Cidade", 180, edtCidade),
+                Campo("UF", 40, edtUF_dest),
+                nDest);
+
+            //********************/ Aba 0: Produtos /***************************//
+            Botao(btnBuscaProd, imgAddProd, "Incluir");
+            Texto(btnAddProduto, "Adicionar Produto");
+            Texto(btnCalcQtd, "Calc");
+            Texto(btnCalcValor, "Calc");
+            Texto(btnCalcDesconto, "Calc");
+            Texto(btnTotal, "Calc");
+            var ajudaProduto = new StackPanel { VerticalAlignment = VerticalAlignment.Bottom, Margin = new Thickness(3, 0, 3, 3) };
+            Add(ajudaProduto, TextAjudaCod, TextAjudaDesc);
+            var entradaProduto = new WrapPanel();
+            Add(entradaProduto,
+                Campo("Produto (código ou descrição)", 260, edtPesqProd, btnBuscaProd, btnAddProduto),
+                ajudaProduto,
+                Campo("Quantidade", 90, edtQtd, btnCalcQtd),
+                Campo("% Desconto", 60, edtPerDesc),
+                Campo("Valor Unitário", 100, edtValor, btnCalcValor),
+                Campo("Desconto", 90, edtDesconto, btnCalcDesconto),
+                Campo("Valor Total", 100, edtTotal, btnTotal));
+
+            // LoaderImage lies over the photo while it loads.
+            Add(LoaderImage, Loader);
+            var foto = new Grid { Width = 160, Height = 160, VerticalAlignment = VerticalAlignment.Top, Margin = new Thickness(4) };
+            Add(foto, myFoto, LoaderImage);
+
+            GridProduto.IsReadOnly = true;
+            var abaProdutos = new Grid();
+            abaProdutos.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            abaProdutos.RowDefinitions.Add(new RowDefinition());
+            abaProdutos.ColumnDefinitions.Add(new ColumnDefinition());
+            abaProdutos.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            Add(abaProdutos,
+                Pos(entradaProduto, 0, 0, 1, 2),
+                Pos(GridProduto, 1, 0),
+                Pos(foto, 1, 1));
+            Aba(TabControlPoduto, TabProdManual, "Produtos", abaProdutos);
+
+            //********************/ Aba 1: Transporte /***************************//
+            Botao(btnLocalEntrega, imgEntrega, "Local de Entrega");
+            Botao(btnRetirada, imgRetirada, "Local de Retirada");
+            chkFreteGratis.Content = "Frete Grátis";
+            chkFreteGratis.VerticalAlignment = VerticalAlignment.Bottom;
+            chkFreteGratis.Margin = new Thickness(3, 0, 3, 6);
+            var valoresFrete = new StackPanel { Orientation = Orientation.Horizontal };
+            Add(valoresFrete,
+                Campo("Tipo de Frete", 160, txtTipoFrete),
+                Campo("Valor do Frete", 100, edtValorFrete),
+                chkFreteGratis);
+            BoxFrete.Header = "Frete";
+            BoxFrete.Content = valoresFrete;
+            BoxFrete.Margin = new Thickness(3);
+
+            var modalidadeFrete = new WrapPanel();
+            Add(modalidadeFrete,
+                Campo("Modalidade do Frete", 280, cbxTipFrete),
+                Abaixo(btnLocalEntrega),
+                Abaixo(btnRetirada),
+                BoxFrete);
+
+            Texto(btnAtTrans, "Atualizar");
+            var transportador = new WrapPanel();
+            Add(transportador,
+                Campo("Transportadora", 300, cbxTrans, btnAtTrans),
+                Campo("CPF/CNPJ", 140, edtCPFCNPJ_TR),
+                Campo("Inscrição Estadual", 120, edtTransIE),
+                Campo("Endereço", 300, edtxEnder),
+                Campo("Cidade", 180, edtCidade_TR),
+                Campo("UF", 40, edtUF_TR),
+                Campo("Placa do Veículo", 90, edtPlaca),
+                Campo("UF do Veículo", 60, cbxUF),
+                Campo("RNTRC", 100, edtRNTRC),
+                Campo("BC do Frete", 90, edtBCFrete),
+                Campo("Alíquota", 60, edtAliquota),
+                Campo("Valor do Serviço", 90, edtValServiso),
+                Campo("ICMS Retido", 90, edtICMSRetido));
+            Aba(TabInfoTransport, new TabItem(), "Transportador", transportador);
+
+            Botao(btnAddVolume, imgAddVolume, "Novo");
+            Botao(btnEditarVolume, imgEditarVolume, "Editar");
+            Botao(btnOkVolume, imgOkVolume, "Salvar");
+            Botao(btnCancVolume, imgCancVolume, "Cancelar");
+            var botoesVolume = new WrapPanel();
+            Add(botoesVolume, btnAddVolume, btnEditarVolume, btnOkVolume, btnCancVolume);
+            var camposVolume = new StackPanel();
+            Add(camposVolume,
+                Campo("Quantidade", 100, edtQtdVolume),
+                Campo("Espécie", 200, cbxEmbalagem),
+                Campo("Marca", 200, edtMarca),
+                Campo("Numeração", 200, edtNumVolume),
+                Campo("Peso Bruto", 100, edtPesoBruto),
+                Campo("Peso Líquido", 100, edtPesoLiquido),
+                botoesVolume);
+            Add(PainelVolume, camposVolume);
+            PainelVolume.Width = 260;
+            PainelVolume.Margin = new Thickness(4, 0, 0, 0);
+
+            Texto(btnAddVolGrid, "Adicionar Volume");
+            txtIdentVolume.VerticalAlignment = VerticalAlignment.Bottom;
+            txtIdentVolume.Margin = new Thickness(3, 0, 3, 6);
+            var cabecalhoVolume = new WrapPanel();
+            Add(cabecalhoVolume,
+                Abaixo(btnAddVolGrid),
+                txtIdentVolume,
+                Campo("Marca", 150, autoMarca),
+                Campo("Espécie", 150, autoEspecie));
+
+            GridVolumes.IsReadOnly = true;
+            var abaVolume = new Grid();
+            abaVolume.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            abaVolume.RowDefinitions.Add(new RowDefinition());
+            abaVolume.ColumnDefinitions.Add(new ColumnDefinition());
+            abaVolume.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            Add(abaVolume,
+                Pos(cabecalhoVolume, 0, 0, 1, 2),
+                Pos(GridVolumes, 1, 0),
+                Pos(PainelVolume, 1, 1));
+            Aba(TabInfoTransport, TabInfoVolume, "Info. Volume", abaVolume);
+
+            var abaTransporte = new Grid();
+            abaTransporte.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            abaTransporte.RowDefinitions.Add(new RowDefinition());
+            Add(abaTransporte,
+                Pos(modalidadeFrete, 0, 0),
+                Pos(TabInfoTransport, 1, 0));
+            Aba(TabControlPoduto, TabFrete, "Transporte", abaTransporte);
+
+            //********************/ Aba 2: Cobrança /***************************//
+            Botao(btnAddExcluirRep, imgAddExcluirRep, "");
+            Dica(btnAddExcluirRep, txtTipTitulo, txtTipMsg);
+            var representante = new WrapPanel();
+            Add(representante,
+                Campo("Representante", 260, edtRepresentante, btnAddExcluirRep),
+                Campo("Comissão %", 60, edtComissao),
+                Campo("Forma de Pagamento", 200, cbxFormaPagto));
+
+            // The caption of btnCalcTitulo is txtBtnAdd, which the code switches between
+            // "Add.." and "Editar".
+            imgAddTitulo.Height = 16;
+            txtBtnAdd.Margin = new Thickness(4, 0, 0, 0);
+            txtBtnAdd.VerticalAlignment = VerticalAlignment.Center;
+            var conteudoTitulo = new StackPanel { Orientation = Orientation.Horizontal };
+            Add(conteudoTitulo, imgAddTitulo, txtBtnAdd);
+            btnCalcTitulo.Content = conteudoTitulo;
+            btnCalcTitulo.Padding = new Thickness(4, 1, 4, 1);
+            Texto(btnImpBoleto, "Imprimir Boleto");
+            var titulo = new WrapPanel();
+            Add(titulo,
+                Campo("Valor Original", 100, edtValorOrignal),
+                Campo("Desconto", 90, edtDescTitulo),
+                Campo("Valor Líquido", 100, edtValLiq),
+                Abaixo(btnCalcTitulo),
+                Abaixo(btnImpBoleto),
+                Campo("Total dos Títulos", 100, edtTotalTitulos));
+
+            columGerarBoleto.Header = "Gerar Boleto";
+            GridTitulo.IsReadOnly = true;
+            var outrasCobrancas = new Grid { Margin = new Thickness(4, 0, 0, 0) };
+            outrasCobrancas.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            outrasCobrancas.RowDefinitions.Add(new RowDefinition());
+            outrasCobrancas.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            outrasCobrancas.RowDefinitions.Add(new RowDefinition());
+            Add(outrasCobrancas,
+                Pos(new Label { Content = "Duplicatas", Padding = new Thickness(0, 2, 0, 1) }, 0, 0),
+                Pos(dgvDuplicata, 1, 0),
+                Pos(new Label { Content = "Serviços", Padding = new Thickness(0, 2, 0, 1) }, 2, 0),
+                Pos(dgvServico, 3, 0));
+
+            var abaCobranca = new Grid();
+            abaCobranca.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            abaCobranca.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            abaCobranca.RowDefinitions.Add(new RowDefinition());
+            abaCobranca.ColumnDefinitions.Add(new ColumnDefinition());
+            abaCobranca.ColumnDefinitions.Add(new ColumnDefinition());
+            Add(abaCobranca,
+                Pos(representante, 0, 0, 1, 2),
+                Pos(titulo, 1, 0, 1, 2),
+                Pos(GridTitulo, 2, 0),
+                Pos(outrasCobrancas, 2, 1));
+            Aba(TabControlPoduto, TabCobranca, "Cobrança", abaCobranca);
+
+            //********************/ Aba 3: Destinatário, operação e chaves /***************************//
+            Botao(btnAtualEmail, imgAtuaEmail, "Atualizar");
+            var contato = new WrapPanel();
+            Add(contato,
+                Campo("E-mail do Destinatário", 260, edtEmailDest, btnAtualEmail),
+                Campo("Telefone do Destinatário", 130, edtDestFone),
+                Campo("Indicador de Presença", 280, cbxIndPresenca),
+                Campo("Consumidor Final", 120, cbxIndFinal));
+
+            Botao(btnBuscaChave, imgAddChave, "Incluir");
+            Texto(btnAddChave, "Adicionar Chave");
+            Texto(btnShowListaChave, "Chaves Referenciadas");
+            var chaves = new WrapPanel();
+            Add(chaves,
+                Campo("Chave da NF-e Referenciada", 340, edtPesqChave, btnBuscaChave, btnAddChave, btnShowListaChave));
+
+            edtInfoComple.TextWrapping = TextWrapping.Wrap;
+            edtInfoComple.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
+            edtInfoFisco.TextWrapping = TextWrapping.Wrap;
+            edtInfoFisco.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
+            Aba(abasInformacoes, new TabItem(), "Informações Complementares", edtInfoComple);
+            Aba(abasInformacoes, new TabItem(), "Informações ao Fisco", edtInfoFisco);
+
+            var abaInformacoes = new Grid();
+            abaInformacoes.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            abaInformacoes.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            abaInformacoes.RowDefinitions.Add(new RowDefinition());
+            Add(abaInformacoes,
+                Pos(contato, 0, 0),
+                Pos(chaves, 1, 0),
+                Pos(abasInformacoes, 2, 0));
+            Aba(TabControlPoduto, new TabItem(), "Destinatário / Informações", abaInformacoes);
+
+            // The list of referenced keys opens over the tabs and closes when the tab changes.
+            Add(OpenListaChave, myListChaves);
+            OpenListaChave.Width = 560;
+            OpenListaChave.Height = 260;
+            OpenListaChave.HorizontalAlignment = HorizontalAlignment.Left;
+            OpenListaChave.VerticalAlignment = VerticalAlignment.Top;
+            OpenListaChave.Margin = new Thickness(8, 120, 0, 0);
+            OpenListaChave.Background = System.Windows.SystemColors.WindowBrush;
+
+            //********************/ Totais /***************************//
+            Texto(btnCalcDesctoGeral, "Calc");
+            Texto(btnCalcFrete, "Calc");
+            Texto(btnCalcSeguro, "Calc");
+            Texto(btnCalcOutrasDesp, "Calc");
+            Texto(btnValorICMSDeson, "Calc");
+            Texto(btnCalcTotalNota, "Calcular Total");
+            Texto(btnAdvanced_Calc, "Cálculo Avançado");
+            Texto(btnBuscarImposto, "Buscar Impostos");
+            Add(gridIPI_Normal, Campo("Valor do IPI", 90, edtValIPI));
+            Add(gridIPI_Devolvido, Campo("IPI Devolvido", 90, edtValIPIDevol));
+            var totais = new WrapPanel();
+            Add(totais,
+                Campo("BC do ICMS", 90, edtBCICMS),
+                Campo("Valor do ICMS", 90, edtValICMS),
+                Campo("BC do ICMS ST", 90, edtICMS_ST),
+                Campo("Valor do ICMS ST", 90, edtValICMS_ST),
+                Campo("Total dos Produtos", 100, edtValTotProd),
+                Campo("Frete", 90, edtFrete, btnCalcFrete),
+                Campo("Seguro", 90, edtSeguro, btnCalcSeguro),
+                Campo("Desconto", 90, edtTDesconto, btnCalcDesctoGeral),
+                Campo("Outras Despesas", 90, edtOutrasDesp, btnCalcOutrasDesp),
+                gridIPI_Normal,
+                gridIPI_Devolvido,
+                Campo("ICMS Desonerado", 90, edtValorICMSDeson, btnValorICMSDeson),
+                Campo("Total do II", 90, edtValTotII),
+                Campo("Total do PIS", 90, edtValTotPIS),
+                Campo("Total da COFINS", 90, edtValTotCOFINS),
+                Campo("Crédito de ICMS", 90, edtValTotCredICMS),
+                Campo("Total de Tributos", 90, edtValTotTributos),
+                Campo("PIS Retido", 90, edtValRetPis),
+                Campo("COFINS Retida", 90, edtValRetCofins),
+                Campo("Valor do IRRF", 90, edtValIRRF),
+                Campo("IRRF Retido", 90, edtValRetIRRF),
+                Campo("Valor da Prev. Social", 90, edtValPrevSocial),
+                Campo("Prev. Social Retida", 90, edtValRetPrevSocial),
+                Campo("Valor da CSLL", 90, edtValCSLL),
+                Campo("FCP UF Destino", 90, edtvFCPUFDest),
+                Campo("ICMS UF Destino", 90, edtICMS_UF_Dest),
+                Campo("ICMS UF Remetente", 90, edtICMS_UF_Remet),
+                Campo("Total da Nota", 110, edtValTotNota),
+                Abaixo(btnCalcTotalNota),
+                Abaixo(btnAdvanced_Calc),
+                Abaixo(btnBuscarImposto));
+            Add(varsp2, new GroupBox { Header = "Totais", Content = totais, Margin = new Thickness(2) });
+
+            //********************/ Formulário /***************************//
+            var formulario = new Grid { Margin = new Thickness(2) };
+            formulario.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            formulario.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            formulario.RowDefinitions.Add(new RowDefinition());
+            formulario.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            Add(formulario,
+                Pos(cabecalho, 0, 0),
+                Pos(destinatario, 1, 0),
+                Pos(TabControlPoduto, 2, 0),
+                Pos(OpenListaChave, 2, 0),
+                Pos(varsp2, 3, 0));
+
+            var corpo = new Grid();
+            corpo.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(330) });
+            corpo.ColumnDefinitions.Add(new ColumnDefinition());
+            Add(corpo,
+                Pos(lista, 0, 0),
+                Pos(formulario, 0, 1));
+
+            //********************/ Barra de status /***************************//
+            gdBarraStatus.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(0, 122, 204));
+            gdBarraStatus.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            gdBarraStatus.ColumnDefinitions.Add(new ColumnDefinition());
+            gdBarraStatus.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            foreach (TextBlock status in new[] { txtAmb, txtMessage1, txtMessageStatus })
+            {
+                status.Foreground = System.Windows.Media.Brushes.White;
+                status.Margin = new Thickness(6, 3, 6, 3);
+            }
+            Add(gdBarraStatus,
+                Pos(txtAmb, 0, 0),
+                Pos(txtMessage1, 0, 1),
+                Pos(txtMessageStatus, 0, 2));
+
+            //********************/ Janela /***************************//
+            // CarregaProgresBar covers the window while the code shows it.
+            LoadingRect.Fill = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(110, 0, 0, 0));
+            Add(CarregaProgresBar, LoadingRect);
+            Panel.SetZIndex(CarregaProgresBar, 100);
+
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            grid.RowDefinitions.Add(new RowDefinition());
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            Add(grid,
+                Pos(topo, 0, 0),
+                Pos(corpo, 1, 0),
+                Pos(gdBarraStatus, 2, 0),
+                Pos(CarregaProgresBar, 0, 0, 3, 1));
+        }
+
+        private static void Add(Panel pai, params UIElement[] filhos)
+        {
+            foreach (UIElement filho in filhos)
+                pai.Children.Add(filho);
+        }
+
+        private static T Pos<T>(T elemento, int linha, int coluna, int linhas = 1, int colunas = 1) where T : UIElement
+        {
+            Grid.SetRow(elemento, linha);
+            Grid.SetColumn(elemento, coluna);
+            Grid.SetRowSpan(elemento, linhas);
+            Grid.SetColumnSpan(elemento, colunas);
+            return elemento;
+        }
+
+        /// <summary>
+        /// A caption over the control, and the controls that go with it (a search or calculator
+        /// button) to its right. A width of 0 leaves the control's own width.
+        /// </summary>
+        private static StackPanel Campo(string titulo, double largura, FrameworkElement controle, params UIElement[] junto)
+        {
+            if (largura > 0)
+                controle.Width = largura;
+            var campo = new StackPanel { Margin = new Thickness(3, 0, 3, 3) };
+            campo.Children.Add(new Label { Content = titulo, Padding = new Thickness(0, 2, 0, 1) });
+            if (junto.Length == 0)
+            {
+                campo.Children.Add(controle);
+                return campo;
+            }
+            var linha = new StackPanel { Orientation = Orientation.Horizontal };
+            linha.Children.Add(controle);
+            Add(linha, junto);
+            campo.Children.Add(linha);
+            return campo;
+        }
+
+        /// <summary>
+        /// A button with no caption of its own, placed to line up with the inputs of a row.
+        /// </summary>
+        private static Button Abaixo(Button botao)
+        {
+            botao.VerticalAlignment = VerticalAlignment.Bottom;
+            botao.Margin = new Thickness(3, 0, 3, 3);
+            return botao;
+        }
+
+        private static void Botao(Button botao, Image imagem, string texto)
+        {
+            imagem.Height = 16;
+            var conteudo = new StackPanel { Orientation = Orientation.Horizontal };
+            conteudo.Children.Add(imagem);
+            if (texto.Length > 0)
+                conteudo.Children.Add(new TextBlock { Text = texto, Margin = new Thickness(4, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
+            botao.Content = conteudo;
+            botao.Margin = new Thickness(2);
+            botao.Padding = new Thickness(4, 1, 4, 1);
+        }
+
+        private static void Texto(Button botao, string texto)
+        {
+            botao.Content = texto;
+            botao.Margin = new Thickness(2);
+            botao.Padding = new Thickness(4, 1, 4, 1);
+        }
+
+        private static void Dica(FrameworkElement alvo, TextBlock titulo, TextBlock detalhe)
+        {
+            titulo.FontWeight = FontWeights.Bold;
+            var dica = new StackPanel();
+            dica.Children.Add(titulo);
+            dica.Children.Add(detalhe);
+            alvo.ToolTip = dica;
+        }
+
+        private static void Aba(TabControl abas, TabItem aba, string titulo, UIElement conteudo)
+        {
+            aba.Header = titulo;
+            aba.Content = conteudo;
+            abas.Items.Add(aba);
         }
     }
 }
