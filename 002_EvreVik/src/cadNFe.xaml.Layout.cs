@@ -781,6 +781,7 @@ namespace EvreVik
         /// code selects by index: 0 products, 1 transport (TabInfoTransport: 0 carrier,
         /// 1 volumes), 2 billing, 3 recipient contact, operation and referenced keys.
         /// CarregaProgresBar is added last so that it covers the whole window when shown.
+        /// abasInformacoes is the unnamed information tab control of InitializeComponent.
         /// </summary>
         private void MontaLayout(TabControl abasInformacoes)
         {
@@ -815,7 +816,6 @@ namespace EvreVik
             DockPanel.SetDock(btnPesquisa, Dock.Right);
             Add(busca, btnPesquisa, edtBusca);
 
-            GridNFe.IsReadOnly = true;
             myErros.Height = 120;
             var lista = new Grid { Margin = new Thickness(2) };
             lista.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
@@ -909,12 +909,12 @@ namespace EvreVik
                 Campo("Desconto", 90, edtDesconto, btnCalcDesconto),
                 Campo("Valor Total", 100, edtTotal, btnTotal));
 
-            // LoaderImage lies over the photo while it loads.
+            // LoaderImage lies over the photo while it loads; the code shows it only then.
             Add(LoaderImage, Loader);
+            LoaderImage.Visibility = Visibility.Collapsed;
             var foto = new Grid { Width = 160, Height = 160, VerticalAlignment = VerticalAlignment.Top, Margin = new Thickness(4) };
             Add(foto, myFoto, LoaderImage);
 
-            GridProduto.IsReadOnly = true;
             var abaProdutos = new Grid();
             abaProdutos.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             abaProdutos.RowDefinitions.Add(new RowDefinition());
@@ -995,7 +995,6 @@ namespace EvreVik
                 Campo("Marca", 150, autoMarca),
                 Campo("Espécie", 150, autoEspecie));
 
-            GridVolumes.IsReadOnly = true;
             var abaVolume = new Grid();
             abaVolume.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             abaVolume.RowDefinitions.Add(new RowDefinition());
@@ -1043,8 +1042,8 @@ namespace EvreVik
                 Abaixo(btnImpBoleto),
                 Campo("Total dos Títulos", 100, edtTotalTitulos));
 
+            // The column-header handler (CadNFe.13.xaml.cs) finds this column by its header text.
             columGerarBoleto.Header = "Gerar Boleto";
-            GridTitulo.IsReadOnly = true;
             var outrasCobrancas = new Grid { Margin = new Thickness(4, 0, 0, 0) };
             outrasCobrancas.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             outrasCobrancas.RowDefinitions.Add(new RowDefinition());
