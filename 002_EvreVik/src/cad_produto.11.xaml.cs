@@ -123,8 +123,10 @@ namespace EvreVik
 
         #region Layout
         /// <summary>
-        /// Attaches all event handlers and builds the root grid. Children added later draw on top,
-        /// so CarregaProgresBar covers the tabs, the menu and the notes panel.
+        /// Attaches all event handlers and lays out every control: the action bar (imgMenu) above
+        /// the tabs (myTab), then, on top of them, the error list (GridMenuAba), the notes panel
+        /// (gridObs) and the progress overlay (CarregaProgresBar). Children added later draw on
+        /// top, so CarregaProgresBar covers the tabs, the menu and the notes panel.
         /// </summary>
         private void InitializeComponent()
         {
@@ -307,12 +309,557 @@ namespace EvreVik
             btnOKInfo.Click += btnOKInfo_Click;
             btnCancelInfo.Click += btnCancelInfo_Click;
 
+            //********************/ Layout /***************************//
+            // Every control above is placed once below. myTab keeps the tab order the code selects
+            // by index: 0 Produto, 1 Preços, 2 Fiscal (myTabOutros: 0 Impostos, 1 Outros;
+            // myTabImpostos: 0 ICMS, 1 IPI, 2 PIS, 3 COFINS), 3 Clientes, 4 Fornecedores.
+            Title = "Cadastro de Produto";
+
+            // Small buttons beside the fields they act on.
+            foreach (Button b in new[] { btnGrupo, btnMarca, btnUnidade, btnAddPrazo })
+            {
+                b.Content = "+";
+                b.Width = 24;
+            }
+            foreach (Button b in new[] { btnBuscaServ, btnNCM, btnCFOP, btnCFOPImpNFe, btnCST, btnEqIPI })
+            {
+                b.Content = "...";
+                b.Width = 24;
+            }
+            foreach (Button b in new[] { btnCalcCustoComImp, btnCalcCustoSemImp, btnCalcMarkap, btnCalcVlrVenda, btnPrcDescAvista,
+                btnCalcVlrVendaAvista, btnCalcDescAtacado, btnCalcVlrAtacado, btnCalcMarDesc, btnCalcNovoVlrVenda,
+                btnCalcCustoPadraoC, btnCalcCustoPadrao })
+            {
+                b.Content = "=";
+                b.Width = 24;
+            }
+            foreach (Image i in new[] { imgPodAlt, imgDelPrecoAtacado, imgAddDesc, imgCancelDesc, imgBuscaBarra, imgAddCliente,
+                imgDelPrecoCliente, imgAddForn, imgCancelItem, imgAdd, imgEditar, imgCopiar, imgOk, imgCancelar, imgEstoq,
+                imgAtualizar, IconRestObs })
+            {
+                i.Width = 16;
+                i.Height = 16;
+            }
+
+            //-- Aba Produto: identificação --//
+            Fundo.Width = 40;
+            Fundo.Height = 20;
+            Fundo.RadiusX = Fundo.RadiusY = 10;
+            Fundo.Fill = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 0, 137, 6));
+            Toggle.Width = Toggle.Height = 16;
+            Toggle.CornerRadius = new CornerRadius(8);
+            Toggle.Margin = new Thickness(2);
+            Toggle.Background = System.Windows.Media.Brushes.White;
+            Toggle.HorizontalAlignment = HorizontalAlignment.Right;
+            gridStatus.Width = 40;
+            gridStatus.Height = 20;
+            gridStatus.Cursor = System.Windows.Input.Cursors.Hand;
+            gridStatus.Children.Add(Fundo);
+            gridStatus.Children.Add(Toggle);
+            back.Child = gridStatus;
+            back.Margin = new Thickness(0, 0, 6, 0);
+            Status.Text = "Ativo";
+            Status.VerticalAlignment = VerticalAlignment.Center;
+
+            txtDesc.Text = "Descrição";
+            txtDescRedu.Text = "Descrição Reduzida";
+            cbxGrupoProd.DisplayMemberPath = "descricao";
+            cbxTipoProd.DisplayMemberPath = "decriClassif";
+            cbxMarca.DisplayMemberPath = "marca";
+            cbxEstoqPadrao.DisplayMemberPath = "descricao";
+            edtRa.VerticalAlignment = VerticalAlignment.Center;
+            edtRa.Margin = new Thickness(4, 0, 0, 0);
+
+            GroupBox grpIdentificacao = new GroupBox { Header = "Identificação", Margin = new Thickness(4) };
+            grpIdentificacao.Content = Linha(
+                Campo("Código", 160, edtCodigo, imgPodAlt),
+                Campo("Situação", 0, back, Status),
+                Campo(txtDesc, 420, edtDesc, btnBuscaServ),
+                Campo(txtDescRedu, 300, edtDescRed),
+                Campo("Grupo", 220, cbxGrupoProd, btnGrupo),
+                Campo("Tipo de Produto", 180, cbxTipoProd),
+                Campo("Marca", 180, cbxMarca, btnMarca),
+                Campo("Cor", 120, edtCor),
+                Campo("Estoque Padrão", 180, cbxEstoqPadrao, btnAddPrazo),
+                Campo("Posição", 100, edtPosicao, edtRa));
+
+            //-- Aba Produto: unidades --//
+            cbxUniCompra.DisplayMemberPath = "sigla";
+            cbxUniUso.DisplayMemberPath = "sigla";
+            // The stored id_conv is the item index.
+            cbxConvEnt.Items.Add("Multiplicar");
+            cbxConvEnt.Items.Add("Dividir");
+            txtUnidCompra.VerticalAlignment = VerticalAlignment.Center;
+            txtUnidCompra.Margin = new Thickness(4, 0, 0, 0);
+
+            GroupBox grpUnidades = new GroupBox { Header = "Unidades", Margin = new Thickness(4) };
+            grpUnidades.Content = Linha(
+                Campo("Unidade de Compra", 90, cbxUniCompra),
+                Campo("Unidade de Uso", 90, cbxUniUso, btnUnidade),
+                Campo("Conversão de Entrada", 110, cbxConvEnt),
+                Campo("Fator de Conversão", 90, edtValConv),
+                Campo("Quantidade na Compra", 90, edtEmCompra, txtUnidCompra));
+
+            //-- Aba Produto: estoque, peso e dimensões --//
+            labelUnidEstoque.VerticalAlignment = txtUnidEstoq.VerticalAlignment = VerticalAlignment.Center;
+            labelUnidEstoque.Margin = txtUnidEstoq.Margin = new Thickness(4, 0, 0, 0);
+            edtEmEstoque.Width = 90;
+            GridEmEstoque.Header = "Em Estoque";
+            GridEmEstoque.Margin = new Thickness(4);
+            GridEmEstoque.Content = Linha(edtEmEstoque, labelUnidEstoque);
+            cbxUniPeso.Items.Add("KG");
+            cbxUniPeso.Items.Add("G");
+            cbxUniPeso.Width = 60;
+            cbxUniMedida.Items.Add("MM");
+            cbxUniMedida.Items.Add("CM");
+            cbxUniMedida.Items.Add("M");
+
+            GroupBox grpEstoque = new GroupBox { Header = "Estoque", Margin = new Thickness(4) };
+            grpEstoque.Content = Linha(
+                GridEmEstoque,
+                Campo("Estoque Mínimo", 90, edtEstoqMinimo, txtUnidEstoq));
+
+            GroupBox grpDimensoes = new GroupBox { Header = "Peso e Dimensões", Margin = new Thickness(4) };
+            grpDimensoes.Content = Linha(
+                Campo("Peso", 80, edtPeso, cbxUniPeso),
+                Campo("Altura", 80, edtAltura),
+                Campo("Largura", 80, edtLargura),
+                Campo("Comprimento", 80, edtCompr),
+                Campo("Unidade de Medida", 80, cbxUniMedida));
+
+            //-- Aba Produto: especiais --//
+            ckEtiqueta.Content = "Imprimir Etiqueta";
+            ckContrEstoque.Content = "Controlar Estoque";
+            ckSomarEstoque.Content = "Somar no Estoque";
+            ckEstrutura.Content = "Contém Estrutura";
+            ckPdv.Content = "Vender no PDV";
+            ckPreferencial.Content = "Preferencial";
+            foreach (CheckBox c in new[] { ckEtiqueta, ckContrEstoque, ckSomarEstoque, ckEstrutura, ckPdv, ckPreferencial })
+                c.Margin = new Thickness(4, 3, 4, 3);
+            gridPDV.Children.Add(ckPdv);
+            gridPDV.Children.Add(ckPreferencial);
+            grupEspeciais.Header = "Especiais";
+            grupEspeciais.Margin = new Thickness(4);
+            grupEspeciais.Content = Pilha(ckEtiqueta, ckContrEstoque, ckSomarEstoque, ckEstrutura, gridPDV,
+                Campo("Tamanho", 100, edtAuxTamanho));
+
+            //-- Aba Produto: foto --//
+            btnSalvarFoto.Content = "Salvar";
+            btnApgFoto.Content = "Apagar";
+            btnImageAjuda.Content = "?";
+            btnFoto.Content = "Adicionar Foto";
+            btnQRCode.Content = "QR Code";
+            foreach (Button b in new[] { btnSalvarFoto, btnApgFoto, btnImageAjuda, btnFoto, btnQRCode })
+                b.Margin = new Thickness(2);
+            GridFoto.Width = GridFoto.Height = 180;
+            GridFoto.AllowDrop = true;
+            GridFoto.Background = System.Windows.Media.Brushes.WhiteSmoke;
+            myFoto.Stretch = System.Windows.Media.Stretch.Uniform;
+            btnActionFoto.VerticalAlignment = VerticalAlignment.Bottom;
+            btnActionFoto.HorizontalAlignment = HorizontalAlignment.Center;
+            btnActionFoto.Children.Add(Linha(btnSalvarFoto, btnApgFoto, btnImageAjuda));
+            LoaderImage.Background = System.Windows.Media.Brushes.WhiteSmoke;
+            LoaderImage.Visibility = Visibility.Hidden;
+            LoaderImage.Children.Add(new TextBlock { Text = "Carregando foto...", HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center });
+            GridFoto.Children.Add(myFoto);
+            GridFoto.Children.Add(btnActionFoto);
+            GridFoto.Children.Add(LoaderImage);
+
+            GroupBox grpFoto = new GroupBox { Header = "Foto", Margin = new Thickness(4) };
+            grpFoto.Content = Pilha(GridFoto, Linha(btnFoto, btnQRCode));
+
+            //-- Aba Produto: ficha técnica --//
+            btnDescPrato.Content = "Descrição do Prato";
+            btnReceita.Content = "Receita";
+            btnDescPrato.Margin = btnReceita.Margin = new Thickness(2);
+            gridRestaurante.Margin = new Thickness(4);
+            gridRestaurante.Children.Add(new TextBlock { Text = "Ficha Técnica", FontWeight = FontWeights.Bold, Margin = new Thickness(2) });
+            gridRestaurante.Children.Add(Linha(btnDescPrato, btnReceita));
+
+            DockPanel pnlProduto = new DockPanel();
+            StackPanel colDireita = Pilha(grupEspeciais, grpFoto, gridRestaurante);
+            DockPanel.SetDock(colDireita, Dock.Right);
+            pnlProduto.Children.Add(colDireita);
+            pnlProduto.Children.Add(Pilha(grpIdentificacao, grpUnidades, grpEstoque, grpDimensoes));
+
+            //-- Aba Preços --//
+            GroupBox grpPrecos = new GroupBox { Header = "Custo e Venda", Margin = new Thickness(4) };
+            gridVlrAvista.Orientation = Orientation.Horizontal;
+            gridVlrAvista.Children.Add(Campo("Desconto à Vista (%)", 90, edtPrcDescAvista, btnPrcDescAvista));
+            gridVlrAvista.Children.Add(Campo("Valor à Vista", 110, edtVlrVendaAvista, btnCalcVlrVendaAvista));
+            grpPrecos.Content = Linha(
+                Campo("Valor de Custo", 110, edtVlrCusto),
+                Campo("Custo com Impostos", 110, edtCustoComImp, btnCalcCustoComImp),
+                Campo("Custo sem Impostos", 110, edtCustoSemImp, btnCalcCustoSemImp),
+                Campo("Margem (%)", 90, edtMarkap, btnCalcMarkap),
+                Campo("Valor de Venda", 110, edtVlrVenda, btnCalcVlrVenda),
+                gridVlrAvista);
+
+            // Atacado: the code sets GrupoAtacado.Height (321 closed, 392 editing) and shows or
+            // hides BtnsAtacado.
+            txtAtacado.Text = "Preço de Atacado";
+            chkAtacado.Content = txtAtacado;
+            btnAddDesconto.Content = Conteudo(imgAddDesc, "Gravar");
+            btnCancelarDesconto.Content = Conteudo(imgCancelDesc, "Cancelar");
+            btnAddDesconto.Margin = btnCancelarDesconto.Margin = new Thickness(2);
+            BtnsAtacado.Children.Add(Linha(btnAddDesconto, btnCancelarDesconto));
+            DockPanel pnlAtacado = new DockPanel();
+            WrapPanel camposAtacado = Linha(
+                Campo("Data Inicial", 120, cbxAtacadoDtInicial),
+                Campo("Data Final", 120, cbxAtacadoDtFinal),
+                Campo("Quantidade Mínima", 90, edtQtdAtacado),
+                Campo("Desconto (%)", 90, edtDescAtacado, btnCalcDescAtacado),
+                Campo("Valor de Atacado", 110, edtVlrVendaAtacado, btnCalcVlrAtacado));
+            DockPanel.SetDock(camposAtacado, Dock.Top);
+            DockPanel.SetDock(BtnsAtacado, Dock.Top);
+            pnlAtacado.Children.Add(camposAtacado);
+            pnlAtacado.Children.Add(BtnsAtacado);
+            pnlAtacado.Children.Add(GridAtacado);
+            GrupoAtacado.Header = chkAtacado;
+            GrupoAtacado.Margin = new Thickness(4);
+            GrupoAtacado.Content = pnlAtacado;
+
+            txtPromocao.Text = "Em Promoção";
+            chkEmPromocao.Content = txtPromocao;
+            GroupBox grpPromocao = new GroupBox { Header = chkEmPromocao, Margin = new Thickness(4) };
+            grpPromocao.Content = Linha(
+                Campo("Data Inicial", 120, cbxDtInicial),
+                Campo("Data Final", 120, cbxDatafinal),
+                Campo("Desconto (%)", 90, edtMarDesc, btnCalcMarDesc),
+                Campo("Novo Valor de Venda", 110, edtNovoVlrVenda, btnCalcNovoVlrVenda));
+
+            StackPanel pnlPrecos = Pilha(grpPrecos, GrupoAtacado, grpPromocao);
+
+            //-- Aba Fiscal --//
+            btnprodu.Content = Conteudo(imgBuscaBarra, "Códigos de Barras");
+            btnprodu.Margin = new Thickness(4, 0, 0, 0);
+            edtNCMDesc.Width = edtCFOPDesc.Width = edtCFOPDescImpNFe.Width = 260;
+            foreach (TextBlock t in new[] { txtncm, txtCFOP_Saida, txtCFOP_Entrada, txtcst, txtEqIPI })
+            {
+                t.VerticalAlignment = VerticalAlignment.Center;
+                t.Margin = new Thickness(4, 0, 0, 0);
+            }
+            GroupBox grpClassFiscal = new GroupBox { Header = "Classificação Fiscal", Margin = new Thickness(4) };
+            grpClassFiscal.Content = Linha(
+                Campo("Código de Barras (EAN)", 160, edtCEAN, btnprodu),
+                Campo("CEST", 90, edtCestCod),
+                Campo("NCM", 90, edtNCMCod, btnNCM, edtNCMDesc, txtncm),
+                Campo("CFOP de Saída", 60, edtCFOPCodSaida, btnCFOP, edtCFOPDesc, txtCFOP_Saida),
+                Campo("CFOP de Entrada (Importação de NF-e)", 60, edtCFOPCodImpNFe, btnCFOPImpNFe, edtCFOPDescImpNFe, txtCFOP_Entrada));
+
+            // ICMS. cbxModBC/cbxModBCST are read and written by index (modbc, modbcst).
+            cbxOrigem.DisplayMemberPath = "descricao";
+            txtIcms.Text = "CST ICMS";
+            foreach (string m in new[] { "0 - Margem Valor Agregado (%)", "1 - Pauta (Valor)", "2 - Preço Tabelado Máx. (valor)", "3 - Valor da Operação" })
+                cbxModBC.Items.Add(m);
+            foreach (string m in new[] { "0 - Preço tabelado ou máximo sugerido", "1 - Lista Negativa (valor)", "2 - Lista Positiva (valor)",
+                "3 - Lista Neutra (valor)", "4 - Margem Valor Agregado (%)", "5 - Pauta (valor)", "6 - Valor da Operação" })
+                cbxModBCST.Items.Add(m);
+            cbxModBC.Width = 220;
+            cbxModBCST.Width = 260;
+            stpModBC.Margin = stpModBCST.Margin = new Thickness(4, 2, 4, 2);
+            stpModBC.Children.Add(new Label { Content = "Modalidade da BC", Padding = new Thickness(0, 2, 0, 2) });
+            stpModBC.Children.Add(cbxModBC);
+            stpModBCST.Children.Add(new Label { Content = "Modalidade da BC ST", Padding = new Thickness(0, 2, 0, 2) });
+            stpModBCST.Children.Add(cbxModBCST);
+            ST_Retido.Children.Add(Linha(
+                Campo("MVA (%)", 70, edtMVA),
+                Campo("Redução da BC ST (%)", 70, edtAliqICMsReduST),
+                Campo("Alíquota ICMS ST (%)", 70, edtAliqICMSST),
+                Campo("Alíquota Consumidor Final (%)", 70, edtpST),
+                Campo("FCP ST (%)", 70, edtpFCPST)));
+            GroupBox grpST = new GroupBox { Header = "Substituição Tributária", Margin = new Thickness(4) };
+            grpST.Content = Linha(stpModBCST, ST_Retido);
+            StackPanel pnlICMS = Pilha(
+                Linha(
+                    Campo("Origem", 300, cbxOrigem),
+                    Campo(txtIcms, 320, edtCSTDesc, btnCST, txtcst),
+                    stpModBC,
+                    Campo("Alíquota ICMS (%)", 70, edtAliqICMsNormal),
+                    Campo("Alíquota Crédito ICMS (%)", 70, edtAliqCerdICMS),
+                    Campo("Redução da BC (%)", 70, edtAliqReduBC),
+                    Campo("Alíquota ICMS Reduzida (%)", 70, edtAliqICMsRedu)),
+                grpST);
+
+            // IPI, PIS and COFINS: CST IPI is read through Text.Substring(0, 2), so the text of an
+            // item is its code; the list shows code and description.
+            foreach (ComboBox c in new[] { cbxCST_IPI, cbxCST_PIS, cbxCST_Cofins })
+            {
+                FrameworkElementFactory itemCst = new FrameworkElementFactory(typeof(TextBlock));
+                System.Windows.Data.MultiBinding codDesc = new System.Windows.Data.MultiBinding { StringFormat = "{0} - {1}" };
+                codDesc.Bindings.Add(new System.Windows.Data.Binding("codigo"));
+                codDesc.Bindings.Add(new System.Windows.Data.Binding("descricao"));
+                itemCst.SetBinding(TextBlock.TextProperty, codDesc);
+                c.ItemTemplate = new DataTemplate { VisualTree = itemCst };
+                TextSearch.SetTextPath(c, "codigo");
+                c.Width = 400;
+            }
+            _txtEqIPI.Text = "Enquadramento IPI";
+            edtDescEnqIPI.Width = 300;
+            StackPanel pnlIPI = Pilha(Linha(
+                Campo("CST IPI", 0, cbxCST_IPI),
+                Campo(_txtEqIPI, 60, edtCodEnqIpi, btnEqIPI, edtDescEnqIPI, txtEqIPI),
+                Campo("Alíquota IPI (%)", 70, edtAliqIPI),
+                Campo("EX TIPI", 60, edtEXTIPI)));
+            StackPanel pnlPIS = Pilha(Linha(
+                Campo("CST PIS", 0, cbxCST_PIS),
+                Campo("Alíquota PIS (%)", 70, edtAliqPIS)));
+            StackPanel pnlCofins = Pilha(Linha(
+                Campo("CST COFINS", 0, cbxCST_Cofins),
+                Campo("Alíquota COFINS (%)", 70, edtAliqCofins)));
+
+            myTabImpostos.Margin = new Thickness(2);
+            myTabImpostos.Items.Add(Aba("ICMS", pnlICMS));
+            myTabImpostos.Items.Add(Aba("IPI", pnlIPI));
+            myTabImpostos.Items.Add(Aba("PIS", pnlPIS));
+            myTabImpostos.Items.Add(Aba("COFINS", pnlCofins));
+
+            // Outros. cbxEscala is read by index (0 "S", 1 "N") and by its first letter.
+            cbxEscala.Items.Add("S - Produzido em escala relevante");
+            cbxEscala.Items.Add("N - Produzido em escala NÃO relevante");
+            edtInfoAdd.AcceptsReturn = true;
+            edtInfoAdd.TextWrapping = TextWrapping.Wrap;
+            edtInfoAdd.Height = 60;
+            StackPanel pnlOutros = Pilha(Linha(
+                Campo("Indicador de Escala Relevante", 280, cbxEscala),
+                Campo("CNPJ do Fabricante", 140, edtCnpjFab),
+                Campo("Número da FCI", 280, edtnFCI),
+                Campo("Peso Líquido", 80, edtPesoL),
+                Campo("Informações Adicionais do Produto", 560, edtInfoAdd)));
+
+            myTabOutros.Margin = new Thickness(4);
+            myTabOutros.Items.Add(Aba("Impostos", myTabImpostos));
+            myTabOutros.Items.Add(Aba("Outros", pnlOutros));
+
+            DockPanel pnlFiscal = new DockPanel();
+            DockPanel.SetDock(grpClassFiscal, Dock.Top);
+            pnlFiscal.Children.Add(grpClassFiscal);
+            pnlFiscal.Children.Add(myTabOutros);
+
+            //-- Aba Clientes --//
+            foreach (TextBlock t in new[] { txtDescprodC, txtUniLoteC, txtUniCompradaC, txtDescprod, txtUniLote, txtUniComprada })
+            {
+                t.VerticalAlignment = VerticalAlignment.Center;
+                t.Margin = new Thickness(4, 0, 0, 0);
+            }
+            txtDescprodC.MinWidth = txtDescprod.MinWidth = 200;
+            btnAddCliente.Content = Conteudo(imgAddCliente, "Adicionar Cliente");
+            btnAddCliente.Margin = new Thickness(4);
+            btnAddCliente.VerticalAlignment = VerticalAlignment.Bottom;
+            DockPanel pnlClientes = new DockPanel();
+            WrapPanel camposCliente = Linha(
+                Campo("Código", 120, edtCodigoC),
+                Campo("Produto", 0, txtDescprodC),
+                Campo("Referência do Cliente", 140, edtRefCliente),
+                Campo("Quantidade Mínima", 70, edtLoteC, txtUniLoteC),
+                Campo("Valor de Venda", 110, edtVlrVendaPadraoC, btnCalcCustoPadraoC),
+                Campo("Última Compra", 90, edtDataUtimaCompC),
+                Campo("Valor Pago", 90, edtValorPagoC),
+                Campo("Quantidade Vendida", 80, edtQtdVendida, txtUniCompradaC),
+                btnAddCliente);
+            DockPanel.SetDock(camposCliente, Dock.Top);
+            pnlClientes.Children.Add(camposCliente);
+            pnlClientes.Children.Add(GridCliente);
+
+            //-- Aba Fornecedores --//
+            // cbxTipoPrazo is read by its first letter (D, S, M).
+            cbxTipoPrazo.Items.Add("Dias");
+            cbxTipoPrazo.Items.Add("Semanas");
+            cbxTipoPrazo.Items.Add("Meses");
+            cbxTipoPrazo.Width = 90;
+            btnAddFornecedor.Content = Conteudo(imgAddForn, "Adicionar Fornecedor");
+            btnAddFornecedor.Margin = new Thickness(4);
+            btnAddFornecedor.VerticalAlignment = VerticalAlignment.Bottom;
+            DockPanel pnlFornecedores = new DockPanel();
+            WrapPanel camposFornecedor = Linha(
+                Campo("Código", 120, edtCodigoF),
+                Campo("Produto", 0, txtDescprod),
+                Campo("Referência do Fornecedor", 140, edtRefForn),
+                Campo("Lote Mínimo", 70, edtLote, txtUniLote),
+                Campo("Custo Padrão", 110, edtCustoPadraoF, btnCalcCustoPadrao),
+                Campo("Prazo de Entrega", 60, edtPrazo, cbxTipoPrazo),
+                Campo("Última Compra", 90, edtDataUtimaComp),
+                Campo("Valor Pago", 90, edtValorPago),
+                Campo("Quantidade Comprada", 80, edtQtdComprado, txtUniComprada),
+                btnAddFornecedor);
+            DockPanel.SetDock(camposFornecedor, Dock.Top);
+            pnlFornecedores.Children.Add(camposFornecedor);
+            pnlFornecedores.Children.Add(GridFornecedor);
+
+            //-- Aba Ajuda --//
+            btnAjuda.Content = "Assistir ao vídeo de ajuda";
+            btnAjuda.Margin = new Thickness(8);
+            btnAjuda.HorizontalAlignment = HorizontalAlignment.Left;
+            tabAj.Header = "Ajuda";
+            tabAj.Content = btnAjuda;
+
+            myTab.Items.Add(Aba("Produto", pnlProduto));
+            myTab.Items.Add(Aba("Preços", pnlPrecos));
+            myTab.Items.Add(Aba("Fiscal", pnlFiscal));
+            myTab.Items.Add(Aba("Clientes", pnlClientes, false));
+            myTab.Items.Add(Aba("Fornecedores", pnlFornecedores, false));
+            myTab.Items.Add(tabAj);
+
+            //-- Menu: barra de ações --//
+            TipTitulo.FontWeight = TipTilCancelar.FontWeight = FontWeights.Bold;
+            btnAdd.Content = Conteudo(imgAdd, "Novo");
+            btnAdd.ToolTip = Pilha(TipTitulo, TipDetalhe);
+            btnEditar.Content = Conteudo(imgEditar, "Editar");
+            btnCopiar.Content = Conteudo(imgCopiar, "Copiar");
+            btnOk.Content = Conteudo(imgOk, "Gravar");
+            btnCancelar.Content = Conteudo(imgCancelar, "Cancelar");
+            btnCancelar.ToolTip = Pilha(TipTilCancelar, TipDetalheCalcelar);
+            btnEstoq.Content = Conteudo(imgEstoq, "Estoque");
+            btnAtualizar.Content = Conteudo(imgAtualizar, "Atualizar");
+            ButtonOpenMenu.Content = "Erros";
+            foreach (Button b in new[] { btnAdd, btnEditar, btnCopiar, btnOk, btnCancelar, btnEstoq, btnAtualizar, ButtonOpenMenu })
+                b.Margin = new Thickness(2);
+            imgMenu.Orientation = Orientation.Horizontal;
+            imgMenu.Margin = new Thickness(2);
+            imgMenu.Children.Add(btnAdd);
+            imgMenu.Children.Add(btnEditar);
+            imgMenu.Children.Add(btnCopiar);
+            imgMenu.Children.Add(btnOk);
+            imgMenu.Children.Add(btnCancelar);
+            imgMenu.Children.Add(btnEstoq);
+            imgMenu.Children.Add(btnAtualizar);
+            imgMenu.Children.Add(ButtonOpenMenu);
+
+            //-- Menu: lista de erros (GridMenuAba.Width 0 closed, 450 open) --//
+            GridMenuAba.HorizontalAlignment = HorizontalAlignment.Right;
+            GridMenuAba.Background = System.Windows.Media.Brushes.White;
+            GridMenuAba.Width = 0;
+            Grid.SetRowSpan(GridMenuAba, 2);
+            GridMenuAba.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            GridMenuAba.RowDefinitions.Add(new RowDefinition());
+            TextBlock tituloErros = new TextBlock { Text = "Erros do Cadastro", FontWeight = FontWeights.Bold, Margin = new Thickness(6) };
+            Grid.SetRow(ListErros, 1);
+            GridMenuAba.Children.Add(tituloErros);
+            GridMenuAba.Children.Add(ListErros);
+
+            //-- Observação (descrição do prato / receita) --//
+            IconRestObs.Margin = new Thickness(0, 0, 6, 0);
+            txtTituloObs.FontWeight = FontWeights.Bold;
+            edtObs.AcceptsReturn = true;
+            edtObs.TextWrapping = TextWrapping.Wrap;
+            edtObs.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
+            edtObs.Margin = new Thickness(0, 6, 0, 6);
+            btnOKInfo.Content = "Gravar";
+            btnCancelInfo.Content = "Cancelar";
+            btnOKInfo.Margin = btnCancelInfo.Margin = new Thickness(2);
+            btnOKInfo.Width = btnCancelInfo.Width = 90;
+            DockPanel pnlObs = new DockPanel { Margin = new Thickness(10) };
+            StackPanel tituloObs = new StackPanel { Orientation = Orientation.Horizontal };
+            tituloObs.Children.Add(IconRestObs);
+            tituloObs.Children.Add(txtTituloObs);
+            StackPanel botoesObs = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+            botoesObs.Children.Add(btnOKInfo);
+            botoesObs.Children.Add(btnCancelInfo);
+            DockPanel.SetDock(tituloObs, Dock.Top);
+            DockPanel.SetDock(botoesObs, Dock.Bottom);
+            pnlObs.Children.Add(tituloObs);
+            pnlObs.Children.Add(botoesObs);
+            pnlObs.Children.Add(edtObs);
+            Border molduraObs = new Border
+            {
+                Width = 520,
+                Height = 360,
+                Background = System.Windows.Media.Brushes.White,
+                BorderBrush = System.Windows.Media.Brushes.Gray,
+                BorderThickness = new Thickness(1),
+                Child = pnlObs
+            };
+            gridObs.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(96, 0, 0, 0));
+            Grid.SetRowSpan(gridObs, 2);
+            gridObs.Children.Add(molduraObs);
+
+            //-- Carregando --//
+            CarregaProgresBar.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(96, 255, 255, 255));
+            Grid.SetRowSpan(CarregaProgresBar, 2);
+            Loader.HorizontalAlignment = HorizontalAlignment.Center;
+            Loader.VerticalAlignment = VerticalAlignment.Center;
+            CarregaProgresBar.Children.Add(Loader);
+
+            // Children added later draw on top: the menu bar and the tabs first, then the error
+            // list, the notes panel and the progress overlay.
             Grid raiz = new Grid();
+            raiz.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            raiz.RowDefinitions.Add(new RowDefinition());
+            Grid.SetRow(myTab, 1);
+            raiz.Children.Add(imgMenu);
             raiz.Children.Add(myTab);
             raiz.Children.Add(GridMenuAba);
             raiz.Children.Add(gridObs);
             raiz.Children.Add(CarregaProgresBar);
             Content = raiz;
+        }
+
+        /// <summary>
+        /// A field with its caption above it: the caption (a string, or a TextBlock the code
+        /// changes) and then the controls side by side; largura, when above 0, is the width of
+        /// the first control.
+        /// </summary>
+        private static StackPanel Campo(object rotulo, double largura, params FrameworkElement[] controles)
+        {
+            StackPanel campo = new StackPanel { Margin = new Thickness(4, 2, 4, 2) };
+            UIElement legenda = rotulo as UIElement;
+            if (legenda == null)
+                legenda = new Label { Content = rotulo, Padding = new Thickness(0, 2, 0, 2) };
+            campo.Children.Add(legenda);
+
+            if (largura > 0)
+                controles[0].Width = largura;
+            StackPanel linha = new StackPanel { Orientation = Orientation.Horizontal };
+            foreach (FrameworkElement c in controles)
+                linha.Children.Add(c);
+            campo.Children.Add(linha);
+            return campo;
+        }
+
+        /// <summary>Items side by side, wrapping to the next line when the window is narrow.</summary>
+        private static WrapPanel Linha(params UIElement[] itens)
+        {
+            WrapPanel linha = new WrapPanel();
+            foreach (UIElement i in itens)
+                linha.Children.Add(i);
+            return linha;
+        }
+
+        /// <summary>Items one below the other.</summary>
+        private static StackPanel Pilha(params UIElement[] itens)
+        {
+            StackPanel pilha = new StackPanel();
+            foreach (UIElement i in itens)
+                pilha.Children.Add(i);
+            return pilha;
+        }
+
+        /// <summary>A button's content: its image and its caption.</summary>
+        private static StackPanel Conteudo(Image imagem, string texto)
+        {
+            StackPanel conteudo = new StackPanel { Orientation = Orientation.Horizontal };
+            conteudo.Children.Add(imagem);
+            conteudo.Children.Add(new TextBlock { Text = texto, Margin = new Thickness(4, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center });
+            return conteudo;
+        }
+
+        /// <summary>
+        /// A tab page; its content scrolls when it does not fit, unless rolar is false (pages
+        /// whose grid fills the rest of the page).
+        /// </summary>
+        private static TabItem Aba(string titulo, UIElement conteudo, bool rolar = true)
+        {
+            TabItem aba = new TabItem { Header = titulo };
+            if (rolar)
+                aba.Content = new ScrollViewer
+                {
+                    HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled,
+                    VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
+                    Content = conteudo
+                };
+            else
+                aba.Content = conteudo;
+            return aba;
         }
         #endregion
 
