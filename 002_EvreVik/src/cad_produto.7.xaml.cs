@@ -150,7 +150,7 @@ namespace EvreVik
                         cbxTipoPrazo.SelectedIndex = 1;
                         break;
                     case "M":
-                        cbxTipoPrazo.SelectedIndex = 1;
+                        cbxTipoPrazo.SelectedIndex = 2;
                         break;
                     default:
                         cbxTipoPrazo.SelectedIndex = -1;
