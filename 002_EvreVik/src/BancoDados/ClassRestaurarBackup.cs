@@ -125,7 +125,7 @@ namespace EvreVik.BancoDados
 
         bool RestauraBanco()
         {
-            SharedVariables.apps.pgDumpPath = bp.BuscaCaminhoDataBase(StrConn) + "/pg_restore.exe";
+            string pgRestorePath = bp.BuscaCaminhoDataBase(StrConn) + "/pg_restore.exe";
             Environment.SetEnvironmentVariable("PGPASSWORD", "PG_PASSWORD_PLACEHOLDER");
 
             string BackupFilePath = destinationPath + FileName.Replace(".zip", ".backup");
@@ -136,7 +136,7 @@ namespace EvreVik.BancoDados
             // Configure the process start info
             System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo
             {
-                FileName = SharedVariables.apps.pgDumpPath,
+                FileName = pgRestorePath,
                 Arguments = arguments,
                 WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal
             };

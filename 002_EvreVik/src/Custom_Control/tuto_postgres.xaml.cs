@@ -343,7 +343,7 @@ namespace EvreVik.Custom_Control
             {
                 return true;
             }
-            SharedVariables.apps.pgDumpPath = bp.BuscaCaminhoDataBase(SharedVariables.apps.StrConn) + "/pg_restore.exe";
+            string pgRestorePath = bp.BuscaCaminhoDataBase(SharedVariables.apps.StrConn) + "/pg_restore.exe";
 
 
             string myPath = System.Environment.GetFolderPath(
@@ -362,7 +362,7 @@ namespace EvreVik.Custom_Control
 
 
             System.Diagnostics.ProcessStartInfo processInfo = new System.Diagnostics.ProcessStartInfo();
-            processInfo.FileName = SharedVariables.apps.pgDumpPath;
+            processInfo.FileName = pgRestorePath;
             processInfo.Arguments = Arguments;
             processInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
 
