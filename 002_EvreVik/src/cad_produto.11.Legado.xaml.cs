@@ -12,6 +12,8 @@ namespace EvreVik
 {
     public partial class cad_produto : Window
     {
+        private acesso Conn = new acesso();
+
         /// <summary>
         /// editar replaces the StatusProd default of true, and Codigo becomes the search key used
         /// on activation.

@@ -28,7 +28,6 @@ namespace EvreVik
         /// </summary>
         private string strCodProd;
         private PrintDialog _Impress = null;
-        private acesso Conn = new acesso();
 
         #region Controles
         private TabControl myTab = new TabControl(), myTabOutros = new TabControl(), myTabImpostos = new TabControl();

@@ -31,29 +31,4 @@ namespace EvreVik.Telegram
     {
         public string file_id { get; set; }
     }
-
-    /// <summary>
-    /// A change of the bot's membership in a chat.
-    /// </summary>
-    public class My_Chat_Member
-    {
-        public Chat chat { get; set; }
-        public int date { get; set; }
-        public Old_Chat_Member old_chat_member { get; set; }
-        public New_Chat_Member new_chat_member { get; set; }
-    }
-
-    public class User
-    {
-        public long id { get; set; }
-        public bool is_bot { get; set; }
-        public string first_name { get; set; }
-    }
-
-    public class User1
-    {
-        public long id { get; set; }
-        public bool is_bot { get; set; }
-        public string first_name { get; set; }
-    }
 }

@@ -8,7 +8,9 @@ namespace EvreVik.ViewModel
     public class RowNFeCabSaida
     {
         public string id { get; set; }
+        public string modelo { get; set; }
         public string num_nfe { get; set; }
+        public string num_nfce { get; set; }
         public string serie { get; set; }
         public string chave_nfe { get; set; }
         public string id_destinatario { get; set; }
