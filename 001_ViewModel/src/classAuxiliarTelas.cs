@@ -83,12 +83,13 @@ namespace ViewModel
 
         /// <summary>
         /// Turns a comma decimal separator into a dot for SQL and JSON: "1.234,56" gives "1234.56",
-        /// "12,5" gives "12.5". Text without a comma comes back as it is.
+        /// "12,5" gives "12.5", currency text "R$ 1.234,50" gives "1234.50". Text without a comma
+        /// comes back as it is.
         /// </summary>
         public string ReplaceVirgula(string valor)
         {
             if (string.IsNullOrEmpty(valor) || !valor.Contains(",")) return valor;
-            return valor.Replace(".", "").Replace(",", ".");
+            return valor.Replace("R$", "").Replace("\u00A0", "").Replace(" ", "").Replace(".", "").Replace(",", ".");
         }
 
         /// <summary>A decimal with a dot as decimal separator, e.g. 1234.5 gives "1234.5".</summary>

@@ -2062,9 +2062,9 @@ namespace EvreVik
 
                 foreach(var item in customerList)
                 {
-                    string metodpag_nfe = "";
-                    if (item.metodpag_nfe.Equals("16") || item.metodpag_nfe.Equals("18")) metodpag_nfe = ", metodpag_nfe='99'";
-                    await Update.ExcSql(SharedVariables.apps.StrConn,"update nfe_duplicata set pago = false, vpago=0, data_baixa=null, metodpag_nfe=null,mes_baixa=null, ano_baixa=null"+ metodpag_nfe + " where id='" + item.id + "';");
+                    string metodpag_nfe = "null";
+                    if (item.metodpag_nfe.Equals("16") || item.metodpag_nfe.Equals("18")) metodpag_nfe = "'99'";
+                    await Update.ExcSql(SharedVariables.apps.StrConn,"update nfe_duplicata set pago = false, vpago=0, data_baixa=null, metodpag_nfe="+ metodpag_nfe + ",mes_baixa=null, ano_baixa=null where id='" + item.id + "';");
                 }
                 BuscaDados();
               MessageBox.Show("Feito!", "Orbix - Info", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -2480,11 +2480,11 @@ namespace EvreVik
                 if (Retorno)
                 {
                     string filePath = "";
-                    MessageBox.Show("O Boleto(s) e Arquivo de Remessa foi salvo na pasta MeusDocumentos\\Orbix_ERP\\" + SharedVariables.apps.myCNPJ.Replace("/", "-") + "\\Boletos.", "Orbix - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show("O Boleto(s) e Arquivo de Remessa foi salvo na pasta MeusDocumentos\\ZALLENIX\\" + SharedVariables.apps.myCNPJ.Replace("/", "-") + "\\Boletos.", "Orbix - Info", MessageBoxButton.OK, MessageBoxImage.Information);
                     try
                     {
                         filePath = SharedVariables.apps.PathMeusDocumentos +
-                                                "\\Orbix_ERP\\" + SharedVariables.apps.myCNPJ.Replace("/", "-") + "\\Boletos\\" +
+                                                "\\ZALLENIX\\" + SharedVariables.apps.myCNPJ.Replace("/", "-") + "\\Boletos\\" +
                                                 itens.data_lancamento.ToShortDateString().Replace("/", "-") + "\\" +
                                                 itens.ndup + " - " + itens.razaosocial.Replace("&", "E").Replace("/", "-") + ".pdf";
                         if (File.Exists(filePath))

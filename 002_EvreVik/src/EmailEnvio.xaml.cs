@@ -176,25 +176,6 @@ namespace EvreVik
             }
         }
 
-        private void btnAnexar_Click(object sender, RoutedEventArgs e)
-        {
-            var dlg = new Microsoft.Win32.OpenFileDialog();
-            dlg.Multiselect = true;
-            dlg.Filter = "All files (*.*)|*.*";
-            if (dlg.ShowDialog() == true)
-            {
-                foreach (string arquivo in dlg.FileNames)
-                    Anexos.Add(new AnexoEmail { NomeArquivo = Path.GetFileName(arquivo), Caminho = arquivo });
-            }
-        }
-
-        private void btnRemoverAnexo_Click(object sender, RoutedEventArgs e)
-        {
-            AnexoEmail item = myAnexos.SelectedItem as AnexoEmail;
-            if (item == null) return;
-            Anexos.Remove(item);
-        }
-
         private async void btnEnviar_Click(object sender, RoutedEventArgs e)
         {
             if (ImgEmail.Tag != null && ImgEmail.Tag.Equals("D")) return;

@@ -768,7 +768,7 @@ namespace EvreVik
 						if (edtNumNFe.Text.Trim().Equals(""))
 							pgCom.Parameters.AddWithValue("num_nf_cliente", DBNull.Value);
 						else
-							pgCom.Parameters.AddWithValue("num_nf_cliente", edtNumNFe.Text.Trim());
+							pgCom.Parameters.AddWithValue("num_nf_cliente", Aux.StringToInt(edtNumNFe.Text));
 
 						if (id_nfe_entrada == 0)
 							pgCom.Parameters.AddWithValue("id_nfe_entrada", DBNull.Value);
@@ -896,7 +896,7 @@ namespace EvreVik
 						if (edtNumNFe.Text.Trim().Equals(""))
 							pgCom.Parameters.AddWithValue("num_nf_cliente", DBNull.Value);
 						else
-							pgCom.Parameters.AddWithValue("num_nf_cliente", edtNumNFe.Text.Trim());
+							pgCom.Parameters.AddWithValue("num_nf_cliente", Aux.StringToInt(edtNumNFe.Text));
 
 						if (id_nfe_entrada == 0)
 							pgCom.Parameters.AddWithValue("id_nfe_entrada", DBNull.Value);

@@ -248,9 +248,9 @@ namespace EvreVik
                     }
                 }
 
-                // The new row's id is taken as the highest id in the table. This holds only if no
-                // other row was inserted between the insert and this query.
-                maxAge = await s_ConvUnid.SelectMaxId(SharedVariables.apps.StrConn);
+                // The new row's id is the value its serial just took in this connection.
+                using (NpgsqlCommand pgId = new NpgsqlCommand("select currval(pg_get_serial_sequence('unidade_complementar', 'id'))", Conex1))
+                    maxAge = Convert.ToInt32(pgId.ExecuteScalar());
                 // The row is added to the cached list instead of reloading it. Items.Refresh is
                 // what makes the grid show it.
                 s_ConvUnid.ListUnidadesPadronizada.Add(new ViewModel.classUnidadePadrao

@@ -140,11 +140,14 @@ namespace EvreVik
                             }
                         }
 
-                        new System.Threading.Thread(async () =>
+                        new System.Threading.Thread(() =>
                         {
                            Thread.CurrentThread.IsBackground = true;
-                            // The cities are loaded for the record's own state, item.uf.
-                            cbxCidades.ItemsSource = await cidades.BuscaCidades(SharedVariables.apps.StrConn, item.uf);
+                            // The cities are loaded for the record's own state, item.uf, on the UI dispatcher.
+                            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(async () =>
+                            {
+                                cbxCidades.ItemsSource = await cidades.BuscaCidades(SharedVariables.apps.StrConn, item.uf);
+                            }));
                         }).Start();
 
                        

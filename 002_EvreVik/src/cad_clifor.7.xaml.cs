@@ -749,9 +749,9 @@ namespace EvreVik
                 sigla = Est.sigla;
             }
 
+            SharedVariables.apps.id_clifor = id_clifor;
             cad_insc_estadual windows = new cad_insc_estadual(sigla);
             windows.Owner = this.Owner;
-            SharedVariables.apps.id_clifor = id_clifor;
             Nullable<bool> result = windows.ShowDialog();
             if (result == true)
             {

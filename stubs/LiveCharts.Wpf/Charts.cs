@@ -1,6 +1,6 @@
 // Stand-in for LiveCharts.Wpf (namespace LiveCharts.Wpf), written from 002_EvreVik's chart windows and their
 // XAML. A stand-in: a chart is a plain control that holds the series, axes and settings it is given and draws
-// nothing; it raises DataClick only when RaiseDataClick is called.
+// nothing; it never raises DataClick.
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -25,12 +25,6 @@ namespace LiveCharts.Wpf.Charts.Base
         public UserControl DataTooltip { get; set; }
 
         public event DataClickHandler DataClick;
-
-        /// <summary>Raises DataClick for the point given; the stand-in never raises it by itself.</summary>
-        public void RaiseDataClick(ChartPoint point)
-        {
-            DataClick?.Invoke(this, point);
-        }
     }
 }
 

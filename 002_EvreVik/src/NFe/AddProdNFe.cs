@@ -151,6 +151,27 @@ namespace EvreVik.NFe
 
                             id_linha = Convert.ToInt32(pgCom.ExecuteScalar());
                         }
+
+                        // ST where the product's CST (10, 70) or a CFOP of the substitute taxpayer calls
+                        // for it, and the destination state's share where the invoice's header does, by
+                        // the calculators the item window runs on the line (NFeProdutoDetalhe).
+                        var cab = new EvreVik.ViewModel.classNFeCabecalho();
+                        using (NpgsqlCommand pgCab = new NpgsqlCommand("select ind_final, id_dest, ind_ie_dest from nfe_cabecalho where id = @id_nfe", Conex1))
+                        {
+                            pgCab.Parameters.AddWithValue("id_nfe", id_nfe);
+                            using (NpgsqlDataReader ds1 = pgCab.ExecuteReader())
+                                if (ds1.Read())
+                                {
+                                    cab.ind_final = Aux.StringToInt(ds1["ind_final"].ToString());
+                                    cab.id_dest = Aux.StringToInt(ds1["id_dest"].ToString());
+                                    cab.ind_ie_dest = Aux.StringToInt(ds1["ind_ie_dest"].ToString());
+                                }
+                        }
+                        SharedVariables.apps.id_prod_nfe = id_linha;
+                        if ("10".Equals(p.cst_icsms) || "70".Equals(p.cst_icsms) || await new EvreVik.Selects.SelectAuxNFe().CalcularST(StrConn, cfop.ToString()))
+                            new EvreVik.Classes.classImpostoICMSST().CalculodoICMSST(cab);
+                        string ncm = p.cod_ncm ?? "";
+                        new EvreVik.Classes.classICMSUFDestino().GetProdutoNCM(cab, ncm.StartsWith("72") || ncm.StartsWith("73"));
                     }
                     catch (Exception ex)
                     {

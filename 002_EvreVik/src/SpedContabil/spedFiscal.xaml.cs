@@ -46,7 +46,10 @@ namespace EvreVik.SpedContabil
 
             // Finalidade is sent as the index text: "0" for the original file, "1" for the
             // substitute, matching the item labels.
-            await sFiscal.BLOCO0(SharedVariables.apps.StrConn, cbxFinalidade.SelectedIndex.ToString(), Inicio, Fim, Perfil, IND_ATIV);
+            // The block goes to a text file on the Desktop, as the XMLs of the month do (NotasPeriodo).
+            string Arquivo = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "SPED Fiscal " + Inicio.Replace("/", "-") + " a " + Fim.Replace("/", "-") + ".txt");
+            System.IO.File.WriteAllText(Arquivo, await sFiscal.BLOCO0(SharedVariables.apps.StrConn, cbxFinalidade.SelectedIndex.ToString(), Inicio, Fim, Perfil, IND_ATIV), System.Text.Encoding.GetEncoding("ISO-8859-1"));
+            MessageBox.Show("O arquivo do SPED Fiscal foi salvo no Desktop: " + Arquivo, "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         private void btnCancelar_Click(object sender, RoutedEventArgs e)

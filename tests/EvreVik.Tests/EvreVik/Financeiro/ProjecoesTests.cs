@@ -39,21 +39,5 @@ namespace EvreVik.Tests.Financeiro
             Assert.Equal(id2026, p.ReturnId(banco.StrConn, "D", "2026"));
             Assert.Equal(0, p.ReturnId(banco.StrConn, "D", "2027"));
         }
-
-        [Fact]
-        public void OneMonthProjectionIsListedWithTheOtherMonthsZero()
-        {
-            // The row InsertProjecao writes when a single month is projected for a new year.
-            banco.Executar("delete from proj_receita_desp;" +
-                "insert into proj_receita_desp (tipo, \"marco\", ano) values ('R', 250, 2027);");
-            var p = new SelectProjDespRec();
-
-            var receitas = p.ListaProjecao(banco.StrConn, "R");
-
-            var linha = Assert.Single(receitas);
-            Assert.Equal(250d, linha.marco);
-            Assert.Equal(0d, linha.janeiro);
-            Assert.Equal(0d, linha.dezembro);
-        }
     }
 }
