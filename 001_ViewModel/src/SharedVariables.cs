@@ -7,7 +7,8 @@ namespace SharedVariables
     /// The program's global settings and the values one window hands to the next. Each member keeps
     /// the type its readers and writers use. Nothing here is loaded by itself: the start-up code
     /// (MainWindow and the configuration windows) fills the connection, company and certificate
-    /// values, and the windows set the rest as they go.
+    /// values, and the windows set the rest as they go. The strings the code calls methods on
+    /// (Equals, Trim, Replace...) start empty, so they can be read before a branch has set them.
     /// </summary>
     public static class apps
     {
@@ -25,11 +26,11 @@ namespace SharedVariables
         public static bool ServidorLigado;
         /// <summary>PostgreSQL installation folder.</summary>
         public static string PostgreSQL;
-        /// <summary>Full path of pg_restore.exe.</summary>
+        /// <summary>Full path of pg_dump.exe, found at start by classPostgreSQLBackup.localizarArquivo.</summary>
         public static string pgDumpPath;
         public static string pgErro;
         public static string ErrosSQL;
-        public static string ErroGeral;
+        public static string ErroGeral = "";
         public static bool MostrarTutoPostgres;
         public static bool Notificar;
         #endregion
@@ -44,10 +45,10 @@ namespace SharedVariables
         /// <summary>True when the data goes through the maker's web service instead of PostgreSQL.</summary>
         public static bool VersaoWeb;
         /// <summary>Base address of the maker's web service; empty until configured.</summary>
-        public static string UrlWebService;
-        public static string UrlAtualizador;
-        /// <summary>Plan of the installation: "L", "C" or "F"; null until read.</summary>
-        public static string TipoVersao;
+        public static string UrlWebService = "";
+        public static string UrlAtualizador = "";
+        /// <summary>Plan of the installation: "L", "C" or "F"; empty until read.</summary>
+        public static string TipoVersao = "";
         public static string chaveSecreta;
         public static string chaveSecretaRecebida;
         /// <summary>Disk serials accepted without registration; empty, so none is.</summary>
@@ -56,20 +57,20 @@ namespace SharedVariables
         #endregion
 
         #region Company (own registration) and configuration
-        public static string myCNPJ;
-        public static string myRazaoSocial;
+        public static string myCNPJ = "";
+        public static string myRazaoSocial = "";
         public static string myNomeFantasia;
-        public static string MeuEstado;
+        public static string MeuEstado = "";
         public static string MinhaCidade;
         public static int UF_IBGE;
         /// <summary>Tax regime code (1 to 4) of the company.</summary>
         public static int CRT;
-        public static string RamoAtividade;
+        public static string RamoAtividade = "";
         public static int TipoComercio;
         public static int CasasDecimal;
         public static string CaminhoFotoPet;
-        public static string EmailNFe;
-        public static string EmailNFeSenha;
+        public static string EmailNFe = "";
+        public static string EmailNFeSenha = "";
         public static bool NFeHomolocacao;
         public static bool PDV_Habilitado;
         public static string TelegramFalconToken;
@@ -91,7 +92,7 @@ namespace SharedVariables
         #region User
         public static int id_user;
         public static int id_user_pdv;
-        public static string NomeUser;
+        public static string NomeUser = "";
         public static string EmailUser;
         #endregion
 
@@ -103,8 +104,8 @@ namespace SharedVariables
         public static int id_prod_nfe;
         public static int id_nfe_referencia;
         public static uint num_nfe_entrada;
-        public static string ChaveNfe;
-        public static string strTipoNFe;
+        public static string ChaveNfe = "";
+        public static string strTipoNFe = "";
         public static int TipoNFe;
         public static int id_servico;
         public static int id_nfServico;
@@ -121,20 +122,20 @@ namespace SharedVariables
         public static int OutsourcingGrupoID;
         public static int emi_cmun;
         public static decimal MultEstrutura;
-        public static string CFOPCod;
-        public static string CFOPDesc;
+        public static string CFOPCod = "";
+        public static string CFOPDesc = "";
         public static string CFOP_ent_saida;
-        public static string CFOP_fora_estado;
+        public static string CFOP_fora_estado = "";
         public static string BuscCFOP;
         public static string BuscNCM;
         public static string CodNCM;
-        public static string DescNCM;
+        public static string DescNCM = "";
         public static string CodCest;
         public static string ExtIPI;
-        public static string AliqIPI;
+        public static string AliqIPI = "";
         public static string BuscEnqIPI;
         public static string CodEnqIpi;
-        public static string DescEnqIPI;
+        public static string DescEnqIPI = "";
         public static string CST;
         public static string CST_ICMS;
         public static string CST_DESC;
@@ -146,12 +147,12 @@ namespace SharedVariables
         public static string EmailCliente;
         public static bool PessoaFisica;
         public static bool ConsumidorFinal;
-        public static string Justificativa;
-        public static string TipoRelatorio;
-        public static string PedidoClienteTipo;
+        public static string Justificativa = "";
+        public static string TipoRelatorio = "";
+        public static string PedidoClienteTipo = "";
         public static string transportador;
         public static string inf_adprod;
-        public static string escolha;
+        public static string escolha = "";
         public static string paginaRoteiro;
         public static string UnidadeUso;
         public static string NomePasta;
@@ -162,7 +163,7 @@ namespace SharedVariables
 
         #region Point of sale and payments
         public static string pdv_modo;
-        public static string impressora_pdv;
+        public static string impressora_pdv = "";
         public static bool ConvertReciboParaCupom;
         public static bool NovaNotaCriada;
         public static bool CarregarUmaNFCe;
@@ -171,7 +172,7 @@ namespace SharedVariables
         public static decimal DialogValor;
         public static decimal ValorCashBack;
         public static decimal taxa_cartao;
-        public static string metodpag;
+        public static string metodpag = "";
         public static string tipo_desconto;
         public static string cod_banco;
         public static int id_banco_contas;

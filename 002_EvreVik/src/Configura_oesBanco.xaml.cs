@@ -281,6 +281,18 @@ namespace EvreVik
             {
                 MessageBox.Show("Salvo com sucesso!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
 
+                // A database not yet on this machine's server is created first (role, database,
+                // BancoDados\zallenix.sql with psql); RestaurarBancoDeDados closes the window when
+                // it is ready. Its steps address localhost, so only a local server gets one.
+                if (ipserver.Equals("localhost") && VerificaSeDataBaseExiste() == 0)
+                {
+                    RestaurandoBanco = true;
+                    Loader.Visibility = Visibility.Visible;
+                    startDownload();
+                    RestaurarBancoDeDados(edtDBName.Text.Trim(), edtUser.Text.Trim(), edtSenha.Password.Trim());
+                    return;
+                }
+
                 // Setting DialogResult closes a window shown with ShowDialog.
                 DialogResult = true;
             } else MessageBox.Show("Ops... Algo deu errado!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -441,10 +453,10 @@ namespace EvreVik
                 try
                 {
                     con.Open();
-                    // Returns 1 if a database with the name in the connection box exists. It
+                    // Returns 1 if a database with the name in the database box exists. It
                     // returns 0 when the name is not found or on any error.
                     NpgsqlCommand command = new NpgsqlCommand("SELECT 1 as Name FROM pg_database WHERE datname=@datname", con);
-                    command.Parameters.AddWithValue("datname", cbxNameConexao.Text.Trim());
+                    command.Parameters.AddWithValue("datname", edtDBName.Text.Trim());
                     NpgsqlDataReader dr = command.ExecuteReader(CommandBehavior.Default);
                     if (dr.HasRows)
                     {
@@ -512,11 +524,13 @@ namespace EvreVik
             // The order matters: create the role as postgres, grant REPLICATION, create the
             // database as zallenix, then run the script with psql as zallenix. The later steps use
             // zallenix whatever User is, so they depend on a role with that name.
+            string StrConnSalva = SharedVariables.apps.StrConn;
             Thread loadData = new Thread(delegate ()
             {
                 // The connection string and status text are set through the dispatcher because
-                // they read edtPorta and edtIp, which belong to the UI thread.
-                Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+                // they read edtPorta and edtIp, which belong to the UI thread; Invoke waits for
+                // it, as the next step connects with that string.
+                Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     SharedVariables.apps.StrConn = "Server=localhost; Port=" + edtPorta.Text.Trim() + "; Database=postgres; User Id= postgres; Password=SENHA_DO_BANCO";
                     txtInfo.Text = "Criando usuários SSL...";
@@ -524,25 +538,30 @@ namespace EvreVik
                 //cria usuario caso eles n exista
                 CriaUsuarioSSL(User, Senha);
                 ExecSQLPostGres("ALTER ROLE zallenix REPLICATION;");
-                Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+                Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     SharedVariables.apps.StrConn = "Server=" + edtIp.Text.Trim() + "; Port=" + edtPorta.Text.Trim() + "; Database=postgres; User Id= zallenix; Password=SENHA_DO_BANCO";
                     txtInfo.Text = "Criando banco de dados SSL...";
                 }));
                 //cria base de dados caso ela n exista
-                CriaBancoDeDados(DBName);
+                bool Criado = CriaBancoDeDados(DBName);
+                // The steps above connect through StrConn; from here on it is the saved
+                // connection again, the one MainWindow re-runs the start with.
+                SharedVariables.apps.StrConn = StrConnSalva;
                 Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     txtInfo.Text = "Criando tabelas do banco de dados SSL...";
                 }));
                 // On failure the temp folder is kept, so the copied script stays for the next
-                // attempt.
-                if (RestauraBanco(DBName))
+                // attempt. The script runs only in the database just created: run again in one
+                // that exists, it would add its seed rows twice (a second aux_zallenix row).
+                if (Criado && RestauraBanco(DBName))
                 {
                     Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
                         Loader.Visibility = Visibility.Hidden;
                         txtInfo.Text = "Banco de dados pronto...";
+                        DialogResult = true;
                     }));
                     string PathMeusDocumentos = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                     string PathPeriod = PathMeusDocumentos + "\\TempZALLENIX";
@@ -559,6 +578,7 @@ namespace EvreVik
                 {
                     Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
+                        Loader.Visibility = Visibility.Hidden;
                         txtInfo.Text = "Algo deu Errado...";
                     }));
                 }
@@ -568,7 +588,11 @@ namespace EvreVik
             loadData.Start();
         }
        
-        private void CriaBancoDeDados(string DBName)
+        /// <summary>
+        /// True only when the database was created here; one that already exists (or any error)
+        /// gives false.
+        /// </summary>
+        private bool CriaBancoDeDados(string DBName)
         {
             try
             {
@@ -584,6 +608,7 @@ namespace EvreVik
                     {
                         cmd.ExecuteNonQuery();
                         con.Close();
+                        return true;
                     }
                 }
             }
@@ -591,6 +616,7 @@ namespace EvreVik
             {
 
             }
+            return false;
         }
         private bool RestauraBanco(string DBName)
         {

@@ -399,6 +399,9 @@ namespace EvreVik
         {
             try
             {
+                // ListaClifor sets it once the server answers this read, so a read that failed
+                // leaves it false.
+                SharedVariables.apps.ServidorLigado = false;
                 await s_clifor.ListaClifor(SharedVariables.apps.StrConn, "M", "SEM_BUSCA", "");
 
                 if (s_clifor.ListClifor != null && s_clifor.ListClifor.Count > 0)
@@ -459,6 +462,9 @@ namespace EvreVik
                         {
                             LGPD();
                         }
+                        // The server did not answer: ListaClifor kept the error to itself and
+                        // gave an empty list, so the catch below handles the failed read.
+                        else throw new Exception("O servidor do banco de dados não respondeu.");
                     }
                     else//versão Online, sem precisar de autenticação Windows
                     {
@@ -472,8 +478,8 @@ namespace EvreVik
                 // Exceptions from the customer query end up here.
                 if (!SharedVariables.apps.ServidorLigado) // Cliente funcionando no end - USER E PASS APLICACAO DESTE USUARIO E BD INSTALADO
                 {
-                    // This branch does not set txtBtnOK.Tag, so the config button acts only if Tag
-                    // was already "OK".
+                    // txtBtnOK's Tag is "OK" from the start (MainWindow.xaml), so the panel's link
+                    // opens the database settings here too.
                     await Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(() =>
                     {
                         txtInfo.Text = "O Banco de dados do Orion ainda não está ativo e/ou o Servidor pode estar desligado. Se o servidor já está ligado aguarde alguns minutos para que o serviço seja estabelecido. Caso contrário verifique se o servidor está Ligado!";
@@ -504,8 +510,8 @@ namespace EvreVik
 
         private async void txtConfigBanco_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // If Tag is null, Equals throws. The click does nothing unless CarregaMeusDados has
-            // set "OK".
+            // If Tag is null, Equals throws. The Tag is "OK" from the start (MainWindow.xaml) and
+            // CarregaMeusDados sets it again.
             if (txtBtnOK.Tag.Equals("OK"))
             {
                 msgConfigBanco.Visibility = Visibility.Hidden;
@@ -537,6 +543,10 @@ namespace EvreVik
                             // void, so the next line does not wait for it.
                             await CarregaMeusDados();
                             OcultaTelaPorRamoAtividade();
+                            // The start's licence check, which had no database to read before this
+                            // save: its screens cover the window whatever follows.
+                            int Licencas = await BuscaLicenca();
+                            await sGerais.AtualizaNumeroLicencas(Licencas);
                             // If users exist, the login panel is shown with the last user name
                             // filled in. Otherwise id_user becomes -1, which matches no user id,
                             // and the invoices are loaded straight away.

@@ -946,8 +946,9 @@ namespace EvreVik
 
         private void rbCadNFe_Click(object sender, RoutedEventArgs e)
         {
-            // When TipoVersao is null, the plan notice is skipped and the tab opens directly.
-            if(apps.TipoVersao != null)
+            // When TipoVersao is not read yet (empty), the plan notice is skipped and the tab opens
+            // directly.
+            if(!string.IsNullOrEmpty(apps.TipoVersao))
             {
                 // Only the exact, case-sensitive value "L" triggers the notice.
                 if (apps.TipoVersao.Equals("L"))
@@ -1055,8 +1056,9 @@ namespace EvreVik
 
         private void rbCadNFSe_Click(object sender, RoutedEventArgs e)
         {
-            // Unlike the NFe handler, a null TipoVersao ends here and no tab is opened.
-            if (apps.TipoVersao == null)
+            // Unlike the NFe handler, a TipoVersao not read yet (empty) ends here and no tab is
+            // opened.
+            if (string.IsNullOrEmpty(apps.TipoVersao))
             {
                 return;
             }

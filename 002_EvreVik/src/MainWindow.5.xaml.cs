@@ -147,15 +147,25 @@ namespace EvreVik
 
                 if (GridLicenca.IsVisible)
                 {
-                    string MD5 = sUser.MD5(SharedVariables.apps.myCNPJ.Trim()).ToUpper();
-                    cr.Exec_SQLite("update ConfigGerais " +
-                                   "set CNPJ ='" + SharedVariables.apps.myCNPJ.Trim().Replace("'", "''") + "', " +
-                                   "chaveSecreta ='" + MD5.Trim() + "' where preferencial='S';");
-
-                    MessageBox.Show("O Falcon Será Reiniciado!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
-                    System.Windows.Forms.Application.Restart();
+                    AtivaMeuCNPJ();
                 }
             }
+        }
+
+        /// <summary>
+        /// Activation step: writes apps.myCNPJ and its chaveSecreta (the MD5 of the CNPJ) into the
+        /// preferred connection and restarts, so that BuscaLicenca compares them with the maker's
+        /// record. Used by Meu Cadastro under GridLicenca and by btnMyCNPJ under GridAtivacao.
+        /// </summary>
+        private void AtivaMeuCNPJ()
+        {
+            string MD5 = sUser.MD5(SharedVariables.apps.myCNPJ.Trim()).ToUpper();
+            cr.Exec_SQLite("update ConfigGerais " +
+                           "set CNPJ ='" + SharedVariables.apps.myCNPJ.Trim().Replace("'", "''") + "', " +
+                           "chaveSecreta ='" + MD5.Trim() + "' where preferencial='S';");
+
+            MessageBox.Show("O Falcon Será Reiniciado!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            System.Windows.Forms.Application.Restart();
         }
 
         private void rbCadProduto_Click(object sender, RoutedEventArgs e)

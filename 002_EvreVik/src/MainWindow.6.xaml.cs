@@ -704,6 +704,25 @@ namespace EvreVik
                 btnMyCNPJ.Focus();
         }
 
+        /// <summary>
+        /// GridAtivacao's OK (Enter in edtCNPJ clicks it too): registers the CNPJ with the maker
+        /// (classWebBuscaLicenca.CadClifor), then takes Meu Cadastro's activation step with it. The
+        /// next start's BuscaLicenca compares the key written with the maker's record and decides.
+        /// </summary>
+        private async void btnMyCNPJ_Click(object sender, RoutedEventArgs e)
+        {
+            if (!Aux.ValidaCPF_CNPJ(edtCNPJ.Text))
+            {
+                MessageBox.Show("O Valor informado não é um CNPJ ou CPF Válido!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
+            // Formatted as the company registration holds it (00.000.000/0000-00 or 000.000.000-00).
+            SharedVariables.apps.myCNPJ = Aux.FormatCNPJ(Aux.FormatCPF(edtCNPJ.Text.Trim()));
+
+            await wLicencas.CadClifor(SharedVariables.apps.StrConn, SharedVariables.apps.appVersao);
+            AtivaMeuCNPJ();
+        }
+
         #region "TREINAMENTO VideoAulas --------------------------------
         // Abre o navegador e manda os canais de uma dos videos para duvidas!
         private void TextBlock_MouseUp_1(object sender, MouseButtonEventArgs e)

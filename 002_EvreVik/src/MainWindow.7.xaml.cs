@@ -126,6 +126,15 @@ namespace EvreVik
         /// </summary>
         private async void IniciaSistema()
         {
+            // Backup and restore wait for apps.pgDumpPath, which localizarArquivo sets when it
+            // finds pg_dump.exe under a folder where PostgreSQL installs; the search runs in the
+            // background.
+            _ = Task.Run(() =>
+            {
+                foreach (string pasta in new string[] { @"C:\PrinoMex\postgres", @"%ProgramFiles(x86)%\PostgreSQL", @"%ProgramW6432%\PostgreSQL" })
+                    bp.localizarArquivo(Environment.ExpandEnvironmentVariables(pasta), "pg_dump.exe");
+            });
+
             BuscaConfigSQLite();
             await CarregaMeusDados();
 
@@ -134,10 +143,10 @@ namespace EvreVik
             int Licencas = await BuscaLicenca();
             await sGerais.AtualizaNumeroLicencas(Licencas);
 
-            // At start the machine check and the login run whatever the licence count: with no
-            // licence left BuscaLicenca/AdjLicencas have already locked the screen, and the check
-            // must not be skipped.
-            await VerificaLicencasTelaLogin();
+            // As in myConexoes_SelectionChanged: the machine check and the login only when the
+            // licence count is above zero.
+            if (Licencas > 0)
+                await VerificaLicencasTelaLogin();
         }
 
         /// <summary>
