@@ -8,6 +8,14 @@
 
 SET client_encoding = 'UTF8';
 
+-- The program writes and filters dates as day.month.year texts and keeps its database in the
+-- DateStyle it switches to on a date error (cad_clifor): the database this script runs in gets it.
+DO $$
+BEGIN
+    EXECUTE format('ALTER DATABASE %I SET datestyle = %L', current_database(), 'ISO, DMY');
+END;
+$$;
+
 -- Sequences the code calls by name without a table column of that name.
 CREATE SEQUENCE sequenc_cod_prod;
 CREATE SEQUENCE aux_pag_local_id_local_pag_seq;
@@ -209,27 +217,27 @@ CREATE TABLE cidades (
 
 CREATE TABLE clifor (
     id_clifor serial PRIMARY KEY,
-    abc text,
-    bairro text,
-    cad_cliente boolean,
-    cad_fornecedor boolean,
-    cad_funcionario boolean,
-    cad_representante boolean,
-    cad_transportador boolean,
+    abc text DEFAULT '',
+    bairro text DEFAULT '',
+    cad_cliente boolean DEFAULT false,
+    cad_fornecedor boolean DEFAULT false,
+    cad_funcionario boolean DEFAULT false,
+    cad_representante boolean DEFAULT false,
+    cad_transportador boolean DEFAULT false,
     carteira integer,
-    cep text,
+    cep text DEFAULT '',
     cfop integer,
-    cidade text,
+    cidade text DEFAULT '',
     cnpj_cpf text,
-    codcidade integer,
-    complemento text,
+    codcidade integer DEFAULT 0,
+    complemento text DEFAULT '',
     cont_contab integer,
     crc_contador text,
-    criado_modificado text,
+    criado_modificado text DEFAULT '',
     crt integer,
     data_nascto timestamp,
     datacadastro timestamp DEFAULT now(),
-    default_pagtofrete integer,
+    default_pagtofrete integer DEFAULT 0,
     desconto_modo text,
     estadocivil text,
     filiacao_mae text,
@@ -240,36 +248,36 @@ CREATE TABLE clifor (
     ind_escala text,
     ind_ie_dest integer,
     ind_pres smallint,
-    indfinal integer,
-    inscricao_ci text,
+    indfinal integer DEFAULT 0,
+    inscricao_ci text DEFAULT '',
     inscricao_municipal text,
     lgpd_aceite boolean,
     lgpd_protocolo text,
-    limitedecredito numeric,
-    logradouro text,
+    limitedecredito numeric DEFAULT 0,
+    logradouro text DEFAULT '',
     mediavendas numeric DEFAULT 0,
     nat_operacao text,
-    nfe_crtribut integer,
-    nfse_incentivocultural boolean,
-    nfse_regimeespecial integer,
-    nomefantasia text,
-    numero text,
+    nfe_crtribut integer DEFAULT 0,
+    nfse_incentivocultural boolean DEFAULT false,
+    nfse_regimeespecial integer DEFAULT 0,
+    nomefantasia text DEFAULT '',
+    numero text DEFAULT '',
     placa_transp text,
     placauf_transp text,
-    prazoentrega integer,
+    prazoentrega integer DEFAULT 0,
     ramoatividade integer,
     razaosocial text,
-    repre_dia_fechamento integer,
-    repre_dia_vcto integer,
-    sitcadastro text,
+    repre_dia_fechamento integer DEFAULT 0,
+    repre_dia_vcto integer DEFAULT 0,
+    sitcadastro text DEFAULT '',
     tabela_desconto numeric,
-    tipojuridico text,
+    tipojuridico text DEFAULT '',
     tit_ultimopgto text,
     transp_rntc text,
     transportadorpadrao integer,
-    uf text,
+    uf text DEFAULT '',
     uf_ibge integer,
-    usar_ccorrente boolean,
+    usar_ccorrente boolean DEFAULT false,
     valor_cashback numeric DEFAULT 0,
     www text
 );
@@ -319,7 +327,7 @@ CREATE TABLE clifor_insc_estadual (
 
 CREATE TABLE clifor_servico (
     id serial PRIMARY KEY,
-    alicota_iss text,
+    alicota_iss numeric,
     codcidade integer,
     id_clifor integer,
     id_servico integer,
@@ -474,15 +482,13 @@ CREATE TABLE estoque_prod_reservado (
 
 CREATE TABLE estoque_sucata (
     data timestamp,
-    id integer,
+    id serial PRIMARY KEY,
     id_prod integer,
     id_user integer,
     qtd numeric
 );
 
 CREATE TABLE estoque_terceiros_controle (
-    codigo text,
-    descricao text,
     devolvido boolean DEFAULT false,
     id_clifor integer,
     id_nfe_entrada integer,
@@ -532,6 +538,7 @@ CREATE TABLE fnc_bandeira_cartao (
 );
 
 CREATE TABLE hist_preco_venda_cliente (
+    id serial PRIMARY KEY,
     data timestamp DEFAULT now(),
     id_clifor integer,
     id_prod integer,
@@ -572,6 +579,13 @@ CREATE TABLE log_erros (
     transmitido boolean DEFAULT false
 );
 
+CREATE TABLE log_erros_op (
+    id serial PRIMARY KEY,
+    data timestamp,
+    erro text,
+    num_op integer
+);
+
 CREATE TABLE ncm_cest (
     aliq_ipi text,
     aliqestadual numeric,
@@ -602,7 +616,7 @@ CREATE TABLE nfe_cabecalho (
     cobr_vdesc numeric,
     cobr_vliq numeric,
     cobr_vorig numeric,
-    comissao numeric,
+    comissao numeric DEFAULT 0,
     csc_token text,
     cuf integer,
     data_emissao timestamp,
@@ -666,7 +680,7 @@ CREATE TABLE nfe_cabecalho (
     num_nfe bigint,
     num_reserv boolean DEFAULT false,
     obs_duplicata text,
-    operador text,
+    operador text DEFAULT '',
     pdv_nome_cliente text,
     pdv_tipo text,
     qrcode text,
@@ -682,14 +696,14 @@ CREATE TABLE nfe_cabecalho (
     tot_vcofins numeric,
     tot_vdesc numeric,
     tot_vfcp numeric DEFAULT 0,
-    tot_vfcp_ufdest numeric,
+    tot_vfcp_ufdest numeric DEFAULT 0,
     tot_vfcpst numeric DEFAULT 0,
     tot_vfcpstret numeric DEFAULT 0,
     tot_vfrete numeric,
     tot_vicms numeric,
     tot_vicms_deson numeric,
-    tot_vicms_ufdest numeric,
-    tot_vicms_ufremet numeric,
+    tot_vicms_ufdest numeric DEFAULT 0,
+    tot_vicms_ufremet numeric DEFAULT 0,
     tot_vii numeric,
     tot_vipi numeric,
     tot_vipidevol numeric DEFAULT 0,
@@ -745,7 +759,7 @@ CREATE TABLE nfe_duplicata (
     ano_baixa text,
     ano_lanc integer,
     boleto_aceito text,
-    cancelado boolean,
+    cancelado boolean DEFAULT false,
     chave_pix text,
     cod_banco text,
     comissao boolean,
@@ -774,17 +788,17 @@ CREATE TABLE nfe_duplicata (
     metodpag integer,
     metodpag_nfe text,
     ndup text,
-    nfe_pode_gerar_boleto boolean,
+    nfe_pode_gerar_boleto boolean DEFAULT false,
     num_nfe integer,
     num_serie_nf integer,
     obs text,
-    pago boolean,
-    pdv_vlr_recebido numeric,
+    pago boolean DEFAULT false,
+    pdv_vlr_recebido numeric DEFAULT 0,
     protestado boolean DEFAULT false,
     taxa_cartao text,
     tipo_titulo text,
     vdup numeric,
-    vpago numeric,
+    vpago numeric DEFAULT 0,
     xpag text
 );
 
@@ -797,7 +811,7 @@ CREATE TABLE nfe_end_entrega (
     id_nfe integer,
     logradouro text,
     numero text,
-    tipo text,
+    tipo text DEFAULT 'E',
     uf text,
     x_municipio text
 );
@@ -814,7 +828,7 @@ CREATE TABLE nfe_imp_cab_xml (
     cancelado boolean DEFAULT false,
     chave text,
     conta_contabil integer,
-    data_emissao timestamp,
+    data_emissao date,
     data_importacao timestamp DEFAULT now(),
     id_cli_tercerizado integer,
     id_clifor integer,
@@ -862,9 +876,9 @@ CREATE TABLE nfe_imp_produto (
     icms_pfcpstret numeric DEFAULT 0,
     icms_pst numeric,
     icms_vbcfcpstret numeric DEFAULT 0,
-    icms_vbcstret numeric,
+    icms_vbcstret numeric DEFAULT 0,
     icms_vfcpst numeric DEFAULT 0,
-    icms_vicmsstret numeric,
+    icms_vicmsstret numeric DEFAULT 0,
     id_clifor integer,
     id_nf integer,
     id_prod integer,
@@ -906,9 +920,9 @@ CREATE TABLE nfe_imp_produto (
     vbcst numeric,
     vcredicmssn numeric,
     vdesc numeric,
-    vfrete numeric,
+    vfrete numeric DEFAULT 0,
     vicms numeric,
-    vicmsst numeric,
+    vicmsst numeric DEFAULT 0,
     voutro numeric,
     voutros numeric,
     vseg numeric,
@@ -1012,33 +1026,33 @@ CREATE TABLE nfe_produtos (
     inf_adprod text,
     ipi_bc numeric,
     ipi_cst text,
-    ipi_ex integer,
-    ipi_pdevol numeric,
+    ipi_ex integer DEFAULT 0,
+    ipi_pdevol numeric DEFAULT 0,
     ipi_pipi text,
     ipi_vipi numeric,
-    ipi_vipidevol numeric,
+    ipi_vipidevol numeric DEFAULT 0,
     modbc integer,
     modbcst integer,
     mot_des_icms smallint,
     ncm text,
     nfci text,
     nitem_ped integer,
-    num_item_nfe integer,
+    num_item_nfe integer DEFAULT 0,
     orig integer,
     pcredsn numeric,
     peso_liq numeric,
-    pfcp_uf_dest numeric,
+    pfcp_uf_dest numeric DEFAULT 0,
     picms numeric,
     picms_inter numeric DEFAULT 0,
     picms_inter_part numeric DEFAULT 0,
-    picms_uf_dest numeric,
+    picms_uf_dest numeric DEFAULT 0,
     picmsst numeric,
     pis_cst text,
     pis_ppis numeric,
     pis_vbc numeric,
     pis_vpis numeric,
     pmvast numeric,
-    prc_desconto numeric,
+    prc_desconto numeric DEFAULT 0,
     predbc numeric,
     predbcst numeric,
     qtd numeric,
@@ -1049,8 +1063,8 @@ CREATE TABLE nfe_produtos (
     valor_total numeric,
     valor_total_trib numeric,
     vbc numeric,
-    vbc_fcpuf_dest numeric,
-    vbc_uf_dest numeric,
+    vbc_fcpuf_dest numeric DEFAULT 0,
+    vbc_uf_dest numeric DEFAULT 0,
     vbcst numeric,
     vcredicmssn numeric,
     vdesc numeric,
@@ -1258,7 +1272,7 @@ CREATE TABLE nfs_cabecalho (
 CREATE TABLE nfs_dados_obra (
     id serial PRIMARY KEY,
     ccidade_obra integer,
-    cpais_obra integer,
+    cpais_obra integer DEFAULT 0,
     id_nfs integer,
     vnumero_obra text,
     xbairro_obra text,
@@ -1350,7 +1364,7 @@ CREATE TABLE outsourcing_grupo (
 CREATE TABLE outsourcing_impressoras (
     id serial PRIMARY KEY,
     ano integer,
-    colorida boolean,
+    colorida boolean DEFAULT false,
     contage_ini integer,
     contagem_final integer,
     data_baixa timestamp,
@@ -1400,32 +1414,32 @@ CREATE TABLE pdv_abertura_fechamento (
     obs text,
     tipo text,
     total_em_vendas numeric,
-    vlr_abertura_caixa numeric,
-    vlr_informado numeric,
-    vlr_venda numeric
+    vlr_abertura_caixa numeric DEFAULT 0,
+    vlr_informado numeric DEFAULT 0,
+    vlr_venda numeric DEFAULT 0
 );
 
 CREATE TABLE pdv_config_impressao58mm (
     id serial PRIMARY KEY,
-    altura_linha integer,
-    cab_tab_prod text,
-    espacamento_troco integer,
-    font_cab_tab_prod numeric,
-    font_chave_nfe numeric,
-    font_forma_pag numeric,
-    font_resumo_valores numeric,
-    fonte_tributos numeric,
+    altura_linha integer DEFAULT 24,
+    cab_tab_prod text DEFAULT 'Cód.     Descrição     Qtd.      VlrUnit.   VlrTot',
+    espacamento_troco integer DEFAULT 61,
+    font_cab_tab_prod numeric DEFAULT 14,
+    font_chave_nfe numeric DEFAULT 10,
+    font_forma_pag numeric DEFAULT 13,
+    font_resumo_valores numeric DEFAULT 13,
+    fonte_tributos numeric DEFAULT 13,
     id_impressora integer,
-    tipo_fonte smallint
+    tipo_fonte smallint DEFAULT 1
 );
 
 CREATE TABLE pdv_config_impressao80mm (
     id serial PRIMARY KEY,
     id_impressora integer,
-    margin_bottom numeric,
-    margin_left numeric,
-    margin_right numeric,
-    margin_top numeric
+    margin_bottom numeric DEFAULT 1,
+    margin_left numeric DEFAULT 0,
+    margin_right numeric DEFAULT 0.03,
+    margin_top numeric DEFAULT 1
 );
 
 CREATE TABLE pdv_impressora (
@@ -1469,7 +1483,7 @@ CREATE TABLE pdv_tef_logs (
     id_duplicata integer,
     id_nfe integer,
     tipo_operacao text,
-    valor numeric
+    valor text
 );
 
 CREATE TABLE pedido_aux_serv (
@@ -1484,10 +1498,10 @@ CREATE TABLE pedido_aux_serv (
 CREATE TABLE pedido_cliente (
     id_pedido serial PRIMARY KEY,
     cancelado boolean DEFAULT false,
-    data_pedido timestamp DEFAULT now(),
+    data_pedido date DEFAULT now(),
     data_prev_entrega date,
     fase_pcp integer,
-    fase_pedido integer,
+    fase_pedido integer DEFAULT 0,
     finalizacao_op date,
     fracionamento smallint DEFAULT 0,
     id_clifor integer,
@@ -1509,7 +1523,7 @@ CREATE TABLE pedido_fornecedor (
     id_ordem serial PRIMARY KEY,
     cancelada boolean DEFAULT false,
     data_entrega date,
-    data_pedido timestamp DEFAULT now(),
+    data_pedido date DEFAULT now(),
     data_prev_entrega date,
     fase integer,
     fracionamento smallint DEFAULT 0,
@@ -1527,7 +1541,7 @@ CREATE TABLE pedido_prod_cliente (
     id serial PRIMARY KEY,
     aliq_ipi text,
     aux_verificado boolean DEFAULT false,
-    ax_padrao integer,
+    ax_padrao integer DEFAULT 0,
     cancelado_ordem boolean DEFAULT false,
     cancelado_pedido boolean DEFAULT false,
     cod_cliente text,
@@ -1537,20 +1551,20 @@ CREATE TABLE pedido_prod_cliente (
     id_nfe_entrada integer,
     id_pedido integer,
     id_prod integer,
-    id_prod_pai integer,
-    num_item_cli integer,
+    id_prod_pai integer DEFAULT 0,
+    num_item_cli integer DEFAULT 0,
     num_nfe_entrada integer,
     obs_produto text,
-    prc_desc_promo numeric,
+    prc_desc_promo numeric DEFAULT 0,
     producao_auxiliar boolean,
     qtd numeric,
     qtd_entregue numeric DEFAULT 0,
-    qtd_produzida numeric,
+    qtd_produzida numeric DEFAULT 0,
     tipo_desconto text,
-    usar_estoque numeric,
-    vlr_desc numeric,
-    vlr_total numeric,
-    vlr_unit numeric
+    usar_estoque numeric DEFAULT 0,
+    vlr_desc numeric DEFAULT 0,
+    vlr_total numeric DEFAULT 0,
+    vlr_unit numeric DEFAULT 0
 );
 
 CREATE SEQUENCE pedido_produto_id_seq;
@@ -1596,7 +1610,7 @@ CREATE TABLE pedido_serv_cliente (
     id_pedido serial PRIMARY KEY,
     cancelado boolean DEFAULT false,
     cpf_cnpj text,
-    data_pedido timestamp DEFAULT now(),
+    data_pedido date DEFAULT now(),
     email text,
     fase_pedido integer,
     finalizacao_serv timestamp,
@@ -1702,9 +1716,9 @@ CREATE TABLE pet_reg_notific (
     dt_not_racao timestamp,
     dt_not_tosa timestamp,
     dt_not_vacina timestamp,
-    flg_not_vacina text,
+    flg_not_vacina text DEFAULT '',
     id_clifor integer,
-    id_notific integer,
+    id_notific serial,
     id_pet integer
 );
 
@@ -1716,69 +1730,69 @@ CREATE TABLE preco_venda_cliente (
 CREATE TABLE produto_cad (
     id_prod serial CONSTRAINT cad_produto_pkey PRIMARY KEY,
     alerta_vct integer,
-    aliq_cofins numeric,
+    aliq_cofins numeric DEFAULT 0,
     aliq_icms numeric,
     aliq_icms_redu numeric,
-    aliq_pis numeric,
-    altura numeric,
+    aliq_pis numeric DEFAULT 0,
+    altura numeric DEFAULT 0,
     aux_cor text,
     aux_tamanho text,
-    ax_padrao integer,
+    ax_padrao integer DEFAULT 0,
     cfop_entrada integer,
     cfop_saida integer,
     cnpj_fab text,
     cod_barra_princ text,
     cod_cest text,
     cod_ncm text,
-    cod_pai boolean,
+    cod_pai boolean DEFAULT false,
     codigo text,
-    comprimento numeric,
-    contem_estrutura boolean,
+    comprimento numeric DEFAULT 0,
+    contem_estrutura boolean DEFAULT false,
     controlar_estoque boolean,
     cst_cofins text,
     cst_icms text,
     cst_ipi text,
     cst_pis text,
-    custo_com_imp numeric,
-    custo_sem_imp numeric,
-    data_fim_promo timestamp,
-    data_ini_promo timestamp,
-    desc_por_atacado boolean,
+    custo_com_imp numeric DEFAULT 0,
+    custo_sem_imp numeric DEFAULT 0,
+    data_fim_promo timestamp DEFAULT now(),
+    data_ini_promo timestamp DEFAULT now(),
+    desc_por_atacado boolean DEFAULT false,
     desc_reduzida text,
     descricao text,
-    em_promocao boolean,
+    em_promocao boolean DEFAULT false,
     enq_ipi text,
-    estoq_min numeric,
+    estoq_min numeric DEFAULT 0,
     extipi text,
     forn_padrao integer,
     gerar_etiqueta boolean,
     icms_pfcpst numeric,
-    id_conv integer,
+    id_conv integer DEFAULT 0,
     id_grupo integer,
     id_marca integer,
     id_tipo_servico integer,
     ind_escala text,
     inf_adprod text,
-    largura numeric,
+    largura numeric DEFAULT 0,
     localizador text,
-    margem_venda numeric,
+    margem_venda numeric DEFAULT 0,
     modbc smallint,
     modbcst smallint,
     nfci text,
     num_ra integer DEFAULT 0,
     pcredsn numeric,
-    permite_venda_pdv boolean,
-    peso numeric,
+    permite_venda_pdv boolean DEFAULT false,
+    peso numeric DEFAULT 0,
     peso_unidade text,
     picmsst numeric,
     pmvast numeric,
-    prc_desc_avista numeric,
-    prc_desc_promo numeric,
+    prc_desc_avista numeric DEFAULT 0,
+    prc_desc_promo numeric DEFAULT 0,
     predbc numeric,
     predbcst numeric,
-    preferencial boolean,
+    preferencial boolean DEFAULT false,
     prod_origem smallint,
-    qtd_compras numeric,
+    qtd_compras numeric DEFAULT 0,
     qtd_estq_mp numeric DEFAULT 0,
     qtd_estq_pa numeric DEFAULT 0,
     qtd_estq_pe numeric DEFAULT 0,
@@ -1790,16 +1804,15 @@ CREATE TABLE produto_cad (
     unid_compra text,
     unid_dimensao text,
     unid_uso text,
-    val_conv numeric,
+    val_conv numeric DEFAULT 0,
     valor_cofins numeric DEFAULT 0,
     valor_icms numeric DEFAULT 0,
     valor_iof numeric DEFAULT 0,
     valor_iss numeric DEFAULT 0,
     valor_issqn numeric DEFAULT 0,
-    valor_venda numeric,
-    vlr_desc_promo numeric,
-    UNIQUE (codigo),
-    cod_cliente text
+    valor_venda numeric DEFAULT 0,
+    vlr_desc_promo numeric DEFAULT 0,
+    UNIQUE (codigo)
 );
 
 CREATE TABLE produto_class (
@@ -1842,8 +1855,8 @@ CREATE TABLE produto_demanda (
     id_pedido integer,
     id_prod integer,
     qtd numeric,
-    tem_qtd_reservada boolean,
-    tercerizado boolean
+    tem_qtd_reservada boolean DEFAULT false,
+    tercerizado boolean DEFAULT false
 );
 
 CREATE TABLE produto_desc_qtd (
@@ -1857,34 +1870,34 @@ CREATE TABLE produto_desc_qtd (
 
 CREATE TABLE produto_estrutura (
     id serial PRIMARY KEY,
-    check_list boolean,
+    check_list boolean DEFAULT false,
     data_criacao timestamp DEFAULT now(),
     fim_validade date,
-    flg_custo boolean,
+    flg_custo boolean DEFAULT false,
     id_pai integer,
     id_prod integer,
-    ini_validade date,
-    item_fantasma boolean,
+    ini_validade date DEFAULT CURRENT_DATE,
+    item_fantasma boolean DEFAULT false,
     item_valido boolean DEFAULT true,
-    packing_list boolean,
+    packing_list boolean DEFAULT false,
     pasta boolean,
     qtd numeric,
-    tercerizado boolean
+    tercerizado boolean DEFAULT false
 );
 
 CREATE TABLE produto_fornecedor (
     id serial PRIMARY KEY,
     cod_fornecedor text,
-    forne_padrao boolean,
+    forne_padrao boolean DEFAULT false,
     id_clifor integer,
     id_prod integer,
-    prazo_entrega smallint,
-    qtd_min_compra numeric,
+    prazo_entrega smallint DEFAULT 0,
+    qtd_min_compra numeric DEFAULT 0,
     tipo_prazo text,
     unid text,
     utima_compra timestamp,
     utima_qtd_comp numeric DEFAULT 0,
-    vlr_padrao_compra numeric,
+    vlr_padrao_compra numeric DEFAULT 0,
     vlr_prod numeric DEFAULT 0
 );
 
@@ -1906,21 +1919,21 @@ CREATE SEQUENCE grupo_produto_id_grupo_seq;
 CREATE TABLE produto_grupo (
     id_grupo integer NOT NULL DEFAULT nextval('grupo_produto_id_grupo_seq') PRIMARY KEY,
     autonum_qtd integer,
-    ax_padrao integer,
+    ax_padrao integer DEFAULT 0,
     caminho_des_prod text,
     caminho_des_supri text,
     contem_estrutura boolean,
     descricao text,
     ext_arquivo text,
     ext_des_supri text,
-    grupo_pai boolean,
+    grupo_pai boolean DEFAULT false,
     mascara text,
     mercgru_categoria integer,
     mercgru_contabil integer,
     mercgru_reajustarpreco text,
-    num_sequencial integer,
-    permite_venda_pdv boolean,
-    somar_calc_estoque boolean,
+    num_sequencial integer DEFAULT 0,
+    permite_venda_pdv boolean DEFAULT false,
+    somar_calc_estoque boolean DEFAULT false,
     unidade_padrao text,
     usarnroserie boolean
 );
@@ -1967,8 +1980,8 @@ CREATE TABLE produto_rastro (
     num_lote text,
     num_nfe integer,
     qtd_lote numeric,
-    qtd_usada numeric,
-    vlr_pcm numeric
+    qtd_usada numeric DEFAULT 0,
+    vlr_pcm numeric DEFAULT 0
 );
 
 -- A one-month projection (InsertProjecao) names only that month and ListaProjecao reads every
@@ -2094,9 +2107,9 @@ CREATE TABLE usuarios (
     email text,
     id_representante integer,
     id_setor integer,
-    max_desc_dia numeric,
-    max_desc_mes numeric,
-    max_desc_venda numeric,
+    max_desc_dia numeric DEFAULT 0,
+    max_desc_mes numeric DEFAULT 0,
+    max_desc_venda numeric DEFAULT 0,
     nome text,
     senha text,
     senha_cripto text,
@@ -2120,15 +2133,23 @@ CREATE TABLE xml_tributos_modelo (
 -- (estrutura_produto2 selects the existing sibling instead).
 CREATE UNIQUE INDEX produto_estrutura_idx ON produto_estrutura (id_pai, id_prod);
 
+-- The same for a product added twice to an order (OrdemProducao, OrcamentoPedido; the lines that
+-- SubProdutoAProduzir adds for production are not the user's and are left out), a second state
+-- registration for the same state (cad_insc_estadual) and a second conversion from one unit to
+-- another (conv_unidade).
+CREATE UNIQUE INDEX pedido_prod_cliente_idx ON pedido_prod_cliente (id_pedido, id_prod) WHERE producao_auxiliar IS NOT TRUE;
+CREATE UNIQUE INDEX clifor_insc_estadual_idx ON clifor_insc_estadual (id_clifor, uf);
+CREATE UNIQUE INDEX unidade_conversoes_idx ON unidade_conversoes (de, para);
+
 -- Rows the program reads from its first start and that no screen of it creates.
 
 -- aux_zallenix: the single row (id 1) that ListaVersao reads and the version, licence and backup
 -- checks update. versao_banco is the schema version of this file; the program's
 -- newVersaoDataBase must hold the same number (1), so AtualizaBancoDados finds the database
--- current. comprado stays empty and tipo_versao NULL: no purchase is recorded, the licence
--- check decides.
+-- current. comprado stays empty: no purchase is recorded, the licence check decides. tipo_versao
+-- is 'L', the plan MainWindow gives a licence that names none.
 INSERT INTO aux_zallenix (id, versao_app, qtd_maq, versao_banco, data_ultima_modificacao, tipo_versao, verif_ssl_net, dias_backup, faz_backup, comprado)
-VALUES (1, '', 0, 1, now(), NULL, 0, 15, true, '');
+VALUES (1, '', 0, 1, now(), 'L', 0, 15, true, '');
 
 -- config_gerais: the settings row (id 1) that BuscaConfigSitema reads and the settings screen
 -- updates without a WHERE. The columns read without a NULL check get a value; the rest stay
@@ -2310,11 +2331,29 @@ INSERT INTO cst_pis_cofins (codigo, descricao) VALUES
 ('98', 'Outras operações de entrada'),
 ('99', 'Outras operações');
 
+-- The PDV register (PDV.9): an opening row (tipo 'A') is written without id_controle; the rows of
+-- that session (withdrawals, deposits, payments, the closing) carry the opening's id, and
+-- ListaAbreFechaCaixa reads the rows whose id_controle is the latest opening's id. An opening is
+-- its own control id.
+CREATE FUNCTION pdv_abertura_controle() RETURNS trigger AS $$
+BEGIN
+    IF NEW.tipo = 'A' AND NEW.id_controle IS NULL THEN
+        NEW.id_controle := NEW.id;
+    END IF;
+    RETURN NEW;
+END;
+$$ LANGUAGE plpgsql;
+
+CREATE TRIGGER pdv_abertura_controle BEFORE INSERT ON pdv_abertura_fechamento
+    FOR EACH ROW EXECUTE PROCEDURE pdv_abertura_controle();
+
 -- Stock balances. The program records every stock change only as a row of estoque_movimentos
 -- (InsertEstoque.InsertEstoqueMovimentos: tipo_mov 'E' entry / 'S' exit, qtd positive, id_ax the
 -- stock place) and reads the balances from estoque (per product and place) and from produto_cad's
 -- totals (qtd_estq_mp/pe/pa/re for places 1-4); classZerarEstoque zeroes a place by inserting
--- compensating movements. The database keeps the balances in step with each movement.
+-- compensating movements. The database keeps the balances in step with each movement, and an
+-- entry into place 5 (Tabela_Produto's discard) is also a row of estoque_sucata, the scrap that
+-- SucataDescarte lists, returns and removes.
 CREATE FUNCTION estoque_movimentos_saldo() RETURNS trigger AS $$
 DECLARE
     delta numeric := CASE WHEN NEW.tipo_mov = 'S' THEN -COALESCE(NEW.qtd, 0) ELSE COALESCE(NEW.qtd, 0) END;
@@ -2329,6 +2368,9 @@ BEGIN
         qtd_estq_pa = COALESCE(qtd_estq_pa, 0) + CASE WHEN NEW.id_ax = 3 THEN delta ELSE 0 END,
         qtd_estq_re = COALESCE(qtd_estq_re, 0) + CASE WHEN NEW.id_ax = 4 THEN delta ELSE 0 END
     WHERE id_prod = NEW.id_prod;
+    IF NEW.id_ax = 5 AND NEW.tipo_mov = 'E' THEN
+        INSERT INTO estoque_sucata (data, id_prod, id_user, qtd) VALUES (NEW.data_ajuste, NEW.id_prod, NEW.id_user, NEW.qtd);
+    END IF;
     RETURN NEW;
 END;
 $$ LANGUAGE plpgsql;

@@ -22,5 +22,14 @@ namespace EvreVik.Tests.ViewModel
 
             Assert.Equal((short)3, banco.Valor("select qtd_maq from aux_zallenix where id = 1"));
         }
+
+        // The program writes and filters dates as day.month.year texts; on a date error it checks
+        // the style with VerificaFormatoDaData and, when it is not ISO, DMY, alters the database
+        // and asks for a restart. A new database is already in that style.
+        [Fact]
+        public void NewDatabaseIsInTheProgramsDateStyle()
+        {
+            Assert.Equal("ISO, DMY", new ClassControles().VerificaFormatoDaData());
+        }
     }
 }

@@ -48,5 +48,20 @@ namespace EvreVik.Tests.Estoque
             Assert.Equal(13m, custo[1].custo_com_imp);
             Assert.Equal(10.5m, custo[1].custo_sem_imp);
         }
+
+        // A product registered from a supplier's invoice (ImportNFe.5) gets custo_com_imp but no
+        // custo_sem_imp and no contem_estrutura; as a costed component it counts like any other.
+        [Fact]
+        public async System.Threading.Tasks.Task ProductRegisteredFromAnImportedInvoiceIsCosted()
+        {
+            int pai = Produto("CUSTO-PAI-IMP", 0, 0, true);
+            int importado = Convert.ToInt32(banco.Valor("insert into produto_cad (codigo, descricao, custo_com_imp) values ('CUSTO-IMP', 'CUSTO-IMP', 8) returning id_prod"));
+            Linha(pai, importado, 2, true);
+
+            var linha = Assert.Single(await new SelectCusto().CalcCusto(banco.StrConn, pai));
+
+            Assert.Equal(16m, linha.custo_com_imp);
+            Assert.Equal(0m, linha.custo_sem_imp);
+        }
     }
 }

@@ -33,9 +33,11 @@ namespace EvreVik.Tests.Sistema
                 // Empty comprado: BuscaLicenca shows GridFraude and returns -1 (locked).
                 Assert.Equal("", linha.comprado);
                 Assert.Equal(151, linha.verif_ssl_net);
-                // tipo_versao NULL reads as "F"; versao_banco equals MainWindow's newVersaoDataBase
-                // (1), so AtualizaBancoDados runs no schema upgrade (classAlterTable.Alterar).
-                Assert.Equal("F", linha.tipo_versao);
+                // tipo_versao is "L", the plan MainWindow gives a licence that names none, not the
+                // full plan "F" a NULL would read as; versao_banco equals MainWindow's
+                // newVersaoDataBase (1), so AtualizaBancoDados runs no schema upgrade
+                // (classAlterTable.Alterar).
+                Assert.Equal("L", linha.tipo_versao);
                 Assert.Equal(1, linha.versao_banco);
             }
             finally
