@@ -298,13 +298,16 @@ namespace EvreVik
                 NovoCampo("Cidade", edtCidade)));
             cabecalho.Children.Add(Endereco);
 
-            cbxContaContabil = new ComboBox { Width = 240 };
+            cbxContaContabil = new ComboBox { Width = 240, DisplayMemberPath = "descricao" };
             cbxContaContabil.SelectionChanged += cbxContaContabil_SelectionChanged;
 
-            chkTitulosStatus = new TextBlock { Text = "Gerar títulos", VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 0, 0, 0) };
+            // Each switch's status text shows "Sim"/"Não" and its Tag holds "S"/"N", which the
+            // import reads; the caption sits above. All three start on "Sim", as the handlers set
+            // it with the knob at the right.
+            chkTitulosStatus = new TextBlock { Text = "Sim", Tag = "S", VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 0, 0, 0) };
             // Toggle switch geometry: the 40x20 grid holds a track with corner radius 10, half of
             // 20, so both ends are round. The 18x18 knob plus a margin of 1 on each side is
-            // exactly 20 high. The knob starts at the left.
+            // exactly 20 high.
             checkTitulos = new Grid { Width = 40, Height = 20, Cursor = Cursors.Hand };
             checkTitulos.MouseUp += checkTitulos_MouseUp;
             // Only this toggle wraps its track in a Border, kept in the field back. The other two
@@ -316,7 +319,7 @@ namespace EvreVik
             checkTitulos.Children.Add(back);
             checkTitulos.Children.Add(Toggle);
 
-            chkMovStatus = new TextBlock { Text = "Gerar movimentos", VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 0, 0, 0) };
+            chkMovStatus = new TextBlock { Text = "Sim", Tag = "S", VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 0, 0, 0) };
             checkMovimentos = new Grid { Width = 40, Height = 20, Cursor = Cursors.Hand };
             checkMovimentos.MouseUp += checkMovimentos_MouseUp;
             Fundo1 = NovoFundo();
@@ -324,7 +327,7 @@ namespace EvreVik
             checkMovimentos.Children.Add(Fundo1);
             checkMovimentos.Children.Add(Toggle1);
 
-            chkGuardXml = new TextBlock { Text = "Guardar XML", VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 0, 0, 0) };
+            chkGuardXml = new TextBlock { Text = "Sim", Tag = "S", VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(4, 0, 0, 0) };
             checkGuardar = new Grid { Width = 40, Height = 20, Cursor = Cursors.Hand };
             checkGuardar.MouseUp += checkGuardar_MouseUp;
             Fundo2 = NovoFundo();
@@ -334,9 +337,9 @@ namespace EvreVik
 
             cabecalho.Children.Add(NovaLinha(
                 NovoCampo("Conta contábil", cbxContaContabil),
-                NovaLinha(checkTitulos, chkTitulosStatus),
-                NovaLinha(checkMovimentos, chkMovStatus),
-                NovaLinha(checkGuardar, chkGuardXml)));
+                NovoCampo("Gerar títulos", NovaLinha(checkTitulos, chkTitulosStatus)),
+                NovoCampo("Movimentar estoque", NovaLinha(checkMovimentos, chkMovStatus)),
+                NovoCampo("Guardar XML", NovaLinha(checkGuardar, chkGuardXml))));
             painel.Children.Add(cabecalho);
 
             // Botões
@@ -354,7 +357,9 @@ namespace EvreVik
             btnAtualizar = NovoBotao("Atualizar", imgAtualizar, btnAtualizar_Click);
             imgBaixar = NovaImagem();
             btnImportarNFe = NovoBotao("Importar NF-e", imgBaixar, btnImportarNFe_Click);
+            // Nothing to import until a note is loaded: "D" until the load sets "A".
             imgOk = NovaImagem();
+            imgOk.Tag = "D";
             btnOk = NovoBotao("Confirmar", imgOk, btnOk_Click);
             imgCancelar = NovaImagem();
             btnCancelar = NovoBotao("Cancelar", imgCancelar, btnCancelar_Click);
@@ -377,6 +382,12 @@ namespace EvreVik
             // Títulos
             GridTitulos = new DataGrid { Height = 120, IsReadOnly = true, Margin = new Thickness(4) };
             GridTitulos.PreviewMouseWheel += GridTitulos_PreviewMouseWheel;
+            GridTitulos.AutoGenerateColumns = false;
+            GridTitulos.Columns.Add(NovaColuna("Parcela", "ndup"));
+            GridTitulos.Columns.Add(NovaColuna("Vencimento", "dvenc", "dd/MM/yyyy"));
+            GridTitulos.Columns.Add(NovaColuna("R$ Valor", "vdup", "N2"));
+            GridTitulos.Columns.Add(NovaColuna("Método de Pagamento", "metodpag_nfe"));
+            GridTitulos.Columns.Add(NovaColuna("Obs.", "obs"));
             DockPanel.SetDock(GridTitulos, Dock.Bottom);
             // GridTitulos is docked to the bottom after the button bar, so it sits just above the
             // buttons rather than below them.
@@ -418,10 +429,26 @@ namespace EvreVik
             GridProduto.SelectionChanged += GridProduto_SelectionChanged;
             GridProduto.MouseLeftButtonUp += GridProduto_MouseLeftButtonUp;
             GridProduto.ContextMenuOpening += GridProduto_ContextMenuOpening;
-            // AutoGenerateColumns keeps its default of true. Columns for the bound item's
-            // properties are therefore added after these two fixed button columns.
-            GridProduto.Columns.Add(NovaColunaBotao("CFOP", btnBuscaCFOP_Click));
-            GridProduto.Columns.Add(NovaColunaBotao("Cód. Barras", btnBuscaBarra_Click));
+            // Column 0 (the check mark) is never copied; column 1's image carries a Tag, so a
+            // click on it links the supplier's code to one of ours. mnCopiar copies the two
+            // button columns by their headers.
+            GridProduto.AutoGenerateColumns = false;
+            GridProduto.Columns.Add(NovaColunaImagem("", "img_check", false));
+            GridProduto.Columns.Add(NovaColunaImagem("Vincular", "img_busca", true));
+            GridProduto.Columns.Add(NovaColuna("Item", "num_item"));
+            GridProduto.Columns.Add(NovaColuna("Cód. Fornecedor", "cProd"));
+            GridProduto.Columns.Add(NovaColuna("Meu Código", "referencia"));
+            GridProduto.Columns.Add(NovaColuna("Descrição", "xProd"));
+            GridProduto.Columns.Add(NovaColuna("NCM", "nCM"));
+            GridProduto.Columns.Add(NovaColuna("CFOP", "cFOP"));
+            GridProduto.Columns.Add(NovaColunaBotao("CFOP de Entrada", "cfop_entrada", btnBuscaCFOP_Click));
+            GridProduto.Columns.Add(NovaColunaBotao("Cód. Barra", "cEAN", btnBuscaBarra_Click));
+            GridProduto.Columns.Add(NovaColuna("Unid.", "uCom"));
+            GridProduto.Columns.Add(NovaColuna("Qtd", "qCom"));
+            GridProduto.Columns.Add(NovaColuna("R$ Valor Unit.", "vUnCom", "N2"));
+            GridProduto.Columns.Add(NovaColuna("R$ Total", "vProd", "N2"));
+            GridProduto.Columns.Add(NovaColuna("Unid. de Uso", "unid_uso"));
+            GridProduto.Columns.Add(NovaColuna("Qtd. de Uso", "qtd_uso"));
 
             gridMenu = new ContextMenu();
             mnCopiar = NovoItem("Copiar", mnCopiar_Click);
@@ -484,6 +511,15 @@ namespace EvreVik
             GridNotaFiscal = new DataGrid { Height = 200, IsReadOnly = true, Margin = new Thickness(4) };
             GridNotaFiscal.PreviewMouseWheel += GridNotaFiscal_PreviewMouseWheel;
             GridNotaFiscal.SelectionChanged += GridNotaFiscal_SelectionChanged;
+            GridNotaFiscal.AutoGenerateColumns = false;
+            GridNotaFiscal.Columns.Add(NovaColuna("Nº NF-e", "num_nfe"));
+            GridNotaFiscal.Columns.Add(NovaColuna("Emissão", "data_emissao", "dd/MM/yyyy"));
+            GridNotaFiscal.Columns.Add(NovaColuna("Fornecedor", "razaosocial"));
+            GridNotaFiscal.Columns.Add(NovaColuna("CNPJ/CPF", "cnpj_cpf"));
+            GridNotaFiscal.Columns.Add(NovaColuna("Cidade", "cidade"));
+            GridNotaFiscal.Columns.Add(NovaColuna("UF", "uf"));
+            GridNotaFiscal.Columns.Add(NovaColuna("R$ Total", "tot_vnf", "N2"));
+            GridNotaFiscal.Columns.Add(NovaColuna("Chave de acesso", "chave"));
             gridNFeImp = new ContextMenu();
             mnImgSalvarXML = NovaImagem();
             mnSalvarXML = NovoItem("Salvar XML", mnSalvarXML_Click);
@@ -498,6 +534,16 @@ namespace EvreVik
             GridProdutoNFe = new DataGrid { IsReadOnly = true, Margin = new Thickness(4) };
             GridProdutoNFe.PreviewMouseWheel += GridProdutoNFe_PreviewMouseWheel;
             GridProdutoNFe.ContextMenuOpening += GridProdutoNFe_ContextMenuOpening;
+            GridProdutoNFe.AutoGenerateColumns = false;
+            GridProdutoNFe.Columns.Add(NovaColuna("Código", "codigo"));
+            GridProdutoNFe.Columns.Add(NovaColuna("Cód. Fornecedor", "cProd"));
+            GridProdutoNFe.Columns.Add(NovaColuna("Descrição", "xProd"));
+            GridProdutoNFe.Columns.Add(NovaColuna("NCM", "nCM"));
+            GridProdutoNFe.Columns.Add(NovaColuna("CFOP", "cFOP"));
+            GridProdutoNFe.Columns.Add(NovaColuna("Unid.", "unid_uso"));
+            GridProdutoNFe.Columns.Add(NovaColuna("Qtd", "qtd_uso"));
+            GridProdutoNFe.Columns.Add(NovaColuna("R$ Valor Unit.", "val_unit", "N2"));
+            GridProdutoNFe.Columns.Add(NovaColuna("R$ Total", "vProd", "N2"));
             gridMenuNFe = new ContextMenu();
             mnCopiarNFePod = NovoItem("Copiar", mnCopiarNFePod_Click);
             mnAbrirCadProd = NovoItem("Abrir cadastro do produto", MnAbrirCadProd_Click);
@@ -532,7 +578,7 @@ namespace EvreVik
                 NovoCampo("Nova quantidade", NovaLinha(edtCalcNovaQtd, btnCalcNovaQtd))));
 
             edtUndAtualEntrada = new TextBox { Width = 100, IsReadOnly = true };
-            cbxUniUso = new ComboBox { Width = 150 };
+            cbxUniUso = new ComboBox { Width = 150, DisplayMemberPath = "sigla" };
             caixa.Children.Add(NovaLinha(
                 NovoCampo("Unidade atual", edtUndAtualEntrada),
                 NovoCampo("Unidade de uso", cbxUniUso)));
@@ -564,7 +610,7 @@ namespace EvreVik
                 NovoCampo("Conversão", NovaLinha(edtCalcConv, btnCalcConv))));
 
             edtUnidadeAtual = new TextBox { Width = 100, IsReadOnly = true };
-            cbxUniCompra = new ComboBox { Width = 150 };
+            cbxUniCompra = new ComboBox { Width = 150, DisplayMemberPath = "sigla" };
             cbxUniCompra.SelectionChanged += cbxUniCompra_SelectionChanged;
             caixa.Children.Add(NovaLinha(
                 NovoCampo("Unidade atual", edtUnidadeAtual),
@@ -624,16 +670,48 @@ namespace EvreVik
         }
 
         /// <summary>
-        /// The cell template sets no Tag and no binding on the button. The row behind a click is
-        /// reachable only through the button's DataContext, which WPF inherits from the row item.
-        /// One handler serves every row of the column.
+        /// The cell shows the row's value and a "..." button. The button has no Tag and no
+        /// binding: the row behind a click is reachable only through its DataContext, which WPF
+        /// inherits from the row item. One handler serves every row of the column.
         /// </summary>
-        private static DataGridTemplateColumn NovaColunaBotao(string cabecalho, RoutedEventHandler clique)
+        private static DataGridTemplateColumn NovaColunaBotao(string cabecalho, string propriedade, RoutedEventHandler clique)
         {
+            FrameworkElementFactory celula = new FrameworkElementFactory(typeof(StackPanel));
+            celula.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            FrameworkElementFactory valor = new FrameworkElementFactory(typeof(TextBlock));
+            valor.SetBinding(TextBlock.TextProperty, new Binding(propriedade));
+            valor.SetValue(TextBlock.VerticalAlignmentProperty, VerticalAlignment.Center);
+            valor.SetValue(MarginProperty, new Thickness(0, 0, 4, 0));
+            celula.AppendChild(valor);
             FrameworkElementFactory botao = new FrameworkElementFactory(typeof(Button));
             botao.SetValue(ContentControl.ContentProperty, "...");
             botao.AddHandler(Button.ClickEvent, clique);
-            return new DataGridTemplateColumn { Header = cabecalho, CellTemplate = new DataTemplate { VisualTree = botao } };
+            celula.AppendChild(botao);
+            return new DataGridTemplateColumn { Header = cabecalho, CellTemplate = new DataTemplate { VisualTree = celula } };
+        }
+
+        /// <summary>A column showing a property of the row.</summary>
+        private static DataGridTextColumn NovaColuna(string cabecalho, string propriedade, string formato = null)
+        {
+            return new DataGridTextColumn { Header = cabecalho, Binding = new Binding(propriedade) { StringFormat = formato } };
+        }
+
+        /// <summary>
+        /// A column whose cell is the image at the row's path; with comTag the image carries the
+        /// item number as Tag, which is what GridProduto_MouseLeftButtonUp looks for.
+        /// </summary>
+        private static DataGridTemplateColumn NovaColunaImagem(string cabecalho, string propriedade, bool comTag)
+        {
+            FrameworkElementFactory imagem = new FrameworkElementFactory(typeof(System.Windows.Controls.Image));
+            imagem.SetBinding(System.Windows.Controls.Image.SourceProperty, new Binding(propriedade));
+            imagem.SetValue(WidthProperty, 16.0);
+            imagem.SetValue(HeightProperty, 16.0);
+            if (comTag)
+            {
+                imagem.SetBinding(TagProperty, new Binding("num_item"));
+                imagem.SetValue(CursorProperty, Cursors.Hand);
+            }
+            return new DataGridTemplateColumn { Header = cabecalho, CellTemplate = new DataTemplate { VisualTree = imagem } };
         }
 
         private static MenuItem NovoItem(string texto, RoutedEventHandler clique)
@@ -702,16 +780,16 @@ namespace EvreVik
 
         /// <summary>
         /// RadiusX and RadiusY of 10 are half the 20-pixel toggle height, which turns the rectangle
-        /// into a pill-shaped track.
+        /// into a pill-shaped track. It starts in the "Sim" green the handlers give it.
         /// </summary>
         private static System.Windows.Shapes.Rectangle NovoFundo()
         {
-            return new System.Windows.Shapes.Rectangle { RadiusX = 10, RadiusY = 10, Fill = Brushes.LightGray };
+            return new System.Windows.Shapes.Rectangle { RadiusX = 10, RadiusY = 10, Fill = new SolidColorBrush(Color.FromArgb(255, 0, 137, 6)) };
         }
 
         /// <summary>
         /// CornerRadius 9 is half of 18, so the knob is a circle. 18 plus 1 + 1 of margin fills the
-        /// 20-pixel height of the toggle grid.
+        /// 20-pixel height of the toggle grid. The knob starts at the right ("Sim").
         /// </summary>
         private static Border NovoToggle()
         {
@@ -721,7 +799,7 @@ namespace EvreVik
                 Height = 18,
                 CornerRadius = new CornerRadius(9),
                 Background = Brushes.White,
-                HorizontalAlignment = HorizontalAlignment.Left,
+                HorizontalAlignment = HorizontalAlignment.Right,
                 Margin = new Thickness(1)
             };
         }

@@ -26,12 +26,15 @@ namespace EvreVik
     {
         /// <summary>
         /// Loads the item rows for id_prod_nfe first, because the loop below filters ListProduto
-        /// and would see stale or empty data without the await. For each matching row it sets the
-        /// CFOP and starts the tax calculations, each on its own thread.
+        /// and would see stale or empty data without the await. The ICMS CST list is loaded here,
+        /// before the timer tick's presets loop over it. For each matching row it sets the CFOP,
+        /// fills the CST, origin and unit selectors (PegaInfo_icms) and starts the tax
+        /// calculations, each on its own thread.
         /// </summary>
         private async void Inicializa()
         {
             await s_NFeProduto.ListaNFeProduto(SharedVariables.apps.StrConn, SharedVariables.apps.id_prod_nfe.ToString(), "ID", 0, "", "");
+            await s_ICMS.ListaCST_ICMS(SharedVariables.apps.StrConn, SharedVariables.apps.CRT, "");
 
             foreach (var c in s_NFeProduto.ListProduto.Where(x => x.id == SharedVariables.apps.id_prod_nfe))
             {
@@ -43,6 +46,7 @@ namespace EvreVik
                     edtCFOPCod.Text = c.cfop_nfe.ToString();
 
                 tgCalculoAutomatico.trocaStatus(c.calc_auto);
+                PegaInfo_icms(c);
 
                 // These six threads all start at once, and nothing here fixes the order in which
                 // they finish.

@@ -264,6 +264,17 @@ namespace EvreVik
             AdicionarItens(gridMenuOrdem, mnFiltrarPor, mnCopiarPedido, mnConfirmaPedido, mnSolicitaProd, mnExcluirOrdem,
                 MnDigitacao, dfAguradando, dfEntParcial, dfEnviado, mnCriarNFe, MnNFeEntradaCab);
             GridCliente.ContextMenu = gridMenuOrdem;
+            mnFiltrarPor.Header = "Filtrar por...";
+            mnCopiarPedido.Header = "Copiar...";
+            mnConfirmaPedido.Header = "Mudar Status do Orçamento";
+            mnSolicitaProd.Header = "Solicitar Produção";
+            mnExcluirOrdem.Header = "Excluir";
+            MnDigitacao.Header = "Definir como Em Digitação";
+            dfAguradando.Header = "Definir como Aguardando Aprovação";
+            dfEntParcial.Header = "Definir como Entrega Parcial";
+            dfEnviado.Header = "Definir como Enviado";
+            mnCriarNFe.Header = "Criar NF-e";
+            MnNFeEntradaCab.Header = "Vincular NF-e de Entrada";
 
             mnLancarEntrega.Icon = imgLancaProd;
             mnCancelar.Icon = imgCacelProd;
@@ -273,6 +284,78 @@ namespace EvreVik
             AdicionarItens(gridMenuProd, MnCopiar, mnCadProduto, mnLancarEntrega, mnCancelar, mnExcluir,
                 mnEscolherProdNFe, mnCriarNFeProd, MnNFeEntrada);
             GridProduto.ContextMenu = gridMenuProd;
+            MnCopiar.Header = "Copiar...";
+            mnCadProduto.Header = "Cadastro do Produto";
+            mnLancarEntrega.Header = "Lançar Entrega";
+            mnCancelar.Header = "Cancelar Item";
+            mnExcluir.Header = "Excluir Item";
+            mnEscolherProdNFe.Header = "Escolher Produtos para a NF-e";
+            mnCriarNFeProd.Header = "Criar NF-e com os Produtos Marcados";
+            MnNFeEntrada.Header = "Vincular NF-e de Entrada";
+
+            // Starting state of the action images, as a search with no order selected leaves it
+            // (Restaurar, btnOk_Click): only "Novo" is available. Nothing disables "Criar NF-e".
+            imgAdd.Tag = imgCriarNFe.Tag = "A";
+            imgEditar.Tag = imgOk.Tag = imgAddProd.Tag = imgAddEmail.Tag = imgAddCliente.Tag = "D";
+            imgCancelar.Tag = "ED";
+
+            // Combos read by index (cbxTipoBusca_SelectionChanged) and by the code that starts the
+            // text (tipo_frete; code 9 at index 5, as Restaurar selects it).
+            foreach (string tipo in new[] { "Em Digitação", "Em Cotação", "Em Aberto", "Em Atraso", "Em Produção", "Entregues", "Todos" })
+                cbxTipoBusca.Items.Add(tipo);
+            foreach (string frete in new[] { "0 - Por conta do Remetente (CIF)", "1 - Por conta do Destinatário (FOB)",
+                "2 - Por conta de Terceiros", "3 - Transporte Próprio por conta do Remetente",
+                "4 - Transporte Próprio por conta do Destinatário", "9 - Sem Ocorrência de Transporte" })
+                cbxTipFrete.Items.Add(frete);
+
+            // Grades. The filter takes a column's SortMemberPath as the query's column and its
+            // Header as the caption; copying skips column 0.
+            GridCliente.AutoGenerateColumns = false;
+            GridCliente.Columns.Add(Coluna("Fase", "fase_pedido"));
+            GridCliente.Columns.Add(Coluna("Nº Pedido", "id_pedido", "000000"));
+            GridCliente.Columns.Add(Coluna("Tipo", "tipo"));
+            GridCliente.Columns.Add(Coluna("Cliente", "razaosocial"));
+            GridCliente.Columns.Add(Coluna("CNPJ/CPF", "cnpj_cpf"));
+            GridCliente.Columns.Add(Coluna("UF", "uf"));
+            GridCliente.Columns.Add(Coluna("Fone", "fone"));
+            GridCliente.Columns.Add(Coluna("Data", "data_pedido", "dd/MM/yyyy"));
+            GridCliente.Columns.Add(Coluna("Nº OC", "num_oc_cliente"));
+            GridCliente.Columns.Add(Coluna("Prazo de Pagamento", "desc_prazo"));
+            GridCliente.Columns.Add(Coluna("R$ Total", "vlr_tot_ped", "N2"));
+            GridCliente.Columns.Add(Coluna("Dias de Atraso", "dias_atrazo"));
+            GridCliente.Columns.Add(Coluna("Observação", "ped_obs"));
+
+            // Column 0 is the tick-box shown while products are chosen for an NF-e:
+            // GridProduto_MouseLeftButtonUp toggles Check on a click on the image named imgCheck.
+            var imgCheck = new FrameworkElementFactory(typeof(Image), "imgCheck");
+            imgCheck.SetValue(WidthProperty, 16.0);
+            imgCheck.SetValue(HeightProperty, 16.0);
+            var estiloCheck = new Style(typeof(Image));
+            estiloCheck.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
+                new System.Uri("pack://application:,,,/Icons;component/Imagens_16x16/unchecked_16x16.png"))));
+            var marcado = new DataTrigger { Binding = new System.Windows.Data.Binding("Check"), Value = "T" };
+            marcado.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
+                new System.Uri("pack://application:,,,/Icons;component/Imagens_16x16/checked_16x16.png"))));
+            estiloCheck.Triggers.Add(marcado);
+            imgCheck.SetValue(StyleProperty, estiloCheck);
+            GridProduto.AutoGenerateColumns = false;
+            GridProduto.Columns.Add(new DataGridTemplateColumn
+            {
+                Header = "NF-e",
+                CellTemplate = new DataTemplate { VisualTree = imgCheck },
+                Visibility = Visibility.Hidden
+            });
+            GridProduto.Columns.Add(Coluna("Item", "num_item_cli"));
+            GridProduto.Columns.Add(Coluna("Código", "codigo"));
+            GridProduto.Columns.Add(Coluna("Cód. do Cliente", "cod_cliente"));
+            GridProduto.Columns.Add(Coluna("Descrição", "descricao"));
+            GridProduto.Columns.Add(Coluna("Qtd", "qtd"));
+            GridProduto.Columns.Add(Coluna("Unid.", "unid_uso"));
+            GridProduto.Columns.Add(Coluna("R$ Valor Unit.", "vlr_unit", "N2"));
+            GridProduto.Columns.Add(Coluna("R$ Desconto", "vlr_desc", "N2"));
+            GridProduto.Columns.Add(Coluna("R$ Total", "vlr_total", "N2"));
+            GridProduto.Columns.Add(Coluna("Qtd. Entregue", "qtd_entregue"));
+            GridProduto.Columns.Add(Coluna("Data da Entrega", "data_entrega"));
 
             // Botões: the image stays the button's own image field, with a caption beside it.
             btnSalvarFoto.Content = "Salvar foto";
@@ -465,6 +548,19 @@ namespace EvreVik
             AdicionarFilhos(raiz, principal, gridEscolhaNFe, gridEscolhaRelatorio, GridLancarProdutos, GridQtdProdutosNFe,
                 LoaderNFe, LoaderNFeAll, GridLoader);
             Content = raiz;
+        }
+
+        /// <summary>
+        /// A grid column showing a property of the row, sorted (and filtered) by the same name.
+        /// </summary>
+        private static DataGridTextColumn Coluna(string cabecalho, string propriedade, string formato = null)
+        {
+            return new DataGridTextColumn
+            {
+                Header = cabecalho,
+                Binding = new System.Windows.Data.Binding(propriedade) { StringFormat = formato },
+                SortMemberPath = propriedade
+            };
         }
 
         private static TextBlock Rotulo(string texto)

@@ -476,7 +476,7 @@ namespace EvreVik
             GridProduto.ContextMenuOpening += new ContextMenuEventHandler(GridProduto_ContextMenuOpening);
 
             gridMenu = Cria<ContextMenu>("gridMenu");
-            var mnCadProduto = new MenuItem();
+            var mnCadProduto = new MenuItem { Header = "Cadastro do Produto" };
             mnCadProduto.Click += new RoutedEventHandler(CadProduto_Click);
             DetalheProduto = Cria<MenuItem>("DetalheProduto");
             DetalheProduto.Click += new RoutedEventHandler(DetalheProduto_Click);
@@ -1026,6 +1026,7 @@ namespace EvreVik
             // The caption of btnCalcTitulo is txtBtnAdd, which the code switches between
             // "Add.." and "Editar".
             imgAddTitulo.Height = 16;
+            txtBtnAdd.Text = "Add..";
             txtBtnAdd.Margin = new Thickness(4, 0, 0, 0);
             txtBtnAdd.VerticalAlignment = VerticalAlignment.Center;
             var conteudoTitulo = new StackPanel { Orientation = Orientation.Horizontal };
@@ -1043,7 +1044,17 @@ namespace EvreVik
                 Campo("Total dos Títulos", 100, edtTotalTitulos));
 
             // The column-header handler (CadNFe.13.xaml.cs) finds this column by its header text.
+            // Its cell is the image GridTitulo_MouseLeftButtonUp acts on: one with a Tag, which
+            // switches nfe_pode_gerar_boleto.
             columGerarBoleto.Header = "Gerar Boleto";
+            columGerarBoleto.CellTemplate = new DataTemplate { VisualTree = ImagemMarcada("id", "nfe_pode_gerar_boleto") };
+            // Habilitado finds "Vencimento" and "R$ Valor" by header and makes them editable only
+            // while the NF-e is; GridTitulo_LoadingRow replaces column 4 with its currency column.
+            GridTitulo.AutoGenerateColumns = false;
+            GridTitulo.Columns.Add(Coluna("Parcela", "ndup"));
+            GridTitulo.Columns.Add(Coluna("Vencimento", "dvenc", "dd/MM/yyyy", true));
+            GridTitulo.Columns.Add(Coluna("Método de Pagamento", "metodpag_nfe"));
+            GridTitulo.Columns.Add(Coluna("R$ Valor", "vdup", "N2", true));
             var outrasCobrancas = new Grid { Margin = new Thickness(4, 0, 0, 0) };
             outrasCobrancas.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             outrasCobrancas.RowDefinitions.Add(new RowDefinition());
@@ -1191,6 +1202,87 @@ namespace EvreVik
                 Pos(txtMessage1, 0, 1),
                 Pos(txtMessageStatus, 0, 2));
 
+            //********************/ Grades /***************************//
+            var imgSituacaoNFe = new FrameworkElementFactory(typeof(Image));
+            imgSituacaoNFe.SetBinding(Image.SourceProperty, new System.Windows.Data.Binding("img"));
+            imgSituacaoNFe.SetValue(WidthProperty, 16.0);
+            imgSituacaoNFe.SetValue(HeightProperty, 16.0);
+            GridNFe.AutoGenerateColumns = false;
+            GridNFe.Columns.Add(new DataGridTemplateColumn { Header = "", CellTemplate = new DataTemplate { VisualTree = imgSituacaoNFe } });
+            GridNFe.Columns.Add(Coluna("Nº NF-e", "num_nfe"));
+            GridNFe.Columns.Add(Coluna("Série", "serie"));
+            GridNFe.Columns.Add(Coluna("Emissão", "data_emissao", "dd/MM/yyyy"));
+            GridNFe.Columns.Add(Coluna("Destinatário", "dest_razao_social"));
+            GridNFe.Columns.Add(Coluna("R$ Total", "tot_vnf", "N2"));
+            GridNFe.Columns.Add(Coluna("Situação", "status"));
+
+            GridProduto.AutoGenerateColumns = false;
+            GridProduto.Columns.Add(Coluna("Item", "num_item_nfe"));
+            GridProduto.Columns.Add(Coluna("Código", "codigo_prod"));
+            GridProduto.Columns.Add(Coluna("Descrição", "descricao"));
+            GridProduto.Columns.Add(Coluna("NCM", "ncm"));
+            GridProduto.Columns.Add(Coluna("CFOP", "cfop_nfe"));
+            GridProduto.Columns.Add(Coluna("Unid.", "unid"));
+            GridProduto.Columns.Add(Coluna("Qtd", "qtd"));
+            GridProduto.Columns.Add(Coluna("R$ Valor Unit.", "val_unit", "N2"));
+            GridProduto.Columns.Add(Coluna("R$ Desconto", "vdesc", "N2"));
+            GridProduto.Columns.Add(Coluna("R$ Total", "valor_total", "N2"));
+
+            GridVolumes.AutoGenerateColumns = false;
+            GridVolumes.Columns.Add(Coluna("Quantidade", "qvol"));
+            GridVolumes.Columns.Add(Coluna("Espécie", "especie"));
+            GridVolumes.Columns.Add(Coluna("Marca", "marca"));
+            GridVolumes.Columns.Add(Coluna("Numeração", "num_vol"));
+            GridVolumes.Columns.Add(Coluna("Peso Líquido", "peso_liq"));
+            GridVolumes.Columns.Add(Coluna("Peso Bruto", "peso_bruto"));
+
+            //********************/ Menus /***************************//
+            mnCancelNF4_0.Header = "Cancelar NF-e";
+            mncartaCorrecao.Header = "Carta de Correção";
+            mnImpCartaCorrecao.Header = "Imprimir Carta de Correção";
+            mnVisualizarXML.Header = "Visualizar XML";
+            mnReservarNumero.Header = "Reservar Número";
+            DetalheProduto.Header = "Detalhe do Produto";
+            mnExcluir.Header = "Excluir Produto";
+            mnAddVolume.Header = "Adicionar Volume";
+            mnEditarVolume.Header = "Editar Volume";
+            mnExcluirVolume.Header = "Excluir Volume";
+            DetalheDuplicata.Header = "Detalhe do Título";
+            mnExcluirDup.Header = "Excluir Título";
+
+            //********************/ Listas /***************************//
+            // Read by index (the load maps each code to its position) and by the code before the
+            // first "-": tipo_nf, fin_nfe (1 to 4, then the program's own 1.1 to 1.6 from index 5),
+            // ind_pres (9 at index 6), modFrete (9 at index 5), ind_final by index.
+            foreach (string tipo in new[] { "0 - Entrada", "1 - Saída" })
+                cbxTipoNf.Items.Add(tipo);
+            foreach (string finalidade in new[] { "1 - Normal", "2 - Complementar", "3 - Ajuste", "4 - Devolução de Mercadoria" })
+                cbxTipoFinalidade.Items.Add(finalidade);
+            cbxTipoFinalidade.Items.Add(new ComboBoxItem { Content = "Outras finalidades:", IsEnabled = false });
+            foreach (string finalidade in new[] { "1.1 - Garantia", "1.2 - Devolução de Bens", "1.3 - Referente a Cupom Fiscal",
+                "1.4 - Retorno de Industrialização", "1.5 - Retorno de Industrialização não Utilizada", "1.6 - Cobrança de Industrialização" })
+                cbxTipoFinalidade.Items.Add(finalidade);
+            foreach (string presenca in new[] { "0 - Não se aplica", "1 - Operação presencial", "2 - Não presencial, pela Internet",
+                "3 - Não presencial, teleatendimento", "4 - NFC-e com entrega a domicílio", "5 - Presencial, fora do estabelecimento",
+                "9 - Não presencial, outros" })
+                cbxIndPresenca.Items.Add(presenca);
+            foreach (string final in new[] { "0 - Normal", "1 - Consumidor Final" })
+                cbxIndFinal.Items.Add(final);
+            foreach (string frete in new[] { "0 - Por conta do Remetente (CIF)", "1 - Por conta do Destinatário (FOB)",
+                "2 - Por conta de Terceiros", "3 - Transporte Próprio por conta do Remetente",
+                "4 - Transporte Próprio por conta do Destinatário", "9 - Sem Ocorrência de Transporte" })
+                cbxTipFrete.Items.Add(frete);
+
+            //********************/ Estado inicial /***************************//
+            // Tags as Habilitado(false) and a list with no NF-e selected leave them ("A" on, "D"
+            // off); DadosGridNFe, the context menus and HabilitarVolumes change them from there.
+            imgEditar.Tag = imgAddVolume.Tag = imgEditarVolume.Tag = "A";
+            imgOk.Tag = imgEmail.Tag = imgEnv.Tag = imgAtuaEmail.Tag = imgEntrega.Tag = imgRetirada.Tag = imgAddChave.Tag =
+                imgAddProd.Tag = imgOkVolume.Tag = imgMnCancelaNfe.Tag = imgMnCarta.Tag = imgMnXML.Tag =
+                mnImgAddVol.Tag = mnImgEdtVol.Tag = "D";
+            imgCancelar.Tag = "EA";
+            imgAddExcluirRep.Tag = imgAddTitulo.Tag = "AD";
+
             //********************/ Janela /***************************//
             // CarregaProgresBar covers the window while the code shows it.
             LoadingRect.Fill = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(110, 0, 0, 0));
@@ -1205,6 +1297,40 @@ namespace EvreVik
                 Pos(corpo, 1, 0),
                 Pos(gdBarraStatus, 2, 0),
                 Pos(CarregaProgresBar, 0, 0, 3, 1));
+        }
+
+        /// <summary>
+        /// A grid column showing a property of the row; somenteLeitura starts it read-only.
+        /// </summary>
+        private static DataGridTextColumn Coluna(string cabecalho, string propriedade, string formato = null, bool somenteLeitura = false)
+        {
+            return new DataGridTextColumn
+            {
+                Header = cabecalho,
+                Binding = new System.Windows.Data.Binding(propriedade) { StringFormat = formato },
+                IsReadOnly = somenteLeitura
+            };
+        }
+
+        /// <summary>
+        /// A 16x16 image for a grid cell, carrying the row's tagPath as Tag, that shows the
+        /// checked image while the row's boolean marca is true.
+        /// </summary>
+        private static FrameworkElementFactory ImagemMarcada(string tagPath, string marca)
+        {
+            var imagem = new FrameworkElementFactory(typeof(Image));
+            imagem.SetValue(WidthProperty, 16.0);
+            imagem.SetValue(HeightProperty, 16.0);
+            imagem.SetBinding(TagProperty, new System.Windows.Data.Binding(tagPath));
+            var estilo = new Style(typeof(Image));
+            estilo.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
+                new System.Uri("pack://application:,,,/Icons;component/Imagens_16x16/unchecked_16x16.png"))));
+            var marcado = new DataTrigger { Binding = new System.Windows.Data.Binding(marca), Value = true };
+            marcado.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
+                new System.Uri("pack://application:,,,/Icons;component/Imagens_16x16/checked_16x16.png"))));
+            estilo.Triggers.Add(marcado);
+            imagem.SetValue(StyleProperty, estilo);
+            return imagem;
         }
 
         private static void Add(Panel pai, params UIElement[] filhos)

@@ -339,6 +339,16 @@ namespace EvreVik
                 i.Width = 16;
                 i.Height = 16;
             }
+            // Starting state of the action images as Habilitado(false) and Restaurar with no
+            // product (id 0) leave it: "A" available, "D" not; cancel "ED" has nothing to delete,
+            // the wholesale cancel "EA" as RestauraVlrAtacado sets it outside an edit.
+            imgAdd.Tag = imgBuscaBarra.Tag = imgAddDesc.Tag = "A";
+            imgEditar.Tag = imgOk.Tag = imgCopiar.Tag = imgEstoq.Tag = imgAddForn.Tag = imgAddCliente.Tag =
+                imgCancelItem.Tag = imgDelPrecoCliente.Tag = "D";
+            imgCancelar.Tag = "ED";
+            imgCancelDesc.Tag = "EA";
+            // No CST ICMS chosen yet: the code reads "" as none.
+            edtCSTDesc.Tag = "";
 
             //-- Aba Produto: identificação --//
             Fundo.Width = 40;
@@ -514,6 +524,13 @@ namespace EvreVik
             pnlAtacado.Children.Add(camposAtacado);
             pnlAtacado.Children.Add(BtnsAtacado);
             pnlAtacado.Children.Add(GridAtacado);
+            // Grades: a column for each field of the row the handlers read.
+            GridAtacado.AutoGenerateColumns = false;
+            GridAtacado.Columns.Add(Coluna("Qtd. Mínima", "qtd"));
+            GridAtacado.Columns.Add(Coluna("Unid.", "unid"));
+            GridAtacado.Columns.Add(Coluna("Desconto", "prc_desconto"));
+            GridAtacado.Columns.Add(Coluna("Data Inicial", "data_ini", "dd/MM/yyyy"));
+            GridAtacado.Columns.Add(Coluna("Data Final", "data_fim", "dd/MM/yyyy"));
             GrupoAtacado.Header = chkAtacado;
             GrupoAtacado.Margin = new Thickness(4);
             GrupoAtacado.Content = pnlAtacado;
@@ -659,6 +676,16 @@ namespace EvreVik
             DockPanel.SetDock(camposCliente, Dock.Top);
             pnlClientes.Children.Add(camposCliente);
             pnlClientes.Children.Add(GridCliente);
+            GridCliente.AutoGenerateColumns = false;
+            GridCliente.Columns.Add(Coluna("Cliente", "razaosocial"));
+            GridCliente.Columns.Add(Coluna("Referência do Cliente", "cod_cliente"));
+            GridCliente.Columns.Add(Coluna("Fone", "fone"));
+            GridCliente.Columns.Add(Coluna("Última Compra", "utima_compra"));
+            GridCliente.Columns.Add(Coluna("Qtd. Vendida", "utima_qtd_comp"));
+            GridCliente.Columns.Add(Coluna("Unid.", "unid"));
+            GridCliente.Columns.Add(Coluna("Valor Pago", "vlr_prod", "N2"));
+            GridCliente.Columns.Add(Coluna("Valor de Venda", "vlr_venda_cliente", "N2"));
+            GridCliente.Columns.Add(Coluna("Qtd. Mínima", "qtd_min_venda"));
 
             //-- Aba Fornecedores --//
             // cbxTipoPrazo is read by its first letter (D, S, M).
@@ -684,6 +711,34 @@ namespace EvreVik
             DockPanel.SetDock(camposFornecedor, Dock.Top);
             pnlFornecedores.Children.Add(camposFornecedor);
             pnlFornecedores.Children.Add(GridFornecedor);
+            // "Padrão": GridFornecedor_MouseLeftButtonUp acts on a click on an image that has a
+            // Tag, which marks or clears the default supplier (forne_padrao "T").
+            FrameworkElementFactory imgPadrao = new FrameworkElementFactory(typeof(Image));
+            imgPadrao.SetValue(Image.WidthProperty, 16.0);
+            imgPadrao.SetValue(Image.HeightProperty, 16.0);
+            imgPadrao.SetValue(Image.CursorProperty, System.Windows.Input.Cursors.Hand);
+            imgPadrao.SetBinding(Image.TagProperty, new System.Windows.Data.Binding("id"));
+            Style estiloPadrao = new Style(typeof(Image));
+            estiloPadrao.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
+                new Uri("pack://application:,,,/Icons;component/Imagens_16x16/unchecked_16x16.png"))));
+            DataTrigger padrao = new DataTrigger { Binding = new System.Windows.Data.Binding("forne_padrao"), Value = "T" };
+            padrao.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
+                new Uri("pack://application:,,,/Icons;component/Imagens_16x16/checked_16x16.png"))));
+            estiloPadrao.Triggers.Add(padrao);
+            imgPadrao.SetValue(Image.StyleProperty, estiloPadrao);
+            GridFornecedor.AutoGenerateColumns = false;
+            GridFornecedor.Columns.Add(new DataGridTemplateColumn { Header = "Padrão", CellTemplate = new DataTemplate { VisualTree = imgPadrao } });
+            GridFornecedor.Columns.Add(Coluna("Fornecedor", "razaosocial"));
+            GridFornecedor.Columns.Add(Coluna("Referência do Fornecedor", "cod_fornecedor"));
+            GridFornecedor.Columns.Add(Coluna("Fone", "fone"));
+            GridFornecedor.Columns.Add(Coluna("Última Compra", "utima_compra"));
+            GridFornecedor.Columns.Add(Coluna("Qtd. Comprada", "utima_qtd_comp"));
+            GridFornecedor.Columns.Add(Coluna("Unid.", "unid"));
+            GridFornecedor.Columns.Add(Coluna("Valor Pago", "vlr_prod", "N2"));
+            GridFornecedor.Columns.Add(Coluna("Custo Padrão", "vlr_padrao_compra", "N2"));
+            GridFornecedor.Columns.Add(Coluna("Lote Mínimo", "qtd_min_compra"));
+            GridFornecedor.Columns.Add(Coluna("Prazo de Entrega", "prazo_entrega"));
+            GridFornecedor.Columns.Add(Coluna("Tipo de Prazo", "tipo_prazo"));
 
             //-- Aba Ajuda --//
             btnAjuda.Content = "Assistir ao vídeo de ajuda";
@@ -813,6 +868,16 @@ namespace EvreVik
                 linha.Children.Add(c);
             campo.Children.Add(linha);
             return campo;
+        }
+
+        /// <summary>A grid column showing a property of the row.</summary>
+        private static DataGridTextColumn Coluna(string cabecalho, string propriedade, string formato = null)
+        {
+            return new DataGridTextColumn
+            {
+                Header = cabecalho,
+                Binding = new System.Windows.Data.Binding(propriedade) { StringFormat = formato }
+            };
         }
 
         /// <summary>Items side by side, wrapping to the next line when the window is narrow.</summary>

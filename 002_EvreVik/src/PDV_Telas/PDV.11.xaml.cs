@@ -179,15 +179,22 @@ namespace EvreVik.PDV_Telas
             nmMin.Click += nmMin_Click;
             nmMax.Click += nmMax_Click;
             nmSair.Click += nmSair_Click;
-            Menu menuConfig = new Menu();
+            // Grid_MouseUp opens the grid's own context menu, so the items go there.
+            nmConfigImpre.Header = "Configurar Impressora";
+            nmConfigMetodo.Header = "Métodos de Pagamento";
+            nmConfigModTrab.Header = "Modo de Trabalho";
+            nmMin.Header = "Minimizar";
+            nmMax.Header = "Maximizar";
+            nmSair.Header = "Sair";
+            ContextMenu menuConfig = new ContextMenu();
             menuConfig.Items.Add(nmConfigImpre);
             menuConfig.Items.Add(nmConfigMetodo);
             menuConfig.Items.Add(nmConfigModTrab);
             menuConfig.Items.Add(nmMin);
             menuConfig.Items.Add(nmMax);
             menuConfig.Items.Add(nmSair);
-            gridMenu.Children.Add(menuConfig);
-            TextBlock txtMenu = new TextBlock();
+            gridMenu.ContextMenu = menuConfig;
+            TextBlock txtMenu = new TextBlock { Text = "Configurações", Margin = new Thickness(8, 4, 8, 4), Cursor = Cursors.Hand };
             txtMenu.MouseUp += Grid_MouseUp;
             gridMenu.Children.Add(txtMenu);
 
@@ -239,11 +246,11 @@ namespace EvreVik.PDV_Telas
             estiloLinha.Setters.Add(new EventSetter(Control.MouseDoubleClickEvent, new MouseButtonEventHandler(RowDoubleClick)));
             GridProduto.RowStyle = estiloLinha;
 
-            MenuItem mnCopiarProd = new MenuItem();
+            MenuItem mnCopiarProd = new MenuItem { Header = "Copiar..." };
             mnCopiarProd.Click += MnCopiarProd_Click;
-            MenuItem mnDetalheAbreProd = new MenuItem();
+            MenuItem mnDetalheAbreProd = new MenuItem { Header = "Detalhe do Produto" };
             mnDetalheAbreProd.Click += mnDetalheAbreProd_Click;
-            MenuItem mnExcluirProdExtra = new MenuItem();
+            MenuItem mnExcluirProdExtra = new MenuItem { Header = "Excluir Complemento" };
             mnExcluirProdExtra.Click += mnExcluirProdExtra_Click;
             ContextMenu menuProdExtra = new ContextMenu();
             menuProdExtra.Items.Add(mnCopiarProd);
@@ -260,8 +267,12 @@ namespace EvreVik.PDV_Telas
             // context-menu handlers apply only to those grids.
             GridProduto.RowDetailsTemplate = new DataTemplate { VisualTree = gridProdutoExtra };
 
-            MenuItem mnCadProduto = new MenuItem();
+            MenuItem mnCadProduto = new MenuItem { Header = "Cadastro do Produto" };
             mnCadProduto.Click += CadProduto_Click;
+            DetalheProduto.Header = "Detalhe do Produto";
+            mnExcluir.Header = "Excluir Produto";
+            mnComplemento.Header = "Adicionar Complemento";
+            mnImpPedCz.Header = "Imprimir Pedido na Cozinha";
             DetalheProduto.Click += DetalheProduto_Click;
             mnExcluir.Click += mnExcluir_Click;
             mnComplemento.Click += mnComplemento_Click;
@@ -290,6 +301,16 @@ namespace EvreVik.PDV_Telas
             btnRecibo.MouseLeftButtonUp += Border_Recibo_MouseLeftButtonUp;
             Border btnNovaNFCe = new Border();
             btnNovaNFCe.MouseLeftButtonUp += Border_NovaNFCe_MouseLeftButtonUp;
+            // Each shortcut shows its action and key (Window_PreviewKeyDown); PDV.12 places them
+            // in a row under the items.
+            Atalho(btnAdicionar, "Enter\nAdicionar");
+            Atalho(btnQuantidade, "C\nCliente / CPF");
+            Atalho(btnEsc, "Esc\nCancelar");
+            Atalho(btnFinalizar, "F\nFinalizar");
+            Atalho(btnLogin, "Ctrl+L\nOperador");
+            Atalho(btnMenu, "Ctrl+M\nMenu");
+            Atalho(btnRecibo, "R\nRecibo");
+            Atalho(btnNovaNFCe, "Ctrl+N\nNova Venda");
             TelaInicial.Children.Add(btnAdicionar);
             TelaInicial.Children.Add(btnQuantidade);
             TelaInicial.Children.Add(btnEsc);
@@ -307,6 +328,8 @@ namespace EvreVik.PDV_Telas
             GridPagamentos.ContextMenuOpening += GridPagamentos_ContextMenuOpening;
             mnExcluirPagamento.Click += mnExcluirPagamento_Click;
             mnMostrarQrcode.Click += mnMostrarQrcode_Click;
+            mnExcluirPagamento.Header = "Excluir Pagamento";
+            mnMostrarQrcode.Header = "Mostrar QR Code do Pix";
             MenuPagamentos.Items.Add(mnExcluirPagamento);
             MenuPagamentos.Items.Add(mnMostrarQrcode);
             GridPagamentos.ContextMenu = MenuPagamentos;
@@ -363,6 +386,8 @@ namespace EvreVik.PDV_Telas
             // still handles double-clicks.
             FrameworkElementFactory botaoErro = new FrameworkElementFactory(typeof(Button));
             botaoErro.AddHandler(Button.ClickEvent, new RoutedEventHandler(Button_Click));
+            botaoErro.SetBinding(ContentControl.ContentProperty, new System.Windows.Data.Binding("desc_redu_erro"));
+            botaoErro.SetBinding(ToolTipProperty, new System.Windows.Data.Binding("desc_erro"));
             myErros.ItemTemplate = new DataTemplate { VisualTree = botaoErro };
 
             // Atalhos
@@ -384,6 +409,15 @@ namespace EvreVik.PDV_Telas
             atalhoNovaNFCe.MouseLeftButtonUp += Border_NovaNFCe_MouseLeftButtonUp;
             Border atalhoRecibo = new Border();
             atalhoRecibo.MouseLeftButtonUp += Border_Recibo_MouseLeftButtonUp;
+            Atalho(atalhoAdicionar, "Enter - Adicionar produto");
+            Atalho(atalhoBusca, "Produtos preferenciais");
+            Atalho(atalhoQuantidade, "C - Cliente / CPF na nota");
+            Atalho(atalhoEsc, "Esc - Cancelar");
+            Atalho(atalhoFinalizar, "F - Finalizar");
+            Atalho(atalhoLogin, "Ctrl+L - Trocar operador");
+            Atalho(atalhoMenu, "Ctrl+M - Menu");
+            Atalho(atalhoNovaNFCe, "Ctrl+N - Nova venda");
+            Atalho(atalhoRecibo, "R - Recibo");
             Atalhos.Children.Add(atalhoAdicionar);
             Atalhos.Children.Add(atalhoBusca);
             Atalhos.Children.Add(atalhoQuantidade);
@@ -422,9 +456,16 @@ namespace EvreVik.PDV_Telas
             myListaPreferencial.MouseDoubleClick += myListaPreferencial_MouseDoubleClick;
         }
 
-
-
-      
-
+        /// <summary>A clickable shortcut: a bordered box with its caption.</summary>
+        private static void Atalho(Border borda, string texto)
+        {
+            borda.Child = new TextBlock { Text = texto, TextAlignment = TextAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
+            borda.BorderBrush = System.Windows.Media.Brushes.Gray;
+            borda.BorderThickness = new Thickness(1);
+            borda.Background = System.Windows.Media.Brushes.WhiteSmoke;
+            borda.Padding = new Thickness(6, 4, 6, 4);
+            borda.Margin = new Thickness(2);
+            borda.Cursor = Cursors.Hand;
+        }
     }
 }

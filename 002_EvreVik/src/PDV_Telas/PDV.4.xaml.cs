@@ -398,11 +398,13 @@ namespace EvreVik.PDV_Telas
                 else if (ListViewMenu.SelectedIndex == 1) BuscaOrcamentos();
                 else if (ListViewMenu.SelectedIndex == 2) AbrirXML();
                 else if (ListViewMenu.SelectedIndex == 3) SangriaDeCaixa();
-                else if (ListViewMenu.SelectedIndex == 4) AberturaOuFechamentoCaixa();
-                else if (ListViewMenu.SelectedIndex == 5) CadNovoCliente();
-                else if (ListViewMenu.SelectedIndex == 6) BuscaNotaJaEmitidas();
-                else if (ListViewMenu.SelectedIndex == 7) ConsultaPreco();
-                else if (ListViewMenu.SelectedIndex == 8) AjudaSistema();
+                else if (ListViewMenu.SelectedIndex == 4) AporteNoCaixa();
+                else if (ListViewMenu.SelectedIndex == 5) AberturaOuFechamentoCaixa();
+                else if (ListViewMenu.SelectedIndex == 6) CadNovoCliente();
+                else if (ListViewMenu.SelectedIndex == 7) BuscaNotaJaEmitidas();
+                else if (ListViewMenu.SelectedIndex == 8) ConsultaPreco();
+                else if (ListViewMenu.SelectedIndex == 9) ItemTEF_MouseUp(ItemTEF, null);
+                else if (ListViewMenu.SelectedIndex == 10) AjudaSistema();
                 return;
             }
 
