@@ -72,8 +72,8 @@ CREATE TABLE aux_estados (
 
 CREATE TABLE aux_metodpag (
     ativo boolean DEFAULT true,
-    canal_alfa integer,
-    codigo_banco text,
+    canal_alfa integer DEFAULT 128,
+    codigo_banco text DEFAULT '0',
     cor_primaria text,
     descricao text,
     id_metodo integer PRIMARY KEY,
