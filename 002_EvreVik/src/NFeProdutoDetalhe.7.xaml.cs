@@ -41,11 +41,13 @@ namespace EvreVik
                 {
                     await s_cst.ListaCST_ICMS(SharedVariables.apps.StrConn);
 
-                    // Only the first entry whose code equals the line's ICMS code is shown. If
-                    // none matches, the text box keeps its previous text.
+                    // Only the first entry whose code equals the line's ICMS code is shown, with
+                    // the code in the Tag that saving reads. If none matches, the text box keeps
+                    // its previous text.
                     foreach (var item in s_cst.ListCST_ICMS.Where(x => x.cst.Equals(c.icms_cst)))
                     {
                         edtCSTDesc.Text = item.id_codigo + " - " + item.descricao;
+                        edtCSTDesc.Tag = item.cst;
                         break;
                     }
 

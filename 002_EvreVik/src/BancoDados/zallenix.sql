@@ -2144,6 +2144,16 @@ CREATE UNIQUE INDEX pedido_prod_cliente_idx ON pedido_prod_cliente (id_pedido, i
 CREATE UNIQUE INDEX clifor_insc_estadual_idx ON clifor_insc_estadual (id_clifor, uf);
 CREATE UNIQUE INDEX unidade_conversoes_idx ON unidade_conversoes (de, para);
 
+-- And the duplicates the other windows tell by index name: a supplier's code twice for one supplier
+-- (cad_produto), a card brand twice for one account (bandeirascartao), a portfolio twice for one bank
+-- (BancoCarteira), an authorised CNPJ/CPF twice for one customer (cad_clifor), a process name twice in
+-- one production line (SelectsPCP).
+CREATE UNIQUE INDEX produto_fornecedor_idx ON produto_fornecedor (id_clifor, cod_fornecedor);
+CREATE UNIQUE INDEX fnc_bandeira_cartao_idx ON fnc_bandeira_cartao (id_banco_contas, bandeira);
+CREATE UNIQUE INDEX aux_banco_carteira_idx ON aux_banco_carteira (codigo_banco, cod_carteira);
+CREATE UNIQUE INDEX clifor_cnpf_autorizado_nfe_idx ON clifor_cnpf_autorizado_nfe (id_clifor, cnpj_cpf);
+CREATE UNIQUE INDEX pcp_processos_idx ON pcp_processos (id_linha, nome_processo);
+
 -- Rows the program reads from its first start and that no screen of it creates.
 
 -- aux_zallenix: the single row (id 1) that ListaVersao reads and the version, licence and backup
