@@ -11,6 +11,7 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Windows.Xps.Serialization;
 using System.Xml.Schema;
+using static EvreVik.Custom_Control.ColunaGrade;
 
 namespace EvreVik
 {
@@ -383,11 +384,11 @@ namespace EvreVik
             GridTitulos = new DataGrid { Height = 120, IsReadOnly = true, Margin = new Thickness(4) };
             GridTitulos.PreviewMouseWheel += GridTitulos_PreviewMouseWheel;
             GridTitulos.AutoGenerateColumns = false;
-            GridTitulos.Columns.Add(NovaColuna("Parcela", "ndup"));
-            GridTitulos.Columns.Add(NovaColuna("Vencimento", "dvenc", "dd/MM/yyyy"));
-            GridTitulos.Columns.Add(NovaColuna("R$ Valor", "vdup", "N2"));
-            GridTitulos.Columns.Add(NovaColuna("Método de Pagamento", "metodpag_nfe"));
-            GridTitulos.Columns.Add(NovaColuna("Obs.", "obs"));
+            GridTitulos.Columns.Add(Coluna("Parcela", "ndup"));
+            GridTitulos.Columns.Add(Coluna("Vencimento", "dvenc", "dd/MM/yyyy"));
+            GridTitulos.Columns.Add(Coluna("R$ Valor", "vdup", "N2"));
+            GridTitulos.Columns.Add(Coluna("Método de Pagamento", "metodpag_nfe"));
+            GridTitulos.Columns.Add(Coluna("Obs.", "obs"));
             DockPanel.SetDock(GridTitulos, Dock.Bottom);
             // GridTitulos is docked to the bottom after the button bar, so it sits just above the
             // buttons rather than below them.
@@ -435,20 +436,20 @@ namespace EvreVik
             GridProduto.AutoGenerateColumns = false;
             GridProduto.Columns.Add(NovaColunaImagem("", "img_check", false));
             GridProduto.Columns.Add(NovaColunaImagem("Vincular", "img_busca", true));
-            GridProduto.Columns.Add(NovaColuna("Item", "num_item"));
-            GridProduto.Columns.Add(NovaColuna("Cód. Fornecedor", "cProd"));
-            GridProduto.Columns.Add(NovaColuna("Meu Código", "referencia"));
-            GridProduto.Columns.Add(NovaColuna("Descrição", "xProd"));
-            GridProduto.Columns.Add(NovaColuna("NCM", "nCM"));
-            GridProduto.Columns.Add(NovaColuna("CFOP", "cFOP"));
+            GridProduto.Columns.Add(Coluna("Item", "num_item"));
+            GridProduto.Columns.Add(Coluna("Cód. Fornecedor", "cProd"));
+            GridProduto.Columns.Add(Coluna("Meu Código", "referencia"));
+            GridProduto.Columns.Add(Coluna("Descrição", "xProd"));
+            GridProduto.Columns.Add(Coluna("NCM", "nCM"));
+            GridProduto.Columns.Add(Coluna("CFOP", "cFOP"));
             GridProduto.Columns.Add(NovaColunaBotao("CFOP de Entrada", "cfop_entrada", btnBuscaCFOP_Click));
             GridProduto.Columns.Add(NovaColunaBotao("Cód. Barra", "cEAN", btnBuscaBarra_Click));
-            GridProduto.Columns.Add(NovaColuna("Unid.", "uCom"));
-            GridProduto.Columns.Add(NovaColuna("Qtd", "qCom"));
-            GridProduto.Columns.Add(NovaColuna("R$ Valor Unit.", "vUnCom", "N2"));
-            GridProduto.Columns.Add(NovaColuna("R$ Total", "vProd", "N2"));
-            GridProduto.Columns.Add(NovaColuna("Unid. de Uso", "unid_uso"));
-            GridProduto.Columns.Add(NovaColuna("Qtd. de Uso", "qtd_uso"));
+            GridProduto.Columns.Add(Coluna("Unid.", "uCom"));
+            GridProduto.Columns.Add(Coluna("Qtd", "qCom"));
+            GridProduto.Columns.Add(Coluna("R$ Valor Unit.", "vUnCom", "N2"));
+            GridProduto.Columns.Add(Coluna("R$ Total", "vProd", "N2"));
+            GridProduto.Columns.Add(Coluna("Unid. de Uso", "unid_uso"));
+            GridProduto.Columns.Add(Coluna("Qtd. de Uso", "qtd_uso"));
 
             gridMenu = new ContextMenu();
             mnCopiar = NovoItem("Copiar", mnCopiar_Click);
@@ -512,14 +513,14 @@ namespace EvreVik
             GridNotaFiscal.PreviewMouseWheel += GridNotaFiscal_PreviewMouseWheel;
             GridNotaFiscal.SelectionChanged += GridNotaFiscal_SelectionChanged;
             GridNotaFiscal.AutoGenerateColumns = false;
-            GridNotaFiscal.Columns.Add(NovaColuna("Nº NF-e", "num_nfe"));
-            GridNotaFiscal.Columns.Add(NovaColuna("Emissão", "data_emissao", "dd/MM/yyyy"));
-            GridNotaFiscal.Columns.Add(NovaColuna("Fornecedor", "razaosocial"));
-            GridNotaFiscal.Columns.Add(NovaColuna("CNPJ/CPF", "cnpj_cpf"));
-            GridNotaFiscal.Columns.Add(NovaColuna("Cidade", "cidade"));
-            GridNotaFiscal.Columns.Add(NovaColuna("UF", "uf"));
-            GridNotaFiscal.Columns.Add(NovaColuna("R$ Total", "tot_vnf", "N2"));
-            GridNotaFiscal.Columns.Add(NovaColuna("Chave de acesso", "chave"));
+            GridNotaFiscal.Columns.Add(Coluna("Nº NF-e", "num_nfe"));
+            GridNotaFiscal.Columns.Add(Coluna("Emissão", "data_emissao", "dd/MM/yyyy"));
+            GridNotaFiscal.Columns.Add(Coluna("Fornecedor", "razaosocial"));
+            GridNotaFiscal.Columns.Add(Coluna("CNPJ/CPF", "cnpj_cpf"));
+            GridNotaFiscal.Columns.Add(Coluna("Cidade", "cidade"));
+            GridNotaFiscal.Columns.Add(Coluna("UF", "uf"));
+            GridNotaFiscal.Columns.Add(Coluna("R$ Total", "tot_vnf", "N2"));
+            GridNotaFiscal.Columns.Add(Coluna("Chave de acesso", "chave"));
             gridNFeImp = new ContextMenu();
             mnImgSalvarXML = NovaImagem();
             mnSalvarXML = NovoItem("Salvar XML", mnSalvarXML_Click);
@@ -535,15 +536,15 @@ namespace EvreVik
             GridProdutoNFe.PreviewMouseWheel += GridProdutoNFe_PreviewMouseWheel;
             GridProdutoNFe.ContextMenuOpening += GridProdutoNFe_ContextMenuOpening;
             GridProdutoNFe.AutoGenerateColumns = false;
-            GridProdutoNFe.Columns.Add(NovaColuna("Código", "codigo"));
-            GridProdutoNFe.Columns.Add(NovaColuna("Cód. Fornecedor", "cProd"));
-            GridProdutoNFe.Columns.Add(NovaColuna("Descrição", "xProd"));
-            GridProdutoNFe.Columns.Add(NovaColuna("NCM", "nCM"));
-            GridProdutoNFe.Columns.Add(NovaColuna("CFOP", "cFOP"));
-            GridProdutoNFe.Columns.Add(NovaColuna("Unid.", "unid_uso"));
-            GridProdutoNFe.Columns.Add(NovaColuna("Qtd", "qtd_uso"));
-            GridProdutoNFe.Columns.Add(NovaColuna("R$ Valor Unit.", "val_unit", "N2"));
-            GridProdutoNFe.Columns.Add(NovaColuna("R$ Total", "vProd", "N2"));
+            GridProdutoNFe.Columns.Add(Coluna("Código", "codigo"));
+            GridProdutoNFe.Columns.Add(Coluna("Cód. Fornecedor", "cProd"));
+            GridProdutoNFe.Columns.Add(Coluna("Descrição", "xProd"));
+            GridProdutoNFe.Columns.Add(Coluna("NCM", "nCM"));
+            GridProdutoNFe.Columns.Add(Coluna("CFOP", "cFOP"));
+            GridProdutoNFe.Columns.Add(Coluna("Unid.", "unid_uso"));
+            GridProdutoNFe.Columns.Add(Coluna("Qtd", "qtd_uso"));
+            GridProdutoNFe.Columns.Add(Coluna("R$ Valor Unit.", "val_unit", "N2"));
+            GridProdutoNFe.Columns.Add(Coluna("R$ Total", "vProd", "N2"));
             gridMenuNFe = new ContextMenu();
             mnCopiarNFePod = NovoItem("Copiar", mnCopiarNFePod_Click);
             mnAbrirCadProd = NovoItem("Abrir cadastro do produto", MnAbrirCadProd_Click);
@@ -688,12 +689,6 @@ namespace EvreVik
             botao.AddHandler(Button.ClickEvent, clique);
             celula.AppendChild(botao);
             return new DataGridTemplateColumn { Header = cabecalho, CellTemplate = new DataTemplate { VisualTree = celula } };
-        }
-
-        /// <summary>A column showing a property of the row.</summary>
-        private static DataGridTextColumn NovaColuna(string cabecalho, string propriedade, string formato = null)
-        {
-            return new DataGridTextColumn { Header = cabecalho, Binding = new Binding(propriedade) { StringFormat = formato } };
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Windows.Media;
 using CalculatorUpDown = Xceed.Wpf.Toolkit.CalculatorUpDown;
 using ProgressLoader = EvreVik.Custom_Control.ProgressLoader;
 using ToggleSwitch = EvreVik.Custom_Control.ToggleSwitch;
+using static EvreVik.Custom_Control.ColunaGrade;
 
 namespace EvreVik
 {
@@ -548,19 +549,6 @@ namespace EvreVik
             AdicionarFilhos(raiz, principal, gridEscolhaNFe, gridEscolhaRelatorio, GridLancarProdutos, GridQtdProdutosNFe,
                 LoaderNFe, LoaderNFeAll, GridLoader);
             Content = raiz;
-        }
-
-        /// <summary>
-        /// A grid column showing a property of the row, sorted (and filtered) by the same name.
-        /// </summary>
-        private static DataGridTextColumn Coluna(string cabecalho, string propriedade, string formato = null)
-        {
-            return new DataGridTextColumn
-            {
-                Header = cabecalho,
-                Binding = new System.Windows.Data.Binding(propriedade) { StringFormat = formato },
-                SortMemberPath = propriedade
-            };
         }
 
         private static TextBlock Rotulo(string texto)

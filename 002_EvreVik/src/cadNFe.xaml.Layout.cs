@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using static EvreVik.Custom_Control.ColunaGrade;
 
 namespace EvreVik
 {
@@ -1297,19 +1298,6 @@ namespace EvreVik
                 Pos(corpo, 1, 0),
                 Pos(gdBarraStatus, 2, 0),
                 Pos(CarregaProgresBar, 0, 0, 3, 1));
-        }
-
-        /// <summary>
-        /// A grid column showing a property of the row; somenteLeitura starts it read-only.
-        /// </summary>
-        private static DataGridTextColumn Coluna(string cabecalho, string propriedade, string formato = null, bool somenteLeitura = false)
-        {
-            return new DataGridTextColumn
-            {
-                Header = cabecalho,
-                Binding = new System.Windows.Data.Binding(propriedade) { StringFormat = formato },
-                IsReadOnly = somenteLeitura
-            };
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using System.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
+using static EvreVik.Custom_Control.ColunaGrade;
 
 namespace EvreVik
 {
@@ -868,16 +869,6 @@ namespace EvreVik
                 linha.Children.Add(c);
             campo.Children.Add(linha);
             return campo;
-        }
-
-        /// <summary>A grid column showing a property of the row.</summary>
-        private static DataGridTextColumn Coluna(string cabecalho, string propriedade, string formato = null)
-        {
-            return new DataGridTextColumn
-            {
-                Header = cabecalho,
-                Binding = new System.Windows.Data.Binding(propriedade) { StringFormat = formato }
-            };
         }
 
         /// <summary>Items side by side, wrapping to the next line when the window is narrow.</summary>

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using static EvreVik.Custom_Control.ColunaGrade;
 
 namespace EvreVik.PDV_Telas
 {
@@ -234,16 +235,6 @@ namespace EvreVik.PDV_Telas
         private static TextBlock Texto(string texto)
         {
             return new TextBlock { Text = texto, VerticalAlignment = VerticalAlignment.Center };
-        }
-
-        /// <summary>A grid column showing a property of the row.</summary>
-        private static DataGridTextColumn Coluna(string cabecalho, string propriedade, string formato = null)
-        {
-            return new DataGridTextColumn
-            {
-                Header = cabecalho,
-                Binding = new System.Windows.Data.Binding(propriedade) { StringFormat = formato }
-            };
         }
 
         /// <summary>
