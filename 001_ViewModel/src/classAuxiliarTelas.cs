@@ -184,16 +184,22 @@ namespace ViewModel
             return DateTime.MinValue;
         }
 
-        /// <summary>A date as MM/dd/yyyy: 25 Dec 2024 gives "12/25/2024".</summary>
+        /// <summary>
+        /// A date as yyyy-MM-dd, which PostgreSQL reads the same under any datestyle (the database runs
+        /// 'ISO, DMY'): 25 Dec 2024 gives "2024-12-25". The name is kept for the code that calls it.
+        /// </summary>
         public string FormatData_MMddyyyy(DateTime data)
         {
-            return data.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+            return data.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
 
-        /// <summary>A date as MM/dd/yyyy: 25 Dec 1990 gives "12/25/1990".</summary>
+        /// <summary>
+        /// A date as yyyy-MM-dd, which PostgreSQL reads the same under any datestyle: 25 Dec 1990 gives
+        /// "1990-12-25". The name is kept for the code that calls it.
+        /// </summary>
         public string FormatTO_MMddyyyy(DateTime data)
         {
-            return data.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+            return data.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace EvreVik
            
             // Both date pickers must hold a date here, since SelectedDate.Value throws when it is
             // null.
-            DataINI = Aux.FormatData_MMddyyyy(cbxDtInicial.SelectedDate.Value); // A data que esta aqui tinha que trocar de dd/MM/yyyy para MM/dd/yyyy no SQL para trazer os dados certos
+            DataINI = Aux.FormatData_MMddyyyy(cbxDtInicial.SelectedDate.Value); // A data vai como yyyy-MM-dd, que o banco lê certo em qualquer datestyle
             DataFIM = Aux.FormatData_MMddyyyy(cbxDatafinal.SelectedDate.Value);
 
             // Foi passar para uma nova thread para otimizar mais e alivar a thread de inicialização

@@ -45,8 +45,8 @@ namespace EvreVik
             GridLancarProdutos.Visibility = Visibility.Hidden;
             cbxDtInicial.SelectedDate = DateTime.Now.AddDays(-30);
             cbxDatafinal.SelectedDate = DateTime.Now; // use this the set the defult date to current date 
-            DataINI = cbxDtInicial.SelectedDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-            DataFIM = cbxDatafinal.SelectedDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            DataINI = Aux.FormatData_MMddyyyy(cbxDtInicial.SelectedDate.Value);
+            DataFIM = Aux.FormatData_MMddyyyy(cbxDatafinal.SelectedDate.Value);
             GradientMais.GradientStops.Add(new GradientStop(Color.FromArgb(255, 5, 64, 5), 1));
             GradientMais.GradientStops.Add(new GradientStop(Colors.Lime, 0));
             GradientMenos.GradientStops.Add(new GradientStop(Color.FromArgb(0, 5, 64, 5), 1));
@@ -918,7 +918,7 @@ namespace EvreVik
                 // update no banco de dados
                 string data_entrega = "null";
                 string obs = "null";
-                if (cbxDataEntrega.SelectedDate.HasValue) data_entrega = Aux.FormatToDataSQL(cbxDataEntrega.SelectedDate.Value);
+                if (cbxDataEntrega.SelectedDate.HasValue) data_entrega = "'" + Aux.FormatData_MMddyyyy(cbxDataEntrega.SelectedDate.Value) + "'";
                 if (!edtObsProd.Text.Trim().Equals("")) obs = "'" + edtObsProd.Text.Trim().Replace("'", "''") + "'";
                 UPDATE = "update pedido_prod_fornec set qtd ='" + Aux.ReplaceVirgula(edtQtd.Text).Replace("'", "''") + "', vlr_unit ='" + Aux.ReplaceVirgula(edtValor.Value.ToString()) + "', vlr_desc ='" + Aux.ReplaceVirgula(edtDesconto.Value.ToString()) + "', vlr_total ='" + Aux.ReplaceVirgula(edtTotal.Value.ToString()) + "', data_entrega =" + data_entrega + ", obs=" + obs + " where id ='" + UtimoIdOrdemProd.ToString() + "';";
                 if (await Update.ExcSql(SharedVariables.apps.StrConn, UPDATE))
@@ -2365,13 +2365,13 @@ namespace EvreVik
 
         private void cbxDtInicial_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-            DataINI = cbxDtInicial.SelectedDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            DataINI = Aux.FormatData_MMddyyyy(cbxDtInicial.SelectedDate.Value);
             BuscaFornecedor();
         }
 
         private void cbxDatafinal_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-            DataFIM = cbxDatafinal.SelectedDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            DataFIM = Aux.FormatData_MMddyyyy(cbxDatafinal.SelectedDate.Value);
             BuscaFornecedor();
         }
 

@@ -73,7 +73,7 @@ namespace EvreVik
             // The period covers the last 30 days and keeps the current time of day on both ends.
             cbxDtInicial.SelectedDate = DateTime.Now.AddDays(-30);
             cbxDatafinal.SelectedDate = DateTime.Now;
-            // DataINI and DataFIM keep the same period as text with the month before the day,
+            // DataINI and DataFIM keep the same period as yyyy-MM-dd text,
             // derived from the pickers just set, so the casts cannot meet a null date.
             DataINI = Aux.FormatData_MMddyyyy((DateTime)cbxDtInicial.SelectedDate);
             DataFIM = Aux.FormatData_MMddyyyy((DateTime)cbxDatafinal.SelectedDate);

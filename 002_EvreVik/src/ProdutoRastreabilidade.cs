@@ -84,7 +84,7 @@ namespace EvreVik
                     }
                     else if (COLUNA.Equals("data_fabricacao") || COLUNA.Equals("data_vencimento"))
                     {
-                        TEXTO = COLUNA + " ='" + Aux.FormatToDataSQL(Aux.ConverterParaData(edtBusca.Text)) + "'";
+                        TEXTO = COLUNA + " =" + Aux.FormatToDataSQL(Aux.ConverterParaData(edtBusca.Text));
                     }
                     else
                     {
