@@ -544,7 +544,7 @@ namespace EvreVik
                     txtInfo.Text = "Criando banco de dados SSL...";
                 }));
                 //cria base de dados caso ela n exista
-                bool Criado = CriaBancoDeDados(DBName);
+                CriaBancoDeDados(DBName);
                 // The steps above connect through StrConn; from here on it is the saved
                 // connection again, the one MainWindow re-runs the start with.
                 SharedVariables.apps.StrConn = StrConnSalva;
@@ -553,9 +553,8 @@ namespace EvreVik
                     txtInfo.Text = "Criando tabelas do banco de dados SSL...";
                 }));
                 // On failure the temp folder is kept, so the copied script stays for the next
-                // attempt. The script runs only in the database just created: run again in one
-                // that exists, it would add its seed rows twice (a second aux_zallenix row).
-                if (Criado && RestauraBanco(DBName))
+                // attempt.
+                if (RestauraBanco(DBName))
                 {
                     Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
@@ -588,11 +587,7 @@ namespace EvreVik
             loadData.Start();
         }
        
-        /// <summary>
-        /// True only when the database was created here; one that already exists (or any error)
-        /// gives false.
-        /// </summary>
-        private bool CriaBancoDeDados(string DBName)
+        private void CriaBancoDeDados(string DBName)
         {
             try
             {
@@ -608,7 +603,6 @@ namespace EvreVik
                     {
                         cmd.ExecuteNonQuery();
                         con.Close();
-                        return true;
                     }
                 }
             }
@@ -616,7 +610,6 @@ namespace EvreVik
             {
 
             }
-            return false;
         }
         private bool RestauraBanco(string DBName)
         {

@@ -431,8 +431,8 @@ namespace EvreVik
             GridProduto.MouseLeftButtonUp += GridProduto_MouseLeftButtonUp;
             GridProduto.ContextMenuOpening += GridProduto_ContextMenuOpening;
             // Column 0 (the check mark) is never copied; column 1's image carries a Tag, so a
-            // click on it links the supplier's code to one of ours. mnCopiar copies the two
-            // button columns by their headers.
+            // click on it links the supplier's code to one of ours. Each button column has its
+            // value in the column before it, whose header mnCopiar reads.
             GridProduto.AutoGenerateColumns = false;
             GridProduto.Columns.Add(NovaColunaImagem("", "img_check", false));
             GridProduto.Columns.Add(NovaColunaImagem("Vincular", "img_busca", true));
@@ -442,8 +442,10 @@ namespace EvreVik
             GridProduto.Columns.Add(Coluna("Descrição", "xProd"));
             GridProduto.Columns.Add(Coluna("NCM", "nCM"));
             GridProduto.Columns.Add(Coluna("CFOP", "cFOP"));
-            GridProduto.Columns.Add(NovaColunaBotao("CFOP de Entrada", "cfop_entrada", btnBuscaCFOP_Click));
-            GridProduto.Columns.Add(NovaColunaBotao("Cód. Barra", "cEAN", btnBuscaBarra_Click));
+            GridProduto.Columns.Add(Coluna("CFOP de Entrada", "cfop_entrada"));
+            GridProduto.Columns.Add(NovaColunaBotao("CFOP", btnBuscaCFOP_Click));
+            GridProduto.Columns.Add(Coluna("Cód. Barra", "cEAN"));
+            GridProduto.Columns.Add(NovaColunaBotao("Cód. Barras", btnBuscaBarra_Click));
             GridProduto.Columns.Add(Coluna("Unid.", "uCom"));
             GridProduto.Columns.Add(Coluna("Qtd", "qCom"));
             GridProduto.Columns.Add(Coluna("R$ Valor Unit.", "vUnCom", "N2"));
@@ -671,24 +673,16 @@ namespace EvreVik
         }
 
         /// <summary>
-        /// The cell shows the row's value and a "..." button. The button has no Tag and no
-        /// binding: the row behind a click is reachable only through its DataContext, which WPF
-        /// inherits from the row item. One handler serves every row of the column.
+        /// The cell template sets no Tag and no binding on the button. The row behind a click is
+        /// reachable only through the button's DataContext, which WPF inherits from the row item.
+        /// One handler serves every row of the column.
         /// </summary>
-        private static DataGridTemplateColumn NovaColunaBotao(string cabecalho, string propriedade, RoutedEventHandler clique)
+        private static DataGridTemplateColumn NovaColunaBotao(string cabecalho, RoutedEventHandler clique)
         {
-            FrameworkElementFactory celula = new FrameworkElementFactory(typeof(StackPanel));
-            celula.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
-            FrameworkElementFactory valor = new FrameworkElementFactory(typeof(TextBlock));
-            valor.SetBinding(TextBlock.TextProperty, new Binding(propriedade));
-            valor.SetValue(TextBlock.VerticalAlignmentProperty, VerticalAlignment.Center);
-            valor.SetValue(MarginProperty, new Thickness(0, 0, 4, 0));
-            celula.AppendChild(valor);
             FrameworkElementFactory botao = new FrameworkElementFactory(typeof(Button));
             botao.SetValue(ContentControl.ContentProperty, "...");
             botao.AddHandler(Button.ClickEvent, clique);
-            celula.AppendChild(botao);
-            return new DataGridTemplateColumn { Header = cabecalho, CellTemplate = new DataTemplate { VisualTree = celula } };
+            return new DataGridTemplateColumn { Header = cabecalho, CellTemplate = new DataTemplate { VisualTree = botao } };
         }
 
         /// <summary>

@@ -74,7 +74,7 @@ namespace EvreVik
             else
                 TipoBusca = "F";
 
-            foreach (EvreVik.ViewModel.classPedidoProdCliente p in sPedido.ListPedidoProduto.Where(w => w.Check.Equals("V")))
+            foreach (EvreVik.ViewModel.classPedidoProdCliente p in sPedido.ListPedidoProduto.Where(w => w.Check.Equals(TipoBusca)))
             {
                 if (s_NfeProduto.ListProduto.Where(w => w.id_prod == p.id_prod).Count() > 1000000)
                 {

@@ -89,6 +89,15 @@ namespace EvreVik
                             }));
                         }).Start();
 
+                        new System.Threading.Thread(() =>
+                        {
+                            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(async () =>
+                            {
+                                GridClienteComissao.ItemsSource = await s_ClienteRep.ListaClienteRepresentante(SharedVariables.apps.StrConn, id_clifor.ToString());
+                                GridClienteAutorizado.ItemsSource = await sParticipante.BuscaParticipante(SharedVariables.apps.StrConn, id_clifor);
+                            }));
+                        }).Start();
+
 
                         edtCNPJ.Text = item.cnpj_cpf;
                         edtInsEstad.Text = item.inscricao_ci;
@@ -143,10 +152,12 @@ namespace EvreVik
                         new System.Threading.Thread(() =>
                         {
                            Thread.CurrentThread.IsBackground = true;
-                            // The cities are loaded for the record's own state, item.uf, on the UI dispatcher.
+                            // The cities are loaded for the record's own state, item.uf, on the UI dispatcher, and
+                            // the record's city (codcidade) is selected among them.
                             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(async () =>
                             {
                                 cbxCidades.ItemsSource = await cidades.BuscaCidades(SharedVariables.apps.StrConn, item.uf);
+                                cbxCidades.SelectedItem = cidades.ListCidades.FirstOrDefault(c => c.cod_ibge == item.codcidade);
                             }));
                         }).Start();
 

@@ -103,7 +103,7 @@ namespace EvreVik
                 // erased.
                 LimpaCampos();
                 AtivarDesativarBotoes(false);
-                btnBusca.Visibility = System.Windows.Visibility.Hidden;
+                btnBusca.Visibility = System.Windows.Visibility.Visible;
 
                 // For this activity branch a new registration starts in the company's own state
                 // and city.
@@ -187,6 +187,7 @@ namespace EvreVik
                 TipDetalheCalcelar.Text = "Cancelar esta ação neste cadastro, as alterações feitas não serão salvas.";
                 if(!TipoDeCadastro.Equals("M"))
                     btnGeraNovoCPF.Visibility = System.Windows.Visibility.Visible;
+                btnBusca.Visibility = System.Windows.Visibility.Visible;
                 imgAdd.Tag = "D";
                 imgCancelar.Tag = "CA";
             }

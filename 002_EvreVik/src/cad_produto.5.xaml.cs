@@ -332,6 +332,8 @@ namespace EvreVik
 
             edtPrcDescAvista.Value = 0;
             edtVlrVendaAvista.Value = 0;
+            edtMarDesc.Value = 0;
+            edtNovoVlrVenda.Value = 0;
 
             cbxUniMedida.SelectedIndex = -1;
             cbxMarca.SelectedIndex = -1;

@@ -220,6 +220,9 @@ namespace EvreVik.PDV_Telas
             Grid raiz = new Grid();
             AdicionarFilhos(raiz, principal, Atalhos, CarregaProgresBar, gridDefNomeCaixa, GridAberturaCaixa,
                 GridLogin, GridAutoPermi, GridPix, gridProdPref);
+            // Inicializa hides the other overlays itself and shows the till-number grid or the login
+            // when their turn comes, so these two start hidden.
+            gridDefNomeCaixa.Visibility = GridLogin.Visibility = Visibility.Collapsed;
             Content = raiz;
         }
 
