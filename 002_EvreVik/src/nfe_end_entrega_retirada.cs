@@ -196,8 +196,8 @@ namespace EvreVik
                 using (NpgsqlConnection conn = new NpgsqlConnection(SharedVariables.apps.StrConn))
                 {
                     conn.Open();
-                    string Sql = "insert into nfe_end_entrega (id_nfe, cnpj_cpf, logradouro, numero, complemento, bairro, c_municipio, x_municipio, uf) " +
-                                "values (@id_nfe, @cnpj_cpf, @logradouro, @numero, @complemento, @bairro, @c_municipio, @x_municipio, @uf)";
+                    string Sql = "insert into nfe_end_entrega (id_nfe, cnpj_cpf, logradouro, numero, complemento, bairro, c_municipio, x_municipio, uf, tipo) " +
+                                "values (@id_nfe, @cnpj_cpf, @logradouro, @numero, @complemento, @bairro, @c_municipio, @x_municipio, @uf, @tipo)";
                     using(NpgsqlCommand cmd = new NpgsqlCommand(Sql, conn))
                     {
                         cmd.Parameters.AddWithValue("id_nfe", id_nfe);
@@ -213,6 +213,7 @@ namespace EvreVik
                         cmd.Parameters.AddWithValue("c_municipio", cod_ibge);
                         cmd.Parameters.AddWithValue("x_municipio", cbxCidades.Text.Trim());
                         cmd.Parameters.AddWithValue("uf", UF);
+                        cmd.Parameters.AddWithValue("tipo", TipEnd);
                         try
                         {
                             cmd.ExecuteNonQuery();

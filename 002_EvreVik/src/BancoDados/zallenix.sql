@@ -1559,7 +1559,7 @@ CREATE TABLE pedido_prod_cliente (
     num_nfe_entrada integer,
     obs_produto text,
     prc_desc_promo numeric DEFAULT 0,
-    producao_auxiliar boolean,
+    producao_auxiliar boolean DEFAULT false,
     qtd numeric,
     qtd_entregue numeric DEFAULT 0,
     qtd_produzida numeric DEFAULT 0,
@@ -2145,10 +2145,10 @@ CREATE UNIQUE INDEX clifor_insc_estadual_idx ON clifor_insc_estadual (id_clifor,
 CREATE UNIQUE INDEX unidade_conversoes_idx ON unidade_conversoes (de, para);
 
 -- And the duplicates the other windows tell by index name: a supplier's code twice for one supplier
--- (cad_produto), a card brand twice for one account (bandeirascartao), a portfolio twice for one bank
--- (BancoCarteira), an authorised CNPJ/CPF twice for one customer (cad_clifor), a process name twice in
--- one production line (SelectsPCP).
-CREATE UNIQUE INDEX produto_fornecedor_idx ON produto_fornecedor (id_clifor, cod_fornecedor);
+-- (cad_produto; a link without a code, written as '', has none), a card brand twice for one account
+-- (bandeirascartao), a portfolio twice for one bank (BancoCarteira), an authorised CNPJ/CPF twice for
+-- one customer (cad_clifor), a process name twice in one production line (SelectsPCP).
+CREATE UNIQUE INDEX produto_fornecedor_idx ON produto_fornecedor (id_clifor, cod_fornecedor) WHERE cod_fornecedor <> '';
 CREATE UNIQUE INDEX fnc_bandeira_cartao_idx ON fnc_bandeira_cartao (id_banco_contas, bandeira);
 CREATE UNIQUE INDEX aux_banco_carteira_idx ON aux_banco_carteira (codigo_banco, cod_carteira);
 CREATE UNIQUE INDEX clifor_cnpf_autorizado_nfe_idx ON clifor_cnpf_autorizado_nfe (id_clifor, cnpj_cpf);
@@ -2207,19 +2207,28 @@ INSERT INTO empresa_setores (id_setor, setor) VALUES
 (14, 'VENDAS'),
 (17, 'GERAL');
 
+-- usuarios: user -1, the one the program runs as while it has no user (MainWindow sets id_user -1);
+-- the rows it writes join usuarios for the name. The user list and the wipe leave it out (id > -1);
+-- no password (the login compares senha = the typed one, never NULL) and status 'I', so no login
+-- matches it and MaxIdUser, which reads the active users, still finds none.
+INSERT INTO usuarios (id, nome, id_setor, senha, status) VALUES (-1, 'SISTEMA', 17, NULL, 'I');
+
 -- produto_class: the item classification a product group must have (the group list joins on
 -- it); prefixo is written to the SPED 0200 register as TIPO_ITEM, so the rows are that table.
+-- The product window names ids: 2 a product with a structure, 6 a parent with a structure, 7 a
+-- service, 3 what a business in commerce sells (cad_produto); the folder group takes 2 (criarpasta).
+-- The group window gives '03' a structure and '04' a parent.
 INSERT INTO produto_class (id, tipo, prefixo, descricao) VALUES
-(1, '00', '00', 'Mercadoria para Revenda'),
-(2, '01', '01', 'Matéria-prima'),
-(3, '02', '02', 'Embalagem'),
-(4, '03', '03', 'Produto em Processo'),
-(5, '04', '04', 'Produto Acabado'),
-(6, '05', '05', 'Subproduto'),
-(7, '06', '06', 'Produto Intermediário'),
-(8, '07', '07', 'Material de Uso e Consumo'),
-(9, '08', '08', 'Ativo Imobilizado'),
-(10, '09', '09', 'Serviços'),
+(1, '01', '01', 'Matéria-prima'),
+(2, '03', '03', 'Produto em Processo'),
+(3, '00', '00', 'Mercadoria para Revenda'),
+(4, '02', '02', 'Embalagem'),
+(5, '05', '05', 'Subproduto'),
+(6, '04', '04', 'Produto Acabado'),
+(7, '09', '09', 'Serviços'),
+(8, '06', '06', 'Produto Intermediário'),
+(9, '07', '07', 'Material de Uso e Consumo'),
+(10, '08', '08', 'Ativo Imobilizado'),
 (11, '10', '10', 'Outros insumos'),
 (12, '99', '99', 'Outras');
 
@@ -2391,6 +2400,68 @@ $$ LANGUAGE plpgsql;
 CREATE TRIGGER estoque_movimentos_saldo AFTER INSERT ON estoque_movimentos
     FOR EACH ROW EXECUTE PROCEDURE estoque_movimentos_saldo();
 
+-- Third-party stock (EstoqueTerceiros). An entry row ('E', ImportNFe) carries the entry note and
+-- its line (id_prod_nfe_entrada); a return row ('S', cadNFe) carries only the line, and the window
+-- finds returns by the entry note's id and tells an entry returned by devolvido. A return row
+-- takes the entry's note, and each entry line is returned once its returns add up to its quantity.
+CREATE FUNCTION estoque_terceiros_retorno() RETURNS trigger AS $$
+BEGIN
+    IF TG_OP = 'INSERT' AND TG_WHEN = 'BEFORE' THEN
+        IF NEW.tipo_movimento = 'S' THEN
+            NEW.id_nfe_entrada := COALESCE((SELECT e.id_nfe_entrada FROM estoque_terceiros_controle e
+                WHERE e.tipo_movimento = 'E' AND e.id_prod_nfe_entrada = NEW.id_prod_nfe_entrada LIMIT 1), NEW.id_nfe_entrada);
+        END IF;
+        RETURN NEW;
+    END IF;
+    UPDATE estoque_terceiros_controle e SET devolvido = (SELECT COALESCE(SUM(s.qtd), 0) FROM estoque_terceiros_controle s
+        WHERE s.tipo_movimento = 'S' AND s.id_prod_nfe_entrada = e.id_prod_nfe_entrada) >= e.qtd
+    WHERE e.tipo_movimento = 'E' AND e.id_prod_nfe_entrada = CASE WHEN TG_OP = 'DELETE' THEN OLD.id_prod_nfe_entrada ELSE NEW.id_prod_nfe_entrada END;
+    RETURN NULL;
+END;
+$$ LANGUAGE plpgsql;
+
+CREATE TRIGGER estoque_terceiros_entrada BEFORE INSERT ON estoque_terceiros_controle
+    FOR EACH ROW EXECUTE PROCEDURE estoque_terceiros_retorno();
+CREATE TRIGGER estoque_terceiros_devolvido AFTER INSERT OR DELETE ON estoque_terceiros_controle
+    FOR EACH ROW EXECUTE PROCEDURE estoque_terceiros_retorno();
+
+-- The PDV's payments (PDV.3 InsertPagamento) are written with the open register's id and no pago;
+-- the register's closing (ListaSomaFechamento) and the closings report (BuscaSomaMetodosPag) sum
+-- the paid ones. A payment (REC) taken at the register is paid when written; store credit ('05')
+-- stays open until the customer pays it (PDV.3's crediário receipt). The card fee written beside a
+-- card payment (PAG) is no payment taken, and the closing, which sums every tipo, leaves it out.
+CREATE FUNCTION nfe_duplicata_pdv_pago() RETURNS trigger AS $$
+BEGIN
+    IF NEW.id_abertura_cx > 0 AND NEW.tipo_titulo = 'REC' AND NEW.metodpag_nfe <> '05' THEN
+        NEW.pago := true;
+    END IF;
+    RETURN NEW;
+END;
+$$ LANGUAGE plpgsql;
+
+CREATE TRIGGER nfe_duplicata_pdv_pago BEFORE INSERT ON nfe_duplicata
+    FOR EACH ROW EXECUTE PROCEDURE nfe_duplicata_pdv_pago();
+
+-- The banks' methods. ContasReceber, cad_titulos and bancomovimentos list as banks the aux_metodpag
+-- rows whose codigo_banco is above 0; AuxBancoPreferencial marks a bank preferred, and cad_MetodoPag,
+-- deleting a bank's method, unmarks its bank. Marking a bank preferred gives it its method (the
+-- bank's name and code); unmarking it takes the method away.
+CREATE FUNCTION aux_banco_metodo() RETURNS trigger AS $$
+BEGIN
+    IF NEW.preferencial THEN
+        IF NOT EXISTS (SELECT 1 FROM aux_metodpag WHERE codigo_banco = NEW.codigo_banco) THEN
+            INSERT INTO aux_metodpag (descricao, codigo_banco) VALUES (NEW.descricao, NEW.codigo_banco);
+        END IF;
+    ELSE
+        DELETE FROM aux_metodpag WHERE codigo_banco = NEW.codigo_banco AND codigo_banco <> '0';
+    END IF;
+    RETURN NULL;
+END;
+$$ LANGUAGE plpgsql;
+
+CREATE TRIGGER aux_banco_metodo AFTER UPDATE OF preferencial ON aux_banco
+    FOR EACH ROW WHEN (OLD.preferencial IS DISTINCT FROM NEW.preferencial) EXECUTE PROCEDURE aux_banco_metodo();
+
 -- ============================================================================================
 -- Reference data: the lists the program reads and none of its windows writes.
 -- The official lists (municipalities, CFOP, service list) and where each came from are named in
@@ -2465,8 +2536,8 @@ INSERT INTO falcon_telas (id_telas, id_pai, grupo_pai, tem_filhos, cod_tela, des
 -- aux_metodpag: the payment means of the NF-e (tPag), id_metodo being the code: the PDV sends
 -- id_metodo.ToString("00") as the NF-e's tPag and SelectFinanceiro.indpag reads it. Id 0 is the PDV's
 -- button that receives instalments (PDV.5: id 0 opens the crediário search); the title lists leave it
--- out (id_metodo > 0). codigo_banco '0': none is a bank's (AuxBancoPreferencial adds those);
--- canal_alfa is the alpha of the PDV button's second colour.
+-- out (id_metodo > 0). codigo_banco '0': none is a bank's (marking a bank preferred adds its method,
+-- see aux_banco_metodo); canal_alfa is the alpha of the PDV button's second colour.
 INSERT INTO aux_metodpag (id_metodo, descricao, codigo_banco, canal_alfa) VALUES
 (0, 'Crediário (Recebimento)', '0', 128),
 (1, 'Dinheiro', '0', 128),
@@ -2492,6 +2563,22 @@ INSERT INTO aux_metodpag (id_metodo, descricao, codigo_banco, canal_alfa) VALUES
 -- cad_MetodoPag adds a method with its description alone: the next id follows the codes above.
 CREATE SEQUENCE aux_metodpag_id_metodo_seq START 100 OWNED BY aux_metodpag.id_metodo;
 ALTER TABLE aux_metodpag ALTER COLUMN id_metodo SET DEFAULT nextval('aux_metodpag_id_metodo_seq');
+
+-- estoque_treceiros_cfop: the CFOPs that move goods into and out of third-party stock. An imported
+-- note's line ('E', ImportNFe) is compared by the issuer's CFOP: goods sent to be processed here
+-- (5901/6901, 5924/6924); an issued note's line ('S', cadNFe) by its own: their return
+-- (5902/6902, 5903/6903, 5925/6925), the codes the return note gives them (InsertProdutoNotaComplementar).
+INSERT INTO estoque_treceiros_cfop (id, cfop, perguntar, tipo_cfop) VALUES
+(1, 5901, false, 'E'),
+(2, 6901, false, 'E'),
+(3, 5924, false, 'E'),
+(4, 6924, false, 'E'),
+(5, 5902, false, 'S'),
+(6, 6902, false, 'S'),
+(7, 5903, false, 'S'),
+(8, 6903, false, 'S'),
+(9, 5925, false, 'S'),
+(10, 6925, false, 'S');
 
 -- cidades: every municipality with its IBGE code (cMun of the NF-e), by state. Names in capitals, as
 -- the address windows compare them with the CEP service's city name in ToUpper().

@@ -124,7 +124,7 @@ namespace EvreVik.NFe
                             pgCom.Parameters.AddWithValue("cenq", p.enq_ipi ?? "");
                             pgCom.Parameters.AddWithValue("ipi_cst", p.cst_ipi ?? "");
                             if (string.IsNullOrEmpty(p.extipi))
-                                pgCom.Parameters.AddWithValue("ipi_ex", DBNull.Value);
+                                pgCom.Parameters.AddWithValue("ipi_ex", 0);
                             else
                                 pgCom.Parameters.Add(new NpgsqlParameter("ipi_ex", NpgsqlTypes.NpgsqlDbType.Unknown) { Value = p.extipi });
                             pgCom.Parameters.Add(new NpgsqlParameter("ipi_pipi", NpgsqlTypes.NpgsqlDbType.Unknown) { Value = pipi.ToString(System.Globalization.CultureInfo.InvariantCulture) });

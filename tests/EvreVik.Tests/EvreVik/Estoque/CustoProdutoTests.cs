@@ -28,12 +28,15 @@ namespace EvreVik.Tests.Estoque
 
         // Job 86: the cost of a product is qtd x cost summed over its costed components valid today;
         // components that have their own structure come as separate rows, first, for the next level.
+        // CUSTO-IMP is registered as a supplier's invoice registers it (ImportNFe.5): custo_com_imp
+        // only, no custo_sem_imp and no contem_estrutura.
         [Fact]
         public async System.Threading.Tasks.Task CostSumsTodaysCostedComponentsAndListsSubAssembliesFirst()
         {
             int pai = Produto("CUSTO-PAI", 0, 0, true);
             Linha(pai, Produto("CUSTO-A", 5, 4, false), 2, true);
             Linha(pai, Produto("CUSTO-B", 3, 2.5m, false), 1, true, ini: "current_date - 10");
+            Linha(pai, Convert.ToInt32(banco.Valor("insert into produto_cad (codigo, descricao, custo_com_imp) values ('CUSTO-IMP', 'CUSTO-IMP', 8) returning id_prod")), 2, true);
             Linha(pai, Produto("CUSTO-SEM-FLAG", 100, 100, false), 1, false);
             Linha(pai, Produto("CUSTO-VENCIDO", 50, 50, false), 1, true, ini: "current_date - 10", fim: "current_date - 1");
             int sub = Produto("CUSTO-SUB", 7, 7, true);
@@ -45,23 +48,8 @@ namespace EvreVik.Tests.Estoque
             Assert.True(custo[0].contem_estrutura);
             Assert.Equal(sub, custo[0].id_prod);
             Assert.Equal(0m, custo[0].custo_com_imp);
-            Assert.Equal(13m, custo[1].custo_com_imp);
+            Assert.Equal(29m, custo[1].custo_com_imp);
             Assert.Equal(10.5m, custo[1].custo_sem_imp);
-        }
-
-        // A product registered from a supplier's invoice (ImportNFe.5) gets custo_com_imp but no
-        // custo_sem_imp and no contem_estrutura; as a costed component it counts like any other.
-        [Fact]
-        public async System.Threading.Tasks.Task ProductRegisteredFromAnImportedInvoiceIsCosted()
-        {
-            int pai = Produto("CUSTO-PAI-IMP", 0, 0, true);
-            int importado = Convert.ToInt32(banco.Valor("insert into produto_cad (codigo, descricao, custo_com_imp) values ('CUSTO-IMP', 'CUSTO-IMP', 8) returning id_prod"));
-            Linha(pai, importado, 2, true);
-
-            var linha = Assert.Single(await new SelectCusto().CalcCusto(banco.StrConn, pai));
-
-            Assert.Equal(16m, linha.custo_com_imp);
-            Assert.Equal(0m, linha.custo_sem_imp);
         }
     }
 }
