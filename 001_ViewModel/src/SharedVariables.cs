@@ -26,7 +26,7 @@ namespace SharedVariables
         public static bool ServidorLigado;
         /// <summary>PostgreSQL installation folder.</summary>
         public static string PostgreSQL;
-        /// <summary>Full path of pg_dump.exe, found at start by classPostgreSQLBackup.localizarArquivo.</summary>
+        /// <summary>Full path of pg_dump.exe, found at start in a PostgreSQL bin folder (MainWindow.IniciaSistema).</summary>
         public static string pgDumpPath;
         public static string pgErro;
         public static string ErrosSQL;

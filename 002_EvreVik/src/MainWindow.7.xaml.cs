@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using Npgsql;
@@ -120,19 +121,26 @@ namespace EvreVik
         }
 
         /// <summary>
-        /// Same order as myConexoes_SelectionChanged, which re-runs it for another connection:
-        /// local settings, company data, screens by line of business, licence, machine check and
-        /// login.
+        /// Local settings, company data, screens by line of business, licence, then the machine
+        /// check and login every time, as RibbonApplicationMenuItem_Click re-runs them after the
+        /// database settings: BuscaLicenca also returns 0 when it fails, and the licence screens
+        /// it shows lie over the login.
         /// </summary>
         private async void IniciaSistema()
         {
-            // Backup and restore wait for apps.pgDumpPath, which localizarArquivo sets when it
-            // finds pg_dump.exe under a folder where PostgreSQL installs; the search runs in the
-            // background.
+            // Backup and restore wait for apps.pgDumpPath: pg_dump.exe in the bin folder of
+            // C:\PrinoMex\postgres or of a version under PostgreSQL in Program Files. Only bin is
+            // looked at, since the installer leaves each version's data folder unreadable to other
+            // users. The search runs in the background.
             _ = Task.Run(() =>
             {
-                foreach (string pasta in new string[] { @"C:\PrinoMex\postgres", @"%ProgramFiles(x86)%\PostgreSQL", @"%ProgramW6432%\PostgreSQL" })
-                    bp.localizarArquivo(Environment.ExpandEnvironmentVariables(pasta), "pg_dump.exe");
+                List<string> versoes = new List<string> { @"C:\PrinoMex\postgres" };
+                foreach (string pasta in new string[] { @"%ProgramFiles(x86)%\PostgreSQL", @"%ProgramW6432%\PostgreSQL" })
+                    if (Directory.Exists(Environment.ExpandEnvironmentVariables(pasta)))
+                        versoes.AddRange(Directory.GetDirectories(Environment.ExpandEnvironmentVariables(pasta)));
+                foreach (string versao in versoes)
+                    if (File.Exists(versao + @"\bin\pg_dump.exe"))
+                        SharedVariables.apps.pgDumpPath = versao + @"\bin\pg_dump.exe";
             });
 
             BuscaConfigSQLite();
@@ -143,10 +151,7 @@ namespace EvreVik
             int Licencas = await BuscaLicenca();
             await sGerais.AtualizaNumeroLicencas(Licencas);
 
-            // As in myConexoes_SelectionChanged: the machine check and the login only when the
-            // licence count is above zero.
-            if (Licencas > 0)
-                await VerificaLicencasTelaLogin();
+            await VerificaLicencasTelaLogin();
         }
 
         /// <summary>

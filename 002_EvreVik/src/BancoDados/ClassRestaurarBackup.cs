@@ -15,6 +15,7 @@ namespace EvreVik.BancoDados
         Email.EnviaEmailSSL email = new Email.EnviaEmailSSL();
         ViewModel.classPostgreSQLBackup bp = new ViewModel.classPostgreSQLBackup();
         string StrConn = "";
+        string Senha = "";
         string destinationPath = "";
         string FileName = "";
         string Extencao = "";
@@ -39,6 +40,7 @@ namespace EvreVik.BancoDados
             foreach (ListConfigRegionais c in appr.ListConfigSQLite.Where(x => x.preferencial.Equals("S")))
             {
                 StrConn = "Server=" + c.IpServer + ";Port=" + c.Porta + ";Database=postgres; User Id = " + c.User_Id + ";Password=" + c.senha;
+                Senha = c.senha;
             }
 
 
@@ -126,7 +128,9 @@ namespace EvreVik.BancoDados
         bool RestauraBanco()
         {
             string pgRestorePath = bp.BuscaCaminhoDataBase(StrConn) + "/pg_restore.exe";
-            Environment.SetEnvironmentVariable("PGPASSWORD", "PG_PASSWORD_PLACEHOLDER");
+            // pg_restore logs in with the preferred connection's password, as the backup's pg_dump
+            // does.
+            Environment.SetEnvironmentVariable("PGPASSWORD", Senha);
 
             string BackupFilePath = destinationPath + FileName.Replace(".zip", ".backup");
 

@@ -62,8 +62,9 @@ namespace EvreVik.ViewModel
 
             if (!File.Exists(pg_path))
             {
-                // This fallback is whatever localizarArquivo stored last. It may be empty, which
-                // the existence check before starting pg_dump handles.
+                // This fallback is the pg_dump.exe the start found in a PostgreSQL bin folder
+                // (MainWindow.IniciaSistema). It may be empty, which the existence check before
+                // starting pg_dump handles.
                 pg_path = SharedVariables.apps.pgDumpPath;
             }
 
