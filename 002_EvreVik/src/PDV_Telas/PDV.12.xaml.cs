@@ -221,8 +221,9 @@ namespace EvreVik.PDV_Telas
             AdicionarFilhos(raiz, principal, Atalhos, CarregaProgresBar, gridDefNomeCaixa, GridAberturaCaixa,
                 GridLogin, GridAutoPermi, GridPix, gridProdPref);
             // Inicializa hides the other overlays itself and shows the till-number grid or the login
-            // when their turn comes, so these two start hidden.
-            gridDefNomeCaixa.Visibility = GridLogin.Visibility = Visibility.Collapsed;
+            // when their turn comes, and AberturaFechamentoCaixa shows the closed-till question after
+            // the login, so these three start hidden.
+            gridStatusCaixa.Visibility = gridDefNomeCaixa.Visibility = GridLogin.Visibility = Visibility.Collapsed;
             Content = raiz;
         }
 
