@@ -74,7 +74,7 @@ namespace EvreVik
             else
                 TipoBusca = "F";
 
-            foreach (EvreVik.ViewModel.classPedidoProdCliente p in sPedido.ListPedidoProduto.Where(w => w.Check.Equals(TipoBusca)))
+            foreach (EvreVik.ViewModel.classPedidoProdCliente p in sPedido.ListPedidoProduto.Where(w => w.Check.Equals(TipoBusca) && w.producao_auxiliar == false))
             {
                 if (s_NfeProduto.ListProduto.Where(w => w.id_prod == p.id_prod).Count() > 1000000)
                 {
@@ -134,7 +134,7 @@ namespace EvreVik
                         Orcamento.id_clifor,
                         55,
                         (SharedVariables.apps.CFOP_fora_estado.Equals("F") ? 1 : 0) == 1,
-                        p.qtd_envio_nfe,
+                        TipoEscolhaSeletiva ? p.qtd_envio_nfe : p.qtd - p.qtd_entregue,
                         p.vlr_unit,
                         p.vlr_desc,
                         SharedVariables.apps.id_user,

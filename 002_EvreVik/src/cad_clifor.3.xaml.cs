@@ -153,9 +153,11 @@ namespace EvreVik
                         {
                            Thread.CurrentThread.IsBackground = true;
                             // The cities are loaded for the record's own state, item.uf, on the UI dispatcher, and
-                            // the record's city (codcidade) is selected among them.
+                            // the record's city (codcidade) is selected among them, only while the window still
+                            // shows that record (a new form cleared id_clifor to 0 meanwhile).
                             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(async () =>
                             {
+                                if (id_clifor != item.id_clifor) return;
                                 cbxCidades.ItemsSource = await cidades.BuscaCidades(SharedVariables.apps.StrConn, item.uf);
                                 cbxCidades.SelectedItem = cidades.ListCidades.FirstOrDefault(c => c.cod_ibge == item.codcidade);
                             }));
