@@ -2246,34 +2246,36 @@ INSERT INTO produto_origem (id_codigo, descricao, explicacao) VALUES
 
 -- aux_estados: the states with their IBGE codes (cUF of the NF-e), listed by name and looked up
 -- by sigla. site_sintegra is read without a NULL check.
-INSERT INTO aux_estados (id, sigla, nome, cod_ibge, site_sintegra) VALUES
-(11, 'RO', 'Rondônia', 11, ''),
-(12, 'AC', 'Acre', 12, ''),
-(13, 'AM', 'Amazonas', 13, ''),
-(14, 'RR', 'Roraima', 14, ''),
-(15, 'PA', 'Pará', 15, ''),
-(16, 'AP', 'Amapá', 16, ''),
-(17, 'TO', 'Tocantins', 17, ''),
-(21, 'MA', 'Maranhão', 21, ''),
-(22, 'PI', 'Piauí', 22, ''),
-(23, 'CE', 'Ceará', 23, ''),
-(24, 'RN', 'Rio Grande do Norte', 24, ''),
-(25, 'PB', 'Paraíba', 25, ''),
-(26, 'PE', 'Pernambuco', 26, ''),
-(27, 'AL', 'Alagoas', 27, ''),
-(28, 'SE', 'Sergipe', 28, ''),
-(29, 'BA', 'Bahia', 29, ''),
-(31, 'MG', 'Minas Gerais', 31, ''),
-(32, 'ES', 'Espírito Santo', 32, ''),
-(33, 'RJ', 'Rio de Janeiro', 33, ''),
-(35, 'SP', 'São Paulo', 35, ''),
-(41, 'PR', 'Paraná', 41, ''),
-(42, 'SC', 'Santa Catarina', 42, ''),
-(43, 'RS', 'Rio Grande do Sul', 43, ''),
-(50, 'MS', 'Mato Grosso do Sul', 50, ''),
-(51, 'MT', 'Mato Grosso', 51, ''),
-(52, 'GO', 'Goiás', 52, ''),
-(53, 'DF', 'Distrito Federal', 53, '');
+-- consulta_nfc / consulta_nfce_homo: the state's NFC-e consultation address by access key
+-- (urlChave) in production / homologation, as the ENCAT list gives it (see README).
+INSERT INTO aux_estados (id, sigla, nome, cod_ibge, site_sintegra, consulta_nfc, consulta_nfce_homo) VALUES
+(11, 'RO', 'Rondônia', 11, '', 'www.sefin.ro.gov.br/nfce/consulta', 'www.sefin.ro.gov.br/nfce/consulta'),
+(12, 'AC', 'Acre', 12, '', 'www.sefaznet.ac.gov.br/nfce/consulta', 'www.sefaznet.ac.gov.br/nfce/consulta'),
+(13, 'AM', 'Amazonas', 13, '', 'www.sefaz.am.gov.br/nfce/consulta', 'www.sefaz.am.gov.br/nfce/consulta'),
+(14, 'RR', 'Roraima', 14, '', 'www.sefaz.rr.gov.br/nfce/consulta', 'www.sefaz.rr.gov.br/nfce/consulta'),
+(15, 'PA', 'Pará', 15, '', 'www.sefa.pa.gov.br/nfce/consulta', 'www.sefa.pa.gov.br/nfce/consulta'),
+(16, 'AP', 'Amapá', 16, '', 'www.sefaz.ap.gov.br/nfce/consulta', 'www.sefaz.ap.gov.br/nfce/consulta'),
+(17, 'TO', 'Tocantins', 17, '', 'www.sefaz.to.gov.br/nfce/consulta', 'http://homologacao.sefaz.to.gov.br/nfce/consulta.jsf'),
+(21, 'MA', 'Maranhão', 21, '', 'www.sefaz.ma.gov.br/nfce/consulta', 'www.sefaz.ma.gov.br/nfce/consulta'),
+(22, 'PI', 'Piauí', 22, '', 'www.sefaz.pi.gov.br/nfce/consulta', 'www.sefaz.pi.gov.br/nfce/consulta'),
+(23, 'CE', 'Ceará', 23, '', 'www.sefaz.ce.gov.br/nfce/consulta', 'www.sefaz.ce.gov.br/nfce/consulta'),
+(24, 'RN', 'Rio Grande do Norte', 24, '', 'www.set.rn.gov.br/nfce/consulta', 'www.set.rn.gov.br/nfce/consulta'),
+(25, 'PB', 'Paraíba', 25, '', 'www.receita.pb.gov.br/nfce/consulta', 'www.receita.pb.gov.br/nfcehom'),
+(26, 'PE', 'Pernambuco', 26, '', 'nfce.sefaz.pe.gov.br/nfce/consulta', 'nfce.sefaz.pe.gov.br/nfce/consulta'),
+(27, 'AL', 'Alagoas', 27, '', 'www.sefaz.al.gov.br/nfce/consulta', 'www.sefaz.al.gov.br/nfce/consulta'),
+(28, 'SE', 'Sergipe', 28, '', 'http://www.nfce.se.gov.br/nfce/consulta', 'http://www.hom.nfe.se.gov.br/nfce/consulta'),
+(29, 'BA', 'Bahia', 29, '', 'http://www.sefaz.ba.gov.br/nfce/consulta', 'http://hinternet.sefaz.ba.gov.br/nfce/consulta'),
+(31, 'MG', 'Minas Gerais', 31, '', 'https://portalsped.fazenda.mg.gov.br/portalnfce', 'https://hportalsped.fazenda.mg.gov.br/portalnfce'),
+(32, 'ES', 'Espírito Santo', 32, '', 'www.sefaz.es.gov.br/nfce/consulta', 'www.sefaz.es.gov.br/nfce/consulta'),
+(33, 'RJ', 'Rio de Janeiro', 33, '', 'www.fazenda.rj.gov.br/nfce/consulta', 'www.fazenda.rj.gov.br/nfce/consulta'),
+(35, 'SP', 'São Paulo', 35, '', 'https://www.nfce.fazenda.sp.gov.br/NFCeConsultaPublica', 'https://www.homologacao.nfce.fazenda.sp.gov.br/NFCeConsultaPublica'),
+(41, 'PR', 'Paraná', 41, '', 'http://www.fazenda.pr.gov.br/nfce/consulta', 'http://www.fazenda.pr.gov.br/nfce/consulta'),
+(42, 'SC', 'Santa Catarina', 42, '', 'https://sat.sef.sc.gov.br/nfce/consulta', 'https://hom.sat.sef.sc.gov.br/nfce/consulta'),
+(43, 'RS', 'Rio Grande do Sul', 43, '', 'www.sefaz.rs.gov.br/nfce/consulta', 'www.sefaz.rs.gov.br/nfce/consulta'),
+(50, 'MS', 'Mato Grosso do Sul', 50, '', 'http://www.dfe.ms.gov.br/nfce/consulta', 'http://www.dfe.ms.gov.br/nfce/consulta'),
+(51, 'MT', 'Mato Grosso', 51, '', 'http://www.sefaz.mt.gov.br/nfce/consultanfce', 'http://homologacao.sefaz.mt.gov.br/nfce/consultanfce'),
+(52, 'GO', 'Goiás', 52, '', 'www.sefaz.go.gov.br/nfce/consulta', 'www.nfce.go.gov.br/post/ver/214413/consulta-nfc-e-homologacao'),
+(53, 'DF', 'Distrito Federal', 53, '', 'www.fazenda.df.gov.br/nfce/consulta', 'www.fazenda.df.gov.br/nfce/consulta');
 
 -- cst_icms: ICMS situation codes. The screens list situacao 'A' rows, uso 'N'/'T' for the
 -- normal regime and uso 'S' (codes above 90, the CSOSN) for the Simples Nacional.
