@@ -1234,7 +1234,7 @@ namespace EvreVik
                             AddParametro(pgCom, "juros", edtJuros.Value.ToString().Replace(',', '.'));
                             AddParametro(pgCom, "desconto", edtDesconto.Value.ToString().Replace(',', '.'));
                             AddParametro(pgCom, "vpago", Valor.ToString().Replace(',', '.'));
-                            AddParametro(pgCom, "metodpag_nfe", id_metodo_nfe.ToString());
+                            AddParametro(pgCom, "metodpag_nfe", id_metodo_nfe.ToString("00"));
                             AddParametro(pgCom, "metodpag", id_metodo.ToString());
                             // Dates are sent as dd.MM.yyyy text built from the current culture's
                             // short date. Month and year are also stored in their own columns.
@@ -1267,7 +1267,7 @@ namespace EvreVik
                 itens.data_baixa = "";
                 itens.vJuros = edtJuros.Value.Value;
                 itens.vDesconto = edtDesconto.Value.Value;
-                itens.metodpag_nfe = id_metodo_nfe.ToString();
+                itens.metodpag_nfe = id_metodo_nfe.ToString("00");
                 itens.vpago = Valor;
                 // GridContas_SelectionChanged reads the blue-check image as meaning the title is
                 // paid.
@@ -1356,7 +1356,7 @@ namespace EvreVik
                                 AddParametro(pgCom, "juros", edtJuros.Value.ToString().Replace(',', '.'));
                                 AddParametro(pgCom, "desconto", edtDesconto.Value.ToString().Replace(',', '.'));
                                 AddParametro(pgCom, "vpago", Valor.ToString().Replace(',', '.'));
-                                AddParametro(pgCom, "metodpag_nfe", id_metodo_nfe.ToString());
+                                AddParametro(pgCom, "metodpag_nfe", id_metodo_nfe.ToString("00"));
                                 AddParametro(pgCom, "metodpag", id_metodo.ToString());
                                 // Takes the first 10 characters of the full date-time text. That
                                 // is the date alone only when the short date pattern has 10
@@ -1376,7 +1376,7 @@ namespace EvreVik
                                     item.vDesconto = edtDesconto.Value.Value;
                                     item.vpago = Valor;
                                     item.imgPago = "pack://application:,,,/Icons;component/Imagens_16x16/Checks/azul_checked.png";
-                                    item.metodpag_nfe = id_metodo_nfe.ToString();
+                                    item.metodpag_nfe = id_metodo_nfe.ToString("00");
                                     item.id_conta_contabil = id_conta_contabil.Equals("null") ? 0 : Aux.StringToInt(id_conta_contabil.Replace("'", ""));
                                     GridContas.Items.Refresh();
                                 }

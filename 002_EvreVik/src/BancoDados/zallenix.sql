@@ -149,12 +149,12 @@ CREATE TABLE banco_contas (
 
 CREATE TABLE banco_movimentos (
     id serial PRIMARY KEY,
-    ano text DEFAULT date_part('year', now()),
+    ano text,
     codigo_banco text,
     data_movimento timestamp,
     desc_movimento text,
     id_titulo integer,
-    mes smallint DEFAULT date_part('month', now()),
+    mes smallint,
     tipo_movimento text,
     valor numeric
 );
@@ -2442,6 +2442,29 @@ $$ LANGUAGE plpgsql;
 CREATE TRIGGER nfe_duplicata_pdv_pago BEFORE INSERT ON nfe_duplicata
     FOR EACH ROW EXECUTE PROCEDURE nfe_duplicata_pdv_pago();
 
+-- The month columns the charts group by follow the row's date, which is all its writers set: a title's
+-- mes_lanc and ano_lanc its data_lancamento, as cad_titulos' OK computes them (SelectFinanceiro.5's
+-- daily revenue, .7's months), and a bank movement's mes and ano its data_movimento (InsertMovimentos,
+-- UpdateMovimentos; SelectFinanceiro.6's bank charts). On nfe_duplicata it fires before
+-- nfe_duplicata_pdv_pago (by name); neither reads what the other sets.
+CREATE FUNCTION mes_ano_da_data() RETURNS trigger AS $$
+BEGIN
+    IF TG_TABLE_NAME = 'banco_movimentos' THEN
+        NEW.mes := date_part('month', NEW.data_movimento);
+        NEW.ano := date_part('year', NEW.data_movimento);
+    ELSE
+        NEW.mes_lanc := date_part('month', NEW.data_lancamento);
+        NEW.ano_lanc := date_part('year', NEW.data_lancamento);
+    END IF;
+    RETURN NEW;
+END;
+$$ LANGUAGE plpgsql;
+
+CREATE TRIGGER nfe_duplicata_lanc BEFORE INSERT OR UPDATE OF data_lancamento ON nfe_duplicata
+    FOR EACH ROW EXECUTE PROCEDURE mes_ano_da_data();
+CREATE TRIGGER banco_movimentos_mes BEFORE INSERT OR UPDATE OF data_movimento ON banco_movimentos
+    FOR EACH ROW EXECUTE PROCEDURE mes_ano_da_data();
+
 -- The banks' methods. ContasReceber, cad_titulos and bancomovimentos list as banks the aux_metodpag
 -- rows whose codigo_banco is above 0; AuxBancoPreferencial marks a bank preferred, and cad_MetodoPag,
 -- deleting a bank's method, unmarks its bank. Marking a bank preferred gives it its method (the
@@ -2555,9 +2578,6 @@ INSERT INTO aux_metodpag (id_metodo, descricao, codigo_banco, canal_alfa) VALUES
 (17, 'Pagamento Instantâneo (PIX) - Dinâmico', '0', 128),
 (18, 'Transferência bancária, Carteira Digital', '0', 128),
 (19, 'Programa de fidelidade, Cashback, Crédito Virtual', '0', 128),
-(20, 'Pagamento Instantâneo (PIX) - Estático', '0', 128),
-(21, 'Crédito em Loja', '0', 128),
-(22, 'Pagamento Eletrônico não Informado - falha de hardware do sistema emissor', '0', 128),
 (90, 'Sem pagamento', '0', 128),
 (99, 'Outros', '0', 128);
 -- cad_MetodoPag adds a method with its description alone: the next id follows the codes above.
