@@ -82,7 +82,7 @@ namespace EvreVik.Selects
                         // every invoice of that whole day is returned. id_clifor is written into
                         // the text, so with its default of 0 only invoices whose recipient id is 0
                         // match.
-                        SQL = "SELECT coalesce(n.num_nfe, n.num_nfce) as num_nfe, n.data_emissao, np.*, p.id_grupo, p.id_tipo_servico, p.controlar_estoque, p.prc_desc_avista, p.desc_por_atacado from nfe_cabecalho n, nfe_produtos np, produto_cad p where  n.id = np.id_nfe and n.id_destinatario ='" + id_clifor.ToString() + "' and np.id_prod = p.id_prod and n.data_emissao::date BETWEEN @dataini and @datafim order by n.data_emissao, id, codigo_prod, descricao";
+                        SQL = "SELECT coalesce(n.num_nfe, n.num_nfce, 0) as num_nfe, n.data_emissao, np.*, p.id_grupo, p.id_tipo_servico, p.controlar_estoque, p.prc_desc_avista, p.desc_por_atacado from nfe_cabecalho n, nfe_produtos np, produto_cad p where  n.id = np.id_nfe and n.id_destinatario ='" + id_clifor.ToString() + "' and np.id_prod = p.id_prod and n.data_emissao::date BETWEEN @dataini and @datafim order by n.data_emissao, id, codigo_prod, descricao";
                         parametros.Add(new NpgsqlParameter("dataini", NpgsqlDbType.Unknown) { Value = DataIni ?? "" });
                         parametros.Add(new NpgsqlParameter("datafim", NpgsqlDbType.Unknown) { Value = DataFim ?? "" });
                     }
@@ -260,7 +260,7 @@ namespace EvreVik.Selects
                                     // unless nfe_produtos itself has columns with those names. The
                                     // check tests whether the column is present, not its value; the
                                     // period query gives an NFC-e's num_nfce in place of its NULL
-                                    // num_nfe.
+                                    // num_nfe, and 0 for a draft that has neither number yet.
                                     if (HasColumn(ds1, "num_nfe"))
                                     {
                                         // The int is cast to uint in an unchecked context, so a

@@ -721,8 +721,10 @@ namespace EvreVik.Selects
                                 {
                                     DateTime DataSaida = new DateTime();
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("data_saida"))) DataSaida = ds1.GetDateTime(ds1.GetOrdinal("data_saida"));
+                                    long NumNFe = 0;
+                                    if (!ds1.IsDBNull(ds1.GetOrdinal("num_nfe"))) NumNFe = ds1.GetInt64(ds1.GetOrdinal("num_nfe"));
 
-                                    ListPedidoProdEnvioNFe.Add(new ClassPedidoProdNFe((ulong)ds1.GetInt64(ds1.GetOrdinal("num_nfe")),
+                                    ListPedidoProdEnvioNFe.Add(new ClassPedidoProdNFe((ulong)NumNFe,
                                                                                     DataSaida, ds1.GetDecimal(ds1.GetOrdinal("qtd"))));
                                 }
                             }
