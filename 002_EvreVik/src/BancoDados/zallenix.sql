@@ -2246,36 +2246,36 @@ INSERT INTO produto_origem (id_codigo, descricao, explicacao) VALUES
 
 -- aux_estados: the states with their IBGE codes (cUF of the NF-e), listed by name and looked up
 -- by sigla. site_sintegra is read without a NULL check.
--- consulta_nfc / consulta_nfce_homo: the state's NFC-e consultation address by access key
--- (urlChave) in production / homologation, as the ENCAT list gives it (see README).
+-- consulta_nfc / consulta_nfce_homo: the state's NFC-e "consulta via QR Code" address (version
+-- 2.0) in production / homologation, without the "?p=" the qrCode adds (see README).
 INSERT INTO aux_estados (id, sigla, nome, cod_ibge, site_sintegra, consulta_nfc, consulta_nfce_homo) VALUES
-(11, 'RO', 'Rondônia', 11, '', 'www.sefin.ro.gov.br/nfce/consulta', 'www.sefin.ro.gov.br/nfce/consulta'),
-(12, 'AC', 'Acre', 12, '', 'www.sefaznet.ac.gov.br/nfce/consulta', 'www.sefaznet.ac.gov.br/nfce/consulta'),
-(13, 'AM', 'Amazonas', 13, '', 'www.sefaz.am.gov.br/nfce/consulta', 'www.sefaz.am.gov.br/nfce/consulta'),
-(14, 'RR', 'Roraima', 14, '', 'www.sefaz.rr.gov.br/nfce/consulta', 'www.sefaz.rr.gov.br/nfce/consulta'),
-(15, 'PA', 'Pará', 15, '', 'www.sefa.pa.gov.br/nfce/consulta', 'www.sefa.pa.gov.br/nfce/consulta'),
-(16, 'AP', 'Amapá', 16, '', 'www.sefaz.ap.gov.br/nfce/consulta', 'www.sefaz.ap.gov.br/nfce/consulta'),
-(17, 'TO', 'Tocantins', 17, '', 'www.sefaz.to.gov.br/nfce/consulta', 'http://homologacao.sefaz.to.gov.br/nfce/consulta.jsf'),
-(21, 'MA', 'Maranhão', 21, '', 'www.sefaz.ma.gov.br/nfce/consulta', 'www.sefaz.ma.gov.br/nfce/consulta'),
-(22, 'PI', 'Piauí', 22, '', 'www.sefaz.pi.gov.br/nfce/consulta', 'www.sefaz.pi.gov.br/nfce/consulta'),
-(23, 'CE', 'Ceará', 23, '', 'www.sefaz.ce.gov.br/nfce/consulta', 'www.sefaz.ce.gov.br/nfce/consulta'),
-(24, 'RN', 'Rio Grande do Norte', 24, '', 'www.set.rn.gov.br/nfce/consulta', 'www.set.rn.gov.br/nfce/consulta'),
-(25, 'PB', 'Paraíba', 25, '', 'www.receita.pb.gov.br/nfce/consulta', 'www.receita.pb.gov.br/nfcehom'),
-(26, 'PE', 'Pernambuco', 26, '', 'nfce.sefaz.pe.gov.br/nfce/consulta', 'nfce.sefaz.pe.gov.br/nfce/consulta'),
-(27, 'AL', 'Alagoas', 27, '', 'www.sefaz.al.gov.br/nfce/consulta', 'www.sefaz.al.gov.br/nfce/consulta'),
-(28, 'SE', 'Sergipe', 28, '', 'http://www.nfce.se.gov.br/nfce/consulta', 'http://www.hom.nfe.se.gov.br/nfce/consulta'),
-(29, 'BA', 'Bahia', 29, '', 'http://www.sefaz.ba.gov.br/nfce/consulta', 'http://hinternet.sefaz.ba.gov.br/nfce/consulta'),
-(31, 'MG', 'Minas Gerais', 31, '', 'https://portalsped.fazenda.mg.gov.br/portalnfce', 'https://hportalsped.fazenda.mg.gov.br/portalnfce'),
-(32, 'ES', 'Espírito Santo', 32, '', 'www.sefaz.es.gov.br/nfce/consulta', 'www.sefaz.es.gov.br/nfce/consulta'),
-(33, 'RJ', 'Rio de Janeiro', 33, '', 'www.fazenda.rj.gov.br/nfce/consulta', 'www.fazenda.rj.gov.br/nfce/consulta'),
-(35, 'SP', 'São Paulo', 35, '', 'https://www.nfce.fazenda.sp.gov.br/NFCeConsultaPublica', 'https://www.homologacao.nfce.fazenda.sp.gov.br/NFCeConsultaPublica'),
-(41, 'PR', 'Paraná', 41, '', 'http://www.fazenda.pr.gov.br/nfce/consulta', 'http://www.fazenda.pr.gov.br/nfce/consulta'),
+(11, 'RO', 'Rondônia', 11, '', 'http://www.nfce.sefin.ro.gov.br/consultanfce/consulta.jsp', 'http://www.nfce.sefin.ro.gov.br/consultanfce/consulta.jsp'),
+(12, 'AC', 'Acre', 12, '', 'http://www.sefaznet.ac.gov.br/nfce/qrcode', 'http://www.hml.sefaznet.ac.gov.br/nfce/qrcode'),
+(13, 'AM', 'Amazonas', 13, '', 'https://sistemas.sefaz.am.gov.br/nfceweb/consultarNFCe.jsp', 'https://sistemas.sefaz.am.gov.br/nfceweb-hom/consultarNFCe.jsp'),
+(14, 'RR', 'Roraima', 14, '', 'https://www.sefaz.rr.gov.br/servlet/qrcode', 'http://200.174.88.103:8080/nfce/servlet/qrcode'),
+(15, 'PA', 'Pará', 15, '', 'https://appnfc.sefa.pa.gov.br/portal/view/consultas/nfce/nfceForm.seam', 'https://appnfc.sefa.pa.gov.br/portal-homologacao/view/consultas/nfce/nfceForm.seam'),
+(16, 'AP', 'Amapá', 16, '', 'https://www.sefaz.ap.gov.br/nfce/nfcep.php', 'https://www.sefaz.ap.gov.br/nfcehml/nfce.php'),
+(17, 'TO', 'Tocantins', 17, '', 'http://www.sefaz.to.gov.br/nfce/qrcode', 'http://homologacao.sefaz.to.gov.br/nfce/qrcode'),
+(21, 'MA', 'Maranhão', 21, '', 'https://nfce.sefaz.ma.gov.br/portal/consultarNFCe.jsp', 'http://www.hom.nfce.sefaz.ma.gov.br/portal/consultarNFCe.jsp'),
+(22, 'PI', 'Piauí', 22, '', 'http://www.sefaz.pi.gov.br/nfce/qrcode', 'http://www.sefaz.pi.gov.br/nfce/qrcode'),
+(23, 'CE', 'Ceará', 23, '', 'http://nfce.sefaz.ce.gov.br/pages/ShowNFCe.html', 'http://nfceh.sefaz.ce.gov.br/pages/ShowNFCe.html'),
+(24, 'RN', 'Rio Grande do Norte', 24, '', 'http://nfce.set.rn.gov.br/consultarNFCe.aspx', 'http://hom.nfce.set.rn.gov.br/consultarNFCe.aspx'),
+(25, 'PB', 'Paraíba', 25, '', 'http://www.sefaz.pb.gov.br/nfce', 'http://www.sefaz.pb.gov.br/nfcehom'),
+(26, 'PE', 'Pernambuco', 26, '', 'http://nfce.sefaz.pe.gov.br/nfce/consulta', 'http://nfcehomolog.sefaz.pe.gov.br/nfce/consulta'),
+(27, 'AL', 'Alagoas', 27, '', 'http://nfce.sefaz.al.gov.br/QRCode/consultarNFCe.jsp', 'http://nfce.sefaz.al.gov.br/QRCode/consultarNFCe.jsp'),
+(28, 'SE', 'Sergipe', 28, '', 'http://www.nfce.se.gov.br/nfce/qrcode', 'http://www.hom.nfe.se.gov.br/nfce/qrcode'),
+(29, 'BA', 'Bahia', 29, '', 'http://nfe.sefaz.ba.gov.br/servicos/nfce/qrcode.aspx', 'http://hnfe.sefaz.ba.gov.br/servicos/nfce/qrcode.aspx'),
+(31, 'MG', 'Minas Gerais', 31, '', 'https://portalsped.fazenda.mg.gov.br/portalnfce/sistema/qrcode.xhtml', 'https://portalsped.fazenda.mg.gov.br/portalnfce/sistema/qrcode.xhtml'),
+(32, 'ES', 'Espírito Santo', 32, '', 'http://app.sefaz.es.gov.br/ConsultaNFCe/qrcode.aspx', 'http://homologacao.sefaz.es.gov.br/ConsultaNFCe/qrcode.aspx'),
+(33, 'RJ', 'Rio de Janeiro', 33, '', 'https://consultadfe.fazenda.rj.gov.br/consultaNFCe/QRCode', 'http://www4.fazenda.rj.gov.br/consultaNFCe/QRCode'),
+(35, 'SP', 'São Paulo', 35, '', 'https://www.nfce.fazenda.sp.gov.br/qrcode', 'https://www.homologacao.nfce.fazenda.sp.gov.br/qrcode'),
+(41, 'PR', 'Paraná', 41, '', 'http://www.fazenda.pr.gov.br/nfce/qrcode', 'http://www.fazenda.pr.gov.br/nfce/qrcode'),
 (42, 'SC', 'Santa Catarina', 42, '', 'https://sat.sef.sc.gov.br/nfce/consulta', 'https://hom.sat.sef.sc.gov.br/nfce/consulta'),
-(43, 'RS', 'Rio Grande do Sul', 43, '', 'www.sefaz.rs.gov.br/nfce/consulta', 'www.sefaz.rs.gov.br/nfce/consulta'),
-(50, 'MS', 'Mato Grosso do Sul', 50, '', 'http://www.dfe.ms.gov.br/nfce/consulta', 'http://www.dfe.ms.gov.br/nfce/consulta'),
+(43, 'RS', 'Rio Grande do Sul', 43, '', 'https://www.sefaz.rs.gov.br/NFCE/NFCE-COM.aspx', 'https://www.sefaz.rs.gov.br/NFCE/NFCE-COM.aspx'),
+(50, 'MS', 'Mato Grosso do Sul', 50, '', 'http://www.dfe.ms.gov.br/nfce/qrcode', 'http://www.dfe.ms.gov.br/nfce/qrcode'),
 (51, 'MT', 'Mato Grosso', 51, '', 'http://www.sefaz.mt.gov.br/nfce/consultanfce', 'http://homologacao.sefaz.mt.gov.br/nfce/consultanfce'),
-(52, 'GO', 'Goiás', 52, '', 'www.sefaz.go.gov.br/nfce/consulta', 'www.nfce.go.gov.br/post/ver/214413/consulta-nfc-e-homologacao'),
-(53, 'DF', 'Distrito Federal', 53, '', 'www.fazenda.df.gov.br/nfce/consulta', 'www.fazenda.df.gov.br/nfce/consulta');
+(52, 'GO', 'Goiás', 52, '', 'https://nfeweb.sefaz.go.gov.br/nfeweb/sites/nfce/danfeNFCe', 'https://nfewebhomolog.sefaz.go.gov.br/nfeweb/sites/nfce/danfeNFCe'),
+(53, 'DF', 'Distrito Federal', 53, '', 'http://www.fazenda.df.gov.br/nfce/qrcode', 'http://www.fazenda.df.gov.br/nfce/qrcode');
 
 -- cst_icms: ICMS situation codes. The screens list situacao 'A' rows, uso 'N'/'T' for the
 -- normal regime and uso 'S' (codes above 90, the CSOSN) for the Simples Nacional.
