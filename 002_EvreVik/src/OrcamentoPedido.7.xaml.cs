@@ -126,11 +126,13 @@ namespace EvreVik
                     // With all lines taken, a line already fully delivered is added only if the user
                     // confirms, and then with the full ordered quantity, as CriarUmaNovaNota does.
                     // Other lines get what is still owed: 10 ordered with 3 delivered adds 7.
-                    if (!TipoEscolhaSeletiva && p.qtd <= p.qtd_entregue)
+                    decimal Qtd = TipoEscolhaSeletiva ? p.qtd_envio_nfe : p.qtd - p.qtd_entregue;
+                    if (!TipoEscolhaSeletiva && Qtd <= 0)
                     {
                         MessageBoxResult result = MessageBox.Show($"O Produto {p.codigo} - {p.descricao} já foi totalmente entregue! Deseja lançar ele na NFe mesmo assim?", "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
                         if (result != MessageBoxResult.Yes)
                             continue;
+                        Qtd = p.qtd;
                     }
                     Produto = await sProduto.ListaProduto(SharedVariables.apps.StrConn, p.id_prod.ToString(), "ID", 0, false);
                     await add_prod.AddProd(
@@ -143,7 +145,7 @@ namespace EvreVik
                         Orcamento.id_clifor,
                         55,
                         (SharedVariables.apps.CFOP_fora_estado.Equals("F") ? 1 : 0) == 1,
-                        TipoEscolhaSeletiva ? p.qtd_envio_nfe : p.qtd <= p.qtd_entregue ? p.qtd : p.qtd - p.qtd_entregue,
+                        Qtd,
                         p.vlr_unit,
                         p.vlr_desc,
                         SharedVariables.apps.id_user,
