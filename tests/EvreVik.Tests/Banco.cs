@@ -58,7 +58,7 @@ namespace EvreVik.Tests
             }
         }
 
-        private static void Executar(string conexao, string sql)
+        internal static void Executar(string conexao, string sql)
         {
             using (var con = new NpgsqlConnection(conexao))
             {

@@ -358,7 +358,7 @@ namespace EvreVik.Custom_Control
             myPath += "\\zallenix.dmp";
 
             System.Environment.SetEnvironmentVariable("PGPASSWORD", "DB_PASSWORD_PLACEHOLDER");
-            string Arguments = " -h localhost -p 5433 -U zallenix -d \"ZALLENIX\" --role=\"zallenix\" -v \"" + myPath + "\"";
+            string Arguments = " -h localhost -p " + Porta + " -U zallenix -d \"ZALLENIX\" --role=\"zallenix\" -v \"" + myPath + "\"";
 
 
             System.Diagnostics.ProcessStartInfo processInfo = new System.Diagnostics.ProcessStartInfo();
