@@ -328,17 +328,8 @@ namespace EvreVik
 
             // Column 0 is the tick-box shown while products are chosen for an NF-e:
             // GridProduto_MouseLeftButtonUp toggles Check on a click on the image named imgCheck.
-            var imgCheck = new FrameworkElementFactory(typeof(Image), "imgCheck");
-            imgCheck.SetValue(WidthProperty, 16.0);
-            imgCheck.SetValue(HeightProperty, 16.0);
-            var estiloCheck = new Style(typeof(Image));
-            estiloCheck.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
-                new System.Uri("pack://application:,,,/Icons;component/Imagens_16x16/unchecked_16x16.png"))));
-            var marcado = new DataTrigger { Binding = new System.Windows.Data.Binding("Check"), Value = "T" };
-            marcado.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
-                new System.Uri("pack://application:,,,/Icons;component/Imagens_16x16/checked_16x16.png"))));
-            estiloCheck.Triggers.Add(marcado);
-            imgCheck.SetValue(StyleProperty, estiloCheck);
+            var imgCheck = ImagemMarcada("Check", "T");
+            imgCheck.Name = "imgCheck";
             GridProduto.AutoGenerateColumns = false;
             GridProduto.Columns.Add(new DataGridTemplateColumn
             {

@@ -1048,7 +1048,7 @@ namespace EvreVik
             // Its cell is the image GridTitulo_MouseLeftButtonUp acts on: one with a Tag, which
             // switches nfe_pode_gerar_boleto.
             columGerarBoleto.Header = "Gerar Boleto";
-            columGerarBoleto.CellTemplate = new DataTemplate { VisualTree = ImagemMarcada("id", "nfe_pode_gerar_boleto") };
+            columGerarBoleto.CellTemplate = new DataTemplate { VisualTree = ImagemMarcada("nfe_pode_gerar_boleto", true, "id") };
             // Habilitado finds "Vencimento" and "R$ Valor" by header and makes them editable only
             // while the NF-e is; GridTitulo_LoadingRow replaces column 4 with its currency column.
             GridTitulo.AutoGenerateColumns = false;
@@ -1298,27 +1298,6 @@ namespace EvreVik
                 Pos(corpo, 1, 0),
                 Pos(gdBarraStatus, 2, 0),
                 Pos(CarregaProgresBar, 0, 0, 3, 1));
-        }
-
-        /// <summary>
-        /// A 16x16 image for a grid cell, carrying the row's tagPath as Tag, that shows the
-        /// checked image while the row's boolean marca is true.
-        /// </summary>
-        private static FrameworkElementFactory ImagemMarcada(string tagPath, string marca)
-        {
-            var imagem = new FrameworkElementFactory(typeof(Image));
-            imagem.SetValue(WidthProperty, 16.0);
-            imagem.SetValue(HeightProperty, 16.0);
-            imagem.SetBinding(TagProperty, new System.Windows.Data.Binding(tagPath));
-            var estilo = new Style(typeof(Image));
-            estilo.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
-                new System.Uri("pack://application:,,,/Icons;component/Imagens_16x16/unchecked_16x16.png"))));
-            var marcado = new DataTrigger { Binding = new System.Windows.Data.Binding(marca), Value = true };
-            marcado.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
-                new System.Uri("pack://application:,,,/Icons;component/Imagens_16x16/checked_16x16.png"))));
-            estilo.Triggers.Add(marcado);
-            imagem.SetValue(StyleProperty, estilo);
-            return imagem;
         }
 
         private static void Add(Panel pai, params UIElement[] filhos)

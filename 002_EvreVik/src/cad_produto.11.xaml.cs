@@ -714,19 +714,8 @@ namespace EvreVik
             pnlFornecedores.Children.Add(GridFornecedor);
             // "Padrão": GridFornecedor_MouseLeftButtonUp acts on a click on an image that has a
             // Tag, which marks or clears the default supplier (forne_padrao "T").
-            FrameworkElementFactory imgPadrao = new FrameworkElementFactory(typeof(Image));
-            imgPadrao.SetValue(Image.WidthProperty, 16.0);
-            imgPadrao.SetValue(Image.HeightProperty, 16.0);
+            FrameworkElementFactory imgPadrao = ImagemMarcada("forne_padrao", "T", "id");
             imgPadrao.SetValue(Image.CursorProperty, System.Windows.Input.Cursors.Hand);
-            imgPadrao.SetBinding(Image.TagProperty, new System.Windows.Data.Binding("id"));
-            Style estiloPadrao = new Style(typeof(Image));
-            estiloPadrao.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
-                new Uri("pack://application:,,,/Icons;component/Imagens_16x16/unchecked_16x16.png"))));
-            DataTrigger padrao = new DataTrigger { Binding = new System.Windows.Data.Binding("forne_padrao"), Value = "T" };
-            padrao.Setters.Add(new Setter(Image.SourceProperty, new System.Windows.Media.Imaging.BitmapImage(
-                new Uri("pack://application:,,,/Icons;component/Imagens_16x16/checked_16x16.png"))));
-            estiloPadrao.Triggers.Add(padrao);
-            imgPadrao.SetValue(Image.StyleProperty, estiloPadrao);
             GridFornecedor.AutoGenerateColumns = false;
             GridFornecedor.Columns.Add(new DataGridTemplateColumn { Header = "Padrão", CellTemplate = new DataTemplate { VisualTree = imgPadrao } });
             GridFornecedor.Columns.Add(Coluna("Fornecedor", "razaosocial"));

@@ -1,11 +1,14 @@
+using System;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Media.Imaging;
 
 namespace EvreVik.Custom_Control
 {
     /// <summary>
-    /// The text columns that the windows laid out in C# (cadNFe, cad_produto, ImportNFe,
-    /// OrcamentoPedido, PDV) give their grids.
+    /// The text columns and tick-box cell images that the windows laid out in C# (cadNFe,
+    /// cad_produto, ImportNFe, OrcamentoPedido, PDV) give their grids.
     /// </summary>
     internal static class ColunaGrade
     {
@@ -22,6 +25,29 @@ namespace EvreVik.Custom_Control
                 Binding = new Binding(propriedade) { StringFormat = formato },
                 IsReadOnly = somenteLeitura
             };
+        }
+
+        /// <summary>
+        /// A 16x16 image for a grid cell that shows the checked image while the row's marca
+        /// equals valor, and the unchecked one otherwise; with a tagPath, the row's value
+        /// there is its Tag.
+        /// </summary>
+        internal static FrameworkElementFactory ImagemMarcada(string marca, object valor, string tagPath = null)
+        {
+            var imagem = new FrameworkElementFactory(typeof(Image));
+            imagem.SetValue(FrameworkElement.WidthProperty, 16.0);
+            imagem.SetValue(FrameworkElement.HeightProperty, 16.0);
+            if (tagPath != null)
+                imagem.SetBinding(FrameworkElement.TagProperty, new Binding(tagPath));
+            var estilo = new Style(typeof(Image));
+            estilo.Setters.Add(new Setter(Image.SourceProperty, new BitmapImage(
+                new Uri("pack://application:,,,/Icons;component/Imagens_16x16/unchecked_16x16.png"))));
+            var marcado = new DataTrigger { Binding = new Binding(marca), Value = valor };
+            marcado.Setters.Add(new Setter(Image.SourceProperty, new BitmapImage(
+                new Uri("pack://application:,,,/Icons;component/Imagens_16x16/checked_16x16.png"))));
+            estilo.Triggers.Add(marcado);
+            imagem.SetValue(FrameworkElement.StyleProperty, estilo);
+            return imagem;
         }
     }
 }
