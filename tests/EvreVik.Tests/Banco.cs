@@ -26,21 +26,9 @@ namespace EvreVik.Tests
 
             var dados = new NpgsqlConnectionStringBuilder(servidor) { Database = nome };
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BancoDados", "zallenix.sql");
-            var psql = new ProcessStartInfo("psql",
-                $"-h {dados.Host} -p {dados.Port} -U {dados.Username} -d {nome} -q -v ON_ERROR_STOP=1 -f \"{script}\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardError = true,
-                RedirectStandardOutput = true,
-            };
-            using (var processo = Process.Start(psql))
-            {
-                processo.StandardOutput.ReadToEnd();
-                string erros = processo.StandardError.ReadToEnd();
-                processo.WaitForExit();
-                if (processo.ExitCode != 0)
-                    throw new InvalidOperationException("zallenix.sql failed to load: " + erros);
-            }
+            if (Rodar("psql", $"-h {dados.Host} -p {dados.Port} -U {dados.Username} -d {nome} -q -v ON_ERROR_STOP=1 -f \"{script}\"",
+                    out string erros) != 0)
+                throw new InvalidOperationException("zallenix.sql failed to load: " + erros);
 
             StrConn = dados.ToString();
             SharedVariables.apps.StrConn = StrConn;
@@ -55,6 +43,25 @@ namespace EvreVik.Tests
                 con.Open();
                 using (var cmd = new NpgsqlCommand(sql, con))
                     return cmd.ExecuteScalar();
+            }
+        }
+
+        /// <summary>Runs a PostgreSQL client program to its end; its exit code, and in erros what it wrote to stderr.</summary>
+        internal static int Rodar(string programa, string argumentos, out string erros)
+        {
+            var info = new ProcessStartInfo(programa, argumentos)
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+                RedirectStandardOutput = true,
+            };
+            using (var processo = Process.Start(info))
+            {
+                var saida = processo.StandardOutput.ReadToEndAsync();
+                erros = processo.StandardError.ReadToEnd();
+                processo.WaitForExit();
+                saida.Wait();
+                return processo.ExitCode;
             }
         }
 

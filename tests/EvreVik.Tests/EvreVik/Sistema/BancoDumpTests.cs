@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using Npgsql;
 using Xunit;
@@ -29,21 +28,9 @@ namespace EvreVik.Tests.Sistema
             try
             {
                 string dump = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BancoDados", "zallenix.dmp");
-                var info = new ProcessStartInfo("pg_restore",
-                    $" -h {servidor.Host} -p {servidor.Port} -U zallenix -d \"{nome}\" --role=\"zallenix\" -v \"{dump}\"")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardError = true,
-                    RedirectStandardOutput = true,
-                };
-                using (var processo = Process.Start(info))
-                {
-                    var saida = processo.StandardOutput.ReadToEndAsync();
-                    string erros = processo.StandardError.ReadToEnd();
-                    processo.WaitForExit();
-                    saida.Wait();
-                    Assert.True(processo.ExitCode == 0, erros);
-                }
+                Assert.True(Banco.Rodar("pg_restore",
+                    $" -h {servidor.Host} -p {servidor.Port} -U zallenix -d \"{nome}\" --role=\"zallenix\" -v \"{dump}\"",
+                    out string erros) == 0, erros);
 
                 var restaurado = new NpgsqlConnectionStringBuilder(referencia.StrConn) { Database = nome };
                 string esperado = Ler(referencia.StrConn);
