@@ -86,7 +86,7 @@ namespace ViewModel
                 {
                     Conex1.Open();
                     //verifica quem não ta com a flag contém estrutura true
-                    string SQL = "select 0 as id_pai, 0 as id_prod, (false) as contem_estrutura, (0) as qtd, sum(e.qtd * p.custo_com_imp) as custo_com_imp , sum(e.qtd * p.custo_sem_imp) as custo_sem_imp from produto_estrutura e, produto_cad p where e.id_prod = p.id_prod and e.id_pai = '" + ID_PAI.ToString() + "'and  e.ini_validade <= CURRENT_DATE and e.fim_validade > CURRENT_DATE and e.flg_custo = 'T'  and contem_estrutura = 'F'  ";
+                    string SQL = "select 0 as id_pai, 0 as id_prod, (false) as contem_estrutura, (0) as qtd, coalesce(sum(e.qtd * p.custo_com_imp), 0) as custo_com_imp , coalesce(sum(e.qtd * p.custo_sem_imp), 0) as custo_sem_imp from produto_estrutura e, produto_cad p where e.id_prod = p.id_prod and e.id_pai = '" + ID_PAI.ToString() + "'and  e.ini_validade <= CURRENT_DATE and e.fim_validade > CURRENT_DATE and e.flg_custo = 'T'  and contem_estrutura = 'F'  ";
                     //verifica quem ta com a flag contém estrutura true
                     SQL += "UNION select e.id_pai, e.id_prod,p.contem_estrutura, e.qtd, (0) as custo_com_imp , (0) as custo_sem_imp from produto_estrutura e, produto_cad p where e.id_prod = p.id_prod and e.id_pai = '" + ID_PAI.ToString() + "' and  e.ini_validade <= CURRENT_DATE and e.fim_validade > CURRENT_DATE and e.flg_custo = 'T' and contem_estrutura = 'T'";
 
@@ -116,6 +116,7 @@ namespace ViewModel
                 catch (Exception ex)
                 {
                     Debug.WriteLine(ex.ToString());
+                    throw;
                 }
             }
             return ListCusto;

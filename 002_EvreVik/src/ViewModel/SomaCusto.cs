@@ -19,49 +19,58 @@ namespace EvreVik.ViewModel
 
         /// <summary>
         /// Entry point for product ID_PAI. It is async void, so the caller cannot await it and gets
-        /// no signal when the totals are computed or saved. Exceptions go to the synchronization
-        /// context instead of a returned task.
+        /// no signal when the totals are computed or saved. A failure is shown in a message and
+        /// no total is saved for ID_PAI.
         /// </summary>
         public async void SomaCusto1(string StrConn, int ID_PAI)
         {
-            var Custo = new SelectCusto();
-            var NewCusto = new List<ListSoma>();
-            // A single ListSoma starting at zero is the running total, and the inner loops over
-            // NewCusto only touch this item. Example: component A costs 5 and has no structure.
-            // Component B costs 3 and its own components add up to 4. The total is 5 + 4 + 3 = 12.
-            NewCusto.Add(new ListSoma(0, 0));
-            var csto = new SomaCusto();
-            // ListCusto is read only after CalcCusto finishes, so this await must stay before the
-            // loop.
-            await Custo.CalcCusto(StrConn, ID_PAI);
-
-
-            foreach (var c in Custo.ListCusto)
+            // CalcCusto passes a failed read on, so no partial total is saved; the error is shown
+            // here, since nothing can await this method.
+            try
             {
-                if (c.contem_estrutura)
+                var Custo = new SelectCusto();
+                var NewCusto = new List<ListSoma>();
+                // A single ListSoma starting at zero is the running total, and the inner loops over
+                // NewCusto only touch this item. Example: component A costs 5 and has no structure.
+                // Component B costs 3 and its own components add up to 4. The total is 5 + 4 + 3 = 12.
+                NewCusto.Add(new ListSoma(0, 0));
+                var csto = new SomaCusto();
+                // ListCusto is read only after CalcCusto finishes, so this await must stay before the
+                // loop.
+                await Custo.CalcCusto(StrConn, ID_PAI);
+
+
+                foreach (var c in Custo.ListCusto)
                 {
-                    // The component's subtotal comes from one level deeper. It is added on top of
-                    // the component's own cost further down.
-                    var NewCusto2 = await csto.SomaCusto2(StrConn, c.id_prod);
-                    foreach (var item in NewCusto2)
-                        foreach (var xitem in NewCusto)
-                        {
-                            xitem.custo_com_imp = xitem.custo_com_imp + item.custo_com_imp;
-                            xitem.custo_sem_imp = xitem.custo_sem_imp + item.custo_sem_imp;
-                        }
+                    if (c.contem_estrutura)
+                    {
+                        // The component's subtotal comes from one level deeper. It is added on top of
+                        // the component's own cost further down.
+                        var NewCusto2 = await csto.SomaCusto2(StrConn, c.id_prod);
+                        foreach (var item in NewCusto2)
+                            foreach (var xitem in NewCusto)
+                            {
+                                xitem.custo_com_imp = xitem.custo_com_imp + item.custo_com_imp;
+                                xitem.custo_sem_imp = xitem.custo_sem_imp + item.custo_sem_imp;
+                            }
+                    }
+                    // Every row adds its own cost, whether or not it has a structure. The sums use
+                    // custo_com_imp and custo_sem_imp exactly as ListCusto gives them, and nothing
+                    // here multiplies by a quantity.
+                    foreach (var item in NewCusto)
+                    {
+                        item.custo_com_imp = item.custo_com_imp + c.custo_com_imp;
+                        item.custo_sem_imp = item.custo_sem_imp + c.custo_sem_imp;
+                    }
                 }
-                // Every row adds its own cost, whether or not it has a structure. The sums use
-                // custo_com_imp and custo_sem_imp exactly as ListCusto gives them, and nothing
-                // here multiplies by a quantity.
-                foreach (var item in NewCusto)
-                {
-                    item.custo_com_imp = item.custo_com_imp + c.custo_com_imp;
-                    item.custo_sem_imp = item.custo_sem_imp + c.custo_sem_imp;
-                }
+                // Saves the grand total for ID_PAI itself, after the nested levels have started saving
+                // their own parents.
+                csto.SalvaCusto(NewCusto, ID_PAI, StrConn);
             }
-            // Saves the grand total for ID_PAI itself, after the nested levels have started saving
-            // their own parents.
-            csto.SalvaCusto(NewCusto, ID_PAI, StrConn);
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
         }
 
 
