@@ -135,7 +135,7 @@ namespace ViewModel
 
             // Rows are written only when both an invoice and an installment id are given; with no
             // results the SQL would have no values.
-            if (id_nfe > 0 && id_dup > 0)
+            if (id_nfe > 0 && id_dup > 0 && ResultadoOK)
                 await CRUD.ExcSql(SharedVariables.apps.StrConn, sql.Replace("values , ", "values "));
 
             // The confirmation is sent after logging and applies whichever code was chosen above.
