@@ -425,7 +425,7 @@ namespace ViewModel.ClassWebServiceRestFull
                        Aux.StringToInt(c.casas_decimal),
                        Aux.StringToInt(c.tpamb),Aux.StringToInt(c.tpamb_nfse),
                        Aux.StringToInt(c.qtd_itens_custo),
-                       c.nfe_4_0.ToUpper().Equals("F")?false:true, 
+                       (c.nfe_4_0 ?? "").ToUpper().Equals("F")?false:true, 
                        ramo_atividade, 
                        id_csc, 
                        csc_token,id_csc_homo,csc_token_homo,
