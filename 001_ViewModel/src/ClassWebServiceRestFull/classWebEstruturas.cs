@@ -103,7 +103,7 @@ namespace ViewModel.ClassWebServiceRestFull
                         // The "▷" marker is set only for rows that contain a structure. Cost
                         // columns not returned by this query are passed as zero.
                         ListEstrutura.Add(new classViewEstrutura(0, Aux.StringToInt(c.id), 0, Aux.StringToInt(c.id_pai), c.cod_pai, Aux.StringToInt(c.id_prod), Aux.StringToInt(c.id_grupo),
-                            c.id_prod, c.descricao, Aux.ConverterParaDecimal(c.qtd), c.unid_uso, Aux.ConverterParaDecimal(c.peso), Aux.ConvertToBoolean(c.flg_custo), Aux.ConvertToBoolean(c.check_list),
+                            c.cod_prod, c.descricao, Aux.ConverterParaDecimal(c.qtd), c.unid_uso, Aux.ConverterParaDecimal(c.peso), Aux.ConvertToBoolean(c.flg_custo), Aux.ConvertToBoolean(c.check_list),
                             Aux.ConvertToBoolean(c.packing_list), Aux.ConvertToBoolean(c.tercerizado), Aux.ConvertToBoolean(c.pasta), Aux.ConverterParaData(c.ini_validade), 
                             Aux.ConverterParaData(c.fim_validade), Aux.ConvertToBoolean(c.item_fantasma), Aux.ConvertToBoolean(c.contem_estrutura), Aux.ConvertToBoolean(c.item_valido), 
                             img_contem_estrutura, Aux.ConverterParaDecimal(c.custo_com_imp), Aux.ConverterParaDecimal(c.custo_sem_imp), Decimal.Zero, Decimal.Zero, localizador, 0, Aux.StringToInt(c.ax_padrao), 

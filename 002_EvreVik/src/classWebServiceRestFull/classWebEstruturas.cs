@@ -129,7 +129,7 @@ namespace EvreVik.classWebServiceRestFull
                         ListEstrutura.Add(new classViewEstrutura(0, Aux.StringToInt(c.id), 0, 
                             Aux.StringToInt(c.id_pai), c.cod_pai, 
                             Aux.StringToInt(c.id_prod), Aux.StringToInt(c.id_grupo),
-                            c.id_prod, c.descricao, Aux.ConverterParaDecimal(c.qtd),
+                            c.cod_prod, c.descricao, Aux.ConverterParaDecimal(c.qtd),
                             c.unid_uso, Aux.ConverterParaDecimal(c.peso),
                             Aux.ConvertToBoolean(c.flg_custo), Aux.ConvertToBoolean(c.check_list),
                             Aux.ConvertToBoolean(c.packing_list), Aux.ConvertToBoolean(c.tercerizado),
