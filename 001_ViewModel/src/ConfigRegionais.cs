@@ -600,8 +600,8 @@ namespace ViewModel
 
         /// <summary>
         /// Returns the id of the row for this configuration and paper width. If no such row exists,
-        /// it inserts one and returns the highest id. The inserted row gets bobina's default of 58,
-        /// not the requested width. It also replaces ListConfigImp with an empty list.
+        /// it writes the requested width to this configuration's single row, inserting the row when
+        /// missing, and returns that row's id. It also replaces ListConfigImp with an empty list.
         /// </summary>
         public int VerificaSeJaTemInsert(int id_config_geral, int bobina)
         {
@@ -624,10 +624,31 @@ namespace ViewModel
                 connection.Close();
             }
 
-            // Because id_config_geral is UNIQUE, this insert fails when a row with another bobina
-            // value already exists. MaxIdConfigImp then returns the highest id in the table.
-            Exec_SQLite("insert into ConfigImpressao (id_config_geral) values ('"+ id_config_geral +"');");
-            return MaxIdConfigImp();
+            // Because id_config_geral is UNIQUE, a row with another bobina value is updated to the
+            // requested width instead of adding a second row.
+            Exec_SQLite("insert or ignore into ConfigImpressao (id_config_geral, bobina) values ('"+ id_config_geral +"', '" + bobina.ToString() + "'); " +
+                "update ConfigImpressao set bobina = '" + bobina.ToString() + "' where id_config_geral = '" + id_config_geral + "';");
+            return IdConfigImp(id_config_geral);
+        }
+
+        private int IdConfigImp(int id_config_geral)
+        {
+            try
+            {
+                using (var connection = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + sqliteFile))
+                {
+                    connection.Open();
+                    using (var command = new Microsoft.Data.Sqlite.SqliteCommand("SELECT id FROM ConfigImpressao where id_config_geral = '" + id_config_geral + "'", connection))
+                    {
+                        object id = command.ExecuteScalar();
+                        return (id == null || id is DBNull) ? 0 : Convert.ToInt32(id);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return 0;
         }
 
         public int MaxIdConfigImp()
