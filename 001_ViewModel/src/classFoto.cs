@@ -360,14 +360,16 @@ namespace ViewModel
         /// </summary>
         public BitmapFrame CreateResizedImage(string FileName, int width, int height, int margin)
         {
-            // The stream is never closed here, and BitmapImage without OnLoad may read from it
-            // lazily, so the file can stay open after the method returns.
+            // OnLoad makes the image read the whole stream during EndInit, so the file is closed
+            // before the method returns.
             Stream fs = File.Open(FileName, FileMode.Open);
             BitmapImage bmp = new BitmapImage();
 
             bmp.BeginInit();
+            bmp.CacheOption = BitmapCacheOption.OnLoad;
             bmp.StreamSource = fs;
             bmp.EndInit();
+            fs.Dispose();
             Rect rect = new Rect(margin, margin, width - margin * 2, height - margin * 2);
 
             DrawingGroup dg = new DrawingGroup();
@@ -498,16 +500,16 @@ namespace ViewModel
 
         /// <summary>
         /// Encodes the frame by format and stores it, replacing any existing photo for the product.
-        /// Format matching is case-sensitive: only "JPG", "JPEG" and "PNG" produce bytes. Any other
+        /// Format matching ignores case: only "JPG", "JPEG" and "PNG" produce bytes. Any other
         /// value leaves newFoto null before it is saved.
         /// </summary>
         public async Task<bool> GravarFoto(BitmapFrame imgsrc, string StrConn, int Id_produto, string Formato)
         {
 
             byte[] newFoto = null;
-            if (Formato.Equals("JPG") || (Formato.Equals("JPEG")))
+            if (Formato.Equals("JPG", StringComparison.OrdinalIgnoreCase) || (Formato.Equals("JPEG", StringComparison.OrdinalIgnoreCase)))
                 newFoto = this.jpgCodificarFoto(imgsrc);
-            else if (Formato.Equals("PNG"))
+            else if (Formato.Equals("PNG", StringComparison.OrdinalIgnoreCase))
                 newFoto = this.pngCodificarFoto(imgsrc);
 
 
@@ -581,7 +583,7 @@ namespace ViewModel
 
         /// <summary>
         /// Group-photo version of GravarFoto, keyed by id_grupo in produto_grupo_foto, with the
-        /// same format rules and delete-then-insert order.
+        /// same delete-then-insert order; its format matching is case-sensitive.
         /// </summary>
         public async Task<bool> GravarFotoGrupo(BitmapFrame imgsrc, string StrConn, int id_grupo, string Formato)
         {
