@@ -353,7 +353,7 @@ namespace EvreVik.ApiBoletos
                     boleto.CodigoInstrucao2 = cc.boleto_negativar ? "66" : "67";
                     boleto.ComplementoInstrucao2 = msgNegativar;
                     // Zero protest days means no protest code, even when boleto_protestar is set.
-                    boleto.CodigoProtesto= cc.boleto_dias_protesto == 0 ? TipoCodigoProtesto.Nenhum : TipoCodigoProtesto.ProtestarDiasCorridos;
+                    boleto.CodigoProtesto= !cc.boleto_protestar || cc.boleto_dias_protesto == 0 ? TipoCodigoProtesto.Nenhum : TipoCodigoProtesto.ProtestarDiasCorridos;
                      boleto.DiasProtesto = cc.boleto_dias_protesto;
                     boleto.CodigoBaixaDevolucao = TipoCodigoBaixaDevolucao.NaoBaixarNaoDevolver;
                     boleto.DiasBaixaDevolucao = 0;
@@ -426,6 +426,10 @@ namespace EvreVik.ApiBoletos
                                             // is reported.
                                             msgErro += c.codigo+ c.campos[0].campo+" - "+ c.campos[0].valor+" - "+c.campos[0].mensagem+";\r\n";
                                         }
+                                        else
+                                        {
+                                            msgErro += c.codigo + ";\r\n";
+                                        }
                                     }
                                     else
                                     {
@@ -459,6 +463,11 @@ namespace EvreVik.ApiBoletos
                                     MessageBox.Show(msgErro, "PRIRORA - Erro ao validar o Boleto", MessageBoxButton.OK, MessageBoxImage.Information);
                                     return false;
                                 }
+                            }
+                            else
+                            {
+                                MessageBox.Show("Envio por API disponível apenas para o banco 341!", "PRIRORA - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                                return false;
                             }
                         }
                         // For 341 the sequence goes up once per slip, starting from 0, so the
