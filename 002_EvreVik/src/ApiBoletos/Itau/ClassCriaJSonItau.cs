@@ -15,8 +15,7 @@ namespace EvreVik.ApiBoletos.Itau
         classAuxiliarTelas Aux = new classAuxiliarTelas();
         /// <summary>
         /// One parameter object is reused and Json is overwritten on each pass, so only the last
-        /// slip's JSON is returned. Any exception is swallowed, leaving Json as it stood before
-        /// that pass.
+        /// slip's JSON is returned. Any exception is passed on to the caller.
         /// </summary>
         public string CriaJsonItau(Boletos boletos, int Ambiente, classCadastroTitulo d, classBancoContaBoleto cc)
         {
@@ -147,6 +146,7 @@ namespace EvreVik.ApiBoletos.Itau
             }
             catch (Exception)
             {
+                throw;
             }
             // Removing this property keeps it from being turned into "[]" by the caller's null
             // replacement, which runs later.

@@ -101,12 +101,12 @@ namespace EvreVik.Tests.Outros
         }
 
         [Fact]
-        public void AccountNumberThatIsNotANumberGivesNoBody()
+        public void AccountNumberThatIsNotANumberIsReportedToTheCaller()
         {
             var boletos = Boleto(TipoCodigoProtesto.Nenhum, 0m, 0m);
             boletos[0].Banco.Cedente.ContaBancaria.Conta = "12A45";
 
-            Assert.Equal("", new ClassCriaJSonItau().CriaJsonItau(boletos, 1, Titulo(), Conta(false, false)));
+            Assert.Throws<FormatException>(() => new ClassCriaJSonItau().CriaJsonItau(boletos, 1, Titulo(), Conta(false, false)));
         }
     }
 }
