@@ -105,7 +105,7 @@ namespace EvreVik
             }
         }
 
-        async void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
+        void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             try
             {
@@ -125,12 +125,12 @@ namespace EvreVik
                 // throws.
                 using (var conn = new NpgsqlConnection(SharedVariables.apps.StrConn))
                 {
-                    await conn.OpenAsync();
+                    conn.Open();
                     using (var cmd = new NpgsqlCommand("insert into log_erros (funcao, erro) values (@funcao, @erro);", conn))
                     {
                         cmd.Parameters.AddWithValue("funcao", "Fechou inesperadamente");
                         cmd.Parameters.AddWithValue("erro", ERRO);
-                        await cmd.ExecuteNonQueryAsync();
+                        cmd.ExecuteNonQuery();
                     }
                 }
             }
