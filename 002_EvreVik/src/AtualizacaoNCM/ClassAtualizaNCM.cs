@@ -62,7 +62,7 @@ namespace EvreVik.AtualizacaoNCM
         }
 
 
-        private async void InsertOuUpdateNCM(DataTable ds)
+        private void InsertOuUpdateNCM(DataTable ds)
         {
 
             if (ds == null)
@@ -70,7 +70,7 @@ namespace EvreVik.AtualizacaoNCM
 
             // Every row is set active before the sheets are applied. A code dropped from the
             // exclusion sheet therefore becomes active again on the next run.
-            await SQL.ExcSql(SharedVariables.apps.StrConn, "update ncm_cest set situacao ='A';");
+            Task.Run(() => SQL.ExcSql(SharedVariables.apps.StrConn, "update ncm_cest set situacao ='A';")).Wait();
 
             foreach (DataRow linha in ds.DefaultView.Table.Rows)
             {
@@ -83,7 +83,7 @@ namespace EvreVik.AtualizacaoNCM
                 {
                     // Only missing codes are inserted. The description of an existing row is never
                     // changed. Quotes are removed and the text is uppercased.
-                    await ExecutarComando("insert into ncm_cest (ncm, descricao) values (@p0, @p1);", NCM, linha[1].ToString().Replace("'", "").ToUpper());
+                    Task.Run(() => ExecutarComando("insert into ncm_cest (ncm, descricao) values (@p0, @p1);", NCM, linha[1].ToString().Replace("'", "").ToUpper())).Wait();
                 }
             }
 
