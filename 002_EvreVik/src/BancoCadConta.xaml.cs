@@ -222,6 +222,14 @@ namespace EvreVik
                             }
                         }
 
+                        // The account row now exists, so a later Gravar must update it rather
+                        // than insert it again.
+                        if (await FazUpdatePIX() == false)
+                        {
+                            InsertOuEdit = "E";
+                            return false;
+                        }
+
                         return true;
                     }
                     catch (Exception ex)
@@ -990,7 +998,11 @@ namespace EvreVik
             // The mode is cleared first when leaving edit mode, so the fields are cleared only
             // when Habilitado(true) runs with the mode already set to "I".
             if (!SimNao) InsertOuEdit = "";
-            if (InsertOuEdit.Equals("I")) LimpaCampos();
+            if (InsertOuEdit.Equals("I"))
+            {
+                LimpaCampos();
+                tgUsarNoPDV.IsEnabled = tgMonitoraPg.IsEnabled = tgUsarAPI.IsEnabled = tgProtesto.IsEnabled = tgNegativar.IsEnabled = SimNao;
+            }
 
             // Image tags drive the buttons. "A" means enabled and "D" is ignored by the click
             // handlers. "CA" makes the cancel button abort the edit, and "EA" makes it delete the
