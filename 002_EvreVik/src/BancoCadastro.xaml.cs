@@ -214,13 +214,14 @@ namespace EvreVik
                 catch (Exception ex)
                 {
                     // When MessagemErrosPostgres returns true, no e-mail is sent and the method
-                    // still returns true, so btnOk_Click leaves edit mode.
+                    // still returns false, so btnOk_Click stays in edit mode.
                     if (!Aux.MessagemErrosPostgres(ex.ToString()))
                     {
                         email.EnviaErro("CadBanco - FazInsert()",ex.ToString());
                         MessageBox.Show(ex.ToString());
                         return false;
                     }
+                    return false;
 
                 }
             }
@@ -300,6 +301,7 @@ namespace EvreVik
                         MessageBox.Show(ex.ToString());
                         return false;
                     }
+                    return false;
 
                 }
             }
@@ -387,6 +389,9 @@ namespace EvreVik
             edtCodigo.Text = "";
             edtNomeBanco.Text = "";
             edtSite.Text = "";         
+            edtURLToken.Text = "";
+            edtURLConsulta.Text = "";
+            edtURLConsPerido.Text = "";
         }
 
         private void mnExcluirItem_Click(object sender, RoutedEventArgs e)
