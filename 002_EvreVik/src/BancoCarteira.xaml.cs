@@ -51,7 +51,8 @@ namespace EvreVik
             }
 
             // The grid is reloaded with the portfolios of the chosen bank each time the selection
-            // changes.
+            // changes outside edit mode.
+            if (InsertOuEdit.Equals("E")) return;
             GridBancoCarteira.ItemsSource = await s_Metodo.ListaCarteiraBanco(SharedVariables.apps.StrConn, CodBanco, false);
         }
 
@@ -146,11 +147,20 @@ namespace EvreVik
         private async Task<bool> FazInsert()
         {
             string INSERT = "insert into aux_banco_carteira (codigo_banco, cod_carteira, nome_carteira) values " +
-                     "(@codigo_banco, @cod_carteira, @nome_carteira);";
+                     "(@codigo_banco, @cod_carteira, @nome_carteira) returning id_carteira;";
 
             using (Npgsql.NpgsqlConnection Conex1 = new Npgsql.NpgsqlConnection(SharedVariables.apps.StrConn))
             {
-                Conex1.Open();
+                try
+                {
+                    Conex1.Open();
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.ToString());
+                    System.Diagnostics.Debug.WriteLine(ex.ToString());
+                    return false;
+                }
 
                 using (Npgsql.NpgsqlCommand pgCom = new Npgsql.NpgsqlCommand(INSERT, Conex1))
                 {
@@ -161,11 +171,8 @@ namespace EvreVik
 
                     try
                     {
-                        pgCom.ExecuteNonQuery();
-
-                        // The new row's id is taken as the table's largest id read after the
-                        // insert.
-                        int id = await s_Metodo.SelectMaxIdCarteira(SharedVariables.apps.StrConn);
+                        // The new row's id is returned by the insert itself.
+                        int id = Convert.ToInt32(pgCom.ExecuteScalar());
                         s_Metodo.ListCarteira.Add(new classAuxCarteira(id, 
                             CodBanco, 
                             edtCodCarteira.Text.Trim(), 
@@ -220,8 +227,6 @@ namespace EvreVik
             
             using (Npgsql.NpgsqlConnection Conex1 = new Npgsql.NpgsqlConnection(SharedVariables.apps.StrConn))
             {
-                Conex1.Open();
-
                 using (Npgsql.NpgsqlCommand pgCom = new Npgsql.NpgsqlCommand(UPDATE, Conex1))
                 {
                     pgCom.Parameters.Clear();
@@ -232,6 +237,7 @@ namespace EvreVik
 
                     try
                     {
+                        Conex1.Open();
                         pgCom.ExecuteNonQuery();
                         // The cached list is patched in place and the grid redrawn, instead of
                         // being reloaded from the database.
@@ -363,10 +369,10 @@ namespace EvreVik
                 imgAtualizar.Tag = "A";
             }
 
-            // This runs after the tags above. With no portfolios loaded the Cancel/Delete tag ends
-            // as "ED", which matches neither branch in btnExcluir_Click, so that button does
-            // nothing.
-            if (s_Metodo.ListCarteira.Count == 0)
+            // This runs after the tags above. When leaving edit mode with no portfolios loaded the
+            // Cancel/Delete tag ends as "ED", which matches neither branch in btnExcluir_Click, so
+            // that button does nothing.
+            if (!SimNao && s_Metodo.ListCarteira.Count == 0)
                 imgCancelar.Tag = "ED";
         }
 
@@ -430,9 +436,9 @@ namespace EvreVik
             // Banks are loaded before the portfolios of the previously selected bank.
             cbxBanco.ItemsSource = await s_Metodo.ListaAuxBanco(SharedVariables.apps.StrConn, "");
             GridBancoCarteira.ItemsSource = await s_Metodo.ListaCarteiraBanco(SharedVariables.apps.StrConn, oldCod, false);
-            foreach(var c in s_Metodo.ListCarteira)
+            foreach(classAuxBanco c in cbxBanco.ItemsSource)
             {
-                if (c.codigo_banco.Equals(oldCod))
+                if (c != null && c.codigo_banco.Equals(oldCod))
                 {
                     cbxBanco.SelectedItem = c;
                     break;
