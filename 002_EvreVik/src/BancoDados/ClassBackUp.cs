@@ -67,6 +67,7 @@ namespace EvreVik.BancoDados
                 client = await dropBox.Inicializa("/" + Aux.SemFormatacao(SharedVariables.apps.myCNPJ)+"/Backup");
 
                 //Lista as datas dos backups que ja estao na dropBox
+                ListaData.Clear();
                 ListFolderResult ListDrop = await dropBox.ListFolder(client, "/" + Aux.SemFormatacao(SharedVariables.apps.myCNPJ) + @"/Backup");
                 if(ListDrop != null)
                 {
@@ -203,18 +204,24 @@ namespace EvreVik.BancoDados
 
                 try
                 {
-                    new Thread(() =>
+                    Thread limpa = new Thread(() =>
                     {
-                        if (File.Exists(ArqZip))
-                            File.Delete(ArqZip);
+                        try
+                        {
+                            if (File.Exists(ArqZip))
+                                File.Delete(ArqZip);
 
-                        if (File.Exists(CaminhoDump + @"\" + NomeArquivo + ".zip"))
-                            File.Delete(CaminhoDump + @"\" + NomeArquivo + ".zip");
+                            if (File.Exists(CaminhoDump + @"\" + NomeArquivo + ".zip"))
+                                File.Delete(CaminhoDump + @"\" + NomeArquivo + ".zip");
 
-                        if (File.Exists(DumpPg))
-                            File.Delete(DumpPg);
+                            if (File.Exists(DumpPg))
+                                File.Delete(DumpPg);
+                        }
+                        catch (Exception) { }
 
-                    }).Start();
+                    });
+                    limpa.Start();
+                    limpa.Join();
                 }
                 catch (Exception) { }
 
