@@ -927,8 +927,10 @@ namespace EvreVik
                     bool? result = ofd.ShowDialog();
                     if (result == true)
                     {
-                        rb.RestauraBackup(ofd.FileName);
-                        MessageBox.Show("O backup foi restaurado!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                        if (rb.RestauraBackup(ofd.FileName))
+                            MessageBox.Show("O backup foi restaurado!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                        else
+                            MessageBox.Show("O backup não foi restaurado!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Warning);
                         // Runs after the restore so the restored database is brought up to the
                         // structure this client expects through AtualizaBancoDados.
                         AtualizaBancoDados();

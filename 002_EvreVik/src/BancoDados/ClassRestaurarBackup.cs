@@ -101,7 +101,7 @@ namespace EvreVik.BancoDados
 
         bool DeletaBancoDeDados()
         {
-            if (!ExcutaSQL("REVOKE CONNECT ON DATABASE " + IdentificadorBanco() + " FROM public;"))
+            if (!ExcutaSQL("DO $$ BEGIN IF EXISTS (SELECT 1 FROM pg_database WHERE datname = " + LiteralBanco() + ") THEN EXECUTE format('REVOKE CONNECT ON DATABASE %I FROM public', " + LiteralBanco() + "); END IF; END $$;"))
                 return false;
 
             if (!ExcutaSQL("SELECT pid, pg_terminate_backend(pid) FROM pg_stat_activity WHERE datname = " + LiteralBanco() + " AND pid <> pg_backend_pid();"))
@@ -116,7 +116,10 @@ namespace EvreVik.BancoDados
         bool CriaBancoDeDados()
         {
            
-            if (!ExcutaSQL("CREATE DATABASE " + IdentificadorBanco() + " WITH TEMPLATE = template0 ENCODING = 'UTF8' LC_COLLATE = 'Portuguese_Brazil.1252' LC_CTYPE = 'Portuguese_Brazil.1252'; ALTER DATABASE " + IdentificadorBanco() + " OWNER TO zallenix;"))
+            if (!ExcutaSQL("CREATE DATABASE " + IdentificadorBanco() + " WITH TEMPLATE = template0 ENCODING = 'UTF8' LC_COLLATE = 'Portuguese_Brazil.1252' LC_CTYPE = 'Portuguese_Brazil.1252';"))
+                return false;
+
+            if (!ExcutaSQL("ALTER DATABASE " + IdentificadorBanco() + " OWNER TO zallenix;"))
                 return false;
 
             if (!ExcutaSQL("GRANT CONNECT ON DATABASE " + IdentificadorBanco() + " TO public;"))
@@ -135,7 +138,8 @@ namespace EvreVik.BancoDados
             string BackupFilePath = destinationPath + FileName.Replace(".zip", ".backup");
 
             // Set the command-line arguments for pg_restore
-            string arguments = $" -h localhost -p 5432 -U zallenix -d \"{SharedVariables.apps.DataBaseName}\" --role=\"zallenix\" -v \"{BackupFilePath}\"";
+            NpgsqlConnectionStringBuilder csb = new NpgsqlConnectionStringBuilder(StrConn);
+            string arguments = $" -h \"{csb.Host}\" -p {csb.Port} -U zallenix -d \"{SharedVariables.apps.DataBaseName}\" --role=\"zallenix\" -v \"{BackupFilePath}\"";
 
             // Configure the process start info
             System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo
@@ -152,6 +156,12 @@ namespace EvreVik.BancoDados
                 {
                     // Wait for the process to exit
                     process.WaitForExit();
+
+                    if (process.ExitCode != 0)
+                    {
+                        email.EnviaErro("ClassRestaurarBackup - RestauraBanco()", "pg_restore retornou código " + process.ExitCode);
+                        return false;
+                    }
                 }
             }
             catch (Exception ex)
