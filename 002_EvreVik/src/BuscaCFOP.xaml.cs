@@ -173,12 +173,12 @@ namespace EvreVik
             Close();
         }
 
-        private async void edtBusca_KeyUp(object sender, KeyEventArgs e)
+        private void edtBusca_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key.Equals(Key.Return))
             {
-                // The Enter search always passes false for PDV and applies no NFC-e filter.
-                GridCFOP.ItemsSource = await s_cfop.ListaCFOP(SharedVariables.apps.StrConn, edtBusca.Text, TipoCFOP, SharedVariables.apps.CFOP_ent_saida, false);
+                // The Enter search repeats the Pesquisar button search, with the same mode and PDV choice.
+                PesquisaPor(edtBusca.Text, this.NFCe);
             }
         }
 
