@@ -137,7 +137,7 @@ namespace EvreVik
         {
             if (e.Key.Equals(Key.Return))
             {
-                await s_RamoAtividade.ListaRamoAtividade(SharedVariables.apps.StrConn, edtBusca.Text, 0);
+                GridCNAE.ItemsSource = await s_RamoAtividade.ListaRamoAtividade(SharedVariables.apps.StrConn, edtBusca.Text, 0);
             }
         }
 
