@@ -62,7 +62,7 @@ namespace EvreVik
             else if (TipoCad.Equals("T"))
             {
                 this.Title = "Busca Transportador";
-                this.chkFornecedor.IsChecked = true;
+                this.chkTransp.IsChecked = true;
             }
 
             // The type selector is shown only for the NFe screen; elsewhere the type stays fixed
@@ -352,7 +352,7 @@ namespace EvreVik
             else if (e.Key == Key.Up && GridClifor.IsFocused == true)
             {
                 // Stays on the first row.
-                if (GridClifor.SelectedIndex != 0)
+                if (GridClifor.SelectedIndex > 0)
                     GridClifor.SelectedIndex--;
                 e.Handled = true;
             }
