@@ -137,8 +137,8 @@ namespace EvreVik
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             // The caller reads the result from SharedVariables.apps. num_nfe_entrada is set only
-            // for incoming notes. This path leaves id_clifor unchanged, while the double-click
-            // path sets it.
+            // for incoming notes. This path sets id_clifor, as the double-click
+            // path does.
             if (SharedVariables.apps.strTipoNFe.Equals("ENTRADA")) {
                 var r = GridNotaFiscal.SelectedItem as classNFeCabXmlEntrada;
                 // With no selection the dialog stays open.
@@ -146,11 +146,13 @@ namespace EvreVik
                 SharedVariables.apps.ChaveNfe = r.chave;
                 SharedVariables.apps.id_nfe_referencia = r.id;
                 SharedVariables.apps.num_nfe_entrada = r.num_nfe;
+                SharedVariables.apps.id_clifor = r.id_clifor;
             } else {
                 var r = GridNotaFiscal.SelectedItem as classNFeCabSaida;
                 if (r == null) return;
                 SharedVariables.apps.ChaveNfe = r.chave;
                 SharedVariables.apps.id_nfe_referencia = r.id;
+                SharedVariables.apps.id_clifor = r.id_clifor;
             }
             // Setting DialogResult closes the modal window.
             this.DialogResult = true;
