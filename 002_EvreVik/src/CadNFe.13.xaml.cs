@@ -52,7 +52,7 @@ namespace EvreVik
             if (dep is DataGridColumnHeader)
             {
                 DataGridColumnHeader columnHeader = dep as DataGridColumnHeader;
-                if (columnHeader.Column.Header.Equals("Gerar Boleto"))
+                if ("Gerar Boleto".Equals(columnHeader.Column?.Header))
                 {
                 }
 

@@ -840,7 +840,7 @@ namespace EvreVik
             if (dep is DataGridColumnHeader)
             {
                 DataGridColumnHeader columnHeader = dep as DataGridColumnHeader;
-                if (columnHeader.Column.Header.Equals("?"))
+                if ("?".Equals(columnHeader.Column?.Header))
                 {
 
                 }

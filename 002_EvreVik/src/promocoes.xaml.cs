@@ -851,7 +851,7 @@ namespace EvreVik
             if (originalSource is DataGridColumnHeader)
             {
                 var columnheader = originalSource as DataGridColumnHeader;
-                if (columnheader.Column.Header.Equals("Enviar"))
+                if ("Enviar".Equals(columnheader.Column?.Header))
                 {
                     
                 }
