@@ -179,8 +179,9 @@ namespace EvreVik
                                     edtPesqChave.Text = SharedVariables.apps.ChaveNfe.Trim();
                                     if (!TipoNota.Equals("1.3"))
                                         await AddClienteReferenciado(SharedVariables.apps.strTipoNFe);
-                                    await AdicionaInfoDaNFeReferenciada(SharedVariables.apps.id_nfe_referencia,
-                                        SharedVariables.apps.strTipoNFe, UsarCFOP);
+                                    if (!await AdicionaInfoDaNFeReferenciada(SharedVariables.apps.id_nfe_referencia,
+                                        SharedVariables.apps.strTipoNFe, UsarCFOP))
+                                        return;
                                     await AddChaveReferenciada(id_nfe, SharedVariables.apps.ChaveNfe.Trim(),
                                         SharedVariables.apps.id_clifor, SharedVariables.apps.id_nfe_referencia, TipoNFe);
                                 }

@@ -217,7 +217,8 @@ namespace EvreVik
 
                     // The client is set before the referenced data and key are added, so those use
                     // the referenced recipient.
-                    await AdicionaInfoDaNFeReferenciada(SharedVariables.apps.id_nfe_referencia, SharedVariables.apps.strTipoNFe, UsarCFOP);
+                    if (!await AdicionaInfoDaNFeReferenciada(SharedVariables.apps.id_nfe_referencia, SharedVariables.apps.strTipoNFe, UsarCFOP))
+                        return false;
                     
                     await AddChaveReferenciada(id_nfe, SharedVariables.apps.ChaveNfe.Trim(), id_destinatario, SharedVariables.apps.id_nfe_referencia,  TipoNFe);
                     
@@ -242,7 +243,8 @@ namespace EvreVik
 
                     edtPesqChave.Text = SharedVariables.apps.ChaveNfe.Trim();
 
-                    await AdicionaInfoDaNFeReferenciada(SharedVariables.apps.id_nfe_referencia, SharedVariables.apps.strTipoNFe, "");
+                    if (!await AdicionaInfoDaNFeReferenciada(SharedVariables.apps.id_nfe_referencia, SharedVariables.apps.strTipoNFe, ""))
+                        return false;
 
                     await AddChaveReferenciada(id_nfe, SharedVariables.apps.ChaveNfe.Trim(), id_destinatario, SharedVariables.apps.id_nfe_referencia, TipoNFe);
                 }
