@@ -360,9 +360,9 @@ namespace EvreVik
             {
                 // The new code is the parent code plus the parent's sequencial + 1, padded to two
                 // digits. For example, "1.02" with sequencial 4 gives "1.02.05".
-                edtCodigo.Text = c.codigo_conta + "." + (c.sequencial + 1).ToString("00");
-                // A parent code that already ends in "." would produce a doubled dot. For example,
-                // "1." with sequencial 0 gives "1..01", which becomes "1.1".
+                edtCodigo.Text = c.codigo_conta.TrimEnd('.') + "." + (c.sequencial + 1).ToString("00");
+                // A parent code that already ends in "." has its trailing dot dropped first. For
+                // example, "1." with sequencial 0 gives "1.01".
                 edtCodigo.Text = edtCodigo.Text.Replace("..0", ".");
                 edtDescConta.Text = "";
             }
