@@ -276,7 +276,7 @@ namespace EvreVik
                     return;
                 }
                 idClasif = c.id;
-                classif = c.decriClassif;
+                classif = c.tipo;
             }
             if (cbExtProd.SelectedItem != null)
             {                
@@ -370,7 +370,13 @@ namespace EvreVik
             if (SharedVariables.apps.VersaoWeb)
             {                
                 if (await wGrupo.CrudGrupoProduto("iGrupo", CriaStringJson()))
+                {
+                    // The service gives no id back; the new group is the highest id it lists.
+                    foreach (classGrupoProd g in await wGrupo.ListaGrupo())
+                        if (g.id_grupo > id_grupo)
+                            id_grupo = g.id_grupo;
                     AtualizarAoSair = true;
+                }
                 else
                     return id_grupo;
             }
@@ -553,18 +559,18 @@ namespace EvreVik
                 // one-element array, e.g. [{"id_grupo":"7",...,"grupo_pai":"True",...}]. A
                 // nullable bool with no value becomes an empty string.
                 StrJson = "[{\"id_grupo\":\"" + id_Grupo.ToString() + "\"" +
-                    ",\"descricao\":\"" + edtDesc.Text.Trim() + "\"" +
-                    ",\"mascara\":\"" + edtMascara.Text.Trim() + "\"" +
-                    ",\"unidade_padrao\":\"" + txtUnid.Text.Trim() + "\"" +
+                    ",\"descricao\":\"" + EscapaJson(edtDesc.Text.Trim()) + "\"" +
+                    ",\"mascara\":\"" + EscapaJson(edtMascara.Text.Trim()) + "\"" +
+                    ",\"unidade_padrao\":\"" + EscapaJson(txtUnid.Text.Trim()) + "\"" +
                     ",\"contem_estrutura\":\"" + ChkEstrutura.IsChecked.ToString() + "\"" +
                     ",\"mercgru_categoria\":\"" + idClasif.ToString() + "\"" +
                     ",\"mercgru_contabil\":\"1" + "\"" +
                     ",\"permite_venda_pdv\":\"" + ckPdv.IsChecked.ToString() + "\"" +
                     ",\"autonum_qtd\":\"" + NUDTextBox.Text.Trim() + "\"" +
                     ",\"grupo_pai\":\"" + ChkPai.IsChecked.ToString() + "\"" +
-                    ",\"caminho_des_prod\":\"" + edtEdtProd.Text.Trim() + "\"" +
+                    ",\"caminho_des_prod\":\"" + EscapaJson(edtEdtProd.Text.Trim()) + "\"" +
                     ",\"ext_arquivo\":\"" + Extprodu + "\"" +
-                    ",\"caminho_des_supri\":\"" + edtSupri.Text.Trim() + "\"" +
+                    ",\"caminho_des_supri\":\"" + EscapaJson(edtSupri.Text.Trim()) + "\"" +
                     ",\"ext_des_supri\":\"" + ExtSupri + "\"" +
                     ",\"somar_calc_estoque\":\"" + chkSomaEstoque.IsChecked.ToString() + "\"" +
                     ",\"ax_padrao\":\"" + ax_padrao.ToString() + "\"" +
@@ -576,6 +582,11 @@ namespace EvreVik
                 MessageBox.Show(e.ToString());
             }
             return "";
+        }
+
+        private static string EscapaJson(string s)
+        {
+            return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
         #endregion
         #region Botãp Excluir
