@@ -306,11 +306,16 @@ namespace EvreVik
             if (i == null)
                 return;
             // Column 0 is the ID column, which is never copied.
+            if (GridEstrutura.CurrentCell.Column == null)
+                return;
             int a = GridEstrutura.CurrentCell.Column.DisplayIndex;
             if (a == 0)
                 return;
 
-            clipboardText = (GridEstrutura.SelectedCells[a].Column.GetCellContent(i) as TextBlock).Text;
+            var celula = GridEstrutura.SelectedCells[a].Column.GetCellContent(i) as TextBlock;
+            if (celula == null)
+                return;
+            clipboardText = celula.Text;
             try
             {
                 // Clipboard access can throw when another process holds the clipboard. The error
@@ -500,8 +505,8 @@ namespace EvreVik
 
         /// <summary>
         /// Lets the user pick a component and inserts it with quantity 1. Returns false on cancel,
-        /// on picking the parent itself, or when the insert throws. Otherwise it appends the row to
-        /// ListEstrutura and selects it.
+        /// on picking the parent itself, or when the insert throws or the service reports failure.
+        /// Otherwise it appends the row to ListEstrutura and selects it.
         /// </summary>
         async System.Threading.Tasks.Task<bool> IncluirItemEstrutura()
         {
@@ -555,6 +560,10 @@ namespace EvreVik
                         if ( await wEstru.IncluirItemEstrutura(StrJSon))
                         {
                             IdFilho = drv.id_prod;
+                        }
+                        else
+                        {
+                            return false;
                         }
                     }
                     else

@@ -401,12 +401,17 @@ namespace EvreVik
         {
             if (GridProduto.SelectedItem is ClassEstoqTerceiroProdutos item)
             {
+                if (GridProduto.CurrentCell.Column == null)
+                    return;
                 int index = GridProduto.CurrentCell.Column.DisplayIndex;
 
                 // Display index 0 is the ID column.
                 if (index == 0) return; // SE O CLIQUE FOR NO INDEXADOR DO PRODUTO NÃO COPIA.
 
-                string copiarTexto = (GridProduto.SelectedCells[index].Column.GetCellContent(item) as TextBlock).Text;
+                var celula = GridProduto.SelectedCells[index].Column.GetCellContent(item) as TextBlock;
+                if (celula == null)
+                    return;
+                string copiarTexto = celula.Text;
 
                 try
                 {

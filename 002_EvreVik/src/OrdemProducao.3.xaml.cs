@@ -322,7 +322,9 @@ namespace EvreVik
             j = GridProduto.CurrentCell.Column.DisplayIndex;
             // The first column is never copied.
             if (j == 0) return;
-            string tx = (GridProduto.SelectedCells[j].Column.GetCellContent(ItemPedido) as TextBlock).Text;
+            var celula = GridProduto.SelectedCells[j].Column.GetCellContent(ItemPedido) as TextBlock;
+            if (celula == null) return;
+            string tx = celula.Text;
             try
             {
 
@@ -686,7 +688,9 @@ namespace EvreVik
                 int j;
                 j = GridDemanda.CurrentCell.Column.DisplayIndex;
                 if (j == 0) return;
-                string tx = (GridDemanda.SelectedCells[j].Column.GetCellContent(ItemDemanda) as TextBlock).Text;
+                var celula = GridDemanda.SelectedCells[j].Column.GetCellContent(ItemDemanda) as TextBlock;
+                if (celula == null) return;
+                string tx = celula.Text;
                 try
                 {
 

@@ -413,12 +413,15 @@ namespace EvreVik
         private void mnCopiar_Click(object sender, RoutedEventArgs e)
         {
             ViewModel.ClassFracionEmbalagem SelectedRow = this.GridProduto.SelectedItem as ViewModel.ClassFracionEmbalagem;
-            if (SelectedRow == null)
+            if (SelectedRow == null || this.GridProduto.CurrentCell.Column == null)
                 return;
             int indice = this.GridProduto.CurrentCell.Column.DisplayIndex;
             if (indice == 0)
                 return;
-            string Texto = (this.GridProduto.SelectedCells[indice].Column.GetCellContent(SelectedRow) as TextBlock).Text;
+            var celula = this.GridProduto.SelectedCells[indice].Column.GetCellContent(SelectedRow) as TextBlock;
+            if (celula == null)
+                return;
+            string Texto = celula.Text;
             try
             {
                 Clipboard.SetDataObject(Texto);

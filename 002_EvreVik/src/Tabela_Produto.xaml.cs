@@ -1716,10 +1716,12 @@ namespace EvreVik
         private void mnCopiarItemList_Click(object sender, RoutedEventArgs e)
         {
             ListaSeparacao prod = GridTabSeparacao.SelectedItem as ListaSeparacao;
-            if (prod == null) return;
+            if (prod == null || GridTabSeparacao.CurrentCell.Column == null) return;
             int columnIndex = GridTabSeparacao.CurrentCell.Column.DisplayIndex;
             if (columnIndex == 0) return;
-            string cellValue = (GridTabSeparacao.SelectedCells[columnIndex].Column.GetCellContent(prod) as TextBlock).Text;
+            var celula = GridTabSeparacao.SelectedCells[columnIndex].Column.GetCellContent(prod) as TextBlock;
+            if (celula == null) return;
+            string cellValue = celula.Text;
             try
             {
                 Clipboard.SetDataObject(cellValue);
@@ -1950,10 +1952,12 @@ namespace EvreVik
         private void MnCopiar_Click(object sender, RoutedEventArgs e)
         {
             classProduto prod = GridTabProduto.SelectedItem as classProduto;
-            if (prod == null) return;
+            if (prod == null || GridTabProduto.CurrentCell.Column == null) return;
             int columnIndex = GridTabProduto.CurrentCell.Column.DisplayIndex;
             if (columnIndex == 0) return;
-            string cellValue = (GridTabProduto.SelectedCells[columnIndex].Column.GetCellContent(prod) as TextBlock).Text;
+            var celula = GridTabProduto.SelectedCells[columnIndex].Column.GetCellContent(prod) as TextBlock;
+            if (celula == null) return;
+            string cellValue = celula.Text;
             try
             {
                 Clipboard.SetDataObject(cellValue);

@@ -825,11 +825,14 @@ namespace EvreVik {
 
         private void mnCopiar_Click(object sender, RoutedEventArgs e) {
             var dgr = gridTable.SelectedItem;
-            if (dgr != null) {
+            if (dgr != null && gridTable.CurrentCell.Column != null) {
                 int Coluna = gridTable.CurrentCell.Column.DisplayIndex;
                 if (Coluna == 0)
                     return;
-                string dataToCopy = (gridTable.SelectedCells[Coluna].Column.GetCellContent(dgr) as TextBlock).Text;
+                var celula = gridTable.SelectedCells[Coluna].Column.GetCellContent(dgr) as TextBlock;
+                if (celula == null)
+                    return;
+                string dataToCopy = celula.Text;
                 try {
                     Clipboard.SetDataObject(dataToCopy);
                 } catch (Exception) {
@@ -839,11 +842,14 @@ namespace EvreVik {
 
         private void mnCopiarResultado_Click(object sender, RoutedEventArgs e) {
             var dgr = gridResultado.SelectedItem;
-            if (dgr != null) {
+            if (dgr != null && gridResultado.CurrentCell.Column != null) {
                 int Coluna = gridResultado.CurrentCell.Column.DisplayIndex;
                 if (Coluna == 0)
                     return;
-                string dataToCopy = (gridResultado.SelectedCells[Coluna].Column.GetCellContent(dgr) as TextBlock).Text;
+                var celula = gridResultado.SelectedCells[Coluna].Column.GetCellContent(dgr) as TextBlock;
+                if (celula == null)
+                    return;
+                string dataToCopy = celula.Text;
                 try {
                     Clipboard.SetDataObject(dataToCopy);
                 } catch (Exception) {

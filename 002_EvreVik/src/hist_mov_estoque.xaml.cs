@@ -153,7 +153,7 @@ namespace EvreVik
         {
             var ItemSelecionado = GridHistorico.SelectedItem as global::ViewModel.class_hist_mov_estoque;
 
-            if (ItemSelecionado == null) return;
+            if (ItemSelecionado == null || GridHistorico.CurrentCell.Column == null) return;
 
             int Coluna = GridHistorico.CurrentCell.Column.DisplayIndex;
             // The first displayed column is never copied.
@@ -163,7 +163,9 @@ namespace EvreVik
             }
             else
             {
-                var dataCopy = (GridHistorico.SelectedCells[Coluna].Column.GetCellContent(ItemSelecionado) as TextBlock).Text;
+                var celula = GridHistorico.SelectedCells[Coluna].Column.GetCellContent(ItemSelecionado) as TextBlock;
+                if (celula == null) return;
+                var dataCopy = celula.Text;
 
                 try
                 {
