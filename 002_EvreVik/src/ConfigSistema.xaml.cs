@@ -155,7 +155,7 @@ namespace EvreVik
         }
 
         /// <summary>
-        /// Runs from the constructor without being awaited. ListConfig stays null until
+        /// Runs from the constructor without being awaited. ListConfig stays empty until
         /// BuscaConfigSitema returns, while SelectItem and btnOk_Click iterate it.
         /// </summary>
         private async void Inicializar()
@@ -170,6 +170,7 @@ namespace EvreVik
 
             myListConfig.ItemsSource = ItemsList;
 
+            ListConfig = new ObservableCollection<classConfigSistema>();
             ListConfig = await sConfig.BuscaConfigSitema(SharedVariables.apps.StrConn);
             myListConfig.SelectedIndex = 0;
             myTab.SelectedIndex = 0;
