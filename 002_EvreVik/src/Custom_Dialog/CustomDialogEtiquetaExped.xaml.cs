@@ -62,9 +62,10 @@ namespace EvreVik.Custom_Dialog
 
             foreach(ProdutoEtiquetaExped prod in ListProduto)
             {
-                // The checkbox's current state is copied to every product before printing,
-                // replacing the per-item values loaded when each row was selected.
-                prod.nao_espec_data = (bool)ckEspecificaData.IsChecked;
+                // The checkbox's current state is copied to the selected product before printing;
+                // the other products keep the per-item values set while each row was selected.
+                if (prod == GridProduto.SelectedItem)
+                    prod.nao_espec_data = (bool)ckEspecificaData.IsChecked;
 
                 // When "Imprimir direto" is unchecked, each product gets its own non-modal window
                 // owned by this dialog's owner, and only those windows receive the lot number.
