@@ -246,9 +246,18 @@ namespace EvreVik.Custom_Dialog
             // cad_transportador='False'.
             SQL = "update clifor set cad_cliente='" + cadCliente.ToString() + "', cad_fornecedor='" + cadFronecedor.ToString() + "', cad_transportador='" + cadTransp.ToString() + "' where id_clifor ='" + id_clifor.ToString() + "'";
 
-            await up.ExcSql(SharedVariables.apps.StrConn, SQL);
-            // The dialog closes only after the update completes. If ExcSql throws, DialogResult is
-            // never set and the window stays open.
+            try
+            {
+                if (!await up.ExcSql(SharedVariables.apps.StrConn, SQL))
+                    return;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Não foi possível salvar o tipo de cadastro: " + ex.Message, "SSL - Erro", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            // The dialog closes only after the update succeeds. If ExcSql fails or throws,
+            // DialogResult is never set and the window stays open.
             this.DialogResult = true;
         }
 
