@@ -22,6 +22,7 @@ namespace EvreVik.Custom_Dialog
         classAuxiliarTelas Aux = new classAuxiliarTelas();   
      
         bool flgCancel = false;
+        bool flgSalvando = false;
 
         int id_nfe = 0;
         int id_clifor = 0;
@@ -252,6 +253,9 @@ namespace EvreVik.Custom_Dialog
 
         private async void Salvar()
         {
+            if (flgSalvando) return;
+            flgSalvando = true;
+
             string strData = "null";
             if (!edtDia.Text.Trim().Equals("") && !edtMes.Text.Trim().Equals(""))
             {
@@ -272,6 +276,7 @@ namespace EvreVik.Custom_Dialog
                 if (!Aux.ValidaCPF_CNPJ(edtCpfCNPJ.Text.Trim()))
                 {
                     MessageBox.Show("O CPF ou CNPJ informado não é válido", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    flgSalvando = false;
                     return;
                 }
                 //FORMATA CPF ou CNPJ
@@ -284,6 +289,7 @@ namespace EvreVik.Custom_Dialog
                 {
                     MessageBox.Show("O DDD é de preenchimento obrigatório!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     edtDDD.Focus();
+                    flgSalvando = false;
                     return;
                 }
             }
@@ -345,7 +351,9 @@ namespace EvreVik.Custom_Dialog
             else
                 UPDATE = "update nfe_cabecalho set dest_cnpj_cpf =" + CNPJ + ", id_destinatario='" + id_clifor.ToString() + "', dest_razao_social='" + EscapaSql(edtNomeCliente.Text.Trim()) + "', pdv_nome_cliente =" + Cliente + " where id='"+id_nfe.ToString()+"'";
 
-            if (await sql.ExcSql(SharedVariables.apps.StrConn, UPDATE) == true)
+            bool gravou = await sql.ExcSql(SharedVariables.apps.StrConn, UPDATE);
+            flgSalvando = false;
+            if (gravou == true)
             {
                 SharedVariables.apps.DestinatarioCNPJ = edtCpfCNPJ.Text.Trim();
                 DialogResult = true;
@@ -433,8 +441,7 @@ namespace EvreVik.Custom_Dialog
                         e.Handled = true;
                         Salvar();
                     }
-
-                    if (!edtNomeCliente.IsFocused)
+                    else if (!edtNomeCliente.IsFocused && (Keyboard.Modifiers & ModifierKeys.Control) != ModifierKeys.Control)
                     {
                         if (e.Key == Key.P)
                         {
