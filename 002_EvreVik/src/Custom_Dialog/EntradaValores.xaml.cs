@@ -237,7 +237,7 @@ namespace EvreVik.Custom_Dialog
             // Both "," and "." are stripped, so the result is the same under a comma or dot
             // decimal culture. For example, 12.50 prints as "12,50" or "12.50" and becomes "1250".
             // "R$" is removed in case the text carries a currency symbol.
-            SharedVariables.apps.TEF_VALOR = edtValor.Value.ToString().Replace("R$", "").Replace(",", "").Replace(".", "").Trim();
+            SharedVariables.apps.TEF_VALOR = ((decimal)edtValor.Value).ToString("F2").Replace("R$", "").Replace(",", "").Replace(".", "").Trim();
 
             // Setting DialogResult closes a window shown with ShowDialog and returns this value to
             // the caller.
@@ -386,16 +386,22 @@ namespace EvreVik.Custom_Dialog
                     if (Item.Content.ToString().Contains("17"))
                     {
                         Icon.Source = new BitmapImage(new Uri("/Icons;component/Imagens_128x128/Pix_128x128.png", UriKind.RelativeOrAbsolute));
+                        gridBandeira.Visibility = Visibility.Hidden;
+                        cbxBandeira.SelectedIndex = -1;
                         VerificaPix();
                     }
                     else if (Item.Content.ToString().Contains("03") || Item.Content.ToString().Contains("04")) //Cartão crédito ou débito
                     {
                         Icon.Source = new BitmapImage(new Uri("/Icons;component/Imagens_128x128/operadora_cartao128.png", UriKind.RelativeOrAbsolute));
+                        gridBancoPix.Visibility = Visibility.Hidden;
                         BuscaBandeiras();
                     }
                     else if (Item.Content.ToString().Contains("19")) //Cash
                     {
                         Icon.Source = new BitmapImage(new Uri("/Icons;component/Imagens_128x128/wallet_icon128x128.png", UriKind.RelativeOrAbsolute));
+                        gridBancoPix.Visibility = Visibility.Hidden;
+                        gridBandeira.Visibility = Visibility.Hidden;
+                        cbxBandeira.SelectedIndex = -1;
                         
                     }
                     else
@@ -404,6 +410,7 @@ namespace EvreVik.Custom_Dialog
                         this.Height = 215;
                         
                         gridBandeira.Visibility = Visibility.Hidden;
+                        cbxBandeira.SelectedIndex = -1;
                         gridBancoPix.Visibility = Visibility.Hidden;
                         Icon.Source = new BitmapImage(new Uri("/Icons;component/Imagens_128x128/moedas_128x128.png", UriKind.RelativeOrAbsolute));
                     }
