@@ -35,6 +35,11 @@ namespace EvreVik.Custom_Dialog
                 MessageBox.Show("Selecione o mês!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 cbxMes.IsDropDownOpen = true;
             }
+            else if (cbxAnos.SelectedIndex == -1)
+            {
+                MessageBox.Show("Selecione o ano!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                cbxAnos.IsDropDownOpen = true;
+            }
             else
             { 
                 // Every month item starts with its two-digit number, so "03 - Março" yields "03".
