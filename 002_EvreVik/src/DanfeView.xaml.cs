@@ -141,7 +141,7 @@ namespace EvreVik
                         foreach (classEndEntrega c in s_EndEntrega.ListEndEntrega)
                         {
                             if (c.complemento.Equals("")) Compl = ""; else Compl = "COMPLEMENTO: " + c.complemento + " - ";
-                            x.infcpl = x.infcpl + "\r\n\r\nENDEREÇO DE ENTREGA: " + c.logradouro + " - Nº " + c.numero + " - " + Compl + "BAIRRO: " + c.bairro + " - " + c.x_municipio + " - " + c.uf;
+                            x.infcpl = x.infcpl + "\r\n\r\nENDEREÇO DE RETIRADA: " + c.logradouro + " - Nº " + c.numero + " - " + Compl + "BAIRRO: " + c.bairro + " - " + c.x_municipio + " - " + c.uf;
                         }
                     }
 
