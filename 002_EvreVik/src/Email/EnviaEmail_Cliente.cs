@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Mail;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace EvreVik.Email
@@ -27,7 +28,7 @@ namespace EvreVik.Email
 
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
 
-            await s_EmailUSer.ListaEmailUser(SharedVariables.apps.StrConn, "ID", idUser.ToString());
+            Task.Run(() => s_EmailUSer.ListaEmailUser(SharedVariables.apps.StrConn, "ID", idUser.ToString())).GetAwaiter().GetResult();
             if (TipoEnvEmail.Equals("NFe") || TipoEnvEmail.Equals("NFSe"))
             {
                 //verifico o email que vai ser usado para enviar as NF 
@@ -54,7 +55,7 @@ namespace EvreVik.Email
                 }
             }
 
-            await dadosSMTP.ListaConfgSMTP(SharedVariables.apps.StrConn);
+            Task.Run(() => dadosSMTP.ListaConfgSMTP(SharedVariables.apps.StrConn)).GetAwaiter().GetResult();
             if (dadosSMTP.ListConfgSMTP == null || dadosSMTP.ListConfgSMTP.Count() == 0)
             {
                 MessageBox.Show("Você não tem as configurações de SMTP cadastradas para poder enviar e-mail! Cadastre e tente novamente!",
