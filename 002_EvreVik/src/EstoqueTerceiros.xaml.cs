@@ -488,6 +488,7 @@ namespace EvreVik
             MenuItem menuItem = (MenuItem)sender;
             ContextMenu contextMenu = (ContextMenu)menuItem.Parent;
             DataGrid item = (DataGrid)contextMenu.PlacementTarget;
+            if (item.SelectedCells.Count == 0 || GridProduto.SelectedItem == null) return;
             // PlacementTarget is the grid the menu opened on, and its first selected cell gives
             // the product.
             ClassEstoqTerceiroProdutos itemDetalhe = (ClassEstoqTerceiroProdutos)item.SelectedCells[0].Item;
@@ -802,14 +803,17 @@ namespace EvreVik
                     }
                     catch (Exception caught)
                     {
-                        // Only an exception whose text contains this Portuguese file-in-use phrase
-                        // shows the message and returns. Any other exception is ignored, and the
-                        // closing message below still appears.
+                        // An exception whose text contains this Portuguese file-in-use phrase
+                        // shows the file-in-use message. Any other exception is reported and its
+                        // message shown. Both return before the closing message below.
                         if(caught.ToString().Contains("porque ele está sendo usado por outro processo"))
                         {
                             MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                             return;
                         }
+                        e_email.EnviaErro("EstoqueTerceiros - btnExportar_Click()", caught.ToString());
+                        MessageBox.Show(caught.Message.ToString());
+                        return;
                     }
                 }
                 catch (Exception caught)
@@ -819,6 +823,9 @@ namespace EvreVik
                         MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         return;
                     }
+                    e_email.EnviaErro("EstoqueTerceiros - btnExportar_Click()", caught.ToString());
+                    MessageBox.Show(caught.Message.ToString());
+                    return;
                 }
 
                 MessageBox.Show("O Arquivo foi.", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
