@@ -173,6 +173,8 @@ namespace EvreVik
                         // file name defaults to the product code plus ".jpg".
                         File.WriteAllBytes(saveFileDialog.FileName, await auxFoto.SelectByteFoto(item.id_prod, apps.StrConn));
                     }
+                    else
+                        return;
 
                     MessageBox.Show("O Arquivo foi salvo no local especificado!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }

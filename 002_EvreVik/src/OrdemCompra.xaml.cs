@@ -110,6 +110,8 @@ namespace EvreVik
                 {
                     File.WriteAllBytes(saveFileDialog.FileName, await auxFoto.SelectByteFoto(Id_Produto, SharedVariables.apps.StrConn));
                 }
+                else
+                    return;
                 MessageBox.Show("O Arquivo foi salvo no local especificado!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)

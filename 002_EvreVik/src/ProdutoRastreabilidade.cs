@@ -165,6 +165,8 @@ namespace EvreVik
                 {
                     System.IO.File.WriteAllBytes(dialog.FileName, await auxFoto.SelectByteFoto((int)item.id_prod, SharedVariables.apps.StrConn));
                 }
+                else
+                    return;
 
                 MessageBox.Show("O Arquivo foi salvo no local especificado!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
             }

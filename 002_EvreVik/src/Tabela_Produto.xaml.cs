@@ -298,6 +298,8 @@ namespace EvreVik
                 {
                     File.WriteAllBytes(saveFileDialog.FileName, await auxFoto.SelectByteFoto(prod.id_prod, SharedVariables.apps.StrConn));
                 }
+                else
+                    return;
                 MessageBox.Show("O Arquivo foi salvo no local especificado!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
             catch (Exception ex)

@@ -281,6 +281,8 @@ namespace EvreVik
                     // Writes the stored photo bytes for the product unchanged.
                     File.WriteAllBytes(sfd.FileName, await auxFoto.SelectByteFoto(Item.id_prod, SharedVariables.apps.StrConn));
                 }
+                else
+                    return;
 
                 MessageBox.Show("O Arquivo foi salvo no local especificado!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }

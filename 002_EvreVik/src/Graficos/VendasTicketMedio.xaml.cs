@@ -405,6 +405,10 @@ namespace EvreVik.Graficos
                     {
                         workbook.SaveAs(saveFileDialog.FileName);
                     }
+                    else
+                    {
+                        return;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -414,6 +418,8 @@ namespace EvreVik.Graficos
                         MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Information);
                         return;
                     }
+                    MessageBox.Show("Não foi possível salvar o arquivo: " + ex.Message, "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
                 MessageBox.Show("O Arquivo foi salvo na pasta especificada!", "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Information);
             }

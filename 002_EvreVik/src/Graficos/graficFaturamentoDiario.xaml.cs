@@ -420,6 +420,8 @@ namespace EvreVik.Graficos
                 {
                     workbook.SaveAs(saveFileDialog1.FileName);
                 }
+                else
+                    return;
             }
             catch (Exception ex)
             {
