@@ -262,6 +262,8 @@ namespace EvreVik.Graficos
                     MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
+                MessageBox.Show("Não foi possível salvar o arquivo: " + z.Message, "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
             MessageBox.Show("O Arquivo foi salvo no Desktop", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
         }
