@@ -100,8 +100,10 @@ namespace EvreVik.Graficos
                     myPieChart.Series.Add(ps);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                gridAguarda.Visibility = Visibility.Hidden;
+                MessageBox.Show(ex.Message, "Aviso", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
         }
@@ -229,13 +231,14 @@ namespace EvreVik.Graficos
             catch (Exception ex)
             {
                 // Matches the Portuguese Windows message for a file held by another process, so it
-                // only works on a Portuguese system. Only this case returns before the saved
-                // message.
+                // only works on a Portuguese system.
                 if (ex.ToString().Contains("porque ele está sendo usado por outro processo"))
                 {
                     MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "Aviso", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
+                MessageBox.Show(ex.Message, "Aviso", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
 
