@@ -28,6 +28,7 @@ namespace EvreVik.Graficos
         //------------- CLASES DO LIVE CHARTS-------------
         ChartValues<decimal> llistaPagar = new ChartValues<decimal>();
         ChartValues<decimal> llistaEntradas = new ChartValues<decimal>();
+        int versaoGrafico = 0;
         public graficComprasFaturamento()
         {
             InitializeComponent();
@@ -57,6 +58,8 @@ namespace EvreVik.Graficos
                 cbxAnos.SelectedItem = Ano;
                 if (!cbxAnos.Text.Equals(""))
                     NovoGrafico(cbxAnos.Text);
+                else
+                    gridAguarda.Visibility = Visibility.Hidden;
             }
         }
         private async void NovoGrafico(string Ano)
@@ -64,12 +67,15 @@ namespace EvreVik.Graficos
             if (Ano.Equals(""))
                 return;
             gridAguarda.Visibility = Visibility.Visible;
+            int versao = ++versaoGrafico;
             // Fresh instances are bound to the new series below, and the export reads these same
             // fields. So the export always holds the values of the last year drawn.
             llistaPagar = new ChartValues<decimal>();
             llistaEntradas = new ChartValues<decimal>();
             // LISTA  A PAGAR
             await s_Duplicata.ListaAgrupamento(SharedVariables.apps.StrConn, Ano, "PAG","REC");
+            if (versao != versaoGrafico)
+                return;
             // s_Duplicata is reused for both queries and each call replaces ListAgrupamento, so
             // each result must be copied into its series before the next call. Both series are
             // filled in list order.
@@ -79,12 +85,16 @@ namespace EvreVik.Graficos
             }
             // LISTA A RECEBER
             await s_Duplicata.ListaAgrupamento(SharedVariables.apps.StrConn, Ano, "REC","REC");
+            if (versao != versaoGrafico)
+                return;
             foreach (ViewModel.AgrupamentoReceber c in s_Duplicata.ListAgrupamento)
             {
                 llistaEntradas.Add(c.total);
             }
             // CARREGA TOTAIS AO LADO DO GRAFICO
             await gf.FluxoTotalEntradas(SharedVariables.apps.StrConn, "", Convert.ToInt16(Ano));
+            if (versao != versaoGrafico)
+                return;
             // Totals are sums of the monthly series, not query totals, so the panel always matches
             // the bars. For example, 1000 in and 400 out gives a balance of 600, formatted as
             // currency for the current culture.

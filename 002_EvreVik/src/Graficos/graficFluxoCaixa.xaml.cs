@@ -71,6 +71,8 @@ namespace EvreVik.Graficos
                     // The same mapping is repeated in every handler.
                     NovoGrafico(cbxAnos.Text, cbxTipo.SelectedIndex == 0 ? "PagRec" : "BANCO");
                 }
+                else
+                    gridAguarda.Visibility = Visibility.Hidden;
             }
         }
 
