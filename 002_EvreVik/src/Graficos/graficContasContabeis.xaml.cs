@@ -286,7 +286,7 @@ namespace EvreVik.Graficos
             }
             //------------
             //Cabeçalho
-            ws.Range("A7:C5").Row(1).Merge();
+            ws.Range("A7:C7").Row(1).Merge();
             ws.Cell("A7").Style.Font.Bold = true;
             ws.Cell("A7").Value = "Relatório Contas de Contábil (" + cbxTipo.Text + " Mês de " + cbxMes.Text + " - " + cbxAnos.Text + ")";
             ws.Cell("A7").Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
@@ -407,6 +407,7 @@ namespace EvreVik.Graficos
                     if (saveFileDialog.ShowDialog() == true)
                     {
                         workbook.SaveAs(saveFileDialog.FileName);
+                        MessageBox.Show("O Arquivo foi salvo!", "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Information);
                     }
                 }
                 catch (Exception ex)
@@ -423,7 +424,6 @@ namespace EvreVik.Graficos
             {
 
             }
-            MessageBox.Show("O Arquivo foi salvo!", "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         private void btnAjuda_Click(object sender, RoutedEventArgs e)
