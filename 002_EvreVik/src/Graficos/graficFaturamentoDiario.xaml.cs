@@ -306,7 +306,7 @@ namespace EvreVik.Graficos
             ws.Column("B").Width = 15;
             await prod.BuscaProdMaisVendido(SharedVariables.apps.StrConn, Aux.StringToInt(cbxAnos.Text), Mes, 10000);
             int row = 1;
-            decimal Total = prod.ListProdMaisVendido.Sum(x => x.vlr_total);
+            decimal Total = sFinac.ListGroupDiario.Sum(x => x.total);
             string Titulo = " Faturamento Diário (" + cbxMes.Text.ToString() + ")";
             ws.Cell("A1").Value = Titulo;
             ws.Cell("A1").Style.Font.Bold = true;
@@ -432,6 +432,8 @@ namespace EvreVik.Graficos
                     MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return;
                 }
+                MessageBox.Show(ex.Message, "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
             MessageBox.Show("O Arquivo foi salvo na pasta especificada!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
