@@ -218,7 +218,7 @@ namespace EvreVik.Graficos
             txtEntrada.Text = string.Format("{0:C2}", llistaEntradas.Sum());
             txtSaida.Text = string.Format("{0:C2}", llistaSaidas.Sum());
             // The shown balance is the last cumulative point, not a sum.
-            txtSaldo.Text = string.Format("{0:C2}", llistafluxo.Last());
+            txtSaldo.Text = string.Format("{0:C2}", llistafluxo.LastOrDefault());
 
             // Tooltips and data labels use the current culture's currency format.
             Func<ChartPoint, string> labelPoint = chartPoint => string.Format("{0:C2}", chartPoint.Y);
@@ -327,6 +327,8 @@ namespace EvreVik.Graficos
         /// </summary>
         private void btnExportar_Click(object sender, RoutedEventArgs e)
         {
+            if (cbxAnos.Text.Equals("") || ListFluxoDeCaixa == null)
+                return;
             string desktopFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
             var workbook = new XLWorkbook();
             workbook.AddWorksheet(cbxAnos.Text);
@@ -335,9 +337,8 @@ namespace EvreVik.Graficos
             int r = 2;
             decimal Entrada = gf.ListFluxoEntradas.Sum(x => x.saldo);
             decimal Saida = gf.ListFluxoSaidas.Sum(x => x.saldo);
-            // Depends on NovoGrafico having filled ListFluxoDeCaixa. Last() throws when it is
-            // empty.
-            decimal Saldo = ListFluxoDeCaixa.Last().saldo;
+            // Depends on NovoGrafico having filled ListFluxoDeCaixa. An empty list gives 0.
+            decimal Saldo = ListFluxoDeCaixa.Count > 0 ? ListFluxoDeCaixa.Last().saldo : 0;
 
             worksheet.Column("A").Width = 14;
             worksheet.Column("B").Width = 14;
