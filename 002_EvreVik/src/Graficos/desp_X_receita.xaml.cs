@@ -67,6 +67,7 @@ namespace EvreVik.Graficos
         }
         private async void btnAtulizar_Click(object sender, RoutedEventArgs e)
         {
+            if (!edtQtd.Value.HasValue) return;
             // The year text is captured before ItemsSource is replaced, so it can be restored
             // after the list reloads.
             string AnoCorrente = cbxAnos.Text;
@@ -166,6 +167,7 @@ namespace EvreVik.Graficos
         }
         void BuscaDados()
         {
+            if (!edtQtd.Value.HasValue) return;
             #region Verifica Cbx vazio
             // An unset month defaults to the current month. Month numbers are the index plus 1.
             if (cbxMes.SelectedIndex == -1)

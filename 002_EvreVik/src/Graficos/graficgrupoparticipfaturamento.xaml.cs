@@ -72,6 +72,7 @@ namespace EvreVik.Graficos
 
         private void BuscaDados()
         {
+            if (!edtQtd.Value.HasValue) return;
             // SelectedIndex 0..11 maps to month 1..12. Assigning it raises
             // cbxMes_SelectionChanged, which calls BuscaDados again.
             if (cbxMes.SelectedIndex == -1)
@@ -253,13 +254,14 @@ namespace EvreVik.Graficos
             // cbxTipo has SelectedIndex set in XAML, so this handler already runs while
             // InitializeComponent is parsing, before cbxMes exists further down in the XAML.
             if (this.cbxMes == null) return; //This condition test if page is loaded.
+            if (!edtQtd.Value.HasValue) return;
 
             if (cbxMes.SelectedIndex == -1)
                 cbxMes.SelectedIndex = DateTime.Now.Month - 1;
 
             int Mes = cbxMes.SelectedIndex + 1;
 
-            // edtQtd.Value is nullable; .Value throws when the box is cleared.
+            // edtQtd.Value is nullable; a cleared box returns above.
             if (cbxTipo.SelectedIndex == 0)
             {
                 //BARRA
@@ -287,6 +289,7 @@ namespace EvreVik.Graficos
 
         private void btnAtulizar_Click(object sender, RoutedEventArgs e)
         {
+            if (!edtQtd.Value.HasValue) return;
             if (cbxMes.SelectedIndex == -1)
                 cbxMes.SelectedIndex = DateTime.Now.Month - 1;
 
@@ -305,6 +308,7 @@ namespace EvreVik.Graficos
 
         private async void btnExportar_Click(object sender, RoutedEventArgs e)
         {
+            if (!edtQtd.Value.HasValue) return;
             var folder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
             var workbook = new XLWorkbook();

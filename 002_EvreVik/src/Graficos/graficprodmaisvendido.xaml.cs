@@ -242,6 +242,7 @@ namespace EvreVik.Graficos
             // SelectedIndex and Value, before cbxMes is assigned. This guard keeps those early
             // calls from dereferencing it.
             if (cbxMes == null) return;
+            if (!edtQtd.Value.HasValue) return;
             // Setting SelectedIndex raises cbxMes_SelectionChanged, which runs this method again
             // before this call continues.
             if (cbxMes.SelectedIndex == -1)
@@ -291,6 +292,7 @@ namespace EvreVik.Graficos
         /// </summary>
         private void btnAtulizar_Click(object sender, RoutedEventArgs e)
         {
+            if (!edtQtd.Value.HasValue) return;
             BuscaInicialAnos();
         }
 
