@@ -54,8 +54,9 @@ namespace EvreVik.Graficos
         private async void Busca()
         {
             // The date text is cut to its first 10 characters and '/' becomes '.', so "dd/MM/yyyy
-            // hh:mm:ss" gives "dd.MM.yyyy". A picker with no date gives an empty string, and
-            // Substring then throws.
+            // hh:mm:ss" gives "dd.MM.yyyy". A picker with no date would give an empty string, so
+            // the search waits until both dates are set.
+            if (cbxDtInicial.SelectedDate == null || cbxDatafinal.SelectedDate == null) return;
             DataINI = cbxDtInicial.SelectedDate.ToString().Substring(0, 10).Replace('/', '.');
             DataFIM = cbxDatafinal.SelectedDate.ToString().Substring(0, 10).Replace('/', '.');
             await sPDV.BuscaSomaMetodosPag(SharedVariables.apps.StrConn,
@@ -67,13 +68,15 @@ namespace EvreVik.Graficos
 
         private void cbxDtInicial_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (cbxDtInicial.SelectedDate == null) return;
             DataINI = cbxDtInicial.SelectedDate.ToString().Substring(0, 10).Replace('/', '.');
         }
 
         private void cbxDatafinal_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-            // The stored end date is one day past the picked day. A cleared picker makes .Value
-            // throw.
+            // The stored end date is one day past the picked day. A cleared picker leaves the
+            // stored date as it was.
+            if (cbxDatafinal.SelectedDate == null) return;
             DataFIM = (cbxDatafinal.SelectedDate.Value.AddDays(1)).ToString().Substring(0, 10).Replace('/', '.');
         }
 
@@ -199,7 +202,7 @@ namespace EvreVik.Graficos
             }
 
             //titulo
-            ws.Range("A7:C5").Row(1).Merge();
+            ws.Range("A7:C7").Row(1).Merge();
             ws.Cell("A7").Style.Font.Bold = true;
             ws.Cell("A7").Value = @"Relatório Métodos de Recebimento de " + DateTime.Parse(cbxDtInicial.SelectedDate.Value.Date.ToString()) +
                                   " à " + DateTime.Parse(cbxDatafinal.SelectedDate.Value.Date.ToString());
@@ -283,6 +286,10 @@ namespace EvreVik.Graficos
                         MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "SSL Info"
                             , MessageBoxButton.OK
                             , MessageBoxImage.Information);
+                    else
+                        MessageBox.Show(Ex.Message, "SSL Info"
+                            , MessageBoxButton.OK
+                            , MessageBoxImage.Error);
                 }
             }
             catch (Exception error)
