@@ -157,6 +157,8 @@ namespace EvreVik.Graficos
             }
             catch (Exception ex)
             {
+                gridProgres.Visibility = Visibility.Hidden;
+                System.Windows.MessageBox.Show("Não foi possível carregar o gráfico: " + ex.Message, "SSL Info", System.Windows.MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -558,6 +560,8 @@ namespace EvreVik.Graficos
                 {
                     workbook.SaveAs(saveFileDialog.FileName);
                 }
+                else
+                    return;
             }
             catch (Exception ex)
             {
@@ -568,6 +572,8 @@ namespace EvreVik.Graficos
                     System.Windows.MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "SSL Info", System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
+                System.Windows.MessageBox.Show("Não foi possível salvar o arquivo: " + ex.Message, "SSL Info", System.Windows.MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
             System.Windows.MessageBox.Show("O Arquivo foi salvo na pasta especificada!", "SSL Info", System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
             GridEscolha.Visibility = Visibility.Hidden;
@@ -772,6 +778,8 @@ namespace EvreVik.Graficos
                 {
                     workbook.SaveAs(saveFileDialog.FileName);
                 }
+                else
+                    return;
             }
             catch (Exception ex)
             {
@@ -780,6 +788,8 @@ namespace EvreVik.Graficos
                     System.Windows.MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "SSL Info", System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
+                System.Windows.MessageBox.Show("Não foi possível salvar o arquivo: " + ex.Message, "SSL Info", System.Windows.MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
             System.Windows.MessageBox.Show("O Arquivo foi salvo na pasta especificada!", "SSL Info", System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
             GridEscolha.Visibility = Visibility.Hidden;
