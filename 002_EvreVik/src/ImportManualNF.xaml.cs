@@ -123,7 +123,7 @@ namespace EvreVik
 
         /// <summary>
         /// A new collection is bound instead of clearing the old one, so the grid drops every
-        /// earlier row. s_Duplicata.ListCadTitulo is not reset here.
+        /// earlier row. s_Duplicata.ListCadTitulo is cleared here as well.
         /// </summary>
         private void Limpar()
         {
@@ -145,6 +145,8 @@ namespace EvreVik
             ListProd = new ObservableCollection<ImpManualProdNFe>();
             GridProduto.ItemsSource = ListProd;
             GridTitulos.ItemsSource = null;
+            if (s_Duplicata.ListCadTitulo != null)
+                s_Duplicata.ListCadTitulo.Clear();
         }
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
@@ -371,9 +373,8 @@ namespace EvreVik
                     edtDesconto.Focus();
                 }
 
-                // This compares with edtTotal, the total of the row last shown or recalculated in
-                // the editor, not with the row being checked.
-                if (item.val_desc > Aux.ConverterParaDecimal(edtTotal.Text))
+                // This compares with the row's own quantity × unit price.
+                if (item.val_desc > item.qtd * item.val_uni)
                 {
                     id = item.id;
                     MessageBox.Show("O produto " + item.cod_prod + " não pode ter um Valor de Desconto maior que o valor Total!",
@@ -603,7 +604,7 @@ namespace EvreVik
                     "tot_vfcpstret, conta_contabil) values (@id_clifor, @num_nfe, @serie, @chave, @data_emissao, " +
                     "@tot_vbc, @tot_vicms, @tot_vicms_deson, @tot_vbcst, @tot_vst, @tot_vprod, @tot_vfrete, @tot_vseg, @tot_vdesc, @tot_vii, " +
                     "@tot_vipi, @tot_vipidevol, @tot_vpis, @tot_vcofins, @tot_voutros, @tot_vnf, @tot_vtot_trib, @tot_vfcp, @tot_vfcpst, @tot_vfcpstret, " +
-                    "@conta_contabil)";
+                    "@conta_contabil) returning id";
 
                 using (NpgsqlCommand pgCom = new NpgsqlCommand(INSERT, Conex1))
                 {
@@ -646,10 +647,9 @@ namespace EvreVik
 
                     try
                     {
-                        pgCom.ExecuteNonQuery();
-                        // The new header id is read back by a separate query. It becomes id_nf for
+                        // The new header id is returned by the insert itself. It becomes id_nf for
                         // the product rows and the title number.
-                        id_cab_nfe = await s_Selects.SelectMaxId(SharedVariables.apps.StrConn);
+                        id_cab_nfe = Convert.ToInt32(pgCom.ExecuteScalar());
                         return true;
                     }
                     catch (Exception ex)
