@@ -554,6 +554,7 @@ namespace EvreVik
                         if (sOrdemCompra.ListOrdemPendente.Count > 0)
                         {
                             int countOrdems = sOrdemCompra.ListOrdemPendente.Count();
+                            decimal qComOriginal = c.qCom;
                             foreach (classOrdemPendente co in sOrdemCompra.ListOrdemPendente)
                             {
                                 // id_ordem keeps the last order visited across all items. Only
@@ -578,9 +579,9 @@ namespace EvreVik
                                             if ((co.qtd_entregue + c.qCom) > co.qtd)
                                             {
                                                 Fase = 4;
-                                                // qCom is overwritten with the surplus. The
-                                                // qtd_compras update below and every later step read
-                                                // this reduced value.
+                                                // qCom holds the surplus while the orders are
+                                                // walked, and the line quantity is restored after
+                                                // the loop.
                                                 c.qCom = (co.qtd_entregue + c.qCom) - co.qtd;
                                                 await sql.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set qtd_entregue = qtd, fase = '" + Fase.ToString() + "', cancelado='F' where id='" + co.id.ToString() + "';");
                                             } else if ((co.qtd_entregue + c.qCom) == co.qtd)
@@ -616,6 +617,7 @@ namespace EvreVik
                                 }
                             }
 
+                            c.qCom = qComOriginal;
                             await sql.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set qtd_compras = qtd_compras - '" + Aux.ReplaceVirgula(c.qCom.ToString()) + "' where id_prod ='" + c.id_prod.ToString() + "'");
                         }
                     } catch(Exception ex)
