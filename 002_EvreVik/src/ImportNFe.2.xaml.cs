@@ -430,6 +430,8 @@ namespace EvreVik
                     check_unid = "";
                     codigo = "";
                     id_prod = 0;
+                    cfop_entrada = "";
+                    indexCFOP = "";
                     List<SelectsTelaXml.prodFornecedor> myList = await s_Selects.BuscaMeuCodigo(SharedVariables.apps.StrConn, c.prod.cProd, id_clifor, 0) ?? new List<SelectsTelaXml.prodFornecedor>();
 
                     if((myList == null || myList.Count == 0) && !string.IsNullOrEmpty(c.prod.cEAN)) 
@@ -660,9 +662,9 @@ namespace EvreVik
                     }
                     catch (Exception)
                     {
-                        string bd = "\r\nNão foi possível importar esse XML. Por favor contate o suporte.";
-                        System.Windows.MessageBox.Show(bd, "Vetrix - Importação de XML", MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
+                    string bd = "\r\nNão foi possível importar esse XML. Por favor contate o suporte.";
+                    System.Windows.MessageBox.Show(bd, "Vetrix - Importação de XML", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }).Start();
             }
             Progress(false);
