@@ -539,8 +539,8 @@ namespace EvreVik
                     {
                         if (item.prod.cProd.Equals(myDetItem.cProd))
                         {
-                            item.prod.uCom = myDetItem.uCom;
-                            item.prod.uTrib = myDetItem.uCom;
+                            item.prod.uCom = myDetItem.unid_uso;
+                            item.prod.uTrib = myDetItem.unid_uso;
                             item.prod.qCom = (decimal)edtCalcConv.Value;
                             item.prod.qTrib = (decimal)edtCalcConv.Value;
                         }
