@@ -17,14 +17,15 @@ namespace EvreVik
         /// Inserts one nfe_imp_produto row for each entry in prod, belonging to invoice header
         /// id_cab_nfe and supplier id_clifor. For each row it updates the supplier price and may
         /// move goods to third-party stock. When retorno ends true, barcodes are registered. When
-        /// it ends false, the invoice rows and header are deleted and support is mailed. The
-        /// returned value is retorno as left after the last step.
+        /// it ends false, the invoice rows and header are deleted and support is mailed. retorno
+        /// ends true only when every item succeeded.
         /// </summary>
         public async Task<bool> InsertPordutoNFe()
         {
             int _id_prod = 0;
             int cfop_nfe = 0;
             bool retorno = false;
+            bool falhou = false;
             string unidade_uso = "";
             // In the web version the whole insert is handed to wImport. Its result drives the same
             // barcode and rollback steps below as the local path.
@@ -633,9 +634,9 @@ namespace EvreVik
                                     await sEstoqTerceiros.MoveParaEstoqueDeTerceiros(id_cab_nfe,id_clifor,_id_prod, qtd_uso, unidade_uso, "E", id);
                                 }
 
-                                // The result is set per item, so after the loop retorno reflects
-                                // the last item processed.
-                                retorno = true;
+                                // retorno stays false once any earlier item has failed, so after
+                                // the loop it is true only if every item succeeded.
+                                retorno = !falhou;
                             }
                             catch (Exception ex)
                             {
@@ -653,6 +654,7 @@ namespace EvreVik
                                 // The full exception text, including the stack trace, is shown to
                                 // the user.
                                 MessageBox.Show(ex.ToString());
+                                falhou = true;
                                 retorno = false;
                             }
                         }                            
@@ -703,8 +705,8 @@ namespace EvreVik
                 _email.Start();
             }
 
-            // True only when the last step that set retorno succeeded. In that case the barcode
-            // registration has already run.
+            // True only when every item succeeded. In that case the barcode registration has
+            // already run.
             return retorno;
         }
     }
