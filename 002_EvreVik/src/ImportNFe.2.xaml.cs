@@ -549,7 +549,7 @@ namespace EvreVik
                     {
                         ClassImpostoPadrao imp = null;
                         foreach (ClassImpostoPadrao i in ImpPadrao.ListImpPadrao) imp = i;
-                        cfop_entrada = ConvertCFOP(c.prod.CFOP, imp.cfop_entrada.ToString());
+                        cfop_entrada = ConvertCFOP(c.prod.CFOP, imp?.cfop_entrada.ToString());
                         imp = null;
                     }
 

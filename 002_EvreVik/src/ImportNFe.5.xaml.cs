@@ -241,7 +241,7 @@ namespace EvreVik
                                         }
                                         // The IPI exception code is taken only from the defaults,
                                         // never from the invoice.
-                                        if (imp.utilizar && !string.IsNullOrEmpty(imp.extipi))
+                                        if (imp?.utilizar == true && !string.IsNullOrEmpty(imp.extipi))
                                         {
                                             pgCom.Parameters.AddWithValue("extipi", imp.extipi);
                                         }
@@ -249,7 +249,7 @@ namespace EvreVik
 
                                         //Usar os impostos padrões
                                         //PIS
-                                        if (!imp.utilizar)
+                                        if (imp?.utilizar != true)
                                         {
                                             if (c.imposto.PIS.PISNT != null)
                                             {
@@ -275,7 +275,7 @@ namespace EvreVik
                                         }
 
                                         //COFINS
-                                        if (!imp.utilizar)
+                                        if (imp?.utilizar != true)
                                         {
                                             if (c.imposto.COFINS.COFINSNT != null)
                                             {
@@ -301,7 +301,7 @@ namespace EvreVik
                                         //IPI
                                         if (c.imposto.IPI != null)
                                         {
-                                            if (imp.utilizar)
+                                            if (imp?.utilizar == true)
                                             {
                                                 if (!string.IsNullOrEmpty(imp.cst_ipi)) pgCom.Parameters.AddWithValue("cst_ipi", imp.cst_ipi);
                                                 else pgCom.Parameters.AddWithValue("cst_ipi", DBNull.Value);
@@ -322,7 +322,7 @@ namespace EvreVik
                                         }
                                         else
                                         {
-                                            if (imp.utilizar)
+                                            if (imp?.utilizar == true)
                                             {
                                                 if (!string.IsNullOrEmpty(imp.cst_ipi)) pgCom.Parameters.AddWithValue("cst_ipi", imp.cst_ipi);
                                                 else pgCom.Parameters.AddWithValue("cst_ipi", DBNull.Value);
@@ -338,7 +338,7 @@ namespace EvreVik
                                         }
 
                                         //ICMS
-                                        if (imp.utilizar)
+                                        if (imp?.utilizar == true)
                                         {
                                             if (!string.IsNullOrEmpty(imp.cst_icms)) pgCom.Parameters.AddWithValue("cst_icms", imp.cst_icms);
                                             else pgCom.Parameters.AddWithValue("cst_icms", DBNull.Value);
@@ -412,7 +412,7 @@ namespace EvreVik
                                         // Rates and CFOPs come only from the defaults. A CFOP of
                                         // zero or less is stored as NULL; with defaults off all
                                         // four are NULL.
-                                        if (imp.utilizar)
+                                        if (imp?.utilizar == true)
                                         {
                                             pgCom.Parameters.AddWithValue("aliq_icms", imp.aliq_icms);
                                             pgCom.Parameters.AddWithValue("aliq_icms_redu", imp.aliq_icms_redu);
