@@ -547,6 +547,7 @@ namespace EvreVik
             MenuItem menuitem = (MenuItem)sender;
             ContextMenu ctxmenu = (ContextMenu)menuitem.Parent;
             DataGrid grid = (DataGrid)ctxmenu.PlacementTarget;
+            if (grid.SelectedCells.Count == 0 || !(grid.SelectedCells[0].Item is ProdImportNFeEntrada)) return;
             ProdImportNFeEntrada prod = (ProdImportNFeEntrada)grid.SelectedCells[0].Item;
             SharedVariables.apps.id_produto = prod.id_prod;
             AbreCadastro();
