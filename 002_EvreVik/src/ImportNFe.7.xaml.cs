@@ -410,6 +410,8 @@ namespace EvreVik
 
             if (!(GridProduto.SelectedItem is DetProd SelectItem)) return;
 
+            string cProdOriginal = SelectItem.cProd;
+
             foreach (classProduto item in app.Produto)
             {
                 foreach (DetProd ip in prod)
@@ -458,8 +460,9 @@ namespace EvreVik
 
             // The link and check state are copied to every invoice item sharing the selected
             // cProd, so repeated lines of one product end up alike.
-            foreach (DetProd item3 in prod.Where(p => p.cProd.Equals(SelectItem.cProd)))
+            foreach (DetProd item3 in prod.Where(p => p.cProd.Equals(cProdOriginal)))
             {
+                item3.id_prod = SelectItem.id_prod;
                 item3.ax_padrao = SelectItem.ax_padrao;
                 item3.referencia = SelectItem.referencia;
                 item3.unid_uso = SelectItem.unid_uso;
