@@ -422,20 +422,24 @@ namespace EvreVik
             {
                 Thread thread = new Thread(delegate (object obj)
                 {
-                    
-                    // Clears output left by an earlier run with the same name.
-                    if (File.Exists(ArqZip))
-                        File.Delete(ArqZip);
-
-                    if (File.Exists(CaminhoDump + "\\" + NomeArquivo + ".zip"))
-                        File.Delete(CaminhoDump + "\\" + NomeArquivo + ".zip");
-
-                    if (File.Exists(DumpPg))
+                    try
                     {
-                        File.Delete(DumpPg);
+                        // Clears output left by an earlier run with the same name.
+                        if (File.Exists(ArqZip))
+                            File.Delete(ArqZip);
+
+                        if (File.Exists(CaminhoDump + "\\" + NomeArquivo + ".zip"))
+                            File.Delete(CaminhoDump + "\\" + NomeArquivo + ".zip");
+
+                        if (File.Exists(DumpPg))
+                        {
+                            File.Delete(DumpPg);
+                        }
                     }
+                    catch (Exception) { }
                 });
                 thread.Start();
+                thread.Join();
             }
             catch (Exception)
             {
@@ -478,12 +482,16 @@ namespace EvreVik
                 }
                 catch (Exception)
                 {
+                    throw;
                    
                 } 
          
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                email.EnviaErro("CriaBackupEnvioEmail()", ex.ToString());
+                MessageBox.Show("Não foi possível gerar o arquivo de backup!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
             }
 
             EmailEnvio windown = new EmailEnvio()
@@ -974,16 +982,21 @@ namespace EvreVik
 
                     BancoDados.ClassBackUp bc = new BancoDados.ClassBackUp();
                     bc.CriaBackUpZip();
+                    MessageBox.Show("O Backup foi realizado!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                }
+                else
+                {
+                    MessageBox.Show("Um Backup só pode ser criado pelo computador que é o servidor!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
             catch (Exception ex)
             {
 
                 email.EnviaErro("btnCriar_Click()", ex.ToString());
+                MessageBox.Show("Não foi possível realizar o backup!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Warning);
                
             }
             
-               MessageBox.Show("O Backup foi realizado!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
                ProgresAguradar.Visibility = Visibility.Collapsed;
  
         }
