@@ -387,6 +387,15 @@ namespace EvreVik
                             GridProgressBar.Visibility = Visibility.Visible;
                         }));
                         fileWriter.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DownloadAtualizacaoChanged);
+                        fileWriter.DownloadFileCompleted += (s, args) =>
+                        {
+                            if (args.Error == null && !args.Cancelled) return;
+                            PodeFechar = true;
+                            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
+                            {
+                                GridProgressBar.Visibility = Visibility.Hidden;
+                            }));
+                        };
                         //url
                         string ur = SharedVariables.apps.UrlAtualizador + VersaoNoServidor + @"/" + nomeArquivo;
                         if (newURL) ur = SharedVariables.apps.UrlAtualizador;
