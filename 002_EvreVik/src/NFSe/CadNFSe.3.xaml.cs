@@ -613,7 +613,7 @@ namespace EvreVik.NFSe
                             // new row and as the new id_nfse.
                             int max = s_NfSeCab.SelectMaxID(SharedVariables.apps.StrConn);
 
-                            InsertDadosObra(id_nfse);
+                            InsertDadosObra(max);
                             // The whole list is reloaded so the new row can be found and selected
                             // by its id.
                             GridNFe.ItemsSource = s_NfSeCab.ListaNFSeCab(StrConn, "", "");
