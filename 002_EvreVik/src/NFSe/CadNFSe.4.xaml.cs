@@ -672,7 +672,7 @@ namespace EvreVik.NFSe
 
                             try
                             {
-                                byte[] buffer = System.Text.Encoding.ASCII.GetBytes(xRetEnvio);
+                                byte[] buffer = System.Text.Encoding.UTF8.GetBytes(xRetEnvio);
                                 FileStream stream = new FileStream(FolderXML, FileMode.CreateNew);
                                 BinaryWriter writer = new BinaryWriter(stream);
                                 writer.Write(buffer, 0, buffer.Length);
