@@ -156,8 +156,8 @@ namespace EvreVik.NFSe
         }
         /// <summary>
         /// Builds and sends the cancellation request from the customer's "CANCELADAS" subfolder. It
-        /// returns false for no selection, a missing request file, any other ambienteemi, a reply
-        /// without status 100, or a failed cleanup delete.
+        /// returns false for no selection, a missing request file, any other ambienteemi, or a
+        /// reply without status 100.
         /// </summary>
         private bool CancelaNota()
         {
@@ -228,9 +228,8 @@ namespace EvreVik.NFSe
                             catch (IOException e)
                             {
                                 Console.WriteLine(e.Message);
-                                // Returning false here makes the caller skip the status updates,
-                                // even though the service has already accepted the cancellation.
-                                return false;
+                                // The service has already accepted the cancellation, so a leftover
+                                // request file does not change the result.
                             }
                         }
                         return true;
@@ -265,7 +264,6 @@ namespace EvreVik.NFSe
                             catch (IOException e)
                             {
                                 Console.WriteLine(e.Message);
-                                return false;
                             }
                         }
                         return true;
@@ -278,7 +276,7 @@ namespace EvreVik.NFSe
         }
         /// <summary>
         /// Stores the cancellation reply as bytea in nfse_xml_cancelamento, keyed by the current
-        /// id_nfse. Encoding.ASCII turns every non-ASCII character into '?'.
+        /// id_nfse. Encoding.UTF8 keeps non-ASCII characters intact.
         /// </summary>
         public void GravarXMLCancelamento(string StrConn, string Resposta, DateTime dataEmisao)
         {
@@ -289,7 +287,7 @@ namespace EvreVik.NFSe
                     cn.Open();
                     // Inserir uma amostra de bytes no banco de dados  
                     string sSql = "insert into nfse_xml_cancelamento (id_nfs, xml, data_emisao) values (@id_nfs, @xml, @data_emisao) ";
-                    byte[] bXml = Encoding.ASCII.GetBytes(Resposta);
+                    byte[] bXml = Encoding.UTF8.GetBytes(Resposta);
                     using (NpgsqlCommand cmdIns = new NpgsqlCommand(sSql, cn))
                     {
                         cmdIns.Parameters.AddWithValue("id_nfs", id_nfse);
@@ -412,7 +410,7 @@ namespace EvreVik.NFSe
                     cn.Open();
                     // Inserir uma amostra de bytes no banco de dados  
                     string sSql = "insert into nfs_xml_saida (id_nfs, xml, data_emisao) values (@id_nfs, @xml, @data_emisao) ";
-                    byte[] bXml = Encoding.ASCII.GetBytes(Resposta);
+                    byte[] bXml = Encoding.UTF8.GetBytes(Resposta);
                     using (NpgsqlCommand cmdIns = new NpgsqlCommand(sSql, cn))
                     {
                         cmdIns.Parameters.AddWithValue("id_nfs", id_nfse);
