@@ -233,7 +233,7 @@ namespace EvreVik.NFSe
                             trans_xinsc_est = c.trans_xinsc_est;
                             edtTransIE.Text = c.trans_xinsc_est;
                             edtxEnder.Text = c.trans_xend;
-                            break;
+                            if (citem.id_clifor == c.dest_id) break;
                         }
                     }
                     switch (c.tpnf)
