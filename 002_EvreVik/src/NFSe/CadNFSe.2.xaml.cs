@@ -390,8 +390,6 @@ namespace EvreVik.NFSe
             if (InsertOuEdite.Equals("I"))
             {
                 if (!Gravar()) return;
-                // The id of the new note is taken as the highest id in the header table.
-                id_nfse = s_NfSeCab.SelectMaxID(StrConn);
             }
             else if (InsertOuEdite.Equals("E"))
             {                

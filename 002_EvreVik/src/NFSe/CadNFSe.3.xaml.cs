@@ -413,9 +413,8 @@ namespace EvreVik.NFSe
                         // services and installments are copied under it.
                         if (DuplicarCabecalho(cabecalho) == true)
                         {
-                            // This takes the highest id as the header just inserted, which holds
-                            // only if no other header is inserted in between.
-                            int newId = s_NfSeCab.SelectMaxID(SharedVariables.apps.StrConn);
+                            // DuplicarCabecalho set id_nfse to the id the insert returned.
+                            int newId = id_nfse;
 
                             if (DuplicarServicos(s_NFSeServico.ListaNFSeServ(SharedVariables.apps.StrConn, cabecalho.id, 0), newId) == true)
                             {
@@ -479,7 +478,7 @@ namespace EvreVik.NFSe
                                 "@dest_xlgr, @dest_nro, @dest_xcpl, @dest_xbairro, @dest_cmun, @dest_xmun, @dest_uf, @dest_cep, @dest_cpais, @dest_xpais, " +
                                 "@trans_xnome, @trans_cnpj, @trans_xinsc_est, @trans_xplaca, @trans_xend, @trans_cmun, @trans_xmun, @trans_uf, @trans_cpais, @trans_xpais, @trans_vtipofrete, " +
                                 "@vserv, @vredbccivil, @vdesc, @vtnf, @vtliq, @totalaproxtrib, @vret_ir, @vret_pispasep, @vret_cofins, @vret_csll, @vret_inss, " +
-                                "@vtliqfaturas, @vbciss, @viss, @vbcstiss, @vstiss, @infadiclt,@infadic, @infadices, @infadicat, @status, @dest_id, @tipo_cadastro, @transp_id); ";
+                                "@vtliqfaturas, @vbciss, @viss, @vbcstiss, @vstiss, @infadiclt,@infadic, @infadices, @infadicat, @status, @dest_id, @tipo_cadastro, @transp_id) returning id; ";
 
                     using (NpgsqlCommand command = new NpgsqlCommand(query, cn))
                     {
@@ -608,10 +607,9 @@ namespace EvreVik.NFSe
                         command.Parameters.AddWithValue("tipo_cadastro", cabecalho.tipo_cadastro);
                         try
                         {
-                            command.ExecuteNonQuery();
-                            // The highest id is read right after the insert and used to select the
+                            // The new row's id is returned by the insert and used to select the
                             // new row and as the new id_nfse.
-                            int max = s_NfSeCab.SelectMaxID(SharedVariables.apps.StrConn);
+                            int max = Convert.ToInt32(command.ExecuteScalar());
 
                             InsertDadosObra(max);
                             // The whole list is reloaded so the new row can be found and selected

@@ -25,7 +25,7 @@ namespace EvreVik.NFSe
                     Conex.Open();
                     string INSERT = "insert into nfs_cabecalho (cnfs_e, mod, demi, hemi, tpnf, refnf, tpimp, tpemis, cancelada, motcanc, datacanc, notasub, canhoto, ambienteemi, formaemi, empreitadaglobal, rps, serierps, dataemissaorpspapel, emi_cnpj, emi_xnome, emi_xfant, emi_im, emi_xemail, emi_xsite, emi_xlgr, emi_nro, emi_xcpl, emi_xbairro, emi_cmun, emi_xmun, emi_uf, emi_cep, emi_cpais, emi_xpais, emi_fone, emi_fone2, emi_ie, emi_regimetrib, dest_cnpj, dest_xnome, dest_xemail, dest_ie, dest_im, dest_ime, dest_fone, dest_fone2, dest_xlgr, dest_nro, dest_xcpl, dest_xbairro, dest_cmun, dest_xmun, dest_uf, dest_cep, dest_cpais, dest_xpais, trans_xnome, trans_cnpj, trans_xinsc_est, trans_xplaca, trans_xend, trans_cmun, trans_xmun, trans_uf, trans_cpais, trans_xpais, trans_vtipofrete, vserv, vredbccivil, vdesc, vtnf, vtliq, totalaproxtrib, vret_ir, vret_pispasep, vret_cofins, vret_csll, vret_inss, vtliqfaturas, vbciss, viss, vbcstiss, vstiss, infadiclt," +
                         " infadic, infadices, infadicat, status, dest_id, tipo_cadastro, transp_id) values (@cnfs_e, @mod, @demi, @hemi, @tpnf, @refnf, @tpimp, @tpemis, @cancelada, @motcanc, @datacanc, @notasub, @canhoto, @ambienteemi, @formaemi, @empreitadaglobal, @rps, @serierps, @dataemissaorpspapel, @emi_cnpj," +
-                        "@emi_xnome, @emi_xfant, @emi_im, @emi_xemail, @emi_xsite, @emi_xlgr, @emi_nro, @emi_xcpl, @emi_xbairro, @emi_cmun, @emi_xmun, @emi_uf, @emi_cep, @emi_cpais, @emi_xpais, @emi_fone, @emi_fone2, @emi_ie, @emi_regimetrib, @dest_cnpj, @dest_xnome, @dest_xemail, @dest_ie, @dest_im, @dest_ime, @dest_fone, @dest_fone2, @dest_xlgr, @dest_nro, @dest_xcpl, @dest_xbairro, @dest_cmun, @dest_xmun, @dest_uf, @dest_cep, @dest_cpais, @dest_xpais, @trans_xnome, @trans_cnpj, @trans_xinsc_est, @trans_xplaca, @trans_xend, @trans_cmun, @trans_xmun, @trans_uf, @trans_cpais, @trans_xpais, @trans_vtipofrete, @vserv, @vredbccivil, @vdesc, @vtnf, @vtliq, @totalaproxtrib, @vret_ir, @vret_pispasep, @vret_cofins, @vret_csll, @vret_inss, @vtliqfaturas, @vbciss, @viss, @vbcstiss, @vstiss, @infadiclt,@infadic, @infadices, @infadicat, @status, @dest_id, @tipo_cadastro, @transp_id); ";
+                        "@emi_xnome, @emi_xfant, @emi_im, @emi_xemail, @emi_xsite, @emi_xlgr, @emi_nro, @emi_xcpl, @emi_xbairro, @emi_cmun, @emi_xmun, @emi_uf, @emi_cep, @emi_cpais, @emi_xpais, @emi_fone, @emi_fone2, @emi_ie, @emi_regimetrib, @dest_cnpj, @dest_xnome, @dest_xemail, @dest_ie, @dest_im, @dest_ime, @dest_fone, @dest_fone2, @dest_xlgr, @dest_nro, @dest_xcpl, @dest_xbairro, @dest_cmun, @dest_xmun, @dest_uf, @dest_cep, @dest_cpais, @dest_xpais, @trans_xnome, @trans_cnpj, @trans_xinsc_est, @trans_xplaca, @trans_xend, @trans_cmun, @trans_xmun, @trans_uf, @trans_cpais, @trans_xpais, @trans_vtipofrete, @vserv, @vredbccivil, @vdesc, @vtnf, @vtliq, @totalaproxtrib, @vret_ir, @vret_pispasep, @vret_cofins, @vret_csll, @vret_inss, @vtliqfaturas, @vbciss, @viss, @vbcstiss, @vstiss, @infadiclt,@infadic, @infadices, @infadicat, @status, @dest_id, @tipo_cadastro, @transp_id) returning id; ";
 
                     using (NpgsqlCommand cmd = new NpgsqlCommand(INSERT, Conex))
                     {
@@ -194,11 +194,10 @@ namespace EvreVik.NFSe
                         // returns false. The grid and id_nfse are not touched.
                         try
                         {
-                            cmd.ExecuteNonQuery();
-                            // The new row's id is read back as the highest id in the table. That
+                            // The new row's id is returned by the insert itself. That
                             // id then selects the row in the grid, becomes id_nfse for later
                             // edits, and keys the construction-site row.
-                            int id = s_NfSeCab.SelectMaxID(SharedVariables.apps.StrConn);
+                            int id = Convert.ToInt32(cmd.ExecuteScalar());
                             GridNFe.ItemsSource = s_NfSeCab.ListaNFSeCab(StrConn, "", "");
                             // Every item in the reloaded list is cast to classListNFSCab, so the
                             // list must hold only that type.
