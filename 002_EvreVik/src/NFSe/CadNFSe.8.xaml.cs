@@ -118,22 +118,24 @@ namespace EvreVik.NFSe
                         }
                         catch (Exception ex)
                         {
-                            // Connection failures only reach the console, and the user sees no
-                            // message.
-                            Console.WriteLine(ex.ToString());
+                            // Connection failures are reported and the insertion stops.
+                            email.EnviaErro("NFSe - GravarServico()", ex.ToString());
+
+                            MessageBox.Show(ex.ToString());
+                            return;
                         }
                     }
 
                 }
 
-                // "A" means no instalments exist yet, and "E" means some exist.
+                // "AA"/"AD" mean no instalments exist yet, and "EA"/"ED" mean some exist.
                 if (GridTitulo.Items.Count == 0)
                 {
-                    imgAddTitulo.Tag = "A";
+                    imgAddTitulo.Tag = Habilit ? "AA" : "AD";
                 }
                 else
                 {
-                    imgAddTitulo.Tag = "E";
+                    imgAddTitulo.Tag = Habilit ? "EA" : "ED";
                 }
 
                 // If a row is selected in GridServicos, AbreDetalheServico replaces id_nfServico
@@ -371,9 +373,9 @@ namespace EvreVik.NFSe
                         Titulos.btnAdd.Visibility = Visibility.Collapsed;
                         await Titulos.myTag("REC", C.id_clifor, x.tipo_cadastro);
                         await Titulos.Restaurar(C.id, 0, x.id, 0, 0, 0, C.id_clifor);
-                        // The instalment list and button state are refreshed only when the dialog
-                        // does not close with true.
-                        if (Titulos.ShowDialog() != true)
+                        // The instalment list and button state are refreshed when the dialog
+                        // closes with true.
+                        if (Titulos.ShowDialog() == true)
                         {
                             GridTitulo.ItemsSource = await s_Duplicata.ListaCadTitulo(
                                 StrConn, 0, id_nfse, 0, 0, 0, C.id_clifor, "REC");
