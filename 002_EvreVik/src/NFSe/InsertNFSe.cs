@@ -42,7 +42,7 @@ namespace EvreVik.NFSe
                 {
                     Conex1.Open();
 
-                    // Every @name here needs a matching parameter added before ExecuteNonQuery.
+                    // Every @name here needs a matching parameter added before ExecuteScalar.
                     // The parameters are added in a different order, which is fine because Npgsql
                     // binds them by name.
                     string INSERT = "insert into nfs_cabecalho (cnfs_e, mod, demi, hemi, tpnf, refnf, tpimp, tpemis, cancelada, motcanc, datacanc, notasub, canhoto, ambienteemi, formaemi, empreitadaglobal, rps, serierps, dataemissaorpspapel, emi_cnpj, emi_xnome, emi_xfant, emi_im, emi_xemail, emi_xsite, emi_xlgr, emi_nro, emi_xcpl, emi_xbairro, emi_cmun, emi_xmun, emi_uf, emi_cep, emi_cpais, emi_xpais, emi_fone, emi_fone2, emi_ie, emi_regimetrib, dest_cnpj, dest_xnome, dest_xemail, dest_ie, dest_im, dest_ime, dest_fone, dest_fone2, dest_xlgr, dest_nro, dest_xcpl, dest_xbairro, dest_cmun, dest_xmun, dest_uf, dest_cep, dest_cpais, dest_xpais, trans_xnome, trans_cnpj, trans_xinsc_est, trans_xplaca, trans_xend, trans_cmun, trans_xmun, trans_uf, trans_cpais, trans_xpais, trans_vtipofrete, vserv, vredbccivil, vdesc, vtnf, vtliq, totalaproxtrib, vret_ir, vret_pispasep, vret_cofins, vret_csll, vret_inss, vtliqfaturas, vbciss, viss, vbcstiss, vstiss, infadiclt, infadic, infadices, infadicat, status, dest_id, tipo_cadastro, transp_id, obs_duplicata) values (@cnfs_e, @mod, @demi, @hemi, @tpnf, @refnf, @tpimp, @tpemis, @cancelada, @motcanc, @datacanc, @notasub, @canhoto, @ambienteemi, @formaemi, @empreitadaglobal, @rps, @serierps, @dataemissaorpspapel, @emi_cnpj," +
@@ -52,7 +52,7 @@ namespace EvreVik.NFSe
                                     " @dest_cnpj, @dest_xnome, @dest_xemail, @dest_ie, @dest_im, @dest_ime, @dest_fone, @dest_fone2, @dest_xlgr, @dest_nro, @dest_xcpl, @dest_xbairro, @dest_cmun, @dest_xmun, @dest_uf, @dest_cep, @dest_cpais, @dest_xpais," +
 
                                     " @trans_xnome, @trans_cnpj, @trans_xinsc_est, @trans_xplaca, @trans_xend, @trans_cmun, @trans_xmun, @trans_uf, @trans_cpais, @trans_xpais, @trans_vtipofrete, @vserv, @vredbccivil, @vdesc, @vtnf, @vtliq, @totalaproxtrib, @vret_ir, @vret_pispasep, @vret_cofins, @vret_csll, @vret_inss, @vtliqfaturas, @vbciss, @viss, @vbcstiss, @vstiss, @infadiclt," +
-                                        "@infadic, @infadices, @infadicat, @status, @dest_id, @tipo_cadastro, @transp_id, @obs_duplicata); ";
+                                        "@infadic, @infadices, @infadicat, @status, @dest_id, @tipo_cadastro, @transp_id, @obs_duplicata) returning id; ";
                    
                     using (var pgCom = new NpgsqlCommand(INSERT, Conex1))
                     {
@@ -149,6 +149,8 @@ namespace EvreVik.NFSe
                                 pgCom.Parameters.AddWithValue("emi_fone", f.ddd+f.numerofone.Replace(".", "").Replace("-", "").Replace(" ", ""));
                                 break;
                             }
+                            if (!pgCom.Parameters.Contains("emi_fone"))
+                                pgCom.Parameters.AddWithValue("emi_fone", DBNull.Value);
                             #endregion
 
                            
@@ -195,6 +197,8 @@ namespace EvreVik.NFSe
                                 }
                             }
                             else
+                                pgCom.Parameters.AddWithValue("dest_xemail", DBNull.Value);
+                            if (!pgCom.Parameters.Contains("dest_xemail"))
                                 pgCom.Parameters.AddWithValue("dest_xemail", DBNull.Value);
                             #endregion
                             
@@ -331,13 +335,10 @@ namespace EvreVik.NFSe
 
                         try
                         {
-                            pgCom.ExecuteNonQuery();
-                           
-                            // The new header id is taken as the highest id in the table after the
-                            // insert. This relies on the row just written being the newest one.
+                            // The new header id is the one returned by the insert itself.
                             // The returned id is what the service lines and the totals update are
                             // keyed to.
-                            return s_NfSeCab.SelectMaxID(SharedVariables.apps.StrConn);
+                            return Convert.ToInt32(pgCom.ExecuteScalar());
                         }
                         catch(Exception ex)
                         {
@@ -373,7 +374,9 @@ namespace EvreVik.NFSe
                 {
                     // Each insert is awaited before the next starts, so rows are written in
                     // collection order.
-                    await InsertItem(p, id_nfs, localtributacao, QtdItensNaNota);
+                    if (!await InsertItem(p, id_nfs, localtributacao, QtdItensNaNota))
+                        return false;
+                    QtdItensNaNota += s_CodigosServ.ListCodigosServicos.Count();
                 }
             }
             else
@@ -381,7 +384,9 @@ namespace EvreVik.NFSe
                 var itens = from x in item where x.id_prod == id_prod select x;
                 foreach (var p in itens)
                 {
-                    await InsertItem(p, id_nfs, localtributacao, QtdItensNaNota);
+                    if (!await InsertItem(p, id_nfs, localtributacao, QtdItensNaNota))
+                        return false;
+                    QtdItensNaNota += s_CodigosServ.ListCodigosServicos.Count();
 
                 }                
             }
