@@ -30,8 +30,8 @@ namespace EvreVik.NFSe {
                                           string SQL="";string Decricao="";int CodigoServico=0;
                                           if(string.IsNullOrEmpty(Pesquisa))Pesquisa="0";
                                           if(Aux.IsInteiro(Pesquisa.Trim()))CodigoServico=Aux.StringToInt(Pesquisa);else Decricao=Pesquisa.Trim();
-                                          if(ID==0)SQL="SELECT * from nfs_atividades where situacao = 'T' and  "+Aux.LikeAprimorado("descricao",Pesquisa.Replace("0",""))+
-                                          " or cod_atv_municipio='"+CodigoServico.ToString()+"'  order by preferencial desc, descricao";
+                                          if(ID==0)SQL="SELECT * from nfs_atividades where situacao = 'T' and  ("+Aux.LikeAprimorado("descricao",Pesquisa.Replace("0",""))+
+                                          " or cod_atv_municipio='"+CodigoServico.ToString()+"')  order by preferencial desc, descricao";
                                           else SQL="SELECT * from nfs_atividades where id='"+ID.ToString()+"' order by preferencial desc, descricao";
                                           using(NpgsqlCommand Cmd1 = new NpgsqlCommand(SQL, Conex1)) {
                                                  using(NpgsqlDataReader ds1 = Cmd1.ExecuteReader()) {
