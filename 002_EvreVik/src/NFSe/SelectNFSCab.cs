@@ -87,7 +87,7 @@ namespace EvreVik.NFSe
                                         // context, so a negative number wraps around, e.g. -1
                                         // becomes 4294967295.
                                         if (!dr.IsDBNull(dr.GetOrdinal("nnfs_e"))) nnfse = (UInt32)dr.GetInt32(dr.GetOrdinal("nnfs_e"));
-                                        if (!dr.IsDBNull(dr.GetOrdinal("nnfs_e"))) { refnfenfse = dr.GetString(dr.GetOrdinal("serie")); } else { refnfenfse = ""; }
+                                        if (!dr.IsDBNull(dr.GetOrdinal("serie"))) { refnfenfse = dr.GetString(dr.GetOrdinal("serie")); } else { refnfenfse = ""; }
                                         if (!dr.IsDBNull(dr.GetOrdinal("datacanc"))) { dhcanfse = dr.GetDateTime(dr.GetOrdinal("datacanc")); } else { dhcanfse = default(System.DateTime); }
                                         if (!dr.IsDBNull(dr.GetOrdinal("dataemissaorpspapel"))) { honorariosnfse = dr.GetDateTime(dr.GetOrdinal("dataemissaorpspapel")); } else { honorariosnfse = default(System.DateTime); }
                                         if (!dr.IsDBNull(dr.GetOrdinal("refnf"))) { refnferps = dr.GetString(dr.GetOrdinal("refnf")); } else { refnferps = ""; }
