@@ -37,6 +37,8 @@ namespace EvreVik.NFSe
         private SelectCentral_Imposto sImpostos = new SelectCentral_Imposto();
         bool SimplesNacional = false;
         int emi_crt = 1;
+        // Taxation city of the loaded line, selected once the city list of its state is loaded.
+        string cidadeTributacao = "";
 
         /// <summary>
         /// emi_crt is stored before loading starts because CarregaDados reads it to decide the
@@ -83,6 +85,7 @@ namespace EvreVik.NFSe
                 edtCodigo.Text = List.cserv.ToString();
                 edtDesc.Text = List.xserv;
                 edtLeiComp.Text = List.clcserv.ToString();
+                cidadeTributacao = List.localtributacao.ToString();
 
                 // The first two digits of an IBGE municipality code are the state's IBGE code, so
                 // this finds the state of the taxation municipality. Substring throws if the
@@ -127,7 +130,7 @@ namespace EvreVik.NFSe
                 edtValorINSS.Value = Aux.ConverterParaDecimal(List.vretinss.ToString());
                 edtAliqIR.Text = List.pret_ir.ToString();
                 edtValBC_IR.Text = List.vbcret_ir.ToString();
-                edtValorIR.Value = Aux.ConverterParaDecimal(List.vred.ToString());
+                edtValorIR.Value = Aux.ConverterParaDecimal(List.vret_ir.ToString());
                 edtAliqCofins.Text = List.pretcofins.ToString();
                 edtValorBCCofins.Text = List.vbccofins.ToString();
                 edtValCofins.Value = Aux.ConverterParaDecimal(List.vretcofins.ToString());
@@ -351,7 +354,8 @@ namespace EvreVik.NFSe
 
             List<Object> L = new List<Object>();
 
-            L.Add(cbxCidades.SelectedItem);
+            if (cbxCidades.SelectedItem != null)
+                L.Add(cbxCidades.SelectedItem);
             foreach (classCidades C in L)
             {
                 cCidade = C.cod_ibge.ToString();
@@ -359,7 +363,8 @@ namespace EvreVik.NFSe
 
             
             L.Clear();
-            L.Add(cbxUniUso.SelectedItem);
+            if (cbxUniUso.SelectedItem != null)
+                L.Add(cbxUniUso.SelectedItem);
             foreach(classUnidade U in L)
             {
                 cUnidade = U.sigla;
@@ -489,6 +494,7 @@ namespace EvreVik.NFSe
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message.ToString());
+                return;
             }
             // Setting DialogResult closes the window and makes ShowDialog return true. WPF throws
             // InvalidOperationException if the window was not opened with ShowDialog.
@@ -510,7 +516,11 @@ namespace EvreVik.NFSe
         {
             classAuxEstado E = cbxEstado.SelectedItem as classAuxEstado;
             if (E != null)
+            {
                 cbxCidades.ItemsSource = await cidades.BuscaCidades(SharedVariables.apps.StrConn, E.sigla);
+                foreach (classCidades c in cidades.ListCidades.Where(x => x.cod_ibge.ToString().Equals(cidadeTributacao)))
+                    cbxCidades.SelectedItem = c;
+            }
         }
 
 
@@ -888,13 +898,13 @@ namespace EvreVik.NFSe
         {
             if (cbxRespIssqn.SelectedIndex == 1)
             {
-                // Reads SharedVariables.apps.CRT, not the emi_crt passed to this dialog. Every
-                // entry of type "ISS" writes its rate, so with several entries the last one wins.
+                // Reads SharedVariables.apps.CRT, not the emi_crt passed to this dialog. An "ISS"
+                // entry writes its rate only while the line has no withheld ISS rate of its own.
                 await sImpostos.ListaCentralImposto(SharedVariables.apps.StrConn, SharedVariables.apps.CRT);
 
                 foreach(classCentralImposto C in sImpostos.ListCentralImposto)
                 {
-                    if ((!edtAliqISSST.Text.Equals("") || Aux.ConverterParaDecimal(edtAliqISSST.Text) == 0) && C.tipo.Equals("ISS"))
+                    if ((edtAliqISSST.Text.Equals("") || Aux.ConverterParaDecimal(edtAliqISSST.Text) == 0) && C.tipo.Equals("ISS"))
                     {
                         edtAliqISSST.Text = C.pecentual.ToString();
                         CalculaImpostos();
@@ -920,7 +930,7 @@ namespace EvreVik.NFSe
 
                 foreach (classCentralImposto C in sImpostos.ListCentralImposto)
                 {
-                    if ((!edtAliqISSST.Text.Equals("") || Aux.ConverterParaDecimal(edtAliqISSST.Text) == 0) && C.tipo.Equals("ISS"))
+                    if ((edtAliqISSST.Text.Equals("") || Aux.ConverterParaDecimal(edtAliqISSST.Text) == 0) && C.tipo.Equals("ISS"))
                     {
                         edtAliqISSST.Text = C.pecentual.ToString();
                         CalculaImpostos();
