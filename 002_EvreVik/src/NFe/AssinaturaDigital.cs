@@ -171,7 +171,7 @@ namespace EvreVik.NFe
 									// infNFSe places the signature in envioLote, infEvento in
 									// evento, and infNFe in NFe. The other listed tags place it in
 									// the element of the same name. For any other RefUri nothing
-									// is appended and the file is written unsigned.
+									// is appended, no file is written and 7 is returned.
 									if (RefUri.Equals("infNFSe"))
 									{
 										XmlNodeList nList = XMLDoc.GetElementsByTagName("envioLote");
@@ -233,6 +233,10 @@ namespace EvreVik.NFe
 																	XmlNodeList nList = XMLDoc.GetElementsByTagName("NFe");
 																	XMLDoc.PreserveWhitespace = false;
 																	nList[0].AppendChild(xmlDigitalSignature);
+																}
+																else
+																{
+																	throw new Exception("A tag de assinatura " + RefUri.Trim() + " não é suportada");
 																}
 															}
 														}
