@@ -62,6 +62,8 @@ namespace EvreVik.NFe
         /// </summary>
         public async void SelectsTotaisNFe(string StrCnn, int id_nfe)
         {
+            try
+            {
             await s_AuxNFe.TotaisNFe(StrCnn, id_nfe, 0);
 
             foreach (var item in s_AuxNFe.ListTotaisNFe)
@@ -86,6 +88,11 @@ namespace EvreVik.NFe
             }
 
             await UpdateTotaisNFe(StrCnn, id_nfe);
+            }
+            catch (Exception err)
+            {
+                MessageBox.Show(err.ToString());
+            }
         }
 
         private async Task<bool> UpdateTotaisNFe(string StrCnn, int id_nfe)
@@ -322,9 +329,8 @@ namespace EvreVik.NFe
                 {
                     if (SharedVariables.apps.CRT == 3)
                     {
-                        // An empty CST returns from the whole method, not just this item, so later
-                        // items keep their previous bases and get no ICMS pass from here.
-                        if (string.IsNullOrEmpty(par.cst)) return;
+                        // An empty CST skips only this item; later items are still processed.
+                        if (string.IsNullOrEmpty(par.cst)) continue;
 
                         // For CST 10, 20 and 70 the discount is subtracted and predbc reduces the
                         // base. For example, a base of 100 with predbc 20 becomes 80. The other
@@ -405,10 +411,9 @@ namespace EvreVik.NFe
 
                     if (SharedVariables.apps.CRT == 3)
                     {
-                        // vicms for this item is already written; the return skips ST for it and
-                        // everything for the items after it.
+                        // vicms for this item is already written; only ST is skipped for it.
                         if (string.IsNullOrEmpty(par.cst))
-                            return;
+                            continue;
 
                         if (par.cst.Equals("10") || par.cst.Equals("70"))
                         {
