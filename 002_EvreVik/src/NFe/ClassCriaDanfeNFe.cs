@@ -223,7 +223,7 @@ namespace EvreVik.NFe
                             else
                                 Compl = "COMPLEMENTO: " + z.complemento + " - ";
 
-                            x.infcpl += "\r\n" + "\r\n" + "ENDEREÇO DE ENTREGA: " + z.logradouro + " - Nº " + z.numero + " - " + Compl +
+                            x.infcpl += "\r\n" + "\r\n" + "ENDEREÇO DE RETIRADA: " + z.logradouro + " - Nº " + z.numero + " - " + Compl +
                             "BAIRRO: " + z.bairro + " - " + z.x_municipio + " - " + z.uf;
                         }
                     }
@@ -453,8 +453,10 @@ namespace EvreVik.NFe
                     printDocument.Print();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The only caller is async void, so the failure is shown here instead of thrown.
+                MessageBox.Show("Não foi possível imprimir o DANFE.\r\n\r\n" + ex.Message, "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
