@@ -606,7 +606,7 @@ namespace EvreVik.NFe
                             tw.WriteStartElement("entrega");
 
 
-                            if (dc.dest_cnpj_cpf.Length > 14)
+                            if (ent.cnpj_cpf.Length > 14)
                             {
                                 tw.WriteStartElement("CNPJ");
                                 tw.WriteString(ent.cnpj_cpf.Replace(".", "").Replace("-", "").Replace("/", ""));
@@ -967,7 +967,7 @@ namespace EvreVik.NFe
                             {
                                 /* Aliquota Base de Calculo */
                                 tw.WriteStartElement("vBC");
-                                tw.WriteString(Aux.TruncarDStr(Prod.vbc, 4));
+                                tw.WriteString(Aux.TruncarDStr(Prod.vbc, 2));
                                 tw.WriteEndElement();
 
                                 /* Aliquota do icms */
@@ -1054,21 +1054,7 @@ namespace EvreVik.NFe
 
                                 // ind_final comes from the header. The effective base fields are
                                 // sent only for a final consumer.
-                                if (ind_final == 0)
-                                {
-                                    tw.WriteStartElement("vBCSTRet");
-                                    tw.WriteString(Aux.TruncarDStr(Prod.icms_vbcstret, 2));
-                                    tw.WriteEndElement();
-
-                                    tw.WriteStartElement("pST");
-                                    tw.WriteString(Aux.TruncarDStr(Prod.icms_pst, 2));
-                                    tw.WriteEndElement();
-
-                                    tw.WriteStartElement("vICMSSTRet");
-                                    tw.WriteString(Aux.TruncarDStr(Prod.icms_vicmsstret, 2));
-                                    tw.WriteEndElement();
-                                }
-                                else
+                                if (ind_final != 0)
                                 {
                                     /* Destinar apenas para venda consumidor final */
                                     tw.WriteStartElement("pRedBCEfet");
@@ -1193,7 +1179,7 @@ namespace EvreVik.NFe
 
                             if (Prod.icms_cst.Equals("00") || Prod.icms_cst.Equals("01") || Prod.icms_cst.Equals("10") || Prod.icms_cst.Equals("41") || Prod.icms_cst.Equals("60") || Prod.icms_cst.Equals("90"))
                             {
-                                tw.WriteStartElement("ICMS");
+                                tw.WriteStartElement("CST");
                             }
                             else
                             {
@@ -1529,8 +1515,8 @@ namespace EvreVik.NFe
                         tw.WriteStartElement("PIS");
 
                         // CST 01 and 02 open PISAliq, and numeric CST 49 or above opens PISOutr.
-                        // The values and the closing tag below are written only for 01, 02, 49, 98
-                        // and 99.
+                        // The values and the closing tag below are written only for 01, 02 and 49
+                        // or above.
                         if (Prod.pis_cst.Equals("01") || Prod.pis_cst.Equals("02"))
                         {
                             tw.WriteStartElement("PISAliq");
@@ -1540,7 +1526,7 @@ namespace EvreVik.NFe
                             tw.WriteStartElement("PISOutr");
                         }
 
-                        if (Prod.pis_cst.Equals("01") || Prod.pis_cst.Equals("02") || Prod.pis_cst.Equals("49") || Prod.pis_cst.Equals("98") || Prod.pis_cst.Equals("99"))
+                        if (Prod.pis_cst.Equals("01") || Prod.pis_cst.Equals("02") || Aux.StringToInt(Prod.pis_cst) >= 49)
                         {
                             tw.WriteStartElement("CST");
                             tw.WriteString(Prod.pis_cst);
@@ -1563,14 +1549,14 @@ namespace EvreVik.NFe
                         }
 
 
-                        // CST 03 yields an empty PISQtde. Codes 04, 06, 07 and 08 yield PISNT with
+                        // CST 03 yields an empty PISQtde. Codes 04 to 09 yield PISNT with
                         // just the CST.
                         if (Prod.pis_cst.Equals("03"))
                         {
                             tw.WriteStartElement("PISQtde");
                             tw.WriteEndElement();
                         }
-                        else if (Prod.pis_cst.Equals("04") || Prod.pis_cst.Equals("06") || Prod.pis_cst.Equals("07") || Prod.pis_cst.Equals("08"))
+                        else if (Aux.StringToInt(Prod.pis_cst) >= 4 && Aux.StringToInt(Prod.pis_cst) <= 9)
                         {
                             tw.WriteStartElement("PISNT");
                             tw.WriteStartElement("CST");
@@ -1592,7 +1578,7 @@ namespace EvreVik.NFe
                             tw.WriteStartElement("COFINSOutr");
                         }
 
-                        if (Prod.cofins_cst.Equals("01") || Prod.cofins_cst.Equals("02") || Prod.cofins_cst.Equals("49") || Prod.cofins_cst.Equals("98") || Prod.cofins_cst.Equals("99"))
+                        if (Prod.cofins_cst.Equals("01") || Prod.cofins_cst.Equals("02") || Aux.StringToInt(Prod.cofins_cst) >= 49)
                         {
                             tw.WriteStartElement("CST");
                             tw.WriteString(Prod.cofins_cst);
@@ -2221,9 +2207,12 @@ namespace EvreVik.NFe
                                 foreach (var det_Pag in s_Duplicata.List_detPag)
                                 {
 
-                                    tw.WriteStartElement("indPag");
-                                    tw.WriteString(det_Pag.indpag.ToString());
-                                    tw.WriteEndElement();
+                                    if (det_Pag.indpag != -1)
+                                    {
+                                        tw.WriteStartElement("indPag");
+                                        tw.WriteString(det_Pag.indpag.ToString());
+                                        tw.WriteEndElement();
+                                    }
 
                                     tw.WriteStartElement("tPag");
                                     tw.WriteString(det_Pag.metodo);
@@ -2326,9 +2315,19 @@ namespace EvreVik.NFe
                     {
                         tw.WriteStartElement("infAdic");
 
-                        tw.WriteStartElement("infCpl");
-                        tw.WriteString(dc.infcpl);
-                        tw.WriteEndElement();
+                        if (!string.IsNullOrEmpty(dc.infadfisco))
+                        {
+                            tw.WriteStartElement("infAdFisco");
+                            tw.WriteString(dc.infadfisco);
+                            tw.WriteEndElement();
+                        }
+
+                        if (!string.IsNullOrEmpty(dc.infcpl))
+                        {
+                            tw.WriteStartElement("infCpl");
+                            tw.WriteString(dc.infcpl);
+                            tw.WriteEndElement();
+                        }
 
                         tw.WriteEndElement();
                     }
@@ -2513,7 +2512,7 @@ namespace EvreVik.NFe
                     catch (Exception)
                     {
                         MessageBox.Show("Seu Certificado digital não foi encontrado. Não é possível continuar sem um certificado digital.", "Falcon ERP - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                        return Resultado;
+                        return 1;
                     }
 
                     AssinaturaDigital assina = new AssinaturaDigital();
@@ -2573,8 +2572,9 @@ namespace EvreVik.NFe
                 }
                 catch (Exception ex)
                 {
-                    tw.Close();
-                    MessageBox.Show("Houve algum problema");
+                    if (tw != null) tw.Close();
+                    MessageBox.Show("Houve algum problema: " + ex.Message);
+                    Resultado = 7;
                 }
             }
 
