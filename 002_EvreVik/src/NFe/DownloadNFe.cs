@@ -46,6 +46,15 @@ namespace EvreVik.NFe
         classAuxiliarTelas
             Aux = new classAuxiliarTelas();
 
+        private static readonly XmlSerializer
+            SerializadorRetDist = new XmlSerializer(typeof(retDistDFeInt), new XmlRootAttribute { ElementName = "retDistDFeInt", IsNullable = true, Namespace = "http://www.portalfiscal.inf.br/nfe" });
+
+        private static readonly XmlSerializer
+            SerializadorResNFe = new XmlSerializer(typeof(resNFe), new XmlRootAttribute { ElementName = "resNFe", IsNullable = true, Namespace = "http://www.portalfiscal.inf.br/nfe" });
+
+        private static readonly XmlSerializer
+            SerializadorNfeProc = new XmlSerializer(typeof(nfeProc), new XmlRootAttribute { ElementName = "nfeProc", IsNullable = true, Namespace = "http://www.portalfiscal.inf.br/nfe" });
+
         /// <summary>
         /// Returns silently without a certificate path, a password or a positive
         /// apps.dias_validade_certificado. Because it is async void, callers cannot await it or
@@ -177,7 +186,7 @@ namespace EvreVik.NFe
 
                         var reader = new System.IO.StringReader(xy);
 
-                        var s = new XmlSerializer(typeof(retDistDFeInt), xRoot);
+                        var s = SerializadorRetDist;
                         var response = (retDistDFeInt)s.Deserialize(reader);
                         // From here the server's ultNSU and maxNSU replace the local bounds.
                         // Convert.ToInt32 throws on values above int.MaxValue, and that exception
@@ -212,7 +221,7 @@ namespace EvreVik.NFe
 
                                         reader = new System.IO.StringReader(xml);
 
-                                        s = new XmlSerializer(typeof(resNFe), xRoot);
+                                        s = SerializadorResNFe;
                                         resp = (resNFe)s.Deserialize(reader);
 
                                         // Rows are only queued when IdCabNFEntrada returns 0. The
@@ -447,7 +456,7 @@ namespace EvreVik.NFe
 
                         var reader = new System.IO.StringReader(xml);
 
-                        var s = new XmlSerializer(typeof(retDistDFeInt), xRoot);
+                        var s = SerializadorRetDist;
                         var resp = (retDistDFeInt)s.Deserialize(reader);
                         if (resp.loteDistDFeInt != null)
                         {
@@ -507,7 +516,7 @@ namespace EvreVik.NFe
                 xRoot.IsNullable = true;
                 xRoot.Namespace = "http://www.portalfiscal.inf.br/nfe";
 
-                var s = new XmlSerializer(typeof(nfeProc), xRoot);
+                var s = SerializadorNfeProc;
                 var reader = new System.IO.StringReader(XML);
                 var resp = (nfeProc)s.Deserialize(reader);
 
