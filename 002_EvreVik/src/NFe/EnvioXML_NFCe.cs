@@ -481,7 +481,7 @@ namespace EvreVik.NFe
                         // The protocol is added to the same file that TransmiteXML loaded, with
                         // "/" in the recipient name replaced by "-".
                         c_XML.ProtNFe(PathMeusDocumentos + xItem.dest_razao_social.Replace("/", "-") + "\\" + Chave.Trim() + ".xml", protNFe);
-                        await s_NfeCab.GravarXMLSaida(StrCnn, PathMeusDocumentos + "\\" + xItem.dest_razao_social + "\\" + xItem.chave_nfe + ".xml", xItem.id, xItem.data_emissao);
+                        await s_NfeCab.GravarXMLSaida(StrCnn, PathMeusDocumentos + "\\" + xItem.dest_razao_social.Replace("/", "-") + "\\" + xItem.chave_nfe + ".xml", xItem.id, xItem.data_emissao);
                     }
                 }
             }
@@ -725,7 +725,11 @@ namespace EvreVik.NFe
                 #endregion
 
                 /* RetWS é onde eu vejo se o xml é valido e o XML correto para gravar no banco exemplo: <cStat>100</cStat> */
+                if (RetWS == null)
+                    return false;
                 int id = RetWS.OuterXml.IndexOf("<protNFe");
+                if (id < 0)
+                    return false;
                 // The reply is cut from the start of protNFe up to its last 17 characters, so it
                 // must end with a closing tag of exactly that length right after protNFe. For an
                 // OuterXml of 500 characters with protNFe at index 200, 283 characters are taken.
@@ -777,7 +781,7 @@ namespace EvreVik.NFe
                         await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = '0' where id_nfe ='" + Id_nfe.ToString() + "'");
                         c_XML.ProtNFe(PathMeusDocumentos + xItem.dest_razao_social.Replace("/", "-") + "\\" + Chave.Trim() + ".xml", protNFe);
 
-                        await s_NfeCab.GravarXMLSaida(StrCnn, PathMeusDocumentos + "\\" + xItem.dest_razao_social + "\\" + xItem.chave_nfe + ".xml", xItem.id, xItem.data_emissao);
+                        await s_NfeCab.GravarXMLSaida(StrCnn, PathMeusDocumentos + "\\" + xItem.dest_razao_social.Replace("/", "-") + "\\" + xItem.chave_nfe + ".xml", xItem.id, xItem.data_emissao);
                     }
                 }
                 else
