@@ -97,7 +97,7 @@ namespace EvreVik.NFe
             string DetalheErro = "";
             System.Collections.ObjectModel.ObservableCollection<EvreVik.ViewModel.classListaErroNFe> ListaErros = new System.Collections.ObjectModel.ObservableCollection<EvreVik.ViewModel.classListaErroNFe>();
             //Validando NFe Operação com cliente final
-            if (c.tipo_nf.Equals("1") && !c.dest_uf.Equals(c.emi_uf) && c.ind_pres == 1 && c.ind_final == 0)
+            if (c.tipo_nf.Equals("1") && !c.dest_uf.Equals(c.emi_uf) && c.ind_pres == 1 && c.ind_final == 1)
             {
                 DetalheErro = "Notas com cliente de outro estado e informado como Operação Presencial e como Cliente Final, entao deve se informar local da entrega da mercadoria em um local dentro do mesmo estado.";
                 ListaErros.Add(new EvreVik.ViewModel.classListaErroNFe("/Icons;component/ImagensComum\\erro.png",
