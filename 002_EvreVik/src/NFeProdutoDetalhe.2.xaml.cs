@@ -46,6 +46,9 @@ namespace EvreVik
                     edtCFOPCod.Text = c.cfop_nfe.ToString();
 
                 tgCalculoAutomatico.trocaStatus(c.calc_auto);
+
+                string cfop = edtCFOPCod.Text;
+                string ncmCod = c.ncm;
                 PegaInfo_icms(c);
 
                 // These six threads all start at once, and nothing here fixes the order in which
@@ -53,7 +56,7 @@ namespace EvreVik
                 new Thread(() =>
                 {
                     //Se for cálculo automatico, precisa definir o que deve ser calculado, depende da CFOP
-                    if (c.calc_auto && c.ncm.Length >= 2 && (edtCFOPCod.Text.Substring(0, 2).Equals("52") || edtCFOPCod.Text.Substring(0, 2).Equals("61")))
+                    if (c.calc_auto && c.ncm.Length >= 2 && (cfop.Substring(0, 2).Equals("52") || cfop.Substring(0, 2).Equals("61")))
                     {
                         // ICMS runs only when automatic calculation is on, the NCM has at least
                         // two characters, and the CFOP begins with 52 or 61.
@@ -77,7 +80,7 @@ namespace EvreVik
                 {
                     //Se for cálculo automatico, precisa definir o que deve ser calculado, depende da CFOP
 
-                    if (c.calc_auto && (edtCFOPCod.Text.Substring(0, 2).Equals("52") || edtCFOPCod.Text.Substring(0, 2).Equals("61")))
+                    if (c.calc_auto && (cfop.Substring(0, 2).Equals("52") || cfop.Substring(0, 2).Equals("61")))
                     {
                         // With CRT 1 or 4, CSOSN is calculated instead of PIS.
                         if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
@@ -97,7 +100,7 @@ namespace EvreVik
                 {
                     //Se for cálculo automatico, precisa definir o que deve ser calculado, depende da CFOP
 
-                    if (c.calc_auto && (edtCFOPCod.Text.Substring(0, 2).Equals("52") || edtCFOPCod.Text.Substring(0, 2).Equals("61")))
+                    if (c.calc_auto && (cfop.Substring(0, 2).Equals("52") || cfop.Substring(0, 2).Equals("61")))
                     {
                         // With CRT 1 or 4, this thread and the PIS thread both start
                         // CalculadoCSOSN, so it runs twice.
@@ -117,25 +120,26 @@ namespace EvreVik
                 new Thread(() =>
                 {
                     //Se for cálculo automatico, precisa definir o que deve ser calculado, depende da CFOP
-                    if (c.calc_auto && c.ncm.Length >= 2 && (edtCFOPCod.Text.Substring(0, 2).Equals("52") || edtCFOPCod.Text.Substring(0, 2).Equals("61")))
+                    if (c.calc_auto && c.ncm.Length >= 2 && (cfop.Substring(0, 2).Equals("52") || cfop.Substring(0, 2).Equals("61")))
                     {
                         Classes.classICMSUFDestino imposto = new Classes.classICMSUFDestino();
 
                         // An NCM starting with 72 or 73 passes true to GetProdutoNCM; every other
                         // NCM passes false.
-                        if (edtNCMCod.Text.Substring(0, 2).Equals("72") || edtNCMCod.Text.Substring(0, 2).Equals("73"))
+                        if (ncmCod.Substring(0, 2).Equals("72") || ncmCod.Substring(0, 2).Equals("73"))
                             imposto.GetProdutoNCM(NfeCab, true);
                         else
                             imposto.GetProdutoNCM(NfeCab, false);
 
                         Progress(false);
+                        string[] valores = Dispatcher.Invoke(() => new[] { edtAliqCerdICMS.Text, edtValorUnit.Text, edtQtd.Text });
 
                         // The Simples Nacional credit is calculated only when the credit rate is
                         // above zero.
-                        if (Aux.ConverteStringDecimal(edtAliqCerdICMS.Text) > (decimal)0.00)
+                        if (Aux.ConverteStringDecimal(valores[0]) > (decimal)0.00)
                         {
                             Classes.classImpostoSN imposto_sn = new Classes.classImpostoSN();
-                            imposto_sn.cSN(false, decimal.ToDouble(Aux.ConverteStringDecimal(edtValorUnit.Text)), decimal.ToDouble(Aux.ConverteStringDecimal(edtQtd.Text)), decimal.ToDouble(Aux.ConverteStringDecimal(edtValorUnit.Text)));
+                            imposto_sn.cSN(false, decimal.ToDouble(Aux.ConverteStringDecimal(valores[1])), decimal.ToDouble(Aux.ConverteStringDecimal(valores[2])), decimal.ToDouble(Aux.ConverteStringDecimal(valores[1])));
                         }
                     }
                 }).Start();
@@ -143,7 +147,7 @@ namespace EvreVik
                 new Thread(() =>
                 {
                     //Se for cálculo automatico, precisa definir o que deve ser calculado, depende da CFOP
-                    if (c.calc_auto && c.ncm.Length >= 2 && (edtCFOPCod.Text.Substring(0, 2).Equals("52") || edtCFOPCod.Text.Substring(0, 2).Equals("61")))
+                    if (c.calc_auto && c.ncm.Length >= 2 && (cfop.Substring(0, 2).Equals("52") || cfop.Substring(0, 2).Equals("61")))
                     {
                         Classes.classImpostoICMSST imposto = new Classes.classImpostoICMSST();
                         imposto.CalculodoICMSST(NfeCab);
