@@ -73,6 +73,12 @@ namespace EvreVik
 				// so a rate the user typed is kept.
 				if (edtAliqPIS.Text.Trim().Equals("") || edtAliqPIS.Text.Trim().Equals("0"))
 					edtAliqPIS.Text = AliqPIS.ToString();
+
+				edtPISBC.IsEnabled = true;
+				btnPISBC.IsEnabled = true;
+				edtAliqPIS.IsEnabled = true;
+				edtValPIS.IsEnabled = true;
+				btnCalcValPIS.IsEnabled = true;
 			}
 			//grupo 02:
 			else if (CST.Equals("04"))
@@ -176,6 +182,12 @@ namespace EvreVik
 			{
 				if (edtAliqCofins.Text.Trim().Equals("") || edtAliqCofins.Text.Trim().Equals("0"))
 					edtAliqCofins.Text = AliqCofins.ToString();
+
+				edtBCCofins.IsEnabled = true;
+				btnBCCofins.IsEnabled = true;
+				edtAliqCofins.IsEnabled = true;
+				edtValCofins.IsEnabled = true;
+				btnCalcValCofins.IsEnabled = true;
 			}
 			//grupo 02:
 			else if (CST.Equals("04"))
