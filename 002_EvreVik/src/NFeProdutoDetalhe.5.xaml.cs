@@ -33,7 +33,7 @@ namespace EvreVik
                 // null.
                 RetValue = "[{\"id\":\"" + id_detalhe.ToString() + "\"," +
                 "\"cod_barra\":\"" + edtCEAN.Text + "\"," +
-                "\"descricao\":\"" + edtDesc.Text + "\"," +
+                "\"descricao\":\"" + EscapaJson(edtDesc.Text) + "\"," +
                  "\"ncm\":\"" + edtNCMCod.Text + "\"," +
                  "\"cest\":\"" + edtCest.Text + "\"," +
                  "\"cfop_nfe\":\"" + edtCFOPCod.Text + "\"," +
@@ -49,7 +49,7 @@ namespace EvreVik
                  "\"voutros\":\"" + Aux.TruncarDStr(Aux.ConverterParaDecimal(edtOutrasDesp.Text),2) + "\"," +
                  "\"xped\":\"" + (edtxPed.Text.Trim().Equals("") ? "null" : edtxPed.Text.Trim()) + "\"," +
                  "\"nitem_ped\":\"" + (edtnPed.Text.Trim().Equals("") ? "null" : edtnPed.Text.Trim()) + "\"," +
-                 "\"inf_adprod\":\"" + (edtInfoComple.Text.Trim().Replace(Environment.NewLine, "")) + "\"," +
+                 "\"inf_adprod\":\"" + EscapaJson(edtInfoComple.Text.Trim().Replace(Environment.NewLine, "")) + "\"," +
                  "\"orig\":\"" + cbxOrigem.Text.Substring(0, 1) + "\"," +
                  "\"icms_cst\":\"" + icms_cst + "\"," +
                  //ICMS Normal ST   
@@ -127,6 +127,11 @@ namespace EvreVik
             // An empty string is the only failure signal, so callers must treat "" as no record
             // built.
             return "";
+        }
+
+        private static string EscapaJson(string s)
+        {
+            return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
@@ -277,20 +282,21 @@ namespace EvreVik
         {
             // Dots, dashes and slashes are removed before the length test. Exactly 11 digits get
             // the CPF mask, so "12345678901" becomes "123.456.789-01".
+            ulong cnpjNum;
             if (edtCnpjFab.Text.Trim().Replace(".", "").Replace("-", "").Replace("/", "").Length == 11)
             {
                 // The digits pass through an unsigned integer, which drops leading zeros. The mask
                 // puts them back: "01234567890" parses to 1234567890 and prints "012.345.678-90".
-                edtCnpjFab.Text = Convert.ToUInt64(edtCnpjFab.Text.Trim().Replace(".", "").Replace("-", "").Replace("/", "")).ToString(@"000\.000\.000\-00");
+                if (ulong.TryParse(edtCnpjFab.Text.Trim().Replace(".", "").Replace("-", "").Replace("/", ""), out cnpjNum))
+                    edtCnpjFab.Text = cnpjNum.ToString(@"000\.000\.000\-00");
             }
             else
             {
                 // Any other non-empty length gets the CNPJ mask, left-padded with zeros to 14
-                // digits. Non-digit text or a number beyond UInt64 makes Convert.ToUInt64 throw
-                // here, and this handler does not catch it.
-                if (!edtCnpjFab.Text.Trim().Equals(""))
+                // digits. Non-digit text or a number beyond UInt64 is left as typed.
+                if (!edtCnpjFab.Text.Trim().Equals("") && ulong.TryParse(edtCnpjFab.Text.Trim().Replace(".", "").Replace("-", "").Replace("/", ""), out cnpjNum))
                 {
-                    edtCnpjFab.Text = Convert.ToUInt64(edtCnpjFab.Text.Trim().Replace(".", "").Replace("-", "").Replace("/", "")).ToString(@"00\.000\.000\/0000\-00");
+                    edtCnpjFab.Text = cnpjNum.ToString(@"00\.000\.000\/0000\-00");
                 }
             }
         }

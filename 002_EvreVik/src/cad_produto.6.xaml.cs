@@ -338,17 +338,19 @@ namespace EvreVik
 
                 // Eleven digits are formatted with the CPF mask; any other non-empty value gets
                 // the 14-digit CNPJ mask. Leading zeros are restored by the mask: "1234" becomes
-                // "00.000.000/0012-34". After dots, hyphens and slashes are removed, the text must
-                // be all digits, or Convert.ToUInt64 throws.
+                // "00.000.000/0012-34". After dots, hyphens and slashes are removed, text that is
+                // not all digits, or a number beyond UInt64, is left as typed.
+                ulong cnpjNum;
                 if (edtCnpjFab.Text.Replace(".", "").Replace("-", "").Replace("/", "").Length == 11)
                 {
-                    edtCnpjFab.Text = Convert.ToUInt64(edtCnpjFab.Text.Replace(".", "").Replace("-", "").Replace("/", "")).ToString(@"000\.000\.000\-00");
+                    if (ulong.TryParse(edtCnpjFab.Text.Replace(".", "").Replace("-", "").Replace("/", ""), out cnpjNum))
+                        edtCnpjFab.Text = cnpjNum.ToString(@"000\.000\.000\-00");
                 }
                 else
                 {
-                    if (!edtCnpjFab.Text.Trim().Equals(""))
+                    if (!edtCnpjFab.Text.Trim().Equals("") && ulong.TryParse(edtCnpjFab.Text.Replace(".", "").Replace("-", "").Replace("/", ""), out cnpjNum))
                     {
-                        edtCnpjFab.Text = Convert.ToUInt64(edtCnpjFab.Text.Replace(".", "").Replace("-", "").Replace("/", "")).ToString(@"00\.000\.000\/0000\-00");
+                        edtCnpjFab.Text = cnpjNum.ToString(@"00\.000\.000\/0000\-00");
                     }
                 }
             }
