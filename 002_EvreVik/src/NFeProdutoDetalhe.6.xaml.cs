@@ -31,7 +31,7 @@ namespace EvreVik
                 // branch.
                 bool CalculaST = await sAuxNFe.CalcularST(SharedVariables.apps.StrConn, edtCFOPCod.Text);
 
-                string CFOP = "";
+                string CFOP = edtCFOPCod.Text.Trim();
                 decimal Alicota = Aux.ConverterParaDecimal(edtAliqICMsNormal.Text);
 
                 // Base defaults to vICMS_BC; only for type "D" is the typed base used instead.
