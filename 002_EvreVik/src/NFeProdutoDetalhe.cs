@@ -217,8 +217,8 @@ namespace EvreVik
                         else
                         {
                             // The comparison is exact text, so this matches only an entry stored
-                            // as "041", not one stored as "41".
-                            if (item.cst == "041")
+                            // as "41".
+                            if (item.cst == "41")
                             {
                                 edtCSTDesc.Tag = item.cst;
                                 edtCSTDesc.Text = item.descricao;
@@ -489,7 +489,7 @@ namespace EvreVik
                         edtCSTDesc.Text = "";
                     }
 
-                    if (SharedVariables.apps.CFOPCod == "5124" || edtCFOPCod.Text == "6124")
+                    if (SharedVariables.apps.CFOPCod == "5124" || SharedVariables.apps.CFOPCod == "6124")
                     {
                         cbxModBC.SelectedIndex = 3;
                         edtValBC.Text = "0";
@@ -846,7 +846,7 @@ namespace EvreVik
             // Only these billing and return CFOPs are preset here. Every other code goes to
             // PreConfiguraPelaCFOP.
             if (CFOP == "5124" || CFOP == "5125" || CFOP == "6124" || CFOP == "6125" ||
-                CFOP == "5902" || CFOP == "6902" || CFOP == "5925")
+                CFOP == "5902" || CFOP == "6902" || CFOP == "5903" || CFOP == "6903" || CFOP == "5925")
             {
                 if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)//Simples Nacional
                 {
