@@ -230,7 +230,14 @@ namespace EvreVik
                     // If either date string is empty the grid keeps its previous rows.
                     if (!DataINI.Equals("") && !DataFIM.Equals(""))
                     {
-                        GridCliente.ItemsSource = await sPedido.ListaOrcamentoPedido(SharedVariables.apps.StrConn, DataINI, DataFIM, edtBusca.Text.Trim(), TipoBusca, COLUNA, TEXTO);
+                        try
+                        {
+                            GridCliente.ItemsSource = await sPedido.ListaOrcamentoPedido(SharedVariables.apps.StrConn, DataINI, DataFIM, edtBusca.Text.Trim(), TipoBusca, COLUNA, TEXTO);
+                        }
+                        finally
+                        {
+                            COLUNA = bkpColuna;
+                        }
                     }
                 }
                 COLUNA = bkpColuna;
