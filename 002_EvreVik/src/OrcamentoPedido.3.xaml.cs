@@ -149,6 +149,8 @@ namespace EvreVik
                             }
                         }
 
+                        edtDesconto.Value = 0;
+
                         // Pode ter qtd_min_venda e valor_venda; Ou SÓ vlr_cliente na busca...
                         if (!string.IsNullOrEmpty(c.qtd_min_venda))
                         {
@@ -259,6 +261,7 @@ namespace EvreVik
                             // 0.10 and a minimum quantity of 2: promo price 90, discount 20, total
                             // 180.
                             decimal ValorVendaPromo = prod.valor_venda - (prod.valor_venda * prod.prc_desc_promo);
+                            edtQtd.Value = qtd_min_venda;
                             edtDesconto.Value = (qtd_min_venda * prod.valor_venda) * prc_desc_promo;
                             edtTotal.Value = qtd_min_venda * ValorVendaPromo;
                         }
@@ -270,6 +273,7 @@ namespace EvreVik
                             // The customer price replaces the list price outright, so no discount
                             // value or rate is recorded.
                             edtValor.Value = vlr_venda_cliente;
+                            edtQtd.Value = qtd_min_venda;
                             edtTotal.Value = qtd_min_venda * vlr_venda_cliente;
                         }
                         else if (TipoDesconto.Equals("DA")) // Desconto por Quantidade...
@@ -308,8 +312,14 @@ namespace EvreVik
 
                 if (SharedVariables.apps.VersaoWeb)
                 {
-                    // Casting SelectedDate throws InvalidOperationException when no delivery date
-                    // is chosen.
+                    // Casting SelectedDate needs a chosen delivery date, so the item is not sent
+                    // without one.
+                    if (cbxDataEntrega.SelectedDate == null)
+                    {
+                        MessageBox.Show("O campo Data Prevista da Entrega é de preenchimento Obrigatório!", "PRIRORA - Campo Obrigatório", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        cbxDataEntrega.IsDropDownOpen = true;
+                        return;
+                    }
                     string StringJson = CriaStringJSonProd((decimal)edtTotal.Value, Aux.FormatData_MMddyyyy((DateTime)cbxDataEntrega.SelectedDate), cod_cliente);
                     Atualizar = await wOrcamentoPedido.InsertUpdateProdutoCliente("iProdutoCliente", StringJson);
                 }
@@ -462,7 +472,7 @@ namespace EvreVik
                             if (prod.valor_venda == 0)
                                 prcCliente = 0;
                             else
-                                prcCliente = pCli.vlr_venda_cliente / prod.valor_venda; // Em Percentual...
+                                prcCliente = 1 - (pCli.vlr_venda_cliente / prod.valor_venda); // Em Percentual...
 
                             TipoDesconto = "DC";
                         }
