@@ -297,6 +297,12 @@ namespace EvreVik
                     await TrocadeFase(ItemPedido.id_pedido, 6);
 
                     var SQL = "";
+                    foreach (var p in sPedido.ListPedidoProduto.Where(x => !x.producao_auxiliar))
+                    {
+                        SQL +=
+                            "update pedido_prod_cliente set qtd_entregue = qtd, fase ='4', cancelado_pedido ='F' where id = '" +
+                            p.id + "' and cancelado_pedido <> 'T';";
+                    }
                     if (await update(SQL))
                     {
                         // Each item's delivered quantity is set to its ordered quantity and its
@@ -305,9 +311,6 @@ namespace EvreVik
                         {
                             p.fase = "4";
                             p.qtd_entregue = p.qtd;
-                            SQL +=
-                                "update pedido_prod_cliente set qtd_entregue = qtd, fase ='4', cancelado_pedido ='F' where id = '" +
-                                p.id + "' and cancelado_pedido <> 'F';";
                         }
                     }
 
