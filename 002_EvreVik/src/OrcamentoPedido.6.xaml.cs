@@ -365,6 +365,11 @@ namespace EvreVik
         {
             SelectNFeXmlEntrada sChave = new SelectNFeXmlEntrada();
             string TipoNFOut = "1";
+            if (string.IsNullOrEmpty(cbxTipFrete.Text))
+            {
+                MessageBox.Show("Escolha o tipo de frete antes de criar a Nota Fiscal.", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
             fLoaderNFeTelaToda(true);
             NFeInsertTelaOrcamento Insert = new NFeInsertTelaOrcamento();
             int id_nfe = 0;
@@ -401,7 +406,6 @@ namespace EvreVik
             int IdNFeEntrada = 0;
             foreach (classPedidoProdCliente p in sPedido.ListPedidoProduto.Where(x => x.Check.Equals("T") && x.producao_auxiliar == false))
             {
-                IdNFeEntrada = p.id_nfe_entrada;
                 if (id_nfe == 0)
                 {
                     #region "Cabeçalho"
@@ -410,15 +414,15 @@ namespace EvreVik
                     // above make this hold for every row that follows.
                     TipoNFOut = p.id_nfe_entrada > 0 ? "1.6" : "1";
                     // The freight code is the first character of the freight combo text, so a
-                    // freight type must be chosen before this runs; empty text makes Substring
-                    // throw.
+                    // freight type must be chosen before this runs; the start of this method
+                    // checks that the text is not empty.
                     id_nfe = await Insert.AddCabecalho(SharedVariables.apps.StrConn, 55, item.id_clifor, cbxTipFrete.Text.Substring(0, 1), item.num_oc_cliente, TipoNFOut, p.id_nfe_entrada, env_obs_pedido_orc_nfe ? item.ped_obs : "");
                     #endregion
                 }
                 else
                 {
-                    // IdNFeEntrada takes this row's value just above, so this comparison sees the
-                    // same value on both sides.
+                    // IdNFeEntrada holds the previous row's value, so a reference is added when
+                    // the incoming invoice changes.
                     if (!(IdNFeEntrada == p.id_nfe_entrada))
                     {
                         string Chave = await sChave.SelectChaveNFeEntrada(SharedVariables.apps.StrConn, p.id_nfe_entrada);
@@ -430,6 +434,7 @@ namespace EvreVik
                         }
                     }
                 }
+                IdNFeEntrada = p.id_nfe_entrada;
             }
 
             // No checked non-auxiliary row means no header was created, so there is nothing to add
