@@ -41,6 +41,12 @@ namespace EvreVik
             }
 
 
+            if (id_nfe == 0)
+            {
+                fLoaderNFe(false);
+                return;
+            }
+
             var item = GridCliente.SelectedItem;
             if (!(item is EvreVik.ViewModel.classOrcamentoPedido Orcamento))
                 return;
@@ -190,6 +196,7 @@ namespace EvreVik
             {
                 MessageBox.Show("A Quantidade deve ser maior que zero!", "SSL - Campo Obrigatório", MessageBoxButton.OK, MessageBoxImage.Information);
                 btnEditar.Focus();
+                return;
             }
 
             if (edtQtdEnviarNFe.Value == null)
@@ -480,6 +487,9 @@ namespace EvreVik
         {
             var item = GridCliente.SelectedItem;
             if (!(item is EvreVik.ViewModel.classOrcamentoPedido Itens))
+                return;
+
+            if (GridCliente.CurrentCell.Column == null)
                 return;
 
             int index = GridCliente.CurrentCell.Column.DisplayIndex;
