@@ -62,7 +62,7 @@ namespace EvreVik
 
                 if (TipoDesconto.Equals("DP"))
                 {
-                    item.prc_desc_promo = item.prc_desc_promo;
+                    item.prc_desc_promo = p.prc_desc_promo;
                 }
                 else if (TipoDesconto.Equals("DA"))
                 {
