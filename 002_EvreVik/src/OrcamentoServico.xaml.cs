@@ -316,6 +316,11 @@ namespace EvreVik
 		/// </summary>
 		async private void BuscaPedido()
 		{
+			await BuscaPedidoAsync();
+		}
+
+		private async Task BuscaPedidoAsync()
+		{
 			// Does nothing until Inicializa sets PodeBuscar, so the date changes made in the
 			// constructor run no query.
 			if (!PodeBuscar)
@@ -803,12 +808,13 @@ namespace EvreVik
 			// Takes the highest order id as the one just inserted and reselects it after the
 			// refresh.
 			UtimoIdPed = await sPedido.MaxIdPed(SharedVariables.apps.StrConn);
-			// Resets the range to the last 30 days ending today. Each date change also triggers a
-			// search.
+			// Resets the range to the last 30 days ending today. The search waits until both
+			// dates are set.
+			PodeBuscar = false;
 			cbxDtInicial.SelectedDate = DateTime.Now.AddDays(-30);
 			cbxDatafinal.SelectedDate = DateTime.Now;
 			PodeBuscar = true;
-			BuscaPedido();
+			await BuscaPedidoAsync();
 			if (GridCliente.ItemsSource != null)
 			{
 				foreach (MyRow drv in GridCliente.ItemsSource)
@@ -1148,11 +1154,11 @@ namespace EvreVik
 				c.marca = edtMarca.Text.Trim();
 				c.modelo = edtModelo.Text.Trim();
 				c.num_serie = edtNumSerie.Text.Trim();
-				c.data_fabricacao = cbxDataFabri.SelectedDate.Value;
+				c.data_fabricacao = cbxDataFabri.SelectedDate ?? new DateTime();
 				c.em_garantia = tgGarantia.Toggled1;
 				c.desc_servico_cli = desc_servico_cli.Trim();
 				c.desc_serv_realizado = desc_serv_realizado.Trim();
-				c.data_prev_entrega = cbxDataPrev.SelectedDate.Value;
+				c.data_prev_entrega = cbxDataPrev.SelectedDate ?? new DateTime();
 			}
 
 			GridProduto.Items.Refresh();
@@ -1219,7 +1225,7 @@ namespace EvreVik
 								Conex1.Open();
 								if (myRow != null)
 								{
-									string DELETE_PROD = "delete from pedido_prod_servico where id_pedido = @id_pedido";
+									string DELETE_PROD = "delete from pedido_prod_servico where id_ped_serv = @id_pedido";
 									using (NpgsqlCommand pgCom = new NpgsqlCommand(DELETE_PROD, Conex1))
 									{
 										pgCom.Parameters.AddWithValue("id_pedido", myRow.id_pedido);
@@ -1235,6 +1241,7 @@ namespace EvreVik
 										{
 											e_email.EnviaErro("OrçamentoPedido - MenuItem_Click()", ex.ToString());
 											System.Windows.MessageBox.Show(ex.ToString());
+											return;
 										}
 									}
 
@@ -1342,7 +1349,7 @@ namespace EvreVik
 
 						if (myRow != null)
 						{
-							string DELETE_PROD = "delete from pedido_prod_servico where id_pedido = '" + myRow.id_pedido.ToString() + "'";
+							string DELETE_PROD = "delete from pedido_prod_servico where id_ped_serv = '" + myRow.id_pedido.ToString() + "'";
 							if (!await SQL.ExcSql(SharedVariables.apps.StrConn, DELETE_PROD))
 								return;
 							sPedido.ListProdServ.Clear();
@@ -1871,12 +1878,17 @@ namespace EvreVik
                 {
 					InsertOuEditeCliente = "E";
                 }
+				else
+					return;
             }		
 
+			bool salvou;
 			if (InsertOuEditeServ.Equals("I"))
-				await InsertServico();
+				salvou = await InsertServico();
 			else
-				await EditarServico();
+				salvou = await EditarServico();
+			if (!salvou)
+				return;
 
 			LimparDadosServiço();
 			InsertOuEditeServ = "I";
@@ -2228,13 +2240,13 @@ namespace EvreVik
 
         private void cbxDtInicial_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-			DataINI = cbxDtInicial.SelectedDate.ToString().Substring(0, 10).Replace('/', '.');
+			DataINI = cbxDtInicial.SelectedDate.HasValue ? cbxDtInicial.SelectedDate.ToString().Substring(0, 10).Replace('/', '.') : "";
 			BuscaPedido();
 		}
 
         private void cbxDatafinal_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-			DataFIM = cbxDatafinal.SelectedDate.ToString().Substring(0, 10).Replace('/', '.');
+			DataFIM = cbxDatafinal.SelectedDate.HasValue ? cbxDatafinal.SelectedDate.ToString().Substring(0, 10).Replace('/', '.') : "";
 			BuscaPedido();
 		}
 
@@ -2491,9 +2503,9 @@ namespace EvreVik
 		/// </summary>
 		async private void RowDoubleClick(object sender, RoutedEventArgs e)
 		{
-			if (row != null)
+			if (row != null && row != sender)
 			{
-				row.DetailsVisibility = Visibility.Hidden;
+				row.DetailsVisibility = Visibility.Collapsed;
 			}
 			row = (DataGridRow)sender;
 
@@ -2510,7 +2522,7 @@ namespace EvreVik
 			if (row.DetailsVisibility == Visibility.Collapsed)
 				row.DetailsVisibility = Visibility.Visible;
 			else
-				row.DetailsVisibility = Visibility.Hidden;
+				row.DetailsVisibility = Visibility.Collapsed;
 			await sPedido.BuscaProdAuxServ(SharedVariables.apps.StrConn, Item.id, 0);
 			if(row.DetailsVisibility == Visibility.Visible)
             {

@@ -98,6 +98,7 @@ namespace EvreVik {
         }
 
         private void cbxDtInicial_SelectedDateChanged(object sender, SelectionChangedEventArgs e) {
+            if (!cbxDtInicial.SelectedDate.HasValue) return;
             DataINI = cbxDtInicial.SelectedDate.ToString().Substring(0, 10).Replace('/', '.');
             BuscaProdutos();
         }
@@ -105,6 +106,7 @@ namespace EvreVik {
         private void cbxDatafinal_SelectedDateChanged(object sender, SelectionChangedEventArgs e) {
             // One day is added so the end date is an exclusive bound that covers the whole chosen
             // day. The constructor sets DataFIM without this extra day.
+            if (!cbxDatafinal.SelectedDate.HasValue) return;
             DataFIM = cbxDatafinal.SelectedDate.Value.AddDays(1).ToString().Substring(0, 10).Replace('/', '.');
             BuscaProdutos();
         }

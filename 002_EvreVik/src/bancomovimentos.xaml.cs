@@ -314,13 +314,14 @@ namespace EvreVik
 
         private async void cbxDtInicial_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-
+            if (!cbxDtInicial.SelectedDate.HasValue) return;
             DataINI = cbxDtInicial.SelectedDate.ToString().Substring(0, 10).Replace('/', '.');
             await BuscaDados();
         }
 
         private async void cbxDatafinal_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (!cbxDatafinal.SelectedDate.HasValue) return;
             DataFIM = cbxDatafinal.SelectedDate.ToString().Substring(0, 10).Replace('/', '.');
             await BuscaDados();
         }
