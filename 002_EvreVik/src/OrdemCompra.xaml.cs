@@ -568,6 +568,7 @@ namespace EvreVik
             else
             {
                 tipo_frete = Aux.StringToInt(cbxTipFrete.Text.Substring(0, 1));
+                id_transp = 0;
                 if (cbxTipFrete.SelectedIndex == 1)
                 {
                     Lista = new List<object>();
@@ -625,6 +626,11 @@ namespace EvreVik
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private async void btnOk_Click(object sender, RoutedEventArgs e)
+        {
+            await GravaOrdem();
+        }
+
+        private async Task GravaOrdem()
         {
             int Id = id_clifor;
             if (imgOk.Tag.Equals("D")) return;
@@ -1102,7 +1108,7 @@ namespace EvreVik
                                 if (await Update.ExcSql(SharedVariables.apps.StrConn, "delete from pedido_fornecedor where id_ordem = '" + item.id_ordem.ToString() + "'"))
                                 {
                                     if (Aux.StringToInt(item.fase) > 1) SubtraiProdEmCompra();
-                                    s_ordem.ListOrdemCompra.RemoveAt(GridFornecedor.SelectedIndex);
+                                    s_ordem.ListOrdemCompra.Remove(item);
                                     GridFornecedor.Items.Refresh();
                                     s_ordem.ListOrdemProduto.Clear(); GridProduto.Items.Refresh();
                                     Limpar();
@@ -1128,7 +1134,7 @@ namespace EvreVik
         /// <param name="e"></param>
         private async void btnEmail_Click(object sender, RoutedEventArgs e)
         {
-            if (imgOk.Tag.Equals("A")) btnOk.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            if (imgOk.Tag.Equals("A")) await GravaOrdem();
 
             var item = GridFornecedor.SelectedItem as classOrdemCompra;
             if (item == null) return;
@@ -1138,9 +1144,12 @@ namespace EvreVik
             string EmailDestinatario = item.email;
             EmailEnvio envio_email = new EmailEnvio();
             envio_email.Owner = Owner;
-            await envio_email.PassaIdOrdem(item.id_clifor, UtimoIdOrdem,EmailDestinatario,"OC").ConfigureAwait(false);
+            await envio_email.PassaIdOrdem(item.id_clifor, UtimoIdOrdem,EmailDestinatario,"OC");
             if (envio_email.ShowDialog() == true)
             {
+                // Ordem já em compra (fase 2 a 4): não volta a fase nem soma de novo a qtd em compra.
+                int FaseAnterior = Aux.StringToInt(item.fase);
+                if (FaseAnterior >= 2 && FaseAnterior <= 4) return;
                 // Altera a fase da ordem de compra apartir que manda o E-Mail. e faz a gravação da qtd em compra
                 item.fase = "2";
                 GridFornecedor.Items.Refresh();
@@ -1164,17 +1173,17 @@ namespace EvreVik
                 if (p.qtd_entregue > 0 && p.qtd_entregue < p.qtd)
                 {
                     p.fase = "3";
-                    await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set fase ='3' where id_ordem = '" + id_ordem.ToString() + "'");
+                    await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set fase ='3' where id = '" + p.id.ToString() + "'");
                 }
                 else if (p.qtd_entregue >= p.qtd && p.qtd_entregue > 0)
                 {
                     p.fase = "4";
-                    await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set fase ='4' where id_ordem = '" + id_ordem.ToString() + "'");
+                    await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set fase ='4' where id = '" + p.id.ToString() + "'");
                 }
                 else if (p.qtd_entregue == 0)
                 {
                     p.fase = "2";
-                    await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set fase ='2' where id_ordem = '" + id_ordem.ToString() + "'");
+                    await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set fase ='2' where id = '" + p.id.ToString() + "'");
                 }
                 /// FAZ A SOMA NA QUANTIDADE COMPRADA PARA O PRODUTO, SE AINDA NÃO FOR CANCELADO.
                 if (p.cancelado != true) await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set qtd_compras = qtd_compras + '" + Aux.ReplaceVirgula(p.qtd.ToString()) + "' where id_prod ='" + p.id_prod.ToString() + "'");
@@ -1211,7 +1220,7 @@ namespace EvreVik
             SharedVariables.apps.id_ordem_compra = UtimoIdOrdem;
             SharedVariables.apps.transportador = "";
 
-            if (imgOk.Tag.Equals("A")) btnOk.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            if (imgOk.Tag.Equals("A")) await GravaOrdem();
             if (await VerificaProdutos() > 0) return;
 
             if (!(cbxTrans.SelectedIndex == -1))
@@ -1383,7 +1392,7 @@ namespace EvreVik
         private async void SubtraiProdEmCompra()
         {
             // Para cada produto que tiver dentro da ordem a função vai realizar a subtração dos mesmos na table "produto_cad"
-            foreach (classOrdemProduto p in s_ordem.ListOrdemProduto)
+            foreach (classOrdemProduto p in s_ordem.ListOrdemProduto.ToList())
             {
                 if (p.cancelado != true) await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set qtd_compras = qtd_compras - '" + Aux.ReplaceVirgula(p.qtd.ToString()) + "' where id_prod ='" + p.id_prod.ToString() + "'");
             }
@@ -1414,12 +1423,12 @@ namespace EvreVik
                     StatusEntrega(3);
                     TrocadeFase(item.id_ordem, 3);
                     GridFornecedor.Items.Refresh();
-                    await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set fase ='3', cancelado='F' where id_ordem = '" + item.id_ordem.ToString() + "';");
+                    await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set fase ='3', cancelado='F' where id = '" + p.id.ToString() + "';");
                 }
                 else
                 {
                     p.fase = "2";
-                    await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set fase ='2', cancelado='F' where id_ordem = '" + item.id_ordem.ToString() + "';");
+                    await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set fase ='2', cancelado='F' where id = '" + p.id.ToString() + "';");
                 }
             }
         }
@@ -1769,6 +1778,7 @@ namespace EvreVik
             var ItemOrdem = GridFornecedor.SelectedItem as classOrdemCompra;
             var item = GridProduto.SelectedItem as classOrdemProduto; if (item == null || ItemOrdem == null) return;
             int FaseIncial = Aux.StringToInt(item.fase); decimal nQtd;
+            string FaseTexto = item.fase; bool CanceladoInicial = item.cancelado;
             if (edtQtdEntrega.Value == null && !tgFinalizar.Toggled1) { MessageBox.Show("Informe uma quantidade válida.", "SSL - Campo Obrigatório", MessageBoxButton.OK, MessageBoxImage.Information); edtQtdEntrega.Focus(); return; }
             if (edtQtdEntrega.Value == null && tgFinalizar.Toggled1 == true) edtQtdEntrega.Value = 0;
             nQtd = edtQtdEntrega.Value.Value;
@@ -1796,7 +1806,13 @@ namespace EvreVik
                         edtObsProd.Text = item.obs;
                         await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set obs = '" + item.obs.Replace("'", "''") + "' where id = '" + item.id.ToString() + "';");
                     }
-                    else return;
+                    else
+                    {
+                        item.qtd_entregue = item.qtd_entregue - nQtd;
+                        item.fase = FaseTexto;
+                        item.cancelado = CanceladoInicial;
+                        return;
+                    }
                 }
             }
             await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set qtd_entregue = qtd_entregue + '" + Aux.ReplaceVirgula(nQtd.ToString()) + "', fase ='" + item.fase + "', cancelado ='F' where id = '" + item.id + "'");
@@ -2367,12 +2383,14 @@ namespace EvreVik
 
         private void cbxDtInicial_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (!cbxDtInicial.SelectedDate.HasValue) return;
             DataINI = Aux.FormatData_MMddyyyy(cbxDtInicial.SelectedDate.Value);
             BuscaFornecedor();
         }
 
         private void cbxDatafinal_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (!cbxDatafinal.SelectedDate.HasValue) return;
             DataFIM = Aux.FormatData_MMddyyyy(cbxDatafinal.SelectedDate.Value);
             BuscaFornecedor();
         }
