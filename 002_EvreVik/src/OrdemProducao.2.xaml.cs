@@ -767,8 +767,8 @@ namespace EvreVik
                 string Reusltado = "";
 
                 // Both paths report through a string. "Sucesso!" marks success, and any other text
-                // is the error. A web service reply that contains neither the index name nor
-                // "Sucesso!" adds nothing and shows nothing.
+                // is the error. A reply that contains neither the index name nor "Sucesso!" adds
+                // nothing and is reported as an error.
                 if (SharedVariables.apps.VersaoWeb)
                 {
                     classWebServiceRestFull.classWebOrdemProducao wOrdem = new classWebServiceRestFull.classWebOrdemProducao();
@@ -776,8 +776,8 @@ namespace EvreVik
                 }
                 else
                 {
-                    string INSERT = "insert into pedido_prod_cliente (id_pedido, id_prod, cod_cliente, qtd, ax_padrao) " +
-                                "values (@id_pedido, @id_prod, @cod_cliente, @qtd, @ax_padrao)";
+                    string INSERT = "insert into pedido_prod_cliente (id_pedido, id_prod, cod_cliente, qtd, ax_padrao, obs_produto) " +
+                                "values (@id_pedido, @id_prod, @cod_cliente, @qtd, @ax_padrao, @obs_produto)";
 
                     using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
                     {
@@ -800,7 +800,7 @@ namespace EvreVik
                             if (string.IsNullOrEmpty(ObsProduto))
                                 pgCom.Parameters.AddWithValue("obs_produto", DBNull.Value);
                             else
-                                pgCom.Parameters.AddWithValue("obs_produto", cod_cliente);
+                                pgCom.Parameters.AddWithValue("obs_produto", ObsProduto);
 
                             try
                             {
@@ -886,6 +886,11 @@ namespace EvreVik
 
 
                 }
+                else
+                {
+                    e_email.EnviaErro("ORDEM PRODUCAO -  btnBuscaProd_Click()", Reusltado.ToString());
+                    MessageBox.Show(Reusltado);
+                }
             }
 
             GridProduto.Items.Refresh();
@@ -911,7 +916,7 @@ namespace EvreVik
                           "\"fase_pcp\":\"" + "2" + "\"," +
                           "\"tipo_frete\":\"" + tipo_frete.ToString() + "\"," +
                           "\"id_user\":\"" + SharedVariables.apps.id_user.ToString() + "\"," +
-                          "\"ped_obs\":\"" + (String.IsNullOrEmpty(TextOBS) ? "null" : TextOBS) + "\"," +
+                          "\"ped_obs\":\"" + (String.IsNullOrEmpty(TextOBS) ? "null" : TextOBS.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t")) + "\"," +
                           "\"id_transp\":\"" + (id_transp == 0 ? "null" : id_transp.ToString()) + "\"," +
                           "\"id_email\":\"" + (id_email == 0 ? "null" : id_email.ToString()) + "\"," +                          
                           "\"tipo\":\"" + "P" + "\"" +
