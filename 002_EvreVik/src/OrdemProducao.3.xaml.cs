@@ -66,11 +66,12 @@ namespace EvreVik
                 if (!ItemPedido.fase_pcp.Equals("3"))
                 {
                     MessageBox.Show("Não é possível imprimir o relatório, não foi gerado a demanda para está ordem!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                    return;
                 }
-
-                rlMainComposicao x = new rlMainComposicao { Owner = this.Owner };
-                if (x.ShowDialog() == true) { }
+                else
+                {
+                    rlMainComposicao x = new rlMainComposicao { Owner = this.Owner };
+                    if (x.ShowDialog() == true) { }
+                }
             }
 
             //Relatrio de Estrutura
@@ -93,22 +94,18 @@ namespace EvreVik
             }
 
             //Relatrio de Roteiro
-            if (tgRoteiro.Toggled1)
+            // A finished order (phase 4) gets its own message, so this check must stay ahead of
+            // the phase-3 check. Either message skips only this report.
+            if (tgRoteiro.Toggled1 && ItemPedido.fase_pcp.Equals("4"))
             {
-                // A finished order (phase 4) gets its own message, so this check must stay ahead
-                // of the phase-3 check.
-                if (ItemPedido.fase_pcp.Equals("4"))
-                {
-                    MessageBox.Show("Está ordem já foi finalizada e não pode mais ser impressa!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                    return;
-                }
-
-                if (!ItemPedido.fase_pcp.Equals("3"))
-                {
-                    MessageBox.Show("Não é possível imprimir o relatório, não foi gerado a demanda para está ordem!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                    return;
-                }
-
+                MessageBox.Show("Está ordem já foi finalizada e não pode mais ser impressa!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            }
+            else if (tgRoteiro.Toggled1 && !ItemPedido.fase_pcp.Equals("3"))
+            {
+                MessageBox.Show("Não é possível imprimir o relatório, não foi gerado a demanda para está ordem!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            }
+            else if (tgRoteiro.Toggled1)
+            {
                 // The route list is loaded once, and each product's components are appended to it
                 // inside the loop.
                 await s_PCP.ListaItensPreParaRoteiros(SharedVariables.apps.StrConn, this.UtimoIdOrdem);
@@ -236,6 +233,7 @@ namespace EvreVik
         private async void cbxDtInicial_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
             // SelectedDate.Value requires a date to be selected when this fires.
+            if (!this.cbxDtInicial.SelectedDate.HasValue) return;
             this.DataINI = Aux.FormatData_MMddyyyy(this.cbxDtInicial.SelectedDate.Value);
             await BuscaPedido();
         }
@@ -338,6 +336,7 @@ namespace EvreVik
         }
         private async void cbxDatafinal_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (!this.cbxDatafinal.SelectedDate.HasValue) return;
             this.DataFIM = Aux.FormatData_MMddyyyy(this.cbxDatafinal.SelectedDate.Value);
             await BuscaPedido();
         }
