@@ -43,11 +43,12 @@ namespace EvreVik
 
             #region "Saida da Sucata do Estoque"
             // The padded order id gives descriptions like "DESCARTE PRODUCAO OP-00042" for order
-            // 42. A failed move only logs the SQL errors under the order, and the next step still
-            // runs.
+            // 42. A failed move logs the SQL errors under the order and stops before the entry is
+            // posted.
             if (!await inEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "S", "M", ItemSelect.id_prod, QtdSucata, ItemSelect.ax_padrao, "DESCARTE PRODUCAO OP-"+ItemSelect.id_pedido.ToString("00000"), SharedVariables.apps.id_user, "OP", ItemSelect.id_pedido))
             {
                 SQLite.InsertLogErroOP(ItemSelect.id_pedido, SharedVariables.apps.ErrosSQL);
+                return;
             }
             #endregion
 
