@@ -735,7 +735,7 @@ namespace EvreVik
                 gridQtdCompra.Visibility = Visibility.Visible;                
 
             }
-            edtQtd.Focus();
+            edtQtdPedCompra.Focus();
             edtQtdPedCompra.SelectAll();
 
 
@@ -762,15 +762,15 @@ namespace EvreVik
             classSolicitarCompra sCompra = new classSolicitarCompra();
             
             // A zero quantity is rejected before any purchase request is made.
-            if (Aux.ConverterParaDecimal(edtQtd.Text) == decimal.Zero)
+            if (Aux.ConverterParaDecimal(edtQtdPedCompra.Text) == decimal.Zero)
             {
                 MessageBox.Show("Uma Quantidade maior que zero é Obrigatória", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
-            await sCompra.SolicitarCompra(forn_padrao, IdProdCompra, Aux.ConverterParaDecimal(edtQtd.Text));
+            await sCompra.SolicitarCompra(forn_padrao, IdProdCompra, Aux.ConverterParaDecimal(edtQtdPedCompra.Text));
             MessageBox.Show("Solicitação de compra realizada!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
-            edtQtd.Text = "";
+            edtQtdPedCompra.Text = "";
             gridQtdCompra.Visibility = Visibility.Collapsed;
         }
         #endregion
