@@ -329,7 +329,7 @@ namespace EvreVik
                                     SQLite.InsertLogErroOP(id_pedido, SharedVariables.apps.ErrosSQL);
                                 }
 
-                                if (!await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd - '" + Aux.ReplaceVirgula(n.qtd.ToString()) + "' where id_pedido ='" + id_pedido + "'"))
+                                if (!await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd - '" + Aux.ReplaceVirgula(n.qtd.ToString()) + "' where id_pedido ='" + id_pedido + "' and id_prod ='" + n.id_prod + "'"))
                                 {
                                     SQLite.InsertLogErroOP(id_pedido, SharedVariables.apps.ErrosSQL);
                                 }                                

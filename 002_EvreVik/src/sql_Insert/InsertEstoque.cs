@@ -154,7 +154,7 @@ namespace EvreVik.sql_Insert
 
             // The reserved quantity is reduced by qtd instead of the row being deleted. A row
             // holding 10 reversed by 2.5 keeps 7.5.
-            if (!await update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd - '" + Aux.ReplaceVirgula(qtd.ToString()) + "' where id_pedido ='" + id_ordem.ToString() + "'"))
+            if (!await update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd - '" + Aux.ReplaceVirgula(qtd.ToString()) + "' where id_pedido ='" + id_ordem.ToString() + "' and id_prod ='" + id_prod.ToString() + "'"))
                 Retorno = false;
 
             return Retorno;
