@@ -175,7 +175,7 @@ namespace EvreVik
                 using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
                 {
                     Conex1.Open();
-                    string INSERT = "insert into outsourcing_grupo (descricao, qtd_franq, vlr_franquia, vlr_ex_imp) values (@descricao, @qtd_franq, @vlr_franquia, @vlr_ex_imp)";
+                    string INSERT = "insert into outsourcing_grupo (descricao, qtd_franq, vlr_franquia, vlr_ex_imp) values (@descricao, @qtd_franq, @vlr_franquia, @vlr_ex_imp) returning id";
 
                     using (NpgsqlCommand pgCom = new NpgsqlCommand(INSERT, Conex1))
                     {
@@ -184,10 +184,8 @@ namespace EvreVik
                         pgCom.Parameters.AddWithValue("vlr_franquia", Aux.ConverterParaDecimal(edtVlrFranq.Text));
                         pgCom.Parameters.AddWithValue("vlr_ex_imp", Aux.ConverterParaDecimal(edtVlrEx.Text));
 
-                        pgCom.ExecuteNonQuery();
-
-                        // The new row's id is taken as the highest group id read after the insert.
-                        UtimoIdProd = await sGrupo.MaxIdGrupo(SharedVariables.apps.StrConn);
+                        // The new row's id is returned by the insert itself.
+                        UtimoIdProd = Convert.ToInt32(await pgCom.ExecuteScalarAsync());
                     }
                 }
 
