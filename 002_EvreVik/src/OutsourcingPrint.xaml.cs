@@ -401,6 +401,7 @@ namespace EvreVik
             {
                 e_email.EnviaErro("OutSorcePrint - Insert()", ex.ToString());
                 MessageBox.Show(ex.Message.ToString());
+                return false;
             }
             return true;
         }
@@ -527,8 +528,8 @@ namespace EvreVik
                 using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
                 {
                     Conex1.Open();
-                    string INSERT = "insert into outsourcing_impressoras (id_outsourcing_cli, id_prod, id_grupo, num_serie, contage_ini, contagem_final, mes, ano, local, setor) " +
-                                    "values (@id_outsourcing_cli, @id_prod, @id_grupo, @num_serie, @contage_ini, @contagem_final, @mes, @ano, @local, @setor)";
+                    string INSERT = "insert into outsourcing_impressoras (id_outsourcing_cli, id_prod, id_grupo, num_serie, contage_ini, contagem_final, mes, ano, local, setor, data_baixa) " +
+                                    "values (@id_outsourcing_cli, @id_prod, @id_grupo, @num_serie, @contage_ini, @contagem_final, @mes, @ano, @local, @setor, @data_baixa)";
                     using (var pgCom = new NpgsqlCommand(INSERT, Conex1))
                     {
                         pgCom.Parameters.AddWithValue("id_outsourcing_cli", item.id);
@@ -546,6 +547,8 @@ namespace EvreVik
                         pgCom.Parameters.AddWithValue("local", edtLocal.Text.Trim());
                         pgCom.Parameters.AddWithValue("setor", edtSetor.Text.Trim());
                         pgCom.Parameters.AddWithValue("id_grupo", OutsourcingGrupoID);
+                        if (cbxDataBaixa.SelectedDate.HasValue) pgCom.Parameters.AddWithValue("data_baixa", cbxDataBaixa.SelectedDate.Value.Date);
+                        else pgCom.Parameters.AddWithValue("data_baixa", DBNull.Value);
                         pgCom.ExecuteNonQuery();
 
                         // The new printer id is taken from MaxIdProd right after the insert. The
@@ -655,6 +658,7 @@ namespace EvreVik
                     drv.local = edtLocal.Text.Trim();
                     drv.setor = edtSetor.Text.Trim();
                     drv.data_baixa = dtBaixa;
+                    drv.id_grupo = OutsourcingGrupoID;
                     drv.desc_grupo = edtGrupo.Text.Trim();
                     drv.qtd_franq = Aux.ConverterParaDecimal(edtQtdFranq.Text);
                     drv.vlr_franquia = Aux.ConverterParaDecimal(edtVlrFranq.Text);
@@ -1161,13 +1165,15 @@ namespace EvreVik
         }
         async private void mnBaixar_Click(object sender, RoutedEventArgs e)
         {
+            var cli = GridCliente.SelectedItem as ClassOutsourcing;
+            if (cli == null) return;
             MessageBoxResult result = MessageBox.Show("Deseja realmente finalizar esse mês definindo uma data de baixa?", "PRIRORA - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
             switch (result)
             {
                 case MessageBoxResult.Yes:
                     // The closing date is today's date from the database. The loaded rows are then
                     // given today's local date, so the grid shows it without a reload.
-                    if (await SQL.ExcSql(SharedVariables.apps.StrConn, "update outsourcing_impressoras set data_baixa= date(now()) where mes ='" + Aux.StringToInt(cbxMes.Text.Substring(0, 2)).ToString() + "' and ano ='" + Aux.StringToInt(cbxAno.Text.Trim()).ToString() + "';"))
+                    if (await SQL.ExcSql(SharedVariables.apps.StrConn, "update outsourcing_impressoras set data_baixa= date(now()) where id_outsourcing_cli ='" + cli.id.ToString() + "' and mes ='" + Aux.StringToInt(cbxMes.Text.Substring(0, 2)).ToString() + "' and ano ='" + Aux.StringToInt(cbxAno.Text.Trim()).ToString() + "';"))
                     {
                         foreach (var item in sPedido.ListOutImpress)
                         {
