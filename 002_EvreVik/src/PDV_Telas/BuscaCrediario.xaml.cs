@@ -67,7 +67,7 @@ namespace EvreVik.PDV_Telas
             {
                 if (chkColunaBusca.IsChecked == true)
                 {
-                    if (COLUNA.Equals("vdup") || COLUNA.Equals("juros") || COLUNA.Equals("vDesconto") || COLUNA.Equals("vpago"))
+                    if (COLUNA.Equals("vdup") || COLUNA.Equals("juros") || COLUNA.Equals("vDesconto") || COLUNA.Equals("desconto") || COLUNA.Equals("vpago"))
                         TEXTO = edtBusca.Text.Replace("R$ ", "").Replace(".", "").Replace(",", ".").Trim();
                     else if (COLUNA.Equals("dvenc") || COLUNA.Equals("data_lancamento"))
                         TEXTO = edtBusca.Text.Replace("/", ".").Trim();
@@ -100,6 +100,8 @@ namespace EvreVik.PDV_Telas
                                 item.imgCheck = "F";
                             }
                             GridContas.ItemsSource = sCred.ListCrediarioReceber;
+                            ListTotVcto.Clear();
+                            GridTotal.ItemsSource = ListTotVcto.OrderBy(x => x.id_mes);
                             GridLoader.Visibility = Visibility.Hidden;
                         }));
                     }).Start();
@@ -120,7 +122,8 @@ namespace EvreVik.PDV_Telas
 
         private void btnMenos_Click(object sender, RoutedEventArgs e)
         {
-            txtAno.Text = (Convert.ToInt16(txtAno.Text) - 1).ToString();
+            if (!short.TryParse(txtAno.Text, out short ano)) return;
+            txtAno.Text = (ano - 1).ToString();
             edtAno.Visibility = Visibility.Hidden;
             txtAno.Visibility = Visibility.Visible;
             edtAno.Text = txtAno.Text;
@@ -128,7 +131,8 @@ namespace EvreVik.PDV_Telas
 
         private void btnMais_Click(object sender, RoutedEventArgs e)
         {
-            txtAno.Text = (Convert.ToInt16(txtAno.Text) + 1).ToString();
+            if (!short.TryParse(txtAno.Text, out short ano)) return;
+            txtAno.Text = (ano + 1).ToString();
             edtAno.Visibility = Visibility.Hidden;
             txtAno.Visibility = Visibility.Visible;
             edtAno.Text = txtAno.Text;
@@ -315,7 +319,10 @@ namespace EvreVik.PDV_Telas
             var titulo = Titulos.ShowDialog();
             if (titulo == true)
             {
-                GridContas.ItemsSource = await sCred.ListaCrediarioReceber(SharedVariables.apps.StrConn, AnoINI.ToString(), AnoFIM.ToString(), edtBusca.Text.Trim(), TipoBusca, COLUNA, TEXTO);
+                string COLUNAAUX = COLUNA;
+                if (chkColunaBusca.IsChecked == true)
+                    COLUNAAUX += (COLUNA.Equals("razaosocial") || COLUNA.Equals("obs")) ? " like " : " =";
+                GridContas.ItemsSource = await sCred.ListaCrediarioReceber(SharedVariables.apps.StrConn, AnoINI.ToString(), AnoFIM.ToString(), edtBusca.Text.Trim(), TipoBusca, COLUNAAUX, TEXTO);
             }
         }
 
