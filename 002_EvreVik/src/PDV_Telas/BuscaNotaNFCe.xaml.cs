@@ -400,6 +400,7 @@ namespace EvreVik.PDV_Telas
             }
             else
             {
+                if (env.ListaErros == null || !env.ListaErros.Any()) return false;
                 if (env.ListaErros != null)
                 {
                     foreach (var c in env.ListaErros)
@@ -1240,6 +1241,7 @@ namespace EvreVik.PDV_Telas
                 {
                     // The item cancelled is the one selected in the open nested grid.
                     classNFeProduto p = gp.SelectedItem as classNFeProduto;
+                    if (p == null) continue;
                     // Only the stock entry is written per item here. The coupon header and its
                     // status are left unchanged.
                     await movEstoque.InsertEstoqueMovimentos(apps.StrConn, "E", "S", p.id_prod, p.qtd, p.ax_padrao, "DEVOLUÇÃO PRODUTO CLIENTE ITEM NFCE", apps.id_user_pdv, "NFE", p.id_nfe);
