@@ -48,6 +48,11 @@ namespace EvreVik.PDV_Telas
         /// </summary>
         public async void Exportar(LocalReport relatorio, int id_impressora)
         {
+            await ExportarAsync(relatorio, id_impressora);
+        }
+
+        private async Task ExportarAsync(LocalReport relatorio, int id_impressora)
+        {
             LimparStreams();
             Warning[] warnings;
             relatorio.Render("image", await CriarDeviceInfo(relatorio, id_impressora),
@@ -236,7 +241,7 @@ namespace EvreVik.PDV_Telas
                 Cupom.ReportEmbeddedResource = "EvreVik.Relatorios.rlCarnePagamento.rdlc";
                 Cupom.SetParameters(new ReportParameter("custom_msg_cupom", custom_msg_cupom));
             }
-            Exportar(Cupom, id_impressora);
+            await ExportarAsync(Cupom, id_impressora);
             Imprimir(Cupom, NomeImpressora);
         }
 
