@@ -369,7 +369,8 @@ namespace EvreVik.PDV_Telas
 
                     printer.AlignLeft();
                     // Drawn with font01, the totals font.
-                    printer.Image(DrawText(Tributos, font01, System.Drawing.Color.Black), true);
+                    if (!string.IsNullOrEmpty(Tributos))
+                        printer.Image(DrawText(Tributos, font01, System.Drawing.Color.Black), true);
                 }                
                 
                 mySeparator('-', ESC_POS_USB_NET.Enums.Fonts.FontB);
