@@ -52,6 +52,11 @@ namespace EvreVik.PDV_Telas
         /// </summary>
         public async void Exportar(LocalReport relatorio, int id_impressora)
         {
+            await ExportarAsync(relatorio, id_impressora);
+        }
+
+        private async Task ExportarAsync(LocalReport relatorio, int id_impressora)
+        {
             // Clears the previous report's pages so they are not printed again.
             LimparStreams();
             Warning[] warnings;
@@ -182,7 +187,7 @@ namespace EvreVik.PDV_Telas
             Cupom.SetParameters(new ReportParameter("Obs", Obs));
             Cupom.SetParameters(new ReportParameter("Funcionario", Funcionario));
             // Export must fill _streams before Imprimir reads them.
-            Exportar(Cupom, id_impressora);
+            await ExportarAsync(Cupom, id_impressora);
             Imprimir(Cupom, NomeImpressora);
         }
     }
