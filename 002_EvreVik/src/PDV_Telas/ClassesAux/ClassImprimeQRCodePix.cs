@@ -35,6 +35,11 @@ namespace EvreVik.PDV_Telas.ClassesAux
 
         public async void Exportar(LocalReport relatorio, int id_impressora)
         {
+            await ExportarAsync(relatorio, id_impressora);
+        }
+
+        private async Task ExportarAsync(LocalReport relatorio, int id_impressora)
+        {
             // Pages from an earlier render are disposed so they are not printed again.
             LimparStreams();
 
@@ -146,7 +151,7 @@ namespace EvreVik.PDV_Telas.ClassesAux
                 rlQRCODE_PIX.SetParameters(new ReportParameter("UrlQRCode", auxLogo.ConvertArrayToBase64(imgQRCODE)));
                 rlQRCODE_PIX.SetParameters(new ReportParameter("txtValorDoPagamento", "Valor do Pix " + string.Format("{0:C2}", Valor)));
 
-                Exportar(rlQRCODE_PIX, id_impressora);
+                await ExportarAsync(rlQRCODE_PIX, id_impressora);
 
                 Imprimir(rlQRCODE_PIX, NomeImpressora);
             }
