@@ -39,7 +39,6 @@ namespace EvreVik.PDV_Telas.ClassesAux
         /// </summary>
         public async Task<bool> ImprimeNaCosinha(int id_nfe, int idDoCaixa = 0)
         {
-            ImprimePedidoCozinha Imp = new ImprimePedidoCozinha();
             await sImpressora.BuscaImpressoras(SharedVariables.apps.StrConn, idDoCaixa);
 
             // The match on "CZ" is exact and case-sensitive, so "cz" is not counted as a kitchen
@@ -54,7 +53,7 @@ namespace EvreVik.PDV_Telas.ClassesAux
 
             foreach (ClassImpressorasPDV x in sImpressora.ListImpressoras.Where(x => x.local_impressora.Equals("CZ")))
             {
-                Imp.CupomPedido(id_nfe.ToString(), x.nome_impressora, x.tipo_papel);
+                new ImprimePedidoCozinha().CupomPedido(id_nfe.ToString(), x.nome_impressora, x.tipo_papel);
             }            
 
             return true;
@@ -68,6 +67,7 @@ namespace EvreVik.PDV_Telas.ClassesAux
         /// </summary>
         private List<Stream> _streams = new List<Stream>();
         private int _streamAtual;
+        private bool _impressaoOk;
 
         public void Exportar(LocalReport relatorio)
         {
@@ -119,6 +119,7 @@ namespace EvreVik.PDV_Telas.ClassesAux
 
         public void Imprimir(LocalReport relatorio, string NomeImpressora)
         {
+            _impressaoOk = false;
             try
             {
                 using (var printDocument = new PrintDocument())
@@ -135,6 +136,7 @@ namespace EvreVik.PDV_Telas.ClassesAux
                     // the page list is empty or holds stale pages.
                     _streamAtual = 0;
                     printDocument.Print();
+                    _impressaoOk = true;
                 }
             }
             catch (Exception)
@@ -225,7 +227,7 @@ namespace EvreVik.PDV_Telas.ClassesAux
             Imprimir(NFePedido, NomeImpressora);
             long idPedidoNfe;
             // Every product of the note is flagged as sent, and only when the id is numeric.
-            if (long.TryParse(ID_NFCe, out idPedidoNfe))
+            if (_impressaoOk && long.TryParse(ID_NFCe, out idPedidoNfe))
             {
                 string sql = "update nfe_produtos set enviado_cozinha=true where id_nfe ='" + idPedidoNfe + "';";
                 await Update.ExcSql(SharedVariables.apps.StrConn, sql);
