@@ -97,7 +97,7 @@ namespace EvreVik.PDV_Telas
                     Fone = Aux.SemFormatacao((f.ddd + f.numerofone));
                     if (Fone.Length > 10)
                         Fone = long.Parse(Fone).ToString(@"(00) 00000-0000");
-                    else
+                    else if (Fone.Length > 0)
                         Fone = long.Parse(Fone).ToString(@"(00) 0000-0000");
                 }
                 txtRazao.Text = c.razaosocial;
@@ -122,12 +122,12 @@ namespace EvreVik.PDV_Telas
             if (EspacameTroco.Value == null)
                 EspacameTroco.Value = 0;
             // Single quotes in the header text are doubled so the SQL string literal stays closed.
-            string Update = "update pdv_config_impressao58mm set font_cab_tab_prod ='" + Aux.ConverterDecimalString(FontCabTabProd.Value.Value) +
+            string Update = "update pdv_config_impressao58mm set font_cab_tab_prod ='" + Aux.ConverterDecimalString(FontCabTabProd.Value ?? font_cab_tab_prod) +
                 "', cab_tab_prod ='" + TxtCabTabProd.Text.Trim().Replace("'", "''") +
-                "', font_resumo_valores ='" + Aux.ConverterDecimalString(FontResuVlr.Value.Value) +
-                "', font_forma_pag ='" + Aux.ConverterDecimalString(FonteFormPag.Value.Value) +
-                "', font_chave_nfe ='" + Aux.ConverterDecimalString(FonteChave.Value.Value) +
-                "', fonte_tributos ='" + Aux.ConverterDecimalString(FonteTributos.Value.Value) +
+                "', font_resumo_valores ='" + Aux.ConverterDecimalString(FontResuVlr.Value ?? font_resumo_valores) +
+                "', font_forma_pag ='" + Aux.ConverterDecimalString(FonteFormPag.Value ?? font_forma_pag) +
+                "', font_chave_nfe ='" + Aux.ConverterDecimalString(FonteChave.Value ?? font_chave_nfe) +
+                "', fonte_tributos ='" + Aux.ConverterDecimalString(FonteTributos.Value ?? fonte_tributos) +
                 "', espacamento_troco ='" + EspacameTroco.Value.ToString() +
                         "', tipo_fonte ='" + cbxTipoFonte.SelectedIndex.ToString() +
                         "', altura_linha ='" + edtAlturaLinha.Value.ToString() +
