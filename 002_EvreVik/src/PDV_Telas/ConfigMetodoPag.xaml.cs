@@ -9,6 +9,7 @@ using System.Windows.Media;
 using EvreVik.Selects;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Threading.Tasks;
 using EvreVik.ViewModel;
 using ViewModel;
 
@@ -65,7 +66,7 @@ namespace EvreVik.PDV_Telas
         /// Rebuilds the free-key list. Then each free key, in ascending order, goes to the next
         /// available method that has no shortcut. This happens in memory only.
         /// </summary>
-        private void ReordenaAtalhos()
+        private async void ReordenaAtalhos()
         {
             Atalhos.Clear();
 
@@ -73,7 +74,7 @@ namespace EvreVik.PDV_Telas
             {
                 Atalhos.Add(a);
             }
-            BuscaOpcoes();
+            await CarregaOpcoes();
 
             foreach (classPdvMetodo c in ListMetodoDispo.Where(x => !x.tecla_atalho.Equals("")))
             {
@@ -102,6 +103,10 @@ namespace EvreVik.PDV_Telas
         /// </summary>
         private async void BuscaOpcoes()
         {
+            await CarregaOpcoes();
+        }
+        private async Task CarregaOpcoes()
+        {
             ListMetodoDispo = await sDuplicata.SelectMetodoPagPdv(SharedVariables.apps.StrConn, false);
             ListMetodoPref = await sDuplicata.SelectMetodoPagPdv(SharedVariables.apps.StrConn, true);
 
@@ -127,7 +132,6 @@ namespace EvreVik.PDV_Telas
             else
             {
                 AlteraOpcao(selected.id_metodo, true);
-                BuscaOpcoes();
             }
         }
         private void btnExcluir_Click(object sender, RoutedEventArgs e)
@@ -140,13 +144,13 @@ namespace EvreVik.PDV_Telas
             else
             {
                 AlteraOpcao(selected.id_metodo, false);
-                BuscaOpcoes();
             }
         }
         private async void AlteraOpcao(Int32 id, Boolean opcao)
         {
             // Boolean.ToString() writes True or False into preferencial.
             await SQL.ExcSql(SharedVariables.apps.StrConn, "update aux_metodpag set preferencial = " + opcao.ToString() + " where id_metodo='" + id.ToString() + "';");
+            BuscaOpcoes();
         }
         #endregion
         #region Eventos Ações de Click
@@ -243,6 +247,11 @@ namespace EvreVik.PDV_Telas
         }
         private async void BtnOK_Click(object sender, RoutedEventArgs e)
         {
+            if (NumeroTecla < 1)
+            {
+                MessageBox.Show("Defina uma tecla de atalho com as setas antes de salvar!", "Nortex - Info", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             string Complemento = "";
             if (!string.IsNullOrEmpty(strCorPrimaria) && !string.IsNullOrEmpty(strCorSecundaria))
             {
