@@ -68,6 +68,11 @@ namespace EvreVik.PDV_Telas
 
         public async void Exportar(LocalReport relatorio, int id_impressora)
         {
+            await ExportarAsync(relatorio, id_impressora);
+        }
+
+        private async Task ExportarAsync(LocalReport relatorio, int id_impressora)
+        {
             // Disposes the pages of the previous receipt before rendering, so they are never
             // printed again.
             LimparStreams();
@@ -323,6 +328,7 @@ namespace EvreVik.PDV_Telas
                     // Method "05" counts as still to pay. "98" never changes the label. Any other
                     // method counts as paid. A mix of both yields "VALOR PAGO/A PAGAR", and the
                     // loop stops once that label is reached.
+                    txtValorPagar = "";
                     foreach (Pagamentos pp in NFPagamentos)
                     {
                         if (txtValorPagar.Equals("VALOR PAGO/A PAGAR"))
@@ -376,7 +382,7 @@ namespace EvreVik.PDV_Telas
 
                 // Imprimir draws the pages that Exportar placed in _streams, so rendering comes
                 // first.
-                Exportar(DanfeNFe, id_impressora);
+                await ExportarAsync(DanfeNFe, id_impressora);
                 Imprimir(DanfeNFe, NomeImpressora);
             }
         }
