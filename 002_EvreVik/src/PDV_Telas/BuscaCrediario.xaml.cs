@@ -501,7 +501,7 @@ namespace EvreVik.PDV_Telas
                 else
                   if (e.Key == Key.Up && GridContas.IsFocused)
                 {
-                    if (GridContas.SelectedIndex != 0)
+                    if (GridContas.SelectedIndex > 0)
                         GridContas.SelectedIndex -= 1;
                     e.Handled = true;
                 }

@@ -487,7 +487,7 @@ namespace EvreVik.PDV_Telas
                 // Cima
                 else if (e.Key == Key.Up && GridNFe.IsFocused)
                 {
-                    if (GridNFe.SelectedIndex != 0)
+                    if (GridNFe.SelectedIndex > 0)
                         GridNFe.SelectedIndex = GridNFe.SelectedIndex - 1;
 
                     e.Handled = true;
