@@ -225,7 +225,7 @@ namespace EvreVik.PDV_Telas
                             decimal valorTotal = c.valor_venda * SharedVariables.apps.DialogValor;
 
                             //CALCULA O ESTOQUE
-                            await SubtraiEstoque(c.id_prod, 1, c.ax_padrao, id_nfe); //Altera o estoque com a compra
+                            await SubtraiEstoque(c.id_prod, SharedVariables.apps.DialogValor, c.ax_padrao, id_nfe); //Altera o estoque com a compra
 
                             await RecalculaTotais(); //CALCULA IMPOSTOS DE NOVO
                         }
