@@ -355,6 +355,7 @@ namespace EvreVik.PDV_Telas
         private async void DialogoPagamento(string metodpag, string desc_metodo)
         {
             int id_dup = 0;
+            List<string> IdsDescAvista = new();
 
             if (TelaCobanca.IsVisible)
             {
@@ -423,7 +424,7 @@ namespace EvreVik.PDV_Telas
                         foreach (classNFeProduto c in s_NFeProduto.ListProduto.Where(x => (x.prc_desc_avista > 0) && (x.vdesc == 0)))
                         {
                             decimal vdesc = c.valor_total * c.prc_desc_avista;
-                            if(await Update.ExcSql(SharedVariables.apps.StrConn, "update nfe_produtos set vdesc=vdesc+'" + Aux.ConverterParaNumeric(vdesc.ToString()) + "' where id = '" + c.id.ToString() + "'")) c.vdesc += vdesc;
+                            if(await Update.ExcSql(SharedVariables.apps.StrConn, "update nfe_produtos set vdesc=vdesc+'" + Aux.ConverterParaNumeric(vdesc.ToString()) + "' where id = '" + c.id.ToString() + "'")) { c.vdesc += vdesc; IdsDescAvista.Add(c.id.ToString()); }
                         }
 
                         decimal DescTotal = s_NFeProduto.ListProduto.Sum(x => x.vdesc);
@@ -505,9 +506,9 @@ namespace EvreVik.PDV_Telas
                                 SharedVariables.apps.TEF_TIPO_FINANCIAMENTO = A_VISTA;
                             }
                             // A failed card transaction undoes the newest payment: the one with
-                            // the highest id_dup loses its TEF log and its receivable entry. Then
-                            // the newest PAG entry of this invoice, which holds the card fee, is
-                            // deleted. The on-screen row is removed only if the receivable delete
+                            // the highest id_dup loses its TEF log and its receivable entry. Then,
+                            // if this payment had a card fee, the newest PAG entry of this invoice
+                            // is deleted. The on-screen row is removed only if the receivable delete
                             // succeeded, and only that one payment is undone.
                             if (!await sCTef.NewTransacExecute(PWOPER.PWOPER_VENDA, "CONFIG", id_nfe, id_dup))
                             {
@@ -528,7 +529,8 @@ namespace EvreVik.PDV_Telas
                                 bool Excluiu = await Update.ExcSql(SharedVariables.apps.StrConn, "delete from nfe_duplicata where id='" + maiorIdDup.ToString() + "'");
                                 if (Excluiu)
                                 {
-                                    await Update.ExcSql(SharedVariables.apps.StrConn, "DELETE FROM nfe_duplicata WHERE id = (SELECT MAX(id) FROM nfe_duplicata where id_nf='" + id_nfe.ToString() + "' and tipo_titulo = 'PAG')");
+                                    if (SharedVariables.apps.id_bandeira > 0 && SharedVariables.apps.taxa_cartao > 0)
+                                        await Update.ExcSql(SharedVariables.apps.StrConn, "DELETE FROM nfe_duplicata WHERE id = (SELECT MAX(id) FROM nfe_duplicata where id_nf='" + id_nfe.ToString() + "' and tipo_titulo = 'PAG')");
                                     if (item == null) break;
                                     ListPg.Remove(item);
                                     break;
@@ -547,7 +549,7 @@ namespace EvreVik.PDV_Telas
                     {
                         if (s_NFeProduto.ListProduto != null && !RecebendoCrediario)
                         {
-                            foreach (classNFeProduto c in s_NFeProduto.ListProduto.Where(x => (x.prc_desc_avista > 0) && (x.vdesc > 0)))
+                            foreach (classNFeProduto c in s_NFeProduto.ListProduto.Where(x => (x.prc_desc_avista > 0) && IdsDescAvista.Contains(x.id.ToString())))
                             {
                                 decimal vdesc = c.valor_total * c.prc_desc_avista;
                                 if(await Update.ExcSql(SharedVariables.apps.StrConn, "update nfe_produtos set vdesc=vdesc-'" + Aux.ConverterParaNumeric(vdesc.ToString()) + "' where id = '" + c.id.ToString() + "'")) c.vdesc -= vdesc;
@@ -679,7 +681,7 @@ namespace EvreVik.PDV_Telas
                     else
                     {
                         // A zero discount clears vdesc on every item.
-                        if (!RecebendoCrediario)
+                        if (s_NFeProduto.ListProduto != null && !RecebendoCrediario)
                         {
                             foreach (var c in s_NFeProduto.ListProduto)
                             {
