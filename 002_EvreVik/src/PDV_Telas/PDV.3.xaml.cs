@@ -113,6 +113,7 @@ namespace EvreVik.PDV_Telas
             decimal vlrJuros = 0;
             decimal prc_multa_atraso = 0;
             decimal prc_juro_atraso = 0;
+            decimal vlrAcrecimo = 0;
 
             RecebendoCrediario = false;
             LimpaCampos();
@@ -149,9 +150,10 @@ namespace EvreVik.PDV_Telas
                         if (prc_juro_atraso > 0)
                             vlrJuros = DiasAtrazo * prc_juro_atraso * c.valor_receber;
 
-                        // Each overdue instalment overwrites this field, so it holds only the
-                        // figures of the last one processed. They are not summed.
-                        edtAcrecimo.Text = string.Format("{0:C2}", (vlrJuros + prc_multa_atraso));
+                        // The fine and interest of every overdue instalment are summed into this
+                        // field.
+                        vlrAcrecimo += vlrJuros + prc_multa_atraso;
+                        edtAcrecimo.Text = string.Format("{0:C2}", vlrAcrecimo);
                     }
                     ValorReceber += c.valor_receber;
                 }
@@ -221,6 +223,8 @@ namespace EvreVik.PDV_Telas
                             valorPagamento = bkpValorPagar;
                         await Update.ExcSql(SharedVariables.apps.StrConn, "update nfe_duplicata set vpago= (vpago + '" + Aux.ConverterDecimalString(valorPagamento) + "'), desconto='" + Aux.ConverterDecimalString(ValorDesconto) + "', juros='" + Aux.ConverterDecimalString(Acrecimo) + "', pago='F' where id='" + c.id.ToString() + "';");
                         c.valor_pago = valorPagamento;
+                        valorPagamento = 0;
+                        bkpValorPagar = 0;
                     }
                 }
 
@@ -228,7 +232,7 @@ namespace EvreVik.PDV_Telas
                 // last instalment in the list.
                 const string INSERT = "insert into pdv_rec_crediario (id_dup, metodopag, valor, id_abertura_cx, id_user) values (@id_dup, @metodopag, @valor, @id_abertura_cx, @id_user)";
 
-                // Change is taken out of each cash ("01") payment so the stored rows add up to
+                // Change is taken out of the first cash ("01") payment so the stored rows add up to
                 // what was kept. Example: cash 100.00, change 20.00 stores 80.00. With no cash but
                 // a "02" payment, a negative cash row carries the change instead.
                 if (vTroco > 0)
@@ -236,7 +240,7 @@ namespace EvreVik.PDV_Telas
                     bool TemDinheiro = false;
                     foreach (var c in ListPg)
                     {
-                        if (c.metodpag_nfe.Equals("01"))
+                        if (c.metodpag_nfe.Equals("01") && !TemDinheiro)
                         {
                             c.Valor -= vTroco;
                             TemDinheiro = true;
@@ -416,7 +420,7 @@ namespace EvreVik.PDV_Telas
                 {
                     Conex1.Open();
 
-                    string INSERT = "insert into nfe_duplicata (id_nf, id_clifor, ndup, data_lancamento, dvenc, id_conta_contabil, vdup, pdv_vlr_recebido, num_nfe, num_serie_nf, obs, tipo_titulo, metodpag, cod_banco, id_carteira, id_prazo, metodpag_nfe, id_abertura_cx, indpag, id_caixa, id_banco_contas, chave_pix, id_bandeira_cartao, taxa_cartao, vpago ) values (@id_nf, @id_clifor, @ndup, '" + DateTime.Now.ToShortDateString().Replace("/", ".") + "', @dvenc, @id_conta_contabil, @vdup, @pdv_vlr_recebido, " + nfce_num_seq.ToString() + "," + serie.ToString() + ", @obs, @tipo_titulo, @metodpag, @cod_banco, @id_carteira, @id_prazo, @metodpag_nfe, @id_abertura_cx, @indpag, @id_caixa, @id_banco_contas, @chave_pix, @id_bandeira_cartao, @taxa_cartao, @vpago )";
+                    string INSERT = "insert into nfe_duplicata (id_nf, id_clifor, ndup, data_lancamento, dvenc, id_conta_contabil, vdup, pdv_vlr_recebido, num_nfe, num_serie_nf, obs, tipo_titulo, metodpag, cod_banco, id_carteira, id_prazo, metodpag_nfe, id_abertura_cx, indpag, id_caixa, id_banco_contas, chave_pix, id_bandeira_cartao, taxa_cartao, vpago ) values (@id_nf, @id_clifor, @ndup, '" + DateTime.Now.ToShortDateString().Replace("/", ".") + "', @dvenc, @id_conta_contabil, @vdup, @pdv_vlr_recebido, " + nfce_num_seq.ToString() + "," + serie.ToString() + ", @obs, @tipo_titulo, @metodpag, @cod_banco, @id_carteira, @id_prazo, @metodpag_nfe, @id_abertura_cx, @indpag, @id_caixa, @id_banco_contas, @chave_pix, @id_bandeira_cartao, @taxa_cartao, @vpago ) returning id";
                     using (var pgCom = new NpgsqlCommand(INSERT, Conex1))
                     {
                         pgCom.Parameters.Clear();
@@ -477,14 +481,14 @@ namespace EvreVik.PDV_Telas
 
                         try
                         {
-                            pgCom.ExecuteNonQuery();
+                            object idInserido = pgCom.ExecuteScalar();
                             // PAG returns 0 here and never enters ListPg or the title list.
                             if (tipo_titulo.Equals("PAG"))
                             {
                                 return id_dup;
                             }
-                            // The new id is read as the highest id in the table after the insert.
-                            id_dup = await sDuplicata.SelectMaxId(SharedVariables.apps.StrConn);
+                            // The new id is the one returned by the insert itself.
+                            id_dup = Convert.ToInt32(idInserido);
                         }
                         catch (Exception ex)
                         {
@@ -519,9 +523,8 @@ namespace EvreVik.PDV_Telas
             try
             {
                 string ndup = nfce_num_seq.ToString() + "-" + ListPg.Count.ToString();
-                // vdup comes from the amount to pay, while pdv_vlr_recebido comes from
-                // DialogValor.
-                return "[{\"id_nf\":\"" + id_nfe.ToString() + "\",\"num_nfe\":\"" + nfce_num_seq.ToString() + "\",\"num_serie_nf\":\"" + serie.ToString() + "\",\"ndup\":\"" + ndup + "\",\"data_lancamento\":\"" + DateTime.Now.ToShortDateString().Replace(" / ", ".") + "\",\"id_conta_contabil\":\"" + 172.ToString() + "\",\"vdup\":\"" + Aux.ConverterParaDecimal(edtTotPagar.Text).ToString().Replace(",", ".") + "\",\"pdv_vlr_recebido\":\"" + SharedVariables.apps.DialogValor.ToString() + "\",\"obs\":\"null\",\"tipo_titulo\":\"REC\",\"dvenc\":\"" + data_emissao.ToString() + "\",\"metodpag\":\"null\",\"cod_banco\":\"null\",\"id_carteira\":\"null\",\"id_prazo\":\"null\",\"metodpag_nfe\":\"" + metodpag + "\",\"id_abertura_cx\":\"" + id_abertura_cx.ToString() + "\",\"indpag\":\"" + indpag.ToString() + "\",\"id_caixa\":\"" + idDoCaixa.ToString() + "\"}]";
+                // vdup and pdv_vlr_recebido both come from DialogValor.
+                return "[{\"id_nf\":\"" + id_nfe.ToString() + "\",\"num_nfe\":\"" + nfce_num_seq.ToString() + "\",\"num_serie_nf\":\"" + serie.ToString() + "\",\"ndup\":\"" + ndup + "\",\"data_lancamento\":\"" + DateTime.Now.ToShortDateString().Replace(" / ", ".") + "\",\"id_conta_contabil\":\"" + 172.ToString() + "\",\"vdup\":\"" + SharedVariables.apps.DialogValor.ToString().Replace(",", ".") + "\",\"pdv_vlr_recebido\":\"" + SharedVariables.apps.DialogValor.ToString() + "\",\"obs\":\"null\",\"tipo_titulo\":\"REC\",\"dvenc\":\"" + data_emissao.ToString() + "\",\"metodpag\":\"null\",\"cod_banco\":\"null\",\"id_carteira\":\"null\",\"id_prazo\":\"null\",\"metodpag_nfe\":\"" + metodpag + "\",\"id_abertura_cx\":\"" + id_abertura_cx.ToString() + "\",\"indpag\":\"" + indpag.ToString() + "\",\"id_caixa\":\"" + idDoCaixa.ToString() + "\"}]";
             }
             catch (Exception ex)
             {
