@@ -330,8 +330,9 @@ namespace EvreVik.PDV_Telas
                         // The list scrolls to the item before its container is fetched, so the
                         // container exists when it is focused.
                         myListaGrupos.ScrollIntoView(myListaGrupos.SelectedItem);
+                        myListaGrupos.UpdateLayout();
                         var lvi = (ListBoxItem)myListaGrupos.ItemContainerGenerator.ContainerFromIndex(myListaGrupos.SelectedIndex);
-                        lvi.Focus();
+                        lvi?.Focus();
                     }
                     else if (myListaGrupos.SelectedIndex == -1) myListaGrupos.SelectedIndex = 0;
 
@@ -877,8 +878,10 @@ namespace EvreVik.PDV_Telas
                 if (!TelaCobanca.IsVisible && GridProduto.Items.Count > 0)
                 {
                     if (GridProduto.SelectedIndex == -1) GridProduto.SelectedIndex = 0;
+                    GridProduto.ScrollIntoView(GridProduto.SelectedItem);
+                    GridProduto.UpdateLayout();
                     DataGridRow row = (DataGridRow)GridProduto.ItemContainerGenerator.ContainerFromIndex(GridProduto.SelectedIndex);
-                    row.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+                    row?.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                 }
                 else if (TelaCobanca.IsVisible && GridPagamentos.Items.Count > 0)
                 {
