@@ -167,7 +167,7 @@ namespace EvreVik.PDV_Telas
                     {
                         foreach (classNFeCabecalho c in sNfeCab.ListNFeCab)
                         {
-                            int id_destinatario = -10;
+                            int id_destinatario = c.id_destinatario;
                             // The customer is looked up by CPF only when the header has no
                             // recipient (-10) and the CPF box is neither the empty mask nor blank.
                             if (c.id_destinatario == -10 && edtCpf.Text.Equals("___.___.___-__") == false && !edtCpf.Text.Trim().Equals(""))
@@ -241,8 +241,17 @@ namespace EvreVik.PDV_Telas
 
                 if (RecebendoCrediario == false)
                 {
-                    await ProgresBar();
-                    await FINALIZAR_NFCe(); //mostra a janela de OK, ou status do cupom.
+                    try
+                    {
+                        await ProgresBar();
+                        await FINALIZAR_NFCe(); //mostra a janela de OK, ou status do cupom.
+                    }
+                    catch (Exception ex)
+                    {
+                        email.EnviaErro("PDV - FINALIZAR_NFCe()", ex.ToString());
+                        CarregaProgresBar.Visibility = Visibility.Hidden;
+                        System.Windows.MessageBox.Show("Não foi possível finalizar a NFC-e.", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    }
                 }
                 else
                 {
