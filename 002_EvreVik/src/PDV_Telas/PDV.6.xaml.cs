@@ -223,12 +223,12 @@ namespace EvreVik.PDV_Telas
                     await sIBPT.BuscaImpostoIBPT(SharedVariables.apps.StrConn, p.ncm);
                     foreach (var i in sIBPT.ListImpIBPT)
                     {
-                        // Rates are percentages of the whole invoice total: tot_vnf 200 with a
+                        // Rates are percentages of each product's own total: valor_total 200 with a
                         // federal rate of 13.45 adds 26.90. Each rate row of each non-service
                         // product adds to the sums.
-                        vrlNacional += (tot_vnf * i.nacionafederal / 100);
-                        vlrEstadual += (tot_vnf * i.estadual / 100);
-                        vlrMunicipal += (tot_vnf * i.municipal / 100);
+                        vrlNacional += (p.valor_total * i.nacionafederal / 100);
+                        vlrEstadual += (p.valor_total * i.estadual / 100);
+                        vlrMunicipal += (p.valor_total * i.municipal / 100);
                     }
                 }
                 // A fresh list, so SalvaValorImposto sees only this invoice's single row of
@@ -448,7 +448,7 @@ namespace EvreVik.PDV_Telas
                     else
                     {
                         nfce_num_seq = c.num_nfce;
-                        serie = c.serie;
+                        serie = c.serie_nfce;
                     }
 
                     // Must run after cuf, emi_cnpj, nfce_num_seq and serie are set above and
