@@ -302,7 +302,7 @@ namespace EvreVik.PDV_Telas
                 {
                     // Verifica Posição de Estoque
                     if (TipoComercio == 2)
-                        MoveEstoqueComposicao(c.id_prod);
+                        await MoveEstoqueComposicao(c.id_prod);
                     /// Lançando Rastreabilidade
                     await rast.BaixaProdRastro(SharedVariables.apps.StrConn, c.id_prod, c.qtd);
                 }

@@ -10,6 +10,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -71,7 +72,7 @@ namespace EvreVik.PDV_Telas
                     }
                     
                     // For TipoComercio 2 the components of the product also leave stock.
-                    if (TipoComercio == 2) MoveEstoqueComposicao(c.id_prod);
+                    if (TipoComercio == 2) await MoveEstoqueComposicao(c.id_prod);
 
                     await rast.BaixaProdRastro(SharedVariables.apps.StrConn, c.id_prod, c.qtd);
                     
@@ -219,7 +220,7 @@ namespace EvreVik.PDV_Telas
             TRANSMITINDO = false;
         }
 
-        private async void MoveEstoqueComposicao(int id_prod_pai)
+        private async Task MoveEstoqueComposicao(int id_prod_pai)
         {
             await sN1.ListaEstrutura(SharedVariables.apps.StrConn, id_prod_pai.ToString(), "IDs");
             foreach (var c in sN1.ListEstrutura)
