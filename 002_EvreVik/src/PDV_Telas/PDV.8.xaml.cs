@@ -531,8 +531,9 @@ namespace EvreVik.PDV_Telas
                 string UPDATE = "";
                 string Total = Aux.ReplaceVirgula(edtValTotNota.Text);
 
-                // Only CRT 1 and 3 build a header update; for other regimes UPDATE stays empty.
-                if (SharedVariables.apps.CRT == 1)
+                // CRT 1 and 2 share one header update and CRT 3 builds its own; for other regimes
+                // UPDATE stays empty.
+                if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 2)
                     UPDATE = "update nfe_cabecalho set tot_vnf ='" + Total +
                                                                         "', cobr_vorig ='" + Total +
                                                                         "', cobr_vliq ='" + Total + "'" +
