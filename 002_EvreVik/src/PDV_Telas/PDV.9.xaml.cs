@@ -510,8 +510,8 @@ namespace EvreVik.PDV_Telas
             {
                 foreach (classNFeCabecalho Cab in sNfeCab.ListNFeCab)
                 {
-                    Cab.dest_cnpj_cpf = CNPJ;
-                    Cab.dest_email = Email;
+                    Cab.dest_cnpj_cpf = CNPJ.Equals("null") ? null : edtCpf.Text.Trim();
+                    Cab.dest_email = Email.Equals("null") ? null : edtEmail.Text.Trim();
                 }
             }
 
