@@ -52,6 +52,11 @@ namespace EvreVik.PDV_Telas
         /// </summary>
         public async void Exportar(LocalReport relatorio, int id_impressora)
         {
+            await ExportarAsync(relatorio, id_impressora);
+        }
+
+        private async Task ExportarAsync(LocalReport relatorio, int id_impressora)
+        {
             LimparStreams();
             Warning[] warnings;
             relatorio.Render("image", await CriarDeviceInfo(relatorio, id_impressora),
@@ -218,7 +223,7 @@ namespace EvreVik.PDV_Telas
                         Margin = 0
                     }
                 };
-                using (var bitmap = barcodeWriter.Write(Razao))
+                using (var bitmap = barcodeWriter.Write(qrValue))
                 using (var stream = new MemoryStream())
                 {
                     bitmap.Save(stream, ImageFormat.Png);
@@ -386,7 +391,7 @@ namespace EvreVik.PDV_Telas
                 NFeRecibo.SetParameters(new ReportParameter("TotalDesconto", string.Format("{0:C2}", TotalDesconto)));
                 NFeRecibo.SetParameters(new ReportParameter("ComprovanteTEF", RECIBO_TEF));
             }
-            Exportar(NFeRecibo, id_impressora);
+            await ExportarAsync(NFeRecibo, id_impressora);
             Imprimir(NFeRecibo, NomeImpressora);
         }
     }
