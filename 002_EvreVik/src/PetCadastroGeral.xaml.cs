@@ -304,13 +304,14 @@ namespace EvreVik
         }
 
         /// <summary>
-        /// Resets the form for a new pet. id_clifor, id_especie and id_raca are not reset here;
+        /// Resets the form for a new pet. id_especie and id_raca are not reset here;
         /// Validar recomputes the species and breed ids before saving. Setting the species index to
         /// -1 fires cbxEspecie_SelectionChanged, which returns on the null item.
         /// </summary>
         private void Limpar()
         {
             id_prod_banho = 0; id_prod_vacina = 0; id_grupo_vacina = 0; id_grupo_banho_tosa = 0;
+            id_clifor = 0;
             edtCliente.Text = "";
             edtNomePet.Text = "";
             cbxDataNacimento.SelectedDate = null;
@@ -567,7 +568,7 @@ namespace EvreVik
                 using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
                 {
                     Conex1.Open();
-                    string INSERT = "insert into pet_cadastro (id_clifor, nome_pet, data_nascto, id_especie, id_raca, id_prod_opcao1, id_prod_opcao2, id_prod_opcao3, duracao_racao, foto_pet, tosa_dias, banho_dias) values (@id_clifor, @nome_pet, @data_nascto, @id_especie, @id_raca, @id_prod_opcao1, @id_prod_opcao2, @id_prod_opcao3, @duracao_racao, @foto_pet, @tosa_dias, @banho_dias ) ";
+                    string INSERT = "insert into pet_cadastro (id_clifor, nome_pet, data_nascto, id_especie, id_raca, id_prod_opcao1, id_prod_opcao2, id_prod_opcao3, duracao_racao, foto_pet, tosa_dias, banho_dias) values (@id_clifor, @nome_pet, @data_nascto, @id_especie, @id_raca, @id_prod_opcao1, @id_prod_opcao2, @id_prod_opcao3, @duracao_racao, @foto_pet, @tosa_dias, @banho_dias ) returning id_pet ";
                     using (NpgsqlCommand pgCom = new NpgsqlCommand(@INSERT, Conex1))
                     {
                         pgCom.Parameters.AddWithValue("id_clifor", id_clifor);
@@ -604,12 +605,10 @@ namespace EvreVik
                             pgCom.Parameters.AddWithValue("foto_pet", DBNull.Value);
                         pgCom.Parameters.AddWithValue("tosa_dias", Aux.StringToInt(edtDuracaoTosa.Text));
                         pgCom.Parameters.AddWithValue("banho_dias", Aux.StringToInt(edtDuracaoBanho.Text));
-                        pgCom.ExecuteNonQuery();
-
-                        // The new id_pet is read back as the highest id after the insert. It is
+                        // The new id_pet is returned by the insert itself. It is
                         // used for the cached row, the grid selection and the pet's photo file
                         // name.
-                        int id_pet = sPedCad.BuscaMaxId(SharedVariables.apps.StrConn);
+                        int id_pet = Convert.ToInt32(pgCom.ExecuteScalar());
                         // A missing birth date is cached as default(DateTime); Editar turns that
                         // value back into NULL on the next save.
                         sPedCad.ListCadPet.Add(new ClassPetListCad(id_pet, id_clifor, edtCliente.Text,
@@ -1479,11 +1478,9 @@ namespace EvreVik
                 return false;
             }
 
-            // Only the execute and the cache update are inside the try. A failure while opening
-            // the connection propagates to the caller.
+            // Opening the connection, the execute and the cache update are inside the try.
             using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
             {
-                Conex1.Open();
                 string UPDATE = "update pet_crono_banho_tosa set desc_servico = @desc_servico, data_servico = @data_servico, servi_realizado = @servi_realizado where id_banho_tosa = @id_banho_tosa;";
                 using (NpgsqlCommand pgCom = new NpgsqlCommand(@UPDATE, Conex1))
                 {
@@ -1493,6 +1490,7 @@ namespace EvreVik
                     pgCom.Parameters.AddWithValue("servi_realizado", this.tgBanhoTosa.Toggled1);
                     try
                     {
+                        Conex1.Open();
                         pgCom.ExecuteNonQuery();
 
                         foreach (ClassPetCronoBanhoTosa det in sCronoBanhoTosa.ListCronoBanhoTosa.Where(x => x.id_banho_tosa == porduto.id_banho_tosa))
@@ -1674,7 +1672,7 @@ namespace EvreVik
             ClassPetListCad item = d as ClassPetListCad;
             if (item == null) return false;
 
-            // As in UpdateBanhoTosa, only the execute and what follows are inside the try.
+            // Only the execute and what follows are inside the try.
             using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
             {
                 Conex1.Open();
@@ -2006,7 +2004,6 @@ namespace EvreVik
             {
                 using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
                 {
-                    Conex1.Open();
                     string UPDATE = "insert into pet_observacoes (id_pet, data, consulta, queixa_cli, exame_clinico, tratamento, id_user) values " +
                                     "(@id_pet, @data, @consulta, @queixa_cli, @exame_clinico, @tratamento, @id_user);";
 
@@ -2023,6 +2020,7 @@ namespace EvreVik
                         pgCom.Parameters.AddWithValue("id_user", SharedVariables.apps.id_user);
                         try
                         {
+                            Conex1.Open();
 
                             pgCom.ExecuteNonQuery();
 
