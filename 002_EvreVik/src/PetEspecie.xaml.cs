@@ -54,7 +54,6 @@ namespace EvreVik
 
         private async void btnAddGrupo_Click(object sender, RoutedEventArgs e)
         {
-            if (!(cbxGrupo.SelectedItem is ViewModel.ClassPetGrupo item)) return;
             int gSelect = cbxGrupo.SelectedIndex;
             var windows = new PetGrupo()
             {

@@ -74,11 +74,6 @@ namespace EvreVik
 
         private async void btnAddGrupo_Click(object sender, RoutedEventArgs e)
         {
-            // The add dialog opens only when a group is already selected, so there is an index to
-            // restore.
-            var c = cbxGrupo.SelectedItem;
-            if (!(c is ClassPetGrupo item)) return;
-
             int gSelect = cbxGrupo.SelectedIndex;
             PetGrupo windows = new PetGrupo
             {
@@ -106,9 +101,6 @@ namespace EvreVik
 
         private async void btnAddEspecie_Click(object sender, RoutedEventArgs e)
         {
-            var c = cbxEspecie.SelectedItem;
-            if (!(c is ClassPetEspecie item)) return;
-
             int gSelect = cbxEspecie.SelectedIndex;
             PetEspecie windows = new PetEspecie
             {
