@@ -222,6 +222,7 @@ namespace EvreVik
             if (imgEditar.Tag.Equals("D")) return;
             InsertOuEdit = "E";
             Habilitado(true);
+            GridRaca.IsEnabled = false;
         }
 
         private async void btnOk_Click(object sender, RoutedEventArgs e)
