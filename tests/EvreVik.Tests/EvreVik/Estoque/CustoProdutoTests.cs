@@ -51,5 +51,23 @@ namespace EvreVik.Tests.Estoque
             Assert.Equal(29m, custo[1].custo_com_imp);
             Assert.Equal(10.5m, custo[1].custo_sem_imp);
         }
+
+        // A parent made only of sub-assemblies has no flat component to sum: its summed row comes
+        // with zero cost, after the sub-assembly rows, not as a read error that cuts the list short.
+        [Fact]
+        public async System.Threading.Tasks.Task ParentWithOnlySubAssembliesGetsAZeroSummedRow()
+        {
+            int pai = Produto("CUSTO-SO-SUB-PAI", 0, 0, true);
+            int sub = Produto("CUSTO-SO-SUB", 7, 7, true);
+            Linha(pai, sub, 2, true);
+
+            var custo = await new SelectCusto().CalcCusto(banco.StrConn, pai);
+
+            Assert.Equal(2, custo.Count);
+            Assert.Equal(sub, custo[0].id_prod);
+            Assert.False(custo[1].contem_estrutura);
+            Assert.Equal(0m, custo[1].custo_com_imp);
+            Assert.Equal(0m, custo[1].custo_sem_imp);
+        }
     }
 }
