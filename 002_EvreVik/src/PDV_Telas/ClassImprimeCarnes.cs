@@ -46,12 +46,7 @@ namespace EvreVik.PDV_Telas
         /// <summary>
         /// Renders one EMF stream per page into _streams after disposing any earlier pages.
         /// </summary>
-        public async void Exportar(LocalReport relatorio, int id_impressora)
-        {
-            await ExportarAsync(relatorio, id_impressora);
-        }
-
-        private async Task ExportarAsync(LocalReport relatorio, int id_impressora)
+        public async Task Exportar(LocalReport relatorio, int id_impressora)
         {
             LimparStreams();
             Warning[] warnings;
@@ -241,7 +236,7 @@ namespace EvreVik.PDV_Telas
                 Cupom.ReportEmbeddedResource = "EvreVik.Relatorios.rlCarnePagamento.rdlc";
                 Cupom.SetParameters(new ReportParameter("custom_msg_cupom", custom_msg_cupom));
             }
-            await ExportarAsync(Cupom, id_impressora);
+            await Exportar(Cupom, id_impressora);
             Imprimir(Cupom, NomeImpressora);
         }
 

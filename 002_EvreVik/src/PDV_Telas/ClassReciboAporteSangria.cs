@@ -48,14 +48,9 @@ namespace EvreVik.PDV_Telas
         private int _streamAtual;
 
         /// <summary>
-        /// async void: control returns to the caller at the first await, before Render runs.
+        /// Callers await it, so Render has finished before the pages are printed.
         /// </summary>
-        public async void Exportar(LocalReport relatorio, int id_impressora)
-        {
-            await ExportarAsync(relatorio, id_impressora);
-        }
-
-        private async Task ExportarAsync(LocalReport relatorio, int id_impressora)
+        public async Task Exportar(LocalReport relatorio, int id_impressora)
         {
             // Clears the previous report's pages so they are not printed again.
             LimparStreams();
@@ -187,7 +182,7 @@ namespace EvreVik.PDV_Telas
             Cupom.SetParameters(new ReportParameter("Obs", Obs));
             Cupom.SetParameters(new ReportParameter("Funcionario", Funcionario));
             // Export must fill _streams before Imprimir reads them.
-            await ExportarAsync(Cupom, id_impressora);
+            await Exportar(Cupom, id_impressora);
             Imprimir(Cupom, NomeImpressora);
         }
     }

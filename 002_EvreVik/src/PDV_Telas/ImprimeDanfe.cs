@@ -66,12 +66,7 @@ namespace EvreVik.PDV_Telas
         private List<Stream> _streams = new List<Stream>();
         private int _streamAtual;
 
-        public async void Exportar(LocalReport relatorio, int id_impressora)
-        {
-            await ExportarAsync(relatorio, id_impressora);
-        }
-
-        private async Task ExportarAsync(LocalReport relatorio, int id_impressora)
+        public async Task Exportar(LocalReport relatorio, int id_impressora)
         {
             // Disposes the pages of the previous receipt before rendering, so they are never
             // printed again.
@@ -382,7 +377,7 @@ namespace EvreVik.PDV_Telas
 
                 // Imprimir draws the pages that Exportar placed in _streams, so rendering comes
                 // first.
-                await ExportarAsync(DanfeNFe, id_impressora);
+                await Exportar(DanfeNFe, id_impressora);
                 Imprimir(DanfeNFe, NomeImpressora);
             }
         }

@@ -50,12 +50,7 @@ namespace EvreVik.PDV_Telas
         /// Renders the report as EMF pages into _streams, one stream per page, after dropping the
         /// pages of any earlier render.
         /// </summary>
-        public async void Exportar(LocalReport relatorio, int id_impressora)
-        {
-            await ExportarAsync(relatorio, id_impressora);
-        }
-
-        private async Task ExportarAsync(LocalReport relatorio, int id_impressora)
+        public async Task Exportar(LocalReport relatorio, int id_impressora)
         {
             LimparStreams();
             Warning[] warnings;
@@ -391,7 +386,7 @@ namespace EvreVik.PDV_Telas
                 NFeRecibo.SetParameters(new ReportParameter("TotalDesconto", string.Format("{0:C2}", TotalDesconto)));
                 NFeRecibo.SetParameters(new ReportParameter("ComprovanteTEF", RECIBO_TEF));
             }
-            await ExportarAsync(NFeRecibo, id_impressora);
+            await Exportar(NFeRecibo, id_impressora);
             Imprimir(NFeRecibo, NomeImpressora);
         }
     }

@@ -33,12 +33,7 @@ namespace EvreVik.PDV_Telas.ClassesAux
         private List<Stream> _streams = new List<Stream>();
 
 
-        public async void Exportar(LocalReport relatorio, int id_impressora)
-        {
-            await ExportarAsync(relatorio, id_impressora);
-        }
-
-        private async Task ExportarAsync(LocalReport relatorio, int id_impressora)
+        public async Task Exportar(LocalReport relatorio, int id_impressora)
         {
             // Pages from an earlier render are disposed so they are not printed again.
             LimparStreams();
@@ -151,7 +146,7 @@ namespace EvreVik.PDV_Telas.ClassesAux
                 rlQRCODE_PIX.SetParameters(new ReportParameter("UrlQRCode", auxLogo.ConvertArrayToBase64(imgQRCODE)));
                 rlQRCODE_PIX.SetParameters(new ReportParameter("txtValorDoPagamento", "Valor do Pix " + string.Format("{0:C2}", Valor)));
 
-                await ExportarAsync(rlQRCODE_PIX, id_impressora);
+                await Exportar(rlQRCODE_PIX, id_impressora);
 
                 Imprimir(rlQRCODE_PIX, NomeImpressora);
             }
