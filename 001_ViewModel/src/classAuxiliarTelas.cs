@@ -290,6 +290,15 @@ namespace ViewModel
         }
 
         /// <summary>
+        /// Text for a JSON string value, with backslashes and double quotes escaped: a"b gives
+        /// a\"b. A null gives "".
+        /// </summary>
+        public string EscapaJson(string texto)
+        {
+            return (texto ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"");
+        }
+
+        /// <summary>
         /// A search condition in which every word of busca must appear in coluna, in any order and
         /// case: ("p.descricao", "parafuso inox") gives
         /// "(p.descricao ILIKE '%parafuso%' AND p.descricao ILIKE '%inox%')". Quotes are doubled.

@@ -559,18 +559,18 @@ namespace EvreVik
                 // one-element array, e.g. [{"id_grupo":"7",...,"grupo_pai":"True",...}]. A
                 // nullable bool with no value becomes an empty string.
                 StrJson = "[{\"id_grupo\":\"" + id_Grupo.ToString() + "\"" +
-                    ",\"descricao\":\"" + EscapaJson(edtDesc.Text.Trim()) + "\"" +
-                    ",\"mascara\":\"" + EscapaJson(edtMascara.Text.Trim()) + "\"" +
-                    ",\"unidade_padrao\":\"" + EscapaJson(txtUnid.Text.Trim()) + "\"" +
+                    ",\"descricao\":\"" + Aux.EscapaJson(edtDesc.Text.Trim()) + "\"" +
+                    ",\"mascara\":\"" + Aux.EscapaJson(edtMascara.Text.Trim()) + "\"" +
+                    ",\"unidade_padrao\":\"" + Aux.EscapaJson(txtUnid.Text.Trim()) + "\"" +
                     ",\"contem_estrutura\":\"" + ChkEstrutura.IsChecked.ToString() + "\"" +
                     ",\"mercgru_categoria\":\"" + idClasif.ToString() + "\"" +
                     ",\"mercgru_contabil\":\"1" + "\"" +
                     ",\"permite_venda_pdv\":\"" + ckPdv.IsChecked.ToString() + "\"" +
                     ",\"autonum_qtd\":\"" + NUDTextBox.Text.Trim() + "\"" +
                     ",\"grupo_pai\":\"" + ChkPai.IsChecked.ToString() + "\"" +
-                    ",\"caminho_des_prod\":\"" + EscapaJson(edtEdtProd.Text.Trim()) + "\"" +
+                    ",\"caminho_des_prod\":\"" + Aux.EscapaJson(edtEdtProd.Text.Trim()) + "\"" +
                     ",\"ext_arquivo\":\"" + Extprodu + "\"" +
-                    ",\"caminho_des_supri\":\"" + EscapaJson(edtSupri.Text.Trim()) + "\"" +
+                    ",\"caminho_des_supri\":\"" + Aux.EscapaJson(edtSupri.Text.Trim()) + "\"" +
                     ",\"ext_des_supri\":\"" + ExtSupri + "\"" +
                     ",\"somar_calc_estoque\":\"" + chkSomaEstoque.IsChecked.ToString() + "\"" +
                     ",\"ax_padrao\":\"" + ax_padrao.ToString() + "\"" +
@@ -582,11 +582,6 @@ namespace EvreVik
                 MessageBox.Show(e.ToString());
             }
             return "";
-        }
-
-        private static string EscapaJson(string s)
-        {
-            return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
         #endregion
         #region Botãp Excluir

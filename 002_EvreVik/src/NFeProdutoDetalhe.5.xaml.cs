@@ -33,7 +33,7 @@ namespace EvreVik
                 // null.
                 RetValue = "[{\"id\":\"" + id_detalhe.ToString() + "\"," +
                 "\"cod_barra\":\"" + edtCEAN.Text + "\"," +
-                "\"descricao\":\"" + EscapaJson(edtDesc.Text) + "\"," +
+                "\"descricao\":\"" + Aux.EscapaJson(edtDesc.Text) + "\"," +
                  "\"ncm\":\"" + edtNCMCod.Text + "\"," +
                  "\"cest\":\"" + edtCest.Text + "\"," +
                  "\"cfop_nfe\":\"" + edtCFOPCod.Text + "\"," +
@@ -49,7 +49,7 @@ namespace EvreVik
                  "\"voutros\":\"" + Aux.TruncarDStr(Aux.ConverterParaDecimal(edtOutrasDesp.Text),2) + "\"," +
                  "\"xped\":\"" + (edtxPed.Text.Trim().Equals("") ? "null" : edtxPed.Text.Trim()) + "\"," +
                  "\"nitem_ped\":\"" + (edtnPed.Text.Trim().Equals("") ? "null" : edtnPed.Text.Trim()) + "\"," +
-                 "\"inf_adprod\":\"" + EscapaJson(edtInfoComple.Text.Trim().Replace(Environment.NewLine, "")) + "\"," +
+                 "\"inf_adprod\":\"" + Aux.EscapaJson(edtInfoComple.Text.Trim().Replace(Environment.NewLine, "")) + "\"," +
                  "\"orig\":\"" + cbxOrigem.Text.Substring(0, 1) + "\"," +
                  "\"icms_cst\":\"" + icms_cst + "\"," +
                  //ICMS Normal ST   
@@ -127,11 +127,6 @@ namespace EvreVik
             // An empty string is the only failure signal, so callers must treat "" as no record
             // built.
             return "";
-        }
-
-        private static string EscapaJson(string s)
-        {
-            return s.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)

@@ -186,11 +186,6 @@ namespace EvreVik.sql_Insert
                 }
             }
         }
-        private static string EscapaJson(string s)
-        {
-            return (s ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"");
-        }
-
         /// <summary>
         /// Builds the one-element JSON array for an outgoing line in the web version.
         /// </summary>
@@ -204,7 +199,7 @@ namespace EvreVik.sql_Insert
                 "\",\"id_prod\":\"" + c.id_prod.ToString() +
                 "\",\"codigo_prod\":\"" + c.codigo_prod +
                 "\",\"cod_barra\":\"" + c.cod_barra +
-                "\",\"descricao\":\"" + EscapaJson(c.descricao) +
+                "\",\"descricao\":\"" + Aux.EscapaJson(c.descricao) +
                 "\",\"ncm\":\"" + c.ncm +
                 "\",\"cest\":\"" + c.cest +
                 "\",\"cfop_nfe\":\"" + c.cfop_nfe.ToString() +
@@ -221,7 +216,7 @@ namespace EvreVik.sql_Insert
                 "\",\"indtot\":\"" + (0).ToString() +
                 "\",\"xped\":\"" + c.xped +
                 "\",\"nitem_ped\":\"" + c.nitem_ped.ToString() +
-                "\",\"inf_adprod\":\"" + EscapaJson(c.inf_adprod) +
+                "\",\"inf_adprod\":\"" + Aux.EscapaJson(c.inf_adprod) +
                 "\",\"orig\":\"" + c.orig.ToString() +
                 "\",\"icms_cst\":\"" + (crt == 1 ? "900" : "00") +
                 "\",\"modbc\":\"" + (3).ToString() +
@@ -537,7 +532,7 @@ namespace EvreVik.sql_Insert
                 "\",\"id_prod\":\"" + c.id_prod.ToString() +
                 "\",\"codigo_prod\":\"" + c.codigo_prod +
                 "\",\"cod_barra\":\"" + c.cod_barra +
-                "\",\"descricao\":\"" + EscapaJson(c.descricao) +
+                "\",\"descricao\":\"" + Aux.EscapaJson(c.descricao) +
                 "\",\"ncm\":\"" + c.ncm +
                 "\",\"cest\":\"" + c.cest + "\",";
             // Same four source CFOPs as the database path. Any other code is sent as the text
@@ -575,7 +570,7 @@ namespace EvreVik.sql_Insert
                 "\",\"indtot\":\"" + c.indtot.ToString().Replace(",", ".") +
                 "\",\"xped\":\"" + c.xped +
                 "\",\"nitem_ped\":\"" + c.nitem_ped.ToString() +
-                "\",\"inf_adprod\":\"" + EscapaJson(c.inf_adprod) +
+                "\",\"inf_adprod\":\"" + Aux.EscapaJson(c.inf_adprod) +
                 "\",\"orig\":\"" + c.orig.ToString() +
                 "\",\"modbc\":\"" + (3).ToString() +
                 "\",\"predbc\":\"" + c.predbc.ToString().Replace(",", ".") +
