@@ -418,33 +418,8 @@ namespace EvreVik
             string CaminhoDump = SharedVariables.apps.PathMeusDocumentos + "\\ZALLENIX\\" + myCNPJ + "\\Backup_DataBase\\" + NomeArquivo;
             string ArqZip = SharedVariables.apps.PathMeusDocumentos + "\\ZALLENIX\\" + myCNPJ + "\\Backup_DataBase\\" + NomeArquivo + ".zip";
 
-            try
-            {
-                Thread thread = new Thread(delegate (object obj)
-                {
-                    try
-                    {
-                        // Clears output left by an earlier run with the same name.
-                        if (File.Exists(ArqZip))
-                            File.Delete(ArqZip);
-
-                        if (File.Exists(CaminhoDump + "\\" + NomeArquivo + ".zip"))
-                            File.Delete(CaminhoDump + "\\" + NomeArquivo + ".zip");
-
-                        if (File.Exists(DumpPg))
-                        {
-                            File.Delete(DumpPg);
-                        }
-                    }
-                    catch (Exception) { }
-                });
-                thread.Start();
-                thread.Join();
-            }
-            catch (Exception)
-            {
-                
-            } 
+            // Clears output left by an earlier run with the same name.
+            BancoDados.ClassBackUp.ApagaBackupAnterior(ArqZip, CaminhoDump + "\\" + NomeArquivo + ".zip", DumpPg);
 
             // Only the row marked preferencial 'S' is dumped.
             foreach (var item in appr.ListConfigSQLite.Where(x => x.preferencial.Equals("S"))) // Busca Pela conxão que esta sendo Usada numero 1

@@ -112,18 +112,7 @@ namespace EvreVik.BancoDados
                 }
 
                 //Deletar os arquivos antigos
-                try
-                {
-                    if (File.Exists(ArqZip))
-                        File.Delete(ArqZip);
-
-                    if (File.Exists(CaminhoDump + @"\" + NomeArquivo + ".zip"))
-                        File.Delete(CaminhoDump + @"\" + NomeArquivo + ".zip");
-
-                    if (File.Exists(DumpPg))
-                        File.Delete(DumpPg);
-                }
-                catch (Exception ex) { }
+                ApagaBackupAnterior(ArqZip, CaminhoDump + @"\" + NomeArquivo + ".zip", DumpPg);
 
 
                 //Gera o dump do banco de dados
@@ -202,28 +191,7 @@ namespace EvreVik.BancoDados
                 string ArqZip = SharedVariables.apps.PathMeusDocumentos + @"\ZALLENIX\" + CNPJ + @"\Backup_DataBase\" + NomeArquivo + ".zip";
 
 
-                try
-                {
-                    Thread limpa = new Thread(() =>
-                    {
-                        try
-                        {
-                            if (File.Exists(ArqZip))
-                                File.Delete(ArqZip);
-
-                            if (File.Exists(CaminhoDump + @"\" + NomeArquivo + ".zip"))
-                                File.Delete(CaminhoDump + @"\" + NomeArquivo + ".zip");
-
-                            if (File.Exists(DumpPg))
-                                File.Delete(DumpPg);
-                        }
-                        catch (Exception) { }
-
-                    });
-                    limpa.Start();
-                    limpa.Join();
-                }
-                catch (Exception) { }
+                ApagaBackupAnterior(ArqZip, CaminhoDump + @"\" + NomeArquivo + ".zip", DumpPg);
 
 
 
@@ -302,6 +270,26 @@ namespace EvreVik.BancoDados
 
             }).Start();
 
+        }
+
+        /// <summary>
+        /// Deletes the zip and the dump that an earlier backup of the same name left behind. A
+        /// file that can't be deleted is left as it is.
+        /// </summary>
+        public static void ApagaBackupAnterior(string ArqZip, string ZipNaPasta, string DumpPg)
+        {
+            try
+            {
+                if (File.Exists(ArqZip))
+                    File.Delete(ArqZip);
+
+                if (File.Exists(ZipNaPasta))
+                    File.Delete(ZipNaPasta);
+
+                if (File.Exists(DumpPg))
+                    File.Delete(DumpPg);
+            }
+            catch (Exception) { }
         }
 
 
