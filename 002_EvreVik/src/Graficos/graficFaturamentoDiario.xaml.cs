@@ -27,7 +27,6 @@ namespace EvreVik.Graficos
         SelectFone s_Fone = new SelectFone();
         App app = Application.Current as App;
         SelectAuxNFe sAnos = new SelectAuxNFe();
-        SelectProduto prod = new SelectProduto();
         Email.EnviaEmailSSL email = new Email.EnviaEmailSSL();
         SelectsClifor s_clifor = new SelectsClifor();
         SelectFinanceiro sFinac = new SelectFinanceiro();
@@ -304,7 +303,6 @@ namespace EvreVik.Graficos
             int Mes = cbxMes.SelectedIndex + 1;
             ws.Column("A").Width = 20;
             ws.Column("B").Width = 15;
-            await prod.BuscaProdMaisVendido(SharedVariables.apps.StrConn, Aux.StringToInt(cbxAnos.Text), Mes, 10000);
             int row = 1;
             decimal Total = sFinac.ListGroupDiario.Sum(x => x.total);
             string Titulo = " Faturamento Diário (" + cbxMes.Text.ToString() + ")";

@@ -179,11 +179,6 @@ namespace EvreVik.NFe
                             continue;
                         }
 
-                        XmlRootAttribute xRoot = new XmlRootAttribute();
-                        xRoot.ElementName = "retDistDFeInt";
-                        xRoot.IsNullable = true;
-                        xRoot.Namespace = "http://www.portalfiscal.inf.br/nfe";
-
                         var reader = new System.IO.StringReader(xy);
 
                         var s = SerializadorRetDist;
@@ -214,11 +209,6 @@ namespace EvreVik.NFe
                                     // tested first. Documents matching neither are ignored.
                                     if (xml.Contains("resNFe"))
                                     {
-                                        xRoot = new XmlRootAttribute();
-                                        xRoot.ElementName = "resNFe";
-                                        xRoot.IsNullable = true;
-                                        xRoot.Namespace = "http://www.portalfiscal.inf.br/nfe";
-
                                         reader = new System.IO.StringReader(xml);
 
                                         s = SerializadorResNFe;
@@ -449,11 +439,6 @@ namespace EvreVik.NFe
 
                     if (xml.Contains("retDistDFeInt"))
                     {
-                        XmlRootAttribute xRoot = new XmlRootAttribute();
-                        xRoot.ElementName = "retDistDFeInt";
-                        xRoot.IsNullable = true;
-                        xRoot.Namespace = "http://www.portalfiscal.inf.br/nfe";
-
                         var reader = new System.IO.StringReader(xml);
 
                         var s = SerializadorRetDist;
@@ -511,11 +496,6 @@ namespace EvreVik.NFe
         {
             try
             {
-                XmlRootAttribute xRoot = new XmlRootAttribute();
-                xRoot.ElementName = "nfeProc";
-                xRoot.IsNullable = true;
-                xRoot.Namespace = "http://www.portalfiscal.inf.br/nfe";
-
                 var s = SerializadorNfeProc;
                 var reader = new System.IO.StringReader(XML);
                 var resp = (nfeProc)s.Deserialize(reader);
