@@ -151,17 +151,6 @@ namespace EvreVik
 
             using (Npgsql.NpgsqlConnection Conex1 = new Npgsql.NpgsqlConnection(SharedVariables.apps.StrConn))
             {
-                try
-                {
-                    Conex1.Open();
-                }
-                catch (Exception ex)
-                {
-                    MessageBox.Show(ex.ToString());
-                    System.Diagnostics.Debug.WriteLine(ex.ToString());
-                    return false;
-                }
-
                 using (Npgsql.NpgsqlCommand pgCom = new Npgsql.NpgsqlCommand(INSERT, Conex1))
                 {
                     pgCom.Parameters.Clear();
@@ -171,6 +160,7 @@ namespace EvreVik
 
                     try
                     {
+                        Conex1.Open();
                         // The new row's id is returned by the insert itself.
                         int id = Convert.ToInt32(pgCom.ExecuteScalar());
                         s_Metodo.ListCarteira.Add(new classAuxCarteira(id, 
