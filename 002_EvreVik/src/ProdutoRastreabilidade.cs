@@ -149,7 +149,7 @@ namespace EvreVik
 
         private async void SalvarFoto_Click(object sender, RoutedEventArgs e)
         {
-            if (!(GridProduto.SelectedItem is ClassEstoqTerceiroProdutos item)) return;
+            if (!(GridProduto.SelectedItem is ClassProdutoRasto item)) return;
             var folder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
             try
@@ -244,12 +244,14 @@ namespace EvreVik
         {
             if (!(GridProduto.SelectedItem is ClassProdutoRasto linha)) return;
             //Find the Column you want to retrieve the value.
+            if (GridProduto.CurrentCell.Column == null) return;
             var numero = GridProduto.CurrentCell.Column.DisplayIndex;
 
             // The first displayed column is never copied.
             if (numero == 0) return;
 
-            var strCOll = ((GridProduto.SelectedCells[numero].Column.GetCellContent(linha)) as TextBlock).Text;
+            if (!(GridProduto.SelectedCells[numero].Column.GetCellContent(linha) is TextBlock tbCell)) return;
+            var strCOll = tbCell.Text;
 
             try
             {
@@ -273,6 +275,7 @@ namespace EvreVik
             if (!(GridProduto.SelectedItem is ClassProdutoRasto item)) return;
             // id_prod is kept so an edit started from this row saves against the same product.
             id_prod = item.id_prod;
+            id_nfe = item.id_nfe;
             edtCodigo.Text = item.codigo;
             edtDescricao.Text = item.descricao;
             edtNumNFe.Text = item.num_nfe.ToString();

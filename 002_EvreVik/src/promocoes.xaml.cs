@@ -664,10 +664,11 @@ namespace EvreVik
         {
             ClassProdPromocao Item = GridProduto.SelectedItem as ClassProdPromocao;
 
-            if (Item != null)
+            if (Item != null && GridProduto.CurrentCell.Column != null)
             {
                 int Coluna = GridProduto.CurrentCell.Column.DisplayIndex;
                 TextBlock NomeLinha = (GridProduto.SelectedCells[Coluna].Column.GetCellContent(Item) as TextBlock);
+                if (NomeLinha == null) return;
                 var copytext = NomeLinha.Text;
 
                 try
