@@ -113,6 +113,7 @@ namespace EvreVik {
 
         #region Imprimir
         private async void btnExportar_Click(object sender, RoutedEventArgs e) {
+            if (!cbxDtInicial.SelectedDate.HasValue) return;
             var culture = Thread.CurrentThread.CurrentCulture;
 
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -251,22 +252,25 @@ namespace EvreVik {
                     };
                     if (dialog.ShowDialog() == true) {
                         workbook.SaveAs(dialog.FileName);
-                    }
+                    } else return;
                 } catch (Exception ex) {
                     // This matches the Portuguese text of the system message only. Any other
-                    // exception is ignored, and the closing message is still shown, as it is when
-                    // the dialog is cancelled.
+                    // exception shows its own text. Both return before the closing message, as a
+                    // cancelled dialog does.
                     if (ex.ToString().Contains("porque ele está sendo usado por outro processo")) {
                         MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Information);
                         return;
                     }
-
+                    MessageBox.Show(ex.Message, "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
             } catch (Exception ex) {
                 if (ex.ToString().Contains("porque ele está sendo usado por outro processo")) {
                     MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
+                MessageBox.Show(ex.Message, "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
             MessageBox.Show("O Arquivo foi.", "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Information);
         }

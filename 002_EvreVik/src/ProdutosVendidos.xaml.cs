@@ -176,6 +176,7 @@ namespace EvreVik
 
         private async void btnExportar_Click(object sender, RoutedEventArgs e)
         {
+            if (!cbxDtInicial.SelectedDate.HasValue) return;
 
             var cultureInfo = System.Threading.Thread.CurrentThread.CurrentCulture;
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -326,13 +327,15 @@ namespace EvreVik
                     {
                         workbook.SaveAs(saveFileDialog.FileName);
                     }
+                    else return;
 
                 }
                 catch (Exception Ex)
                 {
-                    // Only an exception whose text contains this Portuguese file-in-use wording
-                    // gets a message, and it returns before the closing message.
+                    // An exception whose text contains this Portuguese file-in-use wording gets its
+                    // own message; any other shows its text. Both return before the closing message.
                     if (Ex.ToString().Contains("porque ele está sendo usado por outro processo")) { MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "Orbita Info", MessageBoxButton.OK, MessageBoxImage.Information); return; }
+                    MessageBox.Show(Ex.Message, "Orbita Info", MessageBoxButton.OK, MessageBoxImage.Error); return;
 
                 }
 
@@ -343,6 +346,7 @@ namespace EvreVik
             catch (Exception Ex)
             {
                 if (Ex.ToString().Contains("porque ele está sendo usado por outro processo")) { MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "Orbita Info", MessageBoxButton.OK, MessageBoxImage.Information); return; }
+                MessageBox.Show(Ex.Message, "Orbita Info", MessageBoxButton.OK, MessageBoxImage.Error); return;
             }
             MessageBox.Show("O Arquivo foi.", "Orbita Info", MessageBoxButton.OK, MessageBoxImage.Information);
 
