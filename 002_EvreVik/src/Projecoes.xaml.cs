@@ -593,8 +593,10 @@ namespace EvreVik
                 }
                 imgCancelar.Tag = "EA";
                 imgEditar.Tag = "A";
-                // The radio buttons are synced to the row's type. Their Checked handlers then
-                // reload the list unless an edit is open.
+                // The radio buttons are synced to the row's type. Their Checked handlers are
+                // detached meanwhile so the list is not reloaded.
+                rdDespesa.Checked -= rdDespesa_Checked;
+                rdReceita.Checked -= rdReceita_Checked;
                 if (pSelect.tipo.Equals("D"))
                 {
                     rdDespesa.IsChecked = true;
@@ -605,6 +607,8 @@ namespace EvreVik
                     rdReceita.IsChecked = true;
                     rdDespesa.IsChecked = false;
                 }
+                rdDespesa.Checked += rdDespesa_Checked;
+                rdReceita.Checked += rdReceita_Checked;
                 if (this.gridProjecao.CurrentCell.Column != null)
                 {
                     // The column's DisplayIndex is used as an index into SelectedCells. This
