@@ -169,7 +169,7 @@ namespace EvreVik
 
                     // A4 with zero margins, so the report layout alone sets the printable area.
                     PageSettings newPageSettings = new PageSettings(); 
-                    newPageSettings.PaperSize.RawKind = (int)PaperKind.A4;
+                    newPageSettings.PaperSize = new PaperSize("A4", 827, 1169) { RawKind = (int)PaperKind.A4 };
                     newPageSettings.Margins = new Margins(0,0,0,0);
                     DanfeNFe.SetPageSettings(newPageSettings);
 

@@ -92,7 +92,7 @@ namespace EvreVik
             OrdemCompra.LocalReport.SetParameters(new ReportParameter("PaddingLeft", img.PaddingLeft));
 
             PageSettings newPageSettings = new PageSettings();
-            newPageSettings.PaperSize.RawKind = (int)System.Drawing.Printing.PaperKind.A4;
+            newPageSettings.PaperSize = new System.Drawing.Printing.PaperSize("A4", 827, 1169) { RawKind = (int)System.Drawing.Printing.PaperKind.A4 };
             newPageSettings.Margins = new Margins(0, 0, 0, 0);
             OrdemCompra.SetPageSettings(newPageSettings);
             OrdemCompra.LocalReport.DataSources.Add(dsLogo);

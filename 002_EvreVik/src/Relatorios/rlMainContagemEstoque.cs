@@ -59,7 +59,7 @@ namespace EvreVik.Relatorios
                 ContageEstoque.LocalReport.SetParameters(new Microsoft.Reporting.WinForms.ReportParameter("Titulo", "Relatório Contagem de Estoque"));
 
             PageSettings newPageSettings = new PageSettings();
-            newPageSettings.PaperSize.RawKind = (int)PaperKind.A4;
+            newPageSettings.PaperSize = new PaperSize("A4", 827, 1169) { RawKind = (int)PaperKind.A4 };
             newPageSettings.Margins = new Margins(0, 0, 0, 0);
 
             ContageEstoque.SetPageSettings(newPageSettings);

@@ -111,7 +111,7 @@ namespace EvreVik.Relatorios
             rlFinanceiro.LocalReport.SetParameters(new Microsoft.Reporting.WinForms.ReportParameter("Periodo", Periodo));
 
             PageSettings newPageSettings = new PageSettings();
-            newPageSettings.PaperSize.RawKind = (int)PaperKind.A4;
+            newPageSettings.PaperSize = new PaperSize("A4", 827, 1169) { RawKind = (int)PaperKind.A4 };
             newPageSettings.Margins = new Margins(0, 0, 0, 0);
 
             rlFinanceiro.SetPageSettings(newPageSettings);

@@ -148,10 +148,8 @@ namespace EvreVik.Relatorios
                     }
 
 
-                    // Creating PageSettings needs an installed printer. Without one the
-                    // InvalidPrinterException handled below is raised.
                     PageSettings newPageSettings = new PageSettings();
-                    newPageSettings.PaperSize.RawKind = (int)PaperKind.A4;
+                    newPageSettings.PaperSize = new PaperSize("A4", 827, 1169) { RawKind = (int)PaperKind.A4 };
                     newPageSettings.Margins = new Margins(0, 0, 0, 0);
                     DanfeEventosNFe.SetPageSettings(newPageSettings);
 

@@ -97,7 +97,7 @@ namespace EvreVik.Relatorios
 
             // A4 paper with zero margins.
             System.Drawing.Printing.PageSettings newPageSettings = new System.Drawing.Printing.PageSettings();
-            newPageSettings.PaperSize.RawKind = (int)System.Drawing.Printing.PaperKind.A4;
+            newPageSettings.PaperSize = new System.Drawing.Printing.PaperSize("A4", 827, 1169) { RawKind = (int)System.Drawing.Printing.PaperKind.A4 };
             newPageSettings.Margins = new System.Drawing.Printing.Margins(0, 0, 0, 0);
 
             this.MovimentacaoCaixa.SetPageSettings(newPageSettings);

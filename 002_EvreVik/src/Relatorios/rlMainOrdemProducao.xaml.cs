@@ -74,7 +74,7 @@ namespace EvreVik.Relatorios
             OrdemProducao.LocalReport.SetParameters(new ReportParameter("PaddingLeft", img.PaddingLeft));
             // Preview and printing use A4 with zero margins.
             System.Drawing.Printing.PageSettings newPageSettings = new System.Drawing.Printing.PageSettings();
-            newPageSettings.PaperSize.RawKind = (int)System.Drawing.Printing.PaperKind.A4;
+            newPageSettings.PaperSize = new System.Drawing.Printing.PaperSize("A4", 827, 1169) { RawKind = (int)System.Drawing.Printing.PaperKind.A4 };
             newPageSettings.Margins = new System.Drawing.Printing.Margins(0, 0, 0, 0);
             OrdemProducao.SetPageSettings(newPageSettings);
 

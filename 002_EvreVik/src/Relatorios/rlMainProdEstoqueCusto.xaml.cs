@@ -68,7 +68,7 @@ namespace EvreVik.Relatorios
             // Imprimir na folha tamanho A4
             //===========================//
             var newPageSettings = new PageSettings();
-            newPageSettings.PaperSize.RawKind = (int)System.Drawing.Printing.PaperKind.A4; // ISO A4
+            newPageSettings.PaperSize = new System.Drawing.Printing.PaperSize("A4", 827, 1169) { RawKind = (int)System.Drawing.Printing.PaperKind.A4 }; // ISO A4
             // Margins are in hundredths of an inch. Zero lets the layout use the whole A4 sheet.
             newPageSettings.Margins = new System.Drawing.Printing.Margins(0, 0, 0, 0);
             this.ProdEstCusto.SetPageSettings(newPageSettings);

@@ -216,7 +216,7 @@ namespace EvreVik.Relatorios
             RoteiroProducao.LocalReport.SetParameters(new ReportParameter("PaddingLeft", img.PaddingLeft));
 
             PageSettings newPageSettings = new PageSettings();
-            newPageSettings.PaperSize.RawKind = (int)PaperKind.A4;
+            newPageSettings.PaperSize = new PaperSize("A4", 827, 1169) { RawKind = (int)PaperKind.A4 };
             newPageSettings.Margins = new Margins(0, 0, 0, 0);
             RoteiroProducao.SetPageSettings(newPageSettings);
 
