@@ -340,6 +340,7 @@ namespace EvreVik.Relatorios
                 DanfeNFe.SetParameters(new ReportParameter("ComprovanteTEF", RECIBO_TEF));
             }
 
+            if (DanfeNFe == null) return;
             Exportar(DanfeNFe);
             Imprimir(DanfeNFe);
         }
