@@ -145,8 +145,9 @@ namespace EvreVik.Relatorios
                     pd.Print();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Windows.MessageBox.Show("Não foi possível imprimir o cupom: " + ex.Message);
             }
         }
 

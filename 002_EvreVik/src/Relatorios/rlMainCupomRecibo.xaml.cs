@@ -159,8 +159,9 @@ namespace EvreVik.Relatorios
                     printDocument.Print();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Windows.MessageBox.Show("Não foi possível imprimir o recibo: " + ex.Message);
             }
         }
 
