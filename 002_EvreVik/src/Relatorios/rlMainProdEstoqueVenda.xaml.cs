@@ -82,8 +82,9 @@ namespace EvreVik.Relatorios
                 // Must run after all data sources, parameters and page settings are in place.
                 this.ProdEstVenda.RefreshReport();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Erro", MessageBoxButton.OK, MessageBoxImage.Error);
             }
  
         }
