@@ -104,7 +104,7 @@ namespace EvreVik.Selects
                     if (!Aux.MessagemErrosPostgres(ex.ToString()))
                     {
                         email.EnviaErro("SelectCFOP ListaCFOP()", ex.ToString());
-                        MessageBox.Show("SelectCFOP ListaCFOP()\r\n\r\n" + StrCnn + "\r\n\r\n" + ex.ToString(), "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBox.Show("SelectCFOP ListaCFOP()\r\n\r\n" + ex.ToString(), "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
                     }
                 }
                
