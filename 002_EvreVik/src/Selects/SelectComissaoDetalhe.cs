@@ -70,11 +70,26 @@ namespace EvreVik.Selects
                                         if (!ds1.IsDBNull(ds1.GetOrdinal("vct_titulo"))) vct_titulo = ds1.GetDateTime(ds1.GetOrdinal("vct_titulo"));
                                         if (!ds1.IsDBNull(ds1.GetOrdinal("ndup_titulo"))) ndup_titulo = ds1.GetString(ds1.GetOrdinal("ndup_titulo"));
 
+                                        // Invoice fields are null when the duplicate has no nfe_cabecalho row.
+                                        string dest_razao_social = "";
+                                        int id_nfe = 0;
+                                        int num_nfe = 0;
+                                        DateTime data_emissao = new DateTime();
+                                        decimal tot_vnf = 0.00M;
+                                        decimal prc_comissao = 0.00M;
 
-                                        ListComissaoDetalhe.Add(new ClassComissaoDetalhe(ds1.GetInt32(ds1.GetOrdinal("id_dup")), ds1.GetString(ds1.GetOrdinal("dest_razao_social")),
-                                            ds1.GetString(ds1.GetOrdinal("num_comissao")), ds1.GetInt32(ds1.GetOrdinal("id_nfe")), ds1.GetInt32(ds1.GetOrdinal("num_nfe")), ds1.GetString(ds1.GetOrdinal("nome_rep")),
-                                            ds1.GetDateTime(ds1.GetOrdinal("data_emissao")), ds1.GetDecimal(ds1.GetOrdinal("tot_vnf")), vlr_titulo, ndup_titulo,
-                                            ds1.GetDecimal(ds1.GetOrdinal("prc_comissao")), ds1.GetDecimal(ds1.GetOrdinal("vdup")), vct_titulo, ds1.GetDateTime(ds1.GetOrdinal("vct_comissao")),
+                                        if (!ds1.IsDBNull(ds1.GetOrdinal("dest_razao_social"))) dest_razao_social = ds1.GetString(ds1.GetOrdinal("dest_razao_social"));
+                                        if (!ds1.IsDBNull(ds1.GetOrdinal("id_nfe"))) id_nfe = ds1.GetInt32(ds1.GetOrdinal("id_nfe"));
+                                        if (!ds1.IsDBNull(ds1.GetOrdinal("num_nfe"))) num_nfe = ds1.GetInt32(ds1.GetOrdinal("num_nfe"));
+                                        if (!ds1.IsDBNull(ds1.GetOrdinal("data_emissao"))) data_emissao = ds1.GetDateTime(ds1.GetOrdinal("data_emissao"));
+                                        if (!ds1.IsDBNull(ds1.GetOrdinal("tot_vnf"))) tot_vnf = ds1.GetDecimal(ds1.GetOrdinal("tot_vnf"));
+                                        if (!ds1.IsDBNull(ds1.GetOrdinal("prc_comissao"))) prc_comissao = ds1.GetDecimal(ds1.GetOrdinal("prc_comissao"));
+
+
+                                        ListComissaoDetalhe.Add(new ClassComissaoDetalhe(ds1.GetInt32(ds1.GetOrdinal("id_dup")), dest_razao_social,
+                                            ds1.GetString(ds1.GetOrdinal("num_comissao")), id_nfe, num_nfe, ds1.GetString(ds1.GetOrdinal("nome_rep")),
+                                            data_emissao, tot_vnf, vlr_titulo, ndup_titulo,
+                                            prc_comissao, ds1.GetDecimal(ds1.GetOrdinal("vdup")), vct_titulo, ds1.GetDateTime(ds1.GetOrdinal("vct_comissao")),
                                             ds1.GetBoolean(ds1.GetOrdinal("pago")), ds1.GetInt32(ds1.GetOrdinal("repre_dia_fechamento")), ds1.GetInt32(ds1.GetOrdinal("repre_dia_vcto"))));
                                     }
                                 }
