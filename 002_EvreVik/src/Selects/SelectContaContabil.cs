@@ -143,11 +143,11 @@ namespace EvreVik.Selects
             classWebContaContabil wContaContabil = new classWebContaContabil();
             if (SharedVariables.apps.VersaoWeb)
             {
-                ListContaContabil = new ObservableCollection<classContaContabil>();
+                ListAuxContaContabil = new ObservableCollection<classContaContabil>();
 
-                ListContaContabil = await wContaContabil.BuscaContaContabil(Cod_Conta);
+                ListAuxContaContabil = await wContaContabil.BuscaContaContabil(Cod_Conta);
 
-                return ListContaContabil;
+                return ListAuxContaContabil;
             }
 
             using (NpgsqlConnection Conex1 = new NpgsqlConnection(StrCnn))
