@@ -187,7 +187,7 @@ namespace EvreVik.Selects
                         // In this branch both the subquery and the outer filter match on id_prod,
                         // so the rows are the structure entries that use this product as a child.
                         SQL = "select e.id, e.id_pai,aa.cod_pai, e.id_prod, p.id_grupo, p.codigo as cod_prod, p.descricao, e.qtd, p.unid_uso, p.peso, p.custo_com_imp, p.custo_sem_imp, e.flg_custo,e.check_list, e.packing_list,e.tercerizado, e.ini_validade, e.fim_validade,e.item_fantasma, p.contem_estrutura, e.pasta, e.item_valido " +
-                            ", p.localizador, p.ax_padrao, p.controlar_estoque, p.qtd_estq_pa from produto_estrutura e, produto_cad p, (select es.id_pai, pr.codigo as cod_pai, es.id_prod from produto_estrutura es, produto_cad pr where es.id_prod = pr.id_prod and pr.id_prod = @ID_Codigo) as AA where aa.id_pai = e.id_pai and e.id_prod = p.id_prod and aa.id_prod = e.id_prod and aa.id_prod = @ID_Codigo order by cod_prod";
+                            ", p.localizador, p.ax_padrao, p.controlar_estoque, p.qtd_estq_pa from produto_estrutura e, produto_cad p, (select es.id_pai, pr.codigo as cod_pai, es.id_prod from produto_estrutura es, produto_cad pr where es.id_pai = pr.id_prod and es.id_prod = @ID_Codigo) as AA where aa.id_pai = e.id_pai and e.id_prod = p.id_prod and aa.id_prod = e.id_prod and aa.id_prod = @ID_Codigo order by cod_prod";
 
                     }
                     else if (Tipo.Equals("IDs"))
@@ -347,7 +347,7 @@ namespace EvreVik.Selects
                         // The end date is exclusive. A row whose fim_validade is today is already
                         // excluded.
                         SQL = "select e.id, e.id_pai, aa.cod_pai, e.id_prod, p.id_grupo, p.codigo as cod_prod, p.descricao, e.qtd, p.unid_uso, p.peso, p.custo_com_imp, p.custo_sem_imp, e.flg_custo,e.check_list, e.packing_list,e.tercerizado, e.ini_validade, e.fim_validade,e.item_fantasma, p.contem_estrutura, e.pasta, e.item_valido" +
-                            ", p.localizador, p.ax_padrao, p.controlar_estoque, p.qtd_estq_pa from produto_estrutura e, produto_cad p, (select es.id_pai, pr.codigo as cod_pai, es.id_prod from produto_estrutura es, produto_cad pr where es.id_prod = pr.id_prod and pr.id_prod = @ID_Codigo) as AA where aa.id_pai = e.id_pai and e.id_prod = p.id_prod and aa.id_prod = e.id_prod and aa.id_prod = @ID_Codigo and e.ini_validade <= CURRENT_DATE and e.fim_validade > CURRENT_DATE order by cod_prod";
+                            ", p.localizador, p.ax_padrao, p.controlar_estoque, p.qtd_estq_pa from produto_estrutura e, produto_cad p, (select es.id_pai, pr.codigo as cod_pai, es.id_prod from produto_estrutura es, produto_cad pr where es.id_pai = pr.id_prod and es.id_prod = @ID_Codigo) as AA where aa.id_pai = e.id_pai and e.id_prod = p.id_prod and aa.id_prod = e.id_prod and aa.id_prod = @ID_Codigo and e.ini_validade <= CURRENT_DATE and e.fim_validade > CURRENT_DATE order by cod_prod";
                     }
                     else if (Tipo.Equals("ID"))
                     {
