@@ -259,6 +259,7 @@ namespace EvreVik.Selects
                                     decimal vpago = 0;
 
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("data_baixa"))) DataBaixa = ds1.GetDateTime(ds1.GetOrdinal("data_baixa")).ToShortDateString();
+                                    if (!ds1.IsDBNull(ds1.GetOrdinal("metodpag"))) metodpag = ds1.GetInt16(ds1.GetOrdinal("metodpag"));
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("id_conta_contabil"))) id_conta_contabil = ds1.GetInt32(ds1.GetOrdinal("id_conta_contabil"));
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("id_nf"))) id_nf = ds1.GetInt32(ds1.GetOrdinal("id_nf"));
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("num_nfe"))) num_nfe = ds1.GetInt32(ds1.GetOrdinal("num_nfe"));
