@@ -234,7 +234,7 @@ namespace EvreVik.Selects
                     // 10.
                     string SQL = "select sum(registros) as registros, sum(val_pagar) as val_pagar, max(max_atrazo) as max_atrazo from (select count(*) AS registros, sum(vdup) as val_pagar, " +
                     "(select max( case when(data_baixa IS NULL and(current_date - dvenc) > 0) then(current_date - dvenc) else(data_baixa - dvenc) END) " +
-                    "from nfe_duplicata d, clifor c, nfe_cabecalho n WHERE n.id = d.id_nf and n.status = 'T' and d.id_clifor = c.id_clifor " +
+                    "from nfe_duplicata d, clifor c, nfe_cabecalho n WHERE n.id = d.id_nf and n.status = 'T' and d.id_clifor = c.id_clifor and d.cancelado = 'F' " +
                     "and d.tipo_titulo = 'REC' and data_baixa is null and c.razaosocial LIKE @razao and d." + TipoDeData + " between @dataini and @datafim " +
                     ")as max_atrazo FROM nfe_duplicata dp, clifor cl, nfe_cabecalho nf " +
                     "WHERE  nf.id = dp.id_nf and nf.status = 'T' and dp.id_clifor = cl.id_clifor and pago = 'F' and cancelado = 'F' and data_baixa IS NULL " +
@@ -245,7 +245,7 @@ namespace EvreVik.Selects
                     "UNION ALL " +
                     "select registros, (case when val_pagar IS NULL THEN 0 else val_pagar END) as val_pagar, (case when max_atrazo IS NULL THEN 0 else max_atrazo END) as max_atrazo from(select count(*) AS registros, sum(vdup) as val_pagar, " +
                     "(select max( case when(data_baixa IS NULL and(current_date - dvenc) > 0) then(current_date - dvenc) else(data_baixa - dvenc) END) " +
-                    "from nfe_duplicata d, clifor c WHERE d.id_nf is null and d.id_clifor = c.id_clifor " +
+                    "from nfe_duplicata d, clifor c WHERE d.id_nf is null and d.id_clifor = c.id_clifor and d.cancelado = 'F' " +
                     "and d.tipo_titulo = 'REC' and data_baixa is null and c.razaosocial LIKE @razao and d." + TipoDeData + " between @dataini and @datafim " +
                     ")as max_atrazo FROM nfe_duplicata dp, clifor cl " +
                     "WHERE dp.id_nf is null and dp.id_clifor = cl.id_clifor and pago = 'F' and cancelado = 'F' and data_baixa IS NULL " +
@@ -325,7 +325,7 @@ namespace EvreVik.Selects
                     Conex1.Open();
                     string SQL = "select count(*) AS registros, sum(vdup) as val_pagar, " +
                     "(select max( case when(data_baixa IS NULL and(current_date - dvenc) > 0) then(current_date - dvenc) else(data_baixa - dvenc) END) " +
-                    "from nfe_duplicata d, clifor c WHERE d.id_clifor = c.id_clifor " +
+                    "from nfe_duplicata d, clifor c WHERE d.id_clifor = c.id_clifor and d.cancelado = 'F' " +
                     "and d.tipo_titulo ='PAG' and data_baixa is null and c.razaosocial LIKE @razao and d.dvenc between @dataini and @datafim " +
                     ")as max_atrazo FROM nfe_duplicata dp, clifor cl " +
                     "WHERE dp.id_clifor = cl.id_clifor and pago = 'F' and cancelado = 'F' and data_baixa IS NULL " +
