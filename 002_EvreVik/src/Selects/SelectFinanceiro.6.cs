@@ -327,13 +327,13 @@ namespace EvreVik.Selects
                         Conex1.Open();
                         for (int mes = 1; mes <= 12; mes++)
                         {
-                            // Each pass runs the same cross join of two subqueries. ee groups by
-                            // ano, so a year with no 'E' movements yields no row, and that month
+                            // Each pass runs a cross join of two subqueries for that month. ee groups by
+                            // ano, so a month with no 'E' movements yields no row, and that month
                             // is later filled with 0. ss has no GROUP BY, so it always yields one
                             // row, with the CASE turning an empty sum into 0.
                             string SQL = "select "+ mes.ToString() +" as mes, ee.ano, (ee.v_entrada - ss.v_saida) as realizado from "+
-                                     "(select b.ano, CASE WHEN(sum(b.valor) IS NULL) THEN('0') ELSE sum(b.valor) END as v_entrada from banco_movimentos b where ano = '" + ano.ToString() + "' and b.tipo_movimento = 'E' GROUP BY b.ano) as ee, "+
-                                     "(select CASE WHEN(sum(b.valor) IS NULL) THEN('0') ELSE sum(b.valor) END as v_saida from banco_movimentos b where ano = '" + ano.ToString() + "' and b.tipo_movimento = 'S') as ss";
+                                     "(select b.ano, CASE WHEN(sum(b.valor) IS NULL) THEN('0') ELSE sum(b.valor) END as v_entrada from banco_movimentos b where ano = '" + ano.ToString() + "' and b.mes = '" + mes.ToString() + "' and b.tipo_movimento = 'E' GROUP BY b.ano) as ee, "+
+                                     "(select CASE WHEN(sum(b.valor) IS NULL) THEN('0') ELSE sum(b.valor) END as v_saida from banco_movimentos b where ano = '" + ano.ToString() + "' and b.mes = '" + mes.ToString() + "' and b.tipo_movimento = 'S') as ss";
 
                             using (NpgsqlCommand Cmd1 = new NpgsqlCommand(SQL, Conex1))
                             {
