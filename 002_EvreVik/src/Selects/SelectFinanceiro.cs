@@ -532,6 +532,8 @@ namespace EvreVik.Selects
 
                                     while (ds1.Read())
                                     {
+                                        banco_site = ""; pix_url_token = ""; pix_url_consulta_receb = ""; pix_url_consulta_periodo = "";
+
                                         // The icon depends only on the preferencial flag: one
                                         // image for preferred banks and another for the rest.
                                         if (ds1.GetBoolean(ds1.GetOrdinal("preferencial")))
