@@ -40,12 +40,12 @@ namespace EvreVik.Selects
                     {
                         using (NpgsqlDataReader ds1 = Cmd1.ExecuteReader())
                         {
-                            // ListMarcas is only replaced when the query returns rows. With no
-                            // rows, or after an error, the caller gets whatever it held before,
-                            // which is null if no earlier call set it.
+                            // ListMarcas is replaced whenever the query runs, so with no rows the
+                            // caller gets an empty list. After an error before that, the caller gets
+                            // whatever it held before, which is null if no earlier call set it.
+                            ListMarcas = new ObservableCollection<classMarca>();
                             if (ds1.HasRows)
                             {
-                                ListMarcas = new ObservableCollection<classMarca>();
                                 while (ds1.Read())
                                 {
                                     ListMarcas.Add(new classMarca(
@@ -90,7 +90,7 @@ namespace EvreVik.Selects
                             {
                                 while (ds1.Read())
                                 {
-                                    id = ds1.GetInt16(ds1.GetOrdinal("id"));
+                                    id = ds1.GetInt32(ds1.GetOrdinal("id"));
                                 }
                             }
                         }
