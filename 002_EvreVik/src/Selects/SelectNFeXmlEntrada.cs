@@ -494,9 +494,9 @@ namespace EvreVik.Selects
                         {
                             while (ds1.Read())
                             {
-                                // id, id_clifor and serie are read as Int16, so those columns must
-                                // hold a type the reader accepts as Int16.
-                                ListCabNfeEntrada.Add(new classNFeCabSaida(ds1.GetInt16(ds1.GetOrdinal("id")), ds1.GetInt16(ds1.GetOrdinal("id_clifor")), ds1.GetString(ds1.GetOrdinal("razaosocial")), (uint)ds1.GetInt32(ds1.GetOrdinal("num_nfe")),
+                                // serie is read as Int16, so that column must hold a type the
+                                // reader accepts as Int16.
+                                ListCabNfeEntrada.Add(new classNFeCabSaida(ds1.GetInt32(ds1.GetOrdinal("id")), ds1.GetInt32(ds1.GetOrdinal("id_clifor")), ds1.GetString(ds1.GetOrdinal("razaosocial")), (uint)ds1.GetInt32(ds1.GetOrdinal("num_nfe")),
                                     ds1.GetInt16(ds1.GetOrdinal("serie")), ds1.GetString(ds1.GetOrdinal("chave")), ds1.GetDateTime(ds1.GetOrdinal("data_emissao")), ds1.GetDecimal(ds1.GetOrdinal("tot_vbc")), ds1.GetDecimal(ds1.GetOrdinal("tot_vicms")),
                                     ds1.GetDecimal(ds1.GetOrdinal("tot_vicms_deson")), ds1.GetDecimal(ds1.GetOrdinal("tot_vbcst")), ds1.GetDecimal(ds1.GetOrdinal("tot_vst")),
                                     ds1.GetDecimal(ds1.GetOrdinal("tot_vprod")), ds1.GetDecimal(ds1.GetOrdinal("tot_vfrete")), ds1.GetDecimal(ds1.GetOrdinal("tot_vseg")),
