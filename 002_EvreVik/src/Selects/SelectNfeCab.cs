@@ -553,14 +553,14 @@ namespace EvreVik.Selects
 
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("serie"))) serie = ds1.GetInt16(ds1.GetOrdinal("serie"));
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("chave_nfe"))) chave_nfe = ds1.GetString(ds1.GetOrdinal("chave_nfe"));
-                                    if (!ds1.IsDBNull(ds1.GetOrdinal("num_nfce"))) num_nfce = (uint)ds1.GetInt16(ds1.GetOrdinal("num_nfce"));
+                                    if (!ds1.IsDBNull(ds1.GetOrdinal("num_nfce"))) num_nfce = (uint)ds1.GetInt32(ds1.GetOrdinal("num_nfce"));
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("modelo"))) modelo = ds1.GetInt16(ds1.GetOrdinal("modelo"));
 
-                                    // id and id_destinatario are read as 16-bit, and they and
-                                    // dest_razao_social are read with no NULL check. A NULL in any
-                                    // of them ends the listing through the catch.
-                                    ListNFeSaidaAutorizada.Add(new classNFeCabSaida(ds1.GetInt16(ds1.GetOrdinal("id")),
-                                                                                    ds1.GetInt16(ds1.GetOrdinal("id_destinatario")),
+                                    // id, id_destinatario and dest_razao_social are read with
+                                    // no NULL check. A NULL in any of them ends the listing
+                                    // through the catch.
+                                    ListNFeSaidaAutorizada.Add(new classNFeCabSaida(ds1.GetInt32(ds1.GetOrdinal("id")),
+                                                                                    ds1.GetInt32(ds1.GetOrdinal("id_destinatario")),
                                                                                     ds1.GetString(ds1.GetOrdinal("dest_razao_social")),
                                                                                     modelo == 55 ? (uint)ds1.GetInt32(ds1.GetOrdinal("num_nfe")) : num_nfce, //Se for NFe o atributo recebe o número da nota fiscal, se for NFCe o atributo recebe o número da NFCe
                                                                                     serie,
