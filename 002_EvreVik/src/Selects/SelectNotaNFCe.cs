@@ -69,12 +69,12 @@ namespace EvreVik.Selects
 
                         // Casting data_emissao to date makes both bounds whole days, so any time
                         // on the final date is included.
-                        SQL = "select n.id, n.status, n.num_nfe, n.num_nfce, n.chave_nfe, n.data_emissao, n.id_destinatario, n.dest_cnpj_cpf, n.dest_razao_social,case WHEN n.pdv_nome_cliente is NULL THEN n.dest_razao_social ELSE n.pdv_nome_cliente end, u.nome as operador, pdv_tipo, tot_vnf, n.nprot, n.xjust, n.cuf from nfe_cabecalho n, usuarios u where  n.id_usuario = u.id and n.status = @status and modelo = 65 and data_emissao::date BETWEEN CAST(@dt_inicial AS date) and CAST(@dt_final AS date) and (" + Parametro + BuscaNumNFe + ") order by data_emissao desc, num_nfce desc";
+                        SQL = "select n.id, n.status, n.num_nfe, n.num_nfce, n.chave_nfe, n.data_emissao, n.id_destinatario, n.dest_cnpj_cpf, n.dest_razao_social,case WHEN n.pdv_nome_cliente is NULL THEN n.dest_razao_social ELSE n.pdv_nome_cliente end as pdv_nome_cliente, u.nome as operador, pdv_tipo, tot_vnf, n.nprot, n.xjust, n.cuf from nfe_cabecalho n, usuarios u where  n.id_usuario = u.id and n.status = @status and modelo = 65 and data_emissao::date BETWEEN CAST(@dt_inicial AS date) and CAST(@dt_final AS date) and (" + Parametro + BuscaNumNFe + ") order by data_emissao desc, num_nfce desc";
                     }
                     else
                     {
                         // The id arrives as text and is cast in SQL.
-                        SQL = "SELECT * from nfe_cabecalho where id = CAST(@id AS integer) order by id desc";
+                        SQL = "SELECT n.*, u.nome as operador from nfe_cabecalho n, usuarios u where n.id_usuario = u.id and n.id = CAST(@id AS integer) order by n.id desc";
                     }
                     
 
