@@ -89,13 +89,14 @@ namespace EvreVik.Selects
 
                 // Only "55", "65" and "98" pick a column, and only that column is written back.
                 // The list still carries the other two incremented values, and those are not
-                // stored. The update has no WHERE, so every row of nfe_num gets the value.
+                // stored. The update only writes rows still holding the value that was read; if
+                // none does, the number was already taken elsewhere and the next one is read again.
                 if (Modelo.Equals("55"))
-                    UPDATE = "update nfe_num set nfe_num_seq = '" + (nfe_num_seq).ToString() + "'";
+                    UPDATE = "update nfe_num set nfe_num_seq = '" + (nfe_num_seq).ToString() + "' where nfe_num_seq = @lido";
                 else if (Modelo.Equals("65"))
-                    UPDATE = "update nfe_num set nfce_num_seq = '" + (ncfe_num_seq).ToString() + "'";
+                    UPDATE = "update nfe_num set nfce_num_seq = '" + (ncfe_num_seq).ToString() + "' where nfce_num_seq = @lido";
                 else if (Modelo.Equals("98"))
-                    UPDATE = "update nfe_num set nfse_num_seq = '" + (nfse_num_seq).ToString() + "'";
+                    UPDATE = "update nfe_num set nfse_num_seq = '" + (nfse_num_seq).ToString() + "' where nfse_num_seq = @lido";
 
                 // The write runs on a second connection after the reader has closed. On the local
                 // path the list is returned only when this write succeeds, and null otherwise.
@@ -106,7 +107,10 @@ namespace EvreVik.Selects
                         Conex2.Open();
                         using (var pgCom = new NpgsqlCommand(UPDATE, Conex2))
                         {
-                            pgCom.ExecuteNonQuery();
+                            pgCom.Parameters.AddWithValue("lido", (Modelo.Equals("55") ? nfe_num_seq : Modelo.Equals("65") ? ncfe_num_seq : nfse_num_seq) - 1);
+                            // Callers read ListNumerosSeqNFe, so a number taken meanwhile is read again.
+                            if (pgCom.ExecuteNonQuery() == 0 && ListNumerosSeqNFe.Count > 0)
+                                return await SelectNumSeqNFe(StrConn, Modelo);
                         }
                     }
                     catch (Exception ex)
@@ -188,11 +192,11 @@ namespace EvreVik.Selects
                 try
                 {
                     Conex1.Open();
-                    // PostgreSQL sorts NULLs first under DESC, so a group whose num_nfe is NULL is
-                    // picked over every numbered one, and the IsDBNull checks below turn it into
+                    // NULLS LAST keeps a group whose num_nfe is NULL behind every numbered one; only
+                    // when no numbered group exists do the IsDBNull checks below turn it into
                     // 0. Each group is one combination of the four columns, so every max() is that
                     // group's own value and the four values belong together.
-                    string SQL = "select max(n.num_nfe) as num_nfe, max(n.serie)as serie, max(num_nfce) as num_nfce, max(serie_nfce) as serie_nfce FROM nfe_cabecalho n where n.tpamb = 1 and n.status = 'T' GROUP  by num_nfe, serie, num_nfce, serie_nfce order by num_nfe DESC limit 1; ";
+                    string SQL = "select max(n.num_nfe) as num_nfe, max(n.serie)as serie, max(num_nfce) as num_nfce, max(serie_nfce) as serie_nfce FROM nfe_cabecalho n where n.tpamb = 1 and n.status = 'T' GROUP  by num_nfe, serie, num_nfce, serie_nfce order by num_nfe DESC NULLS LAST limit 1; ";
 
                     using (var Cmd1 = new NpgsqlCommand(SQL, Conex1))
                     {
@@ -250,10 +254,10 @@ namespace EvreVik.Selects
                 try
                 {
                     Conex1.Open();
-                    // As in the NFe query, DESC puts a NULL nnfs_e group first, and the guards
-                    // below then yield number 0 and series "A". Grouping by both columns makes
-                    // each max() the group's own value.
-                    string SQL = "select max(n.nnfs_e) as num_nfe, max(n.serie)as serie FROM nfs_cabecalho n where n.ambienteemi = 1 and n.status = 'T' GROUP  by nnfs_e, serie order by nnfs_e DESC limit 1; ";
+                    // As in the NFe query, NULLS LAST keeps a NULL nnfs_e group behind every
+                    // numbered one; only then do the guards below yield number 0 and series "A".
+                    // Grouping by both columns makes each max() the group's own value.
+                    string SQL = "select max(n.nnfs_e) as num_nfe, max(n.serie)as serie FROM nfs_cabecalho n where n.ambienteemi = 1 and n.status = 'T' GROUP  by nnfs_e, serie order by nnfs_e DESC NULLS LAST limit 1; ";
 
                     using (var Cmd1 = new NpgsqlCommand(SQL, Conex1))
                     {
@@ -345,14 +349,14 @@ namespace EvreVik.Selects
 
                 String UPDATE = "";
 
-                // Only "55", "65" and "98" pick a _homo column. The update has no WHERE and writes
-                // every row of nfe_num.
+                // Only "55", "65" and "98" pick a _homo column. As in production, the update only
+                // writes rows still holding the value that was read, else the next one is read again.
                 if (Modelo.Equals("55"))
-                    UPDATE = "update nfe_num set nfe_num_seq_homo = '" + (nfe_num_seq_homo).ToString() + "'";
+                    UPDATE = "update nfe_num set nfe_num_seq_homo = '" + (nfe_num_seq_homo).ToString() + "' where nfe_num_seq_homo = @lido";
                 else if (Modelo.Equals("65"))
-                    UPDATE = "update nfe_num set nfce_num_seq_homo = '" + (nfce_num_seq_homo).ToString() + "'";
+                    UPDATE = "update nfe_num set nfce_num_seq_homo = '" + (nfce_num_seq_homo).ToString() + "' where nfce_num_seq_homo = @lido";
                 else if (Modelo.Equals("98"))
-                    UPDATE = "update nfe_num set nfse_num_seq_homo = '" + (nfse_num_seq_homo).ToString() + "'";
+                    UPDATE = "update nfe_num set nfse_num_seq_homo = '" + (nfse_num_seq_homo).ToString() + "' where nfse_num_seq_homo = @lido";
 
                 using (var Conex2 = new NpgsqlConnection(StrConn))
                 {
@@ -361,7 +365,9 @@ namespace EvreVik.Selects
                         Conex2.Open();
                         using (var pgCom = new NpgsqlCommand(UPDATE, Conex2))
                         {
-                            pgCom.ExecuteNonQuery();
+                            pgCom.Parameters.AddWithValue("lido", (Modelo.Equals("55") ? nfe_num_seq_homo : Modelo.Equals("65") ? nfce_num_seq_homo : nfse_num_seq_homo) - 1);
+                            if (pgCom.ExecuteNonQuery() == 0 && ListNumerosSeqNFeHomo.Count > 0)
+                                return await SelectNumSeqNFeHomo(StrConn, Modelo);
                         }
                     }
                     catch (Exception ex)
