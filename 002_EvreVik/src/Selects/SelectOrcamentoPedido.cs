@@ -81,7 +81,7 @@ namespace EvreVik.Selects
                                                                                     desc_prazo,
                                                                                     ds1.GetInt16(ds1.GetOrdinal("fase_pedido")).ToString(),
                                                                                     ds1.GetDecimal(ds1.GetOrdinal("vlr_tot_ped")),
-                                                                                    ds1.GetInt32(ds1.GetOrdinal("tipo_frete")),
+                                                                                    tipo_frete,
                                                                                     ds1.GetInt32(ds1.GetOrdinal("id_user")),
                                                                                     ped_obs,
                                                                                     finalizacao_op,
@@ -162,6 +162,7 @@ namespace EvreVik.Selects
                                 busca_adicional = busca_adicional + " or id_pedido = '" + ped.ToString() + "'";
                             }
                             if (!string.IsNullOrEmpty(busca_adicional)) busca_adicional += ")";
+                            else busca_adicional = " and false";
                             SQL = "select * from (SELECT fase_pedido, id_pedido, p.num_oc_cliente, p.id_clifor,cnpj_cpf,razaosocial, c.uf, (select ('(' || ddd || ') ' || f.numerofone)as fone from clifor_fone f WHERE f.f_setor = 14 and f.id_clifor = c.id_clifor limit 1 ), data_pedido, data_prev_entrega, finalizacao_op, CASE WHEN(finalizacao_op is NULL and (CURRENT_DATE - data_prev_entrega) <= 0) THEN(0) WHEN(finalizacao_op is NULL and (CURRENT_DATE - data_prev_entrega) > 0) THEN(CURRENT_DATE - data_prev_entrega) WHEN(finalizacao_op is not NULL and(finalizacao_op - data_prev_entrega) <= 0) THEN(0) WHEN(finalizacao_op is not NULL) THEN(finalizacao_op - data_prev_entrega) end as dias_atrazo,id_prazo_pag,(select desc_prazo from aux_prazo_pagamento ppg where ppg.id = p.id_prazo_pag), vlr_tot_ped,tipo_frete, id_user, c.id_representante, ped_obs, id_transp, orcamento_conf, fracionamento, cancelado, libera_producao, id_email, (select e.email from clifor_email e where e.id_email = p.id_email), tipo, fase_pcp from pedido_cliente p, clifor c where cancelado = 'F' and p.id_clifor = c.id_clifor ) as aa where " + Colunas + " and tipo = 'V' " + busca_adicional;
                             break;
                         case "ENTREGUE":
@@ -218,7 +219,7 @@ namespace EvreVik.Selects
                                                                                     desc_prazo,
                                                                                     ds1.GetInt16(ds1.GetOrdinal("fase_pedido")).ToString(),
                                                                                     ds1.GetDecimal(ds1.GetOrdinal("vlr_tot_ped")),
-                                                                                    ds1.GetInt32(ds1.GetOrdinal("tipo_frete")),
+                                                                                    tipo_frete,
                                                                                     ds1.GetInt32(ds1.GetOrdinal("id_user")),
                                                                                     ped_obs,
                                                                                     finalizacao_op,
@@ -306,6 +307,7 @@ namespace EvreVik.Selects
                                 busca_adicional = busca_adicional + " or id_pedido = '" + ped.ToString() + "'";
                             }
                             if (!string.IsNullOrEmpty(busca_adicional)) busca_adicional += ")";
+                            else busca_adicional = " and false";
                             SQL = "select * from (SELECT fase_pedido,id_pedido, p.num_oc_cliente, p.id_clifor,cnpj_cpf,razaosocial, c.uf, (select ('(' || ddd || ') ' || f.numerofone)as fone from clifor_fone f WHERE f.f_setor = 4 and f.id_clifor = c.id_clifor limit 1 ), data_pedido,data_prev_entrega, finalizacao_op, CASE WHEN(finalizacao_op is NULL and (CURRENT_DATE - data_prev_entrega) <= 0) THEN(0) WHEN(finalizacao_op is NULL and (CURRENT_DATE - data_prev_entrega) > 0) THEN(CURRENT_DATE - data_prev_entrega) WHEN(finalizacao_op is not NULL and(finalizacao_op - data_prev_entrega) <= 0) THEN(0) WHEN(finalizacao_op is not NULL) THEN(finalizacao_op - data_prev_entrega) end as dias_atrazo,id_prazo_pag,(select desc_prazo from aux_prazo_pagamento ppg where ppg.id = p.id_prazo_pag), vlr_tot_ped,tipo_frete,id_user, c.id_representante, ped_obs, id_transp, orcamento_conf, fracionamento,cancelado, libera_producao,  id_email, (select e.email from clifor_email e where e.id_email = p.id_email), tipo, fase_pcp from pedido_cliente p, clifor c where cancelado = 'F' and p.id_clifor = c.id_clifor ) as aa where " + Colunas + busca_adicional;
                             break;
                         case "PRODUCAO":

@@ -151,7 +151,7 @@ namespace EvreVik.Selects
                                     ListOrcamentoPedidoID.Add(new classOrcamentoPedido(ds1.GetInt32(ds1.GetOrdinal("id_pedido")), ds1.GetInt32(ds1.GetOrdinal("id_clifor")),
                                         ds1.GetString(ds1.GetOrdinal("cnpj_cpf")), ds1.GetString(ds1.GetOrdinal("razaosocial")), fone,
                                         ds1.GetDateTime(ds1.GetOrdinal("data_pedido")), id_prazo_pag, desc_prazo, ds1.GetInt16(ds1.GetOrdinal("fase_pedido")).ToString(),
-                                        ds1.GetDecimal(ds1.GetOrdinal("vlr_tot_ped")), ds1.GetInt32(ds1.GetOrdinal("tipo_frete")), ds1.GetInt32(ds1.GetOrdinal("id_user")),
+                                        ds1.GetDecimal(ds1.GetOrdinal("vlr_tot_ped")), tipo_frete, ds1.GetInt32(ds1.GetOrdinal("id_user")),
                                         ped_obs, finalizacao_op, id_transp, ds1.GetBoolean(ds1.GetOrdinal("orcamento_conf")), fracionamento, dias_atrazo,
                                         ds1.GetBoolean(ds1.GetOrdinal("cancelado")), ds1.GetBoolean(ds1.GetOrdinal("libera_producao")),
                                         id_email, email, ds1.GetString(ds1.GetOrdinal("tipo")), fase_pcp, num_oc_cliente, ds1.GetString(ds1.GetOrdinal("uf")),
@@ -327,6 +327,7 @@ namespace EvreVik.Selects
                             }
 
                             if (!string.IsNullOrEmpty(vsql)) vsql = vsql + ")";
+                            else vsql = " and false";
 
                             // This query has no data_pedido range: late orders are selected by id
                             // and name prefix only, and the date parameters go unused.
@@ -421,7 +422,7 @@ namespace EvreVik.Selects
                                     ListOrcamentoPedido.Add(new classOrcamentoPedido(ds1.GetInt32(ds1.GetOrdinal("id_pedido")), ds1.GetInt32(ds1.GetOrdinal("id_clifor")),
                                         ds1.GetString(ds1.GetOrdinal("cnpj_cpf")), ds1.GetString(ds1.GetOrdinal("razaosocial")), fone, ds1.GetDateTime(ds1.GetOrdinal("data_pedido")),
                                         id_prazo_pag, desc_prazo, ds1.GetInt16(ds1.GetOrdinal("fase_pedido")).ToString(), ds1.GetDecimal(ds1.GetOrdinal("vlr_tot_ped")),
-                                        ds1.GetInt32(ds1.GetOrdinal("tipo_frete")), ds1.GetInt32(ds1.GetOrdinal("id_user")), ped_obs, finalizacao_op, id_transp,
+                                        tipo_frete, ds1.GetInt32(ds1.GetOrdinal("id_user")), ped_obs, finalizacao_op, id_transp,
                                         ds1.GetBoolean(ds1.GetOrdinal("orcamento_conf")), fracionamento, dias_atrazo, ds1.GetBoolean(ds1.GetOrdinal("cancelado")),
                                         ds1.GetBoolean(ds1.GetOrdinal("libera_producao")), id_email, email, ds1.GetString(ds1.GetOrdinal("tipo")), fase_pcp, num_oc_cliente,
                                         ds1.GetString(ds1.GetOrdinal("uf")), id_representante));
@@ -555,6 +556,7 @@ namespace EvreVik.Selects
                             }
 
                             if (!string.IsNullOrEmpty(vsql)) vsql = vsql + ")";
+                            else vsql = " and false";
 
                             SQL = "select * from (SELECT fase_pedido,id_pedido, p.num_oc_cliente, p.id_clifor,cnpj_cpf,razaosocial, c.uf, " +
                                 "(select ('(' || ddd || ') ' || f.numerofone)as fone from clifor_fone f WHERE f.f_setor = 4 and f.id_clifor = c.id_clifor limit 1 ), " +
@@ -690,7 +692,7 @@ namespace EvreVik.Selects
                                         ds1.GetInt32(ds1.GetOrdinal("id_clifor")), ds1.GetString(ds1.GetOrdinal("cnpj_cpf")),
                                         ds1.GetString(ds1.GetOrdinal("razaosocial")), fone, ds1.GetDateTime(ds1.GetOrdinal("data_pedido")),
                                         id_prazo_pag, desc_prazo, ds1.GetInt16(ds1.GetOrdinal("fase_pedido")).ToString(),
-                                        ds1.GetDecimal(ds1.GetOrdinal("vlr_tot_ped")), ds1.GetInt32(ds1.GetOrdinal("tipo_frete")),
+                                        ds1.GetDecimal(ds1.GetOrdinal("vlr_tot_ped")), tipo_frete,
                                         ds1.GetInt32(ds1.GetOrdinal("id_user")), ped_obs, finalizacao_op, id_transp, ds1.GetBoolean(ds1.GetOrdinal("orcamento_conf")),
                                         fracionamento, dias_atrazo, ds1.GetBoolean(ds1.GetOrdinal("cancelado")), ds1.GetBoolean(ds1.GetOrdinal("libera_producao")),
                                         id_email, email, ds1.GetString(ds1.GetOrdinal("tipo")), fase_pcp, num_oc_cliente, ds1.GetString(ds1.GetOrdinal("uf")),
