@@ -74,9 +74,7 @@ namespace EvreVik.Selects
                                     string ped_obs = "";
                                     string desc_prazo = "";
                                     int id_transp = 0;
-                                    // -1 marks an order with no freight type. In this method the
-                                    // constructor argument below reads tipo_frete from the reader
-                                    // again.
+                                    // -1 marks an order with no freight type.
                                     int tipo_frete = -1;
                                     int fracionamento = 0;
                                     int dias_atrazo = 0;
@@ -134,7 +132,7 @@ namespace EvreVik.Selects
                                     desc_prazo,
                                     ds1.GetInt32(ds1.GetOrdinal("fase")).ToString(),
                                     ds1.GetDecimal(ds1.GetOrdinal("vlr_tot_ped")),
-                                    ds1.GetInt32(ds1.GetOrdinal("tipo_frete")),
+                                    tipo_frete,
                                     ds1.GetInt32(ds1.GetOrdinal("id_user")),
                                     ped_obs,
                                     data_entrega,
