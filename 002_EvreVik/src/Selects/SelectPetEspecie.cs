@@ -101,7 +101,7 @@ namespace EvreVik.Selects
                                 {
                                     // The aggregate query returns one row, so the first Read
                                     // returns.
-                                    return ds1.GetInt32(ds1.GetOrdinal("id_especie"));
+                                    return ds1.IsDBNull(ds1.GetOrdinal("id_especie")) ? 0 : ds1.GetInt32(ds1.GetOrdinal("id_especie"));
                                 }
                             }
                         }
