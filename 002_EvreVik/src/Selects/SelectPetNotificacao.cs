@@ -26,7 +26,8 @@ namespace EvreVik.Selects
         /// Lists, once per owner and pet, the sales of products in group id_grupo that are older
         /// than the pet's interval in TipoDuracao minus diasNotificar. For example, with an
         /// interval of 30 and diasNotificar 5, a sale must be more than 25 days old, so the first
-        /// qualifying day is day 26. Pets whose interval is 0 or less are never listed.
+        /// qualifying day is day 26. A sale of the group inside that threshold keeps the pet out.
+        /// Pets whose interval is 0 or less are never listed.
         /// </summary>
         public async System.Threading.Tasks.Task<ObservableCollection<ClassPetNotificacao>> BuscaPetNotificRacao(string StrConn, int diasNotificar, int id_grupo, string TipoDuracao)
         {
@@ -43,9 +44,9 @@ namespace EvreVik.Selects
                     Conex1.Open();
                     // The inner query pairs every item of an invoice sent to a customer with every
                     // pet of that customer. Nothing ties the product to a specific pet, so one
-                    // sale counts for all of the owner's pets. The day filter is applied to each
-                    // sale before grouping. As a result, data_emissao is the latest sale that is
-                    // already past the threshold, and max(id) is taken independently of it. fone
+                    // sale counts for all of the owner's pets. A pet is left out when the owner
+                    // has any sale of the group inside the threshold, so data_emissao is the
+                    // latest sale of the group, and max(id) is taken independently of it. fone
                     // is the first phone with codtipofone 3, formatted as "(ddd)number". prod1 is
                     // the pet's first preferred product, and only when that product belongs to the
                     // same group; otherwise it is NULL. TipoDuracao is inserted unquoted and
@@ -82,6 +83,7 @@ namespace EvreVik.Selects
                         "where n.id_destinatario = c.id_clifor and c.id_clifor = pet.id_clifor and pn.id_nfe = n.id and p.id_prod = pn.id_prod " +
                         "and p.id_grupo = g.id_grupo and p.id_grupo = '" + id_grupo.ToString() +
                         "' and (CURRENT_DATE::date - n.data_emissao::date) > " + TipoDuracao + " - " + diasNotificar.ToString() + " " +
+                        "and not exists (select 1 from nfe_produtos pn2, nfe_cabecalho n2, produto_cad p2 where n2.id_destinatario = c.id_clifor and pn2.id_nfe = n2.id and p2.id_prod = pn2.id_prod and p2.id_grupo = p.id_grupo and (CURRENT_DATE::date - n2.data_emissao::date) <= " + TipoDuracao + " - " + diasNotificar.ToString() + ") " +
                         "and " + TipoDuracao + " > 0) as reg " +
                         "GROUP by " +
                         "id_clifor, " +
