@@ -43,16 +43,15 @@ namespace EvreVik.Selects
                             {
                                 while (ds1.Read())
                                 {
-                                    // None of these text columns is checked for NULL. An empty
-                                    // consulta, queixa_cli, exame_clinico or tratamento stored as
-                                    // NULL throws and stops the load.
+                                    // A consulta, queixa_cli, exame_clinico or tratamento stored as
+                                    // NULL is read as an empty string.
                                     ListObservacaoPet.Add(new ClassPetListObservacao(ds1.GetInt32(ds1.GetOrdinal("id")),
                                                                                      ds1.GetInt32(ds1.GetOrdinal("id_pet")),
                                                                                      ds1.GetDateTime(ds1.GetOrdinal("data")),
-                                                                                     ds1.GetString(ds1.GetOrdinal("consulta")),
-                                                                                     ds1.GetString(ds1.GetOrdinal("queixa_cli")),
-                                                                                     ds1.GetString(ds1.GetOrdinal("exame_clinico")),
-                                                                                     ds1.GetString(ds1.GetOrdinal("tratamento")),
+                                                                                     ds1.IsDBNull(ds1.GetOrdinal("consulta")) ? "" : ds1.GetString(ds1.GetOrdinal("consulta")),
+                                                                                     ds1.IsDBNull(ds1.GetOrdinal("queixa_cli")) ? "" : ds1.GetString(ds1.GetOrdinal("queixa_cli")),
+                                                                                     ds1.IsDBNull(ds1.GetOrdinal("exame_clinico")) ? "" : ds1.GetString(ds1.GetOrdinal("exame_clinico")),
+                                                                                     ds1.IsDBNull(ds1.GetOrdinal("tratamento")) ? "" : ds1.GetString(ds1.GetOrdinal("tratamento")),
                                                                                      ds1.GetString(ds1.GetOrdinal("nome_user")))
                                                                                      );                                                             
                                 }
