@@ -136,7 +136,7 @@ namespace EvreVik.Selects
                         }
                         else if (TipoBusca.Equals("MARCA"))
                         {
-                            SQL = "SELECT P.*, cst.descricao as cst_desc, (select n.aliq_ipi from ncm_cest n where n.ncm = p.cod_ncm ) as aliq_ipi, m.marca FROM produto_cad p LEFT JOIN produto_marcas m ON m.id >= p.id_marca left join cst_icms cst on p.cst_icms = cst.cst WHERE m.marca LIKE '%' || @busca || '%';";
+                            SQL = "SELECT P.*, cst.descricao as cst_desc, (select n.aliq_ipi from ncm_cest n where n.ncm = p.cod_ncm ) as aliq_ipi, m.marca FROM produto_cad p LEFT JOIN produto_marcas m ON m.id = p.id_marca left join cst_icms cst on p.cst_icms = cst.cst WHERE m.marca LIKE '%' || @busca || '%';";
                         }
                         else
                             SQL = "SELECT p.*, cst.descricao as cst_desc, (select n.aliq_ipi from ncm_cest n where n.ncm = p.cod_ncm ) as aliq_ipi from produto_cad p left join cst_icms cst on p.cst_icms = cst.cst where id_grupo > 0 and (codigo LIKE '%' || @busca || '%' or (" + Aux.LikeAprimorado("p.descricao", Busca) + ")) order by p.codigo, p.descricao" + ((!string.IsNullOrEmpty(Busca) ? ";" : Limite));
@@ -1007,9 +1007,9 @@ namespace EvreVik.Selects
             //WEB SERVICE
             if (SharedVariables.apps.VersaoWeb)
             {
-                // In web mode a barcode the service does not report is saved as "F", not "T". The
+                // In web mode a barcode the service does not report is saved as the default, "T". The
                 // method returns true whether or not anything was saved.
-                if (!await webBarras.BuscaCodBarraInsert(Barra)) await SalvarCodBarra(StrCnn, Id_Prod, Barra, "F");
+                if (!await webBarras.BuscaCodBarraInsert(Barra)) await SalvarCodBarra(StrCnn, Id_Prod, Barra, "T");
                 return true;
             }
 
