@@ -64,7 +64,7 @@ namespace EvreVik.Selects
                           "p.custo_sem_imp, pc.vlr_venda_cliente, pc.utima_compra, false as venda_sem_cad, p.contem_estrutura from produto_cliente pc, produto_cad p " +
                           "where pc.id_prod = p.id_prod and pc.id_clifor = @id_clifor " +
                           "UNION all " +
-                          "SELECT A.*, true as venda_sem_cad FROM(" +
+                          "SELECT A.id_prod, A.id_grupo, A.codigo, A.descricao, A.custo_com_imp, A.custo_sem_imp, A.vlr_venda_cliente, A.utima_compra, true as venda_sem_cad, A.contem_estrutura FROM(" +
                             "select p.id_prod, p.id_grupo, p.codigo, p.descricao, p.custo_com_imp, p.custo_sem_imp, " +
                             "np.val_unit as vlr_venda_cliente, s.utima_compra, p.contem_estrutura " +
                             "from nfe_produtos np, produto_cad p, nfe_cabecalho n, " +
