@@ -49,16 +49,16 @@ namespace EvreVik.Selects
                     }
 
                     // Each source is grouped by month and year on its own date column (data_saida
-                    // or demi), and then the two are summed per month. qtd counts joined duplicata
-                    // rows, so an invoice with 3 non-cancelled installments adds 3 to qtd and adds
-                    // its total three times. ticket_medio is the sum of the per-source averages.
-                    // For example, NF-e 1000/4 = 250 plus NFS 300/3 = 100 gives 350, while tot_vnf
+                    // or demi), and then the two are summed per month. qtd counts each invoice
+                    // that has at least one non-cancelled duplicata row once, and its total is
+                    // added once. ticket_medio is the summed total divided by the summed count.
+                    // For example, NF-e 1000/4 plus NFS 300/3 gives 1300/7, while tot_vnf
                     // is 1300 and qtd is 7.
-                    SQL = "select sum(tot_vnf) as tot_vnf, sum(qtd) as qtd, mes, ano, sum(ticket_medio) as ticket_medio from(" +
-                          "select s.*, s.tot_vnf/qtd as ticket_medio from (select sum(n.tot_vnf) as tot_vnf, count(*) as qtd, CAST(EXTRACT(MONTH FROM n.data_saida) as INTEGER) as mes, CAST(EXTRACT(YEAR FROM n.data_saida) as INTEGER) as ano from nfe_cabecalho n, nfe_duplicata d where n.id = d.id_nf and d.cancelado = false " + BuscaNF + " group by mes, ano) as s " +
+                    SQL = "select sum(tot_vnf) as tot_vnf, sum(qtd) as qtd, mes, ano, sum(tot_vnf)/sum(qtd) as ticket_medio from(" +
+                          "select s.*, s.tot_vnf/qtd as ticket_medio from (select sum(n.tot_vnf) as tot_vnf, count(*) as qtd, CAST(EXTRACT(MONTH FROM n.data_saida) as INTEGER) as mes, CAST(EXTRACT(YEAR FROM n.data_saida) as INTEGER) as ano from nfe_cabecalho n where exists (select 1 from nfe_duplicata d where d.id_nf = n.id and d.cancelado = false) " + BuscaNF + " group by mes, ano) as s " +
                           "where s.mes is not null and s.ano is not null " +
                           "UNION all " +
-                          "select s.*, s.tot_vnf / qtd as ticket_medio from(select sum(n.vtnf) as tot_vnf, count(*) as qtd, CAST(EXTRACT(MONTH FROM n.demi) as INTEGER) as mes, CAST(EXTRACT(YEAR FROM n.demi) as INTEGER) as ano from nfs_cabecalho n, nfe_duplicata d where n.id = d.id_nfs and d.cancelado = false " + BuscaNFs + " group by mes, ano) as s " +
+                          "select s.*, s.tot_vnf / qtd as ticket_medio from(select sum(n.vtnf) as tot_vnf, count(*) as qtd, CAST(EXTRACT(MONTH FROM n.demi) as INTEGER) as mes, CAST(EXTRACT(YEAR FROM n.demi) as INTEGER) as ano from nfs_cabecalho n where exists (select 1 from nfe_duplicata d where d.id_nfs = n.id and d.cancelado = false) " + BuscaNFs + " group by mes, ano) as s " +
                           "where s.mes is not null and s.ano is not null) as aa group by ano, mes order by ano, mes";
 
                     using (NpgsqlCommand Cmd1 = new NpgsqlCommand(SQL, Conex1))
