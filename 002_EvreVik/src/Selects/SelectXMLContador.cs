@@ -326,8 +326,7 @@ namespace EvreVik.Selects
                 {
                     Conex1.Open();
                     // A NULL date gives a NULL row, and PostgreSQL sorts NULL first under DESC.
-                    // GetDouble then throws on that first row, and the catch returns the list as
-                    // it stands.
+                    // Such rows are skipped below before GetDouble reads them.
                     string SQL = "select distinct EXTRACT(year from data_emissao) as data_emissao from (select data_emissao " +
                                         "from nfe_cabecalho UNION all select data_emissao " +
                                         "from nfe_imp_cab_xml UNION all select demi as data_emissao " +
@@ -342,6 +341,9 @@ namespace EvreVik.Selects
                             {
                                 while (ds1.Read())
                                 {
+                                    if (ds1.IsDBNull(ds1.GetOrdinal("data_emissao")))
+                                        continue;
+
                                     // The Replace calls remove any '.' or ',' from the
                                     // culture-formatted number so only digits remain, e.g. "2024".
                                     string Anos = ds1.GetDouble(ds1.GetOrdinal("data_emissao")).ToString().Replace(".","").Replace(",", "");
