@@ -278,10 +278,10 @@ namespace EvreVik.Selects
                 string DataBase = ex.Message.ToString();
 
                 // Errors that MessagemErrosPostgres recognises (it returns true) are not emailed.
-                // Others are sent with the connection string and the full exception text.
+                // Others are sent with the full exception text.
                 if (!Aux.MessagemErrosPostgres(ex.ToString()))
                 {
-                    e_email.EnviaErro("SelectsClifor - ObservableCollection<classListClifor> ListaClifor()", StrCnn + "    -    " + ex.ToString());
+                    e_email.EnviaErro("SelectsClifor - ObservableCollection<classListClifor> ListaClifor()", ex.ToString());
                 }
             }
             
