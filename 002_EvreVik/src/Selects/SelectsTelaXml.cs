@@ -115,7 +115,7 @@ namespace EvreVik.Selects
         {
             if (SharedVariables.apps.VersaoWeb)
             {
-                await wImport.VerificExistFornecedor(CNPJ);
+                return await wImport.VerificExistFornecedor(CNPJ);
             }
 
             using (NpgsqlConnection Conex1 = new NpgsqlConnection(StrCnn))
@@ -171,6 +171,7 @@ namespace EvreVik.Selects
                 {
                     try
                     {
+                        myList = new List<prodFornecedor>();
                         Conex1.Open();
                         string SQL = "";
                         if (id_prod > 0)
@@ -188,10 +189,6 @@ namespace EvreVik.Selects
 
                             using (NpgsqlDataReader ds1 = Cmd1.ExecuteReader(CommandBehavior.Default))
                             {
-                                // Created once the query has run, so a query with no matches
-                                // returns an empty list rather than null.
-                                myList = new List<prodFornecedor>();
-
                                 if (ds1.HasRows)
                                 {
                                     while (ds1.Read())
