@@ -71,7 +71,7 @@ namespace EvreVik.Selects
                                         num_titulo = ds1.GetString(ds1.GetOrdinal("ndup"));
 
                                     ListMovimentos.Add(new classBancoMovimento(
-                                        ds1.GetInt16(ds1.GetOrdinal("id")),
+                                        ds1.GetInt32(ds1.GetOrdinal("id")),
                                         "U",
                                         num_titulo,
                                         ds1.GetString(ds1.GetOrdinal("tipo_movimento")),
