@@ -102,7 +102,7 @@ namespace EvreVik.SpedContabil
             await sInscEstadual.ListaInscEstadual(SharedVariables.apps.StrConn, SharedVariables.apps.id_clifor);
             foreach(classInscEstadual r in sInscEstadual.ListInscEstadual)
             {
-                sBLOCO0 += "|0015|" + r.uf + " | " + Aux.SemFormatacao(r.insc_estadual) + "|" + NovaLinha;
+                sBLOCO0 += "|0015|" + r.uf + "|" + Aux.SemFormatacao(r.insc_estadual) + "|" + NovaLinha;
             }
             //       REGISTRO 0100: Dados do Contabilista
 
@@ -136,7 +136,10 @@ namespace EvreVik.SpedContabil
                 if (CNPJ.Length > 11)
                     CPF = "";
                 else
+                {
                     CPF = CNPJ;
+                    CNPJ = "";
+                }
 
                 //Linha - REG-IND (C) COD-PART (c) NOME (c) COD-PAIS (n) CNPJ (n) CPF (n) IE (c) COD-MUN (c) SUFRAMA (c) END (c) NUM (c) COMPL (c) BAIRRO (c) pipe NOVA LINHA
                     sBLOCO0 += "|0150|" + r.id_clifor.ToString() + "|" + r.razaosocial + "|" + r.cpais + "|" + CNPJ + "|" + CPF + "|" + r.inscricao_ci + "|"
