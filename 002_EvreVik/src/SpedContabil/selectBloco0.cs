@@ -67,19 +67,19 @@ namespace EvreVik.SpedContabil
                 {
                     while (ds1.Read())
                     {
-                        // GetString throws on NULL, so every one of these columns must be filled.
-                        // One NULL ends the loop, and only the rows read before it are returned.
+                        // GetString throws on NULL, so the columns read directly must be filled;
+                        // state registration, complement and district become "" when NULL.
                         ListParticipantes.Add(new Participantes(
                             ds1.GetInt32(ds1.GetOrdinal("id_clifor")),
                             ds1.GetString(ds1.GetOrdinal("razaosocial")),
                             ds1.GetString(ds1.GetOrdinal("cpais")),
                             ds1.GetString(ds1.GetOrdinal("cnpj_cpf")),
-                            ds1.GetString(ds1.GetOrdinal("inscricao_ci")),
+                            ds1.IsDBNull(ds1.GetOrdinal("inscricao_ci")) ? "" : ds1.GetString(ds1.GetOrdinal("inscricao_ci")),
                             ds1.GetString(ds1.GetOrdinal("codcidade")),
                             ds1.GetString(ds1.GetOrdinal("logradouro")),
                             ds1.GetString(ds1.GetOrdinal("numero")),
-                            ds1.GetString(ds1.GetOrdinal("complemento")),
-                            ds1.GetString(ds1.GetOrdinal("bairro"))
+                            ds1.IsDBNull(ds1.GetOrdinal("complemento")) ? "" : ds1.GetString(ds1.GetOrdinal("complemento")),
+                            ds1.IsDBNull(ds1.GetOrdinal("bairro")) ? "" : ds1.GetString(ds1.GetOrdinal("bairro"))
                             )); ;
                     }
                 }
