@@ -250,13 +250,14 @@ namespace EvreVik
                 return;
             }
 
-            // The entry into the standard stock (item.ax_padrao) is recorded before the scrap row
-            // is reduced.
+            // The scrap row is reduced first, and the entry into the standard stock (item.ax_padrao)
+            // is recorded only when that update succeeds.
+            if (!await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_sucata set qtd = qtd - '" + Aux.ReplaceVirgula(QtdLancar.ToString()) + "' where id = '" + item.id.ToString() + "';"))
+                return;
+
             await inEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "E", "M",
                 item.id_prod, QtdLancar, item.ax_padrao, "DEVOLUCAO DE SUCATA AO ESTOQUE PADRAO", SharedVariables.apps.id_user,
                 "", 0);
-
-            await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_sucata set qtd = qtd - '" + Aux.ReplaceVirgula(QtdLancar.ToString()) + "' where id = '" + item.id.ToString() + "';");
 
             // This mirrors the database subtraction so the grid shows the new quantity without
             // another query. For example, qtd 10 minus 4 leaves 6, while returning all 10 leaves 0
