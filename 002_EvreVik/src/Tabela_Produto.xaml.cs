@@ -392,6 +392,11 @@ namespace EvreVik
                 await Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(async () =>
                 {
                     AuxTelas.AllowUIToUpdate();
+                    if ("EF".Equals(GridOKCancel.Tag))
+                    {
+                        await Progress(false);
+                        return;
+                    }
                     // Branch order sets precedence: all-suppliers search first, then services,
                     // then the right-click filter, then the raw-material mode. Only the first
                     // matching branch runs.
@@ -926,9 +931,8 @@ namespace EvreVik
                 TabelaDeProduto.GridOKCancel.Tag = "EF";
                 TabelaDeProduto.gridPesquisar.Visibility = Visibility.Hidden;
                 TabelaDeProduto.GridMessage.Visibility = Visibility.Visible;
-                // The new window's constructor starts its own search, which also sets ItemsSource.
-                // The delay lets this assignment come after that search when the search finishes
-                // within the second.
+                // The new window's constructor starts its own search, which leaves ItemsSource
+                // alone once its Tag is "EF".
                 await Task.Delay(1000);
                 TabelaDeProduto.GridTabProduto.ItemsSource = app.Produto;
                 bool? result = TabelaDeProduto.ShowDialog();
@@ -1979,7 +1983,7 @@ namespace EvreVik
         /// <summary>
         /// In point-of-sale mode Ctrl+S and Esc close the window. The Down arrow with no selection
         /// moves into the grid, Enter picks the selected product when OK is visible, and any other
-        /// key sends focus back to the search box.
+        /// key sends focus back to the search box unless a quantity dialog is open.
         /// </summary>
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -2017,6 +2021,10 @@ namespace EvreVik
             if (GridQtdSeparacao.IsVisible)
             {
                 if (!edtQtdSeparar.Focusable) edtQtdSeparar.Focus();
+            }
+            else
+            if (gridQtdCompra.IsVisible || GridQtdEntradaSaidaEstoque.IsVisible || GridLancarSucata.IsVisible)
+            {
             }
             else
                 edtBusca.Focus();
@@ -2140,6 +2148,7 @@ namespace EvreVik
                         if (rec.tpamb == 2 && seq == 0)
                         {
                             i.descricao = "NOTA FISCAL EMITIDA EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
+                            foreach (classProduto p in sProduto.ListProduto) p.descricao = i.descricao;
                         }
                         seq++;
                     }
