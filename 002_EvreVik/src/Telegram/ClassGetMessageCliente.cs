@@ -580,9 +580,13 @@ namespace EvreVik.Telegram
                     }
                     else
                     {
-                        ContaEnvios = 0;
+                        ContaEnvios = 1;
                         SendMessage(chat_id, Envio);
                         Envio = "";
+                        Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
+                        Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
+                        Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
+                        Envio += "_______________________________________\r\n";
                     }
                 }
             }
@@ -670,10 +674,23 @@ namespace EvreVik.Telegram
                     }
                     else
                     {
-                        ContaEnvios = 0;
+                        ContaEnvios = 1;
                         SendMessage(chat_id, Envio);
                         SendMessage(chat_id, "Pesquisando Produto do Cliente");
                         Envio = "";
+                        Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
+                        Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
+                        Envio += "Em Produção: " + c.qtd_produzindo.ToString() + " ";
+                        if (c.qtd_produzindo > 0)
+                        {
+                            Envio += c.unid_uso + " para " + c.data_entrega.ToShortDateString() + "\r\n";
+                            Envio += "Nº Ordem Produção: " + c.id_pedido.ToString("00000") + "\r\n";
+                        }
+                        else
+                            Envio += "\r\n";
+                        Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
+                        Envio += "Preço do Cliente: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
+                        Envio += "_______________________________________\r\n";
                     }
                 }
             }
@@ -867,6 +884,7 @@ namespace EvreVik.Telegram
                     }
                     wc.DownloadFileCompleted += DownloadCompleted;
                     wc.DownloadProgressChanged += wc_DownloadProgressChanged;
+                    DownloadProgress = 0;
                     wc.DownloadFileAsync(new System.Uri(uri), MyFile);
                     // DownloadFileAsync returns at once. AguardaDownload runs on a background
                     // thread and waits until DownloadCompleted sets DownloadProgress to 100.
@@ -893,7 +911,6 @@ namespace EvreVik.Telegram
         {
             string MyFile = SharedVariables.apps.PathMeusDocumentos + "\\ZALLENIX\\" + file_path;
 
-            DownloadProgress = 0;
             do
             {
 
@@ -982,9 +999,13 @@ namespace EvreVik.Telegram
                             }
                             else
                             {
-                                ContaEnvios = 0;
+                                ContaEnvios = 1;
                                 SendMessage(chat_id, Envio);
                                 Envio = "";
+                                Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
+                                Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
+                                Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
+                                Envio += "_______________________________________\r\n";
                             }
                         }
                         foreach (var c in app.OndeEstou.Where(x => x.usuario_id == chat_id))
