@@ -110,7 +110,7 @@ namespace EvreVik.Telegram
                                 ListContidTel.Add(new telegram_contole_id(0, 0));
                                 // Also removes any rows whose mac_maquina is null. A null MAC is
                                 // stored as an empty string, so the new row is never one of them.
-                                pSQL.ExcSql(SharedVariables.apps.StrConn, "insert into telegram_contole_id (mac_maquina) values ('" + (app.MAC_CLIENTE ?? "").Replace("'", "''") + "'); delete from telegram_contole_id where mac_maquina is null;");
+                                pSQL.ExcSql(StrCnn, "insert into telegram_contole_id (mac_maquina) values ('" + (app.MAC_CLIENTE ?? "").Replace("'", "''") + "'); delete from telegram_contole_id where mac_maquina is null;");
                             }
                         }
                     }
