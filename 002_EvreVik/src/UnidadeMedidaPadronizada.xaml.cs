@@ -33,6 +33,7 @@ namespace EvreVik
 
         string InsertOuEdite = "";
         int id_ConvUnid;
+        int id_Editando;
 
         App app = Application.Current as App;
 
@@ -115,6 +116,8 @@ namespace EvreVik
             if (Habilit == false)
             {
                 InsertOuEdite = "E";
+                var itemEditado = GridUnidades.SelectedItem as classUnidadePadrao;
+                id_Editando = itemEditado != null ? itemEditado.id : 0;
                 Habilit = true;
                 Habilitado(true);
 
@@ -284,13 +287,9 @@ namespace EvreVik
             string UNIDADE_PAI = "";
      
 
-            // The row to update is the grid's current selection at save time. With nothing
-            // selected, id stays 0.
-            var item = GridUnidades.SelectedItem as classUnidadePadrao;
-            if (item != null)
-            {
-                id = item.id;
-            }
+            // The row to update is the one selected when edit mode was entered. With nothing
+            // selected then, id stays 0.
+            id = id_Editando;
 
             List<Object> Lista1 = new List<object>();
             Lista1.Add(cbxUniPadrao.SelectedItem);
