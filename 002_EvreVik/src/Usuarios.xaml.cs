@@ -127,6 +127,7 @@ namespace EvreVik
                 IsNumero = false;
             }
 
+            idRepresentante = 0;
             if (IdSetor == 15 && IsNumero == false)
             {
                 MessageBox.Show("Quando Cadastrar um usuário como Representante Comercial, é obrigatório que no lugar do nome seja informado o CPF ou CNPJ informado no cadastro de Representante!", "SSL - Campo Obrigatório", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -410,6 +411,7 @@ namespace EvreVik
         }
         private async Task<Boolean> Gravar()
         {
+            int idReativado = 0;
             String Senha = s_user.MD5(edtSenha.Password.Trim());
             String SenhaCripto = crypto.Encrypt(edtSenha.Password.Trim());
 
@@ -462,6 +464,11 @@ namespace EvreVik
                                 {
                                     ReativaTrocaSenha();
                                     AtualizarAoSair = true;
+                                    using (NpgsqlCommand pgId = new NpgsqlCommand("select id from usuarios where nome = @nome", Conex1))
+                                    {
+                                        pgId.Parameters.AddWithValue("nome", edtNome.Text.Trim());
+                                        idReativado = Convert.ToInt32(pgId.ExecuteScalar());
+                                    }
                                 }
                                 else   // se o cliente já existe como ativo, faz um alerta para fazer alguma modificação...
                                 {
@@ -480,7 +487,7 @@ namespace EvreVik
                 // Se estiver cheio...
                 if (s_user.ListTodosUsuario != null && s_user.ListTodosUsuario.Count > 0)
                 {
-                    var maxAge = await s_user.MaxIdUser(SharedVariables.apps.StrConn);
+                    var maxAge = idReativado != 0 ? idReativado : await s_user.MaxIdUser(SharedVariables.apps.StrConn);
                     s_user.ListTodosUsuario.Add(new global::ViewModel.classUsuarioSenha(maxAge, edtNome.Text.Trim(), IdSetor, NomeSetor, Senha, SenhaCripto, edtEmail.Text, "A", 0, 0, 0));
                     // quando cadastrar um usuário para o portal
                     // Aqui ele faz todas as permisões de usuario para o portal
