@@ -140,10 +140,10 @@ namespace EvreVik
                 }
                 else if (drv.tem_filhos == false) {
 
-                    Nivel1 = new TreeViewItem();
-                    Nivel1.ContextMenu = menu;
-                    Nivel1.Header = CriaPainel(drv.descricao, drv);
-                    NoPai.Items.Add(Nivel1);
+                    TreeViewItem folha = new TreeViewItem();
+                    folha.ContextMenu = menu;
+                    folha.Header = CriaPainel(drv.descricao, drv);
+                    Node.Items.Add(folha);
                 }
 
             }
