@@ -25,12 +25,19 @@ namespace EvreVik.ViewModel
             {
                 // A background thread does not keep the process alive once the app closes.
                 Thread.CurrentThread.IsBackground = true;
-                var bData = await BuscaErro(SharedVariables.apps.StrConn);
-                if (!String.IsNullOrEmpty(bData) && id_erro > 0)
+                try
                 {
-                    email.EnviaErro("Fechou inesperadamente", bData);
-                    await SQL.ExcSql(SharedVariables.apps.StrConn, $"update log_erros set transmitido = true where id_erro='{id_erro}';");
+                    var bData = await BuscaErro(SharedVariables.apps.StrConn);
+                    if (!String.IsNullOrEmpty(bData) && id_erro > 0)
+                    {
+                        email.EnviaErro("Fechou inesperadamente", bData);
+                        await SQL.ExcSql(SharedVariables.apps.StrConn, $"update log_erros set transmitido = true where id_erro='{id_erro}';");
 
+                    }
+                }
+                catch (Exception)
+                {
+                    // The row stays untransmitted and is picked up on a later run.
                 }
 
 
