@@ -27,12 +27,13 @@ namespace EvreVik.ViewModel
                 {
                     foreach (global::ViewModel.classProduto c in sProdu.ListProduto)
                     {
+                        await sql.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set cod_ncm='NC' where id_prod ='" + c.id_prod.ToString() + "';");
+
                         //Pesquisa por Código de barra
                         if (c.codigo.Equals(c.cod_barra_princ) || c.cod_barra_princ.Length < 8)
                             continue;
 
                         string CodBarra = c.cod_barra_princ;
-                        await sql.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set cod_ncm='NC' where id_prod ='" + c.id_prod.ToString() + "';");
 
                         string NCM = await BuscaNCMOnline(CodBarra);
 
@@ -87,9 +88,10 @@ namespace EvreVik.ViewModel
         private async void SalvaNCM(string NCM, string CodBarra, int id_prod)
         {
 
-            await s_NCM.ListaNCM(SharedVariables.apps.StrConn, NCM);
+            SelectNCM selNCM = new SelectNCM();
+            await selNCM.ListaNCM(SharedVariables.apps.StrConn, NCM);
 
-            foreach (classNCM item in s_NCM.ListNCM)
+            foreach (classNCM item in selNCM.ListNCM)
             {
                 await sql.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set cod_ncm='" + EscapaSql(item.ncm) +
                         "', cod_cest='" + EscapaSql(item.cest) + "', extipi='" + EscapaSql(item.ex) +
