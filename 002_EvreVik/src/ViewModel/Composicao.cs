@@ -91,7 +91,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_2(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (!c.item_fantasma)
+                        if (!item.item_fantasma)
                         {
                             adiconar = true;
                             if (Sumerizar)
@@ -175,7 +175,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_3(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (!c.item_fantasma)
+                        if (!item.item_fantasma)
                         {
                             // Reset for each lower-level row, since the previous row's scan may
                             // have left it false.
@@ -248,7 +248,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_4(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (!c.item_fantasma)
+                        if (!item.item_fantasma)
                         {
                             adiconar = true;
                             if (Sumerizar)
@@ -318,7 +318,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_5(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (!c.item_fantasma)
+                        if (!item.item_fantasma)
                         {
                             adiconar = true;
                             if (Sumerizar)
@@ -384,7 +384,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_6(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (!c.item_fantasma)
+                        if (!item.item_fantasma)
                         {
                             adiconar = true;
                             if (Sumerizar)
@@ -452,7 +452,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_7(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (!c.item_fantasma)
+                        if (!item.item_fantasma)
                         {
                             adiconar = true;
                             if (Sumerizar)
@@ -519,7 +519,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_8(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (!c.item_fantasma)
+                        if (!item.item_fantasma)
                         {
                             adiconar = true;
                             if (Sumerizar)
@@ -587,7 +587,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_9(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (!c.item_fantasma)
+                        if (!item.item_fantasma)
                         {
                             adiconar = true;
                             if (Sumerizar)
@@ -655,7 +655,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_10(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (!c.item_fantasma)
+                        if (!item.item_fantasma)
                         {
                             adiconar = true;
                             if (Sumerizar)

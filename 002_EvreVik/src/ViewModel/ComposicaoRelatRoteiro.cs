@@ -112,8 +112,8 @@ namespace EvreVik.ViewModel
                                                        c.qtd_estq_pa));
                     }
                 }
-                // Every child with a structure is expanded, phantom or not. The check on c inside
-                // decides whether the returned rows are kept.
+                // Every child with a structure is expanded, phantom or not. The check on each
+                // returned item inside decides whether it is kept.
                 if (c.contem_estrutura == true)
                 {
                     // Descends one level. When summarising, the list that comes back already holds
@@ -121,10 +121,9 @@ namespace EvreVik.ViewModel
                     List<classEstrutura> myNivel = await Nivel_2(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        // This tests the parent c, not the returned item. When c is phantom,
-                        // everything returned from beneath it is dropped, so nothing under a
-                        // phantom sub-assembly reaches the result.
-                        if (c.item_fantasma == false)
+                        // This tests the returned item, not the parent c, so what lies under a
+                        // phantom sub-assembly reaches the result too.
+                        if (item.item_fantasma == false)
                         {
                             // Set after the await has returned, so the deeper level's use of this
                             // shared field is already over.
@@ -198,8 +197,8 @@ namespace EvreVik.ViewModel
             await s_Estrutura.ListaComposicao(StrConn, ID_PAI.ToString(), "ID");
             foreach (classEstrutura c in s_Estrutura.ListComposicao)
             {
-                // A phantom child adds no row here. It can still be expanded below, but its
-                // descendants are then discarded.
+                // A phantom child adds no row here. It can still be expanded below, and its
+                // descendants are kept.
                 if (c.item_fantasma == false)
                 {
                     adiconar = true;
@@ -251,8 +250,8 @@ namespace EvreVik.ViewModel
                                                        c.qtd_estq_pa));
                     }
                 }
-                // A child with a structure is expanded even when it is phantom; the parent check
-                // below drops the result in that case.
+                // A child with a structure is expanded even when it is phantom, and the result
+                // is kept in that case too.
                 if (c.contem_estrutura == true)
                 {
                     // Each level calls the next by name, so the maximum depth is fixed by this
@@ -260,8 +259,8 @@ namespace EvreVik.ViewModel
                     List<classEstrutura> myNivel = await Nivel_3(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        // Tests the parent c; a phantom parent discards every row returned for it.
-                        if (c.item_fantasma == false)
+                        // Tests the returned item; a phantom parent keeps every row returned for it.
+                        if (item.item_fantasma == false)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -320,7 +319,7 @@ namespace EvreVik.ViewModel
 
         /// <summary>
         /// Third level, identical in rules to the levels above: direct children tagged 3, leaf
-        /// parts left out, phantom branches dropped, and duplicates folded by id_prod when
+        /// parts left out, phantom branches kept, and duplicates folded by id_prod when
         /// Sumerizar is true.
         /// </summary>
         public async Task<List<classEstrutura>> Nivel_3(string StrConn, int ID_PAI)
@@ -390,8 +389,8 @@ namespace EvreVik.ViewModel
                     List<classEstrutura> myNivel = await Nivel_4(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        // A phantom parent at this level discards its whole returned branch.
-                        if (c.item_fantasma == false)
+                        // A phantom parent at this level keeps its whole returned branch.
+                        if (item.item_fantasma == false)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -508,8 +507,8 @@ namespace EvreVik.ViewModel
                     List<classEstrutura> myNivel = await Nivel_5(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        // Rows returned under a phantom parent are dropped here as at every level.
-                        if (c.item_fantasma == false)
+                        // Rows returned under a phantom parent are kept here as at every level.
+                        if (item.item_fantasma == false)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -628,9 +627,9 @@ namespace EvreVik.ViewModel
                     List<classEstrutura> myNivel = await Nivel_6(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        // Tests the parent, so a phantom sub-assembly contributes nothing from
-                        // below.
-                        if (c.item_fantasma == false)
+                        // Tests the returned item, so a phantom sub-assembly still contributes
+                        // what lies below.
+                        if (item.item_fantasma == false)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -746,8 +745,8 @@ namespace EvreVik.ViewModel
                     List<classEstrutura> myNivel = await Nivel_7(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        // A phantom parent discards everything returned for it.
-                        if (c.item_fantasma == false)
+                        // A phantom parent keeps everything returned for it.
+                        if (item.item_fantasma == false)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -863,8 +862,8 @@ namespace EvreVik.ViewModel
                     List<classEstrutura> myNivel = await Nivel_8(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        // A phantom parent discards everything returned for it.
-                        if (c.item_fantasma == false)
+                        // A phantom parent keeps everything returned for it.
+                        if (item.item_fantasma == false)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -980,8 +979,8 @@ namespace EvreVik.ViewModel
                     List<classEstrutura> myNivel = await Nivel_9(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        // A phantom parent discards everything returned for it.
-                        if (c.item_fantasma == false)
+                        // A phantom parent keeps everything returned for it.
+                        if (item.item_fantasma == false)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -1098,8 +1097,8 @@ namespace EvreVik.ViewModel
                     List<classEstrutura> myNivel = await Nivel_10(StrConn, c.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        // A phantom parent discards everything returned for it.
-                        if (c.item_fantasma == false)
+                        // A phantom parent keeps everything returned for it.
+                        if (item.item_fantasma == false)
                         {
                             adiconar = true;
                             if (Sumerizar == true)

@@ -139,12 +139,11 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_2(StrConn, classEstrutura.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        // Items coming back from the deeper level are kept only while the row here
-                        // is not phantom. The test reads the parent row and not the returned item,
-                        // because each returned item already passed its own phantom test one level
-                        // down. A phantom row that has a structure is still walked by the check
-                        // above, and everything returned from it is dropped here.
-                        if (classEstrutura.item_fantasma != true)
+                        // Items coming back from the deeper level are kept even when the row here
+                        // is phantom. The test reads the returned item, which already passed its
+                        // own phantom test one level down. A phantom row that has a structure is
+                        // still walked by the check above, and what it returns is kept here.
+                        if (item.item_fantasma != true)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -231,7 +230,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_3(StrConn, classEstrutura.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (classEstrutura.item_fantasma != true)
+                        if (item.item_fantasma != true)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -308,7 +307,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_4(StrConn, classEstrutura.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (classEstrutura.item_fantasma != true)
+                        if (item.item_fantasma != true)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -386,7 +385,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_5(StrConn, classEstrutura.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (classEstrutura.item_fantasma != true)
+                        if (item.item_fantasma != true)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -462,7 +461,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_6(StrConn, classEstrutura.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (classEstrutura.item_fantasma != true)
+                        if (item.item_fantasma != true)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -497,7 +496,7 @@ namespace EvreVik.ViewModel
 
         /// <summary>
         /// Level 6: stamps 6 on the rows it reads and merges what Nivel_7 returns. A phantom row
-        /// here is still walked, but its results are discarded by the parent-row test.
+        /// here is still walked, and its results are kept.
         /// </summary>
         public async Task<List<classEstrutura>> Nivel_6(String StrConn, int ID_PAI)
         {
@@ -539,7 +538,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_7(StrConn, classEstrutura.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (classEstrutura.item_fantasma != true)
+                        if (item.item_fantasma != true)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -614,7 +613,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_8(StrConn, classEstrutura.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (classEstrutura.item_fantasma != true)
+                        if (item.item_fantasma != true)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -689,7 +688,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_9(StrConn, classEstrutura.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (classEstrutura.item_fantasma != true)
+                        if (item.item_fantasma != true)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
@@ -765,7 +764,7 @@ namespace EvreVik.ViewModel
                     var myNivel = await Nivel_10(StrConn, classEstrutura.id_prod);
                     foreach (classEstrutura item in myNivel)
                     {
-                        if (classEstrutura.item_fantasma != true)
+                        if (item.item_fantasma != true)
                         {
                             adiconar = true;
                             if (Sumerizar == true)
