@@ -31,10 +31,10 @@ namespace EvreVik.ViewModel
         {
            
             String strSQL = "insert into pedido_prod_cliente (id_pedido, id_prod_pai, id_prod, cod_cliente, qtd," +
-                " qtd_produzida, ax_padrao, producao_auxiliar, data_entrega) " +
+                " qtd_produzida, ax_padrao, producao_auxiliar, obs_produto, data_entrega) " +
                 " values" +
                 " (@id_pedido, @id_prod_pai, @id_prod, @cod_cliente, @qtd," +
-                " @qtd_produzida, @ax_padrao, true, @data_entrega)";
+                " @qtd_produzida, @ax_padrao, true, @obs_produto, @data_entrega)";
 
             // A new connection is opened and disposed for every insert. Nothing here groups
             // several inserts into one transaction.
