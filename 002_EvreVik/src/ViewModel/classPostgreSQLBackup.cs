@@ -251,6 +251,11 @@ namespace EvreVik.ViewModel
 
                     //Se não foi localizado busca na subpasta
                     string resultado = localizarArquivo(filePath, ParteFinal);
+                    if (!string.IsNullOrEmpty(resultado))
+                    {
+                        caminho = resultado;
+                        EstaEmExecucao = true;
+                    }
 
                     //Verifica se já localizou o arquivo para interromper a busca
                     if (EstaEmExecucao)
