@@ -150,7 +150,8 @@ namespace EvreVik.ViewModel
                     try
                     {
                         pgCom.ExecuteNonQuery();
-                        return sOrdem.MaxIdOrdem(SharedVariables.apps.StrConn);
+                        using (NpgsqlCommand pgId = new NpgsqlCommand("select lastval()", Conex1))
+                            return Convert.ToInt32(pgId.ExecuteScalar());
                     }
                     catch (Exception ex)
                     {
@@ -300,7 +301,8 @@ namespace EvreVik.ViewModel
                     try
                     {
                         pgCom.ExecuteNonQuery();
-                        return sOrdem.MaxIdOrdemProd(SharedVariables.apps.StrConn);
+                        using (NpgsqlCommand pgId = new NpgsqlCommand("select lastval()", Conex1))
+                            return Convert.ToInt32(pgId.ExecuteScalar());
                     }
                     catch (Exception ex)
                     {
