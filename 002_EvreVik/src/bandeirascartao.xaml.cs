@@ -222,9 +222,9 @@ namespace EvreVik
         {
             var ItemSelecionado = GridCartao.SelectedItem;
             ViewModel.ClassBandeiraCartao SelectedItem = ItemSelecionado as ViewModel.ClassBandeiraCartao;
-            // With no grid row selected, the key check is skipped and an empty Atalho is saved as
-            // it is.
-            if (SelectedItem == null)
+            // With no grid row selected outside insert mode, the key check is skipped and an
+            // empty Atalho is saved as it is.
+            if (SelectedItem == null && !InsertOuEdit.Equals("I"))
                 return false;
 
 
@@ -252,7 +252,7 @@ namespace EvreVik
 
                 // The row being edited is excluded by id, so keeping a row's own key is not
                 // reported as a conflict.
-                if (ListAtalhos.Where(x => x.Item2.Equals(Atalho) && x.Item1 != SelectedItem.id).Count() == 0)
+                if (ListAtalhos.Where(x => x.Item2.Equals(Atalho) && (InsertOuEdit.Equals("I") || x.Item1 != SelectedItem.id)).Count() == 0)
                     return false;
 
                 MessageBox.Show("Essa tecla de atalho já esta em uso!", "Atenção!", MessageBoxButton.OK, MessageBoxImage.Information);
