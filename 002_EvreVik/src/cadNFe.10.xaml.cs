@@ -164,7 +164,7 @@ namespace EvreVik
 
         private void cbxEmisão_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-            DateTime dEmi = cbxDtEmisao.SelectedDate.Value.Date;
+            DateTime dEmi = cbxDtEmisao.SelectedDate.GetValueOrDefault().Date;
         }
 
         private async Task<Boolean> Verificacoes()
@@ -415,7 +415,7 @@ namespace EvreVik
                     }
 
                     string str2 = "";
-                    if ((!edtValIPI.Text.Trim().Equals("")) && (Aux.ConverterParaDecimal(edtValIPI.Text) != 0))
+                    if ((!edtValIPIDevol.Text.Trim().Equals("")) && (Aux.ConverterParaDecimal(edtValIPIDevol.Text) != 0))
                     {
                         string sIpi = String.Format(new CultureInfo("pt-BR", false), "{0:C}", Aux.ConverterParaDecimal(edtValIPIDevol.Text.Trim()));
                         if (!edtInfoComple.Text.Contains("IPI DEVOLVIDO NO VALOR DE"))
