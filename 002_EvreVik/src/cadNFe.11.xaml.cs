@@ -172,7 +172,7 @@ namespace EvreVik
                                 pgCom.Parameters.AddWithValue("ind_ie_dest", ind_ie_dest);
                             pgCom.Parameters.AddWithValue("tot_vbc", Aux.ConverterParaDecimal(edtBCICMS.Text));
                             pgCom.Parameters.AddWithValue("tot_vicms", Aux.ConverterParaDecimal(edtValICMS.Text));
-                            pgCom.Parameters.AddWithValue("tot_vicms_deson", 0);
+                            pgCom.Parameters.AddWithValue("tot_vicms_deson", Aux.ConverterParaDecimal(edtValorICMSDeson.Value.ToString()));
                             pgCom.Parameters.AddWithValue("tot_vbcst", Aux.ConverterParaDecimal(edtICMS_ST.Text));
                             pgCom.Parameters.AddWithValue("tot_vst", Aux.ConverterParaDecimal(edtValICMS_ST.Text));
                             pgCom.Parameters.AddWithValue("tot_vprod", Aux.ConverterParaDecimal(edtValTotProd.Text));
