@@ -615,7 +615,7 @@ namespace EvreVik {
                 MessageBox.Show(e.ToString());
                 email.EnviaErro("Erro no calculo 11 Chave = " + chave, e.ToString());
             }
-            return chave;
+            return "";
         }
         private async void btnXML_Click(object sender, RoutedEventArgs e) {
             if (await ValidaInformacoes()) {

@@ -563,15 +563,15 @@ namespace EvreVik.PDV_Telas
                 // tested below and the length Substring(43, 1) relies on when c_dv is saved.
                 Retorno = cuf.ToString() + xCab.data_emissao.Year.ToString().Substring(2, 2) + month + emi_cnpj + "65" + nNFCOM + TNfce + 1 + xCab.cnf;
                 Retorno = x.CalculoOnze(Retorno);
-                // Returns the first 44-character key. Otherwise the loop goes on and the last
-                // attempt is returned. With no header loaded the result is empty, which
+                // Returns the first 44-character key. Otherwise the loop goes on, and with no
+                // 44-character key (or no header loaded) the result is empty, which
                 // GeraArquivoXML treats as failure.
                 if (Retorno.Length == 44)
                 {
                     return Retorno;
                 }
             }
-            return Retorno;
+            return "";
         }
 
         private async System.Threading.Tasks.Task<bool> SalvaValorCashback(string cnpj_cpf, decimal tot_vnf)
