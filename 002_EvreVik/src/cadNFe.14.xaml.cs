@@ -129,6 +129,8 @@ namespace EvreVik
 
                 using (var cmdCount = new NpgsqlCommand(nComando, Conexao.conn))
                 {
+                    if (cmdCount.Connection.State == System.Data.ConnectionState.Closed)
+                        cmdCount.Connection.Open();
                     contregs = Convert.ToInt32(cmdCount.ExecuteScalar());
                 }
 
@@ -144,6 +146,7 @@ namespace EvreVik
                 {
                     adapter.Fill(tabelaPadrao);
                 }
+                Conexao.conn.Close();
 
 
 
