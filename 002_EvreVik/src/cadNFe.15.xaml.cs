@@ -438,6 +438,7 @@ namespace EvreVik
                     // Visibility of columGerarBoleto is reset for each duplicata, so the bank of
                     // the last one in the list decides it. An empty list leaves the column as it
                     // was.
+                    if (s_Duplicata.ListDuplicataNFe != null)
                     foreach (var cc in s_Duplicata.ListDuplicataNFe)
                     {
                         var GerarBoleto = await s_Duplicata.BoletoHomologado(SharedVariables.apps.StrConn, cc.cod_banco);
