@@ -575,12 +575,22 @@ namespace EvreVik
                                     Mes = s_dup.dvenc.Month + 1;
                                 }
 
+                                if (Mes == 12)
+                                {
+                                    Mes = 1;
+                                    Ano += 1;
+                                }
+                                else
+                                {
+                                    Mes += 1;
+                                }
+
                                 UltimoDiaMes = DateTime.DaysInMonth(Ano, Mes);
                                 DiaPagamento = rep.repre_dia_vcto;
                                 if (rep.repre_dia_vcto > UltimoDiaMes) DiaPagamento = UltimoDiaMes;
-                                // This month is written as Mes + 1, while the clamp just above
-                                // used DaysInMonth of Mes itself.
-                                datapagar = DiaPagamento.ToString("00") + "." + (Mes+1).ToString("00") + "." + Ano.ToString();
+                                // The clamp and the written date both use the month after the
+                                // sale month.
+                                datapagar = DiaPagamento.ToString("00") + "." + Mes.ToString("00") + "." + Ano.ToString();
                             }
 
                             if (s_dup.dvenc.Day <= rep.repre_dia_fechamento)
