@@ -646,8 +646,8 @@ namespace EvreVik
                     }
                 }
 
-                // Here chave_nfe must not be null, because it is trimmed before the check.
-                if (string.IsNullOrEmpty(cab.chave_nfe.Trim())) imgMnXML.Tag = "D";
+                // A null or blank chave_nfe disables the XML item.
+                if (string.IsNullOrWhiteSpace(cab.chave_nfe)) imgMnXML.Tag = "D";
                 else imgMnXML.Tag = "A";
 
                 if (cab.carta_correcao.Equals("S"))
