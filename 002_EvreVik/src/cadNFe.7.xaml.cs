@@ -372,7 +372,7 @@ namespace EvreVik
 
                                 // data_saida is written for every product of the invoice, whether
                                 // or not a boleto is generated.
-                                await Update.ExcSql(SharedVariables.apps.StrConn, "update nfe_produtos set data_saida='" + data_saida.ToString().Replace("/", ".") + "' where id_nfe ='" + id_nfe.ToString() + "';");
+                                await Update.ExcSql(SharedVariables.apps.StrConn, "update nfe_produtos set data_saida='" + Aux.FormatData_MMddyyyy(data_saida) + "' where id_nfe ='" + id_nfe.ToString() + "';");
 
                                 if (GerarBoleto)
                                 {
@@ -504,6 +504,7 @@ namespace EvreVik
 
             #region ESPERA O RETORNO DO SEFAZ
             // Each send creates a new timer that polls for the reply every 10 seconds.
+            dispatcherTimer?.Stop();
             dispatcherTimer = new System.Windows.Threading.DispatcherTimer();
             dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
             dispatcherTimer.Interval = new TimeSpan(0, 0, 10);
@@ -669,7 +670,7 @@ namespace EvreVik
                             AdicionaParametro(pgCom, "c_dv", edtChave.Text.Trim().Substring(43, 1));
                             AdicionaParametro(pgCom, "cobr_nfat", edtNNFiscal.Text.Trim());
                             AdicionaParametro(pgCom, "data_emissao", Aux.FormatData_MMddyyyy(data_emissao));
-                            AdicionaParametro(pgCom, "data_saida", data_saida.ToString().Replace("/", "."));
+                            AdicionaParametro(pgCom, "data_saida", Aux.FormatData_MMddyyyy(data_saida));
                             AdicionaParametro(pgCom, "tpamb", tpamb.ToString());
                             AdicionaParametro(pgCom, "id", id_nfe.ToString());
                             try
@@ -707,6 +708,8 @@ namespace EvreVik
                     c.chave_nfe = edtChave.Text.Trim();
                     c.data_emissao = data_emissao;
                 }
+                else
+                    return false;
                 #region Gera XML com assinatura
                 // The folder is the documents path plus the recipient's name with '&' turned into
                 // "E" and '/' into "-": "A&B/C" gives "AEB-C\".

@@ -673,7 +673,7 @@ namespace EvreVik.PDV_Telas
             if (!edtEmail.Text.Trim().Equals(""))
                 Email = edtEmail.Text.Trim();
 
-            await ExecutaComando("update nfe_cabecalho set data_emissao ='" + data_emissao.ToString().Replace("/", ".") + "', data_saida = null, dest_cnpj_cpf=@dest_cnpj_cpf, dest_email=@dest_email, pdv_tipo='V' where id ='" + id_nfe.ToString() + "'",
+            await ExecutaComando("update nfe_cabecalho set data_emissao =" + Aux.FormatToDataSQL(data_emissao) + ", data_saida = null, dest_cnpj_cpf=@dest_cnpj_cpf, dest_email=@dest_email, pdv_tipo='V' where id ='" + id_nfe.ToString() + "'",
                 new NpgsqlParameter("dest_cnpj_cpf", NpgsqlTypes.NpgsqlDbType.Text) { Value = CPF },
                 new NpgsqlParameter("dest_email", NpgsqlTypes.NpgsqlDbType.Text) { Value = Email });
             // Items are renumbered 1..n in list order before the XML is built. For example, three

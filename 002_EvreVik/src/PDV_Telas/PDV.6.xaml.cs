@@ -483,11 +483,10 @@ namespace EvreVik.PDV_Telas
 
                     if (id_nfe == 0) return false;
 
-                    // c_dv takes the 44th character of the key, the check digit. Dates use
-                    // ToString() in the current culture with slashes turned into dots, so the
-                    // stored text follows the machine's date format.
-                    UPDATE = @"update nfe_cabecalho set num_nfce='" + nfce_num_seq.ToString() + @"', serie_nfce ='" + serie.ToString() + @"', chave_nfe = '" + Chave + @"', c_dv = '" + Chave.Substring(43, 1) + @"', cobr_nfat ='" + nfce_num_seq.ToString() + @"', data_emissao ='" 
-                        + data_emissao.ToString().Replace("/", ".") + @"', data_saida ='" + data_saida.ToString().Replace("/", ".") + @"', tpamb ='" + tpamb.ToString() + @"' where id ='" 
+                    // c_dv takes the 44th character of the key, the check digit. Dates go as ISO
+                    // literals with their time, read the same whatever the machine's date format.
+                    UPDATE = @"update nfe_cabecalho set num_nfce='" + nfce_num_seq.ToString() + @"', serie_nfce ='" + serie.ToString() + @"', chave_nfe = '" + Chave + @"', c_dv = '" + Chave.Substring(43, 1) + @"', cobr_nfat ='" + nfce_num_seq.ToString() + @"', data_emissao =" 
+                        + Aux.FormatToDataSQL(data_emissao) + @", data_saida =" + Aux.FormatToDataSQL(data_saida) + @", tpamb ='" + tpamb.ToString() + @"' where id ='" 
                         + id_nfe.ToString() + @"'";
 
                     await Update.ExcSql(SharedVariables.apps.StrConn, UPDATE);
