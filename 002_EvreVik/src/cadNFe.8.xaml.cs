@@ -40,9 +40,8 @@ namespace EvreVik
                     {
                     }
                 }
-                // This chain starts a new if, so an "end_entrega" error, after its dialog closes,
-                // also reaches the final else branch below.
-                if (c.tag.Equals("icms_cst"))
+                // The chain continues from "end_entrega", so each error runs exactly one branch.
+                else if (c.tag.Equals("icms_cst"))
                 {
                     // The shared invoice, type and product ids must be set before the detail
                     // window is built, because they are written only to shared state.
