@@ -156,8 +156,8 @@ namespace EvreVik
 
             try
             {
-                // id_Prazo was set by Gravar or Editar, so this puts the selection back on the
-                // saved row.
+                // id_Prazo was set by Gravar, or for an edit when its row was chosen, so this puts
+                // the selection back on the saved row.
                 foreach (classPrazoPagamento drv in GridPrazo.ItemsSource)
                 {
                     if (drv.id == id_Prazo)
@@ -338,15 +338,14 @@ namespace EvreVik
         {
             classPrazoPagamento item = GridPrazo.SelectedItem as classPrazoPagamento;
             if (item == null) { return false; }
-            // id_Prazo is taken from the selection here so that btnOk_Click and AtualizaLista can
-            // find the same row afterwards.
-            id_Prazo = item.id;
+            // id_Prazo still holds the row chosen before editing began, so btnOk_Click and
+            // AtualizaLista find that same row afterwards.
 
 
             if (SharedVariables.apps.VersaoWeb)
             {
 
-                if (await EnviaWebService("UPDATE", item.id) == true)
+                if (await EnviaWebService("UPDATE", id_Prazo) == true)
                 {
                     AtualizaLista();
                     AtualizarAoSair = true;
@@ -405,6 +404,7 @@ namespace EvreVik
                     AtualizaLista();
                     return id_Prazo;
                 }
+                return 0;
             }
 
 
