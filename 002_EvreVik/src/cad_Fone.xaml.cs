@@ -241,9 +241,9 @@ namespace EvreVik
                    "\"id_fone\":\"" + apps.id_fone.ToString() + "\"," +
                    "\"id_clifor\":\"" + apps.id_clifor.ToString() + "\"," +
                    "\"codtipofone\":\"" + cbxTipo.SelectedIndex.ToString() + "\"," +
-                   "\"ddd\":\"" + edtDDD.Text.Trim() + "\"," +
-                   "\"numerofone\":\"" + edtNumero.Text.Trim() + "\"," +
-                   "\"f_contato\":\"" + edtContato.Text.Trim() + "\"," +
+                   "\"ddd\":\"" + Aux.EscapaJson(edtDDD.Text.Trim()) + "\"," +
+                   "\"numerofone\":\"" + Aux.EscapaJson(edtNumero.Text.Trim()) + "\"," +
+                   "\"f_contato\":\"" + Aux.EscapaJson(edtContato.Text.Trim()) + "\"," +
                    "\"f_setor\":\"" + (Id_setor == 0 ? "null" : Id_setor.ToString()) + "\"" +
                    "}]";
 
