@@ -26,9 +26,10 @@ namespace EvreVik
     {
         /// <summary>
         /// Runs only on insert. For each registration already holding the typed CNPJ/CPF, it warns
-        /// and opens the dialog to add the current registration type to it. It returns true only
-        /// when the confirmed dialog leads to the record showing in the refreshed grid. btnOk_Click
-        /// then stops without saving.
+        /// and opens the dialog to add the current registration type to it. It returns true when the
+        /// dialog is closed without confirming on a client, supplier or carrier registration (the
+        /// types the dialog can add), or when the confirmed dialog leads to the record showing in
+        /// the refreshed grid. btnOk_Click then stops without saving.
         /// </summary>
         private async Task<Boolean> VerificaCadastroJaExistente()
         {
@@ -73,6 +74,10 @@ namespace EvreVik
                             Habilitado(false);
                             btnBusca.Visibility = System.Windows.Visibility.Hidden;
                         }
+                    }
+                    else if (TipoDeCadastro.Equals("C") || TipoDeCadastro.Equals("F") || TipoDeCadastro.Equals("T"))
+                    {
+                        return true;
                     }
                 }
             }
