@@ -157,10 +157,10 @@ namespace EvreVik
                     String INSERT = "insert into clifor (tipojuridico,razaosocial,nomefantasia,cnpj_cpf,inscricao_ci,logradouro, numero, complemento, bairro, cep, uf, codcidade, cidade, ramoatividade,estadocivil, limitedecredito, transportadorpadrao,default_pagtofrete,cad_transportador,cad_fornecedor,cad_representante, cad_funcionario, cad_cliente,data_nascto,id_prazopagamento,tabela_desconto,sitcadastro,prazoentrega,usar_ccorrente,abc,carteira,placa_transp,placauf_transp, transp_rntc, desconto_modo,inscricao_municipal,identidade,filiacao_mae,filiacao_pai,nfe_crtribut,criado_modificado,nfse_regimeespecial,nfse_incentivocultural,www, cfop, uf_ibge, ind_pres, crt, cont_contab, ind_ie_dest, indfinal, repre_dia_vcto, repre_dia_fechamento) values ( @tipojuridico, @razaosocial, @nomefantasia, @cnpj_cpf, @inscricao_ci,  @logradouro, @numero, @complemento, @bairro, @cep, @uf, @codcidade, @cidade, @ramoatividade,  @estadocivil, @limitedecredito, @transportadorpadrao, @default_pagtofrete, @cad_transportador, @cad_fornecedor, @cad_representante, @cad_funcionario, @cad_cliente, @data_nascto, @id_prazopagamento, @tabela_desconto, @sitcadastro, @prazoentrega, @usar_ccorrente, @abc, @carteira, @placa_transp, @placauf_transp, @transp_rntc, @desconto_modo, @inscricao_municipal, @identidade, @filiacao_mae, @filiacao_pai, @nfe_crtribut, @criado_modificado, @nfse_regimeespecial, @nfse_incentivocultural, @www, @cfop, @uf_ibge, @ind_pres, @crt, @cont_contab, @ind_ie_dest, @indfinal, @repre_dia_vcto, @repre_dia_fechamento ) ";
                     using (NpgsqlCommand pgCom = new NpgsqlCommand(INSERT, Conex1))
                     {
-                        // A text longer than 14 characters counts as "J". A masked CPF,
-                        // "123.456.789-01", is 14 characters and gives "F". A masked CNPJ,
-                        // "12.345.678/0001-90", is 18 and gives "J".
-                        pgCom.Parameters.AddWithValue("tipojuridico", edtCNPJ.Text.Length > 14 ? "J" : "F");
+                        // More than 11 digits counts as "J". A CPF, "123.456.789-01", has 11
+                        // digits and gives "F". A CNPJ, "12.345.678/0001-90", has 14 and gives
+                        // "J", masked or unmasked.
+                        pgCom.Parameters.AddWithValue("tipojuridico", Aux.SemFormatacao(edtCNPJ.Text).Length > 11 ? "J" : "F");
                         pgCom.Parameters.AddWithValue("razaosocial", edtRazao.Text.Trim());
                         pgCom.Parameters.AddWithValue("nomefantasia", edtFantasia.Text.Trim());
                         pgCom.Parameters.AddWithValue("cnpj_cpf", edtCNPJ.Text.Trim());
