@@ -685,6 +685,7 @@ namespace EvreVik
                 UnidUso = x.sigla;
             }
 
+            object insertedId = null;
             if (apps.VersaoWeb)
             {
                 // On the web path the row is sent as JSON with id "0". A false result stops before
@@ -695,7 +696,7 @@ namespace EvreVik
             else
             {
                 var INSERT =
-                    "insert into clifor_servico (id_servico, uf, codcidade, alicota_iss, valor_servico, valor_desconto, unidade, id_clifor) values (@id_servico, @uf, @codcidade, @alicota_iss, @valor_servico, @valor_desconto, @unidade, @id_clifor);";
+                    "insert into clifor_servico (id_servico, uf, codcidade, alicota_iss, valor_servico, valor_desconto, unidade, id_clifor) values (@id_servico, @uf, @codcidade, @alicota_iss, @valor_servico, @valor_desconto, @unidade, @id_clifor) returning id;";
                 using (var Conex1 = new NpgsqlConnection(apps.StrConn))
                 {
                     Conex1.Open();
@@ -717,7 +718,7 @@ namespace EvreVik
                         // open the picker.
                         try
                         {
-                            pgCom.ExecuteNonQuery();
+                            insertedId = pgCom.ExecuteScalar();
                         }
                         catch (Exception ex)
                         {
@@ -731,9 +732,11 @@ namespace EvreVik
             // Empty values become 0, so the list entry gets 0 and not an empty string to convert.
             if (!edtVlrServico.Value.HasValue) edtVlrServico.Value = 0;
             if (!edtVlrDesconto.Value.HasValue) edtVlrDesconto.Value = 0;
-            // The new row's id is read back as the current maximum id, on the assumption that this
-            // row is the latest one inserted.
-            var IdServ = await s_ServCLiente.SelectMaxID(apps.StrConn);
+            // The local insert returns the new row's id. On the web path the id is read back as the
+            // current maximum id, on the assumption that this row is the latest one inserted.
+            var IdServ = insertedId != null && insertedId != DBNull.Value
+                ? Convert.ToInt32(insertedId)
+                : await s_ServCLiente.SelectMaxID(apps.StrConn);
 
             // The code field must hold an integer. Convert.ToInt32 throws on empty or non-numeric
             // text after the row is already saved.
