@@ -332,16 +332,6 @@ namespace EvreVik
                         edtCNPJAutorizado.Select(edtCNPJAutorizado.Text.Length, 0);
 
                     }
-
-                    if (edtCNPJAutorizado.Text.Length == 18)
-                    {
-                        TipoJuridico("J");
-                    }
-                    else {
-                        cbxIndFinal.SelectedIndex = 1;
-                        TipoJuridico("F");
-
-                    }
                 }
             }
         }
