@@ -319,21 +319,21 @@ namespace EvreVik
             {
                 json = "[{" +
                     "\"id_clifor\":\"" + id_clifor.ToString() + "\"," +
-                    "\"tipojuridico\":\"" + (edtCNPJ.Text.Length > 14 ? "J\"," : "F\",") +
-                    "\"razaosocial\":\"" + edtRazao.Text.Replace("'", "''").Trim() + "\"," +
-                    "\"nomefantasia\":\"" + edtFantasia.Text.Replace("'", "''").Trim() + "\"," +
-                    "\"cnpj_cpf\":\"" + edtCNPJ.Text.Trim() + "\"," +
-                    "\"inscricao_ci\":\"" + edtInsEstad.Text.Trim() + "\"," +
+                    "\"tipojuridico\":\"" + (Aux.SemFormatacao(edtCNPJ.Text).Length > 11 ? "J\"," : "F\",") +
+                    "\"razaosocial\":\"" + Aux.EscapaJson(edtRazao.Text.Replace("'", "''").Trim()) + "\"," +
+                    "\"nomefantasia\":\"" + Aux.EscapaJson(edtFantasia.Text.Replace("'", "''").Trim()) + "\"," +
+                    "\"cnpj_cpf\":\"" + Aux.EscapaJson(edtCNPJ.Text.Trim()) + "\"," +
+                    "\"inscricao_ci\":\"" + Aux.EscapaJson(edtInsEstad.Text.Trim()) + "\"," +
 
 
-                    "\"logradouro\":\"" + edtEndereco.Text.Replace("'", "''").Trim() + "\"," +
-                    "\"numero\":\"" + edtNumero.Text.Trim() + "\"," +
-                    "\"complemento\":\"" + edtComp.Text.Replace("'", "''").Trim() + "\"," +
-                    "\"bairro\":\"" + edtBairro.Text.Replace("'", "''").Trim() + "\"," +
-                    "\"cep\":\"" + edtCep.Text.Trim() + "\"," +
+                    "\"logradouro\":\"" + Aux.EscapaJson(edtEndereco.Text.Replace("'", "''").Trim()) + "\"," +
+                    "\"numero\":\"" + Aux.EscapaJson(edtNumero.Text.Trim()) + "\"," +
+                    "\"complemento\":\"" + Aux.EscapaJson(edtComp.Text.Replace("'", "''").Trim()) + "\"," +
+                    "\"bairro\":\"" + Aux.EscapaJson(edtBairro.Text.Replace("'", "''").Trim()) + "\"," +
+                    "\"cep\":\"" + Aux.EscapaJson(edtCep.Text.Trim()) + "\"," +
                     "\"uf\":\"" + UF + "\"," +
                     "\"codcidade\":\"" + cod_ibge + "\"," +
-                    "\"cidade\":\"" + cbxCidades.Text.Replace("'", "''").Trim() + "\"," +
+                    "\"cidade\":\"" + Aux.EscapaJson(cbxCidades.Text.Replace("'", "''").Trim()) + "\"," +
                     "\"ramoatividade\":\"" + id_cnae.ToString() + "\"," +
 
 
@@ -350,29 +350,29 @@ namespace EvreVik
 
                      "\"data_nascto\":\"" + (!cbxDataAniver.SelectedDate.HasValue ? "null" : "'" + Aux.FormatData_MMddyyyy(cbxDataAniver.SelectedDate.Value) + "'") + "\"," +
                     "\"id_prazopagamento\":\"" + (id_Prazo.Equals(0) ? "null" : id_Prazo.ToString()) + "\"," +
-                    "\"tabela_desconto\":\"" + cbxDesconto.Text.Replace(",", ".") + "\"," +
+                    "\"tabela_desconto\":\"" + Aux.EscapaJson(cbxDesconto.Text.Replace(",", ".")) + "\"," +
                     "\"sitcadastro\":\"A\"," +
                     "\"prazoentrega\":\"" + (0).ToString() + "\"," +
                     "\"usar_ccorrente\":\"False\"," +
                     "\"carteira\":\"" + (1).ToString() + "\"," +
-                    "\"placa_transp\":\"" + edtPlaca.Text.Trim() + "\"," +
-                    "\"placauf_transp\":\"" + (cbxUF.SelectedIndex == -1 ? "null" : cbxUF.Text.Trim()) + "\"," +
-                    "\"transp_rntc\":\"" + (edtRNTRC.Text.Trim().Equals("") ? "null" : edtRNTRC.Text.Trim()) + "\"," +
+                    "\"placa_transp\":\"" + Aux.EscapaJson(edtPlaca.Text.Trim()) + "\"," +
+                    "\"placauf_transp\":\"" + (cbxUF.SelectedIndex == -1 ? "null" : Aux.EscapaJson(cbxUF.Text.Trim())) + "\"," +
+                    "\"transp_rntc\":\"" + (edtRNTRC.Text.Trim().Equals("") ? "null" : Aux.EscapaJson(edtRNTRC.Text.Trim())) + "\"," +
 
                     "\"cont_contab\":\"" + (cont_contab).ToString() + "\"," +
                     "\"desconto_modo\":\"" + "" + "\"," +
                     "\"clifor_cnae_principal\":\"" + "" + "\"," +
-                   "\"inscricao_municipal\":\"" + edtInsMunicipal.Text + "\"," +
+                   "\"inscricao_municipal\":\"" + Aux.EscapaJson(edtInsMunicipal.Text) + "\"," +
 
-                   "\"identidade\":\"" + edtRG.Text.Trim() + "\"," +
-                    "\"filiacao_mae\":\"" + edtMae.Text.Replace("'", "''").Trim() + "\"," +
-                    "\"filiacao_pai\":\"" + edtPai.Text.Replace("'", "''").Trim() + "\"," +
-                    "\"nat_operacao\":\"" + edtNatOperacao.Text.Trim() + "\"," +
+                   "\"identidade\":\"" + Aux.EscapaJson(edtRG.Text.Trim()) + "\"," +
+                    "\"filiacao_mae\":\"" + Aux.EscapaJson(edtMae.Text.Replace("'", "''").Trim()) + "\"," +
+                    "\"filiacao_pai\":\"" + Aux.EscapaJson(edtPai.Text.Replace("'", "''").Trim()) + "\"," +
+                    "\"nat_operacao\":\"" + Aux.EscapaJson(edtNatOperacao.Text.Trim()) + "\"," +
                    "\"nfe_crtribut\":\"0\"," +
                     "\"nfse_regimeespecial\":\"0\"," +
                     "\"nfse_incentivocultural\":\"False\"," +
-                    "\"www\":\"" + edtWWW.Text + "\"," +
-                    "\"cfop\":\"" + (edtCFOPCod.Text.Trim().Equals("") ? "0" : edtCFOPCod.Text) + "\"," +
+                    "\"www\":\"" + Aux.EscapaJson(edtWWW.Text) + "\"," +
+                    "\"cfop\":\"" + (edtCFOPCod.Text.Trim().Equals("") ? "0" : Aux.EscapaJson(edtCFOPCod.Text)) + "\"," +
                     "\"uf_ibge\":\"" + uf_ibge + "\"," +
                     "\"ind_pres\":\"" + ind_pres + "\"," +
                     "\"crt\":\"" + crt + "\"," +
@@ -380,7 +380,7 @@ namespace EvreVik
                     "\"indfinal\":\"" + cbxIndFinal.SelectedIndex.ToString() + "\"," +
                     "\"repre_dia_fechamento\":\"" + edtDiaFecha.Value.ToString() + "\"," +
                     "\"repre_dia_vcto\":\"" + edtDiaVcto.Value.ToString() + "\"," +
-                     "\"crc_contador\":\"" + (edtCRC_Contador.Text.Trim().Equals("") ? "null" : edtCRC_Contador.Text.Trim()) + "\"" +
+                     "\"crc_contador\":\"" + (edtCRC_Contador.Text.Trim().Equals("") ? "null" : Aux.EscapaJson(edtCRC_Contador.Text.Trim())) + "\"" +
                     "}]";
             }
             catch (Exception e1)
