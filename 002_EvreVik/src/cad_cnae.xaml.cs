@@ -172,12 +172,12 @@ namespace EvreVik
         private async void btnExcluir_Click(object sender, RoutedEventArgs e)
         {
             classCNAE Item = (classCNAE)GridCNAE.SelectedItem as classCNAE;
-            if (Item == null) return;
+            if (Item == null && !imgCancelar.Tag.Equals("CA")) return;
 
             if (imgCancelar.Tag.Equals("ED"))
                 return;
 
-            if (imgOk.Tag.Equals("CA"))
+            if (imgCancelar.Tag.Equals("CA"))
             {
                 Habilitado(false);
             }
@@ -190,7 +190,7 @@ namespace EvreVik
                         if (await sql.ExcSql(SharedVariables.apps.StrConn, "delete from cnae where id ='" + Item.id.ToString() + "'"))
                         {
                             MessageBox.Show("Está CNAE foi apagada!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                            imgCancelar.Tag = "ED";
+                            imgCancelar.Tag = "EA";
                             GridCNAE.Items.Refresh();
                             GridCNAE.ItemsSource = await s_cnae.ListaCNAE(SharedVariables.apps.StrConn, "TODOS");
                             Restaurar();
