@@ -145,8 +145,8 @@ namespace EvreVik
         /// </summary>
         private async void btnExcluirCancelar_Click(object sender, RoutedEventArgs e)
         {
-            // Habilitado sets ED when no row is selected, so this guard keeps the delete path from
-            // running with a null selection.
+            // Habilitado sets ED when no row is selected. A reload clears the selection without
+            // it, so the delete path below checks the row too.
             if (imgCancelar.Tag.Equals("ED"))
                 return;
 
@@ -169,6 +169,9 @@ namespace EvreVik
             {
                 Habilit = false;
                 Habilitado(false);
+
+                if (itemSelecionado == null)
+                    return;
 
                 switch (MessageBox.Show("Deseja apagar este Valor de Desconto? \n\n" + itemSelecionado.valor.ToString(), "ERP - Info", MessageBoxButton.YesNo, MessageBoxImage.Question))
                 {
@@ -231,7 +234,9 @@ namespace EvreVik
             if (Habilit == true)
                 return;
 
-            Desconto = edtDesconto.Text;
+            // The reload clears the selection, so Restaurar reselects nothing here. A value kept
+            // in Desconto would pull the next clicked row back to this one.
+            Desconto = null;
 
             GridDesconto.ItemsSource = await s_Desconto.ListaDesconto(SharedVariables.apps.StrConn);
 
@@ -253,7 +258,7 @@ namespace EvreVik
             if (SharedVariables.apps.VersaoWeb)
             {
 
-                bool webService = await EnviaWebService("UPDATE", itemSelecionado.id_desc);
+                bool webService = await EnviaWebService("UPDATE", id_Desconto);
                 if (webService)
                 {
                     foreach (classDesconto item2 in s_Desconto.ListDesconto)
@@ -348,7 +353,7 @@ namespace EvreVik
         /// </summary>
         private async Task<int> Gravar()
         {
-            // If the service call fails, execution continues into the database insert below.
+            // In the web edition the database is never touched, even when the service call fails.
             if (SharedVariables.apps.VersaoWeb)
             {
                 bool web = await EnviaWebService("INSERT", 0);
@@ -358,10 +363,13 @@ namespace EvreVik
                     // The service returns only success or failure, so the new id is fetched in a
                     // second request.
                     id_Desconto = await SolicitaMaxId();
+                    if (id_Desconto == 0)
+                        id_Desconto = s_Desconto.ListDesconto.Count > 0 ? s_Desconto.ListDesconto.Max(t => t.id_desc) + 1 : 1;
                     AtualizarAoSair = true;
                     s_Desconto.ListDesconto.Add(new classDesconto(id_Desconto, Aux.ConverterParaDecimal(edtDesconto.Text)));
                     return id_Desconto;
                 }
+                return 0;
             }
 
             using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
@@ -396,12 +404,12 @@ namespace EvreVik
 
                 // The cached list gets the new row with the current highest id plus one.
                 // id_Desconto is left at that highest id.
-                if (s_Desconto.ListDesconto != null && s_Desconto.ListDesconto.Count > 0)
+                if (s_Desconto.ListDesconto != null)
                 {
-                    id_Desconto = s_Desconto.ListDesconto.Max(t => t.id_desc);
+                    id_Desconto = s_Desconto.ListDesconto.Count > 0 ? s_Desconto.ListDesconto.Max(t => t.id_desc) : 0;
                     s_Desconto.ListDesconto.Add(new classDesconto(id_Desconto + 1, Aux.ConverterParaDecimal(edtDesconto.Text)));
                 }
-                return id_Desconto;
+                return id_Desconto + 1;
             }
         }
 
@@ -551,7 +559,7 @@ namespace EvreVik
 
         /// <summary>
         /// Copies the selected row into the field and id_Desconto while not editing. Afterwards it
-        /// reselects the row whose value text equals Desconto.
+        /// reselects, once, the row whose value text equals Desconto.
         /// </summary>
         private void Restaurar()
         {
@@ -594,6 +602,7 @@ namespace EvreVik
             {
                 MessageBox.Show(ee.Message.ToString());
             }
+            Desconto = null;
         }
         private void GridDesconto_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
