@@ -160,7 +160,16 @@ namespace EvreVik
             {
                 using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
                 {
-                    Conex1.Open();
+                    try
+                    {
+                        Conex1.Open();
+                    }
+                    catch (Exception ex)
+                    {
+                        if (!Aux.MessagemErrosPostgres(ex.ToString()))
+                            MessageBox.Show(ex.ToString());
+                        return;
+                    }
 
                     if (Editar == false)
                     {
@@ -264,10 +273,10 @@ namespace EvreVik
         {
             string StringJson = "[{\"id_email\":\"" + SharedVariables.apps.id_email.ToString() + "\"," +
                                 "\"email_nfe\":\"" + (cbxTipo.SelectedIndex == 0 ? false : true) + "\"," +
-                                "\"email\":\"" + edtEmail.Text.Trim() + "\"," +
+                                "\"email\":\"" + Aux.EscapaJson(edtEmail.Text.Trim()) + "\"," +
                                 "\"e_id_setor\":\"" + id_setor.ToString() + "\"," +
-                                "\"e_setor\":\"" + cbxSetor.Text.Trim() + "\"," +
-                                "\"e_contato\":\"" + edtContato.Text.Trim() + "\"," +                                
+                                "\"e_setor\":\"" + Aux.EscapaJson(cbxSetor.Text.Trim()) + "\"," +
+                                "\"e_contato\":\"" + Aux.EscapaJson(edtContato.Text.Trim()) + "\"," +                                
                                 "\"id_clifor\":\"" + SharedVariables.apps.id_clifor.ToString() + "\"}]";
             return StringJson;
         }
