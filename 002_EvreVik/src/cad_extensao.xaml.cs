@@ -230,7 +230,7 @@ namespace EvreVik
 
         private async void btnAtualizar_Click(object sender, RoutedEventArgs e)
         {
-            if (imgOk.Tag.Equals("D")) return;
+            if (imgAtualizar.Tag.Equals("D")) return;
             if (Habilit == true) return;
 
             Extensao = edtExtensao.Text;
@@ -332,10 +332,10 @@ namespace EvreVik
                     }
 
                     // The new local entry gets the highest id plus one, for example 8 when the
-                    // largest is 7. Max needs at least one entry and throws on an empty list.
+                    // largest is 7. An empty list gives 1.
                     if (s_extensao.ListExtensao != null)
                     {
-                        var maxAge = s_extensao.ListExtensao.Max(t => t.id);
+                        var maxAge = s_extensao.ListExtensao.Select(t => t.id).DefaultIfEmpty(0).Max();
                         s_extensao.ListExtensao.Add(new classExtArquivos(maxAge + 1, edtExtensao.Text));
                     }
                     return true;
@@ -345,10 +345,13 @@ namespace EvreVik
         }
        
         /// <summary>
-        /// Has no effect while inserting or editing, because Restaurar returns early.
+        /// Keeps the chosen row as the one to reselect. Restaurar has no effect while inserting or
+        /// editing, because it returns early.
         /// </summary>
         private void GridExtensao_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {            
+            classExtArquivos sel = GridExtensao.SelectedItem as classExtArquivos;
+            if (sel != null) Extensao = sel.tipo;
             Restaurar();
         }
 
