@@ -160,6 +160,8 @@ namespace EvreVik
             {
                 if (imgCancelar.Tag.Equals("ED")) //<< Desativa o botão.
                     return;
+                if (item == null)
+                    return;
                 Habilit = false;
                 Habilitado(false);
                 MessageBoxResult result = MessageBox.Show("Deseja excluir essa Inscrição Estadual? \n\n" + item.insc_estadual + " - " + item.uf, "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -219,6 +221,8 @@ namespace EvreVik
                     it.uf = UF;
                 }
             }
+            else
+                return false;
             GridInsc.Items.Refresh();
             return true;
         }
@@ -248,7 +252,7 @@ namespace EvreVik
                 using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
                 {
                      Conex1.Open();
-                     string INSERT = "insert into clifor_insc_estadual (id_clifor, insc_estadual, uf) values (@id_clifor, @insc_estadual, @uf) ";
+                     string INSERT = "insert into clifor_insc_estadual (id_clifor, insc_estadual, uf) values (@id_clifor, @insc_estadual, @uf) returning id";
                      using (NpgsqlCommand pgCom = new NpgsqlCommand(INSERT, Conex1))
                      {
                         pgCom.Parameters.AddWithValue("id_clifor", SharedVariables.apps.id_clifor);
@@ -256,7 +260,7 @@ namespace EvreVik
                         pgCom.Parameters.AddWithValue("uf", UF);
                         try
                         {
-                            pgCom.ExecuteNonQuery();
+                            Id_Insc = Convert.ToInt32(pgCom.ExecuteScalar());
                             AtualizarAoSair = true;
                         }
                         catch (Exception ex)
@@ -274,7 +278,6 @@ namespace EvreVik
                 }
                 if (sInscEstadual.ListInscEstadual != null)
                 {
-                    Id_Insc = sInscEstadual.SolicitaMaxId(SharedVariables.apps.StrConn);
                     sInscEstadual.ListInscEstadual.Add(new classInscEstadual(Id_Insc, SharedVariables.apps.id_clifor, edtInscEstadual.Text.Trim(), UF)); //atualiza as lista local   
                 }
             }
