@@ -246,7 +246,7 @@ namespace EvreVik
                 new NpgsqlParameter("item", (object)edtItemCest.Text.Trim()),
                 new NpgsqlParameter("cest", (object)edtCest.Text.Trim().Replace(".", "")),
                 new NpgsqlParameter("ex", (object)edtEx.Text.Trim()),
-                new NpgsqlParameter("aliq_ipi", (object)edtAliqIPI.Text.Trim().Replace(",", "")),
+                new NpgsqlParameter("aliq_ipi", (object)edtAliqIPI.Text.Trim().Replace(",", ".")),
                 new NpgsqlParameter("situacao", (object)Status.Tag.ToString()),
                 new NpgsqlParameter("descricao", (object)richText.Trim()),
                 new NpgsqlParameter("segmento", (object)edtSeg.Text.Trim()),
@@ -258,7 +258,7 @@ namespace EvreVik
                 d.item = edtItemCest.Text.Trim();
                 d.cest = edtCest.Text.Trim().Replace(".", "");
                 d.ex = edtEx.Text.Trim();
-                d.aliq_ipi = edtAliqIPI.Text.Trim().Replace(",", "");
+                d.aliq_ipi = edtAliqIPI.Text.Trim().Replace(",", ".");
                 d.situacao = Status.Tag.ToString();
                 d.descricao = richText.ToUpper().Trim();
                 d.segmento = edtSeg.Text.Trim();
@@ -294,7 +294,7 @@ namespace EvreVik
                     pgCom.Parameters.AddWithValue("item", edtItemCest.Text.Trim());
                     pgCom.Parameters.AddWithValue("cest", edtCest.Text.Trim().Replace(".", ""));
                     pgCom.Parameters.AddWithValue("ex", edtEx.Text.Trim());
-                    pgCom.Parameters.AddWithValue("aliq_ipi", edtAliqIPI.Text.Trim().Replace(",", ""));
+                    pgCom.Parameters.AddWithValue("aliq_ipi", edtAliqIPI.Text.Trim().Replace(",", "."));
                     pgCom.Parameters.AddWithValue("situacao", Status.Tag.ToString());
                     pgCom.Parameters.AddWithValue("descricao", richText.ToUpper().Trim());
                     pgCom.Parameters.AddWithValue("segmento", edtSeg.Text.Trim());
@@ -318,7 +318,7 @@ namespace EvreVik
                 GridNCM.IsEnabled = true;
                 // The new row is added to the loaded list, and the loop below then selects it by
                 // its cleaned code.
-                s_NCM.ListNCM.Add(new classNCM(ncm, edtItemCest.Text.Trim(), edtEx.Text.Trim(), edtAliqIPI.Text.Trim().Replace(",", ""), richText.ToUpper().Trim(), 0, 0, 0, 0, edtSeg.Text.Trim(), edtItemCest.Text.Trim(), Status.Tag.ToString()));
+                s_NCM.ListNCM.Add(new classNCM(ncm, edtCest.Text.Trim().Replace(".", ""), edtEx.Text.Trim(), edtAliqIPI.Text.Trim().Replace(",", "."), richText.ToUpper().Trim(), 0, 0, 0, 0, edtSeg.Text.Trim(), edtItemCest.Text.Trim(), Status.Tag.ToString()));
                 GridNCM.Items.Refresh();
                 foreach (classNCM drv in GridNCM.ItemsSource)
                 {
@@ -337,6 +337,7 @@ namespace EvreVik
 
         private string CriaJSon()
         {
+            classAuxiliarTelas Aux = new classAuxiliarTelas();
             TextRange textRange = new TextRange(edtDescNCM.Document.ContentStart, edtDescNCM.Document.ContentEnd);
             String richText = textRange.Text;
             try
@@ -344,7 +345,7 @@ namespace EvreVik
                 // The JSON is built by hand. An empty item, ex or segmento is sent as the quoted
                 // text "null", for example "item":"null". Line breaks are removed from the
                 // description.
-                return "[{\"ncm\":\"" + edtNCM.Text.Trim().Replace(".", "").Replace("-", "") + "\",\"item\":\"" + (String.IsNullOrEmpty(edtItemCest.Text.Trim()) ? "null" : edtItemCest.Text.Trim()) + "\",\"cest\":\"" + edtCest.Text.Trim().Replace(".", "") + "\",\"ex\":\"" + (String.IsNullOrEmpty(edtEx.Text.Trim()) ? "null" : edtEx.Text.Trim()) + "\",\"aliq_ipi\":\"" + edtAliqIPI.Text.Trim().Replace(",", "") + "\",\"situacao\":\"" + Status.Tag.ToString() + "\",\"descricao\":\"" + richText.Replace(Environment.NewLine, "") + "\",\"segmento\":\"" + (String.IsNullOrEmpty(edtSeg.Text.Trim()) ? "null" : edtSeg.Text.Trim()) + "\"}]";
+                return "[{\"ncm\":\"" + Aux.EscapaJson(edtNCM.Text.Trim().Replace(".", "").Replace("-", "")) + "\",\"item\":\"" + (String.IsNullOrEmpty(edtItemCest.Text.Trim()) ? "null" : Aux.EscapaJson(edtItemCest.Text.Trim())) + "\",\"cest\":\"" + Aux.EscapaJson(edtCest.Text.Trim().Replace(".", "")) + "\",\"ex\":\"" + (String.IsNullOrEmpty(edtEx.Text.Trim()) ? "null" : Aux.EscapaJson(edtEx.Text.Trim())) + "\",\"aliq_ipi\":\"" + Aux.EscapaJson(edtAliqIPI.Text.Trim().Replace(",", ".")) + "\",\"situacao\":\"" + Aux.EscapaJson(Status.Tag.ToString()) + "\",\"descricao\":\"" + Aux.EscapaJson(richText.Replace(Environment.NewLine, "")) + "\",\"segmento\":\"" + (String.IsNullOrEmpty(edtSeg.Text.Trim()) ? "null" : Aux.EscapaJson(edtSeg.Text.Trim())) + "\"}]";
             }
             catch (Exception ex)
             {
@@ -403,6 +404,8 @@ namespace EvreVik
 
         private async void btnAtualizar_Click(object sender, RoutedEventArgs e)
         {
+            if (imgAtualizar.Tag.Equals("D"))
+                return;
             classNCM d = GridNCM.SelectedItem as classNCM;
             if (d == null)
             {
