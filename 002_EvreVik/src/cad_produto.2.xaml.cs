@@ -157,10 +157,10 @@ namespace EvreVik
             GridMenuAba.Width = 0;
             ButtonOpenMenu.Visibility = Visibility.Hidden;
 
-            // The system configuration loads on its own thread and is not awaited. CasasDecimais,
+            // The system configuration loads on a worker and is awaited. CasasDecimais,
             // MargemVendaTipo and the other values keep their field defaults until this finishes.
             // With several config rows, the last one decides.
-            new Thread(async () =>
+            await System.Threading.Tasks.Task.Run(async () =>
             {
                 sAuxDiversos.ConfigSitema = await sConfig.BuscaConfigSitema(SharedVariables.apps.StrConn);
 
@@ -179,7 +179,7 @@ namespace EvreVik
 
                 if (SharedVariables.apps.TipoVersao.Equals("L"))
                     ModoLite = true;
-            }).Start();
+            });
 
             // Only preferred regional configs count. If several are preferred, the last one
             // decides PDV visibility.
@@ -239,6 +239,8 @@ namespace EvreVik
                     {
                         cbxTipoProd.ItemsSource = await s_clasifc.ListaClassificacaoProduto(SharedVariables.apps.StrConn);
                         cbxTipoProd.SelectedIndex = -1;
+                        if (SharedVariables.apps.RamoAtividade.Equals("C"))
+                            cbxTipoProd.SelectedItem = cbxTipoProd.Items.Cast<classClassificacaoProd>().FirstOrDefault(x => x.id == 3);
                     }));
                 }).Start();
                 new Thread(() =>
@@ -282,6 +284,8 @@ namespace EvreVik
                     System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(async () =>
                     {
                         cbxEstoqPadrao.ItemsSource = await s_Estoq.ListaAx(SharedVariables.apps.StrConn);
+                        if (SharedVariables.apps.RamoAtividade.Equals("C"))
+                            cbxEstoqPadrao.SelectedItem = cbxEstoqPadrao.Items.Cast<global::ViewModel.classAlmoxarifado>().FirstOrDefault(x => x.id_ax == 1);
                     }));
                 }).Start();
 
