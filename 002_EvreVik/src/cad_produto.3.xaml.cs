@@ -199,11 +199,13 @@ namespace EvreVik
             }
 
             // The NFe checks apply only to products sold at the PDV outside lite mode. Erros is
-            // rebuilt only when id_serv is 0, and any entries stop the save and open the panel.
+            // filled only when id_serv is 0, and any entries stop the save and open the panel.
             if (ckPdv.IsChecked == true && !ModoLite)
             {
                 if (id_serv == 0)
                     VerificaErros();
+                else
+                    Erros = new ObservableCollection<EvreVik.ViewModel.classListaErroNFe>();
                 if (Erros.Count > 0)
                 {
                     ButtonOpenMenu.Visibility = Visibility.Visible;
@@ -319,6 +321,15 @@ namespace EvreVik
 
             #region Operações
 
+            if (ckPreferencial.IsChecked == true && edtDescRed.Text.Equals(""))
+            {
+                MessageBox.Show("A descrição reduzida é de preenchimento obrigatório!", "SSL - Campo Obrigatório", MessageBoxButton.OK, MessageBoxImage.Information);
+                myTab.SelectedIndex = 0;
+                edtDescRed.Focus();
+                edtDescRed.SelectAll();
+                return;
+            }
+
             // Save order is client links, then supplier links, then the product. A failed link
             // save returns before the product is written.
             if (InsertOuEditeProdCliente.Equals("I"))
@@ -338,17 +349,6 @@ namespace EvreVik
                         return;
                 }
                 Habilit = true;
-            }
-
-            // This runs after the client links are already written, so returning here leaves them
-            // saved while InsertOuEditeProdCliente keeps its mode.
-            if (ckPreferencial.IsChecked == true && edtDescRed.Text.Equals(""))
-            {
-                MessageBox.Show("A descrição reduzida é de preenchimento obrigatório!", "SSL - Campo Obrigatório", MessageBoxButton.OK, MessageBoxImage.Information);
-                myTab.SelectedIndex = 0;
-                edtDescRed.Focus();
-                edtDescRed.SelectAll();
-                return;
             }
 
             // The client mode is cleared only after the links were saved and the preferential
