@@ -1027,7 +1027,15 @@ namespace EvreVik
             // Only the first dropped file is used.
             string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
 
-            AddArquivo(files[0]);
+            try
+            {
+                AddArquivo(files[0]);
+            }
+            catch (Exception ex)
+            {
+                email.EnviaErro("ConfigSistema - Logo_Drop() \r\n\r\n\r\n", ex.ToString());
+                System.Windows.MessageBox.Show("Houve um erro ao ler esta imagem.", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
         }
 
         private void AddArquivo(string files)

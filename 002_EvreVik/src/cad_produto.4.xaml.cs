@@ -432,9 +432,10 @@ namespace EvreVik
                         Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
                                                   new Action(async () =>
                                                   {
-                                                      // The description is cleared up front so a lookup
-                                                      // with no match does not leave the previous
+                                                      // Code and description are cleared up front so a
+                                                      // lookup with no match does not leave the previous
                                                       // product's text behind.
+                                                      edtCFOPCodImpNFe.Text = "";
                                                       edtCFOPDescImpNFe.Text = "";
                                                       await s_cfop.ListaCFOP(apps.StrConn, item.cfop_entrada.ToString(), "", "E", false);
                                                       foreach (EvreVik.ViewModel.classCFOP i in s_cfop.ListCFOP)
@@ -442,7 +443,7 @@ namespace EvreVik
                                                           if (i == null) { break; ;}
 
                                                           // A code of 0 never matches, so a product without an
-                                                          // input CFOP leaves both fields as they were.
+                                                          // input CFOP leaves both fields empty.
                                                           if (i.codigo == item.cfop_entrada && i.codigo > 0)
                                                           {
                                                               edtCFOPCodImpNFe.Text = item.cfop_entrada.ToString();
@@ -466,6 +467,8 @@ namespace EvreVik
                         Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
                                                   new Action(async () =>
                                                   {
+                                                      edtCFOPCodSaida.Text = "";
+                                                      edtCFOPDesc.Text = "";
                                                       await s_cfop.ListaCFOP(apps.StrConn, item.cfop_saida.ToString(), "", "S", false);
                                                       foreach (EvreVik.ViewModel.classCFOP i in s_cfop.ListCFOP)
                                                       {
@@ -486,7 +489,7 @@ namespace EvreVik
                                                           }
                                                           // This runs for every row before a match. Once a
                                                           // match is found, the break keeps its description.
-                                                          // The code field is never cleared on a miss.
+                                                          // Both fields are also cleared before the lookup.
                                                           edtCFOPDesc.Text = "";
 
                                                       }
@@ -832,9 +835,20 @@ namespace EvreVik
                                  MessageBoxImage.Hand);
                 return;
             }
-            FotoParaSalvar = auxFoto.CreateResizedImage(CaminhoLogo, 160, 160, 0);
-            myFoto.Source = FotoParaSalvar;
-            await SalvaFoto();
+            try
+            {
+                FotoParaSalvar = auxFoto.CreateResizedImage(CaminhoLogo, 160, 160, 0);
+                myFoto.Source = FotoParaSalvar;
+                await SalvaFoto();
+            }
+            catch (Exception ex)
+            {
+                email.EnviaErro("Cadastro de Produto - AddArquivo() \r\n\r\n\r\n", ex.ToString());
+                MessageBox.Show("Houve um erro ao ler imagem deste produto.",
+                                "SSL - Info",
+                                MessageBoxButton.OK,
+                                MessageBoxImage.Asterisk);
+            }
         }
 
         private async void btnMarca_Click(object sender, RoutedEventArgs e)
