@@ -430,7 +430,7 @@ namespace EvreVik
                 List<classGrupoProd> Lista = new List<classGrupoProd>();
                 Lista.Add((classGrupoProd)cbxGrupoProd.SelectedItem);
 
-                cbxGrupoProd.SelectedItem = Lista;
+                cbxGrupoProd.SelectedItem = Lista[0];
 
                 Lista = new List<classGrupoProd>();
                 Lista.Add((classGrupoProd)cbxGrupoProd.SelectedItem);
