@@ -603,11 +603,10 @@ namespace EvreVik
                         {
                             //Controla periodo da promoção
                             DateTime _dtAtual = DateTime.Now.Date;
-                            // Both promotion dates must be selected when the promotion is checked,
-                            // because the casts require a value. The range is inclusive on both
-                            // ends and compared by date only.
-                            int _dtMenor = DateTime.Compare(_dtAtual, (DateTime)cbxDtInicial.SelectedDate);
-                            int _dtMaior = DateTime.Compare(_dtAtual, (DateTime)cbxDatafinal.SelectedDate);
+                            // A missing promotion date leaves the label at the regular price. The
+                            // range is inclusive on both ends and compared by date only.
+                            int _dtMenor = cbxDtInicial.SelectedDate.HasValue ? DateTime.Compare(_dtAtual, cbxDtInicial.SelectedDate.Value) : -1;
+                            int _dtMaior = cbxDatafinal.SelectedDate.HasValue ? DateTime.Compare(_dtAtual, cbxDatafinal.SelectedDate.Value) : 1;
                             if (_dtMenor >= 0 && _dtMaior <= 0)
                             {
                                 if (edtNovoVlrVenda.Value != null)
