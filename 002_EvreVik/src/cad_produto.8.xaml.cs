@@ -157,7 +157,7 @@ namespace EvreVik
                 JSon = @"[{""id"":""" + idProdForn
                                           + @""",""id_prod"":""" + Id_Produto.ToString()
                                           + @""",""id_clifor"":""" + SharedVariables.apps.id_clifor.ToString()
-                                          + @""",""cod_fornecedor"":""" + (edtRefForn.Text.Trim().Equals("") ? "null" : "'" + edtRefForn.Text.Trim() + "'")
+                                          + @""",""cod_fornecedor"":""" + (edtRefForn.Text.Trim().Equals("") ? "null" : "'" + Aux.EscapaJson(edtRefForn.Text.Trim().Replace("'", "''")) + "'")
                                           + @""",""vlr_padrao_compra"":""" + Aux.ConverterDecimalString((decimal)edtCustoPadraoF.Value)
                                           + @""",""qtd_min_compra"":""" + (edtLote.Text.Equals("") == true ? "0" : Aux.ReplaceVirgula(edtLote.Text))
                                           + @""",""forne_padrao"":""" + forne_padrao
@@ -554,11 +554,11 @@ namespace EvreVik
                                         // records 0 as valor_anterior and the entered price as
                                         // valor_atual.
                                         await Update.ExcSql(SharedVariables.apps.StrConn, "insert into hist_preco_venda_cliente (id_prod, id_clifor, valor_anterior, valor_atual, usuario) values ('"
-                                                                                        + Id_Produto.ToString() + "','" + SharedVariables.apps.id_clifor.ToString() + "','" + Aux.ConverterDecimalString(0) + "','" + Aux.ConverterDecimalString((decimal)edtVlrVendaPadraoC.Value) + "','" + SharedVariables.apps.id_user.ToString() + "');");
+                                                                                        + Id_Produto.ToString() + "','" + SharedVariables.apps.id_clifor.ToString() + "','" + Aux.ConverterDecimalString(0) + "','" + Aux.ConverterDecimalString((decimal)(edtVlrVendaPadraoC.Value ?? 0)) + "','" + SharedVariables.apps.id_user.ToString() + "');");
 
                                         // Keeps the price just saved as the new baseline in
                                         // bckPrecoVendaCliente.
-                                        bckPrecoVendaCliente = (decimal)edtVlrVendaPadraoC.Value;
+                                        bckPrecoVendaCliente = (decimal)(edtVlrVendaPadraoC.Value ?? 0);
                                     }
                                     catch (System.Exception ex)
                                     {
@@ -589,7 +589,7 @@ namespace EvreVik
                 JSon = @"[{""id"":""" + idProdCliente
                                    + @""",""id_prod"":""" + Id_Produto.ToString()
                                    + @""",""id_clifor"":""" + SharedVariables.apps.id_clifor.ToString()
-                                   + @""",""cod_cliente"":""" + (edtRefCliente.Text.Trim().Equals("") ? "' '" : "'" + edtRefCliente.Text.Trim() + "'")
+                                   + @""",""cod_cliente"":""" + (edtRefCliente.Text.Trim().Equals("") ? "' '" : "'" + Aux.EscapaJson(edtRefCliente.Text.Trim().Replace("'", "''")) + "'")
                                    + @""",""vlr_venda_cliente"":""" + Aux.ConverterDecimalString((decimal)edtVlrVendaPadraoC.Value)
                                    + @""",""alterado_por"":""" + SharedVariables.apps.id_user.ToString()
                                    + @""",""qtd_min_venda"":""" + (edtLoteC.Text.Equals("") == true ? "0" : Aux.ReplaceVirgula(edtLoteC.Text))
