@@ -492,7 +492,7 @@ namespace EvreVik
                                 // sequence.
                                 if (ex.ToString().Contains("cad_produto_pkey"))
                                 {
-                                    await Update.ExcSql(SharedVariables.apps.StrConn, "select setval('produto_cad_id_prod_seq', (select max(id_grupo) from produto_cad));");
+                                    await Update.ExcSql(SharedVariables.apps.StrConn, "select setval('produto_cad_id_prod_seq', (select max(id_prod) from produto_cad));");
                                     return false;
                                 }
 
