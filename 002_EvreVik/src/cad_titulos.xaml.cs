@@ -855,6 +855,7 @@ namespace EvreVik
 				}
 			}
 			decimal vParcela = 0;
+			this.ValorFatura = 0;
 			if (cbxMetodo.SelectedIndex != 14)
 			{
 				if (this.edtValPago.Value == 0)
@@ -969,12 +970,13 @@ namespace EvreVik
 							"\",\"data_lancamento\":\"" + Aux.FormatData_MMddyyyy(cbxDtEmissao.SelectedDate.Value) +
 							"\",";
 						if (diasPrazo == null)
-							StringJson = StringJson + "\"dvenc\":\"" + Aux.FormatData_MMddyyyy(datapagar.Date.AddDays(dias).Date) + "\",";
+							datapagar = datapagar.Date.AddDays(dias);
 						else
-							StringJson = StringJson + "\"dvenc\":\"" + Aux.FormatData_MMddyyyy(System.DateTime.Now.Date.AddDays(Aux.StringToInt(diasPrazo[i - 1])).Date) + "\",";
+							datapagar = cbxDtEmissao.SelectedDate.Value.Date.AddDays(Aux.StringToInt(diasPrazo[i - 1]));
+						StringJson = StringJson + "\"dvenc\":\"" + Aux.FormatData_MMddyyyy(datapagar.Date) + "\",";
 
 						StringJson = StringJson + "\"vdup\":\"" + vParcela.ToString().Replace(",", ".") +
-							"\",\"obs\":\"" + edtObs.Text.Trim() +
+							"\",\"obs\":\"" + Aux.EscapaJson(edtObs.Text.Trim()) +
 							"\",\"tipo_titulo\":\"" + TipoCadastro +
 							"\",\"cod_banco\":\"" + (CodBanco.Equals("0") ? "null" : CodBanco) +
 							"\",\"id_carteira\":\"" + (id_carteira.ToString().Equals("0") ? "null" : id_carteira.ToString()) +
@@ -986,7 +988,7 @@ namespace EvreVik
 							"\",\"id_avulso\":\"" + (TituloAvulso ? this.id_avulso.ToString() : "null") +
 							"\",\"id_prazo\":\"" + this.id_prazo.ToString() +
 							"\",\"id_nfentrada\":\"" + (id_nfentrada > 0 ? id_nfentrada.ToString() : "null") +
-							"\",\"xpag\":\"" + edtJustificativa.Text.Replace(System.Environment.NewLine, " ").Replace("  ", " ").Trim() +
+							"\",\"xpag\":\"" + Aux.EscapaJson(edtJustificativa.Text.Replace(System.Environment.NewLine, " ").Replace("  ", " ").Trim()) +
 							"\",\"indpag\":\"" + s_Duplicata.indpag(str_metodpag) + "\"}]";
 					}
 					catch (Exception ex)
@@ -1056,7 +1058,7 @@ namespace EvreVik
 							else
 							{
 								if (!AdicionandoParcela)
-									datapagar = System.DateTime.Now.Date.AddDays(Aux.StringToInt(diasPrazo[i - 1]));
+									datapagar = cbxDtEmissao.SelectedDate.Value.Date.AddDays(Aux.StringToInt(diasPrazo[i - 1]));
 								else
 									datapagar = System.DateTime.Now.Date.AddDays(Aux.StringToInt(edtDias.Text));
 							}
@@ -1357,12 +1359,12 @@ namespace EvreVik
 							"\",\"vdup\":\"" + vParcela.ToString().Replace(",", ".") +
 							"\",\"data_lancamento\":\"" + Aux.FormatData_MMddyyyy(cbxDtEmissao.SelectedDate.Value) +
 							"\",\"dvenc\":\"" + dvenc +
-							"\",\"obs\":\"" + edtObs.Text.Trim() +
+							"\",\"obs\":\"" + Aux.EscapaJson(edtObs.Text.Trim()) +
 							"\",\"cod_banco\":\"" + CodBanco +
 							"\",\"id_carteira\":\"" + id_carteira.ToString() +
 							"\",\"metodpag\":\"" + id_metodo.ToString() +
 							"\",\"metodpag_nfe\":\"" + metodpag_nfe +
-							"\",\"xpag\":\"" + edtJustificativa.Text.Replace(System.Environment.NewLine, " ").Replace("  ", " ").Trim() + "\"" +
+							"\",\"xpag\":\"" + Aux.EscapaJson(edtJustificativa.Text.Replace(System.Environment.NewLine, " ").Replace("  ", " ").Trim()) + "\"" +
 							",\"indpag\":\"" + indpag.ToString() + "\"}]";
 				}
 				catch (Exception ex)
@@ -1411,7 +1413,7 @@ namespace EvreVik
 					Cad_Clifor.ParametroInicial(TipoCadastro.Equals("REC") ? "C" : "F", "NFe", false);
 					if (Cad_Clifor.ShowDialog() == true)
 					{
-						foreach (classListClifor c in this.s_Clifor.ListClifor)
+						foreach (classListClifor c in this.app.Clifor)
 						{
 							this.id_clifor = c.id_clifor;
 							edtCliente.Text = c.razaosocial;
@@ -1611,7 +1613,7 @@ namespace EvreVik
 
 		private async void btnAtualizar_Click(object sender, RoutedEventArgs e)
 		{
-			int id_clifor = 0, id_Prazo = 0, id_carteira = 0;
+			int id_clifor = 0, id_Prazo = 0, id_carteira = 0, id_conta_contabil = 0;
 			string CodBanco = "";
 
 			this.Lista = new List<object>();
@@ -1650,14 +1652,14 @@ namespace EvreVik
 			{
 				if (x != null)
 				{
-					int id_conta_contabil = x.id;
+					id_conta_contabil = x.id;
 					break;
 				}
 			}
 			this.cbxPrazoPagamento.ItemsSource = await this.s_Prazo.ListaPrazo(SharedVariables.apps.StrConn);
 			this.cbxBanco.ItemsSource = await this.s_Metodo.ListaMetodoPag(SharedVariables.apps.StrConn, "S");
 			this.cbxCarteira.ItemsSource = await s_Metodo.ListaCarteiraBanco(SharedVariables.apps.StrConn, CodBanco, true);
-			this.cbxContaContabil.ItemsSource = await this.s_ContaContabil.ListaContaContabil(SharedVariables.apps.StrConn, 4);
+			this.cbxContaContabil.ItemsSource = await this.s_ContaContabil.ListaContaContabil(SharedVariables.apps.StrConn, this.TipoCadastro.Equals("REC") ? 4 : 3);
 
 			this.cbxPrazoPagamento.SelectedIndex = -1;
 			this.cbxBanco.SelectedIndex = -1;
@@ -1684,6 +1686,14 @@ namespace EvreVik
 				if (x.id_carteira == id_carteira)
 				{
 					this.cbxCarteira.SelectedItem = x;
+					break;
+				}
+			}
+			foreach (classContaContabil x in s_ContaContabil.ListContaContabil)
+			{
+				if (x.id == id_conta_contabil)
+				{
+					this.cbxContaContabil.SelectedItem = x;
 					break;
 				}
 			}
