@@ -274,12 +274,13 @@ namespace EvreVik
 
             Sigla = edtSigla.Text;
             GridUnidade.ItemsSource = await s_und.ListaUnidades(SharedVariables.apps.StrConn);
+            GridUnidade.SelectedItem = GridUnidade.ItemsSource?.Cast<classUnidade>().FirstOrDefault(u => u.sigla.Equals(Sigla));
             Restaurar();
         }
         #region metodos bancos
         private async Task<bool> Editar()
         {
-            var item = GridUnidade.SelectedItem as classUnidade;
+            var item = GridUnidade.ItemsSource?.Cast<classUnidade>().FirstOrDefault(u => u.id == this.id_Unidade);
             if (item == null)
                 return false;
 
@@ -302,8 +303,8 @@ namespace EvreVik
                 {
                     foreach (var it in s_und.ListUnidades)
                     {
-                        // This matches the id stored by Restaurar for the last displayed row, not
-                        // item.id.
+                        // This matches the id stored by Restaurar for the last displayed row, the
+                        // same row as item.
                         if (it.id == this.id_Unidade)
                         {
                             it.sigla = edtSigla.Text;
@@ -553,13 +554,15 @@ namespace EvreVik
 
             try
             {
-                // This reselects the row whose sigla was saved in Sigla. Selecting a different row
-                // re-enters this method through SelectionChanged. The first matching sigla is
-                // selected, and the last match wins if there are several.
+                // This reselects the row whose sigla was saved in Sigla, once: Sigla is cleared
+                // here, so later clicks are not pulled back. Selecting a different row re-enters
+                // this method through SelectionChanged. The last match wins if there are several.
+                string siglaAlvo = Sigla;
+                Sigla = "";
                 foreach (classUnidade g in GridUnidade.ItemsSource)
                 {
                     classUnidade a = g;
-                    if (a.sigla.Equals(Sigla))
+                    if (a.sigla.Equals(siglaAlvo))
                     {
                         GridUnidade.SelectedItem = g;
                         GridUnidade.ScrollIntoView(g);
