@@ -341,14 +341,14 @@ namespace EvreVik
 
             #region Modalidade BC Normal ICMS
 
-            if (!cbxModBC.SelectedIndex.Equals(-10))
+            if (!cbxModBC.SelectedIndex.Equals(-1))
                 modbc = "'" + cbxModBC.SelectedIndex.ToString() + "'";
 
             #endregion
 
             #region Modalidade BC ST
 
-            if (!cbxModBCST.SelectedIndex.Equals(-10))
+            if (!cbxModBCST.SelectedIndex.Equals(-1))
                 modbcst = "'" + cbxModBCST.SelectedIndex.ToString() + "'";
 
             #endregion
@@ -841,21 +841,21 @@ namespace EvreVik
                             "\",\"tipo_produto\":\"" +
                             TipoProduto.ToString() +
                             "\",\"codigo\":\"" +
-                            edtCodigo.Text.Replace(" ", "").Trim() +
+                            Aux.EscapaJson(edtCodigo.Text.Replace(" ", "").Trim()) +
                             "\",\"descricao\":\"" +
-                            edtDesc.Text.Replace(Environment.NewLine, "").Trim().ToUpper() +
+                            Aux.EscapaJson(edtDesc.Text.Replace(Environment.NewLine, "").Trim().ToUpper()) +
                             "\",\"desc_reduzida\":\"" +
-                            edtDescRed.Text.Replace(Environment.NewLine, "").Trim().ToUpper() +
+                            Aux.EscapaJson(edtDescRed.Text.Replace(Environment.NewLine, "").Trim().ToUpper()) +
                             "\",\"situacao\":\"" +
                             Status.Text.Substring(0, 1) +
                             "\",\"id_marca\":\"" +
                             (id_marca == 0 ? "null" : id_marca.ToString()) +
                             "\",\"aux_cor\":\"" +
-                            (edtCor.Text.Trim().Equals("") ? "null" : edtCor.Text.Trim()) +
+                            (edtCor.Text.Trim().Equals("") ? "null" : Aux.EscapaJson(edtCor.Text.Trim())) +
                             "\",\"aux_tamanho\":\"" +
-                            (edtAuxTamanho.Text.Trim().Equals("") ? "null" : "'" + edtAuxTamanho.Text.Trim() + "'") +
+                            (edtAuxTamanho.Text.Trim().Equals("") ? "null" : "'" + Aux.EscapaJson(edtAuxTamanho.Text.Trim()) + "'") +
                             "\",\"localizador\":\"" +
-                            edtPosicao.Text +
+                            Aux.EscapaJson(edtPosicao.Text) +
                             "\",\"unid_compra\":\"" +
                             UnidadeCompra +
                             "\",\"unid_uso\":\"" +
@@ -927,7 +927,7 @@ namespace EvreVik
                             "\",\"preferencial\":\"" +
                             ckPreferencial.IsChecked.ToString() +
                             "\",\"inf_adprod\":\"" +
-                            inf_adprod +
+                            Aux.EscapaJson(inf_adprod) +
                             "\",\"nfci\":\"" +
                             nfci +
                             "\",\"cfop_entrada\":\"" +
