@@ -40,26 +40,25 @@ namespace EvreVik.classWebServiceRestFull
                     root = JsonConvert.DeserializeObject<Rootobject>(StringJson);
                     foreach (Row c in root.rows)
                     {
-                        // A flag counts as false only when it is "F" in any case; every other
-                        // value, including an empty one, counts as true. A null flag throws, which
-                        // stops the loop and keeps only the groups added so far. Empty or null
+                        // A flag counts as false when it is "F" in any case or null; every other
+                        // value, including an empty one, counts as true. Empty or null
                         // path and extension fields become "".
                         ListGrupo.Add(new classGrupoProd(Aux.StringToInt(c.id_grupo),
                                                          c.descricao,
                                                          c.mascara,
                                                          c.unidade_padrao,
-                                                         c.contem_estrutura.ToUpper().Equals("F") ? false : true,
+                                                         c.contem_estrutura?.ToUpper().Equals("F") == false ? true : false,
                                                          Aux.StringToInt(c.mercgru_categoria),
                                                          Aux.StringToInt(c.mercgru_contabil),
                                                          c.classif,
-                                                         c.permite_venda_pdv.ToUpper().Equals("F") ? false : true,
+                                                         c.permite_venda_pdv?.ToUpper().Equals("F") == false ? true : false,
                                                          Aux.StringToInt(c.autonum_qtd),
-                                                         c.grupo_pai.ToUpper().Equals("F") ? false : true,
+                                                         c.grupo_pai?.ToUpper().Equals("F") == false ? true : false,
                                                          string.IsNullOrEmpty(c.caminho_des_prod) ? "" : c.caminho_des_prod,
                                                          string.IsNullOrEmpty(c.ext_arquivo) ? "" : c.ext_arquivo,
                                                          string.IsNullOrEmpty(c.caminho_des_supri) ? "" : c.caminho_des_supri,
                                                          string.IsNullOrEmpty(c.ext_des_supri) ? "" : c.ext_des_supri,
-                                                         c.somar_calc_estoque.ToUpper().Equals("F") ? false : true,
+                                                         c.somar_calc_estoque?.ToUpper().Equals("F") == false ? true : false,
                                                          Aux.StringToInt(c.num_sequencial),
                                                          Aux.StringToInt(c.ax_padrao),
                                                          null));
