@@ -225,8 +225,8 @@ namespace EvreVik.classWebServiceRestFull
         }
 
         /// <summary>
-        /// Builds the product JSON by string concatenation, as an array holding one object, and
-        /// posts it as a form field named StringJson.
+        /// Builds the product JSON by string concatenation, as an array holding one object per
+        /// product, and posts it as a form field named StringJson.
         /// </summary>
         public async Task<bool> InsertPordutoNFe(ObservableCollection<DetProd> prod, nfeProcNFeInfNFeDet[] det, int id_cab_nfe, int id_clifor)
         {
@@ -236,7 +236,7 @@ namespace EvreVik.classWebServiceRestFull
                 // Every value is written as a JSON string, numbers included. A missing value is
                 // the text null inside quotes, not a JSON null, so the service receives it as that
                 // text.
-                StringJSon = "[{\"id_nf\":\"" + id_cab_nfe.ToString() + "\"," +
+                StringJSon = (StringJSon.Length == 0 ? "[" : StringJSon.TrimEnd(']') + ",") + "{\"id_nf\":\"" + id_cab_nfe.ToString() + "\"," +
                    "\"id_clifor\":\"" + id_clifor.ToString() + "\"," +
                    "\"id_prod\":\"" + c.id_prod.ToString() + "\"," +
                    "\"cod_forn\":\"" + JsonTexto(c.cProd) + "\",";
