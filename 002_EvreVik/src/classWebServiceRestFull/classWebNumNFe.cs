@@ -41,7 +41,7 @@ namespace EvreVik.classWebServiceRestFull
                         {"Operacao", "vNFExiste"},
                         {"id_clifor", id_clifor},
                         {"num_nfe", num_nfe},
-                        {"Operacao", num_serie_nf},
+                        {"num_serie_nf", num_serie_nf},
                         {"myCNPJ", Aux.SemFormatacao(apps.myCNPJ)}
                     };
 
