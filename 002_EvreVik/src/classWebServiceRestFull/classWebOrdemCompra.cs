@@ -114,7 +114,7 @@ namespace EvreVik.classWebServiceRestFull
                             desc_prazo, //desc_prazo
                             Aux.StringToInt(c.fase).ToString(), //fase
                             Aux.ConverterParaDecimal(c.vlr_tot_ped), //Total
-                            Aux.StringToInt(c.tipo_frete), //Id_tipo_frete
+                            tipo_frete, //Id_tipo_frete
                             Aux.StringToInt(c.id_user), //Id_usuario
                             obs,  //OBS
                             data_entrega, //Data de entrega
@@ -210,7 +210,7 @@ namespace EvreVik.classWebServiceRestFull
                             desc_prazo, //desc_prazo
                             Aux.StringToInt(c.fase).ToString(), //fase
                             Aux.ConverterParaDecimal(c.vlr_tot_ped), //Total
-                            Aux.StringToInt(c.tipo_frete), //Id_tipo_frete
+                            tipo_frete, //Id_tipo_frete
                             Aux.StringToInt(c.id_user), //Id_usuario
                             obs,  //OBS
                             data_entrega, //Data de entrega
