@@ -55,15 +55,24 @@ namespace EvreVik.classWebServiceRestFull
                     foreach (var c in root.rows)
                     {
                         // Convert maps a null field to 0 but throws on empty or non-numeric text.
-                        // ToInt16 also throws outside -32768..32767. Any of these ends the loop in
-                        // the silent catch, which returns only the terms added before the bad row.
-                        ListPrazo.Add(new classPrazoPagamento(System.Convert.ToInt32(c.id), c.desc_prazo, System.Convert.ToInt16(c.dias_entre_parc), System.Convert.ToInt16(c.qtd_parcela)));
+                        // ToInt16 also throws outside -32768..32767. Such a row is skipped and the
+                        // remaining rows are still read.
+                        try
+                        {
+                            ListPrazo.Add(new classPrazoPagamento(System.Convert.ToInt32(c.id), c.desc_prazo, System.Convert.ToInt16(c.dias_entre_parc), System.Convert.ToInt16(c.qtd_parcela)));
+                        }
+                        catch (FormatException)
+                        {
+                        }
+                        catch (OverflowException)
+                        {
+                        }
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                System.Windows.MessageBox.Show(ex.Message);
             }
             return ListPrazo;
         }
