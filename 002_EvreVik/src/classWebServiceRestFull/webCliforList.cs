@@ -21,7 +21,7 @@ namespace EvreVik.classWebServiceRestFull
         #region Lista Cliente/Fornecedor 
         /// <summary>
         /// Tag, TipoBusca and Parametro are passed to the service as they are. Any exception is
-        /// swallowed without logging, and the rows collected before it are returned.
+        /// shown to the user in a message, and the rows collected before it are returned.
         /// </summary>
         public async Task<ObservableCollection<classListClifor>> ListaClifor(string Tag, string TipoBusca, string Parametro)
         {
@@ -87,7 +87,10 @@ namespace EvreVik.classWebServiceRestFull
                            Aux.StringToInt(c.indfinal), Aux.StringToInt(c.id_representante), Aux.StringToInt(c.repre_dia_vcto), Aux.StringToInt(c.repre_dia_fechamento), c.crc_contador, Aux.ConverterParaDecimal(c.valor_cashback), Aux.ConvertToBoolean(c.lgpd_aceite), c.lgpd_protocolo));
                     }
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Houve um erro ao carregar a lista de cadastros. \r\n\r\n\r\n" + ex.Message, "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                }
             }
             return ListClifor;
         }
