@@ -66,6 +66,8 @@ namespace EvreVik
         {
             string myEmpresa = "";
             string Repres = "";
+            string PerInicio = DataInicio;
+            string PerFim = DataFim;
             TextInfo textInfo = cultureInfo.TextInfo;
             Selects.SelectsClifor s_clifor = new Selects.SelectsClifor();
             Selects.SelectFone s_Fone = new Selects.SelectFone();
@@ -155,13 +157,13 @@ namespace EvreVik
                         Mes = 12;
                         Ano -= 1;
                     }
-                    DataInicio = "01/" + Mes.ToString("00") + "/" + Ano.ToString();
+                    PerInicio = "01/" + Mes.ToString("00") + "/" + Ano.ToString();
 
-                    // DataInicio and DataFim are overwritten here, and these new values, not the
-                    // constructor's, go into the file name below.
-                    DataFim = c.repre_dia_fechamento.ToString("00") + "/" + Mes.ToString("00") + "/" + Ano.ToString();
+                    // The period is kept in PerInicio and PerFim, so the fields keep the
+                    // constructor's values, and these new values go into the file name below.
+                    PerFim = c.repre_dia_fechamento.ToString("00") + "/" + Mes.ToString("00") + "/" + Ano.ToString();
 
-                    ws.Cell("A7").Value = "Comissão do Periodo: " + DataInicio + " a " + DataFim;
+                    ws.Cell("A7").Value = "Comissão do Periodo: " + PerInicio + " a " + PerFim;
                     ws.Range("A7:K7").Row(1).Merge();
 
                     Repres = c.nome_rep;
@@ -174,7 +176,7 @@ namespace EvreVik
                 // valid Windows file name. For example, "A/B & C" becomes "AB E C - 01.12.2023 a
                 // 20.12.2023". With no detail records, Repres is empty and the name starts with "
                 // - ".
-                Repres = Repres.Replace("/", "").Replace("'", "").Replace("&", "E") + " - " + DataInicio.Replace("/", ".") + " a " + DataFim.Replace("/", ".");
+                Repres = Repres.Replace("/", "").Replace("'", "").Replace("&", "E") + " - " + PerInicio.Replace("/", ".") + " a " + PerFim.Replace("/", ".");
 
                 #region "Formata Cabeçalho"
 
@@ -313,9 +315,10 @@ namespace EvreVik
             }
             catch (Exception de)
             {
-                // Any failure while filling the sheet is swallowed, and the save below still runs
-                // with whatever was written.
+                // Any failure while filling the sheet is shown, and the save below does not run.
                 var ex = de.ToString();
+                System.Windows.MessageBox.Show("Erro ao gerar o arquivo: " + de.Message, "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             try
@@ -328,11 +331,16 @@ namespace EvreVik
             {
                 var ex = d.ToString();
                 // This matches the Portuguese text of the file-in-use error, so the hint appears
-                // only when that message language is active. Other save errors show nothing.
+                // only when that message language is active. Other save errors show their message.
                 if (ex.ToString().Contains("porque ele está sendo usado por outro processo"))
                 {
                     System.Windows.MessageBox.Show("O Arquivo está aberto feche para poder atualizar!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
+                else
+                {
+                    System.Windows.MessageBox.Show("Erro ao salvar o arquivo: " + d.Message, "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+                return;
 
             }
 
