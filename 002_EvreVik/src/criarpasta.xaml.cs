@@ -83,7 +83,10 @@ namespace EvreVik
                     SharedVariables.apps.UnidadeUso = Sigla;
                 }
                 else
+                {
                     this.DialogResult = false;
+                    return;
+                }
 
                 SharedVariables.apps.NomePasta = edtNomePasta.Text;
                 this.DialogResult = true;
@@ -134,7 +137,7 @@ namespace EvreVik
 
                                 string INSERT = "insert into produto_grupo (id_grupo, descricao, mascara, unidade_padrao, contem_estrutura, mercgru_categoria, mercgru_contabil, usarnroserie, autonum_qtd,num_sequencial) values ('-1', 'ORGANIZAÇÃO POR PASTAS', 'PASTA', 'PC', 'T', '2','1','T','12','0')";
                                 if (!await Update.ExcSql(SharedVariables.apps.StrConn, INSERT))
-                                { this.DialogResult = false; }
+                                { this.DialogResult = false; return; }
 
                                 #region Recente_Inserida
                                 // Re-reads the just-seeded row on a fresh connection to load the
@@ -174,6 +177,7 @@ namespace EvreVik
                 catch (Exception)
                 {
                     this.DialogResult = false;
+                    return;
                 }
                 #endregion
 
@@ -208,6 +212,7 @@ namespace EvreVik
                         {
                             MessageBox.Show(ex.ToString());
                             this.DialogResult = false;
+                            return;
                         }
                     }
                 }
@@ -220,6 +225,7 @@ namespace EvreVik
                 if (!await Update.ExcSql(SharedVariables.apps.StrConn, UPDATE))
                 {
                     this.DialogResult = false;
+                    return;
                 }
                 #endregion
 
@@ -269,6 +275,7 @@ namespace EvreVik
                         {
                             MessageBox.Show(ex.ToString());
                             this.DialogResult = false;
+                            return;
                         }
                     }
                 }
