@@ -242,7 +242,7 @@ namespace EvreVik
                 if (email.ListConfgSMTP == null || email.ListConfgSMTP.Count == 0)
                 {
                     if (!await Insert()) return;
-
+                    await email.ListaConfgSMTP(SharedVariables.apps.StrConn);
                 }
                 else
                 {
@@ -373,7 +373,6 @@ namespace EvreVik
 
             using (var Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
             {
-                Conex1.Open();
                 string INSERT = "insert into usuario_email (id_user, email, senha) " +
                                          "values (@id_user, @email, @senha) ";
 
@@ -386,7 +385,7 @@ namespace EvreVik
                     pgCom.Parameters.AddWithValue("senha", crypto.Encrypt(edtSenha.Password));
                     try
                     {
-
+                        Conex1.Open();
                         pgCom.ExecuteNonQuery();
                         s_EmailUSer.ListEmailUser.Add(new classUserEmailSenha(id_user, Nome, edtEmail.Text.Trim(), crypto.Encrypt(edtSenha.Password)));
                         GridUsuario.Items.Refresh();
@@ -424,7 +423,6 @@ namespace EvreVik
 
             using (var Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
             {
-                Conex1.Open();
                 string UPDATE = "update usuario_email set email= @email, senha = @senha where id_user = @id_user";
 
                 using (var pgCom = new NpgsqlCommand(UPDATE, Conex1))
@@ -434,6 +432,7 @@ namespace EvreVik
                     pgCom.Parameters.AddWithValue("id_user", id_user);
                     try
                     {
+                        Conex1.Open();
                         pgCom.ExecuteNonQuery();
                         foreach (classUserEmailSenha c in s_EmailUSer.ListEmailUser)
                         {
@@ -464,7 +463,6 @@ namespace EvreVik
 
             using (var Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
             {
-                Conex1.Open();
                 string INSERT = "insert into  email_smtp (smtp, porta, habilita_ssl, use_default_credentials) " +
                                          "values ( @smtp, @porta, @habilita_ssl, @use_default_credentials) ";
 
@@ -473,14 +471,14 @@ namespace EvreVik
 
 
                     pgCom.Parameters.AddWithValue("smtp", edtSmtp.Text.Trim());
-                    // The port is sent as Int16, so digit-only text is accepted only up to 32767.
-                    pgCom.Parameters.AddWithValue("porta", Convert.ToInt16(edtPorta.Text.Trim()));
                     pgCom.Parameters.AddWithValue("habilita_ssl", tgSSL.Toggled1);
                     pgCom.Parameters.AddWithValue("use_default_credentials", tgUseDefaultCredentials.Toggled1);
 
                     try
                     {
-
+                        // The port is sent as Int16, so digit-only text is accepted only up to 32767.
+                        pgCom.Parameters.AddWithValue("porta", Convert.ToInt16(edtPorta.Text.Trim()));
+                        Conex1.Open();
                         pgCom.ExecuteNonQuery();
                         // The id of the new row is read back so that later edits and deletes
                         // target it.
@@ -506,7 +504,6 @@ namespace EvreVik
 
             using (var Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
             {
-                Conex1.Open();
                 string UPDATE = "update email_smtp set smtp = @smtp," +
                                          "porta= @porta, habilita_ssl = @habilita_ssl, use_default_credentials = @use_default_credentials where id = @id";
 
@@ -522,6 +519,7 @@ namespace EvreVik
                         // The conversion sits inside the try, so a port over 32767 ends in the
                         // message box and a false result.
                         pgCom.Parameters.AddWithValue("porta", Convert.ToInt16(edtPorta.Text.Trim()));
+                        Conex1.Open();
                         pgCom.ExecuteNonQuery();
                         TipoRetorno = true;
 
