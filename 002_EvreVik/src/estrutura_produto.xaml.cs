@@ -1856,6 +1856,7 @@ namespace EvreVik
                     // Set for each product, so after the loop it holds the last one. AddItem_Click
                     // uses it to select the new row.
                     SharedVariables.apps.id_produto = produtos_estru.id_prod;
+                    Pasta = false;
                     if (produtos_estru.id_grupo == -1)
                     {
                         Pasta = true;
@@ -1892,6 +1893,10 @@ namespace EvreVik
                         if (await wEstru.IncluirItemEstrutura(StrJSon))
                         {
                             ID_PROD = produtos_estru.id_prod;
+                        }
+                        else
+                        {
+                            return false;
                         }
                     }
                     else
@@ -2049,7 +2054,6 @@ namespace EvreVik
             {
                 id_pai = selectedItem.id_pai;
                 id_prod = selectedItem.id_prod;
-                selectedItem.qtd = 1000;
             }
 
             string DtInicio = "";

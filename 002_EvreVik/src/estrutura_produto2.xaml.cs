@@ -463,6 +463,7 @@ namespace EvreVik
                 foreach (var app_item in app.Produto)
                 {
                     SharedVariables.apps.id_produto = app_item.id_prod;
+                    Pasta = false;
                     if (app_item.id_grupo == -1)
                     {
                         Pasta = true;
@@ -511,6 +512,8 @@ namespace EvreVik
                         {
                             ID_PROD = app_item.id_prod;
                         }
+                        else
+                            return false;
                     } else
                     {
                         using (NpgsqlConnection Conex4 = new NpgsqlConnection(SharedVariables.apps.StrConn))
