@@ -482,7 +482,7 @@ namespace EvreVik
                         return false;
                     }
 
-                    bool Result = PodeInserir(item.id_prod, app_item.id_prod);
+                    bool Result = await PodeInserir(item.id_prod, app_item.id_prod);
                     if (!Result)
                         return false;
 
@@ -1209,7 +1209,7 @@ namespace EvreVik
                             return;
                         }
 
-                        bool Result = PodeInserir(item.id_prod, ListBackup.id_prod);
+                        bool Result = await PodeInserir(item.id_prod, ListBackup.id_prod);
                         if (!Result)
                             return;
 
@@ -1552,12 +1552,12 @@ namespace EvreVik
         /// <summary>
         /// A paste is always a copy; moving happens only by dragging.
         /// </summary>
-        private void mnColarItem_Click(object sender, RoutedEventArgs e)
+        private async void mnColarItem_Click(object sender, RoutedEventArgs e)
         {
             classViewEstrutura item = GridTabEstrutura.SelectedItem as classViewEstrutura;
             if (item == null)
                 return;
-            bool Result = PodeInserir(item.id_prod, ListBackup.id_prod);
+            bool Result = await PodeInserir(item.id_prod, ListBackup.id_prod);
             if(Result)
                 ColaOuMoveItem(true);
         }
@@ -1567,10 +1567,10 @@ namespace EvreVik
         /// the target, and rejects the candidate if it is among them. Example: A contains B and B
         /// contains C. Pasting A under C finds ancestors {B, A} and is refused.
         /// </summary>
-        private bool PodeInserir(int idPaiOndeVaiSerUsado, int id_prod)
+        private async Task<bool> PodeInserir(int idPaiOndeVaiSerUsado, int id_prod)
         {
             ListOndeUsado = new List<int>();
-            BuscaRecusrOndeUsado(idPaiOndeVaiSerUsado);
+            await BuscaRecusrOndeUsado(idPaiOndeVaiSerUsado);
             foreach (var x in ListOndeUsado)
             {
                 if (id_prod == x)
@@ -1586,7 +1586,7 @@ namespace EvreVik
         /// "ID_FILHO" lists the links where this product is the child. Each parent found is added
         /// and then searched in turn, climbing to the top-level products.
         /// </summary>
-        async void BuscaRecusrOndeUsado(int id_prod)
+        async Task BuscaRecusrOndeUsado(int id_prod)
         {
             var Resul = await sEstru.ListaViewEstrutura(SharedVariables.apps.StrConn, id_prod.ToString(), "ID_FILHO", 0);
             foreach (var x in Resul)
@@ -1594,7 +1594,7 @@ namespace EvreVik
                 if (x.id_prod > 0)
                 {
                     ListOndeUsado.Add(x.id_pai);
-                    BuscaRecusrOndeUsado(x.id_pai);
+                    await BuscaRecusrOndeUsado(x.id_pai);
                 }
             }
         }
@@ -1982,9 +1982,9 @@ namespace EvreVik
             if (OndeUsado.Count == 1)            
                 await Update.ExcSql(SharedVariables.apps.StrConn, "delete from produto_cad where id_prod ='" + item.id_prod + "' and id_grupo = '-1';");
 
-            // The folder's children are taken as the qtd rows right after it in index order, with
+            // The folder's children are taken as the qtd rows right after it in the list, with
             // qtd being the number of distinct child link ids.
-            int index = item.index;
+            int index = ListEstrutura.IndexOf(item);
             int qtd = (from x in ListEstrutura
                                           where x.id_pai == item.id_prod
                        group x by new { x.id
@@ -1998,7 +1998,7 @@ namespace EvreVik
                 var TestarStruturação = await sEstruAux.ListaViewEstrutura(SharedVariables.apps.StrConn, item.id_pai.ToString(), "IDs", 0);
 
                 // Os filhos da pasta passam para o pai da pasta
-                foreach (var x in ListEstrutura.Where(x => x.index > index && x.index <= index + qtd))
+                foreach (var x in ListEstrutura.Skip(index + 1).Take(qtd).ToList())
                 {
                     // When the parent already has the product, its quantity is added to the
                     // existing link and the folder's row is marked index -1 for removal. Example:
@@ -2080,7 +2080,7 @@ namespace EvreVik
                 await Update.ExcSql(SharedVariables.apps.StrConn, "delete from produto_cad where id_prod ='" + item.id_prod + "' and id_grupo = '-1'");
             }
 
-            int index = item.index;
+            int index = ListEstrutura.IndexOf(item);
             // Apagar todos os filhos da pasta.
             int qtd = (from x in ListEstrutura
                             where x.id_pai == item.id_prod
@@ -2092,18 +2092,11 @@ namespace EvreVik
                        select g.First()).ToList().Count;
             classViewEstrutura j = null;
 
-            // Removes the qtd rows that follow the folder in index order, one per pass, for the
-            // same enumeration reason as above.
-            for (int i = 0; i < qtd; i ++)
+            // Removes the qtd rows that follow the folder in the list, one per pass.
+            List<classViewEstrutura> filhos = ListEstrutura.Skip(index + 1).Take(qtd).ToList();
+            for (int i = 0; i < filhos.Count; i ++)
             {
-                foreach (var x in from r in ListEstrutura
-                               where r.index > index
-                               && r.index <= index + qtd
-                               select r )
-                {
-                    j = x;
-                    break;
-                }
+                j = filhos[i];
                 ListEstrutura.Remove(j);
                 ListEstrutura.Remove(item);
             }
