@@ -189,7 +189,7 @@ namespace EvreVik
         }
         /// <summary>
         /// Records confirmation of the operation for each white-marked sibling entry. Any failure
-        /// is swallowed, so the user gets no error.
+        /// is shown to the user in a message box.
         /// </summary>
         private async void mnConfOperacao_Click(object sender, RoutedEventArgs e)
         {
@@ -226,13 +226,14 @@ namespace EvreVik
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
         /// <summary>
-        /// Records that the operation is unknown, with the same lookup and silent failure as the
+        /// Records that the operation is unknown, with the same lookup and failure message as the
         /// confirmation handler.
         /// </summary>
         private async void mnDescoOperacao_Click(object sender, RoutedEventArgs e)
@@ -270,8 +271,9 @@ namespace EvreVik
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -327,8 +329,9 @@ namespace EvreVik
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -385,6 +388,7 @@ namespace EvreVik
                                                 if (saveFileDialog.ShowDialog() == true)
                                                 {
                                                     File.WriteAllBytes(saveFileDialog.FileName, s_Selects.SelectXMLPendente(SharedVariables.apps.StrConn, info.id));
+                                                    MessageBox.Show("O Arquivo foi salvo na pasta especificada!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
                                                 }
                                             }
                                             catch (Exception ex)
@@ -397,9 +401,8 @@ namespace EvreVik
                                                     MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
                                                     return;
                                                 }
+                                                MessageBox.Show(ex.Message, "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
                                             }
-
-                                            MessageBox.Show("O Arquivo foi salvo na pasta especificada!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
                                         }
                                         catch (Exception er)
                                         {
@@ -502,13 +505,15 @@ namespace EvreVik
         /// </summary>
         private async void mnSalvarXML_Click(object sender, RoutedEventArgs e)
         {
-            await SalvarXML();
-            System.Windows.MessageBox.Show("Uma cópia do XML foi salva no Desktop", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            if (await SalvarXML())
+                System.Windows.MessageBox.Show("Uma cópia do XML foi salva no Desktop", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            else
+                System.Windows.MessageBox.Show("Não foi possível salvar o XML", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         /// <summary>
-        /// Returns false when nothing is selected or the built path leaves the Desktop. Otherwise
-        /// it returns true, even if the write threw.
+        /// Returns false when nothing is selected, the built path leaves the Desktop or the write
+        /// threw. Otherwise it returns true.
         /// </summary>
         private async Task<bool> SalvarXML()
         {
@@ -548,6 +553,7 @@ namespace EvreVik
             }
             catch (Exception er)
             {
+                return false;
             }
 
             return true;
