@@ -85,6 +85,8 @@ namespace EvreVik
                     edtComp.Text = c.complemento;
                     edtBairro.Text = c.bairro;
 
+                    cbxEstado.SelectionChanged -= cbxEstado_SelectionChanged;
+
                     foreach (classAuxEstado x in cbxEstado.ItemsSource)
                     {
                         if (c.uf.Equals(x.sigla))
@@ -99,9 +101,8 @@ namespace EvreVik
 
                     cbxEstado.SelectionChanged += cbxEstado_SelectionChanged;
 
-                    // Cities load only once, for the state of the stored address.
-                    if(cbxCidades.ItemsSource == null)
-                        cbxCidades.ItemsSource = await cidades.BuscaCidades(SharedVariables.apps.StrConn, UF);
+                    // Cities load for the state of the stored address.
+                    cbxCidades.ItemsSource = await cidades.BuscaCidades(SharedVariables.apps.StrConn, UF);
 
                     foreach (classCidades x in cbxCidades.ItemsSource)
                     {
@@ -125,6 +126,7 @@ namespace EvreVik
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
             if (imgAdd.Tag.Equals("D")) return;
+            cbxEstado.SelectionChanged -= cbxEstado_SelectionChanged;
             cbxEstado.SelectionChanged += cbxEstado_SelectionChanged;
             InsertOuEdite = "I";
             Habilitado(true);
@@ -476,7 +478,7 @@ namespace EvreVik
             if (!SimNao)
             {
                 InsertOuEdite = "";
-                imgAdd.Tag = "A";
+                imgAdd.Tag = id == 0 ? "A" : "D";
                 imgEditar.Tag = "A";
                 imgOk.Tag = "D";
                 imgCancelar.Tag = "EA";
@@ -518,6 +520,7 @@ namespace EvreVik
                                 edtBairro.Text = rsp.bairro.ToUpper();
 
                             string Sigla = "";
+                            cbxEstado.SelectionChanged -= cbxEstado_SelectionChanged;
                             foreach (classAuxEstado c in s_Estados.ListAuxEstado)
                             {
                                 if (c == null) { break; }
@@ -528,10 +531,10 @@ namespace EvreVik
                                     break;
                                 }
                             }
-                            // The city list is fetched only when none is loaded. Matching below
+                            cbxEstado.SelectionChanged += cbxEstado_SelectionChanged;
+                            // The city list is fetched for the returned state. Matching below
                             // iterates cidades.ListCidades rather than the combo items.
-                            if(cbxCidades.ItemsSource == null)
-                                cbxCidades.ItemsSource = await cidades.BuscaCidades(SharedVariables.apps.StrConn, Sigla);
+                            cbxCidades.ItemsSource = await cidades.BuscaCidades(SharedVariables.apps.StrConn, Sigla);
 
                             foreach (classCidades c in cidades.ListCidades)
                             {
