@@ -108,7 +108,7 @@ namespace EvreVik
                 ItemPedido.fase_pcp = "3";
                 // GerarDemanda reads s_pedido.ListPedidoProduto, which this call refills.
                 GridProduto.ItemsSource = await s_pedido.ListaPedidoProduto(SharedVariables.apps.StrConn, ItemPedido.id_pedido,0);
-                GerarDemanda(ItemPedido.id_pedido);
+                await GerarDemanda(ItemPedido.id_pedido);
                 if (await Update.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_cliente set fase_pcp_prod ='2' where id_pedido = '" + ItemPedido.id_pedido.ToString() + "'"))
                 {
                     foreach (var x in s_pedido.ListPedidoProduto)
@@ -184,7 +184,7 @@ namespace EvreVik
             // quantity.
             if(item.usar_estoque > item.em_estoq)
             {
-                item.usar_estoque = item.em_estoq;
+                item.usar_estoque = Math.Min(item.em_estoq, item.qtd);
                 MessageBox.Show("A quantidade informada é maior que a quantidade em estoque!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
                 listEscolhaProduzir.Items.Refresh();
             }
@@ -200,7 +200,7 @@ namespace EvreVik
         {
         }
 
-        private async void GerarDemanda(int id_pedido)
+        private async Task GerarDemanda(int id_pedido)
         {
             ViewModel.Composicao op = new ViewModel.Composicao();
             ViewModel.SubProdutoAProduzir spp = new ViewModel.SubProdutoAProduzir();
@@ -400,7 +400,7 @@ namespace EvreVik
                         else
                         {
                             if (!await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_demanda set qtd = (qtd + "
-                                + Aux.ReplaceVirgula((x.qtd * x.produzir).ToString())
+                                + Aux.ReplaceVirgula(Valor.ToString())
                                 + ") where id_pedido ='" + id_pedido.ToString() + "' and id_prod = '"
                                 + x.id_prod.ToString() + "'"))
                                 SQLite.InsertLogErroOP(id_pedido, SharedVariables.apps.ErrosSQL);
