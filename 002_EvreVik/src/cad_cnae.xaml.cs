@@ -356,7 +356,7 @@ namespace EvreVik
                 classCNAE item = GridCNAE.SelectedItem as classCNAE;
                 if (item != null && !InsertOuEdite.Equals("I"))
                 {
-                    item.ativo = AtualizarTela();
+                    AtualizarTela();
                     GridCNAE.Items.Refresh();
                 }
                 else if (item == null && InsertOuEdite.Equals("I") && imgOk.Tag.Equals("A"))

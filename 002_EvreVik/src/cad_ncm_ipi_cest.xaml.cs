@@ -453,11 +453,11 @@ namespace EvreVik
             if (imgOk.Tag.Equals("D"))
                 return;
             classNCM d = GridNCM.SelectedItem as classNCM;
-            // On an existing row outside insert mode, the toggle is written straight into the grid
-            // row. The database only changes when Salvar is clicked.
+            // On an existing row outside insert mode, only the toggle changes. The grid row and the
+            // database change when Salvar is clicked.
             if (d != null && !InsertOuEdit.Equals("I"))
             {
-                d.situacao = AtualizarTela();
+                AtualizarTela();
                 GridNCM.Items.Refresh();
             }
             else if (d == null && InsertOuEdit.Equals("I") && imgOk.Tag.Equals("A"))

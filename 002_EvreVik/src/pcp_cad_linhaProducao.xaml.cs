@@ -146,6 +146,7 @@ namespace EvreVik
                 if (await SQL.ExcSql(SharedVariables.apps.StrConn, "update pcp_linha_producao set nome_linha='" + edtNomeLinha.Text.Trim().Replace("'", "''") + "', ativo='" + Status.Tag + "' where id='" + l.id.ToString() + "'"))
                 {
                     l.nome_linha = edtNomeLinha.Text.Trim();
+                    l.ativo = Status.Tag.Equals("T");
                     
                     AtualizarAoSair = true;
                     GridLinhasProducao.IsEnabled = true;
@@ -181,6 +182,7 @@ namespace EvreVik
                     ToggleButton(l.ativo);
                     GridLinhasProducao.IsEnabled = true;
                 }
+                GridLinhasProducao.IsEnabled = true;
                 Habilitado(false);
             }
         }
@@ -211,7 +213,7 @@ namespace EvreVik
             classLinhaProducao m = GridLinhasProducao.SelectedItem as classLinhaProducao;
             if (m != null && (!InsertOuEdit.Equals("I")))
             {
-                m.ativo = AtualizarTela();
+                AtualizarTela();
                 GridLinhasProducao.Items.Refresh();
             }
             else if ((m == null) && (InsertOuEdit.Equals("I")) && (imgOk.Tag.Equals("A")))

@@ -192,6 +192,7 @@ namespace EvreVik {
                     // Atualizando Dados
                     item.nome_processo = edtNomeProcesso.Text.Trim();
                     item.desc_processo = richText.ToUpper();
+                    item.ativo = Status.Tag.Equals("T");
                     AtualizarAoSair = true;
 
                     GridProcessoProducao.IsEnabled = true;
@@ -231,6 +232,7 @@ namespace EvreVik {
                     GridProcessoProducao.IsEnabled = true;
                 }
 
+                GridProcessoProducao.IsEnabled = true;
                 Habilitado(false);
             }
         }
@@ -261,6 +263,7 @@ namespace EvreVik {
             if (item == null) return;
 
             GridProcessoProducao.ItemsSource = await s_pcp.ListaProcessosProducao(SharedVariables.apps.StrConn, item.id);
+            if (imgOk.Tag.Equals("D")) Habilitado(false);
         }
 
         private void Grid_MouseUp(object sender, MouseButtonEventArgs e) {
@@ -268,7 +271,7 @@ namespace EvreVik {
             var Item = this.GridProcessoProducao.SelectedItem as classProcessos;
 
             if (Item != null && !InsertOuEdit.Equals("I")) {
-                Item.ativo = AtualizarTela();
+                AtualizarTela();
                 GridProcessoProducao.Items.Refresh();
             } else if (Item == null && InsertOuEdit.Equals("I") && imgOk.Tag.Equals("A"))
             {
