@@ -69,13 +69,12 @@ namespace EvreVik
         /// </summary>
         string[] ArrayTag = null;
         string[] ArrayTagIdPai = null;
-        int Id_Produto = 0;
         int Id_PaiPrincipal = 0;
         int id_estrutura = 0;
         int ItemNaTabela = 0;
         /// <summary>
-        /// Position of the next step in the route. AddRoteiro recomputes it from the route size
-        /// before saving.
+        /// Position of the next step in the route. AddRoteiro recomputes it from the highest
+        /// id_seq in the route before saving.
         /// </summary>
         int Max_id_seq = 0;
         int ID_Edicao = 0;
@@ -1205,7 +1204,7 @@ namespace EvreVik
                 switch (result)
                 {
                     case MessageBoxResult.Yes:
-                        await auxFoto.ExcluirtFoto(Id_Produto, SharedVariables.apps.StrConn);
+                        await auxFoto.ExcluirtFoto(Aux.StringToInt(IdFilhoTreeview), SharedVariables.apps.StrConn);
                         myFoto.Source = new BitmapImage(new Uri(@"/Icons;component/ImagensComum/semfoto.png", UriKind.Relative));
                         break;
 
@@ -1391,7 +1390,7 @@ namespace EvreVik
 
         /// <summary>
         /// Saves the step selected in the available-process grid at the end of the route. The new
-        /// position is the route size plus one: with 3 steps, the new one gets id_seq 4. The step
+        /// position is the highest id_seq plus one: with steps 1, 3, the new one gets id_seq 4. The step
         /// moves from the available list to the route list only when the save returns an id above
         /// 0; otherwise both lists stay as they are.
         /// </summary>
@@ -1404,12 +1403,11 @@ namespace EvreVik
                 return false;
 
             // Whatever earlier handlers stored in Max_id_seq, the position is recomputed here from
-            // the route size.
-            Max_id_seq = s_pcp.ListProcessosRoteiro.Count + 1;
+            // the highest id_seq in the route.
+            Max_id_seq = s_pcp.ListProcessosRoteiro.Count > 0 ? s_pcp.ListProcessosRoteiro.Max(x => x.id_seq) + 1 : 1;
 
-            // cbxHora.Value is a nullable decimal, so reading .Value requires the time field to
-            // hold a number.
-            decimal horas = cbxHora.Value.Value;
+            // cbxHora.Value is a nullable decimal; an empty time field is saved as zero.
+            decimal horas = cbxHora.Value.GetValueOrDefault();
             int RetornoID = await s_pcp.SalvarRoteiro(SharedVariables.apps.StrConn, id_estrutura, Aux.StringToInt(IdFilhoTreeview),
                 drv.id, drv.desc_processo, horas, Max_id_seq);
 
