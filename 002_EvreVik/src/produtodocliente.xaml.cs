@@ -557,7 +557,7 @@ namespace EvreVik
                                             else
                                                 margem = produto.margem;
 
-                                            await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', margem_venda='" + Aux.ConverterDecimalString(margem) + "' where id_prod='" + produto.id_prod.ToString() + "';");
+                                            await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', margem_venda='" + Aux.ReplaceVirgula((margem / 100).ToString()) + "' where id_prod='" + produto.id_prod.ToString() + "';");
                                         }
                                         else
                                         {
@@ -566,7 +566,7 @@ namespace EvreVik
                                             else
                                                 margem = produto.margem;
                                             
-                                            await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', margem_venda='" + Aux.ConverterDecimalString(margem) + "' where id_prod='" + produto.id_prod.ToString() + "';");
+                                            await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', margem_venda='" + Aux.ReplaceVirgula((margem / 100).ToString()) + "' where id_prod='" + produto.id_prod.ToString() + "';");
                                         }
                                     }
                                     
@@ -594,8 +594,6 @@ namespace EvreVik
                                             else
                                                 margem = produto.margem;
                                         }
-
-                                        margem += ValorDoReajuste;
                                         
                                         await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', margem_venda='" + Aux.ReplaceVirgula((margem / 100).ToString()) + "' where id_prod='" + produto.id_prod.ToString() + "';");
                                     }
@@ -1013,11 +1011,15 @@ namespace EvreVik
             
         }
 
-        private void AddArquivo(string path)
+        private async void AddArquivo(string path)
         {
             string Extensao = System.IO.Path.GetExtension(path);
             // The group combo is set to the all-groups entry before the file is read.
+            cbxGrupoProd.SelectionChanged -= cbxGrupoProd_SelectionChanged;
             cbxGrupoProd.Text = "TODOS OS GRUPOS";
+            cbxGrupoProd.SelectionChanged += cbxGrupoProd_SelectionChanged;
+            id_grupo = -1000;
+            GridProduto.ItemsSource = await sProd.ListaProdutoDoCliente(SharedVariables.apps.StrConn, id_clifor, id_grupo);
 
             // The extension check is case-sensitive, so a ".XLSX" file is rejected.
             if (!Extensao.Contains("xlsx"))
