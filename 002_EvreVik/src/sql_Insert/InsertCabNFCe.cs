@@ -360,27 +360,27 @@ namespace EvreVik.sql_Insert
                             "\"id_dest\":\"" + ((int)classDestinoOperacao.IdDestino.OpInterna).ToString() + "\"," +
                             "\"cfop_nf\":\"" + "null" + "\"," +
                             "\"desc_cfop\":\"" + "null" + "\"," +
-                            "\"nat_operacao\":\"" + natOP + "\"," +
+                            "\"nat_operacao\":\"" + Aux.EscapaJson(natOP) + "\"," +
                             "\"data_emissao\":\"" + data_emissao.ToString() + "\"," +
                             "\"data_saida\":\"" + data_saida.ToString() + "\"," +
-                            "\"emi_cnpj\":\"" + emi_cnpj + "\"," +
-                            "\"emi_xnome\":\"" + emi_xnome.Trim() + "\"," +
-                            "\"emi_xfantasia\":\"" + emi_xfantasia.Trim() + "\"," +
-                            "\"emi_logradouro\":\"" + emi_logradouro.Trim() + "\"," +
-                            "\"emi_num\":\"" + emi_num.Trim() + "\"," +
-                            "\"emi_complemento\":\"" + emi_complemento.Trim() + "\"," +
-                            "\"emi_bairro\":\"" + emi_bairro.Trim() + "\"," +
+                            "\"emi_cnpj\":\"" + Aux.EscapaJson(emi_cnpj) + "\"," +
+                            "\"emi_xnome\":\"" + Aux.EscapaJson(emi_xnome.Trim()) + "\"," +
+                            "\"emi_xfantasia\":\"" + Aux.EscapaJson(emi_xfantasia.Trim()) + "\"," +
+                            "\"emi_logradouro\":\"" + Aux.EscapaJson(emi_logradouro.Trim()) + "\"," +
+                            "\"emi_num\":\"" + Aux.EscapaJson(emi_num.Trim()) + "\"," +
+                            "\"emi_complemento\":\"" + Aux.EscapaJson(emi_complemento.Trim()) + "\"," +
+                            "\"emi_bairro\":\"" + Aux.EscapaJson(emi_bairro.Trim()) + "\"," +
                             "\"emi_ibge\":\"" + emi_ibge.ToString() + "\"," +
-                            "\"emi_cidade\":\"" + emi_cidade.Trim() + "\"," +
-                            "\"emi_uf\":\"" + emi_uf + "\"," +
-                            "\"emi_cep\":\"" + emi_cep + "\"," +
+                            "\"emi_cidade\":\"" + Aux.EscapaJson(emi_cidade.Trim()) + "\"," +
+                            "\"emi_uf\":\"" + Aux.EscapaJson(emi_uf) + "\"," +
+                            "\"emi_cep\":\"" + Aux.EscapaJson(emi_cep) + "\"," +
                             "\"emi_idpais\":\"" + emi_idpais.ToString() + "\"," +
-                            "\"emi_xpais\":\"" + emi_xpais + "\"," +
-                            "\"emi_fone\":\"" + emi_fone + "\"," +
-                            "\"emi_email\":\"" + (string.IsNullOrEmpty(emi_email) ? "null" : emi_email) + "\"," +
-                            "\"emi_ie\":\"" + emi_ie + "\"," +
+                            "\"emi_xpais\":\"" + Aux.EscapaJson(emi_xpais) + "\"," +
+                            "\"emi_fone\":\"" + Aux.EscapaJson(emi_fone) + "\"," +
+                            "\"emi_email\":\"" + (string.IsNullOrEmpty(emi_email) ? "null" : Aux.EscapaJson(emi_email)) + "\"," +
+                            "\"emi_ie\":\"" + Aux.EscapaJson(emi_ie) + "\"," +
                             "\"emi_crt\":\"" + emi_crt.ToString() + "\"," +
-                            "\"emi_im\":\"" + (string.IsNullOrEmpty(emi_im) ? "null" : emi_im) + "\"," +
+                            "\"emi_im\":\"" + (string.IsNullOrEmpty(emi_im) ? "null" : Aux.EscapaJson(emi_im)) + "\"," +
                             "\"emi_cnae\":\"" + emi_cnae.ToString() + "\"," +
                             "\"id_destinatario\":\"" + "null" + "\"," +
                             "\"dest_razao_social\":\"" + "null" + "\"," +
@@ -436,13 +436,13 @@ namespace EvreVik.sql_Insert
                             "\"cobr_vorig\":\"" + "0" + "\"," +
                             "\"cobr_vdesc\":\"" + "0" + "\"," +
                             "\"cobr_vliq\":\"" + "0" + "\"," +
-                            "\"infcpl\":\"" + InformCpl + "\"," +
+                            "\"infcpl\":\"" + Aux.EscapaJson(InformCpl) + "\"," +
                             "\"tipo_cadastro\":\"" + "C" + "\"," +
                             "\"infadfisco\":\"" + "null" + "\"," +
                             "\"id_usuario\":\"" + (SharedVariables.apps.id_user_pdv == 0 ? SharedVariables.apps.id_user : SharedVariables.apps.id_user_pdv).ToString() + "\"," +
                             "\"id_csc\":\"" + id_csc.ToString() + "\"," +
-                            "\"csc_token\":\"" + csc_token + "\"," +
-                            "\"pdv_tipo\":\"" + TipoOperacao + "\"" +
+                            "\"csc_token\":\"" + Aux.EscapaJson(csc_token) + "\"," +
+                            "\"pdv_tipo\":\"" + Aux.EscapaJson(TipoOperacao) + "\"" +
                         "}" +
                 "]";
             }
