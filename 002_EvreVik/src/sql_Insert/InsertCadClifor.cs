@@ -280,7 +280,7 @@ namespace EvreVik.sql_Insert
             {
                 foreach (classListClifor c in ListClifor)
                 {
-                    json = "[{\"id_clifor\":\"" + c.id_clifor.ToString() + "\"," +
+                    json = json + (json.Length == 0 ? "[" : ",") + "{\"id_clifor\":\"" + c.id_clifor.ToString() + "\"," +
                             "\"tipojuridico\":\"" + c.tipojuridico + "\"," +
                             "\"razaosocial\":\"" + c.razaosocial + "\"," +
                             "\"nomefantasia\":\"" + c.nomefantasia + "\"," +
@@ -339,11 +339,11 @@ namespace EvreVik.sql_Insert
                             "\"ind_ie_dest\":\"" + (c.ind_ie_dest.ToString().Equals("-1") ? "null" : c.ind_ie_dest.ToString()) + "\"," +
                             "\"indfinal\":\"" + c.indfinal.ToString() + "\"," +
                             "\"repre_dia_fechamento\":\"" + c.repre_dia_fechamento.ToString() + "\"," +
-                            "\"repre_dia_vcto\":\"" + c.repre_dia_vcto.ToString() + "\"}]";
+                            "\"repre_dia_vcto\":\"" + c.repre_dia_vcto.ToString() + "\"}";
 
                 }
 
-                return json;
+                return json.Length == 0 ? json : json + "]";
             }
             catch(Exception ex)
             {
