@@ -164,8 +164,7 @@ namespace EvreVik
             string strHTML;
             var CountEnvio = sProd.ListProdPromocao.Where(x => x.enviar.Equals("T")).Count();
             // Zero marked items passes this parity test. What stops an empty email is the Tag
-            // check below, as long as Tag was last set by Buscar or by a grid click, where "D"
-            // means nothing is marked.
+            // check below, where "D" means nothing is marked.
             if((CountEnvio%2)!=0)
             {
                 enviarEmail = false;
@@ -175,7 +174,7 @@ namespace EvreVik
             }
 
             // After a search or a grid click, "D" means nothing is marked; after saving a
-            // promotion it means an odd count.
+            // promotion it means an odd or zero count.
             if (imgEnviarEmail.Tag.Equals("D"))
             {
                 enviarEmail = false;
@@ -198,6 +197,12 @@ namespace EvreVik
 
             ClassDropBox drp = new ClassDropBox();
             strHTML = await CriaArquivoHTML();
+            if (string.IsNullOrEmpty(strHTML))
+            {
+                enviarEmail = false;
+                CarregaProgresBar.Visibility = Visibility.Hidden;
+                return;
+            }
       
             string Link = await drp.Run(strHTML, true);
         
@@ -363,7 +368,7 @@ namespace EvreVik
                     strHTML += html.Rodape(NotaRodaPe);
             }
             catch (Exception ex)
-            { emailErro.EnviaErro("Promocoes - CriaArquivoHTML()", ex.ToString()); }
+            { emailErro.EnviaErro("Promocoes - CriaArquivoHTML()", ex.ToString()); strHTML = ""; }
 
 
             return strHTML;
@@ -625,11 +630,11 @@ namespace EvreVik
                 else
                     GridProduto.Items.Refresh();
 
-                // Here the tag means parity rather than presence: an even count, zero included,
-                // sets "A" and an odd count sets "D". Only the email image is updated here, while
+                // Here the tag means parity rather than presence: an even count above zero
+                // sets "A" and zero or an odd count sets "D". Only the email image is updated here, while
                 // Buscar and the grid click set both images to "A" for any count above zero.
                 var CountEnvio = sProd.ListProdPromocao.Where(x => x.enviar.Equals("T")).Count();
-                if ((CountEnvio % 2) == 0)
+                if (CountEnvio > 0 && (CountEnvio % 2) == 0)
                     imgEnviarEmail.Tag = "A";
                 else
                     imgEnviarEmail.Tag = "D";
