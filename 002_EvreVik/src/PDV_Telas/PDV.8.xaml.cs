@@ -185,8 +185,7 @@ namespace EvreVik.PDV_Telas
             // current culture, so 1,5 is sent as 1.5.
             await movEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "S", "S", id_prod, QtdFinal, ax_padrao, "ID NFe " + id_nfe.ToString() + " MOVIMENTACAO DE ESTOQUE", SharedVariables.apps.id_user_pdv, "NFE", id_nfe);
             await movEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "E", "S", id_prod, QtdFinal, 4, "ID NFe " + id_nfe.ToString() + " MOVIMENTACAO DE ESTOQUE", SharedVariables.apps.id_user_pdv, "NFE", id_nfe);
-            // This update is keyed only by id_nfe, so it touches every reserved row of this sale.
-            await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd + '" + QtdFinal.ToString().Replace(",", ".") + "' where id_nfe ='" + id_nfe.ToString() + "'");
+            await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd + '" + QtdFinal.ToString().Replace(",", ".") + "' where id_nfe ='" + id_nfe.ToString() + "' and id_prod ='" + id_prod.ToString() + "'");
             return true;
         }
         private async Task<int> AddProduto(bool FazNovoInsert = false)
@@ -646,7 +645,7 @@ namespace EvreVik.PDV_Telas
                         {
                             await movEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "S", "S", selectedItem.id_prod, QtdFinal, selectedItem.ax_padrao, "ID NFe " + selectedItem.id_nfe.ToString() + " MOVIMENTACAO DE ESTOQUE", SharedVariables.apps.id_user_pdv, "NFE", selectedItem.id_nfe);
                             await movEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "E", "S", selectedItem.id_prod, QtdFinal, 4, "ID NFe " + selectedItem.id_nfe.ToString() + " MOVIMENTACAO DE ESTOQUE", SharedVariables.apps.id_user_pdv, "NFE", selectedItem.id_nfe);
-                            await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd + '" + QtdFinal.ToString().Replace(",", ".") + "' where id_nfe ='" + selectedItem.id_nfe.ToString() + "'");
+                            await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd + '" + QtdFinal.ToString().Replace(",", ".") + "' where id_nfe ='" + selectedItem.id_nfe.ToString() + "' and id_prod ='" + selectedItem.id_prod.ToString() + "'");
                         }
                     }
                     else if (QtdInicial > Aux.ConverterParaDecimal(edtQtd.Text))
@@ -656,7 +655,7 @@ namespace EvreVik.PDV_Telas
                         {
                             await movEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "S", "S", selectedItem.id_prod, QtdFinal, 4, "ID NFe " + selectedItem.id_nfe.ToString() + " MOVIMENTACAO DE ESTOQUE", SharedVariables.apps.id_user_pdv, "NFE", selectedItem.id_nfe);
                             await movEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "E", "S", selectedItem.id_prod, QtdFinal, selectedItem.ax_padrao, "ID NFe " + selectedItem.id_nfe.ToString() + " MOVIMENTACAO DE ESTOQUE", SharedVariables.apps.id_user_pdv, "NFE", selectedItem.id_nfe);
-                            await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd - '" + QtdFinal.ToString().Replace(",", ".") + "' where id_nfe ='" + selectedItem.id_nfe.ToString() + "'");
+                            await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd - '" + QtdFinal.ToString().Replace(",", ".") + "' where id_nfe ='" + selectedItem.id_nfe.ToString() + "' and id_prod ='" + selectedItem.id_prod.ToString() + "'");
                         }
                     }
                 }

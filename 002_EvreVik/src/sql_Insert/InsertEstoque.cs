@@ -173,7 +173,7 @@ namespace EvreVik.sql_Insert
             await InsertEstoqueMovimentos(StrConn, "S", "S", id_prod, qtd, 4, "ID NFe " + id_nfe.ToString() + " MOVIMENTACAO DE ESTOQUE", id_user, "NFE", id_nfe);
             await InsertEstoqueMovimentos(StrConn, "E", "S", id_prod, qtd, ax, "ID NFe " + id_nfe.ToString() + " MOVIMENTACAO DE ESTOQUE", id_user, "NFE", id_nfe);
 
-            return await update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd - '" + Aux.ReplaceVirgula(qtd.ToString()) + "' where id_nfe ='" + id_nfe.ToString() + "'");
+            return await update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = qtd - '" + Aux.ReplaceVirgula(qtd.ToString()) + "' where id_nfe ='" + id_nfe.ToString() + "' and id_prod ='" + id_prod.ToString() + "'");
         }
 
 
@@ -278,7 +278,7 @@ namespace EvreVik.sql_Insert
                 string StringJson = "[{\"id_prod\":\"" + id_prod.ToString() + "\"," +
                 "\"id_nfe\":\"null\"," +
                 "\"id_nf_prod\":\"null\"," +
-                "\"qtd\":\"" + qtd.ToString() + "\"," +
+                "\"qtd\":\"" + Aux.ReplaceVirgula(qtd.ToString()) + "\"," +
                 "\"id_user\":\"" + id_user.ToString() + "\"," +
                 "\"producao_auxiliar\":\"" + (producao_auxiliar ? "T" : "F") + "\"," +
                 "\"id_pedido\":\"" + id_ordem.ToString() + "\"" +
@@ -340,7 +340,7 @@ namespace EvreVik.sql_Insert
             if (SharedVariables.apps.VersaoWeb)
             {
                 string StringJson = "[{\"id_prod\":\"" + id_prod.ToString() + "\"," +
-                "\"qtd\":\"" + qtd.ToString() + "\"," +
+                "\"qtd\":\"" + Aux.ReplaceVirgula(qtd.ToString()) + "\"," +
                 "\"id_user\":\"" + id_user.ToString() + "\"," +
                 "\"id_pedido\":\"null\"" +
                 "}]";
