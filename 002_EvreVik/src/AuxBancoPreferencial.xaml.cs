@@ -215,7 +215,7 @@ namespace EvreVik
             // Column 0 is the image column, which has no text to copy.
             if (w_coluna == 0) return;
 
-            string valor = ((TextBlock)this.GridBanco.SelectedCells[w_coluna].Column.GetCellContent(funcionariosSelecionado)).Text;
+            string valor = ((TextBlock)this.GridBanco.CurrentCell.Column.GetCellContent(funcionariosSelecionado)).Text;
             try
             {
                 // The clipboard can be held by another process, and such failures are ignored.

@@ -312,7 +312,7 @@ namespace EvreVik
             if (a == 0)
                 return;
 
-            var celula = GridEstrutura.SelectedCells[a].Column.GetCellContent(i) as TextBlock;
+            var celula = GridEstrutura.CurrentCell.Column.GetCellContent(i) as TextBlock;
             if (celula == null)
                 return;
             clipboardText = celula.Text;

@@ -478,7 +478,7 @@ namespace EvreVik
                         int _IndexColuna = GridContas.CurrentCell.Column.DisplayIndex;
                         // Column 0 holds an Image, not a TextBlock, so the cast throws there and
                         // the catch keeps the previous filter.
-                        TEXTO = ((TextBlock)GridContas.SelectedCells[_IndexColuna].Column.GetCellContent(itens)).Text;
+                        TEXTO = ((TextBlock)GridContas.CurrentCell.Column.GetCellContent(itens)).Text;
                         COLUNA = GridContas.CurrentCell.Column.SortMemberPath;
                         chkColunaBusca.Content = GridContas.CurrentCell.Column.Header.ToString();
 

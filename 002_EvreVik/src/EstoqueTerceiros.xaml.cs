@@ -267,11 +267,9 @@ namespace EvreVik
                     if (GridCliente.CurrentCell.Column != null)
                     {
                         int index = GridCliente.CurrentCell.Column.DisplayIndex;
-                        // With single selection, SelectedCells holds every cell of the selected
-                        // row, so the current column's display index picks the clicked cell.
                         // Content that is not a TextBlock makes the cast yield null, and reading
                         // Text then throws into the catch below.
-                        TEXTO = (GridCliente.SelectedCells[index].Column.GetCellContent(item) as TextBlock).Text;
+                        TEXTO = (GridCliente.CurrentCell.Column.GetCellContent(item) as TextBlock).Text;
                         COLUNA = GridCliente.CurrentCell.Column.SortMemberPath;
                         chkColunaBusca.Content = GridCliente.CurrentCell.Column.Header.ToString();
 
@@ -410,7 +408,7 @@ namespace EvreVik
                 // Display index 0 is the ID column.
                 if (index == 0) return; // SE O CLIQUE FOR NO INDEXADOR DO PRODUTO NÃO COPIA.
 
-                var celula = GridProduto.SelectedCells[index].Column.GetCellContent(item) as TextBlock;
+                var celula = GridProduto.CurrentCell.Column.GetCellContent(item) as TextBlock;
                 if (celula == null)
                     return;
                 string copiarTexto = celula.Text;

@@ -258,10 +258,9 @@ namespace EvreVik
                     // display column is never copied.
                     int Col2 = GridProduto.CurrentCell.Column.DisplayIndex;
                     if (Col2 == 0) return;
-                    // SelectedCells is indexed by display index, which picks the current cell only
-                    // when the whole row is selected in display order. A cell without a TextBlock
-                    // throws, and the catch below ignores it, so nothing is copied.
-                    TextBlock b = GridProduto.SelectedCells[Col2].Column.GetCellContent(SelectItem) as TextBlock;
+                    // A cell without a TextBlock throws, and the catch below ignores it, so nothing
+                    // is copied.
+                    TextBlock b = GridProduto.CurrentCell.Column.GetCellContent(SelectItem) as TextBlock;
                     NewTextCopy = b.Text;
                 }
                 System.Windows.Clipboard.SetDataObject(NewTextCopy);
@@ -389,7 +388,7 @@ namespace EvreVik
                 if (indicecoluna == -1)
                     return;
 
-                TextBlock b = GridProdutoNFe.SelectedCells[indicecoluna].Column.GetCellContent(SelectItem) as TextBlock;
+                TextBlock b = GridProdutoNFe.CurrentCell.Column.GetCellContent(SelectItem) as TextBlock;
 
                 string str = b.Text;
 

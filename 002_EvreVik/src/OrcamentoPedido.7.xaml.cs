@@ -408,7 +408,7 @@ namespace EvreVik
                 return;
 
 
-            var cellContent = GridProduto.SelectedCells[index].Column.GetCellContent(Itens) as TextBlock;
+            var cellContent = GridProduto.CurrentCell.Column.GetCellContent(Itens) as TextBlock;
             string texto = cellContent.Text;
 
             try
@@ -455,7 +455,7 @@ namespace EvreVik
 
                         
                         
-                        var cellContent = GridCliente.SelectedCells[index].Column.GetCellContent(Itens) as TextBlock;
+                        var cellContent = GridCliente.CurrentCell.Column.GetCellContent(Itens) as TextBlock;
                         TEXTO = cellContent.Text;
                         COLUNA = GridCliente.CurrentCell.Column.SortMemberPath;
                         chkColunaBusca.Content = GridCliente.CurrentCell.Column.Header.ToString();
@@ -498,7 +498,7 @@ namespace EvreVik
                 return;
 
 
-            var cellContent = GridCliente.SelectedCells[index].Column.GetCellContent(Itens) as TextBlock;
+            var cellContent = GridCliente.CurrentCell.Column.GetCellContent(Itens) as TextBlock;
             string texto = cellContent.Text;
 
             try

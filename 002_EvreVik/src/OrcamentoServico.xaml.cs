@@ -1910,7 +1910,7 @@ namespace EvreVik
 					if (GridCliente.CurrentCell.Column != null)
 					{
 						int Index = GridCliente.CurrentCell.Column.DisplayIndex;
-						TEXTO = ((GridCliente.SelectedCells[Index].Column.GetCellContent(X) as TextBlock).Text);
+						TEXTO = ((GridCliente.CurrentCell.Column.GetCellContent(X) as TextBlock).Text);
 						COLUNA = GridCliente.CurrentCell.Column.SortMemberPath;
 						chkColunaBusca.Content = GridCliente.CurrentCell.Column.Header.ToString();
 						if (COLUNA.Equals("id_pedido"))
@@ -2621,7 +2621,7 @@ namespace EvreVik
 					int Index = childGrid.CurrentCell.Column.DisplayIndex;
 					if (Index < 0)
 						return;
-					string clip = ((childGrid.SelectedCells[Index].Column.GetCellContent(X) as TextBlock).Text);
+					string clip = ((childGrid.CurrentCell.Column.GetCellContent(X) as TextBlock).Text);
 					try
 					{
 						Clipboard.SetDataObject(clip);

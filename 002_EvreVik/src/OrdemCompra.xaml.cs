@@ -1740,7 +1740,7 @@ namespace EvreVik
             if (item == null) return;
             int contaColumuns = GridProduto.CurrentCell.Column.DisplayIndex;
             if (contaColumuns == 0) return;
-            var cell = GridProduto.SelectedCells[contaColumuns].Column.GetCellContent(item) as TextBlock;
+            var cell = GridProduto.CurrentCell.Column.GetCellContent(item) as TextBlock;
             var copyValue = cell.Text;
             try
             {

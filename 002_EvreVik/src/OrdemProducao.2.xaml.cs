@@ -222,7 +222,7 @@ namespace EvreVik
                     if (GridCliente.CurrentCell.Column != null)
                     {
                         int index = GridCliente.CurrentCell.Column.DisplayIndex;
-                        this.TEXTO = ((GridCliente.SelectedCells[index].Column.GetCellContent(item)) as TextBlock).Text;
+                        this.TEXTO = ((GridCliente.CurrentCell.Column.GetCellContent(item)) as TextBlock).Text;
                         this.COLUNA = GridCliente.CurrentCell.Column.SortMemberPath;
                         this.chkColunaBusca.Content = GridCliente.CurrentCell.Column.Header.ToString();
 

@@ -320,7 +320,7 @@ namespace EvreVik
             j = GridProduto.CurrentCell.Column.DisplayIndex;
             // The first column is never copied.
             if (j == 0) return;
-            var celula = GridProduto.SelectedCells[j].Column.GetCellContent(ItemPedido) as TextBlock;
+            var celula = GridProduto.CurrentCell.Column.GetCellContent(ItemPedido) as TextBlock;
             if (celula == null) return;
             string tx = celula.Text;
             try
@@ -687,7 +687,7 @@ namespace EvreVik
                 int j;
                 j = GridDemanda.CurrentCell.Column.DisplayIndex;
                 if (j == 0) return;
-                var celula = GridDemanda.SelectedCells[j].Column.GetCellContent(ItemDemanda) as TextBlock;
+                var celula = GridDemanda.CurrentCell.Column.GetCellContent(ItemDemanda) as TextBlock;
                 if (celula == null) return;
                 string tx = celula.Text;
                 try

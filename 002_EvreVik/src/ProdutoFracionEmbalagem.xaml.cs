@@ -418,7 +418,7 @@ namespace EvreVik
             int indice = this.GridProduto.CurrentCell.Column.DisplayIndex;
             if (indice == 0)
                 return;
-            var celula = this.GridProduto.SelectedCells[indice].Column.GetCellContent(SelectedRow) as TextBlock;
+            var celula = this.GridProduto.CurrentCell.Column.GetCellContent(SelectedRow) as TextBlock;
             if (celula == null)
                 return;
             string Texto = celula.Text;

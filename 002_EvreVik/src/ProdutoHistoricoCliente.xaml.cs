@@ -320,7 +320,7 @@ namespace EvreVik {
                 int curCol = GridProduto.CurrentCell.Column.DisplayIndex;
                 // Copies the text as displayed, including the N2 or C2 formatting. Any failure is
                 // ignored.
-                string copyTxt = (GridProduto.SelectedCells[curCol].Column.GetCellContent(it) as TextBlock).Text;
+                string copyTxt = (GridProduto.CurrentCell.Column.GetCellContent(it) as TextBlock).Text;
                 Clipboard.SetDataObject(copyTxt);
             } catch (Exception) {
             }

@@ -214,7 +214,7 @@ namespace EvreVik
                         // Reads the displayed text of the current column from the selected row. A
                         // cell that is not a TextBlock throws, and the catch turns the column
                         // filter off.
-                        TEXTO = ((GridProduto.SelectedCells[numero].Column.GetCellContent(linha)) as TextBlock).Text;
+                        TEXTO = ((GridProduto.CurrentCell.Column.GetCellContent(linha)) as TextBlock).Text;
                         COLUNA = GridProduto.CurrentCell.Column.SortMemberPath;
                         chkColunaBusca.Content = GridProduto.CurrentCell.Column.Header.ToString();
                         // Order numbers are normalised through StringToInt before searching.
@@ -250,7 +250,7 @@ namespace EvreVik
             // The first displayed column is never copied.
             if (numero == 0) return;
 
-            if (!(GridProduto.SelectedCells[numero].Column.GetCellContent(linha) is TextBlock tbCell)) return;
+            if (!(GridProduto.CurrentCell.Column.GetCellContent(linha) is TextBlock tbCell)) return;
             var strCOll = tbCell.Text;
 
             try

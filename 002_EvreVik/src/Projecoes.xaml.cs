@@ -611,12 +611,7 @@ namespace EvreVik
                 rdReceita.Checked += rdReceita_Checked;
                 if (this.gridProjecao.CurrentCell.Column != null)
                 {
-                    // The column's DisplayIndex is used as an index into SelectedCells. This
-                    // relies on the whole row being selected and on the columns staying in month
-                    // order.
-                    int columnIndex = this.gridProjecao.CurrentCell.Column.DisplayIndex;
-
-                    edtValEstimado.Text = (gridProjecao.SelectedCells[columnIndex].Column.GetCellContent(pSelect) as TextBlock).Text;
+                    edtValEstimado.Text = (gridProjecao.CurrentCell.Column.GetCellContent(pSelect) as TextBlock).Text;
 
                     // The header text becomes the month, which is why the headers must match the
                     // names in strList.
@@ -708,9 +703,7 @@ namespace EvreVik
 
             if (this.gridProjecao.CurrentCell.Column != null)
             {
-                int columnIndex = this.gridProjecao.CurrentCell.Column.DisplayIndex;
-
-                edtValEstimado.Text = (gridProjecao.SelectedCells[columnIndex].Column.GetCellContent(pSelect) as TextBlock).Text;
+                edtValEstimado.Text = (gridProjecao.CurrentCell.Column.GetCellContent(pSelect) as TextBlock).Text;
 
                 cbxMes.Text = gridProjecao.CurrentCell.Column.Header.ToString();
             }
@@ -731,9 +724,7 @@ namespace EvreVik
                 {
                     if (this.gridProjecao.CurrentCell.Column != null)
                     {
-                        int columnIndex = this.gridProjecao.CurrentCell.Column.DisplayIndex;
-
-                        edtValEstimado.Text = (gridProjecao.SelectedCells[columnIndex].Column.GetCellContent(pSelect) as TextBlock).Text;
+                        edtValEstimado.Text = (gridProjecao.CurrentCell.Column.GetCellContent(pSelect) as TextBlock).Text;
 
                         cbxMes.Text = gridProjecao.CurrentCell.Column.Header.ToString();
                     }

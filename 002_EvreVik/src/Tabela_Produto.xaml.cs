@@ -1725,7 +1725,7 @@ namespace EvreVik
             if (prod == null || GridTabSeparacao.CurrentCell.Column == null) return;
             int columnIndex = GridTabSeparacao.CurrentCell.Column.DisplayIndex;
             if (columnIndex == 0) return;
-            var celula = GridTabSeparacao.SelectedCells[columnIndex].Column.GetCellContent(prod) as TextBlock;
+            var celula = GridTabSeparacao.CurrentCell.Column.GetCellContent(prod) as TextBlock;
             if (celula == null) return;
             string cellValue = celula.Text;
             try
@@ -1961,7 +1961,7 @@ namespace EvreVik
             if (prod == null || GridTabProduto.CurrentCell.Column == null) return;
             int columnIndex = GridTabProduto.CurrentCell.Column.DisplayIndex;
             if (columnIndex == 0) return;
-            var celula = GridTabProduto.SelectedCells[columnIndex].Column.GetCellContent(prod) as TextBlock;
+            var celula = GridTabProduto.CurrentCell.Column.GetCellContent(prod) as TextBlock;
             if (celula == null) return;
             string cellValue = celula.Text;
             try

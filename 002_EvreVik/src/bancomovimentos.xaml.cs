@@ -562,7 +562,7 @@ namespace EvreVik
                     {
                         int index = gridMovimentos.CurrentCell.Column.DisplayIndex;
 
-                        TEXTO = (gridMovimentos.SelectedCells[index].Column.GetCellContent(item) as TextBlock).Text;
+                        TEXTO = (gridMovimentos.CurrentCell.Column.GetCellContent(item) as TextBlock).Text;
                         COLUNA = gridMovimentos.CurrentCell.Column.SortMemberPath;
 
 

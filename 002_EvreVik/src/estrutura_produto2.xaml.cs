@@ -1042,7 +1042,7 @@ namespace EvreVik
                     StrCelula = item.cod_prod;
                 }
                 else
-                    StrCelula = (GridTabEstrutura.SelectedCells[col].Column.GetCellContent(item) as TextBlock).Text;
+                    StrCelula = (GridTabEstrutura.CurrentCell.Column.GetCellContent(item) as TextBlock).Text;
 
                 System.Windows.Clipboard.SetDataObject(StrCelula);
             }

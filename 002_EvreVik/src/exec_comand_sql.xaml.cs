@@ -816,9 +816,7 @@ namespace EvreVik {
                 if (Coluna == 0)
                     return;
 
-                // SelectedCells is indexed by display index, which relies on full-row selection
-                // giving one cell per column in display order.
-                string ColunaTx = gridTable.SelectedCells[Coluna].Column.Header.ToString();
+                string ColunaTx = gridTable.CurrentCell.Column.Header.ToString();
                 mnCopiar.Header = "Copiar " + ColunaTx + "...";
             }
         }
@@ -829,7 +827,7 @@ namespace EvreVik {
                 int Coluna = gridTable.CurrentCell.Column.DisplayIndex;
                 if (Coluna == 0)
                     return;
-                var celula = gridTable.SelectedCells[Coluna].Column.GetCellContent(dgr) as TextBlock;
+                var celula = gridTable.CurrentCell.Column.GetCellContent(dgr) as TextBlock;
                 if (celula == null)
                     return;
                 string dataToCopy = celula.Text;
@@ -846,7 +844,7 @@ namespace EvreVik {
                 int Coluna = gridResultado.CurrentCell.Column.DisplayIndex;
                 if (Coluna == 0)
                     return;
-                var celula = gridResultado.SelectedCells[Coluna].Column.GetCellContent(dgr) as TextBlock;
+                var celula = gridResultado.CurrentCell.Column.GetCellContent(dgr) as TextBlock;
                 if (celula == null)
                     return;
                 string dataToCopy = celula.Text;
@@ -864,7 +862,7 @@ namespace EvreVik {
                 if (Coluna == 0)
                     return;
 
-                string ColunaTx = gridResultado.SelectedCells[Coluna].Column.Header.ToString();
+                string ColunaTx = gridResultado.CurrentCell.Column.Header.ToString();
                 mnCopiarResultado.Header = "Copiar " + ColunaTx + "...";
             }
         }

@@ -163,7 +163,7 @@ namespace EvreVik
             }
             else
             {
-                var celula = GridHistorico.SelectedCells[Coluna].Column.GetCellContent(ItemSelecionado) as TextBlock;
+                var celula = GridHistorico.CurrentCell.Column.GetCellContent(ItemSelecionado) as TextBlock;
                 if (celula == null) return;
                 var dataCopy = celula.Text;
 

@@ -366,7 +366,7 @@ namespace EvreVik
                 // The first display column is never copied. Any failure in the lookup is
                 // swallowed, and nothing reaches the clipboard.
                 if (iCol == 0) return;
-                string strCelula = (GridProduto.SelectedCells[iCol].Column.GetCellContent(Item) as TextBlock).Text;
+                string strCelula = (GridProduto.CurrentCell.Column.GetCellContent(Item) as TextBlock).Text;
                 Clipboard.SetDataObject(strCelula);
             }
             catch (Exception)

@@ -672,7 +672,7 @@ namespace EvreVik
             if (Item != null && GridProduto.CurrentCell.Column != null)
             {
                 int Coluna = GridProduto.CurrentCell.Column.DisplayIndex;
-                TextBlock NomeLinha = (GridProduto.SelectedCells[Coluna].Column.GetCellContent(Item) as TextBlock);
+                TextBlock NomeLinha = (GridProduto.CurrentCell.Column.GetCellContent(Item) as TextBlock);
                 if (NomeLinha == null) return;
                 var copytext = NomeLinha.Text;
 

@@ -203,7 +203,7 @@ namespace EvreVik.PDV_Telas
                     if (GridContas.CurrentCell.Column != null)
                     {
                         int CelCount = GridContas.CurrentCell.Column.DisplayIndex;
-                        TEXTO = (GridContas.SelectedCells[CelCount].Column.GetCellContent(ss) as TextBlock).Text;
+                        TEXTO = (GridContas.CurrentCell.Column.GetCellContent(ss) as TextBlock).Text;
                         COLUNA = GridContas.CurrentCell.Column.SortMemberPath;
                         chkColunaBusca.Content = GridContas.CurrentCell.Column.Header.ToString();
                         if (COLUNA.Equals("vJuros"))

@@ -256,7 +256,7 @@ namespace EvreVik.PDV_Telas
             int currentrow = GridNotaFiscal.CurrentCell.Column.DisplayIndex;
             // Column 0 (Nº NFCe) is never copied.
             if (currentrow == 0) return;
-            var selectedCell = GridNotaFiscal.SelectedCells[currentrow].Column.GetCellContent(Item) as TextBlock;
+            var selectedCell = GridNotaFiscal.CurrentCell.Column.GetCellContent(Item) as TextBlock;
             try
             {
                 // The clipboard can be held by another process, so a failed copy is ignored.
@@ -644,7 +644,7 @@ namespace EvreVik.PDV_Telas
                     if (!(mGrid.SelectedItem is classNFeProduto selected)) return;
                     int currentrow = mGrid.CurrentCell.Column.DisplayIndex;
                     if (currentrow < 0) return;
-                    var selectedCell = mGrid.SelectedCells[currentrow].Column.GetCellContent(selected) as TextBlock;
+                    var selectedCell = mGrid.CurrentCell.Column.GetCellContent(selected) as TextBlock;
                     try
                     {
                         Clipboard.SetDataObject(selectedCell.Text);

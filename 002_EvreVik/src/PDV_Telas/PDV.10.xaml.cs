@@ -455,7 +455,7 @@ namespace EvreVik.PDV_Telas
 
                     int Coluna = child.CurrentCell.Column.DisplayIndex;
                     if (Coluna < 0) return;
-                    string tt = (child.SelectedCells[Coluna].Column.GetCellContent(item) as TextBlock).Text;
+                    string tt = (child.CurrentCell.Column.GetCellContent(item) as TextBlock).Text;
                     try
                     {
                         Clipboard.SetDataObject(tt);
