@@ -2022,11 +2022,7 @@ namespace EvreVik
             {
                 if (!edtQtdSeparar.Focusable) edtQtdSeparar.Focus();
             }
-            else
-            if (gridQtdCompra.IsVisible || GridQtdEntradaSaidaEstoque.IsVisible || GridLancarSucata.IsVisible)
-            {
-            }
-            else
+            else if (!gridQtdCompra.IsVisible && !GridQtdEntradaSaidaEstoque.IsVisible && !GridLancarSucata.IsVisible)
                 edtBusca.Focus();
         }
         private async void edtBusca_PreviewKeyDown(object sender, KeyEventArgs e)

@@ -2090,13 +2090,9 @@ namespace EvreVik
                                         }
                                              into g
                        select g.First()).ToList().Count;
-            classViewEstrutura j = null;
-
-            // Removes the qtd rows that follow the folder in the list, one per pass.
-            List<classViewEstrutura> filhos = ListEstrutura.Skip(index + 1).Take(qtd).ToList();
-            for (int i = 0; i < filhos.Count; i ++)
+            // Removes the qtd rows that follow the folder in the list.
+            foreach (var j in ListEstrutura.Skip(index + 1).Take(qtd).ToList())
             {
-                j = filhos[i];
                 ListEstrutura.Remove(j);
                 ListEstrutura.Remove(item);
             }

@@ -571,23 +571,16 @@ namespace EvreVik.Telegram
                 foreach (var c in sProduto.ListProduto)
                 {
                     ContaEnvios++;
-                    if (ContaEnvios < 26)
-                    {
-                        Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
-                        Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
-                        Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
-                        Envio += "_______________________________________\r\n";
-                    }
-                    else
+                    if (ContaEnvios == 26)
                     {
                         ContaEnvios = 1;
                         SendMessage(chat_id, Envio);
                         Envio = "";
-                        Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
-                        Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
-                        Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
-                        Envio += "_______________________________________\r\n";
                     }
+                    Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
+                    Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
+                    Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
+                    Envio += "_______________________________________\r\n";
                 }
             }
             else
@@ -656,42 +649,26 @@ namespace EvreVik.Telegram
                 foreach (var c in sProduto.ListProdDetalhe)
                 {
                     ContaEnvios++;
-                    if (ContaEnvios < 20)
-                    {
-                        Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
-                        Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
-                        Envio += "Em Produção: " + c.qtd_produzindo.ToString() + " ";
-                        if (c.qtd_produzindo > 0)
-                        {
-                            Envio += c.unid_uso + " para " + c.data_entrega.ToShortDateString() + "\r\n";
-                            Envio += "Nº Ordem Produção: " + c.id_pedido.ToString("00000") + "\r\n";
-                        }
-                        else
-                            Envio += "\r\n";
-                        Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
-                        Envio += "Preço do Cliente: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
-                        Envio += "_______________________________________\r\n";
-                    }
-                    else
+                    if (ContaEnvios == 20)
                     {
                         ContaEnvios = 1;
                         SendMessage(chat_id, Envio);
                         SendMessage(chat_id, "Pesquisando Produto do Cliente");
                         Envio = "";
-                        Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
-                        Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
-                        Envio += "Em Produção: " + c.qtd_produzindo.ToString() + " ";
-                        if (c.qtd_produzindo > 0)
-                        {
-                            Envio += c.unid_uso + " para " + c.data_entrega.ToShortDateString() + "\r\n";
-                            Envio += "Nº Ordem Produção: " + c.id_pedido.ToString("00000") + "\r\n";
-                        }
-                        else
-                            Envio += "\r\n";
-                        Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
-                        Envio += "Preço do Cliente: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
-                        Envio += "_______________________________________\r\n";
                     }
+                    Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
+                    Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
+                    Envio += "Em Produção: " + c.qtd_produzindo.ToString() + " ";
+                    if (c.qtd_produzindo > 0)
+                    {
+                        Envio += c.unid_uso + " para " + c.data_entrega.ToShortDateString() + "\r\n";
+                        Envio += "Nº Ordem Produção: " + c.id_pedido.ToString("00000") + "\r\n";
+                    }
+                    else
+                        Envio += "\r\n";
+                    Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
+                    Envio += "Preço do Cliente: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
+                    Envio += "_______________________________________\r\n";
                 }
             }
             else
@@ -990,23 +967,16 @@ namespace EvreVik.Telegram
                         {
                             ContaEnvios++;
                             CodigoPoduto = c.codigo;
-                            if (ContaEnvios < 26)
-                            {
-                                Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
-                                Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
-                                Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
-                                Envio += "_______________________________________\r\n";
-                            }
-                            else
+                            if (ContaEnvios == 26)
                             {
                                 ContaEnvios = 1;
                                 SendMessage(chat_id, Envio);
                                 Envio = "";
-                                Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
-                                Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
-                                Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
-                                Envio += "_______________________________________\r\n";
                             }
+                            Envio += c.codigo + " - " + c.descricao + "\r\n\r\n";
+                            Envio += "Em estoque: " + (c.ax_padrao == 1 ? c.qtd_estq_mp.ToString() : c.qtd_estq_pa.ToString()) + " " + c.unid_uso + "\r\n";
+                            Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
+                            Envio += "_______________________________________\r\n";
                         }
                         foreach (var c in app.OndeEstou.Where(x => x.usuario_id == chat_id))
                         {
