@@ -44,6 +44,7 @@ namespace AtualizadorPrinoMex
             this.dispatcherTimer.Stop();
            
             string delFile = "";
+            bool falhouExtracao = false;
             string pathSaida = "";
             pathSaida = "C:\\PrinoMex\\";
             try
@@ -91,6 +92,10 @@ namespace AtualizadorPrinoMex
                                 }
                                 catch (Exception)
                                 {
+                                    // A folder entry (empty Name) throws in Replace above and has no file
+                                    // to write. A file that could not be written keeps the package.
+                                    if (!string.IsNullOrEmpty(entry.Name))
+                                        falhouExtracao = true;
                                 }
 
                             }
@@ -99,8 +104,9 @@ namespace AtualizadorPrinoMex
                     }
                 }
                 // The package is deleted only after the archive has been closed by the using
-                // block, since an open archive keeps the file locked.
-                if (!String.IsNullOrEmpty(delFile))
+                // block, since an open archive keeps the file locked. It is kept when a file could
+                // not be written, so the next run of the updater unpacks it again.
+                if (!String.IsNullOrEmpty(delFile) && !falhouExtracao)
                     System.IO.File.Delete(delFile);
             }
             catch (Exception)
