@@ -145,6 +145,7 @@ namespace Selects
             {
                 var wEstoq = new classWebEstoque();
                 ListHistorico = await wEstoq.ListaHistoricoMovi(id_prod.ToString(), DataINI, DataFIM, TermoDaBusca);
+                return ListHistorico;
             }
 
             using (NpgsqlConnection Conex1 = new NpgsqlConnection(StrCnn))
