@@ -945,7 +945,7 @@ namespace EvreVik
                     {
                         // app.Produto still includes the kept product. The loop below removes only
                         // the others from the local list.
-                        await unProd.UnificarProduto(SharedVariables.apps.StrConn, SharedVariables.apps.id_produto, app.Produto);
+                        bool unificou = await unProd.UnificarProduto(SharedVariables.apps.StrConn, SharedVariables.apps.id_produto, app.Produto);
 
                         foreach (classProduto dr in app.Produto)
                         {
@@ -967,7 +967,8 @@ namespace EvreVik
                                 break;
                             }
                         }
-                        MessageBox.Show("Seus produtos foram unificados.", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        if (unificou)
+                            MessageBox.Show("Seus produtos foram unificados.", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
                 }
             }

@@ -40,8 +40,8 @@ namespace Selects
                     await Sql.ExcSql(StrConn, "update pedido_prod_cliente set id_prod = '" + id_prod + "' where id_prod = '" + c.id_prod + "';");
                     await Sql.ExcSql(StrConn, "update pedido_prod_fornec set id_prod = '" + id_prod + "' where id_prod = '" + c.id_prod + "';");
                     await Sql.ExcSql(StrConn, "update produto_cod_barra_ean set id_prod = '" + id_prod + "' where id_prod = '" + c.id_prod + "';");
-                    await Sql.ExcSql(StrConn, "delete from produto_foto where id_produto = '" + id_prod + "';");
-                    await Sql.ExcSql(StrConn, "delete from preco_venda_cliente where id_prod = '" + id_prod + "';");
+                    await Sql.ExcSql(StrConn, "delete from produto_foto where id_produto = '" + c.id_prod + "';");
+                    await Sql.ExcSql(StrConn, "delete from preco_venda_cliente where id_prod = '" + c.id_prod + "';");
                     // Structures in which the duplicate is the parent now belong to the kept
                     // product.
                     await Sql.ExcSql(StrConn, "update produto_estrutura set id_pai = '" + id_prod + "' where id_pai = '" + c.id_prod + "';");
@@ -64,7 +64,7 @@ namespace Selects
                             try
                             {
                                 Conex1.Open();
-                                string SQL = "select e.id_pai, e.id_prod, e.qtd from produto_estrutura e where e.id_prod = '" + c.id_prod + "';";
+                                string SQL = "select e.id, e.id_pai, e.id_prod, e.qtd from produto_estrutura e where e.id_prod = '" + c.id_prod + "';";
                                 ListEstrutura = new ObservableCollection<classEstrutura>();
                                 using (NpgsqlCommand Cmd1 = new NpgsqlCommand(SQL, Conex1))
                                 {
@@ -86,10 +86,10 @@ namespace Selects
                             }//FIM TRY
                             catch (Exception ex)
                             {
-                                // Errors here are only written to the console. ListEstrutura then
-                                // stays empty or partly filled, and the structure loop below
-                                // handles fewer rows.
+                                // Errors here are written to the console, and the merge stops
+                                // before the duplicate is deleted.
                                 Console.WriteLine(ex.ToString());
+                                return false;
                             }
                         }
                     }
@@ -97,8 +97,9 @@ namespace Selects
                     {
                         foreach (classEstrutura x in ListEstrutura)
                         {
-                            await Sql.ExcSql(StrConn, "delete from produto_estrutura where id_pai = '" + x.id_pai + "' and id_prod = '" + x.id_prod + "';");
-                            await Sql.ExcSql(StrConn, "update produto_estrutura set qtd = qtd + '" + x.qtd.ToString().Replace(",", ".") + "' where id_pai ='" + x.id_pai + "' and id_prod = '" + x.id_prod + "';");
+                            await Sql.ExcSql(StrConn, "update produto_estrutura set qtd = qtd + '" + x.qtd.ToString().Replace(",", ".") + "' where id_pai ='" + x.id_pai + "' and id_prod = '" + id_prod + "';");
+                            await Sql.ExcSql(StrConn, "delete from produto_estrutura where id_pai = '" + x.id_pai + "' and id_prod = '" + x.id_prod + "' and exists (select 1 from produto_estrutura where id_pai = '" + x.id_pai + "' and id_prod = '" + id_prod + "');");
+                            await Sql.ExcSql(StrConn, "update produto_estrutura set id_prod = '" + id_prod + "' where id_pai = '" + x.id_pai + "' and id_prod = '" + x.id_prod + "';");
                         }
                     }
                     
@@ -110,8 +111,8 @@ namespace Selects
                     foreach (classEstoque x in est.ListEstoque)
                     {
                         // The subquery reads the duplicate's stock row, so it must run before that
-                        // row is deleted below. If the kept product has no row for this id_ax,
-                        // nothing is added.
+                        // row is deleted below. If the kept product has no row for this id_ax, the
+                        // duplicate's row is moved to it below instead.
                         await Sql.ExcSql(StrConn, "update estoque set qtd = qtd + (select qtd from estoque where id_prod = '" + c.id_prod + "' and id_ax = '" + x.id_ax + "') where id_prod = '" + id_prod + "' and id_ax = '"+x.id_ax+"';");
                         
                         // id_ax 1, 2 and 3 also feed the qtd_estq_mp, qtd_estq_pe and qtd_estq_pa
@@ -133,6 +134,7 @@ namespace Selects
                             await Sql.ExcSql(StrConn, "UPDATE produto_cad set qtd_estq_pa = qtd_estq_pa + (select qtd from estoque where id_prod = '" + c.id_prod + "' and id_ax = '" + x.id_ax + "') where id_prod = '" + id_prod + "';");
                             c.qtd_estq_pa = c.qtd_estq_pa + x.qtd;
                         }
+                        await Sql.ExcSql(StrConn, "update estoque set id_prod = '" + id_prod + "' where id_prod = '" + c.id_prod + "' and id_ax = '" + x.id_ax + "' and not exists (select 1 from estoque where id_prod = '" + id_prod + "' and id_ax = '" + x.id_ax + "');");
                         // Runs only after the kept product's estoque row and produto_cad total
                         // have read this quantity.
                         await Sql.ExcSql(StrConn, "delete from estoque where id_prod = '" + c.id_prod + "' and id_ax = '" + x.id_ax + "';");
@@ -147,7 +149,7 @@ namespace Selects
                     ListEstrutura = null;
                 }
             }
-            // Returns true on every path. The individual statements report no result here.
+            // Returns true unless the structure rows could not be loaded. The individual statements report no result here.
             return true;
         }
     }
