@@ -222,7 +222,7 @@ namespace EvreVik.sql_Insert
                 "\",\"modbc\":\"" + (3).ToString() +
                 "\",\"predbc\":\"" + (0).ToString() +
                 "\",\"vbc\":\"" + (0).ToString() +
-                "\",\"picms\":\"" + c.picms.ToString() +
+                "\",\"picms\":\"" + c.picms.ToString().Replace(",", ".") +
                 "\",\"vicms\":\"" + (0).ToString() +
                 "\",\"icms_vicmsdeson\":\"" + (0).ToString() +
                 "\",\"mot_des_icms\":\"" + c.mot_des_icms.ToString() +
@@ -314,7 +314,10 @@ namespace EvreVik.sql_Insert
 
                 if (SharedVariables.apps.VersaoWeb)
                 {
-                    string JSon = CriarJSonProdutoNFeEntrada(c, id_nfe, crt, tipoNfe);
+                    if (Qtd == 0)
+                        Qtd = (c.qtd_aux_falcon <= 0 ? 0 : c.qtd_aux_falcon);
+                    c.qtd = Qtd;
+                    string JSon = CriarJSonProdutoNFeEntrada(c, id_nfe, crt, tipoNfe, TipoNFeCustom);
                     int MaxIdProd = await wAuxNFe.InsertProdClienteNFe(JSon);
                 }
                 else
@@ -339,25 +342,25 @@ namespace EvreVik.sql_Insert
                             {
                                 if (c.cfop_nfe == 5901)
                                 {
-                                    if (TipoNFeCustom.Equals("1.4") || c.cfop_nfe == 5901)
+                                    if (!TipoNFeCustom.Equals("1.5"))
                                     {
                                         pgCom.Parameters.AddWithValue("cfop_nfe", 5902);
                                     }
-                                    else if (TipoNFeCustom.Equals("1.5") || c.cfop_nfe == 5901)
+                                    else
                                     {
                                         pgCom.Parameters.AddWithValue("cfop_nfe", 5903);
                                     }
                                 }
                                 else if (c.cfop_nfe == 6901)
                                 {
-                                    if (TipoNFeCustom.Equals("1.4") || c.cfop_nfe == 6901)
+                                    if (!TipoNFeCustom.Equals("1.5"))
                                         pgCom.Parameters.AddWithValue("cfop_nfe", 6902);
-                                    else if (TipoNFeCustom.Equals("1.5") || c.cfop_nfe == 6901)
+                                    else
                                         pgCom.Parameters.AddWithValue("cfop_nfe", 6903);
                                 }
 
                                 // 5924 maps to 5925 and 6924 maps to 6925.
-                                if (c.cfop_nfe == 5924)
+                                else if (c.cfop_nfe == 5924)
                                     pgCom.Parameters.AddWithValue("cfop_nfe", 5925);
                                 else if (c.cfop_nfe == 6924)
                                     pgCom.Parameters.AddWithValue("cfop_nfe", 6925);
@@ -370,7 +373,7 @@ namespace EvreVik.sql_Insert
                             }
                             // When no capped quantity was worked out, the stored quantity falls
                             // back to qtd_aux_falcon, and negative values become 0. The web path
-                            // does not use Qtd at all and sends c.qtd instead.
+                            // applies the same fallback and sends Qtd as qtd.
                             if (Qtd == 0)
                                 Qtd = (c.qtd_aux_falcon <= 0 ? 0 : c.qtd_aux_falcon);
 
@@ -525,7 +528,7 @@ namespace EvreVik.sql_Insert
         /// Builds the web payload for a return line. Fields are appended in pieces because the
         /// CFOP, returned IPI and CST parts vary.
         /// </summary>
-        private string CriarJSonProdutoNFeEntrada(classNFeProduto c, int id_nfe, int crt, int tipoNfe)
+        private string CriarJSonProdutoNFeEntrada(classNFeProduto c, int id_nfe, int crt, int tipoNfe, string TipoNFeCustom)
         {
             // id_prod_nfe_entrada carries the id of the source line, as the database path does.
             string Json = "[{\"id_nfe\":\"" + id_nfe.ToString() + "\",\"id_prod_nfe_entrada\":\"" + c.id.ToString() +
@@ -540,11 +543,11 @@ namespace EvreVik.sql_Insert
             if ((c.cfop_nfe == 5901 || c.cfop_nfe == 6901 || c.cfop_nfe == 5924 || c.cfop_nfe == 6924))
             {
                 if (c.cfop_nfe == 5901)
-                    Json += "\"cfop_nfe\":\"" + 5902 + "\",";
+                    Json += "\"cfop_nfe\":\"" + (TipoNFeCustom.Equals("1.5") ? 5903 : 5902) + "\",";
                 else if (c.cfop_nfe == 6901)
-                    Json += "\"cfop_nfe\":\"" + 6902 + "\",";
+                    Json += "\"cfop_nfe\":\"" + (TipoNFeCustom.Equals("1.5") ? 6903 : 6902) + "\",";
 
-                if (c.cfop_nfe == 5924)
+                else if (c.cfop_nfe == 5924)
                     Json += "\"cfop_nfe\":\"" + 5925 + "\",";
                 else if (c.cfop_nfe == 6924)
                     Json += "\"cfop_nfe\":\"" + 6925 + "\",";
@@ -598,14 +601,14 @@ namespace EvreVik.sql_Insert
             {
                 Json = Json +
                 "\"ipi_vipi\":\"" + (0).ToString() +
-                "\",\"ipi_vipidevols\":\"" + c.ipi_vipi.ToString() +
+                "\",\"ipi_vipidevols\":\"" + c.ipi_vipi.ToString().Replace(",", ".") +
                     "\",\"ipi_pdevol\":\"" + (100).ToString() +
                     "\",";
             }
             else
             {
                 Json = Json +
-                    "\"ipi_vipi\":\"" + c.ipi_vipi.ToString() +
+                    "\"ipi_vipi\":\"" + c.ipi_vipi.ToString().Replace(",", ".") +
                     "\",\"ipi_vipidevols\":\"" + (0).ToString() +
                     "\",\"ipi_pdevol\":\"" + (0).ToString() +
                     "\",";
@@ -618,11 +621,11 @@ namespace EvreVik.sql_Insert
                 "\",\"cofins_vcofins\":\"" + c.cofins_vcofins.ToString().Replace(",", ".") +
                 "\",\"nfci\":\"" + c.nfci +
                 "\",\"vseg\":\"" + c.vseg.ToString().Replace(",", ".") +                
-                "\",\"vfrete\":\"" + c.vfrete.ToString() +
+                "\",\"vfrete\":\"" + c.vfrete.ToString().Replace(",", ".") +
                 "\",\"voutro\":\"" + (0).ToString() +
                 "\",\"pcredsn\":\"" + (0).ToString() +
                 "\",\"vcredicmssn\":\"" + (0).ToString() +
-                "\",\"vii\":\"" + c.vii.ToString() +
+                "\",\"vii\":\"" + c.vii.ToString().Replace(",", ".") +
                 "\",\"peso_liq\":\"" + c.peso_liq.ToString().Replace(",", ".") +
                 "\",";
             // An empty ind_escala is sent as the text null. A null value throws here.
