@@ -227,7 +227,9 @@ namespace EvreVik
 
                         foreach (String c in em.ListEmailMarketing)
                         {
-                            email.paramentrosMail(SharedVariables.apps.id_user, SharedVariables.apps.NomeUser, c, "", "Nossa Promoções", MyEmailHtml, "Outro");
+                            // The message is built before it is sent. This thread has no UI context, so
+                            // waiting here cannot block the window.
+                            email.paramentrosMail(SharedVariables.apps.id_user, SharedVariables.apps.NomeUser, c, "", "Nossa Promoções", MyEmailHtml, "Outro").GetAwaiter().GetResult();
                             email.EnviarEmail();
                         }
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Mail;
-using System.Threading.Tasks;
 using System.Windows;
 
 namespace EvreVik.Email
@@ -28,7 +27,7 @@ namespace EvreVik.Email
 
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
 
-            Task.Run(() => s_EmailUSer.ListaEmailUser(SharedVariables.apps.StrConn, "ID", idUser.ToString())).GetAwaiter().GetResult();
+            await s_EmailUSer.ListaEmailUser(SharedVariables.apps.StrConn, "ID", idUser.ToString());
             if (TipoEnvEmail.Equals("NFe") || TipoEnvEmail.Equals("NFSe"))
             {
                 //verifico o email que vai ser usado para enviar as NF 
@@ -55,7 +54,7 @@ namespace EvreVik.Email
                 }
             }
 
-            Task.Run(() => dadosSMTP.ListaConfgSMTP(SharedVariables.apps.StrConn)).GetAwaiter().GetResult();
+            await dadosSMTP.ListaConfgSMTP(SharedVariables.apps.StrConn);
             if (dadosSMTP.ListConfgSMTP == null || dadosSMTP.ListConfgSMTP.Count() == 0)
             {
                 MessageBox.Show("Você não tem as configurações de SMTP cadastradas para poder enviar e-mail! Cadastre e tente novamente!",
