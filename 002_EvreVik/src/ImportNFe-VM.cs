@@ -554,7 +554,7 @@ namespace EvreVik
                         if (sOrdemCompra.ListOrdemPendente.Count > 0)
                         {
                             int countOrdems = sOrdemCompra.ListOrdemPendente.Count();
-                            decimal qComOriginal = c.qCom;
+                            decimal qRestante = c.qCom;
                             foreach (classOrdemPendente co in sOrdemCompra.ListOrdemPendente)
                             {
                                 // id_ordem keeps the last order visited across all items. Only
@@ -574,27 +574,26 @@ namespace EvreVik
                                         // surplus moves on. Example: two orders of 10 with nothing
                                         // delivered and qCom 15 close the first and leave 5
                                         // delivered on the second.
-                                        if (co.qtd_entregue + c.qCom >= co.qtd)
+                                        if (co.qtd_entregue + qRestante >= co.qtd)
                                         {
-                                            if ((co.qtd_entregue + c.qCom) > co.qtd)
+                                            if ((co.qtd_entregue + qRestante) > co.qtd)
                                             {
                                                 Fase = 4;
-                                                // qCom holds the surplus while the orders are
-                                                // walked, and the line quantity is restored after
-                                                // the loop.
-                                                c.qCom = (co.qtd_entregue + c.qCom) - co.qtd;
+                                                // The surplus moves on to the next order; the
+                                                // line quantity c.qCom stays as invoiced.
+                                                qRestante = (co.qtd_entregue + qRestante) - co.qtd;
                                                 await sql.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set qtd_entregue = qtd, fase = '" + Fase.ToString() + "', cancelado='F' where id='" + co.id.ToString() + "';");
-                                            } else if ((co.qtd_entregue + c.qCom) == co.qtd)
+                                            } else if ((co.qtd_entregue + qRestante) == co.qtd)
                                             {
                                                 Fase = 4;
                                                 await sql.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set qtd_entregue = qtd, fase = '" + Fase.ToString() + "', cancelado='F' where id='" + co.id.ToString() + "';");
                                                 break;
                                             }
                                         } else
-                                        if ((co.qtd_entregue + c.qCom) < co.qtd)
+                                        if ((co.qtd_entregue + qRestante) < co.qtd)
                                             {
                                                 Fase = 3;
-                                                qtdEntregue = co.qtd_entregue + c.qCom;
+                                                qtdEntregue = co.qtd_entregue + qRestante;
 
                                                 await sql.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set qtd_entregue ='" + Aux.ReplaceVirgula(qtdEntregue.ToString()) + "', fase = '" + Fase.ToString() + "', cancelado='F' where id='" + co.id.ToString() + "';");
                                                 break;
@@ -604,20 +603,19 @@ namespace EvreVik
                                     else
                                     {
                                         //Verif. se todo o pedido foi entregue
-                                        if ((co.qtd_entregue + c.qCom) >= co.qtd)
+                                        if ((co.qtd_entregue + qRestante) >= co.qtd)
                                             Fase = 4;
-                                        else if ((co.qtd_entregue + c.qCom) < co.qtd)
+                                        else if ((co.qtd_entregue + qRestante) < co.qtd)
                                             Fase = 3;
 
                                         // A single pending order takes the whole quantity, even
                                         // beyond qtd, and moves to fase 4 once qtd is reached.
-                                        await sql.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set qtd_entregue = qtd_entregue + '" + Aux.ReplaceVirgula(c.qCom.ToString()) + "', fase = '" + Fase.ToString() + "', cancelado='F' where id='" + co.id.ToString() + "';");
+                                        await sql.ExcSql(SharedVariables.apps.StrConn, "update pedido_prod_fornec set qtd_entregue = qtd_entregue + '" + Aux.ReplaceVirgula(qRestante.ToString()) + "', fase = '" + Fase.ToString() + "', cancelado='F' where id='" + co.id.ToString() + "';");
 
                                     }
                                 }
                             }
 
-                            c.qCom = qComOriginal;
                             await sql.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set qtd_compras = qtd_compras - '" + Aux.ReplaceVirgula(c.qCom.ToString()) + "' where id_prod ='" + c.id_prod.ToString() + "'");
                         }
                     } catch(Exception ex)
