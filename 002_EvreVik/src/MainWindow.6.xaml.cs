@@ -443,24 +443,16 @@ namespace EvreVik
                 }
 
                 Thread.Sleep(500);
-                try
-                {
-                    // The raw .backup file is removed after zipping, leaving only the zip in the
-                    // folder.
-                    if (File.Exists(DumpPg))
-                      File.Delete(DumpPg);
 
-                    // Once zipped, the archive is moved into the dump folder, so EnviarDataBase
-                    // below finds both in the same folder.
-                    if (File.Exists(ArqZip))
-                      File.Move(ArqZip, CaminhoDump + "\\" + NomeArquivo + ".zip");
-                }
-                catch (Exception)
-                {
-                    throw;
-                   
-                } 
-         
+                // The raw .backup file is removed after zipping, leaving only the zip in the
+                // folder.
+                if (File.Exists(DumpPg))
+                  File.Delete(DumpPg);
+
+                // Once zipped, the archive is moved into the dump folder, so EnviarDataBase
+                // below finds both in the same folder.
+                if (File.Exists(ArqZip))
+                  File.Move(ArqZip, CaminhoDump + "\\" + NomeArquivo + ".zip");
             }
             catch (Exception ex)
             {
