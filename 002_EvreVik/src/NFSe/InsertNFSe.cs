@@ -196,8 +196,6 @@ namespace EvreVik.NFSe
                                     break;
                                 }
                             }
-                            else
-                                pgCom.Parameters.AddWithValue("dest_xemail", DBNull.Value);
                             if (!pgCom.Parameters.Contains("dest_xemail"))
                                 pgCom.Parameters.AddWithValue("dest_xemail", DBNull.Value);
                             #endregion
