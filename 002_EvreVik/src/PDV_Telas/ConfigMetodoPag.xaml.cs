@@ -74,7 +74,7 @@ namespace EvreVik.PDV_Telas
             {
                 Atalhos.Add(a);
             }
-            await CarregaOpcoes();
+            await BuscaOpcoes();
 
             foreach (classPdvMetodo c in ListMetodoDispo.Where(x => !x.tecla_atalho.Equals("")))
             {
@@ -101,11 +101,7 @@ namespace EvreVik.PDV_Telas
         /// false loads the available methods and true loads the in-use ones (the preferencial
         /// flag). Keys held by in-use methods are then taken out of the free list.
         /// </summary>
-        private async void BuscaOpcoes()
-        {
-            await CarregaOpcoes();
-        }
-        private async Task CarregaOpcoes()
+        private async Task BuscaOpcoes()
         {
             ListMetodoDispo = await sDuplicata.SelectMetodoPagPdv(SharedVariables.apps.StrConn, false);
             ListMetodoPref = await sDuplicata.SelectMetodoPagPdv(SharedVariables.apps.StrConn, true);
@@ -150,7 +146,7 @@ namespace EvreVik.PDV_Telas
         {
             // Boolean.ToString() writes True or False into preferencial.
             await SQL.ExcSql(SharedVariables.apps.StrConn, "update aux_metodpag set preferencial = " + opcao.ToString() + " where id_metodo='" + id.ToString() + "';");
-            BuscaOpcoes();
+            await BuscaOpcoes();
         }
         #endregion
         #region Eventos Ações de Click
