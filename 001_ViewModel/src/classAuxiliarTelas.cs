@@ -290,12 +290,12 @@ namespace ViewModel
         }
 
         /// <summary>
-        /// Text for a JSON string value, with backslashes and double quotes escaped: a"b gives
-        /// a\"b. A null gives "".
+        /// Text for a JSON string value, with backslashes, double quotes and line breaks and tabs
+        /// escaped: a"b gives a\"b. A null gives "".
         /// </summary>
         public string EscapaJson(string texto)
         {
-            return (texto ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"");
+            return (texto ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t");
         }
 
         /// <summary>

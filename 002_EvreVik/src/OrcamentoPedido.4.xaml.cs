@@ -225,7 +225,7 @@ namespace EvreVik
                     "\",\"id_user\":\"" + SharedVariables.apps.id_user +
                     "\",\"id_prazo_pag\":\"" + id_prazo_pag +
                     "\",\"tipo_frete\":\"" + tipo_frete +
-                    "\",\"ped_obs\":\"" + Aux.EscapaJson(ped_obs).Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t") + "\",\"id_transp\":\"" + (id_transp.ToString().Equals("0") ? "null" : id_transp.ToString()) +
+                    "\",\"ped_obs\":\"" + Aux.EscapaJson(ped_obs) + "\",\"id_transp\":\"" + (id_transp.ToString().Equals("0") ? "null" : id_transp.ToString()) +
                     "\",\"vlr_tot_ped\":\"" + Aux.ReplaceVirgula(vlr_tot_ped.ToString()) +
                     "\",\"id_email\":\"" + _id_email +
                     "\",\"tipo\":\"" + TipoCadastro + "\",\"num_oc_cliente\":\"" + num_oc_cliente +

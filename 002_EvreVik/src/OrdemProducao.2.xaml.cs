@@ -916,7 +916,7 @@ namespace EvreVik
                           "\"fase_pcp\":\"" + "2" + "\"," +
                           "\"tipo_frete\":\"" + tipo_frete.ToString() + "\"," +
                           "\"id_user\":\"" + SharedVariables.apps.id_user.ToString() + "\"," +
-                          "\"ped_obs\":\"" + (String.IsNullOrEmpty(TextOBS) ? "null" : Aux.EscapaJson(TextOBS).Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t")) + "\"," +
+                          "\"ped_obs\":\"" + (String.IsNullOrEmpty(TextOBS) ? "null" : Aux.EscapaJson(TextOBS)) + "\"," +
                           "\"id_transp\":\"" + (id_transp == 0 ? "null" : id_transp.ToString()) + "\"," +
                           "\"id_email\":\"" + (id_email == 0 ? "null" : id_email.ToString()) + "\"," +                          
                           "\"tipo\":\"" + "P" + "\"" +
