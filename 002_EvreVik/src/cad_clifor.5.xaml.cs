@@ -306,10 +306,10 @@ namespace EvreVik
         /// </summary>
         private async Task<Boolean> Editar()
         {
-            // The type is decided by the count of digits: a CPF such as "123.456.789-09" has
-            // 11 digits and gives "F", and a CNPJ has 14 digits and gives "J", masked or
-            // unmasked.
-            String Juridico = (edtCNPJ.Text.Count(char.IsDigit) > 11 ? "J" : "F");
+            // The type is decided by the document without its mask: a CPF such as
+            // "123.456.789-09" has 11 digits and gives "F", and a CNPJ has 14 digits and gives
+            // "J", masked or unmasked.
+            String Juridico = (Aux.SemFormatacao(edtCNPJ.Text).Length > 11 ? "J" : "F");
             string estadocivil = "";
             string strDataNasc = "";
             //Pegar qual é o tipo de cadastro
