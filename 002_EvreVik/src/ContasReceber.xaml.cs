@@ -475,7 +475,6 @@ namespace EvreVik
                 {
                     if (GridContas.CurrentCell.Column != null)
                     {
-                        int _IndexColuna = GridContas.CurrentCell.Column.DisplayIndex;
                         // Column 0 holds an Image, not a TextBlock, so the cast throws there and
                         // the catch keeps the previous filter.
                         TEXTO = ((TextBlock)GridContas.CurrentCell.Column.GetCellContent(itens)).Text;

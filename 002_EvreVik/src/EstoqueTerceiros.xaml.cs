@@ -266,7 +266,6 @@ namespace EvreVik
                 {
                     if (GridCliente.CurrentCell.Column != null)
                     {
-                        int index = GridCliente.CurrentCell.Column.DisplayIndex;
                         // Content that is not a TextBlock makes the cast yield null, and reading
                         // Text then throws into the catch below.
                         TEXTO = (GridCliente.CurrentCell.Column.GetCellContent(item) as TextBlock).Text;

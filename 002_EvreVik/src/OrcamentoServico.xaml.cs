@@ -1909,7 +1909,6 @@ namespace EvreVik
 				{
 					if (GridCliente.CurrentCell.Column != null)
 					{
-						int Index = GridCliente.CurrentCell.Column.DisplayIndex;
 						TEXTO = ((GridCliente.CurrentCell.Column.GetCellContent(X) as TextBlock).Text);
 						COLUNA = GridCliente.CurrentCell.Column.SortMemberPath;
 						chkColunaBusca.Content = GridCliente.CurrentCell.Column.Header.ToString();

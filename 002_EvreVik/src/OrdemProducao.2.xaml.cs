@@ -221,7 +221,6 @@ namespace EvreVik
                 {
                     if (GridCliente.CurrentCell.Column != null)
                     {
-                        int index = GridCliente.CurrentCell.Column.DisplayIndex;
                         this.TEXTO = ((GridCliente.CurrentCell.Column.GetCellContent(item)) as TextBlock).Text;
                         this.COLUNA = GridCliente.CurrentCell.Column.SortMemberPath;
                         this.chkColunaBusca.Content = GridCliente.CurrentCell.Column.Header.ToString();

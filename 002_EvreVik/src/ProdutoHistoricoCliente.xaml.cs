@@ -317,7 +317,6 @@ namespace EvreVik {
             ClassProdutosVendidos it = GridProduto.SelectedItem as ClassProdutosVendidos;
             if (it == null) return;
             try {
-                int curCol = GridProduto.CurrentCell.Column.DisplayIndex;
                 // Copies the text as displayed, including the N2 or C2 formatting. Any failure is
                 // ignored.
                 string copyTxt = (GridProduto.CurrentCell.Column.GetCellContent(it) as TextBlock).Text;

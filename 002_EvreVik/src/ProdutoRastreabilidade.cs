@@ -210,7 +210,6 @@ namespace EvreVik
                 {
                     if (GridProduto.CurrentCell.Column != null)
                     {
-                        var numero = GridProduto.CurrentCell.Column.DisplayIndex;
                         // Reads the displayed text of the current column from the selected row. A
                         // cell that is not a TextBlock throws, and the catch turns the column
                         // filter off.

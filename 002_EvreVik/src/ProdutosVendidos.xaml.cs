@@ -126,7 +126,6 @@ namespace EvreVik
             {
                 // Any failure, such as no current cell or content that is not a TextBlock, leaves
                 // the clipboard unchanged.
-                int celulaSelecionada = GridProduto.CurrentCell.Column.DisplayIndex;
                 string conteudoCelula = (GridProduto.CurrentCell.Column.GetCellContent(gridProd) as TextBlock).Text;
                 Clipboard.SetDataObject(conteudoCelula);
             }

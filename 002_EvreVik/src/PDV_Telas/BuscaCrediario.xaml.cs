@@ -202,7 +202,6 @@ namespace EvreVik.PDV_Telas
                 {
                     if (GridContas.CurrentCell.Column != null)
                     {
-                        int CelCount = GridContas.CurrentCell.Column.DisplayIndex;
                         TEXTO = (GridContas.CurrentCell.Column.GetCellContent(ss) as TextBlock).Text;
                         COLUNA = GridContas.CurrentCell.Column.SortMemberPath;
                         chkColunaBusca.Content = GridContas.CurrentCell.Column.Header.ToString();
