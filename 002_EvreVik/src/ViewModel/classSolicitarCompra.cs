@@ -118,7 +118,7 @@ namespace EvreVik.ViewModel
             using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
             {
                 Conex1.Open();
-                string INSERT = "insert into pedido_fornecedor (id_clifor, id_prazo_pag, fase, tipo_frete, id_user, ped_obs, id_transp, id_email) values (@id_clifor, @id_prazo_pag, @fase, @tipo_frete, @id_user, @ped_obs, @id_transp, @id_email)";
+                string INSERT = "insert into pedido_fornecedor (id_clifor, id_prazo_pag, fase, tipo_frete, id_user, ped_obs, id_transp, id_email) values (@id_clifor, @id_prazo_pag, @fase, @tipo_frete, @id_user, @ped_obs, @id_transp, @id_email) returning id_ordem";
                 using (NpgsqlCommand pgCom = new NpgsqlCommand(INSERT, Conex1))
                 {
                     foreach (InsertUpdateOrdem c in LISTA)
@@ -149,9 +149,7 @@ namespace EvreVik.ViewModel
 
                     try
                     {
-                        pgCom.ExecuteNonQuery();
-                        using (NpgsqlCommand pgId = new NpgsqlCommand("select lastval()", Conex1))
-                            return Convert.ToInt32(pgId.ExecuteScalar());
+                        return Convert.ToInt32(pgCom.ExecuteScalar());
                     }
                     catch (Exception ex)
                     {
@@ -252,7 +250,7 @@ namespace EvreVik.ViewModel
             {
                 Conex1.Open();
                 // vlr_desc is always written as 0 by the local insert.
-                string INSERT = "insert into pedido_prod_fornec (id_ordem, id_prod, cod_fornecedor, qtd, vlr_unit, vlr_desc, vlr_total, data_entrega, id_user, obs ) values (@id_ordem, @id_prod, @cod_fornecedor, @qtd, @vlr_unit, '0', @vlr_total, @data_entrega, @id_user, @obs )";
+                string INSERT = "insert into pedido_prod_fornec (id_ordem, id_prod, cod_fornecedor, qtd, vlr_unit, vlr_desc, vlr_total, data_entrega, id_user, obs ) values (@id_ordem, @id_prod, @cod_fornecedor, @qtd, @vlr_unit, '0', @vlr_total, @data_entrega, @id_user, @obs ) returning id";
                 using (NpgsqlCommand pgCom = new NpgsqlCommand(INSERT, Conex1))
                 {
                     foreach (classAuxProdForn c in nListaProduto)
@@ -300,9 +298,7 @@ namespace EvreVik.ViewModel
 
                     try
                     {
-                        pgCom.ExecuteNonQuery();
-                        using (NpgsqlCommand pgId = new NpgsqlCommand("select lastval()", Conex1))
-                            return Convert.ToInt32(pgId.ExecuteScalar());
+                        return Convert.ToInt32(pgCom.ExecuteScalar());
                     }
                     catch (Exception ex)
                     {
