@@ -312,10 +312,13 @@ namespace EvreVik.sql_Insert
                         continue;
                 }
 
+                // When no capped quantity was worked out, the quantity falls back to
+                // qtd_aux_falcon, and negative values become 0. Both paths send this Qtd.
+                if (Qtd == 0)
+                    Qtd = (c.qtd_aux_falcon <= 0 ? 0 : c.qtd_aux_falcon);
+
                 if (SharedVariables.apps.VersaoWeb)
                 {
-                    if (Qtd == 0)
-                        Qtd = (c.qtd_aux_falcon <= 0 ? 0 : c.qtd_aux_falcon);
                     c.qtd = Qtd;
                     string JSon = CriarJSonProdutoNFeEntrada(c, id_nfe, crt, tipoNfe, TipoNFeCustom);
                     int MaxIdProd = await wAuxNFe.InsertProdClienteNFe(JSon);
@@ -371,12 +374,6 @@ namespace EvreVik.sql_Insert
                             {
                                 pgCom.Parameters.AddWithValue("cfop_nfe", DBNull.Value);
                             }
-                            // When no capped quantity was worked out, the stored quantity falls
-                            // back to qtd_aux_falcon, and negative values become 0. The web path
-                            // applies the same fallback and sends Qtd as qtd.
-                            if (Qtd == 0)
-                                Qtd = (c.qtd_aux_falcon <= 0 ? 0 : c.qtd_aux_falcon);
-
                             pgCom.Parameters.AddWithValue("unid", c.unid);
                             pgCom.Parameters.AddWithValue("qtd", Qtd);
                             // The taxable quantity always equals the commercial quantity here.
