@@ -638,8 +638,9 @@ namespace ViewModel
                 using (var connection = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + sqliteFile))
                 {
                     connection.Open();
-                    using (var command = new Microsoft.Data.Sqlite.SqliteCommand("SELECT id FROM ConfigImpressao where id_config_geral = '" + id_config_geral + "'", connection))
+                    using (var command = new Microsoft.Data.Sqlite.SqliteCommand("SELECT id FROM ConfigImpressao where id_config_geral = @id_config_geral", connection))
                     {
+                        command.Parameters.AddWithValue("@id_config_geral", id_config_geral);
                         object id = command.ExecuteScalar();
                         return (id == null || id is DBNull) ? 0 : Convert.ToInt32(id);
                     }
