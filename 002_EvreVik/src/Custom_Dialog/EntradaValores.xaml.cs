@@ -236,8 +236,7 @@ namespace EvreVik.Custom_Dialog
             SharedVariables.apps.TEF_NUMERO_DE_PARCELAS = ((int)edtParcelas.Value).ToString();
             // Both "," and "." are stripped, so the result is the same under a comma or dot
             // decimal culture. For example, 12.50 prints as "12,50" or "12.50" and becomes "1250".
-            // "R$" is removed in case the text carries a currency symbol.
-            SharedVariables.apps.TEF_VALOR = ((decimal)edtValor.Value).ToString("F2").Replace("R$", "").Replace(",", "").Replace(".", "").Trim();
+            SharedVariables.apps.TEF_VALOR = ((decimal)edtValor.Value).ToString("F2").Replace(",", "").Replace(".", "");
 
             // Setting DialogResult closes a window shown with ShowDialog and returns this value to
             // the caller.
