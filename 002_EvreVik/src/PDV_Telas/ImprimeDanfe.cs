@@ -62,7 +62,6 @@ namespace EvreVik.PDV_Telas
         private EvreVik.Selects.SelectCongGeraisLogo s_Gerais = new EvreVik.Selects.SelectCongGeraisLogo();
         private App app = System.Windows.Application.Current as App;
         private string deviceInfo = string.Empty;
-        private string txtValorPagar = "";
         private List<Stream> _streams = new List<Stream>();
         private int _streamAtual;
 
@@ -323,7 +322,7 @@ namespace EvreVik.PDV_Telas
                     // Method "05" counts as still to pay. "98" never changes the label. Any other
                     // method counts as paid. A mix of both yields "VALOR PAGO/A PAGAR", and the
                     // loop stops once that label is reached.
-                    txtValorPagar = "";
+                    string txtValorPagar = "";
                     foreach (Pagamentos pp in NFPagamentos)
                     {
                         if (txtValorPagar.Equals("VALOR PAGO/A PAGAR"))
