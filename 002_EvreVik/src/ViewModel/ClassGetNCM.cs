@@ -13,7 +13,6 @@ namespace EvreVik.ViewModel
 {
     public class ClassGetNCM
     {
-        private SelectNCM s_NCM = new SelectNCM();
         private global::ViewModel.ClassUpdate sql = new global::ViewModel.ClassUpdate();
         App app = Application.Current as App;
         private SelectProduto sProdu = new SelectProduto();
