@@ -67,7 +67,6 @@ namespace EvreVik.PDV_Telas.ClassesAux
         /// </summary>
         private List<Stream> _streams = new List<Stream>();
         private int _streamAtual;
-        private bool _impressaoOk;
 
         public void Exportar(LocalReport relatorio)
         {
@@ -117,9 +116,8 @@ namespace EvreVik.PDV_Telas.ClassesAux
             @"<DeviceInfo><OutputFormat>EMF</OutputFormat><PageWidth>8cm</PageWidth><PageHeight>0cm</PageHeight><MarginTop>1cm</MarginTop><MarginLeft>0cm</MarginLeft><MarginRight>0.03cm</MarginRight><MarginBottom>1cm</MarginBottom></DeviceInfo>");
         }
 
-        public void Imprimir(LocalReport relatorio, string NomeImpressora)
+        public bool Imprimir(LocalReport relatorio, string NomeImpressora)
         {
-            _impressaoOk = false;
             try
             {
                 using (var printDocument = new PrintDocument())
@@ -136,12 +134,13 @@ namespace EvreVik.PDV_Telas.ClassesAux
                     // the page list is empty or holds stale pages.
                     _streamAtual = 0;
                     printDocument.Print();
-                    _impressaoOk = true;
+                    return true;
                 }
             }
             catch (Exception)
             {
             }
+            return false;
         }
 
         private void Pd_PrintPage(object sender, PrintPageEventArgs e)
@@ -224,10 +223,10 @@ namespace EvreVik.PDV_Telas.ClassesAux
             Exportar(NFePedido);
             // Exportar must come first, because Imprimir only prints the pages that Exportar
             // rendered into _streams.
-            Imprimir(NFePedido, NomeImpressora);
             long idPedidoNfe;
-            // Every product of the note is flagged as sent, and only when the id is numeric.
-            if (_impressaoOk && long.TryParse(ID_NFCe, out idPedidoNfe))
+            // Every product of the note is flagged as sent, and only when it printed and the id
+            // is numeric.
+            if (Imprimir(NFePedido, NomeImpressora) && long.TryParse(ID_NFCe, out idPedidoNfe))
             {
                 string sql = "update nfe_produtos set enviado_cozinha=true where id_nfe ='" + idPedidoNfe + "';";
                 await Update.ExcSql(SharedVariables.apps.StrConn, sql);
