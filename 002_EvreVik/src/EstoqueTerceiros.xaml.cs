@@ -790,33 +790,19 @@ namespace EvreVik
                     }
                     #endregion
 
-                    try
-                    {
-                        var saveFileDialog =
-                            new Microsoft.Win32.SaveFileDialog { InitialDirectory = folder, FileName = "Produtos do Cliente.xlsx", Filter = "Excel file (*.xlsx)|*.xlsx" };
+                    var saveFileDialog =
+                        new Microsoft.Win32.SaveFileDialog { InitialDirectory = folder, FileName = "Produtos do Cliente.xlsx", Filter = "Excel file (*.xlsx)|*.xlsx" };
 
-                        if (saveFileDialog.ShowDialog() == true)
-                        {
-                            workbook.SaveAs(saveFileDialog.FileName);
-                        }
-                    }
-                    catch (Exception caught)
+                    if (saveFileDialog.ShowDialog() == true)
                     {
-                        // An exception whose text contains this Portuguese file-in-use phrase
-                        // shows the file-in-use message. Any other exception is reported and its
-                        // message shown. Both return before the closing message below.
-                        if(caught.ToString().Contains("porque ele está sendo usado por outro processo"))
-                        {
-                            MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                            return;
-                        }
-                        e_email.EnviaErro("EstoqueTerceiros - btnExportar_Click()", caught.ToString());
-                        MessageBox.Show(caught.Message.ToString());
-                        return;
+                        workbook.SaveAs(saveFileDialog.FileName);
                     }
                 }
                 catch (Exception caught)
                 {
+                    // An exception whose text contains this Portuguese file-in-use phrase
+                    // shows the file-in-use message. Any other exception is reported and its
+                    // message shown. Both return before the closing message below.
                     if (caught.ToString().Contains("porque ele está sendo usado por outro processo"))
                     {
                         MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);

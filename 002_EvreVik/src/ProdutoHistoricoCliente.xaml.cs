@@ -244,27 +244,18 @@ namespace EvreVik {
                 ws.Cell("B" + row).Style.Font.Bold = true;
                 row++;
 
-                try {
-                    var dialog = new SaveFileDialog {
-                        InitialDirectory = folder,
-                        FileName = "Produtos Vendidos.xlsx",
-                        Filter = "Excel file (*.xlsx)|*.xlsx"
-                    };
-                    if (dialog.ShowDialog() == true) {
-                        workbook.SaveAs(dialog.FileName);
-                    } else return;
-                } catch (Exception ex) {
-                    // This matches the Portuguese text of the system message only. Any other
-                    // exception shows its own text. Both return before the closing message, as a
-                    // cancelled dialog does.
-                    if (ex.ToString().Contains("porque ele está sendo usado por outro processo")) {
-                        MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Information);
-                        return;
-                    }
-                    MessageBox.Show(ex.Message, "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Error);
-                    return;
-                }
+                var dialog = new SaveFileDialog {
+                    InitialDirectory = folder,
+                    FileName = "Produtos Vendidos.xlsx",
+                    Filter = "Excel file (*.xlsx)|*.xlsx"
+                };
+                if (dialog.ShowDialog() == true) {
+                    workbook.SaveAs(dialog.FileName);
+                } else return;
             } catch (Exception ex) {
+                // This matches the Portuguese text of the system message only. Any other
+                // exception shows its own text. Both return before the closing message, as a
+                // cancelled dialog does.
                 if (ex.ToString().Contains("porque ele está sendo usado por outro processo")) {
                     MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "PRIRORA Info", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;

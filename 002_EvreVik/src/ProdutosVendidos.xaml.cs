@@ -315,28 +315,16 @@ namespace EvreVik
                 ws.Cell("B" + row).Style.Font.Bold = true;
                 row += 1;
 
-                try
+                SaveFileDialog saveFileDialog = new SaveFileDialog();
+                saveFileDialog.InitialDirectory = folder;
+                saveFileDialog.FileName = "Produtos Vendidos.xlsx";
+                saveFileDialog.Filter = "Excel file (*.xlsx)|*.xlsx";
+
+                if (saveFileDialog.ShowDialog() == true)
                 {
-                    SaveFileDialog saveFileDialog = new SaveFileDialog();
-                    saveFileDialog.InitialDirectory = folder;
-                    saveFileDialog.FileName = "Produtos Vendidos.xlsx";
-                    saveFileDialog.Filter = "Excel file (*.xlsx)|*.xlsx";
-
-                    if (saveFileDialog.ShowDialog() == true)
-                    {
-                        workbook.SaveAs(saveFileDialog.FileName);
-                    }
-                    else return;
-
+                    workbook.SaveAs(saveFileDialog.FileName);
                 }
-                catch (Exception Ex)
-                {
-                    // An exception whose text contains this Portuguese file-in-use wording gets its
-                    // own message; any other shows its text. Both return before the closing message.
-                    if (Ex.ToString().Contains("porque ele está sendo usado por outro processo")) { MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "Orbita Info", MessageBoxButton.OK, MessageBoxImage.Information); return; }
-                    MessageBox.Show(Ex.Message, "Orbita Info", MessageBoxButton.OK, MessageBoxImage.Error); return;
-
-                }
+                else return;
 
 
             }
@@ -344,6 +332,8 @@ namespace EvreVik
 
             catch (Exception Ex)
             {
+                // An exception whose text contains this Portuguese file-in-use wording gets its
+                // own message; any other shows its text. Both return before the closing message.
                 if (Ex.ToString().Contains("porque ele está sendo usado por outro processo")) { MessageBox.Show("O Arquivo está aberto feche para poder atualizar", "Orbita Info", MessageBoxButton.OK, MessageBoxImage.Information); return; }
                 MessageBox.Show(Ex.Message, "Orbita Info", MessageBoxButton.OK, MessageBoxImage.Error); return;
             }
