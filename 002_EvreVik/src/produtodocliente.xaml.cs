@@ -534,69 +534,29 @@ namespace EvreVik
                             // run over a fixed set.
                             foreach (classProdutoDoCliente produto in sProd.ListProdutoDoCliente.Where(x=> x.alterar==true).ToList())
                             {
-                                if (produto.vlr_venda_cliente == 0)
+                                if (id_clifor >0)
                                 {
-                                    if (id_clifor > 0)
-                                    {
-                                        if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
-                                        {
-                                            await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cliente set vlr_venda_cliente ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', alterado_por='" + SharedVariables.apps.id_user.ToString() + "' where id_prod='" + produto.id_prod.ToString() + "' and id_clifor ='" + id_clifor.ToString() + "';");
-                                        }
-                                        else
-                                        {
-                                            await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cliente set vlr_venda_cliente ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', alterado_por='" + SharedVariables.apps.id_user.ToString() + "' where id_prod='" + produto.id_prod.ToString() + "' and id_clifor ='" + id_clifor.ToString() + "';");
-                                        }
-                                    }
-                                    else
-                                    {
-                                        decimal margem = 0;
-                                        if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
-                                        {
-                                            if (produto.custo_com_imp > 0)
-                                                margem = Aux.Truncar((produto.novo_vlr_venda_cliente * 100) / produto.custo_com_imp, 2) - 100;
-                                            else
-                                                margem = produto.margem;
-
-                                            await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', margem_venda='" + Aux.ReplaceVirgula((margem / 100).ToString()) + "' where id_prod='" + produto.id_prod.ToString() + "';");
-                                        }
-                                        else
-                                        {
-                                            if (produto.custo_sem_imp > 0)
-                                                margem = Aux.Truncar((produto.novo_vlr_venda_cliente * 100) / produto.custo_sem_imp, 2) - 100;
-                                            else
-                                                margem = produto.margem;
-                                            
-                                            await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', margem_venda='" + Aux.ReplaceVirgula((margem / 100).ToString()) + "' where id_prod='" + produto.id_prod.ToString() + "';");
-                                        }
-                                    }
-                                    
+                                    await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cliente set vlr_venda_cliente ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', alterado_por='" + SharedVariables.apps.id_user.ToString() + "' where id_prod='" + produto.id_prod.ToString() + "' and id_clifor ='" + id_clifor.ToString() + "';");
                                 }
                                 else
                                 {
-                                    if (id_clifor >0)
+                                    decimal margem = 0;
+                                    if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
                                     {
-                                        await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cliente set vlr_venda_cliente ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', alterado_por='" + SharedVariables.apps.id_user.ToString() + "' where id_prod='" + produto.id_prod.ToString() + "' and id_clifor ='" + id_clifor.ToString() + "';");
+                                        if (produto.custo_com_imp > 0)
+                                            margem = Aux.Truncar((produto.novo_vlr_venda_cliente * 100) / produto.custo_com_imp, 2) - 100;
+                                        else
+                                            margem = produto.margem;
                                     }
                                     else
                                     {
-                                        decimal margem = 0;
-                                        if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
-                                        {
-                                            if (produto.custo_com_imp > 0)
-                                                margem = Aux.Truncar((produto.novo_vlr_venda_cliente * 100) / produto.custo_com_imp, 2) - 100;
-                                            else
-                                                margem = produto.margem;
-                                        }
+                                        if (produto.custo_sem_imp > 0)
+                                            margem = Aux.Truncar((produto.novo_vlr_venda_cliente * 100) / produto.custo_sem_imp, 2) - 100;
                                         else
-                                        {
-                                            if (produto.custo_sem_imp > 0)
-                                                margem = Aux.Truncar((produto.novo_vlr_venda_cliente * 100) / produto.custo_sem_imp, 2) - 100;
-                                            else
-                                                margem = produto.margem;
-                                        }
-                                        
-                                        await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', margem_venda='" + Aux.ReplaceVirgula((margem / 100).ToString()) + "' where id_prod='" + produto.id_prod.ToString() + "';");
+                                            margem = produto.margem;
                                     }
+                                    
+                                    await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', margem_venda='" + Aux.ReplaceVirgula((margem / 100).ToString()) + "' where id_prod='" + produto.id_prod.ToString() + "';");
                                 }
 
                                 // Each saved row gets a history record with its previous and new
