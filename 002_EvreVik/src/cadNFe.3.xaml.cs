@@ -575,21 +575,15 @@ namespace EvreVik
                                     Mes = s_dup.dvenc.Month + 1;
                                 }
 
-                                if (Mes == 12)
-                                {
-                                    Mes = 1;
-                                    Ano += 1;
-                                }
-                                else
-                                {
-                                    Mes += 1;
-                                }
+                                // Paid in the month after the one the sale counts in.
+                                DateTime mesPagamento = new DateTime(Ano, Mes, 1).AddMonths(1);
+                                Mes = mesPagamento.Month;
+                                Ano = mesPagamento.Year;
 
                                 UltimoDiaMes = DateTime.DaysInMonth(Ano, Mes);
                                 DiaPagamento = rep.repre_dia_vcto;
                                 if (rep.repre_dia_vcto > UltimoDiaMes) DiaPagamento = UltimoDiaMes;
-                                // The clamp and the written date both use the month after the
-                                // sale month.
+                                // The clamp and the written date both use that month.
                                 datapagar = DiaPagamento.ToString("00") + "." + Mes.ToString("00") + "." + Ano.ToString();
                             }
 
