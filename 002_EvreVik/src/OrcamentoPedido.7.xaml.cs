@@ -199,9 +199,6 @@ namespace EvreVik
                 return;
             }
 
-            if (edtQtdEnviarNFe.Value == null)
-                return;
-
             ItemProduto.qtd_envio_nfe = (decimal)edtQtdEnviarNFe.Value;
 
             GridProduto.Items.Refresh();
