@@ -27,7 +27,7 @@ namespace EvreVik
         {
             // One flag per module. The loop sets at most one of them, and that flag decides which
             // window is built after the tab is created.
-            var TagAbrirAba = false;
+            var CadastroNFeAbrirAba = false;
             var CadFornAbrirAba = false;
             var CadCliAbrirAba = false;
             var CadTranspAbrirAba = false;
@@ -47,7 +47,7 @@ namespace EvreVik
             var CadCnaeAbrirAba = false;
             var projecoesAbirAba = false;
             var FluxoCaixaAbirAba = false;
-            var ContasCApagarAbirAba = false;
+            var ContasContabeisAbrirAba = false;
             var MovBancariosAbirAba = false;
             var ComprasFatAbirAba = false;
             var RoteiroProdAbirAba = false;
@@ -71,7 +71,7 @@ namespace EvreVik
             var FaturamentoDiarioAbrirAba = false;
             var OutSourcingAbrirAba = false;
             var ProdutoHistoricoAbrirAba = false;
-            var GraficoBarrasMovFinanceiroAbrirAba = false;
+            var MetodosPagamentoAbrirAba = false;
 
             // This runs before any check, so the wallpaper is hidden even on the paths that return
             // early to an existing tab.
@@ -314,15 +314,13 @@ namespace EvreVik
                     {
                         System.Windows.MessageBox.Show(TagTittleAba + ", já está aberto!", "Atenção!", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         Tab.SelectedItem = Tab.Items.OfType<TabItem>().First(n => n.Tag.Equals("CadastroNFe"));
-                        // The flag for CadastroNFe is TagAbrirAba; its name does not follow the
-                        // module name.
-                        TagAbrirAba = false;
+                        CadastroNFeAbrirAba = false;
                         return;
                     }
                     else
                     {
                         janelasOpen.Quantidade += 1;
-                        TagAbrirAba = true;
+                        CadastroNFeAbrirAba = true;
                     }
                     break;
                 }
@@ -610,18 +608,18 @@ namespace EvreVik
                         {
                             case MessageBoxResult.Yes:
                                 janelasOpen.Quantidade += 1;
-                                ContasCApagarAbirAba = true;
+                                ContasContabeisAbrirAba = true;
                                 break;
                             case MessageBoxResult.No:
                                 Tab.SelectedItem = Tab.Items.OfType<TabItem>().First(n => n.Tag.Equals("gContasContabeis"));
-                                ContasCApagarAbirAba = false;
+                                ContasContabeisAbrirAba = false;
                                 return;
                         }
                     }
                     else
                     {
                         janelasOpen.Quantidade += 1;
-                        ContasCApagarAbirAba = true;
+                        ContasContabeisAbrirAba = true;
                     }
                     break;
                 }
@@ -1179,18 +1177,18 @@ namespace EvreVik
                         {
                             case MessageBoxResult.Yes:
                                 janelasOpen.Quantidade += 1;
-                                GraficoBarrasMovFinanceiroAbrirAba = true;
+                                MetodosPagamentoAbrirAba = true;
                                 break;
                             case MessageBoxResult.No:
                                 Tab.SelectedItem = Tab.Items.OfType<TabItem>().First(n => n.Tag.Equals("GraficMetodosPagamento"));
-                                GraficoBarrasMovFinanceiroAbrirAba = false;
+                                MetodosPagamentoAbrirAba = false;
                                 return;
                         }
                     }
                     else
                     {
                         janelasOpen.Quantidade += 1;
-                        GraficoBarrasMovFinanceiroAbrirAba = true;
+                        MetodosPagamentoAbrirAba = true;
                     }
                     break;
                 }
@@ -1329,9 +1327,9 @@ namespace EvreVik
                 TabItem.IsSelected = true;
             }
 
-            if (TagAbrirAba == true)
+            if (CadastroNFeAbrirAba == true)
             {
-                TagAbrirAba = false;
+                CadastroNFeAbrirAba = false;
                 CadastroNFe = new cadNFe { Owner = this };
                 TabItem.Content = CadastroNFe.Content;
                 TabItem.Visibility = Visibility.Visible;
@@ -1451,9 +1449,9 @@ namespace EvreVik
                 TabItem.IsSelected = true;
             }
 
-            if (ContasCApagarAbirAba == true)
+            if (ContasContabeisAbrirAba == true)
             {
-                ContasCApagarAbirAba = false;
+                ContasContabeisAbrirAba = false;
                 gContasContabeis = new graficContasContabeis { Owner = this };
                 TabItem.Content = gContasContabeis.Content;
                 TabItem.Visibility = Visibility.Visible;
@@ -1675,9 +1673,9 @@ namespace EvreVik
                 TabItem.IsSelected = true;
             }
 
-            if (GraficoBarrasMovFinanceiroAbrirAba == true)
+            if (MetodosPagamentoAbrirAba == true)
             {
-                GraficoBarrasMovFinanceiroAbrirAba = false;
+                MetodosPagamentoAbrirAba = false;
                 gMetodosPagamento = new EvreVik.Graficos.GraficMetodosPagamento { Owner = this };
                 TabItem.Content = gMetodosPagamento.Content;
                 TabItem.Visibility = Visibility.Visible;
