@@ -1,7 +1,6 @@
 #region .
 
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -60,7 +59,7 @@ namespace EvreVik
             // The grid is reloaded only when the dialog returns true. Cancelling leaves the
             // current rows as they are.
             if ((bool)CadEmail.ShowDialog())
-                GridEmail.ItemsSource = (IEnumerable)await s_Email.ListaEmail(apps.StrConn, id_clifor);
+                GridEmail.ItemsSource = await s_Email.ListaEmail(apps.StrConn, id_clifor);
         }
 
         private async void btnExcluirEmail_Click(object sender, RoutedEventArgs e)
@@ -126,7 +125,7 @@ namespace EvreVik
 
                     // The grid is reloaded after the web delete, the local delete, the inactive
                     // fallback and a reported failure alike.
-                    GridEmail.ItemsSource = (IEnumerable)await s_Email.ListaEmail(apps.StrConn, id_clifor);
+                    GridEmail.ItemsSource = await s_Email.ListaEmail(apps.StrConn, id_clifor);
                     break;
                 case MessageBoxResult.No:
                     break;
@@ -138,7 +137,7 @@ namespace EvreVik
             if (imgAtualizarEmail.Tag.Equals("D")) return;
             // After a refresh nothing is selected, so the delete button is turned off with both
             // IsEnabled and the "D" tag.
-            GridEmail.ItemsSource = (IEnumerable)await s_Email.ListaEmail(apps.StrConn, id_clifor);
+            GridEmail.ItemsSource = await s_Email.ListaEmail(apps.StrConn, id_clifor);
             imgCancelarEmail.IsEnabled = false;
             imgCancelarEmail.Tag = "D";
         }
@@ -237,7 +236,7 @@ namespace EvreVik
             // the combo box.
             var Cad_Desconto = new cad_Desconto { Owner = Owner };
             if ((bool)Cad_Desconto.ShowDialog())
-                cbxDesconto.ItemsSource = (IEnumerable)await s_Desconto.ListaDesconto(apps.StrConn);
+                cbxDesconto.ItemsSource = await s_Desconto.ListaDesconto(apps.StrConn);
         }
 
         private async void btnPagamento_Click(object sender, RoutedEventArgs e)
@@ -246,7 +245,7 @@ namespace EvreVik
             // the combo box.
             var CadPrazoPagamento = new cadPrazoPagamento { Owner = Owner };
             if ((bool)CadPrazoPagamento.ShowDialog())
-                cbxFormaPg.ItemsSource = (IEnumerable)await s_Prazo.ListaPrazo(apps.StrConn);
+                cbxFormaPg.ItemsSource = await s_Prazo.ListaPrazo(apps.StrConn);
         }
 
         private void cbxUF_SelectionChanged(object sender, SelectionChangedEventArgs e)
