@@ -363,8 +363,7 @@ namespace EvreVik
             // selected. The closing and due days must both be above zero.
             if (TipoDeCadastro.Equals("R"))
             {
-                var dg = GridClienteComissao.SelectedItem;
-                classClienteRepresentante item = dg as classClienteRepresentante;
+                classClienteRepresentante item = GridClienteComissao.SelectedItem as classClienteRepresentante;
                 if (item != null)
                 {
                     if (AuxTelas.ConverterParaDecimal(edtComissao.Text) == 0)
@@ -428,8 +427,7 @@ namespace EvreVik
                 }
                 else if (TipoDeCadastro.Equals("R"))
                 {
-                    var dg = GridClienteComissao.SelectedItem;
-                    classClienteRepresentante item = dg as classClienteRepresentante;
+                    classClienteRepresentante item = GridClienteComissao.SelectedItem as classClienteRepresentante;
                     if (item != null)
                     {
                         if (!await UpdateClienteRepresentante())
@@ -490,8 +488,7 @@ namespace EvreVik
         /// </summary>
         private async Task<Boolean> UpdateClienteRepresentante()
         {
-            var dg = GridClienteComissao.SelectedItem;
-            classClienteRepresentante item = dg as classClienteRepresentante;
+            classClienteRepresentante item = GridClienteComissao.SelectedItem as classClienteRepresentante;
             if (item != null)
             {
                 if (SharedVariables.apps.VersaoWeb)

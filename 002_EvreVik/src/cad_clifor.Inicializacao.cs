@@ -249,7 +249,7 @@ namespace EvreVik
 
                     this.GridTransport.Header = "Transportador Padrão";
                 }
-                catch (Exception e) { System.Exception ex = e; }
+                catch (Exception) { }
             }
 
             // The company record always uses id -1. In the desktop version, when the grid has no
@@ -287,9 +287,8 @@ namespace EvreVik
                                 {
                                     pgCom.ExecuteNonQuery();
                                 }
-                                catch (Exception e)
+                                catch (Exception ex)
                                 {
-                                    System.Exception ex = e;
                                     System.Diagnostics.Debug.WriteLine(ex.Message.ToString());
                                 }
                         }

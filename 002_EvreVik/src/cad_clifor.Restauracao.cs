@@ -999,9 +999,7 @@ namespace EvreVik
             try
             {
                 classWebServiceRestFull.ClassWebApiBuscaCNPJ Api = new classWebServiceRestFull.ClassWebApiBuscaCNPJ();
-                var item = await Api.ApiBuscaCNPJ(edtCNPJ.Text.Trim());
-
-                JSonDados result = item;
+                JSonDados result = await Api.ApiBuscaCNPJ(edtCNPJ.Text.Trim());
 
                 if (result != null)
                 {

@@ -351,8 +351,7 @@ namespace EvreVik
         /// </summary>
         private async void mnMenu1_Click(object sender, RoutedEventArgs e)
         {
-            var a = GridClifor.SelectedItem;
-            var x = a as classListClifor;
+            var x = GridClifor.SelectedItem as classListClifor;
             if (x == null) return;
             if (imgnMenu1.Tag.Equals("C"))
                 await Update.ExcSql(apps.StrConn, "update clifor set cad_cliente = 'T' where id_clifor ='" +
@@ -367,8 +366,7 @@ namespace EvreVik
         /// </summary>
         private async void mnMenu2_Click(object sender, RoutedEventArgs e)
         {
-            var a = GridClifor.SelectedItem;
-            var x = a as classListClifor;
+            var x = GridClifor.SelectedItem as classListClifor;
             if (x == null) return;
             if (imgnMenu2.Tag.Equals("T"))
                 await Update.ExcSql(apps.StrConn,
@@ -383,8 +381,7 @@ namespace EvreVik
         /// </summary>
         private async void mnMenu3_Click(object sender, RoutedEventArgs e)
         {
-            var a = GridClifor.SelectedItem;
-            var x = a as classListClifor;
+            var x = GridClifor.SelectedItem as classListClifor;
             if (x == null) return;
             if (imgnMenu3.Tag.Equals("T"))
                 await Update.ExcSql(apps.StrConn,
@@ -401,8 +398,7 @@ namespace EvreVik
         /// </summary>
         private async void mnMenu4_Click(object sender, RoutedEventArgs e)
         {
-            var a = GridClifor.SelectedItem;
-            var x = a as classListClifor;
+            var x = GridClifor.SelectedItem as classListClifor;
             if (x == null) return;
             if (imgnMenu4.Tag.Equals("E"))
                 await Update.ExcSql(apps.StrConn,
@@ -420,8 +416,7 @@ namespace EvreVik
         /// </summary>
         private async void mnMenu5_Click(object sender, RoutedEventArgs e)
         {
-            var a = GridClifor.SelectedItem;
-            var x = a as classListClifor;
+            var x = GridClifor.SelectedItem as classListClifor;
             if (x == null) return;
             if (imgnMenu5.Tag.Equals("C"))
                 await Update.ExcSql(apps.StrConn,
@@ -558,8 +553,7 @@ namespace EvreVik
         private async void MnExcluirServico_Click(object sender, RoutedEventArgs e)
         {
             if (imgnExcluirServico.Tag.Equals("D")) return;
-            var a = GridServico.SelectedItem;
-            var item = a as classServicosCliente;
+            var item = GridServico.SelectedItem as classServicosCliente;
             if (item == null) return;
             var result = MessageBox.Show("Deseja apagar este Serviço? \r\n" + item.cod_servico + " - " + item.descricao,
                 "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
