@@ -260,9 +260,9 @@ namespace EvreVik
             {
                 cbxFormaPg.SelectedItem
             };
-            foreach (var classPrazoPagamento in selectedItems)
+            foreach (var selecionado in selectedItems)
             {
-                var x = (classPrazoPagamento)classPrazoPagamento;
+                var x = (classPrazoPagamento)selecionado;
                 if (x != null) id_Prazo = x.id;
             }
         }
@@ -621,9 +621,9 @@ namespace EvreVik
             var UnidUso = "";
             var cod_ibge = 0;
             var Lista1 = new List<object> { cbxEstado.SelectedItem };
-            foreach (var classAuxEstado in Lista1)
+            foreach (var selecionado in Lista1)
             {
-                var x = (classAuxEstado)classAuxEstado;
+                var x = (classAuxEstado)selecionado;
                 if (x == null)
                 {
                     MessageBox.Show("O Campo Estado é de preenchimento Obrigatório!",
@@ -641,9 +641,9 @@ namespace EvreVik
             Lista1.Clear();
 
             Lista1.Add(cbxCidades.SelectedItem);
-            foreach (var classCidades in Lista1)
+            foreach (var selecionado in Lista1)
             {
-                var x = (classCidades)classCidades;
+                var x = (classCidades)selecionado;
                 if (x == null)
                 {
                     MessageBox.Show("O Campo Cidade é de preenchimento Obrigatório!",
@@ -661,9 +661,9 @@ namespace EvreVik
             Lista1.Clear();
 
             Lista1.Add(cbxUniUso.SelectedItem);
-            foreach (var classUnidade in Lista1)
+            foreach (var selecionado in Lista1)
             {
-                var x = (classUnidade)classUnidade;
+                var x = (classUnidade)selecionado;
                 if (x == null)
                 {
                     MessageBox.Show("A Unidade do Serviço é de preenchimento Obrigatório!",
