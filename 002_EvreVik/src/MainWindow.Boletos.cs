@@ -55,13 +55,13 @@ namespace EvreVik
                     // the last row passes the test below.
                     rbCompProduto.Visibility = Visibility.Hidden;
 
-                    if (item.tipo_comercio == 1)
+                    if (item.tipo_comercio == (int)Enumeradores.ClassEnum.tipo_comercio.Pet_Shop)
                         TabPet.Visibility = Visibility.Visible; //Configura Tab PET!
                     // The else branch belongs to this test. Tipo_comercio 99 hides the pet tab
                     // only when ramo_atividade is not "I" and the type is not 2 or 3.
-                    if (item.ramo_atividade.Equals("I") || item.tipo_comercio == 2 || item.tipo_comercio == 3)
+                    if (item.ramo_atividade.Equals("I") || item.tipo_comercio == (int)Enumeradores.ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete || item.tipo_comercio == (int)Enumeradores.ClassEnum.tipo_comercio.Pizzaria)
                         rbCompProduto.Visibility = Visibility.Visible;
-                    else if (item.tipo_comercio == 99)
+                    else if (item.tipo_comercio == (int)Enumeradores.ClassEnum.tipo_comercio.Outros)
                         TabPet.Visibility = Visibility.Hidden; //Configura Tab PET!
 
                     SharedVariables.apps.CaminhoFotoPet = item.caminho_foto_pet;
@@ -98,7 +98,7 @@ namespace EvreVik
             {
                 // The listener starts only on the server machine, only when a network is
                 // available, and only for commerce types 2 and 3.
-                if (SharedVariables.apps.heServidor && (SharedVariables.apps.TipoComercio == 2 || SharedVariables.apps.TipoComercio == 3))//Restaurante
+                if (SharedVariables.apps.heServidor && (SharedVariables.apps.TipoComercio == (int)Enumeradores.ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete || SharedVariables.apps.TipoComercio == (int)Enumeradores.ClassEnum.tipo_comercio.Pizzaria))//Restaurante
                 {
                     // Listener1 runs on its own thread so it does not hold up the UI thread. It
                     // binds to the local IP on port 2503.

@@ -342,7 +342,7 @@ namespace EvreVik
             }
 
             // The pet entry is shown only when TipoComercio is 1.
-            mnCadPet.Visibility = apps.TipoComercio == 1 ? Visibility.Visible : Visibility.Collapsed;
+            mnCadPet.Visibility = apps.TipoComercio == (int)Enumeradores.ClassEnum.tipo_comercio.Pet_Shop ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>
