@@ -4,8 +4,9 @@ using System;
 namespace EvreVik
 {
     /// <summary>
-    /// The shared database connection cadNFe.14's loaders use: they open it when it is closed and
-    /// close it again after reading. It connects with the program's connection string.
+    /// The shared database connection the loaders in cadNFe.Consultas.cs use: they open it when
+    /// it is closed and close it again after reading. It connects with the program's connection
+    /// string.
     /// </summary>
     public static class Conexao
     {
@@ -30,8 +31,9 @@ namespace EvreVik
     }
 
     /// <summary>
-    /// The company and branch cadNFe.14 reads the series, carriers and sellers for: company "001",
-    /// branch "0001" (the codes its seller query uses), named as the program's own registration.
+    /// The company and branch cadNFe.Consultas.cs reads the series, carriers and sellers for:
+    /// company "001", branch "0001" (the codes its seller query uses), named as the program's own
+    /// registration.
     /// </summary>
     public static class ClassFilial
     {
@@ -41,7 +43,7 @@ namespace EvreVik
     }
 
     /// <summary>
-    /// Captions of the error boxes cadNFe.14 shows.
+    /// Captions of the error boxes cadNFe.Consultas.cs shows.
     /// </summary>
     public static class cliente
     {

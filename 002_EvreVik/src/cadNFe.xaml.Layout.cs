@@ -265,7 +265,7 @@ namespace EvreVik
         internal System.Windows.Shapes.Rectangle LoadingRect;
 
         /// <summary>
-        /// The window declares the markup connector interfaces (cadNFe.6.xaml.cs), but no markup
+        /// The window declares the markup connector interfaces (cadNFe.Volumes.cs), but no markup
         /// is loaded for it: InitializeComponent creates each control and wires its handlers, so
         /// there is no connection id to hand a target to.
         /// </summary>
@@ -1044,7 +1044,7 @@ namespace EvreVik
                 Abaixo(btnImpBoleto),
                 Campo("Total dos Títulos", 100, edtTotalTitulos));
 
-            // The column-header handler (CadNFe.13.xaml.cs) finds this column by its header text.
+            // The column-header handler (cadNFe.Boletos.cs) finds this column by its header text.
             // Its cell is the image GridTitulo_MouseLeftButtonUp acts on: one with a Tag, which
             // switches nfe_pode_gerar_boleto.
             columGerarBoleto.Header = "Gerar Boleto";

@@ -6,7 +6,7 @@ using System.Windows;
 namespace EvreVik
 {
     /// <summary>
-    /// Fields that cadNFe.14.xaml.cs reads and writes and no piece of the window declared, and
+    /// Fields that cadNFe.Consultas.cs reads and writes and no piece of the window declared, and
     /// two of the loads DadosGridNFe starts on their own threads for the selected invoice.
     /// </summary>
     public partial class cadNFe
