@@ -286,9 +286,8 @@ namespace EvreVik
                                     await InsertTituloSemPagamento();
                                 }
                             }
-                            catch (Exception abc)
+                            catch (Exception ex)
                             {
-                                Exception ex = abc;
                                 email.EnviaErro("NFE - Gravar()", ex.ToString());
                                 MessageBox.Show(ex.ToString());
                                 return false;
@@ -298,9 +297,8 @@ namespace EvreVik
                         return true;
                     }
                 }
-                catch (Exception def)
+                catch (Exception ex)
                 {
-                    Exception ex = def;
                     email.EnviaErro("NFE - Gravar()", ex.ToString());
                     MessageBox.Show(ex.ToString());
                     return false;
@@ -390,7 +388,7 @@ namespace EvreVik
             var ndup = id_nfe + "-01";
             try
             {
-                string strJson = "[{\"id_nf\":\"" + id_nfe.ToString() + "\",\"ndup\":\"" + ndup + "\",\"dvenc\":\"" + data_emissao.ToString() +
+                return "[{\"id_nf\":\"" + id_nfe.ToString() + "\",\"ndup\":\"" + ndup + "\",\"dvenc\":\"" + data_emissao.ToString() +
                     "\",\"id_conta_contabil\":\"" + 172.ToString() + "\",\"vdup\":\"" + 0.ToString() + "\",\"dvenc\":\"" + DateTime.Now.ToShortDateString().Replace("/", ".") + "" +
                     "\",\"obs\":\"" + "null" + "" +
                     "\",\"tipo_titulo\":\"" + "REC" + "" +
@@ -401,7 +399,6 @@ namespace EvreVik
                     "\",\"metodpag_nfe\":\"" + "90" + "" +
                     "\",\"indpag\":\"" + (-1).ToString() + "" +
                     "\"}]";
-                return strJson;
             }
             catch (Exception ex)
             {
