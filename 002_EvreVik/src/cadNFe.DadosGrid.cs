@@ -137,7 +137,7 @@ namespace EvreVik
                     dest_uf = p_gridNFe.dest_uf;
                     dest_ibge = p_gridNFe.dest_ibge;
                     dest_cidade = p_gridNFe.dest_cidade;
-                    dest_cpais = 1058;
+                    dest_cpais = (int)sql_Insert.classCodPaisBacen.Pais.Brasil;
                     dest_xpais = "BRASIL";
 
                     ind_ie_dest = p_gridNFe.ind_ie_dest;

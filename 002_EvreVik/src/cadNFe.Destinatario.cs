@@ -229,7 +229,7 @@ namespace EvreVik {
                         dest_uf = c.uf;
                         dest_ibge = c.codcidade;
                         dest_cidade = c.cidade;
-                        dest_cpais = 1058;                              // [opcional] // codigo do Pais = Brasil
+                        dest_cpais = (int)sql_Insert.classCodPaisBacen.Pais.Brasil; // [opcional] // codigo do Pais = Brasil
                         dest_xpais = "BRASIL";                          // [opcional] // Nome do Pais = Brasil
                         ind_ie_dest = c.ind_ie_dest;
                         id_conta_contabil = c.cont_contab;

@@ -558,7 +558,7 @@ namespace EvreVik
 				}
 				else
 				{
-					if (classNFeCab.modelo == 65)
+					if (classNFeCab.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
 					{
 						MessageBox.Show("Não é possível editar um cupom fiscal!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
 						return;

@@ -501,7 +501,7 @@ namespace EvreVik
                 emi_uf = item.uf;
                 emi_cep = item.cep;
                 // Country code and name are fixed, so the issuer is always treated as Brazilian.
-                emi_idpais = 1058;
+                emi_idpais = (int)classCodPaisBacen.Pais.Brasil;
                 emi_xpais = "BRASIL";
 
                 emi_ie = item.inscricao_ci;

@@ -320,7 +320,7 @@ namespace EvreVik
                     dest_cidade = c.dest_cidade;
                     // The country is always set to 1058 with "BRASIL", whatever the referenced row
                     // holds.
-                    dest_cpais = 1058;
+                    dest_cpais = (int)sql_Insert.classCodPaisBacen.Pais.Brasil;
                     dest_xpais = "BRASIL";
                     ind_ie_dest = c.ind_ie_dest;
                     tipo_cadastro = c.tipo_cadastro;
@@ -398,7 +398,7 @@ namespace EvreVik
                     dest_uf = c.uf;
                     dest_ibge = c.codcidade;
                     dest_cidade = c.cidade;
-                    dest_cpais = 1058;
+                    dest_cpais = (int)sql_Insert.classCodPaisBacen.Pais.Brasil;
                     dest_xpais = "BRASIL";
                     ind_ie_dest = c.ind_ie_dest;
                     tipo_cadastro = c.tipo_cadastro;
