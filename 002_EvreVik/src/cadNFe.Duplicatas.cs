@@ -586,9 +586,9 @@ namespace EvreVik
         {
             Button bt = (Button)sender;
             // Each error row's button removes the error bound to that row.
-            ViewModel.classListaErroNFe customer = (ViewModel.classListaErroNFe)bt.DataContext;
+            ViewModel.classListaErroNFe erro = (ViewModel.classListaErroNFe)bt.DataContext;
 
-            ListaErros.Remove(customer);
+            ListaErros.Remove(erro);
             myErros.Items.Refresh();
         }
 

@@ -316,7 +316,7 @@ namespace EvreVik
                 // SharedVariables.apps.id_produto is how the product is passed to cad_produto. It
                 // is reset to 0 on both outcomes so a later dialog does not reopen the same
                 // product.
-                int __idprodutofo = SharedVariables.apps.id_produto;
+                int idProduto = SharedVariables.apps.id_produto;
 
                 (new Thread(() =>
                 {

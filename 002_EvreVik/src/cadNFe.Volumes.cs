@@ -160,14 +160,14 @@ namespace EvreVik {
             if (imgAtuaEmail.Tag.Equals("D")) return;
 
             if (await s_Email.ListaEmail(StrConn, id_destinatario) != null) {
-                foreach (global::ViewModel.classEmail itne in s_Email.ListEmail) {
-                    if (itne.email_nfe) {
+                foreach (global::ViewModel.classEmail EmailItem in s_Email.ListEmail) {
+                    if (EmailItem.email_nfe) {
                         if (!edtEmailDest.Text.Trim().Equals("")) {
-                            if (!edtEmailDest.Text.Contains(itne.email)) {
-                                edtEmailDest.Text = itne.email + ";" + edtEmailDest.Text.Trim();
+                            if (!edtEmailDest.Text.Contains(EmailItem.email)) {
+                                edtEmailDest.Text = EmailItem.email + ";" + edtEmailDest.Text.Trim();
                             }
                         } else {
-                            edtEmailDest.Text = itne.email;
+                            edtEmailDest.Text = EmailItem.email;
                         }
                     }
                 }
