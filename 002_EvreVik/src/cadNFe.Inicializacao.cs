@@ -316,7 +316,7 @@ namespace EvreVik
                 // SharedVariables.apps.id_produto is how the product is passed to cad_produto. It
                 // is reset to 0 on both outcomes so a later dialog does not reopen the same
                 // product.
-                int __idprodutofo = SharedVariables.apps.id_produto;
+                int idProduto = SharedVariables.apps.id_produto;
 
                 (new Thread(() =>
                 {
@@ -501,7 +501,7 @@ namespace EvreVik
                 emi_uf = item.uf;
                 emi_cep = item.cep;
                 // Country code and name are fixed, so the issuer is always treated as Brazilian.
-                emi_idpais = 1058;
+                emi_idpais = (int)classCodPaisBacen.Pais.Brasil;
                 emi_xpais = "BRASIL";
 
                 emi_ie = item.inscricao_ci;
