@@ -6,9 +6,9 @@ namespace EvreVik
     {
         /// <summary>
         /// The timer the web version uses to restore the product about two seconds after the
-        /// window is built (cad_produto.2). It stood in cad_produto.xaml.cs among the repeated
-        /// control fields, which stay out of the build; it is the one member of that file that
-        /// cad_produto.11.xaml.cs does not declare.
+        /// window is built (cad_produto.Inicializa.cs). It stood in cad_produto.xaml.cs among the
+        /// repeated control fields, which stay out of the build; it is the one member of that file
+        /// that cad_produto.Layout.cs does not declare.
         /// </summary>
         private DispatcherTimer delayRestaurar;
     }
