@@ -554,11 +554,11 @@ namespace EvreVik
                                         // records 0 as valor_anterior and the entered price as
                                         // valor_atual.
                                         await Update.ExcSql(SharedVariables.apps.StrConn, "insert into hist_preco_venda_cliente (id_prod, id_clifor, valor_anterior, valor_atual, usuario) values ('"
-                                                                                        + Id_Produto.ToString() + "','" + SharedVariables.apps.id_clifor.ToString() + "','" + Aux.ConverterDecimalString(0) + "','" + Aux.ConverterDecimalString((decimal)(edtVlrVendaPadraoC.Value ?? 0)) + "','" + SharedVariables.apps.id_user.ToString() + "');");
+                                                                                        + Id_Produto.ToString() + "','" + SharedVariables.apps.id_clifor.ToString() + "','" + Aux.ConverterDecimalString(0) + "','" + Aux.ConverterDecimalString(edtVlrVendaPadraoC.Value ?? 0) + "','" + SharedVariables.apps.id_user.ToString() + "');");
 
                                         // Keeps the price just saved as the new baseline in
                                         // bckPrecoVendaCliente.
-                                        bckPrecoVendaCliente = (decimal)(edtVlrVendaPadraoC.Value ?? 0);
+                                        bckPrecoVendaCliente = edtVlrVendaPadraoC.Value ?? 0;
                                     }
                                     catch (System.Exception ex)
                                     {

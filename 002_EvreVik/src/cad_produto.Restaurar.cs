@@ -113,14 +113,14 @@ namespace EvreVik
                                     // Errors are told apart only by the constraint name inside the
                                     // exception text. Any other failure, not just a foreign-key
                                     // refusal, ends in the generic "already used" message.
-                                    if (ex.Message.ToString().Contains("estoque_movimentos_fk"))
+                                    if (ex.Message.Contains("estoque_movimentos_fk"))
                                     {
                                         MessageBox.Show("Este Produto já movimentou estoque e não pode mais ser excluido!",
                                                        "SSL - Info",
                                                        MessageBoxButton.OK,
                                                        MessageBoxImage.Asterisk);
                                     }
-                                    else if (ex.Message.ToString().Contains("nfe_imp_produto_fk2"))
+                                    else if (ex.Message.Contains("nfe_imp_produto_fk2"))
                                     {
                                         MessageBox.Show("Este Produto já foi utilizado na importação do XML e não pode mais ser excluido!",
                                                        "SSL - Info",
