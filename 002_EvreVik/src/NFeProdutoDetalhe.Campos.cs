@@ -145,7 +145,6 @@ namespace EvreVik
 
                 if (wccs.ShowDialog() == true)
                 {
-                    var z = SharedVariables.apps.id_produto;
                     new System.Threading.Thread(new System.Threading.ThreadStart(() =>
                     {
                         System.Threading.Thread.CurrentThread.IsBackground = true;

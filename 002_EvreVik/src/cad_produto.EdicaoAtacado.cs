@@ -17,8 +17,7 @@ namespace EvreVik
         async Task<bool> EditarAtacado()
         {
             var UPDATE = "";
-            var teste = GridAtacado.SelectedItem;
-            if (!(teste is ClassProdDescQtd item)) return false;
+            if (!(GridAtacado.SelectedItem is ClassProdDescQtd item)) return false;
 
             UPDATE = $"update produto_desc_qtd set qtd = @qtd, prc_desconto = @prc_desconto, data_ini = @data_ini, " +
                      $"data_fim = @data_fim where id = @id;";
