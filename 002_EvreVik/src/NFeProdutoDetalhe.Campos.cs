@@ -141,9 +141,9 @@ namespace EvreVik
                 // The product id reaches cad_produto through the shared
                 // SharedVariables.apps.id_produto.
                 SharedVariables.apps.id_produto = id_prod;
-                var wccs = new cad_produto { Owner = Owner };
+                var cadProduto = new cad_produto { Owner = Owner };
 
-                if (wccs.ShowDialog() == true)
+                if (cadProduto.ShowDialog() == true)
                 {
                     new System.Threading.Thread(new System.Threading.ThreadStart(() =>
                     {

@@ -622,7 +622,7 @@ namespace EvreVik
                 else
                     edtAliqIPI.Text = SharedVariables.apps.AliqIPI;
 
-                decimal Cst = 0;
+                decimal AliqIPI = 0;
                 string CSTIPIP = "";
                 try
                 {
@@ -632,14 +632,14 @@ namespace EvreVik
                     // "53".
                     if (!edtAliqIPI.Text.Equals("NT"))
                     {
-                        Cst = Aux.ConverterParaDecimal(edtAliqIPI.Text);
+                        AliqIPI = Aux.ConverterParaDecimal(edtAliqIPI.Text);
                         if (SharedVariables.apps.CRT == 3 || SharedVariables.apps.CRT == 2)
                         {
-                            if (Cst == 0)
+                            if (AliqIPI == 0)
                             {
                                 CSTIPIP = "51";
                             }
-                            if (Cst > 0)
+                            if (AliqIPI > 0)
                             {
                                 CSTIPIP = "50";
                             }
