@@ -141,11 +141,10 @@ namespace EvreVik
                 // The product id reaches cad_produto through the shared
                 // SharedVariables.apps.id_produto.
                 SharedVariables.apps.id_produto = id_prod;
-                var wccs = new cad_produto { Owner = Owner };
+                var cadProduto = new cad_produto { Owner = Owner };
 
-                if (wccs.ShowDialog() == true)
+                if (cadProduto.ShowDialog() == true)
                 {
-                    var z = SharedVariables.apps.id_produto;
                     new System.Threading.Thread(new System.Threading.ThreadStart(() =>
                     {
                         System.Threading.Thread.CurrentThread.IsBackground = true;
