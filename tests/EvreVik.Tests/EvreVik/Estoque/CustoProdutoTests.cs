@@ -28,7 +28,7 @@ namespace EvreVik.Tests.Estoque
 
         // Job 86: the cost of a product is qtd x cost summed over its costed components valid today;
         // components that have their own structure come as separate rows, first, for the next level.
-        // CUSTO-IMP is registered as a supplier's invoice registers it (ImportNFe.5): custo_com_imp
+        // CUSTO-IMP is registered as a supplier's invoice registers it (ImportNFe.CadastroProduto): custo_com_imp
         // only, no custo_sem_imp and no contem_estrutura.
         [Fact]
         public async System.Threading.Tasks.Task CostSumsTodaysCostedComponentsAndListsSubAssembliesFirst()
