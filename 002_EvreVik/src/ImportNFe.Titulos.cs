@@ -293,7 +293,7 @@ namespace EvreVik
                         string INSERT = "insert into nfe_duplicata (id_clifor, ndup, data_lancamento, dvenc, id_conta_contabil, vdup, num_nfe, num_serie_nf, obs, tipo_titulo, id_nfentrada) values (@id_clifor, @ndup, @data_lancamento, @dvenc, @id_conta_contabil, @vdup, @num_nfe, @num_serie_nf, @obs, @tipo_titulo, @id_nfentrada )";
                         using (NpgsqlCommand pgCom = new NpgsqlCommand(INSERT, Conex1))
                         {
-                            decimal vParcela = (decimal)item.vdup;
+                            decimal vParcela = item.vdup;
                             pgCom.Parameters.Clear();
                             pgCom.Parameters.AddWithValue("id_clifor", id_clifor);
                             pgCom.Parameters.AddWithValue("ndup", item.ndup);

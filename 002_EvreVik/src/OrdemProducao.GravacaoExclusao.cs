@@ -434,7 +434,7 @@ namespace EvreVik
                     imgEditar.Tag = "D";
 
                     Limpar();
-                    BrushMenos.Color = Color.FromArgb((byte)0, (byte)22, (byte)122, (byte)0);
+                    BrushMenos.Color = Color.FromArgb(0, 22, 122, 0);
                 }
                 Habilitar(false);
                 imgAddProd.Tag = "D";

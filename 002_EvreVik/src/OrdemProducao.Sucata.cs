@@ -32,7 +32,7 @@ namespace EvreVik
             }
 
             // A scrap quantity equal to the produced amount passes; only a larger one is refused.
-            if ((edtQtdSuacata.Value > Convert.ToDecimal(ItemSelect.qtd_produzida)))
+            if ((edtQtdSuacata.Value > ItemSelect.qtd_produzida))
             {
                 MessageBox.Show("A quantidade informada é maior que a quantidade produzida!", "ERP Info", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
