@@ -324,11 +324,8 @@ namespace EvreVik
                     
                     System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(async () =>{
                         
-                    var aux = await s_clifor.ListaClifor(SharedVariables.apps.StrConn, "C", "ID", item.id_clifor.ToString());
-                
-            
                 // VerificaPedido treats a null ListClifor as no client chosen.
-                ListClifor = aux;
+                ListClifor = await s_clifor.ListaClifor(SharedVariables.apps.StrConn, "C", "ID", item.id_clifor.ToString());
 
                 // The first entry whose id matches fills name, representative, id and UF; with no
                 // match those fields keep their earlier values.

@@ -157,8 +157,7 @@ namespace EvreVik
                             // The total is unit price times minimum sale quantity, less the
                             // discount. For example, 10.00 × 5 − 0 = 50.00. With no minimum
                             // quantity the total starts at 0.
-                            decimal vTotal = (edtValor.Value.Value * Aux.ConverterParaDecimal(c.qtd_min_venda)) - edtDesconto.Value.Value;
-                            edtTotal.Value = vTotal;
+                            edtTotal.Value = (edtValor.Value.Value * Aux.ConverterParaDecimal(c.qtd_min_venda)) - edtDesconto.Value.Value;
                         }
                         else
                         {

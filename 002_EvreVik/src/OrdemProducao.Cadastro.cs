@@ -310,9 +310,7 @@ namespace EvreVik
 
                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(async () =>
                     {
-                        var result = await s_clifor.ListaClifor(SharedVariables.apps.StrConn,"C", "ID", item.id_clifor.ToString());
-
-                        ListClifor = result ;
+                        ListClifor = await s_clifor.ListaClifor(SharedVariables.apps.StrConn,"C", "ID", item.id_clifor.ToString());
 
                         foreach (classListClifor cli in s_clifor.ListClifor)
                         {
