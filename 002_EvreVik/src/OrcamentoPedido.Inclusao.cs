@@ -22,7 +22,7 @@ namespace EvreVik
     {
         private async void btnBuscaProd_Click(object sender, RoutedEventArgs e)
         {
-            int sab = 1;
+            int QtdInicial = 1;
             if (!Habilit || imgAddProd.Tag.Equals("D"))
                 return;
 
@@ -199,7 +199,7 @@ namespace EvreVik
                         edtDescProd.Text = prod.descricao;
                         // The desktop path starts at a quantity of 1. The quantity tiers in
                         // VerificaTipoDesconto are checked against this value.
-                        edtQtd.Value = sab;
+                        edtQtd.Value = QtdInicial;
                         edtValor.Value = prod.valor_venda;
                         edtTotal.Value = prod.valor_venda;
                         edtDesconto.Value = 0;

@@ -284,8 +284,8 @@ namespace EvreVik
             if (this.Habilit == true)
                 return;
 
-            var btn = GridCliente.SelectedItem;
-            classOrcamentoPedido item = btn as classOrcamentoPedido;
+            var selectedItem = GridCliente.SelectedItem;
+            classOrcamentoPedido item = selectedItem as classOrcamentoPedido;
 
             if (item == null)
             {
@@ -761,7 +761,7 @@ namespace EvreVik
                 }
 
 
-                string Reusltado = "";
+                string Resultado = "";
 
                 // Both paths report through a string. "Sucesso!" marks success, and any other text
                 // is the error. A reply that contains neither the index name nor "Sucesso!" adds
@@ -769,7 +769,7 @@ namespace EvreVik
                 if (SharedVariables.apps.VersaoWeb)
                 {
                     classWebServiceRestFull.classWebOrdemProducao wOrdem = new classWebServiceRestFull.classWebOrdemProducao();
-                    Reusltado = await wOrdem.InsertProduto(CriaJSonProduto(cod_cliente, ax_padrao.ToString()));
+                    Resultado = await wOrdem.InsertProduto(CriaJSonProduto(cod_cliente, ax_padrao.ToString()));
                 }
                 else
                 {
@@ -802,12 +802,12 @@ namespace EvreVik
                             try
                             {
                                 pgCom.ExecuteNonQuery();
-                                Reusltado = "Sucesso!";
+                                Resultado = "Sucesso!";
                             }
                             catch (Exception ex)
                             {
 
-                                Reusltado = ex.ToString();
+                                Resultado = ex.ToString();
                             }
 
                         }
@@ -818,7 +818,7 @@ namespace EvreVik
                 // The constraint name appears in the exception text from ex.ToString(), so a
                 // duplicate missed by the check above is detected here. The existing row is then
                 // selected.
-                if (Reusltado.Contains("pedido_prod_cliente_idx"))
+                if (Resultado.Contains("pedido_prod_cliente_idx"))
                 {
                     MessageBox.Show("Este produto já foi incluido e não pode ser incluido novamente! Se for preciso você pode optar por alterar sua quantidade...", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     foreach (classPedidoProdCliente linha in GridProduto.ItemsSource)
@@ -832,11 +832,11 @@ namespace EvreVik
                         }
                     }
 
-                    e_email.EnviaErro("ORDEM PRODUCAO -  btnBuscaProd_Click()", Reusltado.ToString());
-                    MessageBox.Show(Reusltado);
+                    e_email.EnviaErro("ORDEM PRODUCAO -  btnBuscaProd_Click()", Resultado.ToString());
+                    MessageBox.Show(Resultado);
                     return;
                 }
-                else if (Reusltado.Contains("Sucesso!"))
+                else if (Resultado.Contains("Sucesso!"))
                 {
                     // The new row's id is read back as the highest id, not taken from the insert
                     // itself.
@@ -885,8 +885,8 @@ namespace EvreVik
                 }
                 else
                 {
-                    e_email.EnviaErro("ORDEM PRODUCAO -  btnBuscaProd_Click()", Reusltado.ToString());
-                    MessageBox.Show(Reusltado);
+                    e_email.EnviaErro("ORDEM PRODUCAO -  btnBuscaProd_Click()", Resultado.ToString());
+                    MessageBox.Show(Resultado);
                 }
             }
 
