@@ -2355,7 +2355,7 @@ INSERT INTO cst_pis_cofins (codigo, descricao) VALUES
 ('98', 'Outras operações de entrada'),
 ('99', 'Outras operações');
 
--- The PDV register (PDV.9): an opening row (tipo 'A') is written without id_controle; the rows of
+-- The PDV register (PDV.Caixa): an opening row (tipo 'A') is written without id_controle; the rows of
 -- that session (withdrawals, deposits, payments, the closing) carry the opening's id, and
 -- ListaAbreFechaCaixa reads the rows whose id_controle is the latest opening's id. An opening is
 -- its own control id.
@@ -2427,10 +2427,10 @@ CREATE TRIGGER estoque_terceiros_entrada BEFORE INSERT ON estoque_terceiros_cont
 CREATE TRIGGER estoque_terceiros_devolvido AFTER INSERT OR DELETE ON estoque_terceiros_controle
     FOR EACH ROW EXECUTE PROCEDURE estoque_terceiros_retorno();
 
--- The PDV's payments (PDV.3 InsertPagamento) are written with the open register's id and no pago;
+-- The PDV's payments (PDV.Pagamentos InsertPagamento) are written with the open register's id and no pago;
 -- the register's closing (ListaSomaFechamento) and the closings report (BuscaSomaMetodosPag) sum
 -- the paid ones. A payment (REC) taken at the register is paid when written; store credit ('05')
--- stays open until the customer pays it (PDV.3's crediário receipt). The card fee written beside a
+-- stays open until the customer pays it (PDV.Pagamentos' crediário receipt). The card fee written beside a
 -- card payment (PAG) is no payment taken, and the closing, which sums every tipo, leaves it out.
 CREATE FUNCTION nfe_duplicata_pdv_pago() RETURNS trigger AS $$
 BEGIN
@@ -2560,7 +2560,7 @@ INSERT INTO falcon_telas (id_telas, id_pai, grupo_pai, tem_filhos, cod_tela, des
 
 -- aux_metodpag: the payment means of the NF-e (tPag), id_metodo being the code: the PDV sends
 -- id_metodo.ToString("00") as the NF-e's tPag and SelectFinanceiro.indpag reads it. Id 0 is the PDV's
--- button that receives instalments (PDV.5: id 0 opens the crediário search); the title lists leave it
+-- button that receives instalments (PDV.Finalizacao: id 0 opens the crediário search); the title lists leave it
 -- out (id_metodo > 0). codigo_banco '0': none is a bank's (marking a bank preferred adds its method,
 -- see aux_banco_metodo); canal_alfa is the alpha of the PDV button's second colour.
 INSERT INTO aux_metodpag (id_metodo, descricao, codigo_banco, canal_alfa) VALUES

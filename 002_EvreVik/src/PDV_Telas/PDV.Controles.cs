@@ -301,7 +301,7 @@ namespace EvreVik.PDV_Telas
             btnRecibo.MouseLeftButtonUp += Border_Recibo_MouseLeftButtonUp;
             Border btnNovaNFCe = new Border();
             btnNovaNFCe.MouseLeftButtonUp += Border_NovaNFCe_MouseLeftButtonUp;
-            // Each shortcut shows its action and key (Window_PreviewKeyDown); PDV.12 places them
+            // Each shortcut shows its action and key (Window_PreviewKeyDown); PDV.Montagem places them
             // in a row under the items.
             Atalho(btnAdicionar, "Enter\nAdicionar");
             Atalho(btnQuantidade, "C\nCliente / CPF");

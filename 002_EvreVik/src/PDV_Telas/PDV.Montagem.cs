@@ -9,7 +9,7 @@ namespace EvreVik.PDV_Telas
         #region /// MONTAGEM DA TELA ///
         /// <summary>
         /// Builds the window in code: MontaLayout hooks the handlers and fills the panels it owns,
-        /// then every control of PDV.11 is placed in the tree exactly once. A UIElement can have
+        /// then every control of PDV.Controles is placed in the tree exactly once. A UIElement can have
         /// only one parent, so adding a control to a second panel throws.
         /// </summary>
         private void InitializeComponent()
@@ -101,7 +101,7 @@ namespace EvreVik.PDV_Telas
                 myErros));
 
             // Barra de status. With no open register the status shows this question, and Enter
-            // (PDV.4) or a click opens one.
+            // (PDV.Teclado) or a click opens one.
             txtAberturaCaixa.Text = "Caixa fechado. ABRIR UM NOVO CAIXA? (Enter)";
             txtAberturaCaixa.Cursor = System.Windows.Input.Cursors.Hand;
             gridStatusCaixa.Children.Add(txtAberturaCaixa);
@@ -111,7 +111,7 @@ namespace EvreVik.PDV_Telas
             gdBarraStatus.Children.Add(Empilhar(Orientation.Horizontal,
                 gridStatusCaixa, txtAmb, txtAtalhos, txtNomeOperador, txtNomeCaixa, txtRelogio));
 
-            // Menu lateral: the images and captions of its entries, in the order PDV.4's Enter
+            // Menu lateral: the images and captions of its entries, in the order PDV.Teclado's Enter
             // reads them. txtPendencia holds the count of pending NFC-e (MenuLateral).
             ItemHome.Content = Empilhar(Orientation.Horizontal, Texto("Pendências "), txtPendencia);
             ItemOrcamento.Content = Empilhar(Orientation.Horizontal, imgOrcamento, Texto("Orçamentos"));
