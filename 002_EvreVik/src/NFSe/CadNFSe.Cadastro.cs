@@ -584,7 +584,7 @@ namespace EvreVik.NFSe
                                 // The new installment's id is taken as the highest id in
                                 // nfe_duplicata.
                                 int id_dup = await s_Duplicata.SelectMaxId(SharedVariables.apps.StrConn);
-                                s_Duplicata.ListCadTitulo.Add(new EvreVik.ViewModel.classCadastroTitulo(id_dup, item.id_clifor, 0, item.num_nfe, item.num_serie_nf, ndup, DateTime.Now, datapagar, (decimal)vParcela, "REC",item.id_conta_contabil, item.obs, false, item.metodpag, item.cod_banco, item.id_carteira, id_prazo, item.metodpag_nfe, s_Duplicata.indpag(item.metodpag_nfe), false, id_nfse, 0, 0, item.desconto, ""));
+                                s_Duplicata.ListCadTitulo.Add(new EvreVik.ViewModel.classCadastroTitulo(id_dup, item.id_clifor, 0, item.num_nfe, item.num_serie_nf, ndup, DateTime.Now, datapagar, vParcela, "REC",item.id_conta_contabil, item.obs, false, item.metodpag, item.cod_banco, item.id_carteira, id_prazo, item.metodpag_nfe, s_Duplicata.indpag(item.metodpag_nfe), false, id_nfse, 0, 0, item.desconto, ""));
 
 
                             }

@@ -295,7 +295,7 @@ namespace EvreVik.NFSe
                     }
                     edtValTotServ.Text = c.vserv.ToString();
                     edtvRedBcCivil.Text = c.vredbccivil.ToString();
-                    edtTDesconto.Value = Convert.ToDecimal(c.vdesc);
+                    edtTDesconto.Value = c.vdesc;
                     edtValTotNota.Text = c.vtnf.ToString();
                     edtValTotLiq.Text = c.vtliq.ToString();
                     // The net value shown excludes the substituted ISS. For example, 1000.00 in

@@ -52,9 +52,9 @@ namespace EvreVik.PDV_Telas
 
                         pdv_modo = "pdv+caixa";
 
-                        if (!reader.IsDBNull(0)) SharedVariables.apps.impressora_pdv = reader.GetString(0).ToString();
+                        if (!reader.IsDBNull(0)) SharedVariables.apps.impressora_pdv = reader.GetString(0);
 
-                        if (!reader.IsDBNull(1)) pdv_modo = reader.GetString(1).ToString();
+                        if (!reader.IsDBNull(1)) pdv_modo = reader.GetString(1);
 
                         // tipo_bobina is read as an integer but kept as text for the printer
                         // insert below. It stays empty when there is no row or the value is null.
