@@ -445,9 +445,7 @@ namespace EvreVik.NFSe
             // Forces the first row as the template, so client, account, bank, wallet and methods
             // come from that title.
             if (GridTitulo.ItemsSource != null) GridTitulo.SelectedIndex = 0;
-            object ev = GridTitulo.SelectedItem;
-
-            EvreVik.ViewModel.classCadastroTitulo item = ev as EvreVik.ViewModel.classCadastroTitulo;
+            EvreVik.ViewModel.classCadastroTitulo item = GridTitulo.SelectedItem as EvreVik.ViewModel.classCadastroTitulo;
             if (item == null) return;
 
             await s_Prazo.ListaPrazo(SharedVariables.apps.StrConn);

@@ -118,8 +118,7 @@ namespace EvreVik.NFSe
         /// </summary>
         private async void mnCancela_Nfe(object sender, RoutedEventArgs e)
         {
-            object item = GridNFe.SelectedItem;
-            classListNFSCab CabNF = item as classListNFSCab;
+            classListNFSCab CabNF = GridNFe.SelectedItem as classListNFSCab;
             if (CabNF == null) return;
 
             MessageBoxResult result = System.Windows.MessageBox.Show("Deseja cancelar está nota? \r\n\r\nNota Nº" + CabNF.nnfs_e.ToString() + " - " + CabNF.dest_xnome, "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -316,9 +315,7 @@ namespace EvreVik.NFSe
             {
                 Owner = this.Owner
             };
-            var a = window.ShowDialog();
-
-            if (a == true)
+            if (window.ShowDialog() == true)
             {
                 try
                 {

@@ -537,8 +537,7 @@ namespace EvreVik.NFSe
                 {
                     Owner = Owner,
                 };
-                var Resultado = CadFone.ShowDialog();
-                if (Resultado != true) return false;
+                if (CadFone.ShowDialog() != true) return false;
                 await s_Fone.ListaFone(StrConn, dest_id, -1);
                 foreach (classFone f in s_Fone.ListFone)
                 {
@@ -599,9 +598,8 @@ namespace EvreVik.NFSe
 
                 btnEditar.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             }
-            var o = GridNFe.SelectedItem;
             // The customer id comes from the row selected in the grid, not from cbxCliente.
-            if (o is classListNFSCab p)
+            if (GridNFe.SelectedItem is classListNFSCab p)
             {
                 await s_ServClifor.ListaServicosCliente(SharedVariables.apps.StrConn, p.dest_id);
                 // Customer services are copied only when the customer has services and the invoice

@@ -195,8 +195,7 @@ namespace EvreVik.NFSe
                 return false;
             }
 
-            var item = GridNFe.SelectedItem;
-            if (!(item is classListNFSCab RownFSe)) return false;
+            if (!(GridNFe.SelectedItem is classListNFSCab RownFSe)) return false;
 
             X509Certificate2 Certificado = null;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -316,8 +315,7 @@ namespace EvreVik.NFSe
         private async Task<bool> BuscaCriticaNFS()
         {
             bool ArquiEnviado = false;
-            var item = GridNFe.SelectedItem;
-            if (!(item is classListNFSCab RownFSe)) return false;
+            if (!(GridNFe.SelectedItem is classListNFSCab RownFSe)) return false;
 
 
 
@@ -470,8 +468,7 @@ namespace EvreVik.NFSe
         }
         private void SolicitaPDF()
         {
-            var item = GridNFe.SelectedItem;
-            if (!(item is classListNFSCab RownFSe)) return;
+            if (!(GridNFe.SelectedItem is classListNFSCab RownFSe)) return;
 
             X509Certificate2 Certificado = null;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -585,8 +582,7 @@ namespace EvreVik.NFSe
 
         private async void MnSempreNoTopo_Click(object sender, RoutedEventArgs e)
         {
-            var item = GridNFe.SelectedItem;
-            if (!(item is classListNFSCab RownFSe)) return;
+            if (!(GridNFe.SelectedItem is classListNFSCab RownFSe)) return;
             if (RownFSe.manter_no_topo.Equals("A"))
             {
                 await sql.ExcSql(SharedVariables.apps.StrConn,
@@ -606,9 +602,7 @@ namespace EvreVik.NFSe
 
         private bool SolicitaXML()
         {
-            bool RetornoValue = false;
-            var item = GridNFe.SelectedItem;
-            if (!(item is classListNFSCab RownFSe)) return false;
+            if (!(GridNFe.SelectedItem is classListNFSCab RownFSe)) return false;
 
             X509Certificate2 Certificado = null;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -660,8 +654,7 @@ namespace EvreVik.NFSe
                     ///
                     if (xRetEnvio.Contains("Error1276 Nota Fiscal não encontrada"))
                     {
-                        RetornoValue = DeletaArqTemporario(XML_Temp);
-                        return RetornoValue;
+                        return DeletaArqTemporario(XML_Temp);
                     }
                     else
                     { 
@@ -705,8 +698,7 @@ namespace EvreVik.NFSe
             }
 
 
-            RetornoValue = DeletaArqTemporario(XML_Temp);
-            return RetornoValue;
+            return DeletaArqTemporario(XML_Temp);
         }
 
         private bool DeletaArqTemporario(string XML_Temp)

@@ -401,8 +401,7 @@ namespace EvreVik.PDV_Telas
             // still runs.
             if (Qtd <= 0) { ExcluirPoduto(); }
 
-            var Produtoselected = GridProduto.SelectedItem;
-            var item = Produtoselected as classNFeProduto;
+            var item = GridProduto.SelectedItem as classNFeProduto;
             if (item == null) return;
 
             if (item.desc_por_atacado == true)
@@ -436,8 +435,7 @@ namespace EvreVik.PDV_Telas
         {
             if (edtValor.IsReadOnly == false)
             {
-                var Produtoselected = GridProduto.SelectedItem;
-                var item = Produtoselected as classNFeProduto;
+                var item = GridProduto.SelectedItem as classNFeProduto;
                 if (item == null) return;
 
                 if (!ValidaCamposInicial()) return;
@@ -483,8 +481,7 @@ namespace EvreVik.PDV_Telas
 
         private async void edtValor_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            var Produtoselected = GridProduto.SelectedItem;
-            var item = Produtoselected as classNFeProduto;
+            var item = GridProduto.SelectedItem as classNFeProduto;
             if (item == null) return;
 
             if (pdv_recalcula_peso)
@@ -598,8 +595,7 @@ namespace EvreVik.PDV_Telas
 
         private void CalculaNovoValorDesc()
         {
-            var Produtoselected = GridProduto.SelectedItem;
-            var item = Produtoselected as classNFeProduto;
+            var item = GridProduto.SelectedItem as classNFeProduto;
             if (item == null) return;
 
             if (item.prc_desconto > 0)
@@ -634,8 +630,7 @@ namespace EvreVik.PDV_Telas
 
         private async void edtDescProd_LostFocus(object sender, RoutedEventArgs e)
         {
-            var Produtoselected = GridProduto.SelectedItem;
-            var item = Produtoselected as classNFeProduto;
+            var item = GridProduto.SelectedItem as classNFeProduto;
             if (item == null) return;
 
             if (!ValidaCamposInicial()) return;

@@ -404,9 +404,8 @@ namespace EvreVik.PDV_Telas
             }
         }
         private bool ValidaInformacoes() {
-            bool r = true;
             ValidacaoXML vxml = new ValidacaoXML();
-            return r;
+            return true;
         }
         private async System.Threading.Tasks.Task<bool> GeraArquivoXML()
         {

@@ -318,8 +318,7 @@ namespace EvreVik.PDV_Telas
         private async void ExcluirPagamento()
         {
 
-            var sl = GridPagamentos.SelectedItem;
-            if (!(sl is Pagamentos selected)) return;
+            if (!(GridPagamentos.SelectedItem is Pagamentos selected)) return;
 
             MessageBoxResult result = MessageBox.Show("Deseja cancelar esse pagamento? \r\n\r\n" + selected.metodpag_nfe + " - " + selected.desc_metodo, "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
             switch (result)

@@ -305,9 +305,8 @@ namespace EvreVik.PDV_Telas
 
         private async Task<bool> RecalculaTotais()
         {
-            object MyObj = GridProduto.SelectedItem;
             // With no selected line nothing is recalculated and false is returned.
-            if (!(MyObj is classNFeProduto selectedItem)) return false;
+            if (!(GridProduto.SelectedItem is classNFeProduto selectedItem)) return false;
             await CalculaTotaisItens(selectedItem);
             return true;
         }
@@ -626,8 +625,7 @@ namespace EvreVik.PDV_Telas
         }
         private async Task<bool> CalcTotalItem()
         {
-            object MyObj = GridProduto.SelectedItem;
-            if (!(MyObj is classNFeProduto selectedItem)) return false;
+            if (!(GridProduto.SelectedItem is classNFeProduto selectedItem)) return false;
             if (TipoOperacao.Equals("V"))
             {
                 // Stock only moves for sales (TipoOperacao "V") of stock-controlled items, and not

@@ -989,8 +989,7 @@ namespace EvreVik.PDV_Telas
             }
             else
             {
-                var state = this.WindowState;
-                if (state == WindowState.Maximized)
+                if (this.WindowState == WindowState.Maximized)
                 {
                     WindowState = WindowState.Normal;
                     WindowStyle = WindowStyle.SingleBorderWindow;
