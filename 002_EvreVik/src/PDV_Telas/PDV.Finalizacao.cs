@@ -348,7 +348,7 @@ namespace EvreVik.PDV_Telas
         /// </summary>
         private void VerificaSePodeDarDesconto(string Onde)
         {
-            bool tdr = true;
+            bool TemPermicao = true;
             if(app.uPermissaoPDV != null)
             {
                 TipoPermicao = "PDV_DESCONTO";
@@ -357,12 +357,12 @@ namespace EvreVik.PDV_Telas
                     if (c.permissao == false)
                     {
                         GridAutoPermi.Visibility = Visibility.Visible;
-                        tdr = false;
+                        TemPermicao = false;
                     }
                 }
             }
 
-            if (tdr == true && Onde.Equals("T"))
+            if (TemPermicao == true && Onde.Equals("T"))
             {
                 // This skips the dialog for a sale whose product list is null while the payment
                 // screen is open.
@@ -371,7 +371,7 @@ namespace EvreVik.PDV_Telas
 
                 DialogoDesconto(); //Abre tela para passar o desconto no total
             }
-            else if(tdr==true && Onde.Equals("P"))
+            else if(TemPermicao==true && Onde.Equals("P"))
             {
                 edtDescProd.IsReadOnly = false;
                 edtDescProd.Focus();

@@ -438,8 +438,8 @@ namespace EvreVik.PDV_Telas
 
         private void GridProdutoExtra_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            DataGrid test = (DataGrid)sender;
-            mouse.PreviewMouseWheel(test, e);
+            DataGrid gridExtra = (DataGrid)sender;
+            mouse.PreviewMouseWheel(gridExtra, e);
         }
 
         private void MnCopiarProd_Click(object sender, RoutedEventArgs e)
