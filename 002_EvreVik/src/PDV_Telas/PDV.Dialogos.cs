@@ -1,4 +1,5 @@
 using EvreVik.Custom_Dialog;
+using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -142,7 +143,7 @@ namespace EvreVik.PDV_Telas
                     NomeFantasia.Text = item.nomefantasia.Replace(" - Orçamento", "");
                 }
                 cuf = item.uf_ibge;
-                modelo = 65;
+                modelo = (int)classModeloDanfe.Modelo.DANFE_NFCe;
                 data_emissao = DateTime.Now;
                 data_saida = DateTime.Now;
                 // Punctuation is stripped, e.g. "12.345.678/0001-90" becomes "12345678000190".
@@ -158,7 +159,7 @@ namespace EvreVik.PDV_Telas
                 emi_uf = item.uf;
                 emi_cep = item.cep;
                 // Country code paired with the name "BRASIL" set below.
-                emi_idpais = 1058;
+                emi_idpais = (int)classCodPaisBacen.Pais.Brasil;
 
                 emi_xpais = "BRASIL";
                 emi_ie = item.inscricao_ci;

@@ -3,6 +3,7 @@ using EvreVik.Email;
 using EvreVik.NFe;
 using EvreVik.Relatorios;
 using EvreVik.Selects;
+using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using System;
 using System.Collections.ObjectModel;
@@ -491,7 +492,7 @@ namespace EvreVik.PDV_Telas
                     await Update.ExcSql(SharedVariables.apps.StrConn, UPDATE);
 
 
-                    await c_XML.Salva_ArquivoXml_4_0(id_nfe, StrCnn, SharedVariables.apps.CaminhoCertificado, SharedVariables.apps.SenhaCertificado, PathMeusDocumentos + c.dest_razao_social.Replace("/", "-") + "\\", 65);
+                    await c_XML.Salva_ArquivoXml_4_0(id_nfe, StrCnn, SharedVariables.apps.CaminhoCertificado, SharedVariables.apps.SenhaCertificado, PathMeusDocumentos + c.dest_razao_social.Replace("/", "-") + "\\", (int)classModeloDanfe.Modelo.DANFE_NFCe);
                     
                     return true;
                 }

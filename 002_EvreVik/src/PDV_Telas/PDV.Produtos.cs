@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media.Effects;
 using EvreVik.PDV_Telas;
+using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -244,7 +245,7 @@ namespace EvreVik.PDV_Telas
                     if (s_NFeProduto.ListProduto.Where(x => x.id_prod == c.id_prod).Count() == 0 || FazNovoInsert)
                     {
                         MAX_ID = await add_prod.AddProd(SharedVariables.apps.StrConn, id_nfe, TipoNFe, 1,
-                        CFOP.ToString(), app.Produto, 0, 65, false, 0, 0, 0, SharedVariables.apps.id_user_pdv, 0, 0, "", 0);
+                        CFOP.ToString(), app.Produto, 0, (int)classModeloDanfe.Modelo.DANFE_NFCe, false, 0, 0, 0, SharedVariables.apps.id_user_pdv, 0, 0, "", 0);
                     }
                     else
                     {
@@ -268,7 +269,7 @@ namespace EvreVik.PDV_Telas
                     }
                 }
                 else MAX_ID = await add_prod.AddProd(SharedVariables.apps.StrConn, id_nfe, TipoNFe, 1,
-                            CFOP.ToString(), app.Produto, 0, 65, false, 0, 0, 0, SharedVariables.apps.id_user_pdv, 0, 0, "", 0);
+                            CFOP.ToString(), app.Produto, 0, (int)classModeloDanfe.Modelo.DANFE_NFCe, false, 0, 0, 0, SharedVariables.apps.id_user_pdv, 0, 0, "", 0);
             }
             // MAX_ID stays 0 when every product only incremented an existing line. The method then
             // returns 0 and the grid is not reloaded.
