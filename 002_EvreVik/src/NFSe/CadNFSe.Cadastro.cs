@@ -1,6 +1,7 @@
 using Dropbox.Api;
 using EvreVik.classWebServiceRestFull;
 using EvreVik.Email;
+using EvreVik.Enumeradores;
 using EvreVik.Selects;
 using EvreVik.ViewModel;
 using Newtonsoft.Json;
@@ -276,7 +277,7 @@ namespace EvreVik.NFSe
                 emi_im = item.inscricao_municipal;
                 emi_crt = item.crt;
                 // A CRT of 4 is stored as 2.
-                if (emi_crt == 4) emi_crt = 2;
+                if (emi_crt == (int)ClassEnum.CRT.Simples_Nacional_MEI) emi_crt = (int)ClassEnum.CRT.Simples_Nacional_EX;
                
                 emi_cnae = item.ramoatividade;
                 emi_xcpl = item.complemento;

@@ -1,3 +1,4 @@
+using EvreVik.Enumeradores;
 using EvreVik.NFe;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
@@ -682,7 +683,7 @@ namespace EvreVik.NFSe
                             pgCom.Parameters.AddWithValue("vdesc", ValorDesconto);
                             // Bases, rates and values are stored only when emi_crt is 3. Any other
                             // regime stores zeros for every withholding field.
-                            if (emi_crt == 3)
+                            if (emi_crt == (int)ClassEnum.CRT.Regime_Normal)
                             {
                                 pgCom.Parameters.AddWithValue("vbciss", ValorServico);
                                 pgCom.Parameters.AddWithValue("piss", pretiss);

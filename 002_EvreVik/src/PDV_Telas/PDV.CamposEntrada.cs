@@ -1,5 +1,6 @@
 using BarcodeLib;
 using FastReport;
+using EvreVik.Enumeradores;
 using EvreVik.PDV_Telas.ClassesAux;
 using EvreVik.ViewModel;
 using Selects;
@@ -72,7 +73,7 @@ namespace EvreVik.PDV_Telas
                     }
                     
                     // For TipoComercio 2 the components of the product also leave stock.
-                    if (TipoComercio == 2) await MoveEstoqueComposicao(c.id_prod);
+                    if (TipoComercio == (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete) await MoveEstoqueComposicao(c.id_prod);
 
                     await rast.BaixaProdRastro(SharedVariables.apps.StrConn, c.id_prod, c.qtd);
                     

@@ -1,5 +1,6 @@
 using Boleto2Net;
 using EvreVik.Email;
+using EvreVik.Enumeradores;
 using EvreVik.NFe;
 using EvreVik.Relatorios;
 using EvreVik.Selects;
@@ -302,7 +303,7 @@ namespace EvreVik.PDV_Telas
                 foreach (classNFeProduto c in s_NFeProduto.ListProduto.Where(x => x.id_tipo_servico == 0))
                 {
                     // Verifica Posição de Estoque
-                    if (TipoComercio == 2)
+                    if (TipoComercio == (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete)
                         await MoveEstoqueComposicao(c.id_prod);
                     /// Lançando Rastreabilidade
                     await rast.BaixaProdRastro(SharedVariables.apps.StrConn, c.id_prod, c.qtd);

@@ -1,5 +1,6 @@
 using EvreVik.Email;
 using EvreVik.NFe;
+using EvreVik.Enumeradores;
 using EvreVik.PDV_Telas.ClassesAux;
 using EvreVik.Relatorios;
 using EvreVik.Selects;
@@ -163,7 +164,7 @@ namespace EvreVik.PDV_Telas
                     }
 
                     //SE FOR PET SHOP, TRATA A NOTIFICAÇÃO DE RAÇÃO
-                    if (TipoComercio == 1)
+                    if (TipoComercio == (int)ClassEnum.tipo_comercio.Pet_Shop)
                     {
                         foreach (classNFeCabecalho c in sNfeCab.ListNFeCab)
                         {

@@ -1,4 +1,5 @@
 using EvreVik.Custom_Dialog;
+using EvreVik.Enumeradores;
 using EvreVik.PDV_Telas.ClassesAux;
 using EvreVik.Properties;
 using EvreVik.Selects;
@@ -336,7 +337,7 @@ namespace EvreVik.PDV_Telas
 
         private async void RowDoubleClick(object sender, RoutedEventArgs e)
         {
-            if (SharedVariables.apps.TipoComercio != 2 && SharedVariables.apps.TipoComercio != 3) return; //somente quando for tablet
+            if (SharedVariables.apps.TipoComercio != (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete && SharedVariables.apps.TipoComercio != (int)ClassEnum.tipo_comercio.Pizzaria) return; //somente quando for tablet
 
             // Ocultar a linha anterior
             if (row != null)

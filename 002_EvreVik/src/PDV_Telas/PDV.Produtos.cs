@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media.Effects;
+using EvreVik.Enumeradores;
 using EvreVik.PDV_Telas;
 using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
@@ -366,7 +367,7 @@ namespace EvreVik.PDV_Telas
             decimal cofins_cofins = 0;
 
             //PIS - obrigatorio
-            if (SharedVariables.apps.CRT == 3)
+            if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
             {
                 // PIS and COFINS are computed only for CRT 3; other regimes save zero. Each uses
                 // the ICMS base times its rate over 100, e.g. base 100.00 at 1.65 gives 1.65.
@@ -442,7 +443,7 @@ namespace EvreVik.PDV_Telas
         {
             try
             {
-                if (SharedVariables.apps.CRT == 3)
+                if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
                 {
                     // With an empty CST the method returns before Calc_vICMS, leaving vicms as it
                     // was.
@@ -481,7 +482,7 @@ namespace EvreVik.PDV_Telas
                                         dados.vii;
                     }
                 }
-                else if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 2)
+                else if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_EX)
                 {
                     dados.vbc = (dados.qtd * dados.val_unit) + dados.vseg + dados.vfrete + dados.voutro +
                                     dados.vii;
@@ -504,7 +505,7 @@ namespace EvreVik.PDV_Telas
                 // Set for every regime: base 84.00 at 18 gives 15.12. ST is only added for CRT 3
                 // with CST 10 or 70.
                 c.vicms = c.vbc * (c.picms / 100);
-                if (SharedVariables.apps.CRT == 3)
+                if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
                 {
                     if (string.IsNullOrEmpty(c.icms_cst)) return;
                     if (c.icms_cst.Equals("10") || c.icms_cst.Equals("70"))
@@ -532,7 +533,7 @@ namespace EvreVik.PDV_Telas
 
                 // CRT 1 and 2 share one header update and CRT 3 builds its own; for other regimes
                 // UPDATE stays empty.
-                if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 2)
+                if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_EX)
                     UPDATE = "update nfe_cabecalho set tot_vnf ='" + Total +
                                                                         "', cobr_vorig ='" + Total +
                                                                         "', cobr_vliq ='" + Total + "'" +
@@ -540,7 +541,7 @@ namespace EvreVik.PDV_Telas
                                                                         "tot_vdesc ='" + Aux.ConverterParaNumeric(item.vdesc.ToString()) +
                                                                         "' where id ='" + id_nfe.ToString() + "'";
 
-                else if (SharedVariables.apps.CRT == 3)
+                else if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
                 {
                     decimal tot_vpis = item.pis_vpis;
                     decimal tot_vcofins = item.cofins_vcofins;
@@ -574,7 +575,7 @@ namespace EvreVik.PDV_Telas
                         }
                     }
                 }
-                if (SharedVariables.apps.CRT == 3)
+                if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
                 {
                     foreach (var p in s_NFeProduto.ListProduto)
                     {
@@ -677,7 +678,7 @@ namespace EvreVik.PDV_Telas
             // TipoComercio 2.
             if (GridProduto.SelectedIndex == -1) MenuProduto.Visibility = Visibility.Collapsed;
             else MenuProduto.Visibility = Visibility.Visible;
-            if (SharedVariables.apps.TipoComercio == 2) mnImpPedCz.Visibility = Visibility.Visible;
+            if (SharedVariables.apps.TipoComercio == (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete) mnImpPedCz.Visibility = Visibility.Visible;
             else mnImpPedCz.Visibility = Visibility.Collapsed;
         }
 
