@@ -1,3 +1,4 @@
+using EvreVik.Enumeradores;
 using EvreVik.NFe;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
@@ -295,7 +296,7 @@ namespace EvreVik.NFSe
                     }
                     edtValTotServ.Text = c.vserv.ToString();
                     edtvRedBcCivil.Text = c.vredbccivil.ToString();
-                    edtTDesconto.Value = Convert.ToDecimal(c.vdesc);
+                    edtTDesconto.Value = c.vdesc;
                     edtValTotNota.Text = c.vtnf.ToString();
                     edtValTotLiq.Text = c.vtliq.ToString();
                     // The net value shown excludes the substituted ISS. For example, 1000.00 in
@@ -537,8 +538,7 @@ namespace EvreVik.NFSe
                 {
                     Owner = Owner,
                 };
-                var Resultado = CadFone.ShowDialog();
-                if (Resultado != true) return false;
+                if (CadFone.ShowDialog() != true) return false;
                 await s_Fone.ListaFone(StrConn, dest_id, -1);
                 foreach (classFone f in s_Fone.ListFone)
                 {
@@ -599,9 +599,8 @@ namespace EvreVik.NFSe
 
                 btnEditar.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             }
-            var o = GridNFe.SelectedItem;
             // The customer id comes from the row selected in the grid, not from cbxCliente.
-            if (o is classListNFSCab p)
+            if (GridNFe.SelectedItem is classListNFSCab p)
             {
                 await s_ServClifor.ListaServicosCliente(SharedVariables.apps.StrConn, p.dest_id);
                 // Customer services are copied only when the customer has services and the invoice
@@ -684,7 +683,7 @@ namespace EvreVik.NFSe
                             pgCom.Parameters.AddWithValue("vdesc", ValorDesconto);
                             // Bases, rates and values are stored only when emi_crt is 3. Any other
                             // regime stores zeros for every withholding field.
-                            if (emi_crt == 3)
+                            if (emi_crt == (int)ClassEnum.CRT.Regime_Normal)
                             {
                                 pgCom.Parameters.AddWithValue("vbciss", ValorServico);
                                 pgCom.Parameters.AddWithValue("piss", pretiss);

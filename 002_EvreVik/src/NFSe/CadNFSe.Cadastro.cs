@@ -1,6 +1,7 @@
 using Dropbox.Api;
 using EvreVik.classWebServiceRestFull;
 using EvreVik.Email;
+using EvreVik.Enumeradores;
 using EvreVik.Selects;
 using EvreVik.ViewModel;
 using Newtonsoft.Json;
@@ -276,7 +277,7 @@ namespace EvreVik.NFSe
                 emi_im = item.inscricao_municipal;
                 emi_crt = item.crt;
                 // A CRT of 4 is stored as 2.
-                if (emi_crt == 4) emi_crt = 2;
+                if (emi_crt == (int)ClassEnum.CRT.Simples_Nacional_MEI) emi_crt = (int)ClassEnum.CRT.Simples_Nacional_EX;
                
                 emi_cnae = item.ramoatividade;
                 emi_xcpl = item.complemento;
@@ -445,9 +446,7 @@ namespace EvreVik.NFSe
             // Forces the first row as the template, so client, account, bank, wallet and methods
             // come from that title.
             if (GridTitulo.ItemsSource != null) GridTitulo.SelectedIndex = 0;
-            object ev = GridTitulo.SelectedItem;
-
-            EvreVik.ViewModel.classCadastroTitulo item = ev as EvreVik.ViewModel.classCadastroTitulo;
+            EvreVik.ViewModel.classCadastroTitulo item = GridTitulo.SelectedItem as EvreVik.ViewModel.classCadastroTitulo;
             if (item == null) return;
 
             await s_Prazo.ListaPrazo(SharedVariables.apps.StrConn);
@@ -584,7 +583,7 @@ namespace EvreVik.NFSe
                                 // The new installment's id is taken as the highest id in
                                 // nfe_duplicata.
                                 int id_dup = await s_Duplicata.SelectMaxId(SharedVariables.apps.StrConn);
-                                s_Duplicata.ListCadTitulo.Add(new EvreVik.ViewModel.classCadastroTitulo(id_dup, item.id_clifor, 0, item.num_nfe, item.num_serie_nf, ndup, DateTime.Now, datapagar, (decimal)vParcela, "REC",item.id_conta_contabil, item.obs, false, item.metodpag, item.cod_banco, item.id_carteira, id_prazo, item.metodpag_nfe, s_Duplicata.indpag(item.metodpag_nfe), false, id_nfse, 0, 0, item.desconto, ""));
+                                s_Duplicata.ListCadTitulo.Add(new EvreVik.ViewModel.classCadastroTitulo(id_dup, item.id_clifor, 0, item.num_nfe, item.num_serie_nf, ndup, DateTime.Now, datapagar, vParcela, "REC",item.id_conta_contabil, item.obs, false, item.metodpag, item.cod_banco, item.id_carteira, id_prazo, item.metodpag_nfe, s_Duplicata.indpag(item.metodpag_nfe), false, id_nfse, 0, 0, item.desconto, ""));
 
 
                             }

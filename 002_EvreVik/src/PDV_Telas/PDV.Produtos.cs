@@ -6,7 +6,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media.Effects;
+using EvreVik.Enumeradores;
 using EvreVik.PDV_Telas;
+using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -244,7 +246,7 @@ namespace EvreVik.PDV_Telas
                     if (s_NFeProduto.ListProduto.Where(x => x.id_prod == c.id_prod).Count() == 0 || FazNovoInsert)
                     {
                         MAX_ID = await add_prod.AddProd(SharedVariables.apps.StrConn, id_nfe, TipoNFe, 1,
-                        CFOP.ToString(), app.Produto, 0, 65, false, 0, 0, 0, SharedVariables.apps.id_user_pdv, 0, 0, "", 0);
+                        CFOP.ToString(), app.Produto, 0, (int)classModeloDanfe.Modelo.DANFE_NFCe, false, 0, 0, 0, SharedVariables.apps.id_user_pdv, 0, 0, "", 0);
                     }
                     else
                     {
@@ -268,7 +270,7 @@ namespace EvreVik.PDV_Telas
                     }
                 }
                 else MAX_ID = await add_prod.AddProd(SharedVariables.apps.StrConn, id_nfe, TipoNFe, 1,
-                            CFOP.ToString(), app.Produto, 0, 65, false, 0, 0, 0, SharedVariables.apps.id_user_pdv, 0, 0, "", 0);
+                            CFOP.ToString(), app.Produto, 0, (int)classModeloDanfe.Modelo.DANFE_NFCe, false, 0, 0, 0, SharedVariables.apps.id_user_pdv, 0, 0, "", 0);
             }
             // MAX_ID stays 0 when every product only incremented an existing line. The method then
             // returns 0 and the grid is not reloaded.
@@ -305,9 +307,8 @@ namespace EvreVik.PDV_Telas
 
         private async Task<bool> RecalculaTotais()
         {
-            object MyObj = GridProduto.SelectedItem;
             // With no selected line nothing is recalculated and false is returned.
-            if (!(MyObj is classNFeProduto selectedItem)) return false;
+            if (!(GridProduto.SelectedItem is classNFeProduto selectedItem)) return false;
             await CalculaTotaisItens(selectedItem);
             return true;
         }
@@ -366,7 +367,7 @@ namespace EvreVik.PDV_Telas
             decimal cofins_cofins = 0;
 
             //PIS - obrigatorio
-            if (SharedVariables.apps.CRT == 3)
+            if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
             {
                 // PIS and COFINS are computed only for CRT 3; other regimes save zero. Each uses
                 // the ICMS base times its rate over 100, e.g. base 100.00 at 1.65 gives 1.65.
@@ -442,7 +443,7 @@ namespace EvreVik.PDV_Telas
         {
             try
             {
-                if (SharedVariables.apps.CRT == 3)
+                if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
                 {
                     // With an empty CST the method returns before Calc_vICMS, leaving vicms as it
                     // was.
@@ -481,7 +482,7 @@ namespace EvreVik.PDV_Telas
                                         dados.vii;
                     }
                 }
-                else if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 2)
+                else if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_EX)
                 {
                     dados.vbc = (dados.qtd * dados.val_unit) + dados.vseg + dados.vfrete + dados.voutro +
                                     dados.vii;
@@ -504,7 +505,7 @@ namespace EvreVik.PDV_Telas
                 // Set for every regime: base 84.00 at 18 gives 15.12. ST is only added for CRT 3
                 // with CST 10 or 70.
                 c.vicms = c.vbc * (c.picms / 100);
-                if (SharedVariables.apps.CRT == 3)
+                if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
                 {
                     if (string.IsNullOrEmpty(c.icms_cst)) return;
                     if (c.icms_cst.Equals("10") || c.icms_cst.Equals("70"))
@@ -532,7 +533,7 @@ namespace EvreVik.PDV_Telas
 
                 // CRT 1 and 2 share one header update and CRT 3 builds its own; for other regimes
                 // UPDATE stays empty.
-                if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 2)
+                if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_EX)
                     UPDATE = "update nfe_cabecalho set tot_vnf ='" + Total +
                                                                         "', cobr_vorig ='" + Total +
                                                                         "', cobr_vliq ='" + Total + "'" +
@@ -540,7 +541,7 @@ namespace EvreVik.PDV_Telas
                                                                         "tot_vdesc ='" + Aux.ConverterParaNumeric(item.vdesc.ToString()) +
                                                                         "' where id ='" + id_nfe.ToString() + "'";
 
-                else if (SharedVariables.apps.CRT == 3)
+                else if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
                 {
                     decimal tot_vpis = item.pis_vpis;
                     decimal tot_vcofins = item.cofins_vcofins;
@@ -574,7 +575,7 @@ namespace EvreVik.PDV_Telas
                         }
                     }
                 }
-                if (SharedVariables.apps.CRT == 3)
+                if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
                 {
                     foreach (var p in s_NFeProduto.ListProduto)
                     {
@@ -626,8 +627,7 @@ namespace EvreVik.PDV_Telas
         }
         private async Task<bool> CalcTotalItem()
         {
-            object MyObj = GridProduto.SelectedItem;
-            if (!(MyObj is classNFeProduto selectedItem)) return false;
+            if (!(GridProduto.SelectedItem is classNFeProduto selectedItem)) return false;
             if (TipoOperacao.Equals("V"))
             {
                 // Stock only moves for sales (TipoOperacao "V") of stock-controlled items, and not
@@ -678,7 +678,7 @@ namespace EvreVik.PDV_Telas
             // TipoComercio 2.
             if (GridProduto.SelectedIndex == -1) MenuProduto.Visibility = Visibility.Collapsed;
             else MenuProduto.Visibility = Visibility.Visible;
-            if (SharedVariables.apps.TipoComercio == 2) mnImpPedCz.Visibility = Visibility.Visible;
+            if (SharedVariables.apps.TipoComercio == (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete) mnImpPedCz.Visibility = Visibility.Visible;
             else mnImpPedCz.Visibility = Visibility.Collapsed;
         }
 

@@ -1,8 +1,10 @@
 using Boleto2Net;
 using EvreVik.Email;
+using EvreVik.Enumeradores;
 using EvreVik.NFe;
 using EvreVik.Relatorios;
 using EvreVik.Selects;
+using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using System;
 using System.Collections.ObjectModel;
@@ -301,7 +303,7 @@ namespace EvreVik.PDV_Telas
                 foreach (classNFeProduto c in s_NFeProduto.ListProduto.Where(x => x.id_tipo_servico == 0))
                 {
                     // Verifica Posição de Estoque
-                    if (TipoComercio == 2)
+                    if (TipoComercio == (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete)
                         await MoveEstoqueComposicao(c.id_prod);
                     /// Lançando Rastreabilidade
                     await rast.BaixaProdRastro(SharedVariables.apps.StrConn, c.id_prod, c.qtd);
@@ -404,9 +406,8 @@ namespace EvreVik.PDV_Telas
             }
         }
         private bool ValidaInformacoes() {
-            bool r = true;
             ValidacaoXML vxml = new ValidacaoXML();
-            return r;
+            return true;
         }
         private async System.Threading.Tasks.Task<bool> GeraArquivoXML()
         {
@@ -492,7 +493,7 @@ namespace EvreVik.PDV_Telas
                     await Update.ExcSql(SharedVariables.apps.StrConn, UPDATE);
 
 
-                    await c_XML.Salva_ArquivoXml_4_0(id_nfe, StrCnn, SharedVariables.apps.CaminhoCertificado, SharedVariables.apps.SenhaCertificado, PathMeusDocumentos + c.dest_razao_social.Replace("/", "-") + "\\", 65);
+                    await c_XML.Salva_ArquivoXml_4_0(id_nfe, StrCnn, SharedVariables.apps.CaminhoCertificado, SharedVariables.apps.SenhaCertificado, PathMeusDocumentos + c.dest_razao_social.Replace("/", "-") + "\\", (int)classModeloDanfe.Modelo.DANFE_NFCe);
                     
                     return true;
                 }

@@ -1,5 +1,6 @@
 using BarcodeLib;
 using FastReport;
+using EvreVik.Enumeradores;
 using EvreVik.PDV_Telas.ClassesAux;
 using EvreVik.ViewModel;
 using Selects;
@@ -72,7 +73,7 @@ namespace EvreVik.PDV_Telas
                     }
                     
                     // For TipoComercio 2 the components of the product also leave stock.
-                    if (TipoComercio == 2) await MoveEstoqueComposicao(c.id_prod);
+                    if (TipoComercio == (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete) await MoveEstoqueComposicao(c.id_prod);
 
                     await rast.BaixaProdRastro(SharedVariables.apps.StrConn, c.id_prod, c.qtd);
                     
@@ -401,8 +402,7 @@ namespace EvreVik.PDV_Telas
             // still runs.
             if (Qtd <= 0) { ExcluirPoduto(); }
 
-            var Produtoselected = GridProduto.SelectedItem;
-            var item = Produtoselected as classNFeProduto;
+            var item = GridProduto.SelectedItem as classNFeProduto;
             if (item == null) return;
 
             if (item.desc_por_atacado == true)
@@ -436,8 +436,7 @@ namespace EvreVik.PDV_Telas
         {
             if (edtValor.IsReadOnly == false)
             {
-                var Produtoselected = GridProduto.SelectedItem;
-                var item = Produtoselected as classNFeProduto;
+                var item = GridProduto.SelectedItem as classNFeProduto;
                 if (item == null) return;
 
                 if (!ValidaCamposInicial()) return;
@@ -483,8 +482,7 @@ namespace EvreVik.PDV_Telas
 
         private async void edtValor_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            var Produtoselected = GridProduto.SelectedItem;
-            var item = Produtoselected as classNFeProduto;
+            var item = GridProduto.SelectedItem as classNFeProduto;
             if (item == null) return;
 
             if (pdv_recalcula_peso)
@@ -598,8 +596,7 @@ namespace EvreVik.PDV_Telas
 
         private void CalculaNovoValorDesc()
         {
-            var Produtoselected = GridProduto.SelectedItem;
-            var item = Produtoselected as classNFeProduto;
+            var item = GridProduto.SelectedItem as classNFeProduto;
             if (item == null) return;
 
             if (item.prc_desconto > 0)
@@ -634,8 +631,7 @@ namespace EvreVik.PDV_Telas
 
         private async void edtDescProd_LostFocus(object sender, RoutedEventArgs e)
         {
-            var Produtoselected = GridProduto.SelectedItem;
-            var item = Produtoselected as classNFeProduto;
+            var item = GridProduto.SelectedItem as classNFeProduto;
             if (item == null) return;
 
             if (!ValidaCamposInicial()) return;
