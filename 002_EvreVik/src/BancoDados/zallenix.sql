@@ -2445,9 +2445,9 @@ CREATE TRIGGER nfe_duplicata_pdv_pago BEFORE INSERT ON nfe_duplicata
     FOR EACH ROW EXECUTE PROCEDURE nfe_duplicata_pdv_pago();
 
 -- The month columns the charts group by follow the row's date, which is all its writers set: a title's
--- mes_lanc and ano_lanc its data_lancamento, as cad_titulos' OK computes them (SelectFinanceiro.5's
--- daily revenue, .7's months), and a bank movement's mes and ano its data_movimento (InsertMovimentos,
--- UpdateMovimentos; SelectFinanceiro.6's bank charts). On nfe_duplicata it fires before
+-- mes_lanc and ano_lanc its data_lancamento, as cad_titulos' OK computes them (SelectFinanceiro.Estatisticas'
+-- daily revenue, .Graficos' months), and a bank movement's mes and ano its data_movimento (InsertMovimentos,
+-- UpdateMovimentos; SelectFinanceiro.FluxoCaixa's bank charts). On nfe_duplicata it fires before
 -- nfe_duplicata_pdv_pago (by name); neither reads what the other sets.
 CREATE FUNCTION mes_ano_da_data() RETURNS trigger AS $$
 BEGIN
