@@ -51,8 +51,7 @@ namespace ViewModel
             if (File.Exists(Path))
             {
 
-                byte[] file = File.ReadAllBytes(Path);
-                return file;
+                return File.ReadAllBytes(Path);
             }
             else return null;
 
@@ -270,16 +269,14 @@ namespace ViewModel
                     image.Save(m, image.RawFormat);
 
                     byte[] imageBytes = m.ToArray();
-                    string base64String = Convert.ToBase64String(imageBytes);
-                    return base64String;
+                    return Convert.ToBase64String(imageBytes);
                 }
             }
         }
         
         public string ConvertArrayToBase64(Byte[] myArray)
         {
-            string base64String = Convert.ToBase64String(myArray);
-            return base64String;
+            return Convert.ToBase64String(myArray);
         }
 
 
