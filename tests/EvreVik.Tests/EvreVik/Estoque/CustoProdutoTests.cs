@@ -26,7 +26,7 @@ namespace EvreVik.Tests.Estoque
             banco.Executar("insert into produto_estrutura (id_pai, id_prod, qtd, flg_custo, ini_validade, fim_validade, pasta) values (" +
                 id_pai + ", " + id_prod + ", " + qtd + ", " + flg_custo + ", " + ini + ", " + fim + ", false)");
 
-        // Job 86: the cost of a product is qtd x cost summed over its costed components valid today;
+        // The cost of a product is qtd x cost summed over its costed components valid today;
         // components that have their own structure come as separate rows, first, for the next level.
         // CUSTO-IMP is registered as a supplier's invoice registers it (ImportNFe.CadastroProduto): custo_com_imp
         // only, no custo_sem_imp and no contem_estrutura.

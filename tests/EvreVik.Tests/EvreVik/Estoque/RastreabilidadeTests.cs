@@ -19,7 +19,7 @@ namespace EvreVik.Tests.Estoque
             banco.Executar("insert into produto_rastro (id_prod, num_lote, qtd_lote, qtd_usada, data_vencimento, notificar) values (" +
                 id_prod + ", 'L" + dias + "', 10, 0, current_date + " + dias + ", " + notificar + ")");
 
-        // Job 79: after login the program warns of batches expired or within the product's alerta_vct
+        // After login the program warns of batches expired or within the product's alerta_vct
         // days (the latter only when the batch is flagged to notify); a far-future date means none.
         [Fact]
         public async System.Threading.Tasks.Task ExpiryWarningGivesTheEarliestExpiredOrFlaggedBatchWithinTheProductsWarningDays()

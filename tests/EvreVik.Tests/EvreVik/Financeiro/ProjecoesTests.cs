@@ -5,7 +5,7 @@ using Xunit;
 namespace EvreVik.Tests.Financeiro
 {
     /// <summary>
-    /// Revenue/expense projections (job 99, window Projecoes): the rows the window lists by tipo
+    /// Revenue/expense projections (window Projecoes): the rows the window lists by tipo
     /// and the id it looks up to choose between updating a year and inserting one.
     /// </summary>
     [Collection("Banco")]

@@ -4,8 +4,8 @@ using Xunit;
 namespace EvreVik.Tests.Sistema
 {
     /// <summary>
-    /// The version/licence row (aux_zallenix id 1) as the start checks read it through ListaVersao
-    /// (jobs 137 and 139). MainWindow's sGerais (EvreVik.Selects.Controles) holds an App field, so it
+    /// The version/licence row (aux_zallenix id 1) as the start checks read it through ListaVersao.
+    /// MainWindow's sGerais (EvreVik.Selects.Controles) holds an App field, so it
     /// can't be loaded without WPF; ViewModel.ClassControles runs the same ListaVersao, line for line.
     /// </summary>
     [Collection("Banco")]
