@@ -53,7 +53,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
             }
 
         }

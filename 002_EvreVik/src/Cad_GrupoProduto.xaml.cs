@@ -355,7 +355,7 @@ namespace EvreVik
                 }
                 catch (Exception ee)
                 {
-                    MessageBox.Show(ee.Message.ToString());
+                    MessageBox.Show(ee.Message);
                 }
             }
         }

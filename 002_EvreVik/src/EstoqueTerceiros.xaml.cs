@@ -181,7 +181,7 @@ namespace EvreVik
                 catch (Exception caught)
                 {
                     e_email.EnviaErro("EstoqueTerceiros - SalvarFoto_Click()", caught.ToString());
-                    MessageBox.Show(caught.Message.ToString());
+                    MessageBox.Show(caught.Message);
                 }
             }
         }
@@ -212,7 +212,7 @@ namespace EvreVik
                 catch (Exception caught)
                 {
                     e_email.EnviaErro("EstoqueTerceiros - ApgFoto_Click()", caught.ToString());
-                    MessageBox.Show(caught.Message.ToString());
+                    MessageBox.Show(caught.Message);
                 }
             }
         }
@@ -809,7 +809,7 @@ namespace EvreVik
                         return;
                     }
                     e_email.EnviaErro("EstoqueTerceiros - btnExportar_Click()", caught.ToString());
-                    MessageBox.Show(caught.Message.ToString());
+                    MessageBox.Show(caught.Message);
                     return;
                 }
 

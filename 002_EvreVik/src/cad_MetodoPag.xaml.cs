@@ -140,7 +140,7 @@ namespace EvreVik {
                 }
             }
             catch (Exception ee) {
-                System.Windows.MessageBox.Show(ee.Message.ToString());
+                System.Windows.MessageBox.Show(ee.Message);
             }
         }
 
@@ -249,7 +249,7 @@ namespace EvreVik {
                     }
                 }
             } catch (Exception ee) {
-                System.Windows.MessageBox.Show(ee.Message.ToString());
+                System.Windows.MessageBox.Show(ee.Message);
             }
 
         }

@@ -135,7 +135,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
             }
         }
 
@@ -297,7 +297,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
                 return false;
             }
 
@@ -600,7 +600,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
             }
             Desconto = null;
         }

@@ -147,7 +147,7 @@ namespace EvreVik
             }
             catch(Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
             }
         }
 
@@ -430,7 +430,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
             }
            
         }

@@ -140,7 +140,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
             }
         }
 
@@ -357,7 +357,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
             }
         }
         private void GridInsc_SelectionChanged(object sender, SelectionChangedEventArgs e)

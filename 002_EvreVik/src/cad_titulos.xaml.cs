@@ -672,7 +672,7 @@ namespace EvreVik
 			}
 			catch (Exception ee)
 			{
-				System.Windows.MessageBox.Show(ee.Message.ToString());
+				System.Windows.MessageBox.Show(ee.Message);
 			}
 		}
 

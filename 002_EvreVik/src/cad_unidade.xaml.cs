@@ -150,7 +150,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
             }
 
 
@@ -573,7 +573,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
             }
 
         }

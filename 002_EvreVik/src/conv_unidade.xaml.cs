@@ -313,7 +313,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
 
             }
 
@@ -507,7 +507,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
 
             }
 
@@ -789,7 +789,7 @@ namespace EvreVik
             }
             catch (Exception ap)
             {
-                MessageBox.Show(ap.Message.ToString());
+                MessageBox.Show(ap.Message);
 
             }
 

@@ -2445,7 +2445,7 @@ namespace EvreVik
             }
             catch (Exception d)
             {
-                MessageBox.Show(d.Message.ToString());
+                MessageBox.Show(d.Message);
             }
         }
 
@@ -2469,7 +2469,7 @@ namespace EvreVik
             }
             catch (Exception d)
             {
-                MessageBox.Show(d.Message.ToString());
+                MessageBox.Show(d.Message);
             }
 
         }
