@@ -233,8 +233,7 @@ namespace EvreVik
         {
             // The grid is disabled while editing, so the selection read here is still the row that
             // was selected when Edit was clicked.
-            object obj = GridBanco.SelectedItem;
-            ViewModel.classAuxBanco r_Aux = obj as ViewModel.classAuxBanco;
+            ViewModel.classAuxBanco r_Aux = GridBanco.SelectedItem as ViewModel.classAuxBanco;
 
             if (r_Aux == null)
                 return false;
@@ -406,8 +405,7 @@ namespace EvreVik
 
         private async void Excluir()
         {
-            object obj = GridBanco.SelectedItem;
-            ViewModel.classAuxBanco r_Aux = obj as ViewModel.classAuxBanco;
+            ViewModel.classAuxBanco r_Aux = GridBanco.SelectedItem as ViewModel.classAuxBanco;
 
             if (r_Aux == null)
                 return;

@@ -177,8 +177,7 @@ namespace EvreVik
 
         private async void btnExcluirCancelar_Click(object sender, RoutedEventArgs e)
         {
-            var l = GridEstrutura.SelectedItem;
-            var i = l as classEstrutura;
+            var i = GridEstrutura.SelectedItem as classEstrutura;
             if (i == null)
                 return;
 
@@ -236,8 +235,7 @@ namespace EvreVik
 
         private async void btnOKQtdProd_Click(object sender, RoutedEventArgs e)
         {
-            var l = GridEstrutura.SelectedItem;
-            var i = l as classEstrutura;
+            var i = GridEstrutura.SelectedItem as classEstrutura;
             if (i == null)
                 return;
 

@@ -1137,8 +1137,7 @@ namespace EvreVik
                 // For these method ids a collection bank must be picked.
                 if (cbxMetodo.SelectedIndex > -1 && cbxBanco.SelectedIndex == -1)
                 {
-                    var ItemMetodo = cbxMetodo.SelectedItem;
-                    classAuxMetodo Aux_Metodo = ItemMetodo as classAuxMetodo;
+                    classAuxMetodo Aux_Metodo = cbxMetodo.SelectedItem as classAuxMetodo;
                     if (Aux_Metodo != null)
                         if (Aux_Metodo.id_metodo == 3 || Aux_Metodo.id_metodo == 4 || Aux_Metodo.id_metodo == 14 || Aux_Metodo.id_metodo == 15 || Aux_Metodo.id_metodo == 16 || Aux_Metodo.id_metodo == 17 || Aux_Metodo.id_metodo == 18)
                         {
@@ -1155,8 +1154,7 @@ namespace EvreVik
             }
             else
             {
-                var itemSel = GridContas.SelectedItem;
-                classTitulosReceber itens = itemSel as classTitulosReceber;
+                classTitulosReceber itens = GridContas.SelectedItem as classTitulosReceber;
 
                 if (itens == null) return;
 
@@ -1168,12 +1166,10 @@ namespace EvreVik
 
                 id_metodo = 0;
                 id_conta_contabil = "null";
-                var Item_MetodoNFE = cbxMetodo.SelectedItem;
-                classAuxMetodo Metodo_NFe = Item_MetodoNFE as classAuxMetodo;
+                classAuxMetodo Metodo_NFe = cbxMetodo.SelectedItem as classAuxMetodo;
                 if (Metodo_NFe != null) id_metodo_nfe = Metodo_NFe.id_metodo;
 
-                var Item_Banco = cbxBanco.SelectedItem;
-                classAuxMetodo Banco = Item_Banco as classAuxMetodo;
+                classAuxMetodo Banco = cbxBanco.SelectedItem as classAuxMetodo;
                 if (Banco != null)
                 {
                     // A bank whose codigo_banco is "0" counts as none. id_metodo stays 0 and
@@ -1283,12 +1279,10 @@ namespace EvreVik
                 case MessageBoxResult.Yes:
                     id_metodo = 0;
                     id_conta_contabil = "null";
-                    var Item_MetodoNFE = cbxMetodo.SelectedItem;
-                    classAuxMetodo Metodo_NFe = Item_MetodoNFE as classAuxMetodo;
+                    classAuxMetodo Metodo_NFe = cbxMetodo.SelectedItem as classAuxMetodo;
                     if (Metodo_NFe != null) id_metodo_nfe = Metodo_NFe.id_metodo;
 
-                    var Item_Banco = cbxBanco.SelectedItem;
-                    classAuxMetodo Banco = Item_Banco as classAuxMetodo;
+                    classAuxMetodo Banco = cbxBanco.SelectedItem as classAuxMetodo;
                     if (Banco != null)
                     {
                         if (!Banco.codigo_banco.Equals("0"))
@@ -1468,8 +1462,7 @@ namespace EvreVik
         /// </summary>
         private async void CancelarTitulo()
         {
-            var item = GridContas.SelectedItem;
-            classTitulosReceber itens = item as classTitulosReceber;
+            classTitulosReceber itens = GridContas.SelectedItem as classTitulosReceber;
 
             if (itens == null) return;
 
@@ -1695,8 +1688,7 @@ namespace EvreVik
         /// </summary>
         private async void mnPotesto_Click(object sender, RoutedEventArgs e)
         {
-            var itemSel = GridContas.SelectedItem;
-            classTitulosReceber item = itemSel as classTitulosReceber;
+            classTitulosReceber item = GridContas.SelectedItem as classTitulosReceber;
             string Textprotesto = "";
             string Protestado = "F";
             if (item.protestado==false)
@@ -1782,8 +1774,7 @@ namespace EvreVik
 
         private async void AbrirTitulo()
         {
-            var _item = GridContas.SelectedItem;
-            classTitulosReceber item = _item as classTitulosReceber;
+            classTitulosReceber item = GridContas.SelectedItem as classTitulosReceber;
             if (item == null) return;
 
             // The flags are checked in this order and the last true one wins, so a record that is
@@ -2133,8 +2124,7 @@ namespace EvreVik
         /// </summary>
         private async void btnOKImportar_Click(object sender, RoutedEventArgs e)
         {
-            var ItemBanco = cbxBancoConta.SelectedItem;
-            classBancoContaBoleto Banco = ItemBanco as classBancoContaBoleto;
+            classBancoContaBoleto Banco = cbxBancoConta.SelectedItem as classBancoContaBoleto;
             if (Banco == null)
             {
                 MessageBox.Show("Selecione o Banco do Arquivo de retorno que você esta importando!", "Orbix - Info", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -2398,8 +2388,7 @@ namespace EvreVik
         /// </summary>
         private async void mnGerarBoleto_Click(object sender, RoutedEventArgs e)
         {
-            var item = GridContas.SelectedItem;
-            classTitulosReceber itens = item as classTitulosReceber;
+            classTitulosReceber itens = GridContas.SelectedItem as classTitulosReceber;
             if (itens == null) return;
             int id = itens.id;
             if(!itens.metodpag_nfe.Equals("15"))
@@ -2459,8 +2448,7 @@ namespace EvreVik
         /// </summary>
         private async void CriaNovoBoleto()
         {
-            var item = GridContas.SelectedItem;
-            classTitulosReceber itens = item as classTitulosReceber;
+            classTitulosReceber itens = GridContas.SelectedItem as classTitulosReceber;
             if (itens == null) return;
            
             CriaBoleto b = new CriaBoleto();

@@ -306,9 +306,7 @@ namespace EvreVik
 
                 // Centers the logo from its aspect ratio: a 200x100 logo gives (254 - 66.6 * 2) /
                 // 2.5 = 48.32, truncated to "48pt".
-                string PaddingLeft = @"" + ((int)((254f - (66.6f * ((float)AuxBtm.Width / (float)AuxBtm.Height))) / 2.5f)) + "pt";
-                
-                return PaddingLeft;
+                return @"" + ((int)((254f - (66.6f * ((float)AuxBtm.Width / (float)AuxBtm.Height))) / 2.5f)) + "pt";
             }
         }
         public string PaddingTop
@@ -319,8 +317,7 @@ namespace EvreVik
                 
                 if (AuxBtm == null) return "0pt";
 
-                string PaddingTop = @"" + ((int)((254f - (66.6f * ((float)AuxBtm.Height / (float)AuxBtm.Width))) / 2f)) + "pt";
-                return PaddingTop;
+                return @"" + ((int)((254f - (66.6f * ((float)AuxBtm.Height / (float)AuxBtm.Width))) / 2f)) + "pt";
             }
         }
         classFoto auxFoto = new classFoto();

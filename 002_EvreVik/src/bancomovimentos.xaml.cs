@@ -229,8 +229,7 @@ namespace EvreVik
             else
                 if (InsertOuEdite.Equals("E"))
             {
-                Object select = gridMovimentos.SelectedItem;
-                classBancoMovimento headerInfo = select as classBancoMovimento;
+                classBancoMovimento headerInfo = gridMovimentos.SelectedItem as classBancoMovimento;
 
                 if (headerInfo == null)
                 {

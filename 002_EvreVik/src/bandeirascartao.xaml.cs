@@ -220,8 +220,7 @@ namespace EvreVik
 
         private async Task<bool> VerificaTeclaAtalhoEmUso(string _atalho)
         {
-            var ItemSelecionado = GridCartao.SelectedItem;
-            ViewModel.ClassBandeiraCartao SelectedItem = ItemSelecionado as ViewModel.ClassBandeiraCartao;
+            ViewModel.ClassBandeiraCartao SelectedItem = GridCartao.SelectedItem as ViewModel.ClassBandeiraCartao;
             // With no grid row selected outside insert mode, the key check is skipped and an
             // empty Atalho is saved as it is.
             if (SelectedItem == null && !InsertOuEdit.Equals("I"))
@@ -270,8 +269,7 @@ namespace EvreVik
         private async Task<bool> FazInsert()
         {
 
-            var ItemSelecionado = cbxBancoConta.SelectedItem;
-            ViewModel.classBancoContaBoleto SelectedItem = ItemSelecionado as ViewModel.classBancoContaBoleto;
+            ViewModel.classBancoContaBoleto SelectedItem = cbxBancoConta.SelectedItem as ViewModel.classBancoContaBoleto;
             if (SelectedItem == null)
                 return false;
 
@@ -354,8 +352,7 @@ namespace EvreVik
 
         private bool FazUpdate()
         {
-            var ItemSelecionado = GridCartao.SelectedItem;
-            ViewModel.ClassBandeiraCartao SelectedItem = ItemSelecionado as ViewModel.ClassBandeiraCartao;
+            ViewModel.ClassBandeiraCartao SelectedItem = GridCartao.SelectedItem as ViewModel.ClassBandeiraCartao;
             if (SelectedItem == null)
             {
                 MessageBox.Show("Você precisa selecionar um  Banco/Conta para poder editar!", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -439,8 +436,7 @@ namespace EvreVik
         private async void btnExcluir_Click(object sender, RoutedEventArgs e)
         {
 
-            var ItemSelecionado = GridCartao.SelectedItem;
-            ViewModel.ClassBandeiraCartao SelectedItem = ItemSelecionado as ViewModel.ClassBandeiraCartao;
+            ViewModel.ClassBandeiraCartao SelectedItem = GridCartao.SelectedItem as ViewModel.ClassBandeiraCartao;
             if (SelectedItem == null)
             {
                 // With no row selected, the button can only cancel. In delete mode it does
@@ -575,8 +571,7 @@ namespace EvreVik
 
         private async void cbxBancoConta_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var ItemSelecionado = cbxBancoConta.SelectedItem;
-            ViewModel.classBancoContaBoleto SelectedItem = ItemSelecionado as ViewModel.classBancoContaBoleto;
+            ViewModel.classBancoContaBoleto SelectedItem = cbxBancoConta.SelectedItem as ViewModel.classBancoContaBoleto;
             if (SelectedItem == null)
                 return;
 

@@ -290,9 +290,7 @@ namespace EvreVik
             if (imgAtualizar.Tag.Equals("D")) { return; }
             if (Habilit) { return; }
 
-            object f = GridPrazo.SelectedItem;
-
-            classPrazoPagamento item = f as classPrazoPagamento;
+            classPrazoPagamento item = GridPrazo.SelectedItem as classPrazoPagamento;
             if (item == null) { return; }
 
             

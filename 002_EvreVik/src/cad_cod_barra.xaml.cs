@@ -178,8 +178,7 @@ namespace EvreVik
 			}
 			else
 			{
-				object linhaSelecionada = this.GridCodBarra.SelectedItem;
-				classProdBarra ClasseLinha = linhaSelecionada as classProdBarra;
+				classProdBarra ClasseLinha = this.GridCodBarra.SelectedItem as classProdBarra;
 				if (ClasseLinha == null)
 				{
 					return;

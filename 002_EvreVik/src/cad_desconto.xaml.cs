@@ -249,8 +249,7 @@ namespace EvreVik
         /// </summary>
         private async Task<bool> Editar()
         {
-            object item = GridDesconto.SelectedItem;
-            classDesconto itemSelecionado = item as classDesconto;
+            classDesconto itemSelecionado = GridDesconto.SelectedItem as classDesconto;
 
             if (itemSelecionado == null)
                 return false;

@@ -131,8 +131,7 @@ namespace EvreVik
 
         private async Task<bool> Editar()
         {
-            var d = GridMarcas.SelectedItem;
-            classMarca item = d as classMarca;
+            classMarca item = GridMarcas.SelectedItem as classMarca;
             if (item == null)
                 return false;
 

@@ -1564,8 +1564,7 @@ namespace EvreVik
 			{
 				if (imgCancelar.Tag.Equals("ED") || imgCancelar.Tag.Equals("CD")) return;
 
-				object o = this.GridDetalhe.SelectedItem;
-				classCadastroTitulo titulo = o as classCadastroTitulo;
+				classCadastroTitulo titulo = this.GridDetalhe.SelectedItem as classCadastroTitulo;
 				if (titulo == null)
 				{
 					return;

@@ -47,8 +47,7 @@ namespace EvreVik
         private async void btnOk_Click(object sender, RoutedEventArgs e)
         {
             if (imgOk.Tag.Equals("D")) return;
-            var selectedItem = GridImpostos.SelectedItem;
-            classCentralImposto Item = selectedItem as classCentralImposto;
+            classCentralImposto Item = GridImpostos.SelectedItem as classCentralImposto;
             if (Item == null)
                 return;
             // Restaura appends "%" for display, so it is stripped before parsing.
@@ -106,8 +105,7 @@ namespace EvreVik
         /// </summary>
         private async void btnExcluirCancelar_Click(object sender, RoutedEventArgs e)
         {
-            var selectedItem = GridImpostos.SelectedItem;
-            classCentralImposto Item = selectedItem as classCentralImposto;
+            classCentralImposto Item = GridImpostos.SelectedItem as classCentralImposto;
             if (Item == null)
             {
                 Habilita(false);
@@ -133,8 +131,7 @@ namespace EvreVik
         private async void btnAtualizar_Click(object sender, RoutedEventArgs e)
         {
             if (imgAtualizar.Tag.Equals("D")) return;
-            var selectedItem = GridImpostos.SelectedItem;
-            classCentralImposto Item = selectedItem as classCentralImposto;
+            classCentralImposto Item = GridImpostos.SelectedItem as classCentralImposto;
             if (Item == null)
             {
                 GridImpostos.ItemsSource = await sImpostos.ListaCentralImposto(SharedVariables.apps.StrConn, SharedVariables.apps.CRT);
