@@ -1078,8 +1078,7 @@ namespace EvreVik
         {
             var windows = new BancoCadastro() { Owner = this.Owner };
 
-            bool? result = windows.ShowDialog();
-            if (result == true)
+            if (windows.ShowDialog() == true)
             {
                 // When the bank dialog returns true, the account grid is reloaded.
                 await sBancoConta.ListaContaBanco(SharedVariables.apps.StrConn, "");
@@ -1116,8 +1115,7 @@ namespace EvreVik
 
             var windows = new BancoCarteira() { Owner = this.Owner};
 
-            bool? result = windows.ShowDialog();
-            if (result == true)
+            if (windows.ShowDialog() == true)
             {
                 await s_Metodo.ListaCarteiraBanco(SharedVariables.apps.StrConn, drv.codigo_banco, true);
                 cbxCarteira.ItemsSource = s_Metodo.ListCarteira;

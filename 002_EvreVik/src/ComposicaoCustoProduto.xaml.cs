@@ -63,9 +63,7 @@ namespace EvreVik
             TabelaDeProduto.DefineTipoTelaChamada("ESTRUTURA");
             TabelaDeProduto.mnEstruProd.Visibility = Visibility.Hidden;
             TabelaDeProduto.BuscaApenasMateriaPrima("E");
-            var Result = TabelaDeProduto.ShowDialog();
-            
-            if (Result == true)
+            if (TabelaDeProduto.ShowDialog() == true)
             {
                 // Only the first product in app.Produto is used.
                 foreach (var drv in app.Produto)
@@ -380,8 +378,7 @@ namespace EvreVik
                     Owner = this.Owner
                 };
 
-                var Result = Cad_Produto.ShowDialog();
-                if (Result == true)
+                if (Cad_Produto.ShowDialog() == true)
                 {
                     ListEstrutura = await sN1.ListaEstrutura(SharedVariables.apps.StrConn, Id_PaiPrincipal.ToString(), "IDs");
 
@@ -520,10 +517,7 @@ namespace EvreVik
             TabelaDeProduto.ResizeMode = ResizeMode.NoResize;
             TabelaDeProduto.DefineTipoTelaChamada("ESTRUTURA");
             TabelaDeProduto.BuscaApenasMateriaPrima("M");
-            var Result = TabelaDeProduto.ShowDialog();
-
-
-            if (Result == true)
+            if (TabelaDeProduto.ShowDialog() == true)
             {
                 foreach (var drv in app.Produto)
                 {

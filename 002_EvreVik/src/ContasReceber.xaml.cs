@@ -760,8 +760,7 @@ namespace EvreVik
 
             await Titulos.myTag(TipoCadastro + "-AVULSO", 0,"");
             Titulos.AddTitulo();
-            var res = Titulos.ShowDialog();
-            if (res == true)
+            if (Titulos.ShowDialog() == true)
             {
                 GridContas.ItemsSource = await sDuplicata.ListaTituloReceber(SharedVariables.apps.StrConn, DataINI, DataFIM, edtBusca.Text.Trim(), TipoBusca, TipoCadastro, COLUNA, TEXTO, cbxTipoFat.SelectedIndex == 0 ? "REC" : "FAT");
             }
@@ -1606,8 +1605,7 @@ namespace EvreVik
             };
             MetodoPag.Listar_Banco("S");
             MetodoPag.btnAdd.Visibility = Visibility.Collapsed;
-            var Result = MetodoPag.ShowDialog();
-            if (Result == true)
+            if (MetodoPag.ShowDialog() == true)
             {
                 List<object> Lista = new List<object>();
                 Lista.Add(cbxMetodo.SelectedItem);
@@ -1793,8 +1791,7 @@ namespace EvreVik
 
             await Titulos.myTag(TipoCadastro, item.id_clifor,TipoCadClifor);
             await Titulos.Restaurar(item.id, item.id_nf, item.id_nfs, item.id_nfentrada, item.id_avulso, item.num_serie_nf, item.id_clifor);
-            var res = Titulos.ShowDialog();
-            if (res == true)
+            if (Titulos.ShowDialog() == true)
             {
                 GridContas.ItemsSource = await sDuplicata.ListaTituloReceber(SharedVariables.apps.StrConn, DataINI, DataFIM, edtBusca.Text.Trim(), TipoBusca, TipoCadastro, COLUNA, TEXTO, cbxTipoFat.SelectedIndex == 0 ? "REC" : "FAT");
             }
@@ -1873,8 +1870,7 @@ namespace EvreVik
                 Owner = Owner
             };
 
-            var Result = windows.ShowDialog();
-            if (Result == true)
+            if (windows.ShowDialog() == true)
             {
                 if (TipoCadastro.Equals("REC")) cbxContaContabil.ItemsSource = await s_ContaContabil.ListaContaContabil(SharedVariables.apps.StrConn, 4);
                 else cbxContaContabil.ItemsSource = await s_ContaContabil.ListaContaContabil(SharedVariables.apps.StrConn, 3);
@@ -2089,8 +2085,7 @@ namespace EvreVik
             // Each pass replaces the filter, so the last account in the list decides it: .crt when
             // its cod_banco is 748, .ret otherwise.
             foreach (classBancoContaBoleto conta in sBancoConta.ListContaBanco) dlg.Filter = "Arquivo de Retorno(*." + (conta.cod_banco.Equals("748") ? "crt" : "ret") + ")|*." + (conta.cod_banco.Equals("748") ? "crt" : "ret") + "|All files (*.*)|*.*";
-            Nullable<bool> resul = dlg.ShowDialog();
-            if (resul == true)
+            if (dlg.ShowDialog() == true)
             {
                 myStream = dlg.OpenFile();
                 // A copy of the file is mailed on a background thread. A failure there is ignored

@@ -422,10 +422,9 @@ namespace EvreVik
             SharedVariables.apps.CFOP_ent_saida = "S";
             SharedVariables.apps.BuscCFOP = edtCFOPCodSaida.Text.Trim();
             BuscaCFOP bsc = new BuscaCFOP("") { Owner = this.Owner };
-            var retorno = bsc.ShowDialog();
             // ShowDialog returns bool?, and only an explicit true counts as a pick. Closing the
             // window keeps the current code.
-            if (retorno == true)
+            if (bsc.ShowDialog() == true)
             {
                 edtCFOPCodSaida.Text = SharedVariables.apps.CFOPCod;
                 if (SharedVariables.apps.CFOPDesc.Length > 57)
@@ -445,8 +444,7 @@ namespace EvreVik
             SharedVariables.apps.CFOP_ent_saida = "E";
             SharedVariables.apps.BuscCFOP = edtCFOPCodImpNFe.Text.Trim();
             BuscaCFOP bsc = new BuscaCFOP("") { Owner = this.Owner };
-            var retorno = bsc.ShowDialog();
-            if (retorno == true)
+            if (bsc.ShowDialog() == true)
             {
                 edtCFOPCodImpNFe.Text = SharedVariables.apps.CFOPCod;
                 // Uses the same 85-character cut as when the saved entry code is restored.
@@ -667,8 +665,7 @@ namespace EvreVik
                 string CstIpi = cbxCST_IPI.Text.Substring(0, 2);
 
                 BuscaEnqIPI bsc = new BuscaEnqIPI(CstIpi) { Owner = this.Owner };
-                var retorno = bsc.ShowDialog();
-                if (retorno == true)
+                if (bsc.ShowDialog() == true)
                 {
                     edtCodEnqIpi.Text = SharedVariables.apps.CodEnqIpi;
                     if (SharedVariables.apps.DescEnqIPI.Length > 50)

@@ -455,8 +455,7 @@ namespace EvreVik
         {
             cad_produto cad_prods = new cad_produto();
             cad_prods.Owner = this.Owner;
-            bool? result = cad_prods.ShowDialog();
-            if (result == true)
+            if (cad_prods.ShowDialog() == true)
             {
                 int id_prod = SharedVariables.apps.id_produto;
                 new System.Threading.Thread(delegate ()
@@ -593,8 +592,7 @@ namespace EvreVik
             NovaPasta.Owner = this.Owner;
             NovaPasta._CriarPasta(ArrayTag[0], Descricao);
 
-            bool? result = NovaPasta.ShowDialog();
-            if (result == true)
+            if (NovaPasta.ShowDialog() == true)
             {
                 TreeViewItem Filho = new TreeViewItem();
                 // CriarPasta returns the new folder through SharedVariables.apps: Mascara as the
@@ -740,8 +738,7 @@ namespace EvreVik
 
                         // The dialog opens even when no child rows were found. The node is hidden
                         // only when the dialog returns true.
-                        bool? result = CustomDialog.ShowDialog();
-                        if (result == true)
+                        if (CustomDialog.ShowDialog() == true)
                         {
                             item.Visibility = Visibility.Collapsed;
                         }
@@ -814,8 +811,7 @@ namespace EvreVik
                         }
                     }
 
-                    bool? result = NovaPasta.ShowDialog();
-                    if (result != true)
+                    if (NovaPasta.ShowDialog() != true)
                         break;
 
                     // ArrayFind[0] keeps its trailing space, so "P01 - Old - R$ 7,50" becomes "P01
@@ -852,8 +848,7 @@ namespace EvreVik
             TabelaDeProduto.BuscaApenasMateriaPrima("E");
             TabelaDeProduto.DefineTipoTelaChamada("ESTRUTURA");
             TabelaDeProduto.mnEstruProd.Visibility = Visibility.Collapsed;
-            bool? result = TabelaDeProduto.ShowDialog();
-            if (result == true)
+            if (TabelaDeProduto.ShowDialog() == true)
             {
                 if (app.Produto != null)
                 {
@@ -1843,8 +1838,7 @@ namespace EvreVik
             TabelaDeProduto.btnOk.Visibility = Visibility.Visible;
             TabelaDeProduto.ResizeMode = ResizeMode.NoResize;
             TabelaDeProduto.DefineTipoTelaChamada("ESTRUTURA");
-            bool? result = TabelaDeProduto.ShowDialog();
-            if (result == true)
+            if (TabelaDeProduto.ShowDialog() == true)
             {
                 bool Pasta = false;
 

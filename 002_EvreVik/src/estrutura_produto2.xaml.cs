@@ -387,8 +387,7 @@ namespace EvreVik
             TabelaDeProduto.BuscaApenasMateriaPrima("E");
             TabelaDeProduto.DefineTipoTelaChamada("ESTRUTURA");
             TabelaDeProduto.mnEstruProd.Visibility = Visibility.Hidden;
-            bool? result = TabelaDeProduto.ShowDialog();
-            if (result == true)
+            if (TabelaDeProduto.ShowDialog() == true)
             {
                 if (app.Produto != null)
                 {
@@ -454,8 +453,7 @@ namespace EvreVik
 
             TabelaDeProduto.ResizeMode = ResizeMode.NoResize;            
             TabelaDeProduto.DefineTipoTelaChamada("ESTRUTURA");
-            bool? result = TabelaDeProduto.ShowDialog();
-            if (result == true)
+            if (TabelaDeProduto.ShowDialog() == true)
             {
                 bool Pasta = false;
                 int ID_PROD = 0;
@@ -888,8 +886,7 @@ namespace EvreVik
             {
                 Owner = this.Owner
             };
-            bool? result = tabela.ShowDialog();
-            if (result == true)
+            if (tabela.ShowDialog() == true)
             {
                 int idEspecial = SharedVariables.apps.id_produto;
                 SharedVariables.apps.id_produto = 0;
@@ -1077,8 +1074,7 @@ namespace EvreVik
                     break;
                 }
             }
-            bool? result = NovaPasta.ShowDialog();
-            if (result == true)
+            if (NovaPasta.ShowDialog() == true)
             {
                 foreach(var x in ListEstrutura)
                 {
@@ -1111,8 +1107,7 @@ namespace EvreVik
 
             NovaPasta._CriarPasta(id_pai.ToString(), item.descricao);
 
-            bool? result = NovaPasta.ShowDialog();
-            if (result == true)
+            if (NovaPasta.ShowDialog() == true)
             {
                 int id = sEstru.BuscaMaxId(SharedVariables.apps.StrConn);
                 await sProd.ListaProduto(SharedVariables.apps.StrConn, SharedVariables.apps.ID_Pasta, "TODOS_ID", 0, false);
@@ -1924,8 +1919,7 @@ namespace EvreVik
             TabelaDeProduto.BuscaApenasMateriaPrima("M");
 
             TabelaDeProduto.DefineTipoTelaChamada("ESTRUTURA");
-            bool? result = TabelaDeProduto.ShowDialog();
-            if (result == true)
+            if (TabelaDeProduto.ShowDialog() == true)
             {
                 foreach(var prod in app.Produto)
                 {

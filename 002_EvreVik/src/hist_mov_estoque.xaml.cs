@@ -199,8 +199,7 @@ namespace EvreVik
             // The dialog shares this window's owner, so it centres and stacks with the same
             // parent.
             wProdutos.Owner = this.Owner;
-            var resultForm = wProdutos.ShowDialog();
-            if (resultForm == true)
+            if (wProdutos.ShowDialog() == true)
             {
                 // Read before id_produto is reset below, because the posted lambda runs only after
                 // that reset.
