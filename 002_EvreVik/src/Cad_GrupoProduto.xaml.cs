@@ -18,6 +18,7 @@ namespace EvreVik
     using Microsoft.Win32;
     using System.Diagnostics.CodeAnalysis;
     using EvreVik.classWebServiceRestFull;
+    using EvreVik.Enumeradores;
 
     /// <summary>
     /// Interação lógica para Cad_GrupoProduto.xaml
@@ -76,7 +77,7 @@ namespace EvreVik
         private async void Inicializar()
         {
             // TipoComercio 2 and 3 relabel the parent box and hide the structure box.
-            if (SharedVariables.apps.TipoComercio == 2 || SharedVariables.apps.TipoComercio == 3)
+            if (SharedVariables.apps.TipoComercio == (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete || SharedVariables.apps.TipoComercio == (int)ClassEnum.tipo_comercio.Pizzaria)
             {
                 ChkPai.Content = "Produto Com Composição";
                 ChkEstrutura.Visibility = Visibility.Hidden;
@@ -768,7 +769,7 @@ namespace EvreVik
             // are forced off and never enabled.
             if (SharedVariables.apps.RamoAtividade.Equals("C"))
             {
-                if (SharedVariables.apps.TipoComercio == 2 || SharedVariables.apps.TipoComercio == 3)
+                if (SharedVariables.apps.TipoComercio == (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete || SharedVariables.apps.TipoComercio == (int)ClassEnum.tipo_comercio.Pizzaria)
                 {
                     ChkEstrutura.IsEnabled = SimNao;
                     ChkPai.IsEnabled = SimNao;
@@ -832,7 +833,7 @@ namespace EvreVik
                 ChkPai.IsEnabled = false;
                 cbxEstoqPadrao.IsEnabled = true;
                 tabDadosAdd.Visibility = Visibility.Hidden;
-                if (!(SharedVariables.apps.TipoComercio == 2 || SharedVariables.apps.TipoComercio == 3))
+                if (!(SharedVariables.apps.TipoComercio == (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete || SharedVariables.apps.TipoComercio == (int)ClassEnum.tipo_comercio.Pizzaria))
                 {
                     ChkEstrutura.IsEnabled = false;
                     ChkPai.IsEnabled = false;

@@ -23,6 +23,7 @@ using ViewModel;
 using EvreVik.Email;
 using System.Threading.Tasks;
 using Selects;
+using EvreVik.Enumeradores;
 
 #endregion
 
@@ -348,11 +349,11 @@ namespace EvreVik
                         // Checking checkComercio above runs checkComercio_Checked, which refills
                         // cbxTipoComercio. These Text assignments can only match an item after
                         // that, so the order must stay.
-                        if (c.tipo_comercio == 1)
+                        if (c.tipo_comercio == (int)ClassEnum.tipo_comercio.Pet_Shop)
                             cbxTipoComercio.Text = "01 - Pet Shop";
-                        else if (c.tipo_comercio == 2)
+                        else if (c.tipo_comercio == (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete)
                             cbxTipoComercio.Text = "02 - Bares, Restaurante e Lanchonete";
-                        else if (c.tipo_comercio == 3)
+                        else if (c.tipo_comercio == (int)ClassEnum.tipo_comercio.Pizzaria)
                             cbxTipoComercio.Text = "03 - Pizzaria";
                         else
                             cbxTipoComercio.Text = "99 - Outros";
@@ -742,12 +743,12 @@ namespace EvreVik
                         // The type code comes from the first two characters of the item text, e.g.
                         // "03 - Pizzaria" gives 3. No selection, or Indústria, gives 99. The web
                         // branch sends only the activity.
-                        int tipoComercio = 99;
+                        int tipoComercio = (int)ClassEnum.tipo_comercio.Outros;
                         if (cbxTipoComercio.SelectedIndex > -1)
                             tipoComercio = Convert.ToInt32(cbxTipoComercio.Text.Substring(0, 2));
 
                         if (ramo_atividade.Equals("I"))
-                            tipoComercio = 99;
+                            tipoComercio = (int)ClassEnum.tipo_comercio.Outros;
 
                         // btnAddPath_Click appends \FotosDoPet to the chosen folder, so picking
                         // the FotosDoPet folder itself doubles the suffix. This collapses it, e.g.

@@ -12,6 +12,7 @@ using EvreVik.ViewModel;
 using Microsoft.Data.Sqlite;
 using Microsoft.Reporting.WinForms;
 using ViewModel;
+using EvreVik.Enumeradores;
 
 namespace EvreVik
 {
@@ -189,7 +190,7 @@ namespace EvreVik
                     DanfeNFe.LocalReport.SetParameters(new ReportParameter("TipoVersao", SharedVariables.apps.TipoVersao));
                     
                     // Emitter CRT 1 or 2 labels the tax column CSOSN instead of CST.
-                    if (x.emi_crt == 1 || x.emi_crt == 2) DanfeNFe.LocalReport.SetParameters(new ReportParameter("CST", "CSOSN")); else DanfeNFe.LocalReport.SetParameters(new ReportParameter("CST", "CST")); 
+                    if (x.emi_crt == (int)ClassEnum.CRT.Simples_Nacional || x.emi_crt == (int)ClassEnum.CRT.Simples_Nacional_EX) DanfeNFe.LocalReport.SetParameters(new ReportParameter("CST", "CSOSN")); else DanfeNFe.LocalReport.SetParameters(new ReportParameter("CST", "CST")); 
 
                     await sVolume.BuscaVolumes(SharedVariables.apps.StrConn, x.id);
                     if (sVolume.ListNFeVolumes != null)

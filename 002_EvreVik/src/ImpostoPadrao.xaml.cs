@@ -11,6 +11,7 @@ using System.Windows.Input;
 using System.Threading;
 using System.Diagnostics.CodeAnalysis;
 using EvreVik.Selects;
+using EvreVik.Enumeradores;
 
 namespace EvreVik
 {
@@ -299,7 +300,7 @@ namespace EvreVik
                s_AuxDiversos.ConfigSitema = await sConfig.BuscaConfigSitema(SharedVariables.apps.StrConn);
             }).Start(); 
 
-            if (SharedVariables.apps.CRT == 3 || SharedVariables.apps.CRT == 2)
+            if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_EX)
                 txtIcms.Text = "CST ICMS";
             else
                 txtIcms.Text = "CSOSN ICMS";
