@@ -268,19 +268,19 @@ namespace EvreVik
 
                 if (parentItemsControl != null)
                 {
-                    bool acheix = false;
+                    bool achou = false;
                     foreach (TextBlock txtBlock in FindVisualChildren<TextBlock>(parentItemsControl))
                     {
                         string x = txtBlock.Text;
 
                         if (x.Equals(Cod))
                         {
-                            acheix = true;
+                            achou = true;
                             return Cod;
                         }
                     }
 
-                    if (!acheix)
+                    if (!achou)
                     {
                         return texto;
                     }

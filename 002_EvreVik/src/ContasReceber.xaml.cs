@@ -308,8 +308,8 @@ namespace EvreVik
         public void BuscaDados()
         {
             // Saved so the suffixed COLUNA can be restored at the end of the method.
-            var olcColuna = COLUNA;
-            var pnewColuna = COLUNA;
+            var bkpColuna = COLUNA;
+            var newColuna = COLUNA;
             // GridLoader is the last element in the XAML, so it can still be null when picker or
             // combo events fire during InitializeComponent.
             if (GridLoader != null) GridLoader.Visibility = Visibility.Visible;
@@ -379,14 +379,14 @@ namespace EvreVik
                     {
                         // Assigns both: COLUNA itself now carries the suffix until it is restored
                         // at the end.
-                        pnewColuna = COLUNA += " like ";
+                        newColuna = COLUNA += " like ";
                         // Built from the box text again, replacing the TEXTO set in the validation
                         // block.
                         TEXTO = "%" + edtBusca.Text + "%";
                     }
                     else
                     {
-                        pnewColuna = COLUNA += " =";
+                        newColuna = COLUNA += " =";
                     }
                     #endregion
 
@@ -403,7 +403,7 @@ namespace EvreVik
                         // queued at Normal.
                         Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send, new Action(async delegate ()
                         {
-                            GridContas.ItemsSource = await sDuplicata.ListaTituloReceber(SharedVariables.apps.StrConn, DataINI, DataFIM, edtBusca.Text.Trim(), TipoBusca, TipoCadastro, pnewColuna, TEXTO, cbxTipoFat.SelectedIndex == 0 ? "REC" : "FAT");
+                            GridContas.ItemsSource = await sDuplicata.ListaTituloReceber(SharedVariables.apps.StrConn, DataINI, DataFIM, edtBusca.Text.Trim(), TipoBusca, TipoCadastro, newColuna, TEXTO, cbxTipoFat.SelectedIndex == 0 ? "REC" : "FAT");
                         }));
                     }).Start();
 
@@ -457,9 +457,9 @@ namespace EvreVik
 
                 }
             }
-            // Undoes the suffix added above. The queued list query uses the local pnewColuna, so
+            // Undoes the suffix added above. The queued list query uses the local newColuna, so
             // restoring COLUNA doesn't change what that query receives.
-            COLUNA = olcColuna;
+            COLUNA = bkpColuna;
         }
 
         /// <summary>
