@@ -800,7 +800,7 @@ namespace EvreVik
 				if (!Aux.MessagemErrosPostgres(ex.ToString()))
 				{
 					e_email.EnviaErro("OrcamentoServico - Insert()", ex.ToString());
-					System.Windows.MessageBox.Show(ex.Message.ToString());
+					System.Windows.MessageBox.Show(ex.Message);
 				}
 				return false;
 			}
@@ -929,7 +929,7 @@ namespace EvreVik
 				if (!Aux.MessagemErrosPostgres(ex.ToString()))
 				{
 					e_email.EnviaErro("OrcamentoServico - EditarCliente()", ex.ToString());
-					System.Windows.MessageBox.Show(ex.Message.ToString());
+					System.Windows.MessageBox.Show(ex.Message);
 				}
 				return false;
 			}
@@ -1038,7 +1038,7 @@ namespace EvreVik
 				if (!Aux.MessagemErrosPostgres(ex.ToString()))
 				{
 					e_email.EnviaErro("OrcamentoServico - InsertServico()", ex.ToString());
-					System.Windows.MessageBox.Show(ex.Message.ToString());
+					System.Windows.MessageBox.Show(ex.Message);
 				}
 				return false;
 			}
@@ -1138,7 +1138,7 @@ namespace EvreVik
 				if (!Aux.MessagemErrosPostgres(ex.ToString()))
 				{
 					e_email.EnviaErro("OrcamentoServico - EditarServico()", ex.ToString());
-					System.Windows.MessageBox.Show(ex.Message.ToString());
+					System.Windows.MessageBox.Show(ex.Message);
 				}
 				return false;
 			}

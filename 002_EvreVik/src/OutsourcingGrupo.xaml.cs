@@ -212,7 +212,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("OutsourcingGrupo - InsertGrupo()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
 
@@ -264,7 +264,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("OutsourcingGrupo - EditarGrupo()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
 

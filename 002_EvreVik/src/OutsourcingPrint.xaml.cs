@@ -400,7 +400,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("OutSorcePrint - Insert()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
             return true;
@@ -444,7 +444,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("OutSorcePrint - Editar()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
             return true;
         }
@@ -589,7 +589,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("OutSorcePrint - InsertProduto()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
             return true;
@@ -670,7 +670,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("OutSorcePrint - EditarProduto()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
             return true;
@@ -837,7 +837,7 @@ namespace EvreVik
                 catch (Exception ex)
                 {
                     e_email.EnviaErro("OutSorcePrint - LancarProximoMes()", ex.ToString());
-                    MessageBox.Show(ex.Message.ToString());
+                    MessageBox.Show(ex.Message);
                 }                        
             }
             MessageBox.Show("Lançado!", "PRIRORA - Info", MessageBoxButton.OK, MessageBoxImage.Information);

@@ -248,7 +248,7 @@ namespace EvreVik
             catch (Exception erro)
             {
                 e_email.EnviaErro("PetCadastroGeral - SalvarFoto_Click()", erro.ToString());
-                MessageBox.Show(erro.Message.ToString());
+                MessageBox.Show(erro.Message);
             }
         }
 

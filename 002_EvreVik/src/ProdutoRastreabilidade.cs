@@ -173,7 +173,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("EstoqueTerceiros - SalvarFoto_Click()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -696,7 +696,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("ProdutoRastreabilidade - btnExcluir_Click()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 

@@ -125,7 +125,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("SucataDescarte - SalvarFoto_Click()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 

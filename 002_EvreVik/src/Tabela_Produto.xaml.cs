@@ -304,7 +304,7 @@ namespace EvreVik
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
         private async void ApgFoto_Click(object sender, RoutedEventArgs e)
@@ -327,7 +327,7 @@ namespace EvreVik
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
         private async void btnPesquisa_Click(object sender, RoutedEventArgs e)

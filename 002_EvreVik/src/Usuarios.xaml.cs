@@ -182,7 +182,7 @@ namespace EvreVik
             }
             catch (Exception ee)
             {
-                MessageBox.Show(ee.Message.ToString());
+                MessageBox.Show(ee.Message);
             }
         }
         private async void btnExcluirCancelar_Click(object sender, RoutedEventArgs e)

@@ -223,7 +223,7 @@ namespace EvreVik
                             // edit or delete.
                             Restaurar();
                             return true;
-                        }catch(Exception err) { Debug.WriteLine(err.Message.ToString()); }
+                        }catch(Exception err) { Debug.WriteLine(err.Message); }
                     }
                 }
             }catch(Exception) { }

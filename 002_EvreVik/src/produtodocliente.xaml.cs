@@ -289,7 +289,7 @@ namespace EvreVik
             catch (Exception erro)
             {
                 sEmail.EnviaErro("ProdutoDoCliente - SalvarFoto_Click()", erro.ToString());
-                MessageBox.Show(erro.Message.ToString());
+                MessageBox.Show(erro.Message);
             }
 
         }
@@ -317,7 +317,7 @@ namespace EvreVik
             catch (Exception erro)
             {
                 sEmail.EnviaErro("ProdutoDoCliente - SalvarFoto_Click()", erro.ToString());
-                MessageBox.Show(erro.Message.ToString());
+                MessageBox.Show(erro.Message);
             }
 
         }

@@ -450,7 +450,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 emailErro.EnviaErro("Promocoes - SalvarFoto_Click()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -476,7 +476,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 emailErro.EnviaErro("Promocoes - ApgFoto_Click()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 

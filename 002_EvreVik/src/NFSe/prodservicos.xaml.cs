@@ -493,7 +493,7 @@ namespace EvreVik.NFSe
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return;
             }
             // Setting DialogResult closes the window and makes ShowDialog return true. WPF throws
