@@ -163,7 +163,7 @@ namespace EvreVik
 
                 if (dialog.ShowDialog() == true)
                 {
-                    System.IO.File.WriteAllBytes(dialog.FileName, await auxFoto.SelectByteFoto((int)item.id_prod, SharedVariables.apps.StrConn));
+                    System.IO.File.WriteAllBytes(dialog.FileName, await auxFoto.SelectByteFoto(item.id_prod, SharedVariables.apps.StrConn));
                 }
                 else
                     return;

@@ -34,7 +34,7 @@ namespace EvreVik.PDV_Telas
                     {
                         while (dr.Read())
                         {
-                            if (!dr.IsDBNull(0)) pdv_modo = dr.GetString(0).ToString();
+                            if (!dr.IsDBNull(0)) pdv_modo = dr.GetString(0);
                         }
                     }
 
