@@ -96,8 +96,7 @@ namespace EvreVik
         /// <param name="e"></param>
         private async void SalvarFoto_Click(object sender, RoutedEventArgs e)
         {
-            var c = GridProduto.SelectedItem;
-            var Item = c as classOrdemProduto; if (Item == null) return;
+            var Item = GridProduto.SelectedItem as classOrdemProduto; if (Item == null) return;
 
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             try

@@ -280,8 +280,7 @@ namespace EvreVik
             }
             if (imgCancelar.Tag.Equals("EA"))
             {
-                var f = GridGrupo.SelectedItem;
-                ClassOutsourcingGrupo item = f as ClassOutsourcingGrupo;
+                ClassOutsourcingGrupo item = GridGrupo.SelectedItem as ClassOutsourcingGrupo;
                 if (item == null)
                     return;
 

@@ -407,8 +407,7 @@ namespace EvreVik
         }
         async private Task<bool> Editar()
         {
-            object CliSelecionado = GridCliente.SelectedItem;
-            var item = CliSelecionado as ClassOutsourcing;
+            var item = GridCliente.SelectedItem as ClassOutsourcing;
             // Editing needs the client row selected in the grid, since its id identifies the
             // contract.
             if (item == null)
@@ -514,8 +513,7 @@ namespace EvreVik
 
             if (!VerificaProduto()) return false;
 
-            object CliSelecionado = GridCliente.SelectedItem;
-            var item = CliSelecionado as ClassOutsourcing;
+            var item = GridCliente.SelectedItem as ClassOutsourcing;
             if (item == null)
             {
                 MessageBox.Show("Selecione um cliente na tabela para poder adicionar impressoras!", "PRIRORA - Campo Obrigatório", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -598,8 +596,7 @@ namespace EvreVik
         {
             if (!VerificaProduto()) return false;
 
-            object ProdSelecionado = GridProduto.SelectedItem;
-            var item = ProdSelecionado as ClassOutsourcingImp;
+            var item = GridProduto.SelectedItem as ClassOutsourcingImp;
             if (item == null)
             {
                 MessageBox.Show("Selecione um cliente na tabela para poder adicionar impressoras!", "PRIRORA - Campo Obrigatório", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -861,8 +858,7 @@ namespace EvreVik
 
         async private void ExcluirPedido()
         {
-            object PediSelecionado = GridCliente.SelectedItem;
-            var item = PediSelecionado as ClassOutsourcing;
+            var item = GridCliente.SelectedItem as ClassOutsourcing;
             if (item == null) return;
 
             MessageBoxResult result = MessageBox.Show("Deseja realmente excluir esse cliente e todos os seus registros associados? Após excluir não é possível recuperar!", "PRIRORA - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -896,8 +892,7 @@ namespace EvreVik
         {
             string Domian = AppDomain.CurrentDomain.BaseDirectory;
             FastReport.Report report = new FastReport.Report();
-            object CliSelecionado = GridCliente.SelectedItem;
-            var item = CliSelecionado as ClassOutsourcing;
+            var item = GridCliente.SelectedItem as ClassOutsourcing;
             if (item == null)
             {
                 MessageBox.Show("Selecione um cliente para poder visualizar o relatório!", "PRIRORA - Info", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -1004,8 +999,7 @@ namespace EvreVik
 
         async private void GridCliente_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            object CliSelecionado = GridCliente.SelectedItem;
-            var item = CliSelecionado as ClassOutsourcing;
+            var item = GridCliente.SelectedItem as ClassOutsourcing;
             if (item == null) return;
 
             id_clifor = item.id_clifor;
@@ -1040,8 +1034,7 @@ namespace EvreVik
         async private void RecalculaTotais()
         {
             // Gera os calculos dos totais para cada grupo de impressoras
-            object CliSelecionado = GridCliente.SelectedItem;
-            var item = CliSelecionado as ClassOutsourcing;
+            var item = GridCliente.SelectedItem as ClassOutsourcing;
             if (item == null) return;
             await sPedido.BuscaTotais(SharedVariables.apps.StrConn, item.id, Aux.StringToInt(cbxMes.Text.Substring(0, 2)), Aux.StringToInt(cbxAno.Text.Trim()));            
         }
@@ -1093,8 +1086,7 @@ namespace EvreVik
 
         async private void mnExcluir_Click(object sender, RoutedEventArgs e)
         {
-            object ProdSelecionado = GridProduto.SelectedItem;
-            var item = ProdSelecionado as ClassOutsourcingImp;
+            var item = GridProduto.SelectedItem as ClassOutsourcingImp;
             if (item == null) return;
 
             MessageBoxResult result = MessageBox.Show("Deseja realmente excluir essa impressora? Após excluir não é possível recuperar!", "PRIRORA - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);

@@ -654,8 +654,7 @@ namespace EvreVik
 
         private async System.Threading.Tasks.Task<bool> Editar()
         {
-            var d = GridClientePet.SelectedItem;
-            ClassPetListCad supe = d as ClassPetListCad;
+            ClassPetListCad supe = GridClientePet.SelectedItem as ClassPetListCad;
             if (supe == null)
                 return false;
 
@@ -896,8 +895,7 @@ namespace EvreVik
 
         private async void Restaurar()
         {
-            var d = GridClientePet.SelectedItem;
-            ClassPetListCad petList = d as ClassPetListCad;
+            ClassPetListCad petList = GridClientePet.SelectedItem as ClassPetListCad;
             if (petList == null)
                 return;
 
@@ -1181,8 +1179,7 @@ namespace EvreVik
             if (!InsertOuEdit.Equals("E") || InsertVacina.Equals("I"))
                 return false;
 
-            object CodePet = GridVacinas.SelectedItem;
-            ClassPetCronoVacina porduto = CodePet as ClassPetCronoVacina;
+            ClassPetCronoVacina porduto = GridVacinas.SelectedItem as ClassPetCronoVacina;
             if (porduto == null)
             {
                 InsertVacina = "";
@@ -1238,8 +1235,7 @@ namespace EvreVik
 
         private async System.Threading.Tasks.Task<bool> GravaInsertVacina()
         {
-            var d = GridClientePet.SelectedItem;
-            ClassPetListCad supe = d as ClassPetListCad;
+            ClassPetListCad supe = GridClientePet.SelectedItem as ClassPetListCad;
             if (supe == null)
                 return false;
 
@@ -1296,8 +1292,7 @@ namespace EvreVik
 
         private async void MenuItem_Click(object sender, RoutedEventArgs e)
         {
-            var d = GridVacinas.SelectedItem;
-            ClassPetCronoVacina porduto = d as ClassPetCronoVacina;
+            ClassPetCronoVacina porduto = GridVacinas.SelectedItem as ClassPetCronoVacina;
             if (porduto == null)
                 return;
 
@@ -1461,8 +1456,7 @@ namespace EvreVik
             if (!InsertOuEdit.Equals("E") || InsertBanhoTosa.Equals("I"))
                 return false;
 
-            object CodePet = GridBanhoTosa.SelectedItem;
-            ClassPetCronoBanhoTosa porduto = CodePet as ClassPetCronoBanhoTosa;
+            ClassPetCronoBanhoTosa porduto = GridBanhoTosa.SelectedItem as ClassPetCronoBanhoTosa;
             if (porduto == null)
             {
                 InsertBanhoTosa = "";
@@ -1583,8 +1577,7 @@ namespace EvreVik
 
         private async void ExcluirOpcaoRacao1()
         {
-            var d = GridClientePet.SelectedItem;
-            ClassPetListCad petList = d as ClassPetListCad;
+            ClassPetListCad petList = GridClientePet.SelectedItem as ClassPetListCad;
             if (petList == null)
                 return;
 
@@ -1613,8 +1606,7 @@ namespace EvreVik
 
         private async void ExcluirOpcaoRacao2()
         {
-            var d = GridClientePet.SelectedItem;
-            ClassPetListCad petList = d as ClassPetListCad;
+            ClassPetListCad petList = GridClientePet.SelectedItem as ClassPetListCad;
             if (petList == null)
                 return;
 
@@ -1641,8 +1633,7 @@ namespace EvreVik
 
         private async void ExcluirOpcaoRacao3()
         {
-            var d = GridClientePet.SelectedItem;
-            ClassPetListCad petList = d as ClassPetListCad;
+            ClassPetListCad petList = GridClientePet.SelectedItem as ClassPetListCad;
             if (petList == null)
                 return;
 
@@ -1668,8 +1659,7 @@ namespace EvreVik
 
         private async System.Threading.Tasks.Task<bool> GravaInsertBanhoTosa()
         {
-            var d = GridClientePet.SelectedItem;
-            ClassPetListCad item = d as ClassPetListCad;
+            ClassPetListCad item = GridClientePet.SelectedItem as ClassPetListCad;
             if (item == null) return false;
 
             // Only the execute and what follows are inside the try.
@@ -1747,8 +1737,7 @@ namespace EvreVik
 
         private async void mnExluirBanhoTosa_Click(object sender, RoutedEventArgs e)
         {
-            var d = GridBanhoTosa.SelectedItem;
-            ClassPetCronoBanhoTosa porduto = d as ClassPetCronoBanhoTosa;
+            ClassPetCronoBanhoTosa porduto = GridBanhoTosa.SelectedItem as ClassPetCronoBanhoTosa;
             if (porduto == null)
                 return;
 
@@ -1833,8 +1822,7 @@ namespace EvreVik
         }
         private async System.Threading.Tasks.Task<bool> CriarUmaNovaNota(int id_prod, bool JaFoiLancado)
         {
-            var d = GridClientePet.SelectedItem;
-            ClassPetListCad item = d as ClassPetListCad;
+            ClassPetListCad item = GridClientePet.SelectedItem as ClassPetListCad;
             if (item == null) return false;
 
             int id_nfe = 0;
@@ -1987,8 +1975,7 @@ namespace EvreVik
 
         private async void btnOKComent_Click(object sender, RoutedEventArgs e)
         {
-            var d = GridClientePet.SelectedItem;
-            ClassPetListCad item = d as ClassPetListCad;
+            ClassPetListCad item = GridClientePet.SelectedItem as ClassPetListCad;
             if (item == null)
                 return;
 

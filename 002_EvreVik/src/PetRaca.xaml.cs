@@ -66,8 +66,7 @@ namespace EvreVik
 
         private async void cbxGrupo_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var c = cbxGrupo.SelectedItem;
-            if (!(c is ClassPetGrupo item)) return;
+            if (!(cbxGrupo.SelectedItem is ClassPetGrupo item)) return;
             id_grupo = item.id_grupo;
             await BuscaEspecie(id_grupo);
         }
@@ -359,9 +358,7 @@ namespace EvreVik
             // The add image is "D" only during an insert or edit, and deleting is blocked then.
             if (imgAdd.Tag.Equals("D")) return;
 
-            var drv = GridRaca.SelectedItem;
-
-            if (drv is ClassPetRaca c)
+            if (GridRaca.SelectedItem is ClassPetRaca c)
             {
                 var result = MessageBox.Show("Deseja excluir essa Raça? \r\n" + edtDesc.Text, "PRIRORA - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 switch (result)

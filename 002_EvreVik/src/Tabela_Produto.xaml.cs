@@ -284,8 +284,7 @@ namespace EvreVik
         }
         private async void SalvarFoto_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             try
@@ -309,8 +308,7 @@ namespace EvreVik
         }
         private async void ApgFoto_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             try
             {
@@ -610,8 +608,7 @@ namespace EvreVik
         {
             gridMenu.Visibility = Visibility.Visible;
 
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
 
             await System.Threading.Tasks.Task.Run(() =>
@@ -762,8 +759,7 @@ namespace EvreVik
         }
         private async void mnEstruProd_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
 
             if (SharedVariables.apps.TipoVersao.Equals("F") && SharedVariables.apps.TipoComercio == 99)
@@ -1144,8 +1140,7 @@ namespace EvreVik
         private async void mnSolicitaCompra_Click(object sender, RoutedEventArgs e)
         {
             if (imgSolicitaCompra.Tag.Equals("D")) return;
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             txtProduto.Text = prod.descricao;
             edtUnid.Text = prod.unid_compra;
@@ -1408,8 +1403,7 @@ namespace EvreVik
         /// </summary>
         private async void btnOKLancarSucata_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             if (edtQtdSuacata.Value <= 0 || edtQtdSuacata.Value == null)
             {
@@ -1455,8 +1449,7 @@ namespace EvreVik
         }
         private async void AdjEstoque_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
 
             bool EncontrouPermicao = false;
@@ -1513,8 +1506,7 @@ namespace EvreVik
         }
         private async void AdjEntradaEstoque_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             if (!await VerificaPermicaoEstoque()) return;
 
@@ -1526,8 +1518,7 @@ namespace EvreVik
         }
         private async void AdjSaidaEstoque_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             if (!await VerificaPermicaoEstoque()) return;
 
@@ -1543,8 +1534,7 @@ namespace EvreVik
         /// </summary>
         private async Task<bool> VerificaPermicaoEstoque()
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return false;
 
             bool EncontrouPermicao = true;
@@ -1787,8 +1777,7 @@ namespace EvreVik
         /// </summary>
         private async void OK_QtdTabProduto()
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             if (edtQtdSeparar.Value == 0)
             {
@@ -1871,8 +1860,7 @@ namespace EvreVik
         /// </summary>
         private void OK_QtdTabSeparacao()
         {
-            object item = GridTabSeparacao.SelectedItem;
-            ListaSeparacao prod = item as ListaSeparacao;
+            ListaSeparacao prod = GridTabSeparacao.SelectedItem as ListaSeparacao;
             if (prod == null) return;
             if (edtQtdSeparar.Value == 0)
             {

@@ -264,8 +264,7 @@ namespace EvreVik.PDV_Telas
 
         private async void mnCancelar_Click(object sender, RoutedEventArgs e)
         {
-            var selectedItem = GridContas.SelectedItem;
-            if (!(selectedItem is EvreVik.ViewModel.classTitulosReceber item)) return;
+            if (!(GridContas.SelectedItem is EvreVik.ViewModel.classTitulosReceber item)) return;
 
             MessageBoxResult resultadoMessageBox = MessageBox.Show("Deseja cancelar esta parcela no valor de " + string.Format(new CultureInfo("pt-BR"), "{0:c}", item.vdup) + "\r\n" +
                                                                    "Emitido para: " + item.razaosocial, "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -292,8 +291,7 @@ namespace EvreVik.PDV_Telas
 
         private async void AbrirTitulo()
         {
-            var selectedItem = GridContas.SelectedItem;
-            if (!(selectedItem is EvreVik.ViewModel.classTitulosReceber item)) return;
+            if (!(GridContas.SelectedItem is EvreVik.ViewModel.classTitulosReceber item)) return;
 
             string TipoCadClifor = "C"; // C= Cliente, F= Fornecedor, T= Transportador, R= Representante, E= Colaborador/Funcionario
 

@@ -128,8 +128,7 @@ namespace EvreVik.PDV_Telas
                 return;
 
             
-            var o = myListImpressoras.SelectedItem;
-            ClassImpressorasPDV item = o as ClassImpressorasPDV;
+            ClassImpressorasPDV item = myListImpressoras.SelectedItem as ClassImpressorasPDV;
             if (item == null)
             {
                 MessageBox.Show("Escolha uma impressora na lista para poder editar!", "SSL - Campo Obrigatório", MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -390,8 +389,7 @@ namespace EvreVik.PDV_Telas
             else if (imgCancelar.Tag.Equals("EA"))
             {
 
-                var o = myListImpressoras.SelectedItem;
-                ClassImpressorasPDV item = o as ClassImpressorasPDV;
+                ClassImpressorasPDV item = myListImpressoras.SelectedItem as ClassImpressorasPDV;
                 if (item == null)
                 {
                     MessageBox.Show("Escolha uma impressora na lista para poder editar!", "SSL - Campo Obrigatório", MessageBoxButton.OK, MessageBoxImage.Asterisk);

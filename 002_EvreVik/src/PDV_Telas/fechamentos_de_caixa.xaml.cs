@@ -127,8 +127,7 @@ namespace EvreVik.PDV_Telas
         /// </summary>
         private async System.Threading.Tasks.Task<decimal> PreparaValores()
         {
-            var x = GridFechamentos.SelectedItem;
-            ClassAberturaFechamentoCaixa ac = x as ClassAberturaFechamentoCaixa;
+            ClassAberturaFechamentoCaixa ac = GridFechamentos.SelectedItem as ClassAberturaFechamentoCaixa;
             if (ac == null) return 0;
             decimal VlrSangria = 0;
             GridDiferenca.Visibility = Visibility.Hidden;
@@ -216,8 +215,7 @@ namespace EvreVik.PDV_Telas
         #region Imprimir
         private async void btnImprimir_Click(object sender, RoutedEventArgs e)
         {
-            var x = GridFechamentos.SelectedItem;
-            ClassAberturaFechamentoCaixa ac = x as ClassAberturaFechamentoCaixa;
+            ClassAberturaFechamentoCaixa ac = GridFechamentos.SelectedItem as ClassAberturaFechamentoCaixa;
             if (ac == null)
             {
                 MessageBox.Show("Escolha um item na tabela para imprimir o relatório!", "Nexora Info", MessageBoxButton.OK, MessageBoxImage.Asterisk);
