@@ -174,9 +174,8 @@ namespace EvreVik.PDV_Telas
                         }
                     }
                 }
-                catch (Exception im)
+                catch (Exception ex)
                 {
-                    Exception ex = im;
                     if (cab.dest_cnpj_cpf.Length > 11)
                     {
                         cab.dest_cnpj_cpf = cab.dest_cnpj_cpf;
@@ -197,9 +196,8 @@ namespace EvreVik.PDV_Telas
                     else
                         emi_fone = long.Parse(emi_fone).ToString(@"(00) 0000-0000");
                 }
-                catch (Exception kp)
+                catch (Exception ex)
                 {
-                    Exception ex = kp;
                     if (!Aux.MessagemErrosPostgres(ex.ToString()))
                     {
                         e_email.EnviaErro("ClassImprimeCupom58mm ImprimeCupom58mm()", "\r\n\r\n" + emi_fone + "\r\n\r\n" + ex.ToString());
@@ -389,9 +387,8 @@ namespace EvreVik.PDV_Telas
                 printer.FullPaperCut();
                 printer.PrintDocument();
             }
-            catch (Exception env)
+            catch (Exception ex)
             {
-                Exception ex = env;
                 MessageBox.Show("Não é possível imprimir na impressora que foi selecionada!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
