@@ -324,8 +324,7 @@ namespace EvreVik
             if (!edtEmail.Text.Trim().Equals(""))
                 email = edtEmail.Text.Trim();           
 
-            var StringJson = "[{\"id\":\"" + IdUser.ToString() + "\",\"nome\":\"" + edtNome.Text.Trim() + "\",\"id_setor\":\"" + IdSetor.ToString() + "\",\"senha\":\"" + s_user.MD5(edtSenha.Password.Trim()) + "\",\"senha_cripto\":\"" + crypto.Encrypt(edtSenha.Password.Trim()) + "\",\"email\":\"" + email + "\",\"id_representante\":\"" + (idRepresentante.ToString().Equals("0") ? "null" : idRepresentante.ToString()) + "\"}]";
-            return StringJson;
+            return "[{\"id\":\"" + IdUser.ToString() + "\",\"nome\":\"" + edtNome.Text.Trim() + "\",\"id_setor\":\"" + IdSetor.ToString() + "\",\"senha\":\"" + s_user.MD5(edtSenha.Password.Trim()) + "\",\"senha_cripto\":\"" + crypto.Encrypt(edtSenha.Password.Trim()) + "\",\"email\":\"" + email + "\",\"id_representante\":\"" + (idRepresentante.ToString().Equals("0") ? "null" : idRepresentante.ToString()) + "\"}]";
         }
         private async Task<Boolean> Editar()
         {

@@ -412,8 +412,7 @@ namespace EvreVik.PDV_Telas
             {
                 var teste = auxFoto.DecodificarFoto(Blob);
                 if (teste == null) return "0pt";
-                var WidthFoto = (int)((190f - 66.6f * ((float)teste.Width / (float)teste.Height)) / 2.5f) + "pt";
-                return WidthFoto;
+                return (int)((190f - 66.6f * ((float)teste.Width / (float)teste.Height)) / 2.5f) + "pt";
             }
         }
 
@@ -427,8 +426,7 @@ namespace EvreVik.PDV_Telas
             {
                 var teste = auxFoto.DecodificarFoto(Blob);
                 if (teste == null) return "0pt";
-                var HeightFoto = (int)((254f - 66.6f * ((float)teste.Height / (float)teste.Width)) / 2f) + "pt";
-                return HeightFoto;
+                return (int)((254f - 66.6f * ((float)teste.Height / (float)teste.Width)) / 2f) + "pt";
             }
         }
 
