@@ -1,5 +1,6 @@
 using EvreVik;
 using ClosedXML.Excel;
+using EvreVik.Enumeradores;
 using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using EvreVik.Properties;
@@ -762,7 +763,7 @@ namespace EvreVik
             classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
 
-            if (SharedVariables.apps.TipoVersao.Equals("F") && SharedVariables.apps.TipoComercio == 99)
+            if (SharedVariables.apps.TipoVersao.Equals("F") && SharedVariables.apps.TipoComercio == (int)ClassEnum.tipo_comercio.Outros)
             {
                 estrutura_produto windows = new estrutura_produto();
                 windows.Owner = Owner;

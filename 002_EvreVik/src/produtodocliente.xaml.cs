@@ -1,3 +1,4 @@
+using EvreVik.Enumeradores;
 using System;
 using System.IO;
 using System.Linq;
@@ -69,7 +70,7 @@ namespace EvreVik
             // CRT 1 or 4 uses the cost with taxes as the basis for every price and margin
             // calculation on this screen; other values use the cost without taxes. The basis
             // column not in use is hidden.
-            if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
+            if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_MEI)
             {
                 // Escondendo coluna do grid
                 global::ViewModel.Util.EsconderColuna(GridProduto, "Custo S/ Imp.");
@@ -461,7 +462,7 @@ namespace EvreVik
                 {
                     if (produto.vlr_venda_cliente == 0)
                     {
-                        if (SharedVariables.apps.CRT ==1 || SharedVariables.apps.CRT == 4)
+                        if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_MEI)
                             produto.novo_vlr_venda_cliente = produto.custo_com_imp + ((produto.custo_com_imp) * (ValorDoReajuste / 100));
                         else
                             produto.novo_vlr_venda_cliente = produto.custo_sem_imp + ((produto.custo_sem_imp) * (ValorDoReajuste / 100));
@@ -496,7 +497,7 @@ namespace EvreVik
                     // A new margin replaces the old one and the price is rebuilt from cost: cost
                     // 20 with margin 30 gives 26.
                     produto.margem = ValorDoReajuste;
-                    if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
+                    if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_MEI)
                         produto.novo_vlr_venda_cliente = produto.custo_com_imp + ((produto.custo_com_imp) * (ValorDoReajuste / 100));
                     else
                         produto.novo_vlr_venda_cliente = produto.custo_sem_imp + ((produto.custo_sem_imp) * (ValorDoReajuste / 100));
@@ -541,7 +542,7 @@ namespace EvreVik
                                 else
                                 {
                                     decimal margem = 0;
-                                    if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
+                                    if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_MEI)
                                     {
                                         if (produto.custo_com_imp > 0)
                                             margem = Aux.Truncar((produto.novo_vlr_venda_cliente * 100) / produto.custo_com_imp, 2) - 100;
@@ -578,7 +579,7 @@ namespace EvreVik
                                 }
                                 else
                                 {
-                                    if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
+                                    if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_MEI)
                                         await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "' , margem_venda='" + Aux.ReplaceVirgula((produto.margem/100).ToString()) + "' where id_prod='" + produto.id_prod.ToString() + "';");
                                     else
                                         await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', margem_venda='" + Aux.ReplaceVirgula((produto.margem / 100).ToString()) + "' where id_prod='" + produto.id_prod.ToString() + "';");
@@ -833,7 +834,7 @@ namespace EvreVik
                 ReajusteOuMargem = "M";
 
             txtDescProd.Text = item.codigo + " - " + item.descricao;
-            if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
+            if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_MEI)
                 edtValorCusto.Text = "R$ " + item.custo_com_imp.ToString();
             else
                 edtValorCusto.Text = "R$ " + item.custo_sem_imp.ToString();
@@ -1105,7 +1106,7 @@ namespace EvreVik
                             decimal CustoItem = 0;
                             CustoItem = 0;
 
-                            if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4)
+                            if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_MEI)
                             {
                                 CustoItem = item.custo_com_imp;
                             }

@@ -1,3 +1,4 @@
+using EvreVik.Enumeradores;
 using EvreVik.ViewModel;
 using EvreVik.Selects;
 using Npgsql;
@@ -483,7 +484,7 @@ namespace EvreVik.NFSe
                             pgCom.Parameters.AddWithValue("vdesc", c.vlr_desc);
                             // Only when CRT is 3 are the ISS and withholding bases, rates and
                             // values written. Any other CRT stores zeros for all of them.
-                            if (SharedVariables.apps.CRT == 3)
+                            if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Regime_Normal)
                             {
                                 pgCom.Parameters.AddWithValue("vbciss", vlr_total);
                                 pgCom.Parameters.AddWithValue("piss", s.alicota);

@@ -1,3 +1,4 @@
+using EvreVik.Enumeradores;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -36,7 +37,7 @@ namespace EvreVik.NFSe
         private SelectNFS_Servicos s_NFSeServico = new SelectNFS_Servicos();
         private SelectCentral_Imposto sImpostos = new SelectCentral_Imposto();
         bool SimplesNacional = false;
-        int emi_crt = 1;
+        int emi_crt = (int)ClassEnum.CRT.Simples_Nacional;
         // Taxation city of the loaded line, selected once the city list of its state is loaded.
         string cidadeTributacao = "";
 

@@ -1,3 +1,4 @@
+using EvreVik.Enumeradores;
 using System;
 using System.Drawing.Printing;
 using System.Threading.Tasks;
@@ -59,7 +60,7 @@ namespace EvreVik.PDV_Telas
             {
                 // Only the last configuration row decides visibility. When tipo_comercio is 2 the
                 // counter/kitchen choice is shown; an empty list leaves the XAML default.
-                if (cf.tipo_comercio != 2)
+                if (cf.tipo_comercio != (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete)
                     gpLocalImpre.Visibility = Visibility.Hidden;
                 else
                     gpLocalImpre.Visibility = Visibility.Visible;
@@ -185,7 +186,7 @@ namespace EvreVik.PDV_Telas
             // This can only hide the location group, never show it again.
             foreach (classConfigSistema cf in SharedList.appl.ListConfigSistema)
             {
-                if (cf.tipo_comercio != 2)
+                if (cf.tipo_comercio != (int)ClassEnum.tipo_comercio.Bares_Restaurante_Lanchonete)
                 {
                     gpLocalImpre.Visibility = Visibility.Hidden;
                 }
