@@ -654,8 +654,8 @@ namespace EvreVik
 
         private async System.Threading.Tasks.Task<bool> Editar()
         {
-            ClassPetListCad supe = GridClientePet.SelectedItem as ClassPetListCad;
-            if (supe == null)
+            ClassPetListCad itemPet = GridClientePet.SelectedItem as ClassPetListCad;
+            if (itemPet == null)
                 return false;
 
             try
@@ -666,7 +666,7 @@ namespace EvreVik
                     string UPDATE = "update pet_cadastro set id_clifor = @id_clifor, nome_pet = @nome_pet, data_nascto = @data_nascto, id_especie = @id_especie, id_raca = @id_raca, id_prod_opcao1 = @id_prod_opcao1, id_prod_opcao2 = @id_prod_opcao2, id_prod_opcao3 = @id_prod_opcao3, duracao_racao = @duracao_racao, foto_pet = @foto_pet, tosa_dias = @tosa_dias,banho_dias = @banho_dias where id_pet = @id_pet;";
                     using (NpgsqlCommand pgCom = new NpgsqlCommand(@UPDATE, Conex1))
                     {
-                        pgCom.Parameters.AddWithValue("id_pet", supe.id_pet);
+                        pgCom.Parameters.AddWithValue("id_pet", itemPet.id_pet);
                         pgCom.Parameters.AddWithValue("id_clifor", id_clifor);
                         pgCom.Parameters.AddWithValue("nome_pet", edtNomePet.Text.Trim());
                         // Restaurar puts the cached default(DateTime) of a pet without a birth
@@ -706,7 +706,7 @@ namespace EvreVik
                         pgCom.Parameters.AddWithValue("banho_dias", Aux.StringToInt(edtDuracaoBanho.Text));
                         pgCom.ExecuteNonQuery();
 
-                        foreach (ClassPetListCad det in sPedCad.ListCadPet.Where(x => x.id_pet == supe.id_pet))
+                        foreach (ClassPetListCad det in sPedCad.ListCadPet.Where(x => x.id_pet == itemPet.id_pet))
                         {
                             det.id_clifor = id_clifor;
                             det.razaosocial = edtCliente.Text;
@@ -1179,8 +1179,8 @@ namespace EvreVik
             if (!InsertOuEdit.Equals("E") || InsertVacina.Equals("I"))
                 return false;
 
-            ClassPetCronoVacina porduto = GridVacinas.SelectedItem as ClassPetCronoVacina;
-            if (porduto == null)
+            ClassPetCronoVacina vacina = GridVacinas.SelectedItem as ClassPetCronoVacina;
+            if (vacina == null)
             {
                 InsertVacina = "";
                 return false;
@@ -1203,13 +1203,13 @@ namespace EvreVik
                                     " where id_crono_vacina = @id_crono_vacina;";
                     using (NpgsqlCommand pgCom = new NpgsqlCommand(@UPDATE, Conex1))
                     {
-                        pgCom.Parameters.AddWithValue("id_crono_vacina", porduto.id_crono_vacina);
+                        pgCom.Parameters.AddWithValue("id_crono_vacina", vacina.id_crono_vacina);
                         pgCom.Parameters.AddWithValue("desc_vacina", this.edtNomeVacina.Text.Trim());
                         pgCom.Parameters.AddWithValue("data_aplicacao", cbxDtAplicacao.SelectedDate);
                         pgCom.Parameters.AddWithValue("aplicada", this.tgVacinaAplic.Toggled1);
                         pgCom.ExecuteNonQuery();
 
-                        foreach (ClassPetCronoVacina det in sCronoVac.ListCronoVacina.Where(x => x.id_crono_vacina == porduto.id_crono_vacina))
+                        foreach (ClassPetCronoVacina det in sCronoVac.ListCronoVacina.Where(x => x.id_crono_vacina == vacina.id_crono_vacina))
                         {
                             det.desc_vacina = this.edtNomeVacina.Text.Trim();
                             det.data_aplicacao = cbxDtAplicacao.SelectedDate.Value;
@@ -1235,8 +1235,8 @@ namespace EvreVik
 
         private async System.Threading.Tasks.Task<bool> GravaInsertVacina()
         {
-            ClassPetListCad supe = GridClientePet.SelectedItem as ClassPetListCad;
-            if (supe == null)
+            ClassPetListCad itemPet = GridClientePet.SelectedItem as ClassPetListCad;
+            if (itemPet == null)
                 return false;
 
             try
@@ -1249,14 +1249,14 @@ namespace EvreVik
                     string UPDATE = "insert into pet_crono_vacina (id_prod, desc_vacina, aplicada, id_pet) values (@id_prod, @desc_vacina, @aplicada, @id_pet);";
                     using (NpgsqlCommand pgCom = new NpgsqlCommand(@UPDATE, Conex1))
                     {
-                        pgCom.Parameters.AddWithValue("id_pet", supe.id_pet);
+                        pgCom.Parameters.AddWithValue("id_pet", itemPet.id_pet);
                         pgCom.Parameters.AddWithValue("id_prod", id_prod_vacina);
                         pgCom.Parameters.AddWithValue("desc_vacina", this.edtNomeVacina.Text.Trim());
                         pgCom.Parameters.AddWithValue("aplicada", this.tgVacinaAplic.Toggled1);
                         pgCom.ExecuteNonQuery();
 
                         int id_crono_vacina = sCronoVac.BuscaMaxId(SharedVariables.apps.StrConn);
-                        sCronoVac.ListCronoVacina.Add(new ClassPetCronoVacina(id_crono_vacina, id_prod_vacina, supe.id_pet,
+                        sCronoVac.ListCronoVacina.Add(new ClassPetCronoVacina(id_crono_vacina, id_prod_vacina, itemPet.id_pet,
                             edtNomeVacina.Text.Trim(), cbxDtAplicacao.SelectedDate == null ? default(DateTime) : cbxDtAplicacao.SelectedDate.Value, 
                             this.tgVacinaAplic.Toggled1, false));
 
@@ -1292,11 +1292,11 @@ namespace EvreVik
 
         private async void MenuItem_Click(object sender, RoutedEventArgs e)
         {
-            ClassPetCronoVacina porduto = GridVacinas.SelectedItem as ClassPetCronoVacina;
-            if (porduto == null)
+            ClassPetCronoVacina vacina = GridVacinas.SelectedItem as ClassPetCronoVacina;
+            if (vacina == null)
                 return;
 
-            MessageBoxResult result = MessageBox.Show("Deseja excluir esse Vacina? \r\n" + porduto.desc_vacina, "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            MessageBoxResult result = MessageBox.Show("Deseja excluir esse Vacina? \r\n" + vacina.desc_vacina, "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
             switch (result)
             {
                 case MessageBoxResult.Yes:
@@ -1307,10 +1307,10 @@ namespace EvreVik
 
 
 
-            bool Resultado = await Update.ExcSql(SharedVariables.apps.StrConn, "delete from pet_crono_vacina where id_crono_vacina ='" + porduto.id_crono_vacina.ToString() + "'");
+            bool Resultado = await Update.ExcSql(SharedVariables.apps.StrConn, "delete from pet_crono_vacina where id_crono_vacina ='" + vacina.id_crono_vacina.ToString() + "'");
             if (Resultado)
             {
-                sCronoVac.ListCronoVacina.Remove(porduto);
+                sCronoVac.ListCronoVacina.Remove(vacina);
                 edtNomeVacina.Text = "";
                 cbxDtAplicacao.SelectedDate = null;
                 tgVacinaAplic.trocaStatus(false);
@@ -1325,8 +1325,8 @@ namespace EvreVik
 
         private void GridVacinas_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ClassPetCronoVacina porduto = GridVacinas.SelectedItem as ClassPetCronoVacina;
-            if (porduto == null)
+            ClassPetCronoVacina vacina = GridVacinas.SelectedItem as ClassPetCronoVacina;
+            if (vacina == null)
                 return;
 
             // Editors open on row selection only in edit state.
@@ -1339,15 +1339,15 @@ namespace EvreVik
                 tgVacinaAplic.IsEnabled = true;
             }
 
-            edtNomeVacina.Text = porduto.desc_vacina;
+            edtNomeVacina.Text = vacina.desc_vacina;
             // A date still at default(DateTime) is shown as an empty picker. The check compares
             // the current culture's short date text with 01/01/0001.
-            if (porduto.data_aplicacao.ToShortDateString().Equals("01/01/0001"))
+            if (vacina.data_aplicacao.ToShortDateString().Equals("01/01/0001"))
                 cbxDtAplicacao.SelectedDate = null;
             else
-                cbxDtAplicacao.SelectedDate = porduto.data_aplicacao;            
-            tgVacinaAplic.trocaStatus(porduto.aplicada);
-            txtVacinaAplic.Text = porduto.aplicada ? "Sim" : "Não";
+                cbxDtAplicacao.SelectedDate = vacina.data_aplicacao;            
+            tgVacinaAplic.trocaStatus(vacina.aplicada);
+            txtVacinaAplic.Text = vacina.aplicada ? "Sim" : "Não";
         }
 
         private void GridVacinas_ContextMenuOpening(object sender, ContextMenuEventArgs e)
@@ -1456,8 +1456,8 @@ namespace EvreVik
             if (!InsertOuEdit.Equals("E") || InsertBanhoTosa.Equals("I"))
                 return false;
 
-            ClassPetCronoBanhoTosa porduto = GridBanhoTosa.SelectedItem as ClassPetCronoBanhoTosa;
-            if (porduto == null)
+            ClassPetCronoBanhoTosa banhoTosa = GridBanhoTosa.SelectedItem as ClassPetCronoBanhoTosa;
+            if (banhoTosa == null)
             {
                 InsertBanhoTosa = "";
                 return false;
@@ -1478,7 +1478,7 @@ namespace EvreVik
                 string UPDATE = "update pet_crono_banho_tosa set desc_servico = @desc_servico, data_servico = @data_servico, servi_realizado = @servi_realizado where id_banho_tosa = @id_banho_tosa;";
                 using (NpgsqlCommand pgCom = new NpgsqlCommand(@UPDATE, Conex1))
                 {
-                    pgCom.Parameters.AddWithValue("id_banho_tosa", porduto.id_banho_tosa);
+                    pgCom.Parameters.AddWithValue("id_banho_tosa", banhoTosa.id_banho_tosa);
                     pgCom.Parameters.AddWithValue("desc_servico", this.edtDescServico.Text.Trim());
                     pgCom.Parameters.AddWithValue("data_servico", cbxDtBanhoTosa.SelectedDate);
                     pgCom.Parameters.AddWithValue("servi_realizado", this.tgBanhoTosa.Toggled1);
@@ -1487,7 +1487,7 @@ namespace EvreVik
                         Conex1.Open();
                         pgCom.ExecuteNonQuery();
 
-                        foreach (ClassPetCronoBanhoTosa det in sCronoBanhoTosa.ListCronoBanhoTosa.Where(x => x.id_banho_tosa == porduto.id_banho_tosa))
+                        foreach (ClassPetCronoBanhoTosa det in sCronoBanhoTosa.ListCronoBanhoTosa.Where(x => x.id_banho_tosa == banhoTosa.id_banho_tosa))
                         {
                             det.desc_servico = this.edtDescServico.Text.Trim();
                             det.data_servico = cbxDtBanhoTosa.SelectedDate.Value;
@@ -1737,11 +1737,11 @@ namespace EvreVik
 
         private async void mnExluirBanhoTosa_Click(object sender, RoutedEventArgs e)
         {
-            ClassPetCronoBanhoTosa porduto = GridBanhoTosa.SelectedItem as ClassPetCronoBanhoTosa;
-            if (porduto == null)
+            ClassPetCronoBanhoTosa banhoTosa = GridBanhoTosa.SelectedItem as ClassPetCronoBanhoTosa;
+            if (banhoTosa == null)
                 return;
 
-            MessageBoxResult result = MessageBox.Show("Deseja excluir esse Banho/Tosa? \r\n" + porduto.desc_servico, "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            MessageBoxResult result = MessageBox.Show("Deseja excluir esse Banho/Tosa? \r\n" + banhoTosa.desc_servico, "SSL - Info", MessageBoxButton.YesNo, MessageBoxImage.Question);
             switch (result)
             {
                 case MessageBoxResult.Yes:
@@ -1750,10 +1750,10 @@ namespace EvreVik
                     return;
             }
 
-            bool Resultado = await Update.ExcSql(SharedVariables.apps.StrConn, "delete from pet_crono_banho_tosa where id_banho_tosa ='" + porduto.id_banho_tosa.ToString() + "'");
+            bool Resultado = await Update.ExcSql(SharedVariables.apps.StrConn, "delete from pet_crono_banho_tosa where id_banho_tosa ='" + banhoTosa.id_banho_tosa.ToString() + "'");
             if (Resultado)
             {
-                sCronoBanhoTosa.ListCronoBanhoTosa.Remove(porduto);
+                sCronoBanhoTosa.ListCronoBanhoTosa.Remove(banhoTosa);
                 edtDescServico.Text = "";
                 cbxDtBanhoTosa.SelectedDate = null;
                 tgBanhoTosa.trocaStatus(false);
@@ -1763,8 +1763,8 @@ namespace EvreVik
 
         private void GridBanhoTosa_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ClassPetCronoBanhoTosa porduto = GridBanhoTosa.SelectedItem as ClassPetCronoBanhoTosa;
-            if (porduto == null)
+            ClassPetCronoBanhoTosa banhoTosa = GridBanhoTosa.SelectedItem as ClassPetCronoBanhoTosa;
+            if (banhoTosa == null)
                 return;
 
             if (this.InsertOuEdit.Equals("E") && sCronoBanhoTosa.ListCronoBanhoTosa.Count > 0)
@@ -1776,14 +1776,14 @@ namespace EvreVik
                 tgBanhoTosa.IsEnabled = true;
             }
 
-            edtDescServico.Text = porduto.desc_servico;
+            edtDescServico.Text = banhoTosa.desc_servico;
             // Same empty-date rule as the vaccine grid: the default date shows as an empty picker.
-            if (porduto.data_servico.ToShortDateString().Equals("01/01/0001"))
+            if (banhoTosa.data_servico.ToShortDateString().Equals("01/01/0001"))
                 cbxDtBanhoTosa.SelectedDate = null;
             else
-                cbxDtBanhoTosa.SelectedDate = porduto.data_servico;
-            tgBanhoTosa.trocaStatus(porduto.servi_realizado);                       
-            txtBanhoTosaAplic.Text = porduto.servi_realizado ? "Sim" : "Não";
+                cbxDtBanhoTosa.SelectedDate = banhoTosa.data_servico;
+            tgBanhoTosa.trocaStatus(banhoTosa.servi_realizado);                       
+            txtBanhoTosaAplic.Text = banhoTosa.servi_realizado ? "Sim" : "Não";
         }
 
         private async void mnBanhoTosaLancarPDV_Click(object sender, RoutedEventArgs e)

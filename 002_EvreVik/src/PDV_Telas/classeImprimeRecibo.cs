@@ -410,9 +410,9 @@ namespace EvreVik.PDV_Telas
         {
             get
             {
-                var teste = auxFoto.DecodificarFoto(Blob);
-                if (teste == null) return "0pt";
-                return (int)((190f - 66.6f * ((float)teste.Width / (float)teste.Height)) / 2.5f) + "pt";
+                var logo = auxFoto.DecodificarFoto(Blob);
+                if (logo == null) return "0pt";
+                return (int)((190f - 66.6f * ((float)logo.Width / (float)logo.Height)) / 2.5f) + "pt";
             }
         }
 
@@ -424,9 +424,9 @@ namespace EvreVik.PDV_Telas
         {
             get
             {
-                var teste = auxFoto.DecodificarFoto(Blob);
-                if (teste == null) return "0pt";
-                return (int)((254f - 66.6f * ((float)teste.Height / (float)teste.Width)) / 2f) + "pt";
+                var logo = auxFoto.DecodificarFoto(Blob);
+                if (logo == null) return "0pt";
+                return (int)((254f - 66.6f * ((float)logo.Height / (float)logo.Width)) / 2f) + "pt";
             }
         }
 
