@@ -212,7 +212,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("OutsourcingGrupo - InsertGrupo()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
 
@@ -264,7 +264,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("OutsourcingGrupo - EditarGrupo()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
 
@@ -280,8 +280,7 @@ namespace EvreVik
             }
             if (imgCancelar.Tag.Equals("EA"))
             {
-                var f = GridGrupo.SelectedItem;
-                ClassOutsourcingGrupo item = f as ClassOutsourcingGrupo;
+                ClassOutsourcingGrupo item = GridGrupo.SelectedItem as ClassOutsourcingGrupo;
                 if (item == null)
                     return;
 

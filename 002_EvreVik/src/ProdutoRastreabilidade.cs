@@ -163,7 +163,7 @@ namespace EvreVik
 
                 if (dialog.ShowDialog() == true)
                 {
-                    System.IO.File.WriteAllBytes(dialog.FileName, await auxFoto.SelectByteFoto((int)item.id_prod, SharedVariables.apps.StrConn));
+                    System.IO.File.WriteAllBytes(dialog.FileName, await auxFoto.SelectByteFoto(item.id_prod, SharedVariables.apps.StrConn));
                 }
                 else
                     return;
@@ -173,7 +173,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("EstoqueTerceiros - SalvarFoto_Click()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -696,7 +696,7 @@ namespace EvreVik
             catch (Exception ex)
             {
                 e_email.EnviaErro("ProdutoRastreabilidade - btnExcluir_Click()", ex.ToString());
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 

@@ -1,5 +1,6 @@
 using EvreVik;
 using ClosedXML.Excel;
+using EvreVik.Enumeradores;
 using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using EvreVik.Properties;
@@ -284,8 +285,7 @@ namespace EvreVik
         }
         private async void SalvarFoto_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             try
@@ -304,13 +304,12 @@ namespace EvreVik
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
         private async void ApgFoto_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             try
             {
@@ -327,7 +326,7 @@ namespace EvreVik
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
         private async void btnPesquisa_Click(object sender, RoutedEventArgs e)
@@ -610,8 +609,7 @@ namespace EvreVik
         {
             gridMenu.Visibility = Visibility.Visible;
 
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
 
             await System.Threading.Tasks.Task.Run(() =>
@@ -762,11 +760,10 @@ namespace EvreVik
         }
         private async void mnEstruProd_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
 
-            if (SharedVariables.apps.TipoVersao.Equals("F") && SharedVariables.apps.TipoComercio == 99)
+            if (SharedVariables.apps.TipoVersao.Equals("F") && SharedVariables.apps.TipoComercio == (int)ClassEnum.tipo_comercio.Outros)
             {
                 estrutura_produto windows = new estrutura_produto();
                 windows.Owner = Owner;
@@ -1144,8 +1141,7 @@ namespace EvreVik
         private async void mnSolicitaCompra_Click(object sender, RoutedEventArgs e)
         {
             if (imgSolicitaCompra.Tag.Equals("D")) return;
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             txtProduto.Text = prod.descricao;
             edtUnid.Text = prod.unid_compra;
@@ -1408,8 +1404,7 @@ namespace EvreVik
         /// </summary>
         private async void btnOKLancarSucata_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             if (edtQtdSuacata.Value <= 0 || edtQtdSuacata.Value == null)
             {
@@ -1455,8 +1450,7 @@ namespace EvreVik
         }
         private async void AdjEstoque_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
 
             bool EncontrouPermicao = false;
@@ -1513,8 +1507,7 @@ namespace EvreVik
         }
         private async void AdjEntradaEstoque_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             if (!await VerificaPermicaoEstoque()) return;
 
@@ -1526,8 +1519,7 @@ namespace EvreVik
         }
         private async void AdjSaidaEstoque_Click(object sender, RoutedEventArgs e)
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             if (!await VerificaPermicaoEstoque()) return;
 
@@ -1543,8 +1535,7 @@ namespace EvreVik
         /// </summary>
         private async Task<bool> VerificaPermicaoEstoque()
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return false;
 
             bool EncontrouPermicao = true;
@@ -1787,8 +1778,7 @@ namespace EvreVik
         /// </summary>
         private async void OK_QtdTabProduto()
         {
-            object item = GridTabProduto.SelectedItem;
-            classProduto prod = item as classProduto;
+            classProduto prod = GridTabProduto.SelectedItem as classProduto;
             if (prod == null) return;
             if (edtQtdSeparar.Value == 0)
             {
@@ -1871,8 +1861,7 @@ namespace EvreVik
         /// </summary>
         private void OK_QtdTabSeparacao()
         {
-            object item = GridTabSeparacao.SelectedItem;
-            ListaSeparacao prod = item as ListaSeparacao;
+            ListaSeparacao prod = GridTabSeparacao.SelectedItem as ListaSeparacao;
             if (prod == null) return;
             if (edtQtdSeparar.Value == 0)
             {
