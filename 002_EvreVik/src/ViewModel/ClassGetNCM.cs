@@ -73,7 +73,7 @@ namespace EvreVik.ViewModel
             }
             catch (Exception ex)
             {
-                Debug.WriteLine(ex.Message.ToString());
+                Debug.WriteLine(ex.Message);
             }
 
             return "";

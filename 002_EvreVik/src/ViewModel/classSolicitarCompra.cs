@@ -158,7 +158,7 @@ namespace EvreVik.ViewModel
                         if (Aux.MessagemErrosPostgres(ex.ToString()) == false)
                         {
                             e_email.EnviaErro("classSolicitarCompra -InsertOrdem(List<InsertUpdateOrdem> LISTA)", ex.ToString());
-                                                            MessageBox.Show(ex.Message.ToString());
+                                                            MessageBox.Show(ex.Message);
                         }
                         return 0;
                     }
@@ -305,7 +305,7 @@ namespace EvreVik.ViewModel
                         if (Aux.MessagemErrosPostgres(ex.ToString()) == false)
                         {
                             e_email.EnviaErro("classSolicitarCompra - InsertProduto()", ex.ToString());
-                                                            MessageBox.Show(ex.Message.ToString());
+                                                            MessageBox.Show(ex.Message);
                         }
                         return 0;
                     }
