@@ -74,16 +74,16 @@ namespace EvreVik.ViewModel
             String cmdpg = "-Fc -h " + Aspas(host) + " -p " + Aspas(port) + " -d " + Aspas(database) + " -U " + Aspas(user) + " -f " + Aspas(arquivo);
             // A line in pgpass format (host:port:database:user:password), so pg_dump can log in
             // through PGPASSFILE without prompting.
-            String banco = host + ":" + port + ":" + database + ":" + user + ":" + password;
+            String linhaPgpass = host + ":" + port + ":" + database + ":" + user + ":" + password;
 
             // A unique temp name, so parallel backups never share a password file.
-            var tempu = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".conf");
+            var arquivoPgpass = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".conf");
 
             try
             {
                 // This is written before pg_path is checked. The finally block removes it on every
                 // path, including the early return.
-                File.WriteAllText(tempu, banco, System.Text.Encoding.ASCII);
+                File.WriteAllText(arquivoPgpass, linhaPgpass, System.Text.Encoding.ASCII);
 
                 if (File.Exists(arquivo)) File.Delete(arquivo);
 
@@ -94,7 +94,7 @@ namespace EvreVik.ViewModel
                 // EnvironmentVariables only reach the child process when UseShellExecute is false.
                 procstart.UseShellExecute = false;
                 procstart.CreateNoWindow = true;
-                procstart.EnvironmentVariables["PGPASSFILE"] = tempu;
+                procstart.EnvironmentVariables["PGPASSFILE"] = arquivoPgpass;
 
                 using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(procstart))
                 {
@@ -106,7 +106,7 @@ namespace EvreVik.ViewModel
             }
             finally
             {
-                if (File.Exists(tempu)) File.Delete(tempu);
+                if (File.Exists(arquivoPgpass)) File.Delete(arquivoPgpass);
             }
         }
 
