@@ -90,10 +90,10 @@ namespace EvreVik.Selects
                                     ListCST_ICMS.Add(new EvreVik.ViewModel.classCST_ICMS(
                                     ds1.GetString(ds1.GetOrdinal("cst")),
                                     ds1.GetString(ds1.GetOrdinal("cst")) + " - " + ds1.GetString(ds1.GetOrdinal("descricao")),
-                                   (bool)(ds1.GetBoolean(ds1.GetOrdinal("pdv"))),
+                                   ds1.GetBoolean(ds1.GetOrdinal("pdv")),
                                    ds1.GetString(ds1.GetOrdinal("uso")),
                                    ds1.GetString(ds1.GetOrdinal("situacao")),
-                                   (bool)(ds1.GetBoolean(ds1.GetOrdinal("ex_sublimite"))),
+                                   ds1.GetBoolean(ds1.GetOrdinal("ex_sublimite")),
                                    desc_uso
                                    ));
                                 }

@@ -141,7 +141,7 @@ namespace EvreVik.Selects
                     if (!Aux.MessagemErrosPostgres(ex.ToString()))
                     {
                         e_email.EnviaErro("SelectPDV_Config_Imp58 MaxIdConfig58()", ex.ToString());
-                        Console.WriteLine(ex.Message.ToString());    
+                        Console.WriteLine(ex.Message);    
                     }
                     
                 }

@@ -132,7 +132,7 @@ namespace EvreVik.Selects
                     if (!Aux.MessagemErrosPostgres(ex.ToString()))
                     {
                         e_email.EnviaErro("SelectPDV_Config_Imp80 MaxIdConfig80()", ex.ToString());
-                        Console.WriteLine(ex.Message.ToString());    
+                        Console.WriteLine(ex.Message);    
                     }
                     
                 }

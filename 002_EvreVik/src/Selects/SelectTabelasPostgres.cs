@@ -94,7 +94,7 @@ namespace EvreVik.Selects
                 }
                 catch (Exception ex)
                 {
-                    SharedVariables.apps.pgErro = ex.Message.ToString();
+                    SharedVariables.apps.pgErro = ex.Message;
                     Console.WriteLine(ex.ToString());
                 }
             }
@@ -133,7 +133,7 @@ namespace EvreVik.Selects
                 }
                 catch (Exception ex)
                 {
-                    SharedVariables.apps.pgErro = ex.Message.ToString();
+                    SharedVariables.apps.pgErro = ex.Message;
                     Console.WriteLine(ex.ToString());
                 }
             }

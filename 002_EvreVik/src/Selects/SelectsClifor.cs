@@ -275,7 +275,7 @@ namespace EvreVik.Selects
             }
             catch (Exception ex)
             {
-                string DataBase = ex.Message.ToString();
+                string DataBase = ex.Message;
 
                 // Errors that MessagemErrosPostgres recognises (it returns true) are not emailed.
                 // Others are sent with the full exception text.

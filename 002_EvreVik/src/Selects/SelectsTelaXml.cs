@@ -143,7 +143,7 @@ namespace EvreVik.Selects
                 }
                 catch (Exception ex)
                 {
-                    Debug.WriteLine(ex.Message.ToString());
+                    Debug.WriteLine(ex.Message);
                     return 0;
                 }
                 return 0;
@@ -217,7 +217,7 @@ namespace EvreVik.Selects
                     }
                     catch (Exception ex)
                     {
-                        Debug.WriteLine(ex.Message.ToString());
+                        Debug.WriteLine(ex.Message);
                     }
                     return myList;
                 }
