@@ -1,3 +1,4 @@
+using EvreVik.Enumeradores;
 using EvreVik.ViewModel;
 using System;
 using System.Collections.ObjectModel;
@@ -54,9 +55,9 @@ namespace EvreVik.Selects
                 try
                 {
                     Conex1.Open();
-                    if (_CRT == 3)
+                    if (_CRT == (int)ClassEnum.CRT.Regime_Normal)
                         SQL = "SELECT * from cst_icms where situacao='A'and (cst=@busca or descricao like @buscaLike) and (uso='N' or uso='T') order by cst";
-                    else if (_CRT == 1 && _CRT != 0)
+                    else if (_CRT == (int)ClassEnum.CRT.Simples_Nacional && _CRT != 0)
                         SQL = "SELECT * from cst_icms where situacao='A' and (cst=@busca or descricao like @buscaLike) and (uso='S') and CAST(cst AS INTEGER) > 90 order by cst";
                     else
                         SQL = "SELECT * from cst_icms where situacao='A' order by cst";

@@ -1,3 +1,4 @@
+using EvreVik.Enumeradores;
 using EvreVik.classWebServiceRestFull;
 using EvreVik.ViewModel;
 using Npgsql;
@@ -48,7 +49,7 @@ namespace EvreVik.Selects
                 {
                     Conex1.Open();
                     string SQL = "";
-                    if (CRT != 3)
+                    if (CRT != (int)ClassEnum.CRT.Regime_Normal)
                         SQL = "select * from central_impostos";
                     else SQL = "select * from central_impostos where id <> 3";
                     using (NpgsqlCommand Cmd1 = new NpgsqlCommand(SQL, Conex1))

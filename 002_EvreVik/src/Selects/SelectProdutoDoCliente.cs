@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Npgsql;
 using EvreVik.Email;
+using EvreVik.Enumeradores;
 using EvreVik.ViewModel;
 
 namespace EvreVik.Selects
@@ -101,7 +102,7 @@ namespace EvreVik.Selects
 
                                     // When CRT is 1 or 4, the margin is based on cost with taxes;
                                     // otherwise it is based on cost without taxes.
-                                    if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 4 )
+                                    if (SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)ClassEnum.CRT.Simples_Nacional_MEI )
                                     {
                                         if (id_clifor == -1)
                                         {
