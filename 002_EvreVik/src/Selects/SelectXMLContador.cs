@@ -1,4 +1,5 @@
 using EvreVik.Email;
+using EvreVik.sql_Insert;
 using ViewModel;
 using Npgsql;
 using System;
@@ -54,7 +55,7 @@ namespace EvreVik.Selects
             // Only modelo 65 (NFCe) and 55 (NFe) are written. Files are named by chave, so a
             // repeated chave overwrites the earlier file. The LEFT JOIN repeats a note once per
             // cancellation row.
-            foreach (var x in list1.Where(x => x.modelo == 65))
+            foreach (var x in list1.Where(x => x.modelo == (int)classModeloDanfe.Modelo.DANFE_NFCe))
             {
                 ExistsDir = System.IO.Directory.Exists(Pasta + @"\XML de Saida\NFCe");
                 if (!ExistsDir)
