@@ -461,7 +461,7 @@ namespace EvreVik.Selects
         /// </summary>
         public async Task<List<String>> BuscaAnos(string StrCnn)
         {
-            List<String> RetListAlxs = new List<string>();
+            List<String> ListAnos = new List<string>();
             using (var Conex1 = new NpgsqlConnection(StrCnn))
             {
                 try
@@ -478,7 +478,7 @@ namespace EvreVik.Selects
                                 {
                                     // ano is read as an integer and converted to text for the
                                     // caller's list.
-                                    RetListAlxs.Add(ds1.GetInt32(ds1.GetOrdinal("ano")).ToString());
+                                    ListAnos.Add(ds1.GetInt32(ds1.GetOrdinal("ano")).ToString());
                                 }
                             }
                         }
@@ -493,7 +493,7 @@ namespace EvreVik.Selects
                     }
                 }
             }
-            return RetListAlxs;
+            return ListAnos;
         }
 
         /// <summary>
