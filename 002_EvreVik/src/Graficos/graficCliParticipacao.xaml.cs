@@ -86,7 +86,7 @@ namespace EvreVik.Graficos
                     {
                         ToolTip = cli.razaosocial,
                         DataLabels = true,
-                        Title = cli.razaosocial + " - " + string.Format("{0:C2}", cli.vVenda) + " - " + Aux.TruncarDStr((decimal)cli.vPorcent,2) + "%",
+                        Title = cli.razaosocial + " - " + string.Format("{0:C2}", cli.vVenda) + " - " + Aux.TruncarDStr(cli.vPorcent,2) + "%",
                         Values = new ChartValues<decimal> { cli.vVenda},
                         LabelPoint = labelPoint,
                      });
@@ -204,7 +204,7 @@ namespace EvreVik.Graficos
                 ws.Cell("B" + row.ToString()).Value = item.vVenda;
                 ws.Cell("B" + row.ToString()).Style.NumberFormat.Format = "R$ #,##0.00";
                 // Written as text, truncated to two decimals, so Excel won't treat it as a number.
-                ws.Cell("C" + row.ToString()).Value =Aux.Truncar((decimal)item.vPorcent, 2).ToString() +"%";
+                ws.Cell("C" + row.ToString()).Value =Aux.Truncar(item.vPorcent, 2).ToString() +"%";
 
 
                 ws.Cell("C" + row.ToString()).Style.Alignment.SetHorizontal(XLAlignmentHorizontalValues.Right);

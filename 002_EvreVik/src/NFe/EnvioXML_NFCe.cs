@@ -260,7 +260,7 @@ namespace EvreVik.NFe
             int nfce_xml_indsinc = 0;
             foreach (var item in SharedList.appl.ListConfigSistema)
             {
-                nfce_xml_indsinc = (int)item.nfce_xml_indsinc;
+                nfce_xml_indsinc = item.nfce_xml_indsinc;
             }
 
             System.IO.MemoryStream stream = null;
@@ -472,7 +472,7 @@ namespace EvreVik.NFe
                             }
                             else if (Tipo.Equals("E"))
                             {
-                                await inEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "E", "S", p.id_prod, p.qtd, (int)p.ax_padrao, Descricao, SharedVariables.apps.id_user, "NFE", p.id_nfe);
+                                await inEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "E", "S", p.id_prod, p.qtd, p.ax_padrao, Descricao, SharedVariables.apps.id_user, "NFE", p.id_nfe);
                             }
                         }
                         // Reservations for this note are zeroed after the stock movements, so the
@@ -775,7 +775,7 @@ namespace EvreVik.NFe
                             }
                             else if (Tipo.Equals("E"))
                             {
-                                await inEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "E", "S", p.id_prod, p.qtd, (int)p.ax_padrao, Descricao, SharedVariables.apps.id_user, "NFE", p.id_nfe);
+                                await inEstoque.InsertEstoqueMovimentos(SharedVariables.apps.StrConn, "E", "S", p.id_prod, p.qtd, p.ax_padrao, Descricao, SharedVariables.apps.id_user, "NFE", p.id_nfe);
                             }
                         }
                         await Update.ExcSql(SharedVariables.apps.StrConn, "update estoque_prod_reservado set qtd = '0' where id_nfe ='" + Id_nfe.ToString() + "'");
