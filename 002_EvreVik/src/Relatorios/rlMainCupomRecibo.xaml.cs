@@ -391,8 +391,7 @@ namespace EvreVik.Relatorios
                     // 190. For a 200 x 100 image: 66.6 * 2 = 133.2, then (190 - 133.2) / 2.5 =
                     // 22.72, which truncates to "22pt". Logos wider than about 2.85:1 give a
                     // negative value.
-                    string auxPading = (((int)((190 - (((float)66.6) * ((float)img.Width / (float)img.Height))) / 2.5f)) - 0).ToString() + "pt";
-                    return auxPading;
+                    return (((int)((190 - (((float)66.6) * ((float)img.Width / (float)img.Height))) / 2.5f)) - 0).ToString() + "pt";
                 }
             }
         }
@@ -410,8 +409,7 @@ namespace EvreVik.Relatorios
                     // The int cast applies before the halving, so the division is integer. For a
                     // 200 x 100 image: 254 - 33.3 = 220.7, which becomes 220, then 110, giving
                     // "110pt".
-                    string auxPading = (((int)(254 - ((float)66.6 * ((float)img.Height / (float)img.Width))) / 2) - 0).ToString() + "pt";
-                    return auxPading;
+                    return (((int)(254 - ((float)66.6 * ((float)img.Height / (float)img.Width))) / 2) - 0).ToString() + "pt";
                 }
             }
         }

@@ -24,8 +24,7 @@ namespace EvreVik.classWebServiceRestFull {
             try {
                 using (HttpClient client = new HttpClient()) {
                     HttpResponseMessage response = await client.GetAsync("http://tabelas-ibpt.example:8080/IBPT/IBPT" + Estado + ".sql");
-                    string StringJson = await response.Content.ReadAsStringAsync();
-                    return StringJson;
+                    return await response.Content.ReadAsStringAsync();
                 }
             }
             catch (Exception ex) {

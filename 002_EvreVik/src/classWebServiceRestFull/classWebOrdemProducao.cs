@@ -494,9 +494,7 @@ namespace EvreVik.classWebServiceRestFull
 
                     var response = await client.PostAsync(SharedVariables.apps.UrlWebService + "OrdemProducao/OrdemProducao.php", content);
 
-                    var responseString = await response.Content.ReadAsStringAsync();
-
-                    return responseString;
+                    return await response.Content.ReadAsStringAsync();
                 }
             }
             catch (System.Exception ex)

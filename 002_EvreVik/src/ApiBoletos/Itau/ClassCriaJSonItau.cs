@@ -159,8 +159,7 @@ namespace EvreVik.ApiBoletos.Itau
         /// </summary>
         public string JSon(ItauParamentros Paramentros)
         {
-            string json = JsonConvert.SerializeObject(Paramentros);
-            return json;
+            return JsonConvert.SerializeObject(Paramentros);
         }
     }
 }
