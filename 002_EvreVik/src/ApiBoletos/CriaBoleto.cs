@@ -225,7 +225,7 @@ namespace EvreVik.ApiBoletos
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(ex.Message.ToString(), "PRIRORA - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBox.Show(ex.Message, "PRIRORA - Info", MessageBoxButton.OK, MessageBoxImage.Information);
                         return false;
                     }
 
@@ -522,7 +522,7 @@ namespace EvreVik.ApiBoletos
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(ex.Message.ToString(), "PRIRORA - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBox.Show(ex.Message, "PRIRORA - Info", MessageBoxButton.OK, MessageBoxImage.Information);
                         return false;
                     }
                 }

@@ -106,7 +106,7 @@ namespace EvreVik.Email
             }
             catch(Exception em)
             {
-               MessageBox.Show(em.Message.ToString(),
+               MessageBox.Show(em.Message,
                                "SSL - Info",
                                MessageBoxButton.OK,
                                MessageBoxImage.Information);
