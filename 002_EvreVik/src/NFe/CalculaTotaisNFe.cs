@@ -239,7 +239,7 @@ namespace EvreVik.NFe
         {
             foreach (classDadosCalcImpostoProd par in ListImpostosProd)
             {
-                if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 2)
+                if (SharedVariables.apps.CRT == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional_EX)
                 {
                     IPI_CST_Calcular = false;
                     PIS_CST_Calcular = false;
@@ -257,7 +257,7 @@ namespace EvreVik.NFe
                 // 10.00 = 30.00.
                 decimal Qtd_x_Valor = par.val_unit * par.qtd;
 
-                if (!IPI_CST_Calcular || TipoNF == 65)//Se for Nfce não pode ter destaque IPI
+                if (!IPI_CST_Calcular || TipoNF == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)//Se for Nfce não pode ter destaque IPI
                 {
                     par.ipi_pipi = "0";
                     par.ipi_bc = 0;
@@ -327,7 +327,7 @@ namespace EvreVik.NFe
             {
                 try
                 {
-                    if (SharedVariables.apps.CRT == 3)
+                    if (SharedVariables.apps.CRT == (int)Enumeradores.ClassEnum.CRT.Regime_Normal)
                     {
                         // An empty CST skips only this item; later items are still processed.
                         if (string.IsNullOrEmpty(par.cst)) continue;
@@ -373,7 +373,7 @@ namespace EvreVik.NFe
                                         par.vii;
                         }
                     }
-                    else if (SharedVariables.apps.CRT == 1 || SharedVariables.apps.CRT == 2)
+                    else if (SharedVariables.apps.CRT == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional || SharedVariables.apps.CRT == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional_EX)
                     {
                         par.icms_vbc = par.qtd * par.val_unit + par.vseg + par.vfrete + par.voutro + 
                                             par.vii;
@@ -409,7 +409,7 @@ namespace EvreVik.NFe
                     // rounding.
                     par.vicms = (par.icms_vbc * (par.picms / 100));
 
-                    if (SharedVariables.apps.CRT == 3)
+                    if (SharedVariables.apps.CRT == (int)Enumeradores.ClassEnum.CRT.Regime_Normal)
                     {
                         // vicms for this item is already written; only ST is skipped for it.
                         if (string.IsNullOrEmpty(par.cst))

@@ -282,7 +282,7 @@ namespace EvreVik.NFe
                 DanfeNFe.SetParameters(new ReportParameter("TipoVersao", SharedVariables.apps.TipoVersao));
 
                 // CRT 1 or 2 switches the tax column header to CSOSN.
-                if (x.emi_crt == 1 || x.emi_crt == 2)
+                if (x.emi_crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional || x.emi_crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional_EX)
                     DanfeNFe.SetParameters(new ReportParameter("CST", "CSOSN"));
                 else
                     DanfeNFe.SetParameters(new ReportParameter("CST", "CST"));

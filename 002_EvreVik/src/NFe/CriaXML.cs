@@ -192,7 +192,7 @@ namespace EvreVik.NFe
 
                             // Model 65 and model 55 read separate settings; any other model writes
                             // "0".
-                            if (Modelo == 65) tw.WriteString(cfg.nfce_xml_indsinc.ToString());
+                            if (Modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe) tw.WriteString(cfg.nfce_xml_indsinc.ToString());
                             else if (Modelo == 55) tw.WriteString(cfg.nfe_xml_indsinc.ToString());
                             else tw.WriteString("0");
 
@@ -462,7 +462,7 @@ namespace EvreVik.NFe
                     tw.WriteEndElement(); /* Fim do Campo emit */
 
                     /* Destinatario */
-                    if ((dc.modelo == 65 && !dc.dest_cnpj_cpf.Equals("")) || dc.modelo == 55)
+                    if ((dc.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe && !dc.dest_cnpj_cpf.Equals("")) || dc.modelo == 55)
                     {
 
                         tw.WriteStartElement("dest");
@@ -483,7 +483,7 @@ namespace EvreVik.NFe
 
                         // For model 65 the name and address are written only when a street is
                         // stored.
-                        if ((dc.modelo == 65 && !dc.dest_logradouro.Equals("")) || dc.modelo == 55)
+                        if ((dc.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe && !dc.dest_logradouro.Equals("")) || dc.modelo == 55)
                         {
                             string Desc = "NF-E EMITIDA EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
 
@@ -732,7 +732,7 @@ namespace EvreVik.NFe
                         tw.WriteStartElement("xProd");
                         // In homologation, the first NFC-e item carries the fixed homologation
                         // text in place of its description.
-                        if (dc.modelo == 65 && cont == 1 && dc.tpamb == 2)
+                        if (dc.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe && cont == 1 && dc.tpamb == 2)
                         {
                             tw.WriteString("NOTA FISCAL EMITIDA EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL");
                         }
@@ -884,7 +884,7 @@ namespace EvreVik.NFe
                         // Normal regime (CRT 3). icms_cst has to be one of the listed codes,
                         // because each case opens the group that the WriteEndElement after the CST
                         // branches closes.
-                        if (dc.emi_crt == 3)
+                        if (dc.emi_crt == (int)Enumeradores.ClassEnum.CRT.Regime_Normal)
                         {
                             switch (Prod.icms_cst)
                             {
@@ -1443,9 +1443,9 @@ namespace EvreVik.NFe
                         tw.WriteEndElement(); /* Fim ICMS */
 
                         /* Deve ser informado apenas para produtos sujeitos ao IPI, o não tributado deve informar */
-                        if (dc.emi_crt == 3)
+                        if (dc.emi_crt == (int)Enumeradores.ClassEnum.CRT.Regime_Normal)
                         {
-                            if (Modelo != 65)
+                            if (Modelo != (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
                             {
                                 tw.WriteStartElement("IPI");
 
@@ -1671,7 +1671,7 @@ namespace EvreVik.NFe
                         tw.WriteEndElement();
 
                         /* INICIO DEVOLUCAO */
-                        if ((dc.emi_crt == 1 || dc.emi_crt == 2) && dc.fin_nfe.Equals("4") && Prod.ipi_pdevol > 0 && Prod.ipi_vipidevol > 0)
+                        if ((dc.emi_crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional || dc.emi_crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional_EX) && dc.fin_nfe.Equals("4") && Prod.ipi_pdevol > 0 && Prod.ipi_vipidevol > 0)
                         {
                             tw.WriteStartElement("impostoDevol");
                             tw.WriteStartElement("pDevol");
@@ -2101,7 +2101,7 @@ namespace EvreVik.NFe
 
                                 // The card group is written only for model 65 payments with method
                                 // 03 or 04.
-                                if (Modelo == 65 && (det_Pag.metodo.Equals("03") || det_Pag.metodo.Equals("04")))
+                                if (Modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe && (det_Pag.metodo.Equals("03") || det_Pag.metodo.Equals("04")))
                                 {
                                     tw.WriteStartElement("card");
 
@@ -2224,7 +2224,7 @@ namespace EvreVik.NFe
                             tw.WriteString(Aux.TruncarDStr(totalGeraVNF, 2));
                             tw.WriteEndElement();
 
-                            if (Modelo == 65)
+                            if (Modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
                             {
                                 // In the collapsed form the card group only declares tpIntegra 2,
                                 // and only when the chosen method is 03 or 04.
@@ -2243,7 +2243,7 @@ namespace EvreVik.NFe
                         }
 
 
-                        if (Modelo == 65)
+                        if (Modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
                         {
                             // Change is written only for model 65, only when the amounts received
                             // exceed cobr_vliq, and never in the collapsed form. The written value
@@ -2356,7 +2356,7 @@ namespace EvreVik.NFe
                     tw.WriteEndElement(); /* Fim do infNFe */
 
                     /* INICIO TAG QRCODE HASH NFCE */
-                    if (dc.modelo == 65)
+                    if (dc.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
                     {
                         // infNFeSupl is written after infNFe is closed but still inside NFe, and
                         // only when dc.modelo is 65.
@@ -2400,7 +2400,7 @@ namespace EvreVik.NFe
                     Xd_final.PreserveWhitespace = false;
                     Xd_final.Load(Caminho);
 
-                    if (dc.modelo == 65)
+                    if (dc.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
                     {
                         Criptografia cripto = new Criptografia();
                         string s_versao = "2";

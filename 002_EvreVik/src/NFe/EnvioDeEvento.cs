@@ -119,7 +119,7 @@ namespace EvreVik.NFe
 
                     #region NFCe RS
 
-                    else if (cab.modelo == 65)
+                    else if (cab.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
                     {
 
                         using (HomoNFCeRecepcaoeventoRS.NFeRecepcaoEvento4SoapClient NfeEvento = new HomoNFCeRecepcaoeventoRS.NFeRecepcaoEvento4SoapClient())
@@ -173,7 +173,7 @@ namespace EvreVik.NFe
 
                     #region NFCe SVRS
 
-                    else if (cab.modelo == 65)
+                    else if (cab.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
                     {
 
                         using (HomoNFCeRecepcaoeventoSVRS.NFeRecepcaoEvento4SoapClient NfeEvento = new HomoNFCeRecepcaoeventoSVRS.NFeRecepcaoEvento4SoapClient())
@@ -227,7 +227,7 @@ namespace EvreVik.NFe
 
                     #region NFCe RS
 
-                    else if (cab.modelo == 65)
+                    else if (cab.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
                     {
                         using (ProdNFCeRecepcaoeventoRS.NFeRecepcaoEvento4SoapClient NfeEvento = new ProdNFCeRecepcaoeventoRS.NFeRecepcaoEvento4SoapClient())
                         {
@@ -279,7 +279,7 @@ namespace EvreVik.NFe
 
                     #region NFCe SVRS
 
-                    else if (cab.modelo == 65)
+                    else if (cab.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
                     {
 
                         using (ProdNFCeRecepcaoeventoSVRS.NFeRecepcaoEvento4SoapClient NfeEvento = new ProdNFCeRecepcaoeventoSVRS.NFeRecepcaoEvento4SoapClient())
@@ -330,7 +330,7 @@ namespace EvreVik.NFe
 
                     #region NFCe PR
 
-                    else if (cab.modelo == 65)
+                    else if (cab.modelo == (int)sql_Insert.classModeloDanfe.Modelo.DANFE_NFCe)
                     {
                         using (ProdNFCeRecepcaoeventoPR.NFeRecepcaoEvento4Soap12Client NfeEvento = new ProdNFCeRecepcaoeventoPR.NFeRecepcaoEvento4Soap12Client())
                         {

@@ -61,7 +61,7 @@ namespace EvreVik.sql_Insert
             id_csc = 0,
             idDoCaixa = 0,
             id_controle = 0,
-            tipo_comercio = 99,
+            tipo_comercio = (int)Enumeradores.ClassEnum.tipo_comercio.Outros,
             pet_id_grupo_racao = 0;
 
         bool ModoLite = false;

@@ -218,7 +218,7 @@ namespace EvreVik.sql_Insert
                 "\",\"nitem_ped\":\"" + c.nitem_ped.ToString() +
                 "\",\"inf_adprod\":\"" + Aux.EscapaJson(c.inf_adprod) +
                 "\",\"orig\":\"" + c.orig.ToString() +
-                "\",\"icms_cst\":\"" + (crt == 1 ? "900" : "00") +
+                "\",\"icms_cst\":\"" + (crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional ? "900" : "00") +
                 "\",\"modbc\":\"" + (3).ToString() +
                 "\",\"predbc\":\"" + (0).ToString() +
                 "\",\"vbc\":\"" + (0).ToString() +
@@ -468,14 +468,14 @@ namespace EvreVik.sql_Insert
                             // no CST parameters.
                             if ((c.cfop_nfe == 5901 || c.cfop_nfe == 6901 || c.cfop_nfe == 5924 || c.cfop_nfe == 6924))
                             {
-                                if (crt == 1 || crt == 2)
+                                if (crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional || crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional_EX)
                                 {
                                     pgCom.Parameters.AddWithValue("icms_cst", "400");//Isenta
                                     pgCom.Parameters.AddWithValue("ipi_cst", "53");//53 = Saída de mercadoria não tributada
                                     pgCom.Parameters.AddWithValue("pis_cst", "99");//99 = Outras Saídas
                                     pgCom.Parameters.AddWithValue("cofins_cst", "99");//99 = Outras Saídas
                                 }
-                                else if (crt == 3)
+                                else if (crt == (int)Enumeradores.ClassEnum.CRT.Regime_Normal)
                                 {
                                     pgCom.Parameters.AddWithValue("icms_cst", "50");//Isenta
                                     pgCom.Parameters.AddWithValue("ipi_cst", "53");//53 = Saída de mercadoria não tributada
@@ -489,7 +489,7 @@ namespace EvreVik.sql_Insert
                                 // Lines with other CFOPs use ICMS CST 900 when crt is 1 and 00
                                 // otherwise. They keep the source IPI, PIS and COFINS CSTs, and an
                                 // empty cenq is stored as NULL.
-                                pgCom.Parameters.AddWithValue("icms_cst", (crt == 1 ? "900" : "00"));
+                                pgCom.Parameters.AddWithValue("icms_cst", (crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional ? "900" : "00"));
                                 pgCom.Parameters.AddWithValue("ipi_cst", c.ipi_cst);
                                 pgCom.Parameters.AddWithValue("pis_cst", c.pis_cst);
                                 pgCom.Parameters.AddWithValue("cofins_cst", c.cofins_cst);
@@ -636,14 +636,14 @@ namespace EvreVik.sql_Insert
             // These CSTs follow the same crt rules as the database path.
             if ((c.cfop_nfe == 5901 || c.cfop_nfe == 6901 || c.cfop_nfe == 5924 || c.cfop_nfe == 6924))
             {
-                if (crt == 1 || crt == 2)
+                if (crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional || crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional_EX)
                 {
                     Json += "\"icms_cst\":\"400\"," +//Isenta
                     "\"ipi_cst\":\"53\"," +//53 = Saída de mercadoria não tributada
                     "\"pis_cst\":\"99\"," +//99 = Outras Saídas
                     "\"cofins_cst\":\"99\",";//99 = Outras Saídas
                 }
-                else if (crt == 3)
+                else if (crt == (int)Enumeradores.ClassEnum.CRT.Regime_Normal)
                 {
                     Json += "\"icms_cst\":\"50\"," +//Isenta
                     "\"ipi_cst\":\"53\"," +//53 = Saída de mercadoria não tributada
@@ -657,7 +657,7 @@ namespace EvreVik.sql_Insert
             {
                 // Non-mapped lines send ICMS CST 900 when crt is 1 and 00 otherwise. cenq is sent
                 // as -1 here.
-                Json = Json + "\"icms_cst\":\"" + (crt == 1 ? "900" : "00") +
+                Json = Json + "\"icms_cst\":\"" + (crt == (int)Enumeradores.ClassEnum.CRT.Simples_Nacional ? "900" : "00") +
                     "\",\"ipi_cst\":\"" + c.ipi_cst.ToString().Replace(",", ".") +
                     "\",\"pis_cst\":\"" + c.pis_cst.ToString().Replace(",", ".") +
                     "\",\"cofins_cst\":\"" + c.cofins_cst.ToString().Replace(",", ".") +
