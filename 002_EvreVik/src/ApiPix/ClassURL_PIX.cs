@@ -20,15 +20,15 @@ namespace EvreVik.ApiPix
 
             StringBuilder dadosQR1 = new StringBuilder();
 
-            string lipsum1 = Obs.ToLower();
+            string obsFormatada = Obs.ToLower();
             TextInfo textInfo = new CultureInfo("pt-BR", false).TextInfo;
 
-            lipsum1 = textInfo.ToTitleCase(lipsum1).Replace(" ", "");
-            lipsum1 = Aux.SubstituiCaracterEspecial(lipsum1, "-").Trim();
+            obsFormatada = textInfo.ToTitleCase(obsFormatada).Replace(" ", "");
+            obsFormatada = Aux.SubstituiCaracterEspecial(obsFormatada, "-").Trim();
 
             // The reference label is capped at 25 characters, so field 62 stays at most 29
             // characters long and its length always fits in two digits.
-            Obs = lipsum1.Length > 25 ? lipsum1.Substring(0, 25) : lipsum1;
+            Obs = obsFormatada.Length > 25 ? obsFormatada.Substring(0, 25) : obsFormatada;
 
             //INÍCIO QR CODE PAGAMENTO ///////////////////////////////////////////////////////////////////
 

@@ -444,8 +444,8 @@ namespace EvreVik.Graficos
             // The line chart sits on top of the bar chart in the same cell, and this margin is a
             // tenth of its width on the left and 20 less on the right. At 900 wide that gives 90
             // and 70.
-            double alan = myLineChart.ActualWidth / 10;
-            myLineChart.Margin = new Thickness(alan, 0, alan - 20, 0);
+            double margem = myLineChart.ActualWidth / 10;
+            myLineChart.Margin = new Thickness(margem, 0, margem - 20, 0);
         }
     }
 }

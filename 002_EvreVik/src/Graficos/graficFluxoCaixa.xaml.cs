@@ -355,7 +355,7 @@ namespace EvreVik.Graficos
             worksheet.Cell("D1").Style.Font.Bold = true;
             // Columns B, C and D each restart at row 2 from separate lists. Rows match only when
             // the lists have the same length and month order.
-            int MyRor = r;
+            int linhaInicial = r;
             foreach (fluxoCaixa c in gf.ListFluxoEntradas)
             {
                 string mes = System.Globalization.DateTimeFormatInfo.CurrentInfo.GetMonthName(c.mes);
@@ -366,13 +366,13 @@ namespace EvreVik.Graficos
                 r = r + 1;
             }
 
-            r = MyRor;
+            r = linhaInicial;
             foreach (fluxoCaixa S in gf.ListFluxoSaidas)
             {
                 worksheet.Cell("C" + r).Value = S.saldo;
                 r = r + 1;
             }
-            r = MyRor;
+            r = linhaInicial;
             foreach (fluxoCaixa f in ListFluxoDeCaixa)
             {
                 worksheet.Cell("D" + r).Value = f.saldo;

@@ -494,10 +494,10 @@ namespace EvreVik.NFe
                 }
 
                 #region Envia Email
-                string xX = RetEnvio.OuterXml.ToString();
+                string xmlRetEnvio = RetEnvio.OuterXml.ToString();
                 XmlDocument _docRequest = new XmlDocument();
                
-                _docRequest.LoadXml(xX);
+                _docRequest.LoadXml(xmlRetEnvio);
 
                 XmlNodeList listNode_DocRequest = _docRequest.GetElementsByTagName("retEvento");
 
