@@ -284,8 +284,7 @@ namespace EvreVik
             if (this.Habilit == true)
                 return;
 
-            var selectedItem = GridCliente.SelectedItem;
-            classOrcamentoPedido item = selectedItem as classOrcamentoPedido;
+            classOrcamentoPedido item = GridCliente.SelectedItem as classOrcamentoPedido;
 
             if (item == null)
             {
@@ -832,7 +831,7 @@ namespace EvreVik
                         }
                     }
 
-                    e_email.EnviaErro("ORDEM PRODUCAO -  btnBuscaProd_Click()", Resultado.ToString());
+                    e_email.EnviaErro("ORDEM PRODUCAO -  btnBuscaProd_Click()", Resultado);
                     MessageBox.Show(Resultado);
                     return;
                 }
@@ -885,7 +884,7 @@ namespace EvreVik
                 }
                 else
                 {
-                    e_email.EnviaErro("ORDEM PRODUCAO -  btnBuscaProd_Click()", Resultado.ToString());
+                    e_email.EnviaErro("ORDEM PRODUCAO -  btnBuscaProd_Click()", Resultado);
                     MessageBox.Show(Resultado);
                 }
             }
