@@ -120,9 +120,6 @@ namespace EvreVik
 
                 #endregion
 
-                //gravando na variável geral do software
-                SharedVariables.apps.CaminhoCertificado = CaminhoDestinoCert;
-                SharedVariables.apps.SenhaCertificado = edtSenha.Password;
                 string SujeitoCert = "";
 
                 try
@@ -141,6 +138,10 @@ namespace EvreVik
                     MessageBox.Show("Seu Certificado digital não foi encontrado. Não é possível continuar sem um certificado digital.", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
+
+                //gravando na variável geral do software
+                SharedVariables.apps.CaminhoCertificado = CaminhoDestinoCert;
+                SharedVariables.apps.SenhaCertificado = edtSenha.Password;
 
                 using (SqliteConnection cnx = new SqliteConnection("Data Source=" + app.SqliteConx))
                 {

@@ -62,7 +62,6 @@ namespace EvreVik
         {
             InitializeComponent();
             Inicializa();
-            Restaura();
         }
         /// <summary>
         /// Copies each saved default row into the controls. With several rows, the plain fields end
@@ -388,7 +387,7 @@ namespace EvreVik
                 cbxCST_Cofins.SelectedIndex = -1;
                 Progress(false);
             }
-
+            Restaura();
         }
         /// <summary>
         /// Posts the overlay change to the dispatcher, so it can be called from any thread. The

@@ -271,8 +271,8 @@ namespace EvreVik
 				if (!CST.Equals("") && !edtCodEnqIPI.Text.Equals(""))
 				{
 					bool Erro = false;
-					// Codes 02/52 need a classification code from 301 to 399, 04/54 from 101 to
-					// 199, 05/55 from 1 to 99, and every other CST needs 399 or above. For
+					// Codes 02/52 need a classification code from 301 to 399, 04/54 from 1 to
+					// 99, 05/55 from 101 to 199, and every other CST needs 399 or above. For
 					// example, 350 passes under 02 but is rejected under 00.
 					int f = Aux.StringToInt(edtCodEnqIPI.Text);
 					if (CST.Equals("02") || CST.Equals("52"))
@@ -284,14 +284,14 @@ namespace EvreVik
 					}
 					else if (CST.Equals("04") || CST.Equals("54"))
 					{
-						if (!(f >= 101 && f <= 199))
+						if (!(f >= 1 && f <= 99))
 						{
 							Erro = true;
 						}
 					}
 					else if (CST.Equals("05") || CST.Equals("55"))
 					{
-						if (!(f >= 1 && f <= 99))
+						if (!(f >= 101 && f <= 199))
 						{
 							Erro = true;
 						}

@@ -224,7 +224,7 @@ namespace EvreVik
                         {
                             // With the recurring toggle on, the single value is written to all
                             // twelve months of the existing row.
-                            if (p.UpdateProjReincitente(SharedVariables.apps.StrConn, opcao, temId, edtValEstimado.Text.Replace("R$", "").Replace(".", "").Replace(",", ".").Trim()))
+                            if (p.UpdateProjReincitente(SharedVariables.apps.StrConn, opcao, edtAno.Text.Trim(), temId, edtValEstimado.Text.Replace("R$", "").Replace(".", "").Replace(",", ".").Trim()))
                             {
                                 // The cached rows in p.ListProjecao are patched in place and the
                                 // grid is redrawn, so the database is not read again.
@@ -257,7 +257,7 @@ namespace EvreVik
                         {
                             // Only the chosen month of the existing row is overwritten. The other
                             // eleven keep their stored values.
-                            if (p.UpdateProjecao(SharedVariables.apps.StrConn, opcao, cbxMes.Text, temId, edtValEstimado.Text.Replace("R$", "").Replace(".", "").Replace(",", ".").Trim()))
+                            if (p.UpdateProjecao(SharedVariables.apps.StrConn, opcao, cbxMes.Text, edtAno.Text.Trim(), temId, edtValEstimado.Text.Replace("R$", "").Replace(".", "").Replace(",", ".").Trim()))
                             {
 
                                 foreach (var itm in p.ListProjecao.Where(x => x.id == temId))
@@ -347,21 +347,17 @@ namespace EvreVik
                     // edit mode.
                     if (pSelect != null)
                     {
-                        if (rdDespesa.IsChecked == true)
-                            pSelect.tipo = "D";
-                        if (rdReceita.IsChecked == true)
-                            pSelect.tipo = "R";
-                        pSelect.ano = edtAno.Text.Trim();
-
                         if (tgReincidente.Toggled1)
                         {
 
                             // The recurring update is keyed by the selected row's id and fills all
                             // twelve months.
-                            if (p.UpdateProjReincitente(SharedVariables.apps.StrConn, opcao, pSelect.id, edtValEstimado.Text.Replace("R$", "").Replace(".", "").Replace(",", ".").Trim()))
+                            if (p.UpdateProjReincitente(SharedVariables.apps.StrConn, opcao, edtAno.Text.Trim(), pSelect.id, edtValEstimado.Text.Replace("R$", "").Replace(".", "").Replace(",", ".").Trim()))
                             {
                                 foreach (var itm in p.ListProjecao.Where(x => x.id == pSelect.id))
                                 {
+                                    itm.tipo = opcao;
+                                    itm.ano = edtAno.Text.Trim();
                                     itm.janeiro = value;
                                     itm.fevereiro = value;
                                     itm.marco = value;
@@ -415,11 +411,13 @@ namespace EvreVik
 
                             // The month name and the normalized value text are sent as they are.
                             // The local row is changed only after the call reports success.
-                            if (p.UpdateProjecao(SharedVariables.apps.StrConn, opcao, cbxMes.Text, pSelect.id, edtValEstimado.Text.Replace("R$", "").Replace(".", "").Replace(",", ".").Trim()))
+                            if (p.UpdateProjecao(SharedVariables.apps.StrConn, opcao, cbxMes.Text, edtAno.Text.Trim(), pSelect.id, edtValEstimado.Text.Replace("R$", "").Replace(".", "").Replace(",", ".").Trim()))
                             {
 
                                 foreach (var itm in p.ListProjecao.Where(x => x.id == pSelect.id))
                                 {
+                                    itm.tipo = opcao;
+                                    itm.ano = edtAno.Text.Trim();
                                     switch (cbxMes.Text)
                                     {
                                         case "Janeiro":

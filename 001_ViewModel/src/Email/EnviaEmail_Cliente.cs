@@ -30,10 +30,10 @@ namespace ViewModel.Email
         EnviaEmailSSL emailSSL = new EnviaEmailSSL();
 
         /// <summary>
-        /// async void cannot be awaited, and control returns to the caller at the first await.
-        /// mailSend and smtp are set only after both lookups finish.
+        /// Await it before adding attachments or sending: mailSend and smtp are set only after both
+        /// lookups finish.
         /// </summary>
-        public async void paramentrosMail(int idUser, string De, string Para, string Cc, string Assunto, string Mensagem, string TipoEnvEmail)
+        public async System.Threading.Tasks.Task paramentrosMail(int idUser, string De, string Para, string Cc, string Assunto, string Mensagem, string TipoEnvEmail)
         {
             string Senha = "";
             string myEmail = "";

@@ -58,11 +58,9 @@ namespace ViewModel.Email
 
                             if (ds1.HasRows)
                             {
-                                // These are declared outside the loop, so a NULL column keeps the
-                                // previous row's value instead of resetting.
-                                int id_user = 0; string nome = ""; string email = ""; string senha = "";
                                 while (ds1.Read())
                                 {
+                                    int id_user = 0; string nome = ""; string email = ""; string senha = "";
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("id_user"))) { id_user = ds1.GetInt32(ds1.GetOrdinal("id_user")); }
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("nome"))) { nome = ds1.GetString(ds1.GetOrdinal("nome")); }
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("email"))) { email = ds1.GetString(ds1.GetOrdinal("email")); }

@@ -30,7 +30,7 @@ namespace EvreVik.Custom_Dialog
         /// <summary>
         /// Call before ShowDialog. Any Tipo other than "I" or "E" makes OK write nothing and only
         /// close with true. In "E" mode the search button is hidden, so id_prod and ax_padrao stay
-        /// as set here; ax_padrao keeps its initial 1.
+        /// as set here, from the demand line.
         /// </summary>
         public void TipoEditOuInsert(string Tipo, int Id_pedido, classDemanda Demanda)
         {
@@ -55,6 +55,7 @@ namespace EvreVik.Custom_Dialog
                 this.txtUnid.Text = Demanda.unidade;
                 id_demanda = Demanda.id_demanda;
                 id_prod = Demanda.id_prod;
+                ax_padrao = Demanda.ax_padrao;
             }
         }
 

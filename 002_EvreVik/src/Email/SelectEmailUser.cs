@@ -100,14 +100,12 @@ namespace EvreVik.Email
                             ListEmailUser = new ObservableCollection<classUserEmailSenha>();
                             if (ds1.HasRows)
                             {
-                                // These are declared outside the loop, so a NULL column keeps the
-                                // previous row's value instead of being reset.
-                                int id_user = 0;
-                                string nome = "";
-                                string email = "";
-                                string senha = "";
                                 while (ds1.Read())
                                 {
+                                    int id_user = 0;
+                                    string nome = "";
+                                    string email = "";
+                                    string senha = "";
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("id_user")))
                                     {
                                         id_user = ds1.GetInt32(ds1.GetOrdinal("id_user"));

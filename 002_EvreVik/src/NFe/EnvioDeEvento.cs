@@ -152,8 +152,9 @@ namespace EvreVik.NFe
 
                     if (cab.modelo == 55)
                     {
-                        using (HomoRecepcaoEventoRS.NFeRecepcaoEvento4SoapClient NfeEvento = new HomoRecepcaoEventoRS.NFeRecepcaoEvento4SoapClient())
+                        using (ProdRecepcaoeventoSVRS.NFeRecepcaoEvento4SoapClient NfeEvento = new ProdRecepcaoeventoSVRS.NFeRecepcaoEvento4SoapClient())
                         {
+                            NfeEvento.Endpoint.Address = new System.ServiceModel.EndpointAddress("https://nfe-homologacao.svrs.rs.gov.br/ws/recepcaoevento/recepcaoevento4.asmx");
                             NfeEvento.ClientCredentials.ClientCertificate.Certificate = Certificado;
 
                             XmlDocument docRequest = new XmlDocument();

@@ -411,10 +411,17 @@ namespace EvreVik.NFe
                 }
                 
                 int id = _xResult.OuterXml.IndexOf("<protNFe");
+                // No protocol yet (e.g. 105, batch still in processing): the answer's own status is
+                // reported as the error.
+                if (id < 0)
+                {
+                    ListaErros(_xResult["cStat"]?.InnerText + " - " + _xResult["xMotivo"]?.InnerText);
+                    return false;
+                }
                 // Takes everything from the first "<protNFe" up to the last 17 characters of the
                 // response. For example, with an OuterXml of 500 characters and "<protNFe" at
                 // index 120, the length is 500 - 17 - 120 = 363, so the fragment ends at index
-                // 483. If "<protNFe" is absent, IndexOf gives -1 and Substring throws.
+                // 483.
                 int ate = (_xResult.OuterXml.ToString().Length - 17) - id;
                 // Inside the response the fragment inherits its namespace from a parent element,
                 // so once cut out it has none. Adding xmlns to the opening tag lets it match the

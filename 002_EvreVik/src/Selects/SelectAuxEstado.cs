@@ -76,12 +76,11 @@ namespace EvreVik.Selects
 
                             using (NpgsqlDataReader ds1 = Cmd1.ExecuteReader(CommandBehavior.Default))
                             {
-
+                                // Replaced on every read, so a code that matches nothing gives an
+                                // empty list.
+                                ListAuxEstado = new ObservableCollection<classAuxEstado>();
                                 if (ds1.HasRows)
                                 {
-                                    // Replaced only when rows exist. When nothing matches, the
-                                    // previous list (null on first use) is returned.
-                                    ListAuxEstado = new ObservableCollection<classAuxEstado>();
                                     while (ds1.Read())
                                     {
                                         decimal icms_uf = 0;

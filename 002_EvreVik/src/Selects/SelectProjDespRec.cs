@@ -220,12 +220,12 @@ namespace EvreVik.Selects
                 }
             }
         }
-        public bool UpdateProjecao(string StrCnn, string Tipo, string Mes, int id, string Valor)
+        public bool UpdateProjecao(string StrCnn, string Tipo, string Mes, string Ano, int id, string Valor)
         {
             // id is an int, so only digits reach the SQL text, and the quoted value is compared
-            // with the id column. Tipo is rewritten along with the month, using the same
+            // with the id column. Tipo and ano are rewritten along with the month, using the same
             // column-name rules as the insert.
-            string SQL1 = "update proj_receita_desp set tipo = @Tipo, \"" + Mes.ToLower().Replace("ç", "c").Replace("\"", "\"\"") + "\" = @Valor where id ='" + id.ToString() + "';";
+            string SQL1 = "update proj_receita_desp set tipo = @Tipo, ano = @Ano, \"" + Mes.ToLower().Replace("ç", "c").Replace("\"", "\"\"") + "\" = @Valor where id ='" + id.ToString() + "';";
             using (NpgsqlConnection Conex1 = new NpgsqlConnection(StrCnn))
             {
                 Conex1.Open();
@@ -233,6 +233,7 @@ namespace EvreVik.Selects
                 {
                     Cmd1.Parameters.Add(new NpgsqlParameter("Tipo", NpgsqlDbType.Unknown) { Value = Tipo ?? "" });
                     Cmd1.Parameters.Add(new NpgsqlParameter("Valor", NpgsqlDbType.Unknown) { Value = Valor ?? "" });
+                    Cmd1.Parameters.Add(new NpgsqlParameter("Ano", NpgsqlDbType.Unknown) { Value = Ano ?? "" });
                     try
                     {
                         // Returns true even when no row has that id, such as the 0 that ReturnId
@@ -251,11 +252,11 @@ namespace EvreVik.Selects
             }
         }
         /// <summary>
-        /// Sets all twelve months of row id to Valor and rewrites tipo.
+        /// Sets all twelve months of row id to Valor and rewrites tipo and ano.
         /// </summary>
-        public bool UpdateProjReincitente(string StrCnn, string Tipo, int id, string Valor)
+        public bool UpdateProjReincitente(string StrCnn, string Tipo, string Ano, int id, string Valor)
         {
-            string SQL1 = "update proj_receita_desp set tipo = @Tipo, janeiro = @Valor, fevereiro = @Valor, marco = @Valor, abril = @Valor, " +
+            string SQL1 = "update proj_receita_desp set tipo = @Tipo, ano = @Ano, janeiro = @Valor, fevereiro = @Valor, marco = @Valor, abril = @Valor, " +
                 "maio = @Valor, junho = @Valor, julho = @Valor, agosto = @Valor, setembro = @Valor, outubro = @Valor, novembro = @Valor, " +
                 "dezembro = @Valor where id ='" + id.ToString() + "';";
             using (NpgsqlConnection Conex1 = new NpgsqlConnection(StrCnn))
@@ -265,6 +266,7 @@ namespace EvreVik.Selects
                 {
                     Cmd1.Parameters.Add(new NpgsqlParameter("Tipo", NpgsqlDbType.Unknown) { Value = Tipo ?? "" });
                     Cmd1.Parameters.Add(new NpgsqlParameter("Valor", NpgsqlDbType.Unknown) { Value = Valor ?? "" });
+                    Cmd1.Parameters.Add(new NpgsqlParameter("Ano", NpgsqlDbType.Unknown) { Value = Ano ?? "" });
                     try
                     {
                         Cmd1.ExecuteNonQuery();

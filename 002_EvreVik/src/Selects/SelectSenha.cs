@@ -119,10 +119,10 @@ namespace EvreVik.Selects
                         {
                             if (ds1.HasRows)
                             {
-                                string email = "";
-                                string senha_cripto = "";
                                 while (ds1.Read())
                                 {
+                                    string email = "";
+                                    string senha_cripto = "";
                                     if (!ds1.IsDBNull(ds1.GetOrdinal("email")))
                                         email = ds1.GetString(ds1.GetOrdinal("email"));
 
