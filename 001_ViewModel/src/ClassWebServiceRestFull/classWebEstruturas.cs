@@ -324,7 +324,7 @@ namespace ViewModel.ClassWebServiceRestFull
 
                             foreach (var c in root.rows)
                             {
-                                ListCusto.Add(new classCalcCusto(Aux.StringToInt(c.id_pai), Aux.StringToInt(c.id_prod), Aux.ConvertToBoolean(c.contem_estrutura), Aux.ConverterParaDecimal(c.custo_com_imp), Aux.ConverterParaDecimal(c.custo_com_imp)));
+                                ListCusto.Add(new classCalcCusto(Aux.StringToInt(c.id_pai), Aux.StringToInt(c.id_prod), Aux.ConvertToBoolean(c.contem_estrutura), Aux.ConverterParaDecimal(c.custo_com_imp), Aux.ConverterParaDecimal(c.custo_sem_imp)));
                             }
                         }
                     }

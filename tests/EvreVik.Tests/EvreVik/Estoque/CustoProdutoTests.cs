@@ -69,5 +69,45 @@ namespace EvreVik.Tests.Estoque
             Assert.Equal(0m, custo[1].custo_com_imp);
             Assert.Equal(0m, custo[1].custo_sem_imp);
         }
+
+        // The web version reads the rows from the web service (Estruturas/EstruturaProduto.php), every
+        // field as text; each row keeps its cost with taxes and its cost without taxes apart.
+        [Fact]
+        public async System.Threading.Tasks.Task WebVersionKeepsTheCostWithoutTaxesOfEachRow()
+        {
+            var livre = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            livre.Start();
+            string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)livre.LocalEndpoint).Port + "/";
+            livre.Stop();
+            string urlAntiga = SharedVariables.apps.UrlWebService;
+            using (var servico = new System.Net.HttpListener())
+            {
+                servico.Prefixes.Add(url);
+                servico.Start();
+                var atendido = System.Threading.Tasks.Task.Run(async () =>
+                {
+                    var pedido = await servico.GetContextAsync();
+                    byte[] json = System.Text.Encoding.UTF8.GetBytes("[{\"id_pai\":\"1\",\"id_prod\":\"2\",\"contem_estrutura\":\"false\",\"qtd\":\"2\",\"custo_com_imp\":\"5\",\"custo_sem_imp\":\"4\"}]");
+                    pedido.Response.OutputStream.Write(json, 0, json.Length);
+                    pedido.Response.Close();
+                });
+                try
+                {
+                    SharedVariables.apps.VersaoWeb = true;
+                    SharedVariables.apps.UrlWebService = url;
+
+                    var custo = await new SelectCusto().CalcCusto(banco.StrConn, 1);
+                    await atendido;
+
+                    Assert.Equal(5m, custo.Single().custo_com_imp);
+                    Assert.Equal(4m, custo.Single().custo_sem_imp);
+                }
+                finally
+                {
+                    SharedVariables.apps.VersaoWeb = false;
+                    SharedVariables.apps.UrlWebService = urlAntiga;
+                }
+            }
+        }
     }
 }
