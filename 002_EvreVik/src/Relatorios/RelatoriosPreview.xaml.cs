@@ -308,8 +308,8 @@ namespace EvreVik.Relatorios
         }
 
         /// <summary>
-        /// Each page PNG goes out as its own print job, in page order: temp.png (the first page)
-        /// first, then the others by page number (temp.2.png, ..., temp.10.png).
+        /// Each page PNG goes out as its own print job, in page order: ordering by name length,
+        /// then name, puts temp.png (the first page) first, then temp.2.png, ..., temp.10.png.
         /// </summary>
         private void btnImprimir_Click(object sender, RoutedEventArgs e)
         {
@@ -324,15 +324,9 @@ namespace EvreVik.Relatorios
                     printDoc.PrintPage += new PrintPageEventHandler(PrintPage);
 
                     var directory = new System.IO.DirectoryInfo(pathMyDocumentos);
-                    foreach (var file in directory.GetFiles().Where(x => x.Name.Equals("temp.png")))
+                    foreach (var file in directory.GetFiles().OrderBy(x => x.Name.Length).ThenBy(x => x.Name))
                     {
                         // PrintPage reads this field, so it must be set before each Print call.
-                        filename = file.FullName;
-                        printDoc.Print();
-                    }
-
-                    foreach (var file in directory.GetFiles().OrderBy(x => x.Name.Length).ThenBy(x => x.Name).Where(x => !x.Name.Equals("temp.png")))
-                    {
                         filename = file.FullName;
                         printDoc.Print();
                     }
