@@ -54,9 +54,9 @@ namespace EvreVik.Selects
                     }
                     else if (CST.Equals("02") || CST.Equals("52"))
                     {
-                        // Example: CST "52" with Pesquisa "3" gives codes containing 3 between 301
-                        // and 399, plus 999.
-                        SQL = "SELECT * from tab_enq_ipi where " + Campo + " like @pesquisa and CAST(codigo as INTEGER) BETWEEN 301 and 399 or codigo='999' order by codigo, descricao";
+                        // Example: CST "52" with Pesquisa "3" gives codes containing 3 between 201
+                        // and 299, plus 999.
+                        SQL = "SELECT * from tab_enq_ipi where " + Campo + " like @pesquisa and CAST(codigo as INTEGER) BETWEEN 201 and 299 or codigo='999' order by codigo, descricao";
                     }
                     else if (CST.Equals("04") || CST.Equals("54"))
                     {

@@ -38,11 +38,11 @@ namespace EvreVik.Selects
         public async Task<ObservableCollection<classNFeProduto>> ListaNFeProduto(string StrCnn, string Busca, string TipoBusca, int id_clifor = 0, string DataIni = "", string DataFim = "")
         {
             ListProduto = new ObservableCollection<classNFeProduto>();
-            // The web edition hands only Busca and TipoBusca to the service. StrCnn, id_clifor and
-            // the dates are not used on that path, and the service's collection is returned as is.
+            // The web edition hands Busca, TipoBusca, id_clifor and the dates to the service. StrCnn
+            // is not used on that path, and the service's collection is returned as is.
             if (SharedVariables.apps.VersaoWeb)
             {
-                ListProduto = await wProduto.ListaNFeProduto(Busca, TipoBusca);
+                ListProduto = await wProduto.ListaNFeProduto(Busca, TipoBusca, id_clifor, DataIni, DataFim);
                 return ListProduto;
             }
 

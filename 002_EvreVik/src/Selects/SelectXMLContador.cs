@@ -52,6 +52,13 @@ namespace EvreVik.Selects
                 System.IO.Directory.CreateDirectory(Pasta);
 
             List<ClassXMLs> list1 = SelectByteXMLSaida(StrConn, Mes, Ano);
+            // A failed query or an unreadable row gives null: the export stops there and the
+            // success message below is not shown.
+            if (list1 == null)
+            {
+                MessageBox.Show("Não foi possível ler os XMLs no banco de dados. Os XMLs não foram salvos.", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             // Only modelo 65 (NFCe) and 55 (NFe) are written. Files are named by chave, so a
             // repeated chave overwrites the earlier file. The LEFT JOIN repeats a note once per
             // cancellation row.
@@ -95,6 +102,11 @@ namespace EvreVik.Selects
 
             // Service notes are written regardless of modelo.
             List<ClassXMLs> list2 = SelectByteXMLServico(StrConn, Mes, Ano);
+            if (list2 == null)
+            {
+                MessageBox.Show("Não foi possível ler os XMLs no banco de dados. Os XMLs não foram salvos.", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             foreach (var x in list2)
             {
                 ExistsDir = System.IO.Directory.Exists(Pasta + @"\XML de Saida\NFSe");
@@ -115,6 +127,11 @@ namespace EvreVik.Selects
 
             // Received notes carry no cancellation XML.
             List<ClassXMLs> list3 = SelectByteXMLEntrada(StrConn, Mes, Ano);
+            if (list3 == null)
+            {
+                MessageBox.Show("Não foi possível ler os XMLs no banco de dados. Os XMLs não foram salvos.", "SSL Info", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             foreach (var x in list3)
             {
                 ExistsDir = System.IO.Directory.Exists(Pasta + @"\XML de Entrada\NFe");
@@ -125,7 +142,6 @@ namespace EvreVik.Selects
             }
 
             // Only the zip step is inside this try, so file-writing errors above go to the caller.
-            // A category whose query failed is simply absent from the archive.
             try
             {
                 // ZipFile.CreateFromDirectory throws if the target file already exists.
@@ -153,7 +169,7 @@ namespace EvreVik.Selects
 
         /// <summary>
         /// EXTRACT returns double precision, so Mes and Ano are cast to the same type in SQL. Text
-        /// that is not a number makes the cast fail, the catch runs and an empty list is returned.
+        /// that is not a number makes the cast fail, the catch runs and null is returned.
         /// </summary>
         public List<ClassXMLs> SelectByteXMLSaida(string StrConn, string Mes, string Ano)
         {
@@ -191,8 +207,8 @@ namespace EvreVik.Selects
                                     if (x[3] != DBNull.Value)
                                         by = (byte[])x["xml_cancel"];
 
-                                    // A NULL xml_nota fails the byte[] cast. The rows after it are
-                                    // then dropped and the list built so far is returned.
+                                    // A NULL xml_nota fails the byte[] cast, and the catch then
+                                    // returns null.
                                     XMLs.Add(new ClassXMLs(Convert.ToInt16(x["modelo"]), x["chave_nfe"].ToString(), (byte[])x["xml_nota"], by));
                                 }
                             }
@@ -206,6 +222,7 @@ namespace EvreVik.Selects
                         email.EnviaErro("SelectXMLContador - SelectByteXML()", ex.ToString());
                     }
 
+                    return null;
                 }
             }
 
@@ -259,6 +276,7 @@ namespace EvreVik.Selects
                         email.EnviaErro("SelectXMLContador - SelectByteXML()", ex.ToString());
                     }
 
+                    return null;
                 }
             }
 
@@ -307,6 +325,7 @@ namespace EvreVik.Selects
                         email.EnviaErro("SelectXMLContador - SelectByteXML()", ex.ToString());
                     }
 
+                    return null;
                 }
             }
 

@@ -8,11 +8,11 @@ namespace EvreVik.classWebServiceRestFull
     public class classWebNFeProduto
     {
         /// <summary>
-        /// Lists the items of a note. Busca and TipoBusca are passed through unchanged, and the
-        /// service decides how to apply them.
+        /// Lists the items of a note. Busca, TipoBusca, id_clifor and the dates are passed through
+        /// unchanged, and the service decides how to apply them.
         /// </summary>
         public async System.Threading.Tasks.Task<System.Collections.ObjectModel.ObservableCollection<ViewModel.classNFeProduto>>
-            ListaNFeProduto(string Busca, string TipoBusca)
+            ListaNFeProduto(string Busca, string TipoBusca, int id_clifor = 0, string DataIni = "", string DataFim = "")
         {
             // Created before the try so the method always returns a non-null collection, even when
             // the request or parsing fails.
@@ -28,6 +28,9 @@ namespace EvreVik.classWebServiceRestFull
                     {"Operacao","sProdutoNFe"},
                     {"Busca",Busca},
                     {"TipoBusca",TipoBusca},
+                    {"id_clifor",id_clifor.ToString()},
+                    {"DataIni",DataIni},
+                    {"DataFim",DataFim},
                     {"myCNPJ",Aux.SemFormatacao(SharedVariables.apps.myCNPJ)}
                 };
                 var content = new System.Net.Http.FormUrlEncodedContent(values);

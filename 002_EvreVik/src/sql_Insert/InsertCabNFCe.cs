@@ -173,7 +173,7 @@ namespace EvreVik.sql_Insert
                                 "@transp_placa, @transp_placa_uf, @transp_rntc, @transp_qvol, @transp_especie, @transp_pesol, @transp_pesob," +
                                 "@cobr_nfat,@cobr_vorig, @cobr_vdesc, @cobr_vliq, @infcpl, " +
                                 "@tipo_cadastro, @infadfisco, " +
-                                "@id_usuario, @id_csc, @csc_token, @pdv_tipo, @pdv_nome_cliente)";
+                                "@id_usuario, @id_csc, @csc_token, @pdv_tipo, @pdv_nome_cliente) returning id";
 
                     using (var pgCom = new NpgsqlCommand(INSERT, Conex1))
                     {
@@ -297,12 +297,9 @@ namespace EvreVik.sql_Insert
 
                         try
                         {
-                            pgCom.ExecuteNonQuery();
-
-                            // The new header id is not returned by the insert itself. It is read
-                            // back through s_NfeCab.SelectMaxID, and only after ExecuteNonQuery
-                            // succeeds.
-                            return await s_NfeCab.SelectMaxID(SharedVariables.apps.StrConn);
+                            // The insert returns the new header id itself, so a header another
+                            // terminal inserts at the same moment is never taken for this one.
+                            return Convert.ToInt32(pgCom.ExecuteScalar());
                         }
                         catch (Exception ex)
                         {
@@ -314,7 +311,7 @@ namespace EvreVik.sql_Insert
 
                     }
 
-                    // Reached only after the inner catch has handled a failed insert or id lookup.
+                    // Reached only after the inner catch has handled a failed insert.
                     return 0;
                 }
             }
