@@ -372,7 +372,7 @@ namespace EvreVik.Custom_Control
                 using (System.Diagnostics.Process exeProcess = System.Diagnostics.Process.Start(processInfo))
                 {
                     exeProcess.WaitForExit();
-                    return true;
+                    return exeProcess.ExitCode == 0;
                 }
             }
             catch (Exception ex)

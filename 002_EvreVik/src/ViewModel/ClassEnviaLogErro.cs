@@ -45,16 +45,17 @@ namespace EvreVik.ViewModel
             thread.Start();
         }
         /// <summary>
-        /// On the web version the lookup goes to classWebLogErros and id_erro is left as it was.
-        /// Otherwise it returns the first untransmitted error, or "" when there is none.
+        /// On the web version the lookup goes to classWebLogErros, which gives back the row's
+        /// id_erro. Otherwise it returns the first untransmitted error, or "" when there is none.
         /// </summary>
         public async Task<string> BuscaErro(string StrConn)
         {
             var wErros = new classWebLogErros();
             if (SharedVariables.apps.VersaoWeb)
             {
-                              
-                return await wErros.BuscaErro();
+                string erro = await wErros.BuscaErro();
+                id_erro = wErros.id_erro;
+                return erro;
             }
 
 

@@ -15,6 +15,8 @@ namespace EvreVik.classWebServiceRestFull
     {
         private App app = Application.Current as App;        
         classAuxiliarTelas Aux = new classAuxiliarTelas();
+        /// <summary>The id_erro of the row the last BuscaErro returned.</summary>
+        public int id_erro = 0;
 
         /// <summary>
         /// Retorna o erro do log do web Service
@@ -51,6 +53,7 @@ namespace EvreVik.classWebServiceRestFull
                     // Only the first row's erro is returned, and any further rows are ignored.
                     foreach (var c in root.rows)
                     {                        
+                        id_erro = Aux.StringToInt(c.id_erro);
                         return c.erro;
                     }
                 }

@@ -67,10 +67,10 @@ namespace EvreVik.classWebServiceRestFull
             }
             catch (Exception ex)
             {
-                // Any failure is only written to the console: network errors, bad JSON, a null
-                // root or null rows. The caller then gets whatever was collected, possibly an
-                // empty list.
-                Console.WriteLine(ex.ToString());
+                // Any failure (network errors, bad JSON, a null root or null rows) is shown to the
+                // user, as the database path of SelectGrupoProduto.ListaGrupo does; the caller then
+                // gets whatever was collected, possibly an empty list.
+                MessageBox.Show("classWebGrupoProduto - ListaGrupo()" + "\r\n\r\n" + ex.ToString(), "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             return ListGrupo;

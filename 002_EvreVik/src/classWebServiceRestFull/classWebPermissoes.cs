@@ -106,8 +106,8 @@ namespace EvreVik.classWebServiceRestFull
         }
 
         /// <summary>
-        /// Returns the server's value as is. An empty body becomes 0, and a parse or network
-        /// failure also returns 0, so 0 has more than one meaning.
+        /// Returns the server's value as is. An empty body becomes 0; a parse or network failure is
+        /// shown to the user and also returns 0.
         /// </summary>
         public async Task<Int32> MaxIdPermissao()
         {
@@ -129,9 +129,9 @@ namespace EvreVik.classWebServiceRestFull
                     return System.Convert.ToInt32(StringJson);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show("classWebPermissoes - MaxIdPermissao()" + "\r\n\r\n" + ex.ToString(), "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             return 0;
         }
