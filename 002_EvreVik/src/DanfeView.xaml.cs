@@ -242,9 +242,7 @@ namespace EvreVik
 
                 string NomeParametro = "";
                 int IndexParametro = 1;
-                // ID must fit in a 16-bit integer, or Convert.ToInt16 throws and the outer catch
-                // reports it.
-                await s_Duplicata.ListaCadTitulo(SharedVariables.apps.StrConn, Convert.ToInt16(ID), 0, 0, 0, 0, id_destinatario, "REC");
+                await s_Duplicata.ListaCadTitulo(SharedVariables.apps.StrConn, Convert.ToInt32(ID), 0, 0, 0, 0, id_destinatario, "REC");
                 foreach (classCadastroTitulo c in s_Duplicata.ListCadTitulo)
                 {
                     // Only 11 installments fit, as parameters Ft1 to Ft11; titles with payment

@@ -460,14 +460,14 @@ namespace EvreVik
 
                             if (TabelaDeProduto.ShowDialog() == true)
                             {
-
+                                s_produ.ListProduto = app.Produto;
                             }
                         }
                         int myid_prod = 0;
                         if (s_produ.ListProduto != null && s_produ.ListProduto.Count > 0 && s_produ.ListProduto.Count < 2)
                         {
-                            if (app.Produto != null) { 
-                                foreach (global::ViewModel.classProduto p in app.Produto)
+                            if (s_produ.ListProduto != null) { 
+                                foreach (global::ViewModel.classProduto p in s_produ.ListProduto)
                                 {
                                     myid_prod = p.id_prod;
                                     myList.Clear();

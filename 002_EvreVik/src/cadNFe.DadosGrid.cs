@@ -112,8 +112,8 @@ namespace EvreVik
 
                 var listClifor = from n in s_clifor.ListClifor
 
-                                 where n.id_clifor == id_destinatario
-                                     && n.razaosocial == dest_razao_social
+                                 where n.id_clifor == p_gridNFe.id_destinatario
+                                     && n.razaosocial == p_gridNFe.dest_razao_social
                                  select n;
                     // If no client matches, Cliente_CRT and dest_ie keep the values from the
                     // previous invoice. If several match, the last one wins.

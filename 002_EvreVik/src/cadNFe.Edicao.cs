@@ -516,6 +516,7 @@ namespace EvreVik
 				Habilit = true;
 				InsertOuEdite = "I";
 				tipo_cadastro = "C";
+				await LimpaCampos();
 				Habilitado(true);
 
 				TipTitulo.Text = "Novo Cadastro";
@@ -531,7 +532,6 @@ namespace EvreVik
 				id_destinatario = 0;
 				edtSituacao.Text = "Em Digitação";
 				if (s_Repre.ListRepresentanteDoCliente != null) s_Repre.ListRepresentanteDoCliente.Clear();
-				await LimpaCampos();
 
 				// NatOp is applied after LimpaCampos, because LimpaCampos blanks edtNatOper.
 				// Swapping the two lines would lose the default.

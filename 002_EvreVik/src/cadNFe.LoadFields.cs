@@ -490,7 +490,7 @@ namespace EvreVik
                 }));
             });
 
-            if (String.IsNullOrEmpty(myListChaves.ItemsSource as string))
+            if (myListChaves.Items.Count == 0)
             {
                 btnAddProduto.Visibility = Visibility.Collapsed;
                 btnAddChave.Visibility = Visibility.Collapsed;

@@ -316,8 +316,7 @@ namespace EvreVik.Relatorios
 
                 ObservableCollection<classConfigGeral_Logo> NFLogo = await s_Gerais.ListaGerais(SharedVariables.apps.StrConn);
                 ObservableCollection<classNFeProduto> NFProduto = await s_NFeProduto.ListaNFeProduto(SharedVariables.apps.StrConn, ID, "ID_NFE", 0, "", "");
-                // ID must fit in Int16; values above 32767 throw OverflowException.
-                ObservableCollection<Pagamentos> NFPagamentos = await pdv.ListaPagamentos(SharedVariables.apps.StrConn, Convert.ToInt16(ID));
+                ObservableCollection<Pagamentos> NFPagamentos = await pdv.ListaPagamentos(SharedVariables.apps.StrConn, Convert.ToInt32(ID));
 
                 // These names must match the dataset names declared in rlCupomRecibo.rdlc.
                 ReportDataSource dsNFCab = new ReportDataSource("nfeCab", NfeCab);
