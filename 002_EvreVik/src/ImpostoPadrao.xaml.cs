@@ -517,8 +517,9 @@ namespace EvreVik
                                     }
                                     // A reduction field the rule disables is reset to "0", so a
                                     // non-applicable value is saved as zero rather than as the old
-                                    // text.
-                                    if (!edtAliqReduBC.IsEnabled)
+                                    // text. Only the rule counts: outside edit mode, e.g. while
+                                    // restoring, the loaded value is kept.
+                                    if (!RegraHabilit(c.regra))
                                         edtAliqReduBC.Text = "0";
                                     break;
                                 case "pICMS":
@@ -534,7 +535,7 @@ namespace EvreVik
                                     }
                                     // Same rule as the base reduction: a disabled normal rate is
                                     // saved as "0".
-                                    if (!edtAliqICMsNormal.IsEnabled)
+                                    if (!RegraHabilit(c.regra))
                                         edtAliqICMsNormal.Text = "0";
                                     break;
                                 // These fields have no control on this window, so their rules are

@@ -129,15 +129,14 @@ namespace EvreVik
                     {
                         string INSERT = "insert into clifor_fone (codtipofone, ddd, numerofone, f_contato, f_setor, id_clifor) values (@codtipofone, @ddd, @numerofone, @f_contato, @f_setor, @id_clifor ) ";
                         // Dashes are stripped and re-placed. For example, "1234-5678" becomes
-                        // "1234-5678", "912345678" becomes "91234-5678", a 10-digit "9123456789"
-                        // becomes "91234-5678" with digits past the ninth dropped, and fewer than
-                        // 8 characters are stored unchanged.
+                        // "1234-5678", "912345678" becomes "91234-5678", and any other length,
+                        // such as a 10-digit "1191234567" with the area code, is stored unchanged.
                         string fone = edtNumero.Text.Replace("-", "");
                         if (fone.Length == 8)
                         {
                             fone = fone.Substring(0, 4) + "-" + fone.Substring(4, 4);
                         }
-                        else if (fone.Length >= 9)
+                        else if (fone.Length == 9)
                         {
                             fone = fone.Substring(0, 5) + "-" + fone.Substring(5, 4);
                         }
@@ -187,7 +186,7 @@ namespace EvreVik
                         {
                             fone = fone.Substring(0, 4) + "-" + fone.Substring(4, 4);
                         }
-                        else if (fone.Length >= 9)
+                        else if (fone.Length == 9)
                         {
                             fone = fone.Substring(0, 5) + "-" + fone.Substring(5, 4);
                         }

@@ -82,9 +82,11 @@ namespace EvreVik
             this.btnBusca.Visibility = Visibility.Hidden;
             this.btnGeraNovoCPF.Visibility = Visibility.Hidden;
             // The constructor does not wait for this call, so _myTag can start before the lookup
-            // combos have their items.
-            CarregaDadosAsync();
+            // combos have their items; _myTag awaits Carregamento before it restores a row.
+            Carregamento = CarregaDadosAsync();
         }
+
+        private System.Threading.Tasks.Task Carregamento;
 
         bool Estado_SelectionChanged = true;
         Stopwatch watch = new Stopwatch();
@@ -95,7 +97,7 @@ namespace EvreVik
         /// thread, so the loads finish in no fixed order and this method returns before any list is
         /// filled. The desktop version awaits them one after another.
         /// </summary>
-        private async void CarregaDadosAsync()
+        private async System.Threading.Tasks.Task CarregaDadosAsync()
         {
 
             if (SharedVariables.apps.VersaoWeb)
@@ -338,6 +340,8 @@ namespace EvreVik
                 imgAdd.Tag = "D";
             }
 
+            // The loader's combo resets must run before a row is restored, or they clear its state.
+            await Carregamento;
             // The carrier list is loaded for every record type, because the default-carrier combo
             // is bound here whatever the tag is.
             cbxTrans.ItemsSource = await sTransp.ListaClifor(SharedVariables.apps.StrConn, "T", "SEM_BUSCA", "");

@@ -66,7 +66,8 @@ namespace EvreVik
         #region Pesquisa
         /// <summary>
         /// Loads the product whose codauxiliar is strCodProd and fills every tab from the first
-        /// returned row. If no row is found, the form is left unchanged and a message is shown.
+        /// returned row. If no row is found, the form is left unchanged and a message is shown;
+        /// after that message, or an error message, OnActivated no longer searches.
         /// tipo is passed unchanged to ConsultaProduto.Select.
         /// </summary>
         private void BuscaProd(int tipo)
@@ -398,13 +399,19 @@ namespace EvreVik
                     _CamposPreenchidos = true;
                 }
                 else
+                {
+                    // Closing the message reactivates the window; _NoCreate keeps OnActivated from
+                    // searching again and showing it endlessly.
+                    _NoCreate = true;
                     MessageBox.Show("Item não encontrado. \nVerifique o código auxiliar!", "Pesquisa", MessageBoxButton.OK, MessageBoxImage.Information);
+                }
             }
             catch (Exception erro)
             {
                 // After a failure partway through, some fields hold new values and others old
                 // ones. ValidaPreenchidos runs before the message is shown.
                 ValidaPreenchidos();
+                _NoCreate = true;
                 MessageBox.Show("Erro: " + erro, "Busca Erros", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }

@@ -76,11 +76,11 @@ namespace EvreVik
                 {
                     case MessageBoxResult.Yes:
 
-                        await auxFoto.ExcluirtFoto(Id_Produto, apps.StrConn); //Tem que apagar a foto antes do produto!
-
                         #region Se for Versao Web
                         if (apps.VersaoWeb)
                         {
+                            await auxFoto.ExcluirtFoto(Id_Produto, apps.StrConn); //Tem que apagar a foto antes do produto!
+
                             // When the web delete reports success the local delete is skipped.
                             // When it returns false, execution falls through to the direct
                             // database delete below.
@@ -97,7 +97,9 @@ namespace EvreVik
                         {
                             Conex1.Open();
 
-                            string DELETE = "delete from produto_cad where id_prod = @id_prod";
+                            // The photo goes in the same command, so a refused product delete
+                            // rolls it back and the photo stays with the product.
+                            string DELETE = "delete from produto_foto where id_produto = @id_prod; delete from produto_cad where id_prod = @id_prod";
 
                             using (NpgsqlCommand pgCom = new NpgsqlCommand(DELETE, Conex1))
                             {
