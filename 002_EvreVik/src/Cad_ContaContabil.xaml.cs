@@ -535,19 +535,16 @@ namespace EvreVik
                             return;
                         }
                         else
+                            // The three statements go in one command, so they are applied together
+                            // or not at all: a delete refused by the database also undoes the moves
+                            // to the parent, and the account is inactivated below instead.
                             if (await Update.ExcSql(SharedVariables.apps.StrConn,
                                                     "update nfe_duplicata set id_conta_contabil='"
-                                                    + id_pai.ToString() + "' where id_conta_contabil ='" + id_conta.ToString() + "';"))
+                                                    + id_pai.ToString() + "' where id_conta_contabil ='" + id_conta.ToString() + "';"
+                                                    + "update conta_contabil set id_pai='" + id_pai.ToString() + "' where id_pai ='" + id_conta.ToString() + "';"
+                                                    + "delete from conta_contabil where id ='" + id_conta.ToString() + "';"))
                         {
-                            if (await Update.ExcSql(SharedVariables.apps.StrConn,
-                                "update conta_contabil set id_pai='" + id_pai.ToString() + "' where id_pai ='" + id_conta.ToString() + "';"))
-                            {
-                                if (await Update.ExcSql(SharedVariables.apps.StrConn,
-                                "delete from conta_contabil where id ='" + id_conta.ToString() + "';"))
-                                {
-                                    Atualizar();
-                                }
-                            }
+                            Atualizar();
                         }
                         else
                         {

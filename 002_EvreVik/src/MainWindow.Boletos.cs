@@ -444,7 +444,7 @@ namespace EvreVik
                         GridLogin.Visibility = Visibility.Hidden;
                     }
                     AtualizaIBPT();
-                    if (SharedVariables.apps.myCNPJ.Equals("11.222.333/0001-81")) rbOutSource.Visibility = Visibility.Visible;//só a empresa desenvolvedora enxerga o OutSource, nem visualiza as dependencias no META BASE, pois o ERP base rodado no servidor
+                    if ("11.222.333/0001-81".Equals(SharedVariables.apps.myCNPJ)) rbOutSource.Visibility = Visibility.Visible;//só a empresa desenvolvedora enxerga o OutSource, nem visualiza as dependencias no META BASE, pois o ERP base rodado no servidor
                 }
                 else
                 {

@@ -97,9 +97,9 @@ namespace EvreVik
 
         /// <summary>
         /// Spreads the invoice amount evenly over the installments and stores each value in
-        /// nfe_duplicata. The rounding remainder goes on the first installment. Precondition: the
-        /// first installment's id_prazoPag matches a payment term with a nonzero qtd_parcela. If
-        /// none matches, QtdParcela stays 0 and the division throws DivideByZeroException.
+        /// nfe_duplicata. The rounding remainder goes on the first installment. If the first
+        /// installment's id_prazoPag matches no payment term, QtdParcela stays 0: a message is
+        /// shown, nothing is changed and false is returned.
         /// </summary>
         private async Task<bool> ReCALCULAR_Titulo()
         {
@@ -148,6 +148,12 @@ namespace EvreVik
                         break;
                     }
                 }
+            }
+
+            if (QtdParcela == 0)
+            {
+                MessageBox.Show("O prazo de pagamento do Título não foi encontrado. As duplicatas não foram recalculadas!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                return false;
             }
 
             //Recalcular o valor do título conforme valor da fatura.

@@ -471,6 +471,14 @@ namespace EvreVik.NFSe
                 }
             }
 
+            // With no term matching the template, QtdParcela stays 0: the old installments are
+            // kept and nothing is recalculated.
+            if (QtdParcela == 0)
+            {
+                MessageBox.Show("O prazo de pagamento do Título não foi encontrado. As duplicatas não foram recalculadas!", "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
+
             // Deletes every installment of this note for this client before new ones are inserted.
             // The in-memory list is cleared to match.
             await sql.ExcSql(SharedVariables.apps.StrConn, "delete from nfe_duplicata where id_nfs = '" + id_nfse + "' and id_clifor = '" + item.id_clifor + "';");
@@ -478,8 +486,7 @@ namespace EvreVik.NFSe
 
             decimal ValorFatura = Aux.ConverterParaDecimal(edtValLiq.Text);
 
-            // QtdParcela must be above zero. If no term matches the template, it stays 0 and this
-            // division throws.
+            // QtdParcela is above zero here: a template with no matching term returned above.
             decimal vParcela = ValorFatura / QtdParcela;
             // Rounds to two decimals with the current culture: 100.00 over 3 gives 33.33 each.
             vParcela = decimal.Parse(string.Format("{0:0.00}", vParcela));
