@@ -466,13 +466,11 @@ namespace EvreVik
                         int myid_prod = 0;
                         if (s_produ.ListProduto != null && s_produ.ListProduto.Count > 0 && s_produ.ListProduto.Count < 2)
                         {
-                            if (s_produ.ListProduto != null) { 
-                                foreach (global::ViewModel.classProduto p in s_produ.ListProduto)
-                                {
-                                    myid_prod = p.id_prod;
-                                    myList.Clear();
-                                    myList.Add(new SelectsTelaXml.prodFornecedor(0, p.id_prod, p.codigo, p.descricao, p.unid_uso, p.ax_padrao, p.controlar_estoque, p.cfop_entrada.ToString()));
-                                }
+                            foreach (global::ViewModel.classProduto p in s_produ.ListProduto)
+                            {
+                                myid_prod = p.id_prod;
+                                myList.Clear();
+                                myList.Add(new SelectsTelaXml.prodFornecedor(0, p.id_prod, p.codigo, p.descricao, p.unid_uso, p.ax_padrao, p.controlar_estoque, p.cfop_entrada.ToString()));
                             }
                         }
                         
