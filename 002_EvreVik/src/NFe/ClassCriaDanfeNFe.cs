@@ -104,14 +104,17 @@ namespace EvreVik.NFe
                     string NovaChave = "";
                     // Version "F" splits the key into 11 groups of 4 separated by spaces, for
                     // example "01234567..." becomes "0123 4567 ...". A key shorter than 44
-                    // characters throws here, and the later formatting steps are then skipped.
+                    // characters, such as the empty key of a receipt, is kept as it is.
                     if (SharedVariables.apps.TipoVersao.Equals("F"))
                     {
-                        for (int i = 0; i < 44; i += 4)
+                        if (x.chave_nfe.Length >= 44)
                         {
-                            NovaChave += x.chave_nfe.Substring(i, 4) + " ";
+                            for (int i = 0; i < 44; i += 4)
+                            {
+                                NovaChave += x.chave_nfe.Substring(i, 4) + " ";
+                            }
+                            x.chave_nfe = NovaChave.TrimEnd();
                         }
-                        x.chave_nfe = NovaChave.TrimEnd();
                     }
                     else
                     {
@@ -123,8 +126,15 @@ namespace EvreVik.NFe
                     }
 
                     // The numeric mask puts back the leading zeros that UInt64 drops, for example
-                    // "12345678000199" becomes "12.345.678/0001-99". A non-numeric value throws.
-                    x.emi_cnpj = Convert.ToUInt64(x.emi_cnpj).ToString(@"00\.000\.000\/0000-00");
+                    // "12345678000199" becomes "12.345.678/0001-99". A non-numeric value is kept
+                    // as it is.
+                    try
+                    {
+                        x.emi_cnpj = Convert.ToUInt64(x.emi_cnpj).ToString(@"00\.000\.000\/0000-00");
+                    }
+                    catch (Exception)
+                    {
+                    }
 
                     try
                     {

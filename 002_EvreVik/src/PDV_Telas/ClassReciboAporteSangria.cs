@@ -106,8 +106,8 @@ namespace EvreVik.PDV_Telas
         }
 
         /// <summary>
-        /// Page size and margins come from the report defaults. Any exception is caught and not
-        /// shown.
+        /// Page size and margins come from the report defaults. Any exception is caught and shown
+        /// in a message.
         /// </summary>
         public void Imprimir(LocalReport relatorio, string NomeImpressora)
         {
@@ -131,6 +131,8 @@ namespace EvreVik.PDV_Telas
             }
             catch (Exception ex)
             {
+                // The only caller is async void, so the failure is shown here instead of thrown.
+                System.Windows.MessageBox.Show("Não foi possível imprimir o recibo.\r\n\r\n" + ex.Message, "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

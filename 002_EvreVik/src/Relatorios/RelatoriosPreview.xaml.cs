@@ -343,9 +343,12 @@ namespace EvreVik.Relatorios
             {
                 // Drawn at the top-left corner, sized from the image's own resolution.
                 // HasMorePages is never set, so each job prints one page.
-                System.Drawing.Image imgs = System.Drawing.Image.FromFile(filename);
-                System.Drawing.Point p = new System.Drawing.Point(0, 0);
-                e.Graphics.DrawImage(imgs, p);
+                // Disposed after drawing, so the PNG is not left locked for the later deletions.
+                using (System.Drawing.Image imgs = System.Drawing.Image.FromFile(filename))
+                {
+                    System.Drawing.Point p = new System.Drawing.Point(0, 0);
+                    e.Graphics.DrawImage(imgs, p);
+                }
             }
             catch (Exception es)
             {

@@ -369,7 +369,7 @@ namespace EvreVik.classWebServiceRestFull
                             {
                                 ListCusto.Add(new classCalcCusto(Aux.StringToInt(c.id_pai), Aux.StringToInt(c.id_prod),
                                     Aux.ConvertToBoolean(c.contem_estrutura), Aux.ConverterParaDecimal(c.custo_com_imp), 
-                                    Aux.ConverterParaDecimal(c.custo_com_imp)));
+                                    Aux.ConverterParaDecimal(c.custo_sem_imp)));
                             }
                         }
                     }
