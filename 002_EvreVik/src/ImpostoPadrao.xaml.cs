@@ -80,9 +80,11 @@ namespace EvreVik
                         // blank instead of stale.
                         edtCFOPDescImpNFe.Text = "";
                         //Preecnhe CFOP
-                        await s_cfop.ListaCFOP(SharedVariables.apps.StrConn, x.cfop_entrada.ToString(),"", "E", false);
+                        // The returned list is used, not s_cfop.ListCFOP, which the exit lookup
+                        // below replaces while this one is still awaited (web version).
+                        var ListEntrada = await s_cfop.ListaCFOP(SharedVariables.apps.StrConn, x.cfop_entrada.ToString(),"", "E", false);
 
-                        foreach (classCFOP c in s_cfop.ListCFOP)
+                        foreach (classCFOP c in ListEntrada)
                         {
                             // A null entry ends the scan.
                             if (c == null)
@@ -119,9 +121,9 @@ namespace EvreVik
                     Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(async () =>
                     {
                         //Preecnhe CFOP
-                        await s_cfop.ListaCFOP(SharedVariables.apps.StrConn, x.cfop_saida.ToString(), "", "S", false);
+                        var ListSaida = await s_cfop.ListaCFOP(SharedVariables.apps.StrConn, x.cfop_saida.ToString(), "", "S", false);
 
-                        foreach (classCFOP c in s_cfop.ListCFOP)
+                        foreach (classCFOP c in ListSaida)
                         {
                             if (c == null)
                             {
@@ -176,6 +178,8 @@ namespace EvreVik
                                     {
                                         edtDescEnqIPI.Text = c.descricao;
                                     }
+                                    // The lookup always adds code 999 after the match, which would clear it.
+                                    break;
                                 }
                                 else
                                 {
@@ -354,6 +358,7 @@ namespace EvreVik
                 cbxCST_ICMS.SelectedIndex = -1;
                 cbxCST_PIS.SelectedIndex = -1;
                 cbxCST_Cofins.SelectedIndex = -1;
+                Progress(false);
             }
             else
             {
