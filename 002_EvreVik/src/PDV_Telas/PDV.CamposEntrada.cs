@@ -614,11 +614,11 @@ namespace EvreVik.PDV_Telas
 
         private bool VerificaDescontoMaximoPorItem()
         {
-            // sd is the discount as a percentage of the unit price in edtValor, not of qty ×
-            // price. With price 200, max_desc_venda 10 and discount 25, sd is 12.5, so it is
-            // rejected and the message shows 20 as the limit.
-            decimal sd = (Aux.ConverterParaDecimal(edtDescProd.Text) * 100) / Aux.ConverterParaDecimal(edtValor.Text);
-            decimal x = (Aux.ConverterParaDecimal(edtValor.Text) * (max_desc_venda / 100));
+            // sd is the discount as a percentage of the line total, qty × price. With qty 2,
+            // price 200, max_desc_venda 10 and discount 25, sd is 6.25, so it is accepted; the
+            // limit in the message is 40.
+            decimal sd = (Aux.ConverterParaDecimal(edtDescProd.Text) * 100) / (Aux.ConverterParaDecimal(edtQtd.Text) * Aux.ConverterParaDecimal(edtValor.Text));
+            decimal x = ((Aux.ConverterParaDecimal(edtQtd.Text) * Aux.ConverterParaDecimal(edtValor.Text)) * (max_desc_venda / 100));
 
             if (sd > max_desc_venda)
             {
