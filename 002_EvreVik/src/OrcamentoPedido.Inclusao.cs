@@ -327,7 +327,7 @@ namespace EvreVik
                     using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
                     {
                         Conex1.Open();
-                        string INSERT = "insert into pedido_prod_cliente (id_pedido, id_prod, cod_cliente, qtd, vlr_unit, vlr_desc, vlr_total, aliq_ipi, prc_desc_promo, num_item_cli, tipo_desconto ) values (@id_pedido, @id_prod, @cod_cliente, @qtd, @vlr_unit, @vlr_desc, @vlr_total, @aliq_ipi, @prc_desc_promo, @num_item_cli, @tipo_desconto)";
+                        string INSERT = "insert into pedido_prod_cliente (id_pedido, id_prod, cod_cliente, qtd, vlr_unit, vlr_desc, vlr_total, aliq_ipi, prc_desc_promo, num_item_cli, tipo_desconto ) values (@id_pedido, @id_prod, @cod_cliente, @qtd, @vlr_unit, @vlr_desc, @vlr_total, @aliq_ipi, @prc_desc_promo, @num_item_cli, @tipo_desconto) returning id";
                         using (NpgsqlCommand pgCom = new NpgsqlCommand(INSERT, Conex1))
                         {
                             pgCom.Parameters.AddWithValue("id_pedido", UtimoIdOrdem);
@@ -349,7 +349,7 @@ namespace EvreVik
 
                             try
                             {
-                                pgCom.ExecuteNonQuery();
+                                UtimoIdOrdemProd = Convert.ToInt32(pgCom.ExecuteScalar());
                                 Atualizar = true;
                             }
                             catch (Exception ex)
@@ -387,9 +387,9 @@ namespace EvreVik
 
                 if (Atualizar)
                 {
-                    // The new item's id is read back as the table maximum. This assumes no other
-                    // insert lands in between.
-                    UtimoIdOrdemProd = await sPedido.MaxIdPedidoProd(SharedVariables.apps.StrConn);
+                    // The desktop insert returned the new item's id itself. The web version reads
+                    // it back as the table maximum, which assumes no other insert lands in between.
+                    if (SharedVariables.apps.VersaoWeb) UtimoIdOrdemProd = await sPedido.MaxIdPedidoProd(SharedVariables.apps.StrConn);
 
                     if (sPedido.ListPedidoProduto == null)
                         sPedido.ListPedidoProduto = new ObservableCollection<ViewModel.classPedidoProdCliente>();
@@ -548,7 +548,7 @@ namespace EvreVik
                 using (NpgsqlConnection Conex1 = new NpgsqlConnection(SharedVariables.apps.StrConn))
                 {
                     Conex1.Open();
-                    string INSERT = "insert into pedido_cliente (id_clifor, id_prazo_pag, fase_pedido, fase_pcp, tipo_frete, id_user, ped_obs, id_transp, id_email, tipo, num_oc_cliente, id_representante) values (@id_clifor, @id_prazo_pag, @fase_pedido, @fase_pcp, @tipo_frete, @id_user, @ped_obs, @id_transp, @id_email, @tipo, @num_oc_cliente, @id_representante)";
+                    string INSERT = "insert into pedido_cliente (id_clifor, id_prazo_pag, fase_pedido, fase_pcp, tipo_frete, id_user, ped_obs, id_transp, id_email, tipo, num_oc_cliente, id_representante) values (@id_clifor, @id_prazo_pag, @fase_pedido, @fase_pcp, @tipo_frete, @id_user, @ped_obs, @id_transp, @id_email, @tipo, @num_oc_cliente, @id_representante) returning id_pedido";
                     using (NpgsqlCommand pgCom = new NpgsqlCommand(INSERT, Conex1))
                     {
                         pgCom.Parameters.AddWithValue("id_clifor", id_clifor);
@@ -589,7 +589,7 @@ namespace EvreVik
 
                         try
                         {
-                            pgCom.ExecuteNonQuery();
+                            UtimoIdOrdem = Convert.ToInt32(pgCom.ExecuteScalar());
                             Atualizar = true;
                         }
                         catch (Exception ex)
@@ -604,9 +604,10 @@ namespace EvreVik
 
             if (Atualizar)
             {
-                // The header id is read back as the table maximum. Items inserted later depend on
-                // this value being the new row's id.
-                UtimoIdOrdem = await sPedido.MaxIdPedido(SharedVariables.apps.StrConn);
+                // The desktop insert returned the new header id itself. The web version reads it
+                // back as the table maximum. Items inserted later depend on this value being the
+                // new row's id.
+                if (SharedVariables.apps.VersaoWeb) UtimoIdOrdem = await sPedido.MaxIdPedido(SharedVariables.apps.StrConn);
                 // The header enters the list with total 0 and status "1". Its totals are not
                 // computed here.
                 sPedido.ListOrcamentoPedido.Add(new ViewModel.classOrcamentoPedido(UtimoIdOrdem, id_clifor, cnpj, razaosocial, "", DateTime.Now.Date, id_prazo_pag, desc_prazo, "1", 0.0M, tipo_frete, SharedVariables.apps.id_user, ObsPedido.Trim(), "", id_transp, false, 0, 0, false, false, id_email, email, TipoCadastro, "", edtNOrdeCompra.Text.Trim(), UF, 0));

@@ -40,7 +40,7 @@ namespace EvreVik
 
                     string INSERT = "insert into pedido_cliente (id_clifor, id_prazo_pag, fase_pcp, tipo_frete, id_user, ped_obs, " +
                                                                 "id_transp, id_email, tipo) values (@id_clifor, @id_prazo_pag, @fase_pcp, @tipo_frete, @id_user, @ped_obs, " +
-                                                                "@id_transp, @id_email, @tipo)";
+                                                                "@id_transp, @id_email, @tipo) returning id_pedido";
 
                     using (NpgsqlCommand pgCom = new NpgsqlCommand(INSERT, Conex1))
                     {
@@ -60,8 +60,7 @@ namespace EvreVik
 
                         try
                         {
-                            pgCom.ExecuteNonQuery();
-                            UtimoIdOrdem = await s_pedido.MaxIdPedido(SharedVariables.apps.StrConn);
+                            UtimoIdOrdem = Convert.ToInt32(pgCom.ExecuteScalar());
                             s_pedido.ListOrdemProducao.Add(new classOrcamentoPedido(UtimoIdOrdem, id_clifor, cnpj, razaosocial, "", DateTime.Now.Date, id_prazo_pag, desc_prazo, "1",
                                             0.0M, tipo_frete, SharedVariables.apps.id_user, ObsPedido.Trim(), "", id_transp, false, 0, 0,
                                             false, false, id_email, email, "P", "2", "", UF, 0));
