@@ -327,12 +327,11 @@ namespace EvreVik.Selects
                         Conex1.Open();
                         for (int mes = 1; mes <= 12; mes++)
                         {
-                            // Each pass runs a cross join of two subqueries for that month. ee groups by
-                            // ano, so a month with no 'E' movements yields no row, and that month
-                            // is later filled with 0. ss has no GROUP BY, so it always yields one
-                            // row, with the CASE turning an empty sum into 0.
+                            // Each pass runs a cross join of two subqueries for that month. Neither
+                            // has a GROUP BY, so each always yields one row, with the CASE turning an
+                            // empty sum into 0.
                             string SQL = "select "+ mes.ToString() +" as mes, ee.ano, (ee.v_entrada - ss.v_saida) as realizado from "+
-                                     "(select b.ano, CASE WHEN(sum(b.valor) IS NULL) THEN('0') ELSE sum(b.valor) END as v_entrada from banco_movimentos b where ano = '" + ano.ToString() + "' and b.mes = '" + mes.ToString() + "' and b.tipo_movimento = 'E' GROUP BY b.ano) as ee, "+
+                                     "(select max(b.ano) as ano, CASE WHEN(sum(b.valor) IS NULL) THEN('0') ELSE sum(b.valor) END as v_entrada from banco_movimentos b where ano = '" + ano.ToString() + "' and b.mes = '" + mes.ToString() + "' and b.tipo_movimento = 'E') as ee, "+
                                      "(select CASE WHEN(sum(b.valor) IS NULL) THEN('0') ELSE sum(b.valor) END as v_saida from banco_movimentos b where ano = '" + ano.ToString() + "' and b.mes = '" + mes.ToString() + "' and b.tipo_movimento = 'S') as ss";
 
                             using (NpgsqlCommand Cmd1 = new NpgsqlCommand(SQL, Conex1))
@@ -409,10 +408,9 @@ namespace EvreVik.Selects
 
                             // Balance is cumulative from month 1 through mes, entries minus exits.
                             // For example, with mes = 3, 'E' totalling 1000 and 'S' totalling 400,
-                            // the result is 600. If either side has no rows its sum is null, the
-                            // difference is null, and the method returns 0.
-                            string SQL = "select (dd.entrada - cc.saida) as valor from (select sum(b.valor) as entrada from banco_movimentos b where b.mes BETWEEN '1' and '" + mes.ToString() + "' and ano = '" + ano.ToString() + "' and b.tipo_movimento = 'E') as dd, " +
-                                                                                    "(select sum(b.valor) as saida from banco_movimentos b where b.mes BETWEEN '1' and '" + mes.ToString() + "' and ano = '" + ano.ToString() + "' and b.tipo_movimento = 'S') as cc ";
+                            // the result is 600. A side with no rows counts as 0.
+                            string SQL = "select (dd.entrada - cc.saida) as valor from (select coalesce(sum(b.valor), 0) as entrada from banco_movimentos b where b.mes BETWEEN '1' and '" + mes.ToString() + "' and ano = '" + ano.ToString() + "' and b.tipo_movimento = 'E') as dd, " +
+                                                                                    "(select coalesce(sum(b.valor), 0) as saida from banco_movimentos b where b.mes BETWEEN '1' and '" + mes.ToString() + "' and ano = '" + ano.ToString() + "' and b.tipo_movimento = 'S') as cc ";
 
                             using (NpgsqlCommand Cmd1 = new NpgsqlCommand(SQL, Conex1))
                             {
