@@ -342,10 +342,12 @@ namespace EvreVik.sql_Insert
                 string StringJson = "[{\"id_prod\":\"" + id_prod.ToString() + "\"," +
                 "\"qtd\":\"" + Aux.ReplaceVirgula(qtd.ToString()) + "\"," +
                 "\"id_user\":\"" + id_user.ToString() + "\"," +
-                "\"id_pedido\":\"null\"" +
+                "\"id_pedido\":\"null\"," +
+                "\"id_nfe\":\"null\"," +
+                "\"id_nf_prod\":\"null\"" +
                 "}]";
 
-                return await wEstoque.InsertEstoque("iEstoque", StringJson);
+                return await wEstoque.InsertEstoque("iAxReserNFe", StringJson);
             }
             else
             {
