@@ -237,12 +237,10 @@ namespace EvreVik
                                         {
                                             edtCFOPDesc.Text = item2.descricao;
                                         }
+                                        txtcfop.Text = item2.descricao;
 
                                         break;
                                     }
-                                    // Entries passed over before the matching one each overwrite
-                                    // txtcfop, so it holds the description of the last entry read.
-                                    txtcfop.Text = item2.descricao;
                                 }
                             }
 
