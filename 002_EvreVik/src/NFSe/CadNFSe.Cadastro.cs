@@ -515,7 +515,7 @@ namespace EvreVik.NFSe
                             "\",\"data_lancamento\":\"" + DateTime.Now.ToShortDateString().Replace("/", ".") +
                             "\",\"dvenc\":\"" + datapagar.Date.ToShortDateString().Replace("/", ".") +
                             "\",\"vdup\":\"" + Aux.ReplaceVirgula(vParcela.ToString()) +
-                            "\",\"obs\":\"" + item.obs +
+                            "\",\"obs\":\"" + Aux.EscapaJson(item.obs) +
                             "\",\"tipo_titulo\":\"REC\",\"cod_banco\":\"" + (string.IsNullOrEmpty(item.cod_banco) ? "null" : item.cod_banco) +
                             "\",\"id_carteira\":\"" + (item.id_carteira != 0 ? item.id_carteira.ToString() : "null") +
                             "\",\"metodpag\":\"" + (item.metodpag != 0 ? item.metodpag.ToString() : "null") +
