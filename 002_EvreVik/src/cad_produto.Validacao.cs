@@ -396,9 +396,11 @@ namespace EvreVik
                 if (!await Editar())
                     return;
             }
-            // Stores the typed CEST on the ncm_cest row for this NCM after every save, even when
-            // CEST is blank. Single quotes are doubled so the text stays inside the SQL literal.
-            await Update.ExcSql(SharedVariables.apps.StrConn, "update ncm_cest set cest ='" + edtCestCod.Text.Trim().Replace("'", "''") + "' where ncm ='" + edtNCMCod.Text.Trim().Replace("'", "''") + "'");
+            // Stores the typed CEST on the ncm_cest row for this NCM after every save. A blank
+            // CEST leaves the row's CEST alone, since the row is shared by every product with
+            // this NCM. Single quotes are doubled so the text stays inside the SQL literal.
+            if (edtCestCod.Text.Trim().Length > 0)
+                await Update.ExcSql(SharedVariables.apps.StrConn, "update ncm_cest set cest ='" + edtCestCod.Text.Trim().Replace("'", "''") + "' where ncm ='" + edtNCMCod.Text.Trim().Replace("'", "''") + "'");
             #endregion
 
             // Must be read before InsertOuEdite is cleared on the next line.
