@@ -98,10 +98,9 @@ namespace EvreVik
                     #endregion
 
                     #region Unidades
-                    // The origin is taken from the first character of csosn. An empty csosn makes
-                    // Substring throw, so the fill stops here and every field from this point on
-                    // keeps its previous value.
-                    cbxOrigem.SelectedValue = rows["csosn"].ToString().Substring(0, 1);
+                    // The origin is taken from the first character of csosn. An empty csosn
+                    // clears the selection.
+                    cbxOrigem.SelectedValue = (string.IsNullOrEmpty(rows["csosn"].ToString()) ? null : rows["csosn"].ToString().Substring(0, 1));
                     // The handler is called directly with null event args so the origin-dependent
                     // controls update as if the user had picked the value. That handler must
                     // therefore not use its e argument.
@@ -126,14 +125,15 @@ namespace EvreVik
                     #region Especiais
                     edtPosicao.Text = rows["posicao"].ToString();
                     // Convert.ToBoolean accepts only "True" or "False", in any case and after
-                    // Trim. An empty string from a NULL column, or text like "t" or "1", throws
-                    // FormatException and jumps to the catch with the rest of the form unfilled.
-                    ckPdv.IsChecked = Convert.ToBoolean(rows["pdv"].ToString().Trim());
-                    ckPreferencial.IsChecked = Convert.ToBoolean(rows["preferencial"].ToString().Trim());
-                    ckSomarEstoque.IsChecked = Convert.ToBoolean(rows["somarestoque"].ToString().Trim());
-                    ckEstrutura.IsChecked = Convert.ToBoolean(rows["estruturabasica"].ToString().Trim());
-                    ckContrEstoque.IsChecked = Convert.ToBoolean(rows["contrestoque"].ToString().Trim());
-                    ckEtiqueta.IsChecked = Convert.ToBoolean(rows["etiqueta"].ToString().Trim());
+                    // Trim. An empty string from a NULL column is read as false; text like "t"
+                    // or "1" throws FormatException and jumps to the catch with the rest of the
+                    // form unfilled.
+                    ckPdv.IsChecked = (string.IsNullOrEmpty(rows["pdv"].ToString().Trim()) ? false : Convert.ToBoolean(rows["pdv"].ToString().Trim()));
+                    ckPreferencial.IsChecked = (string.IsNullOrEmpty(rows["preferencial"].ToString().Trim()) ? false : Convert.ToBoolean(rows["preferencial"].ToString().Trim()));
+                    ckSomarEstoque.IsChecked = (string.IsNullOrEmpty(rows["somarestoque"].ToString().Trim()) ? false : Convert.ToBoolean(rows["somarestoque"].ToString().Trim()));
+                    ckEstrutura.IsChecked = (string.IsNullOrEmpty(rows["estruturabasica"].ToString().Trim()) ? false : Convert.ToBoolean(rows["estruturabasica"].ToString().Trim()));
+                    ckContrEstoque.IsChecked = (string.IsNullOrEmpty(rows["contrestoque"].ToString().Trim()) ? false : Convert.ToBoolean(rows["contrestoque"].ToString().Trim()));
+                    ckEtiqueta.IsChecked = (string.IsNullOrEmpty(rows["etiqueta"].ToString().Trim()) ? false : Convert.ToBoolean(rows["etiqueta"].ToString().Trim()));
                     edtAuxTamanho.Text = rows["tamanho"].ToString();
                     edtPeso.Text = ManipuladorString.RetFormatNumber(rows["pesoliquido"].ToString(), true);
                     cbxUniPeso.SelectedValue = (string.IsNullOrEmpty(rows["unipeso"].ToString()) ? "KG" : rows["unipeso"].ToString());
@@ -382,8 +382,8 @@ namespace EvreVik
 
                     // Products flagged especial enable the restaurant controls and relabel the
                     // description fields. Nothing here resets the labels for products without the
-                    // flag.
-                    if (Convert.ToBoolean(rows["especial"].ToString()) == true)
+                    // flag. A NULL especial counts as not flagged.
+                    if (!string.IsNullOrEmpty(rows["especial"].ToString()) && Convert.ToBoolean(rows["especial"].ToString()) == true)
                     {
                         gridRestaurante.IsEnabled = btnDescPrato.IsEnabled = true;
 
