@@ -592,7 +592,10 @@ namespace EvreVik
                         {
                             foreach (classProdutoDoCliente produto in sProd.ListProdutoDoCliente.Where(x => x.alterar == true).ToList())
                             {
-                                await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "' , margem_venda='" + Aux.ConverterDecimalString(produto.margem) + "' where id_prod='" + produto.id_prod.ToString() + "';");
+                                if (id_clifor > 0)
+                                    await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cliente set vlr_venda_cliente ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "', alterado_por='" + SharedVariables.apps.id_user.ToString() + "' where id_prod='" + produto.id_prod.ToString() + "' and id_clifor ='" + id_clifor.ToString() + "';");
+                                else
+                                    await Update.ExcSql(SharedVariables.apps.StrConn, "update produto_cad set valor_venda ='" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "' , margem_venda='" + Aux.ConverterDecimalString(produto.margem / 100) + "' where id_prod='" + produto.id_prod.ToString() + "';");
                                 await Update.ExcSql(SharedVariables.apps.StrConn, "insert into hist_preco_venda_cliente (id_prod, id_clifor, valor_anterior, valor_atual, usuario) values ('" + produto.id_prod.ToString() + "','" + id_clifor.ToString() + "','" + Aux.ConverterDecimalString(produto.vlr_venda_cliente) + "','" + Aux.ConverterDecimalString(produto.novo_vlr_venda_cliente) + "','" + SharedVariables.apps.id_user.ToString() + "');");
                             }
                         }
@@ -1115,8 +1118,9 @@ namespace EvreVik
                                 CustoItem = item.custo_sem_imp;
                             }
 
+                            // In percent, as the loaded margin; a zero cost keeps the loaded one.
                             if (CustoItem != 0)
-                                item.margem = ( (id * 100/CustoItem) -100) / 100;
+                                item.margem = (id * 100/CustoItem) -100;
 
                             item.novo_vlr_venda_cliente = id;
                             item.alterar = true;
@@ -1125,8 +1129,8 @@ namespace EvreVik
                     }
                     imgOk.Tag = "A";
                     imgCancelar.Tag = "CA";
-                    // In Excel mode the save only updates produto_cad, whatever the selected
-                    // customer.
+                    // In Excel mode the save updates the selected customer's prices, or
+                    // produto_cad when no customer is selected, as the other save paths do.
                     ReajusteOuMargem = "Excel";
                     GridProduto.Items.Refresh();
                 }
