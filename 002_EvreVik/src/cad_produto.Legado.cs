@@ -124,16 +124,14 @@ namespace EvreVik
 
                     #region Especiais
                     edtPosicao.Text = rows["posicao"].ToString();
-                    // Convert.ToBoolean accepts only "True" or "False", in any case and after
-                    // Trim. An empty string from a NULL column is read as false; text like "t"
-                    // or "1" throws FormatException and jumps to the catch with the rest of the
-                    // form unfilled.
-                    ckPdv.IsChecked = (string.IsNullOrEmpty(rows["pdv"].ToString().Trim()) ? false : Convert.ToBoolean(rows["pdv"].ToString().Trim()));
-                    ckPreferencial.IsChecked = (string.IsNullOrEmpty(rows["preferencial"].ToString().Trim()) ? false : Convert.ToBoolean(rows["preferencial"].ToString().Trim()));
-                    ckSomarEstoque.IsChecked = (string.IsNullOrEmpty(rows["somarestoque"].ToString().Trim()) ? false : Convert.ToBoolean(rows["somarestoque"].ToString().Trim()));
-                    ckEstrutura.IsChecked = (string.IsNullOrEmpty(rows["estruturabasica"].ToString().Trim()) ? false : Convert.ToBoolean(rows["estruturabasica"].ToString().Trim()));
-                    ckContrEstoque.IsChecked = (string.IsNullOrEmpty(rows["contrestoque"].ToString().Trim()) ? false : Convert.ToBoolean(rows["contrestoque"].ToString().Trim()));
-                    ckEtiqueta.IsChecked = (string.IsNullOrEmpty(rows["etiqueta"].ToString().Trim()) ? false : Convert.ToBoolean(rows["etiqueta"].ToString().Trim()));
+                    // Aux.ConvertToBoolean reads "True" (and "t", "1", "s", "sim") as true; an
+                    // empty string from a NULL column, and any other text, reads as false.
+                    ckPdv.IsChecked = Aux.ConvertToBoolean(rows["pdv"].ToString());
+                    ckPreferencial.IsChecked = Aux.ConvertToBoolean(rows["preferencial"].ToString());
+                    ckSomarEstoque.IsChecked = Aux.ConvertToBoolean(rows["somarestoque"].ToString());
+                    ckEstrutura.IsChecked = Aux.ConvertToBoolean(rows["estruturabasica"].ToString());
+                    ckContrEstoque.IsChecked = Aux.ConvertToBoolean(rows["contrestoque"].ToString());
+                    ckEtiqueta.IsChecked = Aux.ConvertToBoolean(rows["etiqueta"].ToString());
                     edtAuxTamanho.Text = rows["tamanho"].ToString();
                     edtPeso.Text = ManipuladorString.RetFormatNumber(rows["pesoliquido"].ToString(), true);
                     cbxUniPeso.SelectedValue = (string.IsNullOrEmpty(rows["unipeso"].ToString()) ? "KG" : rows["unipeso"].ToString());
@@ -383,7 +381,7 @@ namespace EvreVik
                     // Products flagged especial enable the restaurant controls and relabel the
                     // description fields. Nothing here resets the labels for products without the
                     // flag. A NULL especial counts as not flagged.
-                    if (!string.IsNullOrEmpty(rows["especial"].ToString()) && Convert.ToBoolean(rows["especial"].ToString()) == true)
+                    if (Aux.ConvertToBoolean(rows["especial"].ToString()) == true)
                     {
                         gridRestaurante.IsEnabled = btnDescPrato.IsEnabled = true;
 
