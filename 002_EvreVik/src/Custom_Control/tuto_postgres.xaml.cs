@@ -196,8 +196,19 @@ namespace EvreVik.Custom_Control
                     => { txtInfo.Text = "Criando usuários SSL..."; }));
 
                 //cria usuario SSL
-                CriaUsuarioSSL();
-                ExecSQL("ALTER ROLE zallenix REPLICATION;");
+                string erro = CriaUsuarioSSL() ?? ExecSQL("ALTER ROLE zallenix REPLICATION;");
+                if (erro != null)
+                {
+                    // exibe uma mensagem que algo deu errado e deixa tentar de novo.
+                    Application.Current.Dispatcher.BeginInvoke(
+                       DispatcherPriority.Normal, new Action(()
+                           => {
+                               gridProgresBar.Visibility = Visibility.Hidden;
+                               txtInfo.Text = "Algo deu Errado... " + erro;
+                               btnOkSenha.IsEnabled = true;
+                           }));
+                    return;
+                }
 
                 SharedVariables.apps.StrConn = "Server=localhost; Port=" + Porta + "; Database=postgres; User Id= zallenix; Password=DB_PASSWORD_PLACEHOLDER";
 
@@ -247,7 +258,7 @@ namespace EvreVik.Custom_Control
             t.Start();
         }
 
-        private void ExecSQL(string SQL)
+        private string ExecSQL(string SQL)
         {
             try
             {
@@ -263,10 +274,12 @@ namespace EvreVik.Custom_Control
             }
             catch (Exception e)
             {
+                return e.Message;
             }
+            return null;
         }
 
-        private void CriaUsuarioSSL()
+        private string CriaUsuarioSSL()
         {
             try
             {
@@ -280,9 +293,15 @@ namespace EvreVik.Custom_Control
                     }
                 }
             }
+            catch (PostgresException e) when (e.SqlState == PostgresErrorCodes.DuplicateObject)
+            {
+                // o usuário zallenix já existe (configuração feita antes)
+            }
             catch (Exception e)
             {
+                return e.Message;
             }
+            return null;
         }
 
         private void CriaBancoDeDados()
