@@ -199,7 +199,7 @@ namespace EvreVik
                     }
                 }
 
-                if(response.NFe.infNFe.emit.CNPJ.Equals(myCNPJ))
+                if((response.NFe.infNFe.emit.CNPJ != null && response.NFe.infNFe.emit.CNPJ.Equals(myCNPJ)) || (response.NFe.infNFe.emit.CPF != null && response.NFe.infNFe.emit.CPF.Equals(myCNPJ)))
                 {
                     
                     Toggle.HorizontalAlignment = HorizontalAlignment.Left;
@@ -220,7 +220,7 @@ namespace EvreVik
                 edtSerie.Text = Adj(response.NFe.infNFe.ide.serie);
                 edtChave.Text = chave;
                 // Seleciona informações do Emitente da Nota
-                edtCNPJ.Text = Convert.ToUInt64(Adj(response.NFe.infNFe.emit.CNPJ)).ToString(@"00\.000\.000\/0000\-00");
+                edtCNPJ.Text = response.NFe.infNFe.emit.CPF != null ? Convert.ToUInt64(Adj(response.NFe.infNFe.emit.CPF)).ToString(@"000\.000\.000\-00") : Convert.ToUInt64(Adj(response.NFe.infNFe.emit.CNPJ)).ToString(@"00\.000\.000\/0000\-00");
                 edtInsEstad.Text = Adj(response.NFe.infNFe.emit.IE);
                 edtInsMunicipal.Text = Adj(response.NFe.infNFe.emit.IM);
                 edtRazao.Text = Adj(response.NFe.infNFe.emit.xNome).Replace("*", "").ToUpper();
@@ -252,8 +252,8 @@ namespace EvreVik
 
                 Clifor.Add(new classListClifor(
                         0,
-                        Convert.ToUInt64(Adj(response.NFe.infNFe.emit.CNPJ)).ToString(@"00\.000\.000\/0000\-00"),
-                        "J",
+                        edtCNPJ.Text,
+                        response.NFe.infNFe.emit.CPF != null ? "F" : "J",
                         Adj(response.NFe.infNFe.emit.IE),
                         Adj(response.NFe.infNFe.emit.xNome).Replace("*", "").ToUpper(),
                         Adj(response.NFe.infNFe.emit.xFant).Replace("*", "").ToUpper(),

@@ -84,7 +84,8 @@ namespace EvreVik.Functions
     }
 
     /// <summary>
-    /// CNPJ is kept as text so its leading zeros stay. CRT is a single digit (1 to 3).
+    /// CNPJ and CPF are kept as text so their leading zeros stay; an issuer has one of them, and the
+    /// one absent from the XML stays null. CRT is a single digit (1 to 3).
     /// </summary>
     [System.SerializableAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
@@ -93,6 +94,8 @@ namespace EvreVik.Functions
     {
 
         private string cNPJField;
+
+        private string cPFField;
 
         private string xNomeField;
 
@@ -115,6 +118,18 @@ namespace EvreVik.Functions
             set
             {
                 this.cNPJField = value;
+            }
+        }
+
+        public string CPF
+        {
+            get
+            {
+                return this.cPFField;
+            }
+            set
+            {
+                this.cPFField = value;
             }
         }
 
