@@ -25,8 +25,11 @@ namespace EvreVik.NFSe
     {
         /// <summary>
         /// Sends the batch request written by xml.SolicitaLoteNFSe, read back from
-        /// "sLote&lt;refnf&gt;.xml" in the customer's folder. Returns false when no row is
-        /// selected, the file cannot be loaded or the cleanup delete fails.
+        /// "sLote&lt;refnf&gt;.xml" in the customer's folder. A reply with
+        /// "&lt;sit&gt;100&lt;/sit&gt;" is saved as "Lote&lt;refnf&gt;.xml" in that folder. Returns
+        /// false when no row is selected, the file cannot be loaded, the reply lacks
+        /// "&lt;sit&gt;100&lt;/sit&gt;" (shown in a message box, the request file kept) or the
+        /// cleanup delete fails.
         /// </summary>
         private bool SolicitaLoteXML()
         {
@@ -71,8 +74,8 @@ namespace EvreVik.NFSe
                 string XmlNFSe = "";
 
                 // ambienteemi picks the endpoint: 2 uses the homologation client and 1 the
-                // production client. Any other value sends nothing, yet the file is still deleted
-                // and true is returned.
+                // production client. Any other value sends nothing, so the empty reply is reported
+                // below as an error.
                 if (ambienteemi == 2)
                 {
                     using (NfseCaxiasHomologacao.ServicosClient Rsp = new NfseCaxiasHomologacao.ServicosClient())
@@ -91,6 +94,14 @@ namespace EvreVik.NFSe
                     }
 
                 }
+                if (!XmlNFSe.Contains("<sit>100</sit>"))
+                {
+                    System.Windows.MessageBox.Show("Não foi possível obter o lote desta Nota Fiscal!\r\n\r\n" + XmlNFSe, "SSL - Info", MessageBoxButton.OK, MessageBoxImage.Information);
+                    return false;
+                }
+                StreamWriter strXML = new StreamWriter(PathMeusDocumentos + CabNF.dest_xnome.Replace("&", "E").Replace("/", "-") + "\\Lote" + CabNF.refnf.Trim() + ".xml");
+                strXML.WriteLine(XmlNFSe);
+                strXML.Close();
                 // If the service call throws, execution never reaches this point and the request
                 // file stays on disk.
                 if (File.Exists(Caminho))
