@@ -520,7 +520,7 @@ namespace EvreVik.NFe
                 {
                     var serializer = new XmlSerializer(typeof(T));
                     serializer.Serialize(writer, o);
-                    return System.Xml.Linq.XElement.Parse(Encoding.ASCII.GetString(stream.ToArray()));
+                    return System.Xml.Linq.XElement.Parse(Encoding.UTF8.GetString(stream.ToArray()));
                 }
             }
         }

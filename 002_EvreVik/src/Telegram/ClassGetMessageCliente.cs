@@ -667,7 +667,7 @@ namespace EvreVik.Telegram
                     else
                         Envio += "\r\n";
                     Envio += "Preço Padrão: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
-                    Envio += "Preço do Cliente: " + string.Format("{0:C2}", c.valor_venda) + "\r\n";
+                    Envio += "Preço do Cliente: " + string.Format("{0:C2}", c.vlr_venda_cliente) + "\r\n";
                     Envio += "_______________________________________\r\n";
                 }
             }

@@ -99,10 +99,13 @@ namespace EvreVik.Tests.Fiscal
                     new XElement(nfe + "cStat", "539"),
                     new XElement(nfe + "xMotivo", "Rejeição: Duplicidade de NF-e, com diferença na Chave de Acesso")));
 
-            var prot = resposta.Deserialize<EvreVik.NFe.ViewModel.protNFe>().infProt;
+            var lido = resposta.Deserialize<EvreVik.NFe.ViewModel.protNFe>();
+            var prot = lido.infProt;
 
             Assert.Equal(539, prot.cStat);
             Assert.Equal("Rejeição: Duplicidade de NF-e, com diferença na Chave de Acesso", prot.xMotivo);
+            // Written back through Serialize, the reason keeps its accents too.
+            Assert.Equal(prot.xMotivo, lido.Serialize<EvreVik.NFe.ViewModel.protNFe>().Deserialize<EvreVik.NFe.ViewModel.protNFe>().infProt.xMotivo);
         }
     }
 }
