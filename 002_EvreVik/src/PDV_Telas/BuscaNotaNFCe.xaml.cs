@@ -18,6 +18,8 @@ using EvreVik.Selects;
 using EvreVik.sql_Insert;
 using EvreVik.ViewModel;
 using Microsoft.Win32;
+using Npgsql;
+using NpgsqlTypes;
 using SharedVariables;
 using ViewModel;
 using Excel = ClosedXML.Excel;
@@ -1245,8 +1247,13 @@ namespace EvreVik.PDV_Telas
                     // Only the stock entry is written per item here. The coupon header and its
                     // status are left unchanged.
                     await movEstoque.InsertEstoqueMovimentos(apps.StrConn, "E", "S", p.id_prod, p.qtd, p.ax_padrao, "DEVOLUÇÃO PRODUTO CLIENTE ITEM NFCE", apps.id_user_pdv, "NFE", p.id_nfe);
-                    await sPdv.ListaPagamentosTela(apps.StrConn, item.id);
+                    // The payments are those of the item's own coupon. In the period view the
+                    // item may come from a coupon other than the selected one.
+                    await sPdv.ListaPagamentosTela(apps.StrConn, p.id_nfe);
                     int countPag = sPdv.ListPagamentos.Count();
+                    // What the customer paid for the item: its line total less its share of the
+                    // discount plus its share of the surcharge.
+                    decimal vItem = p.valor_total - p.vdesc + p.voutro;
                     foreach (var c in sPdv.ListPagamentos)
                     {
                         // Payments are touched only when the sale has exactly one payment. With
@@ -1254,19 +1261,24 @@ namespace EvreVik.PDV_Telas
                         // recorded.
                         if (countPag == 1)
                         {
-                            string UPDATE = "update nfe_duplicata set cancelado = 'T' WHERE id ='" + c.id_dup.ToString() + "'";
-                            if (await sql.ExcSql(apps.StrConn, UPDATE))
+                            // The item's value comes off vpago, the amount kept, and the
+                            // duplicate is cancelled only once nothing is left of it: 25.00 less
+                            // a 10.00 item leaves 15.00 and the duplicate stands. vdup keeps what
+                            // was taken at the till, since the register's closing sums it,
+                            // cancelled or not, with the cash-out below. A store-credit duplicate
+                            // not yet paid has no vpago and is cancelled only by an item worth
+                            // all of it.
+                            string UPDATE = "update nfe_duplicata set vpago = vpago - @valor, cancelado = (round(coalesce(vpago, vdup) - @valor, 2) <= 0) WHERE id = @id";
+                            if (await ExcSqlParam(UPDATE, new NpgsqlParameter("valor", NpgsqlDbType.Numeric) { Value = vItem }, new NpgsqlParameter("id", NpgsqlDbType.Integer) { Value = c.id_dup }))
                             {
                                 // The cash-out row is written only for payment method "01" and
                                 // only after the duplicate update succeeds.
                                 if (c.metodpag_nfe.Equals("01"))
                                 {
-                                    // The cash-out amount is the whole payment's value negated,
-                                    // not the item's value. The comma is swapped for a dot so a
-                                    // pt-BR decimal reaches SQL as a number, e.g. 25,50 becomes
-                                    // -25.50.
-                                    string INSERT = "insert into pdv_abertura_fechamento (vlr_informado, tipo, id_user, id_caixa, id_controle, obs) values ('" + (c.Valor * -1).ToString().Replace(",", ".") + "','SD','" + apps.id_user_pdv.ToString() + "','" + idDoCaixa.ToString() + "','" + id_controle.ToString() + "','DEVOLUÇÃO DINHEIRO CANCELAMENTO DE VENDA PRODUTO AO CLIENTE')";
-                                    if (await sql.ExcSql(apps.StrConn, INSERT))
+                                    // The cash-out amount is the item's value negated, e.g. a
+                                    // 10.00 item gives -10.00.
+                                    string INSERT = "insert into pdv_abertura_fechamento (vlr_informado, tipo, id_user, id_caixa, id_controle, obs) values (@valor,'SD','" + apps.id_user_pdv.ToString() + "','" + idDoCaixa.ToString() + "','" + id_controle.ToString() + "','DEVOLUÇÃO DINHEIRO CANCELAMENTO DE VENDA PRODUTO AO CLIENTE')";
+                                    if (await ExcSqlParam(INSERT, new NpgsqlParameter("valor", NpgsqlDbType.Numeric) { Value = vItem * -1 }))
                                     {
 
                                     }
@@ -1275,6 +1287,31 @@ namespace EvreVik.PDV_Telas
                         }
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Runs one statement with its values as parameters. A failure returns false.
+        /// </summary>
+        private async Task<bool> ExcSqlParam(string SQL, params NpgsqlParameter[] parametros)
+        {
+            try
+            {
+                using (NpgsqlConnection Conex1 = new NpgsqlConnection(apps.StrConn))
+                {
+                    await Conex1.OpenAsync();
+                    using (NpgsqlCommand pgCom = new NpgsqlCommand(SQL, Conex1))
+                    {
+                        pgCom.Parameters.AddRange(parametros);
+                        await pgCom.ExecuteNonQueryAsync();
+                        return true;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.ToString());
+                return false;
             }
         }
 
