@@ -1266,9 +1266,9 @@ namespace EvreVik.PDV_Telas
                             // a 10.00 item leaves 15.00 and the duplicate stands. vdup keeps what
                             // was taken at the till, since the register's closing sums it,
                             // cancelled or not, with the cash-out below. A store-credit duplicate
-                            // not yet paid has no vpago and is cancelled only by an item worth
-                            // all of it.
-                            string UPDATE = "update nfe_duplicata set vpago = vpago - @valor, cancelado = (round(coalesce(vpago, vdup) - @valor, 2) <= 0) WHERE id = @id";
+                            // not yet paid has no vpago: the item comes off the debt, vdup, and
+                            // it is cancelled once nothing is owed.
+                            string UPDATE = "update nfe_duplicata set vdup = case when vpago is null then vdup - @valor else vdup end, vpago = vpago - @valor, cancelado = (round(coalesce(vpago, vdup) - @valor, 2) <= 0) WHERE id = @id";
                             if (await ExcSqlParam(UPDATE, new NpgsqlParameter("valor", NpgsqlDbType.Numeric) { Value = vItem }, new NpgsqlParameter("id", NpgsqlDbType.Integer) { Value = c.id_dup }))
                             {
                                 // The cash-out row is written only for payment method "01" and
