@@ -980,7 +980,7 @@ namespace EvreVik
         /// Every exception is caught, written to the console and reported only as false. Unlike the
         /// CRUD overloads, this never reloads ListConfig.
         /// </summary>
-        async private Task<bool> ExecutaSqlParametrizado(string Sql, params NpgsqlParameter[] parametros)
+        async internal static Task<bool> ExecutaSqlParametrizado(string Sql, params NpgsqlParameter[] parametros)
         {
             try
             {

@@ -1269,7 +1269,7 @@ namespace EvreVik.PDV_Telas
                             // not yet paid has no vpago: the item comes off the debt, vdup, and
                             // it is cancelled once nothing is owed.
                             string UPDATE = "update nfe_duplicata set vdup = case when vpago is null then vdup - @valor else vdup end, vpago = vpago - @valor, cancelado = (round(coalesce(vpago, vdup) - @valor, 2) <= 0) WHERE id = @id";
-                            if (await ExcSqlParam(UPDATE, new NpgsqlParameter("valor", NpgsqlDbType.Numeric) { Value = vItem }, new NpgsqlParameter("id", NpgsqlDbType.Integer) { Value = c.id_dup }))
+                            if (await ConfigSistema.ExecutaSqlParametrizado(UPDATE, new NpgsqlParameter("valor", NpgsqlDbType.Numeric) { Value = vItem }, new NpgsqlParameter("id", NpgsqlDbType.Integer) { Value = c.id_dup }))
                             {
                                 // The cash-out row is written only for payment method "01" and
                                 // only after the duplicate update succeeds.
@@ -1278,7 +1278,7 @@ namespace EvreVik.PDV_Telas
                                     // The cash-out amount is the item's value negated, e.g. a
                                     // 10.00 item gives -10.00.
                                     string INSERT = "insert into pdv_abertura_fechamento (vlr_informado, tipo, id_user, id_caixa, id_controle, obs) values (@valor,'SD','" + apps.id_user_pdv.ToString() + "','" + idDoCaixa.ToString() + "','" + id_controle.ToString() + "','DEVOLUÇÃO DINHEIRO CANCELAMENTO DE VENDA PRODUTO AO CLIENTE')";
-                                    if (await ExcSqlParam(INSERT, new NpgsqlParameter("valor", NpgsqlDbType.Numeric) { Value = vItem * -1 }))
+                                    if (await ConfigSistema.ExecutaSqlParametrizado(INSERT, new NpgsqlParameter("valor", NpgsqlDbType.Numeric) { Value = vItem * -1 }))
                                     {
 
                                     }
@@ -1287,31 +1287,6 @@ namespace EvreVik.PDV_Telas
                         }
                     }
                 }
-            }
-        }
-
-        /// <summary>
-        /// Runs one statement with its values as parameters. A failure returns false.
-        /// </summary>
-        private async Task<bool> ExcSqlParam(string SQL, params NpgsqlParameter[] parametros)
-        {
-            try
-            {
-                using (NpgsqlConnection Conex1 = new NpgsqlConnection(apps.StrConn))
-                {
-                    await Conex1.OpenAsync();
-                    using (NpgsqlCommand pgCom = new NpgsqlCommand(SQL, Conex1))
-                    {
-                        pgCom.Parameters.AddRange(parametros);
-                        await pgCom.ExecuteNonQueryAsync();
-                        return true;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine(ex.ToString());
-                return false;
             }
         }
 
